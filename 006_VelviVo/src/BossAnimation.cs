@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Component without behaviour.
+/// </summary>
+public class BossAnimation : MonoBehaviour 
+{
+	
+}

@@ -1,0 +1,12 @@
+using Media;
+using UnityEngine;
+
+
+/// <summary>
+/// Empty component with no fields or methods.
+/// </summary>
+public class CabinAnimation : MonoBehaviour
+{
+    
+   
+}

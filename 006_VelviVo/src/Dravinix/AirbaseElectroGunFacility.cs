@@ -1,0 +1,9 @@
+namespace Dravinix
+{
+	/// <summary>
+	/// Adds nothing to AirbaseWeaponFacility.
+	/// </summary>
+	public class AirbaseElectroGunFacility : AirbaseWeaponFacility
+	{
+	}
+}

@@ -1,0 +1,14 @@
+namespace Dravinix
+{
+    /// <summary>
+    /// States follow the declared order from 0; stored or compared values shift if members are
+    /// reordered.
+    /// </summary>
+    public enum AcePlaneState
+    {
+        Lock,
+        Finish,
+        HasReward,
+        Fighting,
+    }
+}

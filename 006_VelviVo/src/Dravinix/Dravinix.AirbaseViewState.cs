@@ -1,0 +1,10 @@
+namespace Dravinix
+{
+    public enum AirbaseViewState
+    {
+        /// <summary>
+        /// Myself is 0, the default view.
+        /// </summary>
+        Myself, Enemy, Other, Challenge
+    }
+}

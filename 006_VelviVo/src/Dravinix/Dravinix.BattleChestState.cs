@@ -1,0 +1,12 @@
+namespace Dravinix
+{
+    public enum BattleChestState
+    {
+        /// <summary>
+        /// Empty is 0, the default of an unset chest.
+        /// </summary>
+        Empty,      // 空（未开始或者已结束）
+        Got,        // 可领取
+        Timing,     // 倒计时中
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dravinix
+{
+    public enum BlueprintGiftStatus
+    {
+        /// <summary>
+        /// CanBuy is 0, the default of an unset gift.
+        /// </summary>
+        CanBuy,
+        Purchased,
+    }
+}

@@ -1,0 +1,20 @@
+namespace Dravinix
+{
+    public enum MapLogType
+    {
+        /// <summary>
+        /// None is 0, the default of an unset log.
+        /// </summary>
+        None,
+        NormalLevel,
+        BossLevel,
+        AirBaseDefense,
+        FindAirBaseEnemy,
+        AirbaseChallenge,
+        ScoreLimitedTime,
+        LevelLimitedTime,
+        CaolSato,
+        LtGenVictor,
+        Infinite,
+    }
+}

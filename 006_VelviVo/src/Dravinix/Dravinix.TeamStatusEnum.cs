@@ -1,0 +1,12 @@
+namespace Dravinix
+{
+    //队伍状态
+    public enum TeamStatusEnum
+    {
+        /// <summary>
+        /// Values are explicit, 0 and 1, so their numbers stay fixed.
+        /// </summary>
+        TEAM_UNAVAILABLE = 0,  //不可分配
+        TEAM_AVAILABLE = 1,   //可分配
+    }
+}

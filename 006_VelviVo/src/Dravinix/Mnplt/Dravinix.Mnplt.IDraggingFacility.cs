@@ -1,0 +1,10 @@
+namespace Dravinix.Mnplt
+{
+    public interface IDraggingFacility
+    {
+        /// <summary>
+        /// Read-only to callers.
+        /// </summary>
+        bool IsDraggingFacility { get; }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+public static class GroupExtensions
+{
+    //从一个IDictionary里尝试获得一个键值对，并自动转换为T类型的值
+    //如果获取失败，返回的是给定的默认值
+    public static T GetEnum<T>(this IDictionary<string, object> dic, string key, T defaultValue = default)
+    {
+        // Only enum types are handled; any other T gets the default back without touching the
+        // dictionary.
+        if (!typeof(T).IsEnum) return defaultValue;
+
+        if (!dic.ContainsKey(key)) return defaultValue;
+
+        var obj = dic[key];
+
+        if (obj is string)
+        {
+            // Parsing is only attempted for an exact, case-sensitive member name, so Enum.Parse
+            // cannot throw here.
+            if (!((string[])Enum.GetNames(typeof(T))).Contains(obj)) return defaultValue; //如果一个枚举体里不包含这个字符串，证明指定名称并不存在
+            object result = Enum.Parse(typeof(T), obj.ToString());
+            return (T)result;
+        }
+        else if (obj is int || obj is uint || obj is byte || obj is short || obj is ushort || obj is long || obj is ulong)
+        {
+            return (T)Enum.ToObject(typeof(T), obj);
+        }
+
+        return defaultValue;
+    }
+
+    /// <summary>
+    /// Keys are stored as strings, so the byte key is looked up by its decimal text, e.g. 7 becomes
+    /// "7".
+    /// </summary>
+    public static T Get<T>(this IDictionary<string, object> hashTable, byte key, T defaultValue = default)
+    {
+        string strKey = key.ToString();
+        if (!hashTable.ContainsKey(strKey)) //如果Hashtable里没有这个元素
+            return defaultValue;
+        var val = hashTable[strKey];
+
+        // A stored null value throws here, since GetType is called on it.
+        Type sourceType = val.GetType();
+        Type targetType = typeof(T);
+        if (sourceType != targetType)
+        {
+            //如果要反序列化的类型长(整型)，转换的目标值是integer
+            if (sourceType == typeof(long) && targetType == typeof(int))
+            {
+                long v = (long)val;
+
+                if (v >= int.MinValue && v <= int.MaxValue) return (T)(object)Convert.ToInt32(val);
+
+                throw new InvalidCastException("Can not Cast from long to int " + val);
+            }
+            if (sourceType == typeof(long) && targetType == typeof(byte))
+            {
+                long v = (long)val;
+
+                if (v >= byte.MinValue && v <= byte.MaxValue) return (T)(object)Convert.ToByte(val);
+
+                throw new InvalidCastException("Can not Cast from long to byte " + val);
+            }
+            if (sourceType == typeof(int) && targetType == typeof(byte))
+            {
+                int v = (int)val;
+
+                if (v >= byte.MinValue && v <= byte.MaxValue) return (T)(object)Convert.ToByte(val);
+
+                throw new InvalidCastException("Can not Cast from int to byte " + val);
+            }
+        }
+
+        // Any other type mismatch falls through and returns the default.
+        if (val is T) return (T)val;
+        return defaultValue;
+    }
+    /// <summary>
+    /// async void: an exception from the task is not returned to the caller, and the continuation
+    /// only runs once the task has completed.
+    /// </summary>
+    public static async void OnCommandCompleted(this Task<bool> task, Action<bool> continuation)
+    {
+        bool result = await task;
+        continuation(result);
+    }
+}

@@ -1,0 +1,11 @@
+#if ENABLE_IL2CPP
+namespace Unity.IL2CPP.CompilerServices
+{
+    public enum Option
+    {
+        NullChecks = 1,
+        ArrayBoundsChecks = 2,
+        DivideByZeroChecks = 3,
+    }
+}
+#endif

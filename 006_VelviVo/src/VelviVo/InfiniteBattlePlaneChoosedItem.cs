@@ -1,0 +1,124 @@
+using Dravinix;
+using static VelviVo.UIBinding;
+using UnityEngine;
+using DG.Tweening;
+using Dravinix.Unity.Particle;
+using Dravinix.Realtime;
+
+namespace VelviVo
+{
+	/// <summary>
+	/// Display data for one entry in the plane-choice list.
+	/// </summary>
+	public class InfiniteBattlePlaneChoosedItem : UIBinding.ItemContext
+	{
+
+		/// <summary>
+		/// False marks the slot as having no plane; the other fields are only meaningful when it is
+		/// true.
+		/// </summary>
+		public bool HavPlane
+		{
+			get
+			{
+				return this._privateHavPlaneProperty.GetValue();
+			}
+			set
+			{
+				this._privateHavPlaneProperty.SetValue(value, false);
+			}
+		}
+
+		public string PlaneIcon
+		{
+			get
+			{
+				return this._privatePlaneIconProperty.GetValue();
+			}
+			set
+			{
+				this._privatePlaneIconProperty.SetValue(value, false);
+			}
+		}
+
+		public string PlaneName
+		{
+			get
+			{
+				return this._privatePlaneNameProperty.GetValue();
+			}
+			set
+			{
+				this._privatePlaneNameProperty.SetValue(value, false);
+			}
+		}
+
+		public string PlaneLevel
+		{
+			get
+			{
+				return this._privatePlaneLevelProperty.GetValue();
+			}
+			set
+			{
+				this._privatePlaneLevelProperty.SetValue(value, false);
+			}
+		}
+
+		/// <summary>
+		/// Stored as an int; the view decides how it is formatted.
+		/// </summary>
+		public int Score
+		{
+			get
+			{
+				return this._privateScoreProperty.GetValue();
+			}
+			set
+			{
+				this._privateScoreProperty.SetValue(value, false);
+			}
+		}
+
+		public string TypeIcon
+		{
+			get
+			{
+				return this._privateTypeIconProperty.GetValue();
+			}
+			set
+			{
+				this._privateTypeIconProperty.SetValue(value, false);
+			}
+		}
+
+		/// <summary>
+		/// Extra icon shown on the entry; it can be left unset when there is nothing to show.
+		/// </summary>
+		public string EggActIcon
+		{
+			get
+			{
+				return this._privateEggActIconProperty.GetValue();
+			}
+			set
+			{
+				this._privateEggActIconProperty.SetValue(value, false);
+			}
+		}
+
+		private readonly global::VelviVo.UIBinding.Property<bool> _privateHavPlaneProperty = new global::VelviVo.UIBinding.Property<bool>();
+
+		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneIconProperty = new global::VelviVo.UIBinding.Property<string>();
+
+		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneNameProperty = new global::VelviVo.UIBinding.Property<string>();
+
+		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneLevelProperty = new global::VelviVo.UIBinding.Property<string>();
+
+		private readonly global::VelviVo.UIBinding.Property<int> _privateScoreProperty = new global::VelviVo.UIBinding.Property<int>();
+
+		private readonly global::VelviVo.UIBinding.Property<string> _privateTypeIconProperty = new global::VelviVo.UIBinding.Property<string>();
+
+		private readonly global::VelviVo.UIBinding.Property<string> _privateEggActIconProperty = new global::VelviVo.UIBinding.Property<string>();
+	}
+}

@@ -1,0 +1,38 @@
+namespace Dravinix.Base.EF5
+{
+    /// <summary>
+    /// 自动维修状态
+    /// </summary>
+    public enum AutoRepairState
+    {
+        /// <summary>
+        /// 无
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// 自动维修 排队等待中
+        /// </summary>
+        Waiting,
+
+        /// <summary>
+        /// 正在维修
+        /// </summary>
+        Fixing,
+
+        /// <summary>
+        /// 维修中断的中间状态
+        /// </summary>
+        SoftInterrupt,
+
+        /// <summary>
+        /// 维修完成
+        /// </summary>
+        Completed,
+
+        /// <summary>
+        /// 异常
+        /// </summary>
+        Exception,
+    }
+}

@@ -1,0 +1,30 @@
+namespace VelviVo
+{
+    /// <summary>
+    /// Unity serializes enum fields as integers, so reordering or inserting members changes saved
+    /// values.
+    /// </summary>
+    public enum PageType
+    {
+        BasePage,//基础界面
+        PopPage,//弹窗界面
+        TabPage,//主界面Tab
+        TipPage,//提示界面
+        BubblePage,//气泡界面提示
+        SurfacePage,//场景表皮显示
+        BlockPage //阻断下层遮罩显示
+    }
+
+    //UI气泡方向
+    public enum BubbleDirection
+    {
+        /// <summary>
+        /// Auto stays last, after the four fixed sides.
+        /// </summary>
+        Left,//左边
+        Bottom,//底边
+        Right,//右边
+        Top,//上边
+        Auto,//自动
+    }
+}

@@ -1,0 +1,12 @@
+namespace CustomUI
+{
+    /// <summary>
+    /// Button size variants.
+    /// </summary>
+    public enum ButtonType
+    {
+        Normal,
+        Big,
+        Huge,
+    }
+}
