@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UIBinding;
 using System.Collections.Generic;
 
-public partial class VelviVo
+namespace VelviVo
 {
 	/// <summary>
 	/// Bound row for one equipment entry, used both by the bonus-pool page and by the wish picker.

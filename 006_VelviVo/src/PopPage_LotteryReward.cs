@@ -4,7 +4,7 @@ using DG.Tweening;
 using UIBinding;
 using Dravinix;
 
-public partial class VelviVo
+namespace VelviVo
 {
     public class PopPage_LotteryReward : AbstractPage
     {

@@ -5,7 +5,7 @@ using UIBinding;
 using System;
 using Dravinix;
 
-public partial class VelviVo
+namespace VelviVo
 {
     public class PopPage_LotterySelect : AbstractPage
     {

@@ -7,7 +7,7 @@ using Dravinix;
 using System.Collections.Generic;
 using GA;
 
-public partial class VelviVo
+namespace VelviVo
 {
 	/// <summary>
 	/// Limited-time mode page. State 1 means not joined, 2 in progress, 3 a chest is waiting to be

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Dravinix;
 
-public partial class VelviVo
+namespace VelviVo
 {
     /// <summary>
     /// Target detail popup shown over the map; while it is open, map input and per-frame bubble

@@ -349,13 +349,4 @@ namespace Dravinix
 		}
 		#endregion
 	}
-
-	//终极挑战阶段个人任务
-	public enum RewardTaskState
-	{
-		Receivable = 1, //!< 可领取
-		InProgress = 0, //!< 进行中
-		Max = 4,
-		Received = 2, //!< 已领取
-	}
 }

@@ -112,47 +112,4 @@ namespace VelviVo
 		private readonly UIBinding.Property<string> _privateDesProperty = new UIBinding.Property<string>();
 		private readonly UIBinding.Collection<DailyChargeModel> _privateTargetList = new UIBinding.Collection<DailyChargeModel>();
 	}
-	
-	public class DailyChargeModel : ItemContext
-	{
-		public string Tip
-		{
-			get { return _privateTipProperty.GetValue(); }
-			set { _privateTipProperty.SetValue(value, false); }
-		}
-		
-		public int State
-		{
-			get { return _privateStateProperty.GetValue(); }
-			set { _privateStateProperty.SetValue(value, false); }
-		}
-
-        public float Progress
-        {
-	        get { return _privateProgressProperty.GetValue(); }
-	        set { _privateProgressProperty.SetValue(value, false); }
-        }
-        public string ProgressStr
-        {
-	        get { return _privateProgressStrProperty.GetValue(); }
-	        set { _privateProgressStrProperty.SetValue(value, false); }
-        }
-
-        public UIBinding.Collection<ActivityRewardModel> RewardList { get { return _privateRewardList; } }
-
-		public void OnTapBtn()
-		{
-			// State 1 is the ready-to-claim state; other states do nothing on tap.
-			if (State == 1)
-			{
-				ProfileMgr.DailyRechargeRwdProfile.ReceiveActivePeriodReward(this.PositionIndex);
-			}
-		}
-
-		private readonly UIBinding.Property<string> _privateTipProperty = new UIBinding.Property<string>();
-		private readonly UIBinding.IntProperty _privateStateProperty = new UIBinding.IntProperty();
-		private readonly UIBinding.FloatProperty _privateProgressProperty = new UIBinding.FloatProperty();
-        private readonly UIBinding.Property<string> _privateProgressStrProperty = new UIBinding.Property<string>();
-        private readonly UIBinding.Collection<ActivityRewardModel> _privateRewardList = new UIBinding.Collection<ActivityRewardModel>();
-	}
 }

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalkingData;
-using Lutify.Controllers;
 using Dravinix.Aot;
 using Dravinix.BattleFlag;
 using Dravinix.Debugger;

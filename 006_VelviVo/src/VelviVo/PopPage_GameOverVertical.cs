@@ -2,7 +2,6 @@ using Photon.Pun;
 using Dravinix.Debugger;
 using Dravinix.ObscuredTypes;
 using System;
-using Lutify.Controllers;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;

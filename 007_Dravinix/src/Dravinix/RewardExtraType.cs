@@ -17,6 +17,8 @@ namespace Dravinix
         CanReceive, // 可领取
         Received, // 已领取
         Expired, // 已失效
-        NotOpen // 未开启
+        NotOpen, // 未开启
+        // Names used by ChallengeMissionProfile (its copy of this enum had the same values).
+        InProgress = Unfinish, Receivable = CanReceive, Max = NotOpen
     }
 }

@@ -1,0 +1,4 @@
+// Namespace named by "using Common;" in one page; nothing in it is used.
+namespace Common
+{
+}

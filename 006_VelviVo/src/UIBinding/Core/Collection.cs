@@ -1,0 +1,127 @@
+// The game's UI binding framework: observable item lists that collection bindings turn into one view per item (own code).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UIBinding
+{
+    public abstract class Collection
+    {
+        public event Action<int, ItemContext> OnItemInsert;
+        public event Action<int> OnItemRemove;
+        public event Action OnItemsClear;
+        public event Action<ItemContext> OnItemSelect;
+
+        private IntProperty _countProperty;
+
+        public abstract int ItemsCount { get; }
+        public abstract ItemContext GetBaseItem(int index);
+        public abstract void Remove(int index);
+        internal abstract ItemContext BaseSelectedItem { get; set; }
+        internal abstract ItemContext BaseLastSelectedItem { set; }
+
+        // Bound by a path ending in ".Count".
+        internal IntProperty CountProperty { get { return _countProperty ?? (_countProperty = new IntProperty(ItemsCount)); } }
+
+        protected void RaiseInsert(int index, ItemContext item) { OnItemInsert?.Invoke(index, item); _countProperty?.SetValue(ItemsCount); }
+        protected void RaiseRemove(int index) { OnItemRemove?.Invoke(index); _countProperty?.SetValue(ItemsCount); }
+        protected void RaiseClear() { OnItemsClear?.Invoke(); _countProperty?.SetValue(ItemsCount); }
+
+        // Selecting the already selected item does nothing; LastSelectedItem is the previous one while handlers run.
+        internal void Select(ItemContext item)
+        {
+            if (item == null || BaseSelectedItem == item) return;
+            BaseSelectedItem = item;
+            OnItemSelect?.Invoke(item);
+            BaseLastSelectedItem = item;
+        }
+    }
+
+    public class Collection<T> : Collection, IEnumerable<T> where T : ItemContext
+    {
+        private readonly List<T> _items = new List<T>();
+        private T _selected, _lastSelected;
+
+        public int Count { get { return _items.Count; } }
+        public override int ItemsCount { get { return _items.Count; } }
+        public List<T> Items { get { return _items; } }
+
+        public T SelectedItem
+        {
+            get { return _selected; }
+            set { _selected = value; if (value != null) _lastSelected = value; }
+        }
+        public T LastSelectedItem { get { return _lastSelected; } }
+        internal override ItemContext BaseSelectedItem { get { return _selected; } set { _selected = (T)value; } }
+        internal override ItemContext BaseLastSelectedItem { set { _lastSelected = (T)value; } }
+
+        // Out of range gives null.
+        public T GetItem(int index) { return index >= 0 && index < _items.Count ? _items[index] : null; }
+        public TItem GetItem<TItem>(int index) where TItem : ItemContext { return GetItem(index) as TItem; }
+        public override ItemContext GetBaseItem(int index) { return GetItem(index); }
+
+        public void Add(T item) { Insert(_items.Count, item); }
+
+        public void AddRange(IEnumerable<T> items) { foreach (T item in items) Add(item); }
+
+        public void Insert(int index, T item)
+        {
+            _items.Insert(index, item);
+            item.Owner = this;
+            Renumber(index);
+            RaiseInsert(index, item);
+        }
+
+        public override void Remove(int index)
+        {
+            if (index < 0 || index >= _items.Count) return;
+            T item = _items[index];
+            _items.RemoveAt(index);
+            Detach(item);
+            Renumber(index);
+            RaiseRemove(index);
+        }
+
+        public bool Remove(T item)
+        {
+            int index = _items.IndexOf(item);
+            if (index < 0) return false;
+            Remove(index);
+            return true;
+        }
+
+        public void Clear()
+        {
+            foreach (T item in _items) Detach(item);
+            _items.Clear();
+            RaiseClear();
+        }
+
+        public bool Contains(T item) { return _items.Contains(item); }
+        public int IndexOf(T item) { return _items.IndexOf(item); }
+        public int FindIndex(Predicate<T> match) { return _items.FindIndex(match); }
+
+        // Reordering rebuilds the views in the new order.
+        public void Sort(Comparison<T> comparison) { Reorder(() => _items.Sort(comparison)); }
+        public void Sort(IComparer<T> comparer) { Reorder(() => _items.Sort(comparer)); }
+
+        private void Reorder(Action sort)
+        {
+            sort();
+            Renumber(0);
+            RaiseClear();
+            for (int i = 0; i < _items.Count; i++) RaiseInsert(i, _items[i]);
+        }
+
+        private void Renumber(int from) { for (int i = from; i < _items.Count; i++) _items[i].PositionIndex = i; }
+
+        private void Detach(T item)
+        {
+            if (item.Owner == this) item.Owner = null;
+            if (_selected == item) _selected = null;
+        }
+
+        public IEnumerator<T> GetEnumerator() { return _items.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }
+    }
+}

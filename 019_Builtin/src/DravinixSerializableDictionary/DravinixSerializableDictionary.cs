@@ -1,0 +1,4 @@
+// Namespace named by "using DravinixSerializableDictionary;" in ServerConfig; nothing in it is used (SerializableDictionary is global).
+namespace DravinixSerializableDictionary
+{
+}

@@ -1,0 +1,6 @@
+// Stand-in for the UnityEngine.Playables namespace the parts import (plain .NET; nothing plays).
+namespace UnityEngine.Playables
+{
+    public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
+    public enum PlayState { Paused = 0, Playing = 1 }
+}

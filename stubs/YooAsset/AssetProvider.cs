@@ -1,0 +1,255 @@
+// Where the YooAsset stand-in finds assets: host registrations first, then data files, page prefabs made from the game's classes, and blank placeholders.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace YooAsset
+{
+    /// <summary>
+    /// Location → asset. Order: <see cref="Register"/>ed assets, then <see cref="Resolver"/>, then the defaults:
+    /// GameObject → a prefab template named after the location without its lower-case prefix words
+    /// ("ui_prefab_PopPage_X" → "PopPage_X"), carrying the game's component class of that name when there is one;
+    /// TextAsset → the data file "&lt;DataDirectory&gt;/&lt;location&gt;[.txt|.json|.bytes]" (also found in sub-folders);
+    /// ScriptableObject → an instance of the requested class (for ScriptableObject itself: the class named like the location's rest);
+    /// any other type (Sprite, Texture2D, AudioClip, Material, Font…) → a blank placeholder named after the location.
+    /// </summary>
+    public static class AssetProvider
+    {
+        /// <summary>Host hook: (location, requested type) → asset, or null to fall through to the defaults. CheckLocationValid asks it with typeof(UnityEngine.Object).</summary>
+        public static Func<string, Type, UnityEngine.Object> Resolver;
+
+        static readonly Dictionary<string, UnityEngine.Object> s_Registered = new Dictionary<string, UnityEngine.Object>();
+        static readonly Dictionary<string, UnityEngine.Object> s_Cache = new Dictionary<string, UnityEngine.Object>();
+        static string s_DataDir;
+        static string s_IndexedDir;
+        static Dictionary<string, string> s_FileIndex;
+        static Dictionary<string, List<Type>> s_TypeIndex;
+        static GameObject s_Holder;
+
+        internal const string PackageVersion = "local";
+
+        static AssetProvider() { AppDomain.CurrentDomain.AssemblyLoad += (s, e) => s_TypeIndex = null; }
+
+        /// <summary>Folder of the text data; default: env YOOASSET_DATA_DIR, else "data" next to the binaries.</summary>
+        public static string DataDirectory
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(s_DataDir)) return s_DataDir;
+                string env = Environment.GetEnvironmentVariable("YOOASSET_DATA_DIR");
+                return !string.IsNullOrEmpty(env) ? env : Path.Combine(AppContext.BaseDirectory, "data");
+            }
+            set { s_DataDir = value; }
+        }
+
+        /// <summary>Makes the location answer with this asset (a prefab GameObject, a TextAsset, …); null removes it.</summary>
+        public static void Register(string location, UnityEngine.Object asset)
+        {
+            if (asset == null) s_Registered.Remove(location);
+            else s_Registered[location] = asset;
+        }
+
+        internal static bool Exists(string location)
+        {
+            if (string.IsNullOrEmpty(location)) return false;
+            if (s_Registered.ContainsKey(location)) return true;
+            if (Resolver != null && Resolver(location, typeof(UnityEngine.Object)) != null) return true;
+            return FindDataFile(location) != null || FindClass(NamePart(location), typeof(Component)) != null;
+        }
+
+        internal static UnityEngine.Object Load(string location, Type type, out string error)
+        {
+            error = null;
+            if (string.IsNullOrEmpty(location)) { error = "Failed to load asset : location is null or empty"; return null; }
+            UnityEngine.Object o;
+            if (s_Registered.TryGetValue(location, out o) && o != null && type.IsInstanceOfType(o)) return o;
+            if (Resolver != null)
+            {
+                o = Resolver(location, type);
+                if (o != null && type.IsInstanceOfType(o)) return o;
+            }
+            string key = type.FullName + "|" + location;
+            if (s_Cache.TryGetValue(key, out o) && o != null) return o;
+            o = Create(location, type, out error);
+            if (o != null) s_Cache[key] = o;
+            return o;
+        }
+
+        static UnityEngine.Object Create(string location, Type type, out string error)
+        {
+            error = null;
+            if (type == typeof(GameObject)) return Template(location);
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                string path = FindDataFile(location);
+                if (path != null) return new TextAsset(File.ReadAllBytes(path)) { name = location };
+                if (type == typeof(TextAsset))
+                {
+                    error = "Failed to load asset : " + location + " (no data file in " + DataDirectory + ")";
+                    return null;
+                }
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                Type t = type.IsAbstract || type == typeof(ScriptableObject) ? FindClass(NamePart(location), type) ?? (type.IsAbstract ? null : type) : type;
+                ScriptableObject so = t != null ? ScriptableObject.CreateInstance(t) : null;
+                if (so == null) { error = "Failed to load asset : " + location + " (no " + type.Name + " class for it)"; return null; }
+                so.name = location;
+                return so;
+            }
+            UnityEngine.Object art = null;
+            try { art = Placeholder(type, location); }
+            catch (Exception e) { error = "Failed to load asset : " + location + " (" + e.Message + ")"; return null; }
+            if (art == null) error = "Failed to load asset : " + location + " (cannot make a " + type.Name + ")";
+            return art;
+        }
+
+        // ---------- prefabs ----------
+        /// <summary>The location without its leading lower-case words: "ui_prefab_PopPage_X" → "PopPage_X".</summary>
+        static string NamePart(string location)
+        {
+            string[] parts = location.Split('_');
+            int i = 0;
+            while (i < parts.Length - 1 && parts[i].Length > 0 && parts[i] == parts[i].ToLowerInvariant()) i++;
+            return string.Join("_", parts, i, parts.Length - i);
+        }
+
+        /// <summary>A prefab template: active itself, kept under an inactive holder so it runs nothing; Instantiate gives an active copy.</summary>
+        static GameObject Template(string location)
+        {
+            if (s_Holder == null)
+            {
+                s_Holder = new GameObject("[YooAsset prefabs]");
+                s_Holder.SetActive(false);
+                UnityEngine.Object.DontDestroyOnLoad(s_Holder);
+            }
+            string name = NamePart(location);
+            Type comp = FindClass(name, typeof(Component));
+            bool ui = location.StartsWith("ui_", StringComparison.Ordinal) || location.StartsWith("lanviro_", StringComparison.Ordinal)
+                      || (comp != null && typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(comp));
+            GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.transform.SetParent(s_Holder.transform, false);
+            if (comp != null) go.AddComponent(comp);
+            return go;
+        }
+
+        /// <summary>A non-abstract, non-generic class with this simple name deriving from baseType, in any loaded assembly (game classes preferred).</summary>
+        static Type FindClass(string name, Type baseType)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (s_TypeIndex == null) BuildTypeIndex();
+            List<Type> list;
+            if (!s_TypeIndex.TryGetValue(name, out list)) return null;
+            Type best = null;
+            foreach (Type t in list)
+            {
+                if (!baseType.IsAssignableFrom(t)) continue;
+                if (best == null || (best.Assembly == typeof(GameObject).Assembly && t.Assembly != best.Assembly)) best = t;
+            }
+            return best;
+        }
+
+        static void BuildTypeIndex()
+        {
+            Dictionary<string, List<Type>> idx = new Dictionary<string, List<Type>>();
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                string an = a.GetName().Name;
+                if (a.IsDynamic || an.StartsWith("System", StringComparison.Ordinal) || an.StartsWith("Microsoft", StringComparison.Ordinal) || an == "mscorlib" || an == "netstandard") continue;
+                Type[] types;
+                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type t in types)
+                {
+                    if (t == null || t.IsAbstract || t.IsGenericTypeDefinition || !typeof(UnityEngine.Object).IsAssignableFrom(t)) continue;
+                    List<Type> l;
+                    if (!idx.TryGetValue(t.Name, out l)) idx[t.Name] = l = new List<Type>();
+                    l.Add(t);
+                }
+            }
+            s_TypeIndex = idx;
+        }
+
+        // ---------- data files ----------
+        static string FindDataFile(string location)
+        {
+            string dir = DataDirectory;
+            if (!Directory.Exists(dir)) return null;
+            foreach (string ext in new[] { "", ".txt", ".json", ".bytes" })
+            {
+                string p = Path.Combine(dir, location + ext);
+                if (File.Exists(p)) return p;
+            }
+            if (s_FileIndex == null || s_IndexedDir != dir)
+            {
+                Dictionary<string, string> idx = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                {
+                    string fn = Path.GetFileName(f);
+                    if (!idx.ContainsKey(fn)) idx[fn] = f;
+                    string ext = Path.GetExtension(f);
+                    if (ext == ".txt" || ext == ".json" || ext == ".bytes")
+                    {
+                        string bare = Path.GetFileNameWithoutExtension(f);
+                        if (!idx.ContainsKey(bare)) idx[bare] = f;
+                    }
+                }
+                s_FileIndex = idx;
+                s_IndexedDir = dir;
+            }
+            string found;
+            return s_FileIndex.TryGetValue(location, out found) ? found : null;
+        }
+
+        /// <summary>Data files whose relative path contains the tag; AssetPath is "Assets/" + that path (latest first).</summary>
+        internal static AssetInfo[] AssetInfosByTag(string tag)
+        {
+            string dir = DataDirectory;
+            List<AssetInfo> l = new List<AssetInfo>();
+            if (string.IsNullOrEmpty(tag) || !Directory.Exists(dir)) return l.ToArray();
+            List<string> rels = new List<string>();
+            foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+            {
+                string rel = Path.GetRelativePath(dir, f).Replace('\\', '/');
+                if (rel.IndexOf(tag, StringComparison.OrdinalIgnoreCase) >= 0) rels.Add(rel);
+            }
+            rels.Sort((a, b) => string.CompareOrdinal(b, a));
+            foreach (string rel in rels) l.Add(new AssetInfo(Path.GetFileNameWithoutExtension(rel), "Assets/" + rel));
+            return l.ToArray();
+        }
+
+        // ---------- placeholders ----------
+        static UnityEngine.Object Placeholder(Type type, string name)
+        {
+            if (type.IsAbstract || type == typeof(UnityEngine.Object) || type.IsInterface) return null;
+            object o;
+            if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(2, 2) { name = name }, new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+            else if (type.IsAssignableFrom(typeof(Texture2D))) o = new Texture2D(2, 2);
+            else if (type == typeof(AudioClip)) o = AudioClip.Create(name, 4410, 1, 44100, false);
+            else if (type == typeof(Material)) o = new Material((Shader)null);
+            else o = Construct(type, name);
+            UnityEngine.Object obj = o as UnityEngine.Object;
+            if (obj != null) obj.name = name;
+            return obj;
+        }
+
+        static object Construct(Type type, string name)
+        {
+            const BindingFlags Ins = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            if (type.GetConstructor(Ins, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(type, true);
+            ConstructorInfo c = type.GetConstructor(Ins, null, new[] { typeof(int), typeof(int) }, null);
+            if (c != null) return c.Invoke(new object[] { 2, 2 });
+            c = type.GetConstructor(Ins, null, new[] { typeof(string) }, null);
+            if (c != null) return c.Invoke(new object[] { name });
+            foreach (ConstructorInfo ci in type.GetConstructors(Ins))
+            {
+                ParameterInfo[] ps = ci.GetParameters();
+                object[] args = new object[ps.Length];
+                for (int i = 0; i < ps.Length; i++) args[i] = ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
+                try { return ci.Invoke(args); } catch (TargetInvocationException) { }
+            }
+            return null;
+        }
+    }
+}
