@@ -1,13 +1,120 @@
+// Plays Unity's part: builds what each scene holds, runs the start-up methods, loads the first scene,
+// runs the player loop frame by frame and prints the game's log.
 using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
     public static class Program
     {
+        public const int MainPageShown = 0, StoppedAfterFrames = 2;
+        static readonly Assembly GameAssembly = Assembly.Load("Game");
+
         public static int Main(string[] args)
         {
-            Console.WriteLine("host: start");
-            return 0;
+            int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+            return Run(frames);
+        }
+
+        /// <summary>Runs the game from its first scene; returns MainPageShown or StoppedAfterFrames.</summary>
+        public static int Run(int frames)
+        {
+            Console.WriteLine("host: registering scenes Level0 and Level1");
+            EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
+            EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
+            EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
+            Console.WriteLine("host: loading Level0");
+            SceneManager.LoadScene("Level0");
+            for (int i = 0; i < frames; i++)
+            {
+                EngineLoop.Step();
+                if (IsMainPageShown())
+                {
+                    Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");
+                    return MainPageShown;
+                }
+            }
+            Console.WriteLine($"host: stopped after {frames} frames; the main page was not shown");
+            return StoppedAfterFrames;
+        }
+
+        static bool IsMainPageShown()
+        {
+            var isPageActive = GameAssembly.GetType("VelviVo.PageMgr")?.GetMethod("IsPageActive", new[] { typeof(string) });
+            return isPageActive != null && (bool)isPageActive.Invoke(null, new object[] { "MainPage" });
+        }
+
+        // The objects a scene would hold: the UI root with its page parents, DontDestroy/Back and the event system.
+        static Transform BuildCommon()
+        {
+            var uiParent = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
+            new GameObject("BaseParent", typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
+            new GameObject("PopParent", typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
+            if (GameObject.Find("DontDestroy") == null)
+            {
+                var dontDestroy = new GameObject("DontDestroy");
+                new GameObject("Back").transform.SetParent(dontDestroy.transform, false);
+                Object.DontDestroyOnLoad(dontDestroy);
+            }
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+            return uiParent.transform;
+        }
+
+        static void BuildLevel0(Scene scene)
+        {
+            var uiParent = BuildCommon();
+            var app = new GameObject("App");
+            Object.DontDestroyOnLoad(app);
+            AddGameComponent(app, "AppSettings");
+            AddGameComponent(app, "LanguageManager");
+            var level0 = new GameObject("Level0");
+            level0.SetActive(false);
+            SetField(AddGameComponent(level0, "Level0"), "UIParent", uiParent);
+            level0.SetActive(true);
+        }
+
+        static void BuildLevel1(Scene scene)
+        {
+            var uiParent = BuildCommon();
+            var level1 = new GameObject("Level1");
+            level1.SetActive(false);
+            var component = AddGameComponent(level1, "Level1");
+            SetField(component, "UIParent", uiParent);
+            SetField(component, "AudioManager", Prefab("AudioManager", "AudioManager"));
+            SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "PhotonPlugin"));
+            SetField(component, "RealtimeMgrPrefab", Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr"));
+            level1.SetActive(true);
+        }
+
+        // A prefab the scene references: an inactive template carrying the game's component.
+        static Component Prefab(string name, string typeName)
+        {
+            var holder = new GameObject(name + " (prefab)");
+            holder.SetActive(false);
+            Object.DontDestroyOnLoad(holder);
+            var template = new GameObject(name);
+            template.transform.SetParent(holder.transform, false);
+            return AddGameComponent(template, typeName);
+        }
+
+        static Component AddGameComponent(GameObject go, string typeName)
+        {
+            var type = GameAssembly.GetType(typeName);
+            if (type == null)
+            {
+                Console.WriteLine($"host: {typeName} is not in the build yet");
+                return null;
+            }
+            return go.AddComponent(type);
+        }
+
+        static void SetField(Component component, string field, object value)
+        {
+            if (component == null || value == null) return;
+            component.GetType().GetField(field)?.SetValue(component, value);
         }
     }
 }

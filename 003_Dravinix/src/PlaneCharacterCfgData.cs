@@ -3,7 +3,6 @@ namespace Dravinix
     using System;
     using UnityEngine;
     using System.Collections.Generic;
-    using Debugger = Dravinix.Debugger;
     using System.Linq;
     using MiniJSON;
 

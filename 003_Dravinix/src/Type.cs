@@ -130,7 +130,8 @@ namespace Dravinix
 
     public enum PlaneScoreType
     {
-        All, Missile, Cannon, Agility, Mobility, Defense, Electron
+        All, Missile, Cannon, Agility, Mobility, Defense, Electron,
+        None = All, ToUser = All, PerformanceOnly = All // overall score, as callers name it
     }
 
     public enum PlaneAvailableLimit

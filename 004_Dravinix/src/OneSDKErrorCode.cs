@@ -1,4 +1,3 @@
-using Dravinix.EnumGenerator;
 
 namespace Dravinix
 {

@@ -1,11 +1,12 @@
 using System;
+using EF5 = Dravinix.Base.EF5;
 using System.Collections.Generic;
 using Dravinix;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.BattleResultCalc;
 using Dravinix.MiniJSON;
-using Dravinix.ProfileMgr;
+using static Dravinix.ProfileMgr;
 using Dravinix.Realtime;
 using UnityEngine;
 

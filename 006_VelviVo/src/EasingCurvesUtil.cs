@@ -16,7 +16,7 @@ public static class EasingCurvesUtil
         EaseInCirc = easeInCirc, EaseInOutSine = easeInOutSine, EaseOutBounce = easeOutBounce, EaseInBack = easeInBack,
     }
 
-    public static float Easing(float start, float end, float t, EaseType type)
+    public static float Easing(float start, float end, float t, EaseType type = EaseType.linear)
     {
         switch (type)
         {

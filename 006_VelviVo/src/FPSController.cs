@@ -1,5 +1,6 @@
 using UnityEngine;
 using Dravinix;
+using RichDebug = Dravinix.RichDebug;
 
 public static class FPSController
 {

@@ -4,7 +4,7 @@ using DG.Tweening;
 using Dravinix.Base.EF5;
 using Dravinix;
 using Photon;
-using Dravinix.BattleFlag;
+using static Dravinix.BattleFlag;
 
 /// <summary>
 /// Shows the auto-repair state and, while self-repairing, a whole-second countdown measured in

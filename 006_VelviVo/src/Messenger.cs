@@ -51,18 +51,6 @@ public static class Messenger
 {
     public const string UserProfileUpdate = "UserProfileUpdate";
 
-    /// <summary>Aerobatic event names used through the Messengers alias.</summary>
-    public static class MessegersType
-    {
-        public const string ShowAutopilot = "ShowAutopilot";
-        public const string StartAerobatic = MessengerName.MSG_StartAerobatic;
-        public const string ResetCameraoffsetTFRot = MessengerName.MSG_AeroResetCameraoffsetTFRot;
-        public const string ResetCameraAero = MessengerName.MSG_AeroResetCameraAero;
-        public const string StopResetCameraAero = MessengerName.MSG_AeroStopResetCameraAero;
-        public const string ResetAeroRotate = MessengerName.MSG_AeroResetAeroRotate;
-        public const string ResetFlyControl = MessengerName.MSG_AeroResetFlyContorl;
-    }
-
     public static void AddListener(string eventType, Action handler) => MessengerTable.Add(eventType, handler);
     public static void RemoveListener(string eventType, Action handler) => MessengerTable.Remove(eventType, handler);
     public static void Broadcast(string eventType) => Broadcast(eventType, MessengerMode.DONT_REQUIRE_LISTENER);

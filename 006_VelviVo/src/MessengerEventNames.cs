@@ -20,3 +20,18 @@ public enum MessageString
 {
     ResetCameraoffsetTFRot,
 }
+
+/// <summary>Aerobatic event names (Messengers.MessegersType.X in the player controls).</summary>
+public static class Messengers
+{
+    public static class MessegersType
+    {
+        public const string ShowAutopilot = "ShowAutopilot";
+        public const string StartAerobatic = MessengerName.MSG_StartAerobatic;
+        public const string ResetCameraoffsetTFRot = MessengerName.MSG_AeroResetCameraoffsetTFRot;
+        public const string ResetCameraAero = MessengerName.MSG_AeroResetCameraAero;
+        public const string StopResetCameraAero = MessengerName.MSG_AeroStopResetCameraAero;
+        public const string ResetAeroRotate = MessengerName.MSG_AeroResetAeroRotate;
+        public const string ResetFlyControl = MessengerName.MSG_AeroResetFlyContorl;
+    }
+}

@@ -1,5 +1,4 @@
 using System;
-using Dravinix.Language;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;

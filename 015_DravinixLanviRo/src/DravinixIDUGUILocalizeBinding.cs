@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Dravinix.Language;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -29,7 +29,8 @@ namespace Dravinix.LanviRo
         {
             { PageType.GuidePage, "FirstPage" },
             { PageType.LoginPage, "SecondPage" },
-            { PageType.MainPage, "ThirdPage" }
+            { PageType.MainPage, "ThirdPage" },
+            { PageType.AccountSetting, "ThirdPage" } // the account center page, whose first tab is the settings
         };
 
         private readonly LinkedList<SubPage>

@@ -1,5 +1,4 @@
 using System;
-using Dravinix.Language;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Dravinix.Application;
 using Debug = UnityEngine.Debug;
 
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using Dravinix.DravinixPlayerPrefs;
 using UnityEngine.Scripting;
 using YooAsset;
 
@@ -31,7 +30,7 @@ namespace Dravinix.LanviRo
                     UpdateTime = YooAssets.GetAssetInfos("agreement_privacy").First().AssetPath.Substring(17, 8);
                     // Both the versioned key and the plain key must be set; a refusal also clears
                     // the login agreement.
-                    var result = DravinixPlayerPrefs.DravinixPlayerPrefs.GetInt(Key, 0) != 0 && DravinixPlayerPrefs.DravinixPlayerPrefs.GetInt(AgreedAgreement, 0) != 0;
+                    var result = DravinixPlayerPrefs.GetInt(Key, 0) != 0 && DravinixPlayerPrefs.GetInt(AgreedAgreement, 0) != 0;
                     if (result == false)
                     {
                         LoginAgreed = false;
@@ -42,9 +41,9 @@ namespace Dravinix.LanviRo
             }
             set
             {
-                DravinixPlayerPrefs.DravinixPlayerPrefs.SetInt(Key, value ? 1 : 0);
-                DravinixPlayerPrefs.DravinixPlayerPrefs.SetInt(AgreedAgreement, value ? 1 : 0);
-                DravinixPlayerPrefs.DravinixPlayerPrefs.Save();
+                DravinixPlayerPrefs.SetInt(Key, value ? 1 : 0);
+                DravinixPlayerPrefs.SetInt(AgreedAgreement, value ? 1 : 0);
+                DravinixPlayerPrefs.Save();
             }
         }
 
@@ -54,11 +53,11 @@ namespace Dravinix.LanviRo
         public static bool LoginAgreed
         {
             // When the agreement is not shown at login, this is always true.
-            get => !LanviRoMgr.AgreementVisibleOnLogin || DravinixPlayerPrefs.DravinixPlayerPrefs.GetInt("LoginAgreed", 0) == 1;
+            get => !LanviRoMgr.AgreementVisibleOnLogin || DravinixPlayerPrefs.GetInt("LoginAgreed", 0) == 1;
             set
             {
-                DravinixPlayerPrefs.DravinixPlayerPrefs.SetInt("LoginAgreed", value ? 1 : 0);
-                DravinixPlayerPrefs.DravinixPlayerPrefs.Save();
+                DravinixPlayerPrefs.SetInt("LoginAgreed", value ? 1 : 0);
+                DravinixPlayerPrefs.Save();
             }
         }
     }

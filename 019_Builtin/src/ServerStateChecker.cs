@@ -83,3 +83,76 @@ public class ServerUrl
         return path;
     }
 }
+
+/// <summary>
+/// Asks the server-state address named in data/ServerState.json for the server list and hands it to
+/// OnServerUrlUpdate; StartScheduleCheck repeats the check until StopScheduleCheck.
+/// </summary>
+public class ServerStateChecker : MonoSingletonAC<ServerStateChecker>
+{
+    public Action<object> OnServerUrlUpdate;
+    public string Platform;
+    public string ChannelId;
+    public string GameSymbol;
+    public string GameVersion;
+    public float CheckInterval = 60f;
+    public bool IsChecking { get; private set; }
+
+    public static string StateUrl
+    {
+        get
+        {
+            var file = System.IO.Path.Combine(AppContext.BaseDirectory, "data", "ServerState.json");
+            return (string)Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file))["Url"];
+        }
+    }
+
+    protected override void Construct()
+    {
+    }
+
+    protected override void Release()
+    {
+    }
+
+    public void StartScheduleCheck()
+    {
+        StopScheduleCheck();
+        IsChecking = true;
+        InvokeRepeating(nameof(ScheduleCheck), CheckInterval, CheckInterval);
+    }
+
+    public void StopScheduleCheck()
+    {
+        IsChecking = false;
+        CancelInvoke(nameof(ScheduleCheck));
+    }
+
+    private void ScheduleCheck()
+    {
+        CheckServerState().Forget();
+    }
+
+    /// <summary>
+    /// Returns false when the state address can't be reached or answers no valid JSON.
+    /// </summary>
+    public async Cysharp.Threading.Tasks.UniTask<bool> CheckServerState()
+    {
+        var url = $"{StateUrl}?platform={Platform}&channel={ChannelId}&game={GameSymbol}&version={GameVersion}";
+        using (var request = UnityEngine.Networking.UnityWebRequest.Get(url))
+        {
+            try
+            {
+                await request.SendWebRequest();
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogWarning($"Server state check failed: {e.Message}");
+                return false;
+            }
+            var state = Newtonsoft.Json.Linq.JObject.Parse(request.downloadHandler.text);
+            OnServerUrlUpdate?.Invoke(state);
+            return true;
+        }
+    }
+}

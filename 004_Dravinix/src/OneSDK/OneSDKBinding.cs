@@ -4,7 +4,6 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using Serilog;
-using Dravinix.EnumGeneratorAttribute;
 
 namespace Dravinix.OneSDK
 {

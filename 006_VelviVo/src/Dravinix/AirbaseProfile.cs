@@ -7,6 +7,7 @@ using Dravinix.MiniJSON;
 using VelviVo;
 using Dravinix.Realtime;
 using Photon;
+using Dravinix.GameFramework;
 
 namespace Dravinix
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using GA;
+using Dravinix.MiniJSON;
 
 namespace Dravinix
 {

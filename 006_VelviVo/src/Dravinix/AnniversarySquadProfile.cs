@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using Dravinix.MiniJSON;
+using Dravinix.GameFramework;
 
 namespace Dravinix
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dravinix.GameFramework;
 
 
 namespace Dravinix

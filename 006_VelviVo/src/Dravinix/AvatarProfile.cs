@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using Dravinix.MiniJSON;
 
 namespace Dravinix
 {

@@ -11,11 +11,11 @@ namespace Dravinix
     public static class BattleContext
     {
         //当前对战模式
-        public static GameMode GameMode => MonoSingletonAC<Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<Photon.GameRoomMgr>.Inst.GameMode : GameMode.GM_Max;
+        public static GameMode GameMode => MonoSingletonAC<global::Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.GameMode : GameMode.GM_Max;
 
-        public static bool IsGameClosed => MonoSingletonAC<Photon.GameRoomMgr>.Exist() && MonoSingletonAC<Photon.GameRoomMgr>.Inst.GameClosed;
+        public static bool IsGameClosed => MonoSingletonAC<global::Photon.GameRoomMgr>.Exist() && MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.GameClosed;
         public static bool IsPVPOrCLGMode => GameModeHelper.IsPVPOrCLGMode(GameMode);
-        public static PlaneCategory BattlePlaneCat => MonoSingletonAC<Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<Photon.GameRoomMgr>.Inst.BattlePlaneCat : PlaneCategory.Default;
+        public static PlaneCategory BattlePlaneCat => MonoSingletonAC<global::Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.BattlePlaneCat : PlaneCategory.Default;
         public static bool IsVersusMode => GameModeHelper.IsVersusMode(GameMode);
 
         public static bool IsChmpionsLeagueMode => GameMode == GameMode.Champions_Match_01 || GameMode == GameMode.Champions_Match_02 || GameMode == GameMode.Champions_Match_03;
@@ -23,7 +23,7 @@ namespace Dravinix
         {
             get
             {
-                var player = MonoSingleton<Photon.BattlefieldMgr>.Exist() ? MonoSingleton<Photon.BattlefieldMgr>.Inst.Player : null;
+                var player = MonoSingleton<global::Photon.BattlefieldMgr>.Exist() ? MonoSingleton<global::Photon.BattlefieldMgr>.Inst.Player : null;
                 // Spectator is false when there is no battlefield or no player.
                 return player && player.IsSpectator;
             }
@@ -31,10 +31,10 @@ namespace Dravinix
         /// <summary>
         /// A missing battlefield or a null player both give Camp.None.
         /// </summary>
-        public static Camp PlayerCamp => MonoSingleton<Photon.BattlefieldMgr>.Exist() ? MonoSingleton<Photon.BattlefieldMgr>.Inst.Player?.Camp ?? Camp.None : Camp.None;
+        public static Camp PlayerCamp => MonoSingleton<global::Photon.BattlefieldMgr>.Exist() ? MonoSingleton<global::Photon.BattlefieldMgr>.Inst.Player?.Camp ?? Camp.None : Camp.None;
         
         public static bool IsOnlineGame() => GameModeHelper.IsOnlineMode(GameMode);
-        public static bool IsOfflineMode => Photon.Pun.PhotonNetwork.OfflineMode;
+        public static bool IsOfflineMode => global::Photon.Pun.PhotonNetwork.OfflineMode;
         
         public static bool IsTeammate(Camp campA, Camp campB) => CampHelper.IsTeammate(campA, campB);
         
@@ -46,24 +46,24 @@ namespace Dravinix
         
         public static bool IsPlayerTeamate(Camp camp)
         {
-            if (!MonoSingletonAC<Photon.GameRoomMgr>.Exist())
+            if (!MonoSingletonAC<global::Photon.GameRoomMgr>.Exist())
             {
                 return false;
             }
 
             // Uses the room's camp for the local player, not the battlefield player's camp used by
             // PlayerCamp.
-            return IsTeammate(MonoSingletonAC<Photon.GameRoomMgr>.Inst.MyCamp, camp);
+            return IsTeammate(MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.MyCamp, camp);
         }
         
         public static bool IsPlayerTeammateInInfiniteBattle(int infiniteBattleCamp)
         {
-            if (!MonoSingletonAC<Photon.GameRoomMgr>.Exist())
+            if (!MonoSingletonAC<global::Photon.GameRoomMgr>.Exist())
             {
                 return false;
             }
 
-            return MonoSingletonAC<Photon.GameRoomMgr>.Inst.MyInfiniteBattleCamp == infiniteBattleCamp;
+            return MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.MyInfiniteBattleCamp == infiniteBattleCamp;
         }
 
         /// <summary>
@@ -95,12 +95,12 @@ namespace Dravinix
         /// </summary>
         public static TerritoryWarRole CurrentPlayerTerritoryRole => TerritoryUtils.GetWarRole(FightStatusDataMgr.PlayerCamp);
 
-        public static int TerritoryId => MonoSingletonAC<Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<Photon.GameRoomMgr>.Inst.TerritoryId : 0;
+        public static int TerritoryId => MonoSingletonAC<global::Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.TerritoryId : 0;
 
         /// <summary>
         /// With no room this falls back to a fixed terrain rather than a none value.
         /// </summary>
-        public static TerrainName TerrainName => MonoSingletonAC<Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<Photon.GameRoomMgr>.Inst.TerrainName : TerrainName.ZhonghaiGuoJ1;
+        public static TerrainName TerrainName => MonoSingletonAC<global::Photon.GameRoomMgr>.Exist() ? MonoSingletonAC<global::Photon.GameRoomMgr>.Inst.TerrainName : TerrainName.ZhonghaiGuoJ1;
         
         #endregion
 
@@ -124,7 +124,7 @@ namespace Dravinix
             return unitManager_01.Camp  == unitManager_02.Camp;
         }
 
-        public static bool IsTeammate(Photon.Unit unit_1, Photon.Unit unit_2)
+        public static bool IsTeammate(global::Photon.Unit unit_1, global::Photon.Unit unit_2)
         {
             if (GameModeHelper.IsInfiniteBattleMode(GameMode))
             {
@@ -133,7 +133,7 @@ namespace Dravinix
             return unit_1.Camp == unit_2.Camp;
         }
         
-        public static bool IsTeammate(AIEntity aiEntity, Photon.Unit unit_2) 
+        public static bool IsTeammate(AIEntity aiEntity, global::Photon.Unit unit_2) 
         {
             if (GameModeHelper.IsInfiniteBattleMode(GameMode))
             {

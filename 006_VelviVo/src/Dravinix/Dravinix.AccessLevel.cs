@@ -1,4 +1,3 @@
-using EnumGeneratorAttribute;
 
 namespace Dravinix
 {

@@ -135,7 +135,7 @@ namespace Dravinix
             // target.
             if (rcv > 0)
                 return RewardTaskState.Received;
-            return amt < task.TargetAmount ? RewardTaskState.NotReached : RewardTaskState.CanReceive;
+            return amt < task.TargetAmount ? RewardTaskState.Unfinish : RewardTaskState.CanReceive;
         }
 
         public UniTask<JsonRPCResult> Bind(string inviterCode)

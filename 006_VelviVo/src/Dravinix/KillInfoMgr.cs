@@ -195,7 +195,7 @@ namespace Dravinix
                     // The attacker is looked up again because the crash branch never fetched it;
                     // for crashes it is often null, and the message then goes by the victim's
                     // side.
-                    Photon.Unit attacker = BattlefieldMgr.Inst.GetUnit(content.AttackHashCode);
+                    global::Photon.Unit attacker = BattlefieldMgr.Inst.GetUnit(content.AttackHashCode);
                     if (attacker != null)
                     {
                         if (GameRoomMgr.Inst.IsTeammate(attacker))
@@ -299,7 +299,7 @@ namespace Dravinix
         /// Fleet strike feed: ship parts are named with "our" or "enemy" relative to the local
         /// player's camp, and the side is decided only by whether the victim is a teammate.
         /// </summary>
-        private void ProcessInFleetStrikeMode(Photon.Unit unit, BroadcastDamageData content)
+        private void ProcessInFleetStrikeMode(global::Photon.Unit unit, BroadcastDamageData content)
         {
             if (!content.Deadly.IsTrue())
                 return;
@@ -352,7 +352,7 @@ namespace Dravinix
                     // Builds a localization key from the enum name, so each gun or missile unit
                     // type needs a matching "EtcUnit_" entry.
                     var unitType = $"EtcUnit_{attacker.UnitType.ToString()}";
-                    Photon.Unit parentUnit = BattlefieldMgr.Inst.GetUnit(attacker.ParentHashCode);
+                    global::Photon.Unit parentUnit = BattlefieldMgr.Inst.GetUnit(attacker.ParentHashCode);
                     // The parent unit is assumed to exist; other parent types leave the attacker
                     // name empty, so that kill is only announced when the victim is a player.
                     if (parentUnit.UnitType == PhotonUnitType.AircraftCarrier)
@@ -388,7 +388,7 @@ namespace Dravinix
                 {
                     // 调整：目前认为只能用导弹攻击小青岛，统一用“指挥塔”代替小青岛
                     var targetName = "CommandTower";
-                    Photon.Unit parentUnit = BattlefieldMgr.Inst.GetUnit(unit.ParentHashCode);
+                    global::Photon.Unit parentUnit = BattlefieldMgr.Inst.GetUnit(unit.ParentHashCode);
                     if (parentUnit.UnitType == PhotonUnitType.AircraftCarrier)
                     {
                         // The labels are swapped relative to the attacker: when our side attacks,

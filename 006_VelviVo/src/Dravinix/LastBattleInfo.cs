@@ -1,3 +1,4 @@
+using Dravinix.Base.EF5;
 namespace Dravinix
 {
     /// <summary>

@@ -51,7 +51,7 @@ namespace Dravinix
             // claimed.
             if ((rcv & (1 << index)) > 0)
             {
-                return RewardTaskState.Completed;
+                return RewardTaskState.Received;
             }
 
             // Days at or past amt are not unlocked yet; e.g. amt 3 unlocks days 0 to 2.

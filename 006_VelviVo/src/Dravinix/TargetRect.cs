@@ -649,7 +649,7 @@ namespace Dravinix
                             _hasPeak = _playerAgent.IsExtrapolation;
                         }
                     }
-                    if (_hasPeak || Photon.Pun.PhotonNetwork.GetPing() > NetworkDisplayParams.WorsePing)
+                    if (_hasPeak || global::Photon.Pun.PhotonNetwork.GetPing() > NetworkDisplayParams.WorsePing)
                     {
                         NetworkState.gameObject.SetActive(true);
                         if (_slowSprite == null)

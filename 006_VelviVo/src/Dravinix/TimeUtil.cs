@@ -26,7 +26,7 @@ namespace Dravinix
         public static DateTime TimestampToLocalTime(double timestamp) => DateTime.SpecifyKind(UNIX_START.AddSeconds(timestamp), DateTimeKind.Utc).ToLocalTime();
 
         public static double GetUnixTimeStamp(DateTime time) => (time - UNIX_START).TotalSeconds;
-        public static double ToTimestamp(DateTime time) => (time - UNIX_START).TotalSeconds;
+        public static int ToTimestamp(DateTime time) => (int)(time - UNIX_START).TotalSeconds;
         public static double Hour2Seconds(double hours) => hours * ONE_HOUR;
 
         public static bool IsSameDay(DateTime a, DateTime b) => a.Date == b.Date;

@@ -11,7 +11,7 @@ using Photon;
 using UnityEngine.SceneManagement;
 using VelviVo;
 using Dravinix;
-using SGData = Dravinix.PlayerPrefs.SGData;
+using SGData = Dravinix.SGData;
 
 namespace Dravinix
 {

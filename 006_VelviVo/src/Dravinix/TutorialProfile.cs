@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dravinix.Debugger;
 using Dravinix.MiniJSON;
 using VelviVo;
 using LanviRo;

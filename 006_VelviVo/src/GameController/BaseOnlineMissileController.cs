@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using CABattleMgr;
-using Game;
+using static Game;
 using Photon;
 using UnityEngine;
 using Dravinix;

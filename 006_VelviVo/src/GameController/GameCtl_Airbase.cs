@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CABattleMgr;
 using CustomEntry;
-using Game;
+using static Game;
 using Photon;
 using UnityEngine;
 using Dravinix;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CABattleMgr;
-using Game;
+using static Game;
 using Config;
 using Photon;
 using Dravinix;

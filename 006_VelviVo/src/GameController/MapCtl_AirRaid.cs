@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Game;
+using static Game;
 using Photon;
 using Dravinix;
 using Dravinix.ObscuredTypes;

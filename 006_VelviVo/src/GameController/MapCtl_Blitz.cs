@@ -5,7 +5,7 @@ using DG.Tweening.Plugins.Options;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Game;
+using static Game;
 using Photon;
 using Dravinix;
 using Dravinix.ObscuredTypes;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Dravinix;
 using Dravinix.ObscuredTypes;
-using Game;
+using static Game;
 using Photon;
 
 namespace GameController

@@ -1,8 +1,9 @@
 namespace GameController
 {
-    using Game;
+    using static Game;
     using UnityEngine;
     using Dravinix;
+    using Dravinix.ObscuredTypes;
 
     /// <summary>
     /// Survival mode: the player clears waves of red AI planes one after another, and the mission

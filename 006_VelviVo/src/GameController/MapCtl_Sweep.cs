@@ -1,9 +1,10 @@
 namespace GameController
 {
-    using Game;
+    using static Game;
     using UnityEngine;
     using System.Collections;
     using Dravinix;
+    using Dravinix.ObscuredTypes;
     using System.Collections.Generic;
     using System;
 

@@ -1,4 +1,5 @@
 using System;
+using EF5 = Dravinix.Base.EF5;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

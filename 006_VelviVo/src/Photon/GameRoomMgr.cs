@@ -12,7 +12,6 @@ using Dravinix;
 using Dravinix.Base.EF5;
 using Dravinix.Battlefield;
 using Dravinix.Internals;
-using Dravinix.PlayerPrefs;
 using Dravinix.Realtime;
 using YooAsset;
 

@@ -12,7 +12,6 @@ using Dravinix.Logic;
 using Dravinix.Pangolin;
 using Dravinix.Photon;
 using Dravinix.Realtime;
-using Dravinix.Time;
 
 
 namespace Photon

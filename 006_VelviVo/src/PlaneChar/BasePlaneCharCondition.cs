@@ -1,7 +1,7 @@
 namespace PlaneChar
 {
     using System.Collections.Generic;
-    using Game;
+    using static Game;
     using GameController;
     using UnityEngine;
 

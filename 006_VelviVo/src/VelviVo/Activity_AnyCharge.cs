@@ -74,11 +74,11 @@ namespace VelviVo
             // Maps task state to the view's int: Uncompleted 0, Completed 1, Incompleted 2,
             // Completable 3; other states leave State unchanged.
             var state = ProfileMgr.AnyRechargeProfile.GetRewardTaskState();
-            if (state == RewardTaskState.Uncompleted)
+            if (state == RewardTaskState.Expired)
             {
                 State = 0;
             }
-            else if (state == RewardTaskState.Completed)
+            else if (state == RewardTaskState.Received)
             {
                 State = 1;
             }
@@ -97,7 +97,7 @@ namespace VelviVo
             var state = ProfileMgr.AnyRechargeProfile.GetRewardTaskState();
             // States 0 and 1 do nothing; Completable claims the reward; every other state sends
             // the player to the diamond store.
-            if (state == RewardTaskState.Uncompleted || state == RewardTaskState.Completed)
+            if (state == RewardTaskState.Expired || state == RewardTaskState.Received)
             {
                 return;
             }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using EF5 = Dravinix.Base.EF5;
 using Dravinix;
 using Dravinix.Base;
 using Dravinix.Realtime;

@@ -491,9 +491,9 @@ namespace VelviVo
         {
             {PlaneScoreType.Defense, "defense"},
             {PlaneScoreType.Missile, "Missile"},
-            {PlaneScoreType.Gun, "Cannon"},
-            {PlaneScoreType.Weapon, "electron"},
-            {PlaneScoreType.Dodge, "mobility"},
+            {PlaneScoreType.Cannon, "Cannon"},
+            {PlaneScoreType.Electron, "electron"},
+            {PlaneScoreType.Mobility, "mobility"},
             {PlaneScoreType.Agility, "attr_Agility"},
         };
         PlaneScoreType[] _scoreTypes;

@@ -1,15 +1,12 @@
 using Photon.Realtime;
-using Dravinix.BattleFlag;
+using static Dravinix.BattleFlag;
 using Dravinix.GameParameter;
 using Dravinix.PlaneCase;
 using Dravinix.Realtime;
 using Dravinix.Singleton;
 using Dravinix.Aot;
-using Dravinix.BattleFlag;
-using Dravinix.Debugger;
 using Dravinix.DynamicAct;
 using Dravinix.Realtime;
-using Dravinix.Survey;
 using Dravinix.Singleton;
 using Photon.Realtime;
 using UnityEngine;
@@ -17,7 +14,6 @@ using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.CfgData;
 using Dravinix.SGPVP;
-using Dravinix.Utils;
 
 namespace VelviVo
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.PlaneCase;
-using Dravinix.Utils;
 
 namespace VelviVo
 {

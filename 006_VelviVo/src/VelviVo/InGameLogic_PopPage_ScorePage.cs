@@ -9,9 +9,8 @@ using Dravinix;
 using Dravinix.Audio;
 using Dravinix.Base.EF5;
 using Dravinix.CfgData;
-using Dravinix.MailHandler;
+using static Dravinix.MailHandler;
 using Dravinix.ObscuredTypes;
-using Dravinix.ScriptableObject;
 using Photon;
 
 namespace VelviVo

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Dravinix;
-using Dravinix.ScriptableObject;
 using UIBinding;
 using UnityEngine.Serialization;
 namespace VelviVo

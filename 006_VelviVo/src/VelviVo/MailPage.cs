@@ -6,6 +6,7 @@ using UnityEngine;
 using Dravinix;
 using Dravinix.Base.EF5;
 using CustomUI;
+using MiniJSON = Dravinix.MiniJSON;
 
 namespace VelviVo
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CustomUI;
 using DG.Tweening;
 using ProtoBuf;
-using Dravinix.Log;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;

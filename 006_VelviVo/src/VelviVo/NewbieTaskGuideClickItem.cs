@@ -25,7 +25,7 @@ public class NewbieTaskGuideClickItem : MonoBehaviour
         {
             if (_hotAreaPage == null)
             {
-                _hotAreaPage = PageMgr.GetPage("PopPage_HotAreaMask", PageType.pop, true) as PopPage_HotAreaMask;
+                _hotAreaPage = PageMgr.GetPage("PopPage_HotAreaMask", PageType.PopPage, true) as PopPage_HotAreaMask;
             }
             return _hotAreaPage;
         }

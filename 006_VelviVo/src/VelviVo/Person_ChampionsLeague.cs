@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dravinix;
+using MiniJSON = Dravinix.MiniJSON;
 
 namespace VelviVo
 {

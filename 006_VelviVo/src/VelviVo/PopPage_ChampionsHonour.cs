@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json;
 
 using Dravinix;
+using MiniJSON = Dravinix.MiniJSON;
 
 
 namespace VelviVo

@@ -1,16 +1,14 @@
 using Photon;
 using Photon.Pun;
 using Dravinix.Base.EF5;
-using Dravinix.Debugger;
+using Dravinix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalkingData;
 using Dravinix.Aot;
-using Dravinix.BattleFlag;
-using Dravinix.Debugger;
+using static Dravinix.BattleFlag;
 using Dravinix.Realtime;
-using Dravinix.Survey;
 using Dravinix.Singleton;
 using Photon.Realtime;
 using UnityEngine;
@@ -20,10 +18,7 @@ using Dravinix.Base;
 using Dravinix.Effect;
 using Dravinix.CfgData;
 using Dravinix.GameFramework;
-using Dravinix.PlayerPrefs;
-using Dravinix.Utils;
 using Dravinix.LanviRo;
-using Dravinix.WMF;
 
 namespace VelviVo
 {

@@ -1,5 +1,4 @@
 using Photon.Pun;
-using Dravinix.Debugger;
 using Dravinix.ObscuredTypes;
 using System;
 using Photon.Realtime;
@@ -9,11 +8,8 @@ using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.CfgData;
 using Dravinix.GameFramework;
-using Dravinix.PlayerPrefs;
-using Dravinix.Pool;
 using Dravinix.Realtime;
 using Dravinix.Singleton;
-using Dravinix.Utils;
 
 namespace VelviVo
 {

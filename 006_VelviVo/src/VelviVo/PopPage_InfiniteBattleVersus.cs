@@ -7,7 +7,6 @@ using Dravinix.Base.EF5;
 using Dravinix.Realtime;
 using UIBinding;
 using UnityEngine;
-using Yielders = global::Yielders;
 
 namespace VelviVo
 {

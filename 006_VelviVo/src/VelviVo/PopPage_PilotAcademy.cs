@@ -8,13 +8,6 @@ using UIMark;
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix;
-using Yielders = global::Yielders;
-using LanguageManager = global::LanguageManager;
-using AsyncRPCExtensions = global::AsyncRPCExtensions;
-using PageHepler = global::PageHepler;
-using Messenger = global::Messenger;
-using ScrollRectExtend = global::ScrollRectExtend;
-using PageParam = global::PageParam;
 using Color = UnityEngine.Color;
 
 namespace VelviVo

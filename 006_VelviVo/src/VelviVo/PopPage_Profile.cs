@@ -1,6 +1,5 @@
 using Dravinix;
 using UnityEngine;
-using Messegers = Messenger;
 
 namespace VelviVo
 {
@@ -80,7 +79,7 @@ namespace VelviVo
             active = Param.TryPopGet("pageIdx", active);
             ClickTabBtn(new object[] { active });
             // The listener added here is removed in OnDismiss, so each bring-in adds exactly one.
-            Messegers.AddListener("UserProfileUpdate", LevelRwdVisible);
+            Messenger.AddListener("UserProfileUpdate", LevelRwdVisible);
         }
 
         private void LevelRwdVisible()
@@ -94,7 +93,7 @@ namespace VelviVo
             {
                 UGUIMapController.IgnoreFinger(false);
             }
-            Messegers.RemoveListener("UserProfileUpdate", LevelRwdVisible);
+            Messenger.RemoveListener("UserProfileUpdate", LevelRwdVisible);
             base.OnDismiss(destroyed);
         }
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Dravinix;
-using Dravinix.ScriptableObject;
 using UGUIFrameWork.UIData;
 using UGUIFrameWork;
 using UIBinding;

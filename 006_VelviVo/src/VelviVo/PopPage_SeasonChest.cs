@@ -4,7 +4,6 @@ using Dravinix;
 using Photon;
 using Dravinix.Audio;
 using Dravinix.CfgData;
-using Dravinix.ScriptableObject;
 
 namespace VelviVo
 {

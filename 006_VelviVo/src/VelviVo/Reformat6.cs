@@ -2,6 +2,7 @@ using Dravinix;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using MiniJSON = Dravinix.MiniJSON;
 
 namespace VelviVo
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UIBinding;
 using Dravinix;
 using Dravinix.ICFG;
-using Dravinix.ProfileMgr;
+using static Dravinix.ProfileMgr;
 
 namespace VelviVo
 {

@@ -4,7 +4,7 @@ using UIBinding;
 using Dravinix;
 using Dravinix.GameFramework;
 using Dravinix.ICFG;
-using Dravinix.ProfileMgr;
+using static Dravinix.ProfileMgr;
 
 namespace VelviVo
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UIBinding;
 using Dravinix;
 using Dravinix.GameFramework;
-using Dravinix.ProfileMgr;
+using static Dravinix.ProfileMgr;
 
 namespace VelviVo
 {

@@ -268,7 +268,7 @@ namespace VelviVo {
 		}
 
 		public void OnTapChangeAccount() {
-			Utils.SwitchAccount();
+			Dravinix.Utils.SwitchAccount();
 		}
 
 		public async void OnTapAgreement() {

@@ -2,6 +2,8 @@ using UIBinding;
 using UnityEngine;
 using Dravinix;
 using Messager = Messenger;
+using Dravinix.GameFramework;
+using Utils = Dravinix.Utils;
 
 namespace VelviVo
 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Dravinix;
 using Dravinix.Base.EF5;
-using Dravinix.Debugger;
 using Dravinix.Realtime;
 
 namespace VelviVo

@@ -7,9 +7,9 @@ using UnityEngine.UI;
 using Dravinix;
 using Dravinix.Common;
 using Dravinix.Realtime;
-using Dravinix.ScriptableObject;
 using VelviVo;
 using LanviRoClient;
+using Dravinix.MiniJSON;
 
 namespace VelviVo
 {

@@ -1,8 +1,7 @@
 using Dravinix;
 using Dravinix.Audio;
 using Dravinix.Effect;
-using Dravinix.MailHandler;
-using Dravinix.PlayerPrefs;
+using static Dravinix.MailHandler;
 using BindingCore;
 using UGUIBinding;
 using UIBinding;

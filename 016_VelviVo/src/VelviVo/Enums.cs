@@ -26,5 +26,9 @@ namespace VelviVo
         Right,//右边
         Top,//上边
         Auto,//自动
+        // Other names the callers use for the same sides.
+        Down = Bottom, DOWN = Bottom, down = Bottom, BELOW = Bottom, BubbleDown = Bottom, TipDown = Bottom, BBD_Down = Bottom, B = Bottom,
+        Up = Top, UP = Top, Upper = Top, TOP = Top, TopCenter = Top,
+        right = Right, RIGHT = Right, RightEdge = Right, LEFT = Left, auto = Auto, Default = Auto,
     }
 }

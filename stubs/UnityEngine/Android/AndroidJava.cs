@@ -16,8 +16,6 @@ namespace UnityEngine
         public void Set<FieldType>(string fieldName, FieldType val) { }
         public FieldType GetStatic<FieldType>(string fieldName) => default(FieldType);
         public void SetStatic<FieldType>(string fieldName, FieldType val) { }
-        public IntPtr GetRawObject() => IntPtr.Zero;
-        public IntPtr GetRawClass() => IntPtr.Zero;
         public void Dispose() { }
     }
 

@@ -4,6 +4,5 @@ namespace UnityEngine.Android
     public struct Permission
     {
         public static bool HasUserAuthorizedPermission(string permission) => false;
-        public static void RequestUserPermission(string permission) { }
     }
 }

@@ -6,18 +6,12 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public sealed class AnimationClip : Object
     {
         public AnimationClip() { }
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
         public void SampleAnimation(GameObject go, float time) { }
     }
 
@@ -30,7 +24,6 @@ namespace UnityEngine
         public AnimationClip clip { get; }
         public string name { get; set; }
         public bool enabled { get => m_Playing; set => m_Playing = value; }
-        public float weight { get; set; } = 1f;
         public float speed { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
@@ -62,7 +55,6 @@ namespace UnityEngine
         public AnimationClip clip { get => m_Animation; set => m_Animation = value; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
         public AnimationCullingType cullingType { get; set; }
 
         private Dictionary<string, AnimationState> States
@@ -81,21 +73,11 @@ namespace UnityEngine
         public AnimationState this[string name] => name != null && States.TryGetValue(name, out AnimationState s) ? s : null;
         public int GetClipCount() => States.Count;
         public AnimationClip GetClip(string name) => this[name]?.clip;
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            if (clip == null) return;
-            if (!m_Animations.Contains(clip)) m_Animations.Add(clip);
-            States[newName] = new AnimationState(clip, newName);
-        }
-        public void RemoveClip(string clipName) => States.Remove(clipName);
-
         public bool isPlaying { get { foreach (AnimationState s in States.Values) { s.Advance(); if (s.m_Playing) return true; } return false; } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; if (s == null) return false; s.Advance(); return s.m_Playing; }
 
         public bool Play() => m_Animation != null && Play(m_Animation.name);
-        public bool Play(PlayMode mode) => Play();
-        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation)
         {
             AnimationState target = this[animation];
             if (target == null) return false;
@@ -106,12 +88,8 @@ namespace UnityEngine
             target.m_Playing = true;
             return true;
         }
-        public void CrossFade(string animation) => Play(animation);
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
         public void Stop() { foreach (AnimationState s in States.Values) { s.Advance(); s.m_Playing = false; s.time = 0f; } }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.Advance(); s.m_Playing = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0f; }
         public void Sample() { }
         public IEnumerator GetEnumerator() => new List<AnimationState>(States.Values).GetEnumerator();
     }
@@ -130,18 +108,10 @@ namespace UnityEngine
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
         public int shortNameHash => m_Name;
         public int fullPathHash => m_Path;
-        public int nameHash => m_Path;
         public float normalizedTime => m_Normalized;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
         public bool loop => m_Loop;
-        public bool IsTag(string tag) => false;
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     // Parameters are stored and readable; a played state runs for a nominal one second (no controller data).
@@ -154,12 +124,6 @@ namespace UnityEngine
         [NonSerialized] private float m_StateTime, m_Stamp;
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool isInitialized => true;
-        public int layerCount => 1;
 
         public static int StringToHash(string name)
         {
@@ -206,14 +170,11 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Advance();
             return new AnimatorStateInfo { m_Name = m_State, m_Path = m_State, m_Normalized = m_StateTime, m_Length = 1f, m_Speed = speed };
         }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-        public void Update(float deltaTime) { Advance(); m_StateTime += deltaTime * speed; }
-        public void Rebind() { m_Floats.Clear(); m_Ints.Clear(); m_Bools.Clear(); m_State = 0; m_StateTime = 0f; }
     }
 }

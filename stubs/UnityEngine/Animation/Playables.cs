@@ -2,5 +2,4 @@
 namespace UnityEngine.Playables
 {
     public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
-    public enum PlayState { Paused = 0, Playing = 1 }
 }

@@ -4,36 +4,18 @@ using System;
 namespace UnityEngine
 {
     public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
     public sealed class AudioClip : Object
     {
-        private float[] m_Data;
         public AudioClip() { }
         public int samples { get; private set; }
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = Math.Max(0, lengthSamples), channels = Math.Max(1, channels), frequency = frequency, m_Data = new float[Math.Max(0, lengthSamples) * Math.Max(1, channels)] };
-        }
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (m_Data == null || data == null) return false;
-            Array.Copy(m_Data, Math.Min(offsetSamples * channels, m_Data.Length), data, 0, Math.Min(data.Length, Math.Max(0, m_Data.Length - offsetSamples * channels)));
-            return true;
-        }
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (data == null) return false;
-            if (m_Data == null) m_Data = new float[samples * channels];
-            Array.Copy(data, 0, m_Data, Math.Min(offsetSamples * channels, m_Data.Length), Math.Min(data.Length, Math.Max(0, m_Data.Length - offsetSamples * channels)));
-            return true;
+            return new AudioClip { name = name, samples = Math.Max(0, lengthSamples), channels = Math.Max(1, channels), frequency = frequency };
         }
     }
 
@@ -62,11 +44,6 @@ namespace UnityEngine
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; }
-        public float dopplerLevel { get; set; } = 1f;
-        public float panStereo { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool bypassEffects { get; set; }
 
         public AudioClip clip
         {
@@ -78,11 +55,6 @@ namespace UnityEngine
             get { Advance(); return m_Position; }
             set { Advance(); m_Position = Math.Max(0f, value); }
         }
-        public int timeSamples
-        {
-            get => m_Clip != null ? (int)(time * m_Clip.frequency) : 0;
-            set { if (m_Clip != null && m_Clip.frequency > 0) time = (float)value / m_Clip.frequency; }
-        }
         public bool isPlaying { get { Advance(); return (m_Playing && !m_Paused) || m_OneShotRemaining > 0f; } }
 
         private void Advance()
@@ -90,7 +62,7 @@ namespace UnityEngine
             float now = Time.unscaledTime;
             float dt = now - m_Stamp;
             m_Stamp = now;
-            if (dt <= 0f || (AudioListener.pause && !ignoreListenerPause)) return;
+            if (dt <= 0f || AudioListener.pause) return;
             float rate = Math.Abs(pitch);
             if (m_OneShotRemaining > 0f) m_OneShotRemaining = Math.Max(0f, m_OneShotRemaining - dt * rate);
             if (!m_Playing || m_Paused) return;
@@ -111,7 +83,6 @@ namespace UnityEngine
         }
 
         public void Play() => PlayDelayed(0f);
-        public void Play(ulong delay) => PlayDelayed(delay / 44100f);
         public void PlayDelayed(float delay)
         {
             Advance();
@@ -127,7 +98,6 @@ namespace UnityEngine
             m_OneShotRemaining = Math.Max(m_OneShotRemaining, clip.length);
         }
         public void Stop() { Advance(); m_Playing = false; m_Paused = false; m_Position = 0f; m_Delay = 0f; m_OneShotRemaining = 0f; }
-        public void Stop(bool stopOneShots) { Stop(); }
         public void Pause() { Advance(); if (m_Playing) m_Paused = true; }
         public void UnPause() { Advance(); m_Paused = false; }
 

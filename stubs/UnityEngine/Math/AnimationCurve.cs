@@ -54,9 +54,6 @@ namespace UnityEngine
             }
             return AddKey(new Keyframe(time, value, slope, slope));
         }
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); m_Keys.Add(key); Sort(); return m_Keys.IndexOf(key); }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-        public void ClearKeys() => m_Keys.Clear();
 
         public float Evaluate(float time)
         {

@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum GradientMode { Blend = 0, Fixed = 1 }
 
     [Serializable]
     public struct GradientColorKey
@@ -24,11 +23,9 @@ namespace UnityEngine
     {
         private GradientColorKey[] m_Color = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_Alpha = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        public GradientMode mode = GradientMode.Blend;
 
         public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_Color.Clone(); set { m_Color = (GradientColorKey[])value.Clone(); Array.Sort(m_Color, (a, b) => a.time.CompareTo(b.time)); } }
         public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_Alpha.Clone(); set { m_Alpha = (GradientAlphaKey[])value.Clone(); Array.Sort(m_Alpha, (a, b) => a.time.CompareTo(b.time)); } }
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
 
         public Color Evaluate(float time)
         {
@@ -36,14 +33,14 @@ namespace UnityEngine
             if (m_Color.Length > 0)
             {
                 int i = 0; while (i < m_Color.Length - 1 && m_Color[i + 1].time <= time) i++;
-                if (time <= m_Color[0].time || i == m_Color.Length - 1 || mode == GradientMode.Fixed) c = m_Color[time <= m_Color[0].time ? 0 : i].color;
+                if (time <= m_Color[0].time || i == m_Color.Length - 1) c = m_Color[time <= m_Color[0].time ? 0 : i].color;
                 else c = Color.Lerp(m_Color[i].color, m_Color[i + 1].color, Mathf.InverseLerp(m_Color[i].time, m_Color[i + 1].time, time));
             }
             float a = 1f;
             if (m_Alpha.Length > 0)
             {
                 int i = 0; while (i < m_Alpha.Length - 1 && m_Alpha[i + 1].time <= time) i++;
-                if (time <= m_Alpha[0].time || i == m_Alpha.Length - 1 || mode == GradientMode.Fixed) a = m_Alpha[time <= m_Alpha[0].time ? 0 : i].alpha;
+                if (time <= m_Alpha[0].time || i == m_Alpha.Length - 1) a = m_Alpha[time <= m_Alpha[0].time ? 0 : i].alpha;
                 else a = Mathf.Lerp(m_Alpha[i].alpha, m_Alpha[i + 1].alpha, Mathf.InverseLerp(m_Alpha[i].time, m_Alpha[i + 1].time, time));
             }
             c.a = a;

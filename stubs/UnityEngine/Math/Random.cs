@@ -58,8 +58,7 @@ namespace UnityEngine
                 return new Vector2(r * (float)Math.Cos(a), r * (float)Math.Sin(a));
             }
         }
-        public static Quaternion rotation => rotationUniform;
-        public static Quaternion rotationUniform
+        public static Quaternion rotation
         {
             get
             {
@@ -68,6 +67,5 @@ namespace UnityEngine
                 return new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3));
             }
         }
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value, true);
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine.Networking
     public abstract class CertificateHandler : IDisposable
     {
         protected virtual bool ValidateCertificate(byte[] certificateData) => false;
-        internal bool Validate(byte[] data) => ValidateCertificate(data);
         public void Dispose() { }
     }
 
@@ -54,7 +53,6 @@ namespace UnityEngine.Networking
         internal byte[] m_Data;
         public byte[] data => m_Data;
         public string contentType { get; set; }
-        public float progress { get; internal set; }
         public void Dispose() { }
     }
 
@@ -66,27 +64,23 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         private byte[] m_Data;
-        public bool isDone { get; private set; }
         public byte[] data => GetData();
         public string text => GetText();
         public string error { get; internal set; }
         protected virtual byte[] GetData() => m_Data;
         protected virtual string GetText() { byte[] d = GetData(); return d != null ? Encoding.UTF8.GetString(d) : null; }
-        internal virtual void Receive(byte[] bytes) { m_Data = bytes; isDone = true; }
+        internal virtual void Receive(byte[] bytes) { m_Data = bytes; }
         public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler != null ? www.downloadHandler.text : null;
     }
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
         private Texture2D m_Texture;
-        private readonly bool m_Readable = true;
         public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { m_Readable = readable; }
         public Texture2D texture => m_Texture;
         internal override void Receive(byte[] bytes)
         {
@@ -110,7 +104,6 @@ namespace UnityEngine.Networking
     {
         private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public byte[] data
         {
@@ -131,8 +124,6 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
-        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
-
         private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true, UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
 
         private readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -142,48 +133,27 @@ namespace UnityEngine.Networking
         private volatile bool m_Aborted;
         private string m_Url;
 
-        public UnityWebRequest() { method = kHttpVerbGET; }
-        public UnityWebRequest(string url) : this() { this.url = url; }
-        public UnityWebRequest(Uri uri) : this() { this.uri = uri; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public UnityWebRequest(Uri uri, string method) { this.uri = uri; this.method = method; }
+        public UnityWebRequest(Uri uri, string method) { url = uri?.AbsoluteUri; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
         {
             this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
         }
-        public UnityWebRequest(Uri uri, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(uri, method)
-        {
-            this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
-        }
 
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Get(Uri uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
 
         public string url { get => m_Url; set => m_Url = value; }
-        public Uri uri { get => string.IsNullOrEmpty(m_Url) ? null : new Uri(m_Url); set => m_Url = value?.AbsoluteUri; }
         public string method { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public CertificateHandler certificateHandler { get; set; }
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
 
         public Result result { get; private set; } = Result.InProgress;
         public bool isDone { get; private set; }
-        public bool isModifiable => m_Op == null;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : (m_Op == null ? -1f : 0f);
-        public float uploadProgress => isDone ? 1f : (m_Op == null ? -1f : 0f);
-        public ulong downloadedBytes { get; private set; }
-        public ulong uploadedBytes { get; private set; }
 
         public void SetRequestHeader(string name, string value)
         {
@@ -192,7 +162,7 @@ namespace UnityEngine.Networking
             if (m_Op != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
             m_RequestHeaders[name] = value;
         }
-        public string GetRequestHeader(string name) => m_RequestHeaders.TryGetValue(name, out string v) ? v : null;
+        private string GetRequestHeader(string name) => m_RequestHeaders.TryGetValue(name, out string v) ? v : null;
         public string GetResponseHeader(string name) => m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out string v) ? v : null;
         public Dictionary<string, string> GetResponseHeaders() => m_ResponseHeaders != null ? new Dictionary<string, string>(m_ResponseHeaders) : null;
 
@@ -211,7 +181,7 @@ namespace UnityEngine.Networking
 
         private HttpRequestMessage BuildMessage()
         {
-            var msg = new HttpRequestMessage(new HttpMethod(string.IsNullOrEmpty(method) ? kHttpVerbGET : method), new Uri(m_Url, UriKind.Absolute));
+            var msg = new HttpRequestMessage(new HttpMethod(string.IsNullOrEmpty(method) ? "GET" : method), new Uri(m_Url, UriKind.Absolute));
             byte[] body = uploadHandler?.data;
             if (body != null)
             {
@@ -225,7 +195,6 @@ namespace UnityEngine.Networking
                 if (string.Equals(kv.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) continue;
                 if (!msg.Headers.TryAddWithoutValidation(kv.Key, kv.Value) && msg.Content != null) msg.Content.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
             }
-            if (!useHttpContinue) msg.Headers.ExpectContinue = false;
             return msg;
         }
 
@@ -272,7 +241,6 @@ namespace UnityEngine.Networking
                 m_ResponseHeaders = headers;
                 if (bytes != null)
                 {
-                    downloadedBytes = (ulong)bytes.Length;
                     if (downloadHandler != null)
                     {
                         try
@@ -283,7 +251,6 @@ namespace UnityEngine.Networking
                         catch (Exception e) { r = Result.DataProcessingError; err = e.Message; }
                     }
                 }
-                if (uploadHandler?.data != null) uploadedBytes = (ulong)uploadHandler.data.Length;
                 result = r;
                 error = err;
                 isDone = true;
@@ -301,12 +268,9 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             Abort();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
-            if (disposeCertificateHandlerOnDispose) certificateHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
+            certificateHandler?.Dispose();
         }
-
-        public static string EscapeURL(string s) => s == null ? null : WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
     public enum ParticleSystemAnimationType { WholeSheet = 0, SingleRow = 1 }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, Circle = 10, Edge = 12 }
 
     public sealed class ParticleSystem : Component
     {
@@ -19,8 +18,7 @@ namespace UnityEngine
         {
             public float duration = 5f;
             public bool loop = true;
-            public bool prewarm;
-            public MinMaxCurve startDelay = 0f, startLifetime = 5f, startSpeed = 5f, startSize = 1f, startRotation = 0f, gravityModifier = 0f;
+            public MinMaxCurve startDelay = 0f, startLifetime = 5f, startSpeed = 5f, startSize = 1f;
             public MinMaxGradient startColor = Color.white;
             public float simulationSpeed = 1f;
             public bool useUnscaledTime;
@@ -29,22 +27,16 @@ namespace UnityEngine
             public ParticleSystemSimulationSpace simulationSpace;
             public ParticleSystemScalingMode scalingMode = ParticleSystemScalingMode.Local;
             public bool emissionEnabled = true;
-            public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
-            public bool shapeEnabled = true;
-            public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
-            public float shapeRadius = 1f, shapeAngle = 25f;
-            public Vector3 shapeScale = Vector3.one, shapePosition, shapeRotation;
+            public MinMaxCurve rateOverTime = 10f;
             public bool velEnabled;
-            public MinMaxCurve velX = 0f, velY = 0f, velZ = 0f, speedModifier = 1f;
+            public MinMaxCurve velX = 0f, velY = 0f, velZ = 0f;
             public ParticleSystemSimulationSpace velSpace;
             public bool colEnabled;
             public MinMaxGradient colColor = Color.white;
-            public bool sizeEnabled;
-            public MinMaxCurve sizeCurve = 1f;
             public bool tsaEnabled;
             public int numTilesX = 1, numTilesY = 1, rowIndex, cycleCount = 1;
             public ParticleSystemAnimationType animation;
-            public MinMaxCurve frameOverTime = new MinMaxCurve(1f, AnimationCurve.Linear(0f, 0f, 1f, 1f)), startFrame = 0f;
+            public MinMaxCurve frameOverTime = new MinMaxCurve(1f, AnimationCurve.Linear(0f, 0f, 1f, 1f));
         }
 
         internal Data m_Data = new Data();
@@ -53,10 +45,8 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
-        public ShapeModule shape => new ShapeModule(this);
         public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(this);
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
-        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(this);
         public TextureSheetAnimationModule textureSheetAnimation => new TextureSheetAnimationModule(this);
 
         private float Now => m_Data.useUnscaledTime ? Time.unscaledTime : Time.time;
@@ -78,12 +68,9 @@ namespace UnityEngine
         public bool isPlaying { get { Advance(); return m_Playing && !m_Paused; } }
         public bool isStopped { get { Advance(); return !m_Playing; } }
         public bool isPaused { get { Advance(); return m_Playing && m_Paused; } }
-        public bool isEmitting { get { Advance(); return m_Playing && !m_Paused && m_Emitting; } }
         public int particleCount => 0;
         public float startSize { get => m_Data.startSize.constantMax; set => m_Data.startSize = value; }
         public Color startColor { get => m_Data.startColor.color; set => m_Data.startColor = value; }
-        public uint randomSeed { get; set; }
-        public bool useAutoRandomSeed { get; set; } = true;
 
         private IEnumerable<ParticleSystem> Targets(bool withChildren)
         {
@@ -129,31 +116,22 @@ namespace UnityEngine
                 ps.m_Playing = true; ps.m_Paused = true; ps.m_Emitting = true;
             }
         }
-        public void Emit(int count) { }
         public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) { foreach (ParticleSystem ps in Targets(withChildren)) if (ps.isPlaying) return true; return false; }
         public int GetParticles(Particle[] particles) => 0;
         public int GetParticles(Particle[] particles, int size) => 0;
         public int GetParticles(Particle[] particles, int size, int offset) => 0;
-        public void SetParticles(Particle[] particles) { }
-        public void SetParticles(Particle[] particles, int size) { }
 
         public struct Particle
         {
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
-            public Vector3 animatedVelocity => Vector3.zero;
             public float startLifetime { get; set; }
             public float remainingLifetime { get; set; }
             public float rotation { get; set; }
-            public Vector3 rotation3D { get; set; }
-            public float angularVelocity { get; set; }
             public float startSize { get; set; }
-            public Vector3 startSize3D { get; set; }
             public Color32 startColor { get; set; }
-            public uint randomSeed { get; set; }
             public float GetCurrentSize(ParticleSystem system) => startSize;
-            public Vector3 GetCurrentSize3D(ParticleSystem system) => startSize3D;
             public Color32 GetCurrentColor(ParticleSystem system) => startColor;
         }
 
@@ -238,20 +216,13 @@ namespace UnityEngine
             private Data D => m_PS.m_Data;
             public float duration { get => D.duration; set => D.duration = value; }
             public bool loop { get => D.loop; set => D.loop = value; }
-            public bool prewarm { get => D.prewarm; set => D.prewarm = value; }
             public MinMaxCurve startDelay { get => D.startDelay; set => D.startDelay = value; }
             public float startDelayMultiplier { get => D.startDelay.constantMax; set => D.startDelay = value; }
             public MinMaxCurve startLifetime { get => D.startLifetime; set => D.startLifetime = value; }
-            public float startLifetimeMultiplier { get => D.startLifetime.constantMax; set { var c = D.startLifetime; c.constantMax = value; D.startLifetime = c; } }
             public MinMaxCurve startSpeed { get => D.startSpeed; set => D.startSpeed = value; }
-            public float startSpeedMultiplier { get => D.startSpeed.constantMax; set { var c = D.startSpeed; c.constantMax = value; D.startSpeed = c; } }
             public MinMaxCurve startSize { get => D.startSize; set => D.startSize = value; }
-            public float startSizeMultiplier { get => D.startSize.constantMax; set { var c = D.startSize; c.constantMax = value; D.startSize = c; } }
-            public MinMaxCurve startRotation { get => D.startRotation; set => D.startRotation = value; }
             public MinMaxGradient startColor { get => D.startColor; set => D.startColor = value; }
-            public MinMaxCurve gravityModifier { get => D.gravityModifier; set => D.gravityModifier = value; }
             public float simulationSpeed { get => D.simulationSpeed; set => D.simulationSpeed = value; }
-            public bool useUnscaledTime { get => D.useUnscaledTime; set => D.useUnscaledTime = value; }
             public bool playOnAwake { get => D.playOnAwake; set => D.playOnAwake = value; }
             public int maxParticles { get => D.maxParticles; set => D.maxParticles = Math.Max(0, value); }
             public ParticleSystemSimulationSpace simulationSpace { get => D.simulationSpace; set => D.simulationSpace = value; }
@@ -265,20 +236,6 @@ namespace UnityEngine
             public bool enabled { get => m_PS.m_Data.emissionEnabled; set => m_PS.m_Data.emissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => m_PS.m_Data.rateOverTime; set => m_PS.m_Data.rateOverTime = value; }
             public float rateOverTimeMultiplier { get => m_PS.m_Data.rateOverTime.constantMax; set { var c = m_PS.m_Data.rateOverTime; c.constantMax = value; m_PS.m_Data.rateOverTime = c; } }
-            public MinMaxCurve rateOverDistance { get => m_PS.m_Data.rateOverDistance; set => m_PS.m_Data.rateOverDistance = value; }
-        }
-
-        public struct ShapeModule
-        {
-            private readonly ParticleSystem m_PS;
-            internal ShapeModule(ParticleSystem ps) { m_PS = ps; }
-            public bool enabled { get => m_PS.m_Data.shapeEnabled; set => m_PS.m_Data.shapeEnabled = value; }
-            public ParticleSystemShapeType shapeType { get => m_PS.m_Data.shapeType; set => m_PS.m_Data.shapeType = value; }
-            public float radius { get => m_PS.m_Data.shapeRadius; set => m_PS.m_Data.shapeRadius = value; }
-            public float angle { get => m_PS.m_Data.shapeAngle; set => m_PS.m_Data.shapeAngle = value; }
-            public Vector3 scale { get => m_PS.m_Data.shapeScale; set => m_PS.m_Data.shapeScale = value; }
-            public Vector3 position { get => m_PS.m_Data.shapePosition; set => m_PS.m_Data.shapePosition = value; }
-            public Vector3 rotation { get => m_PS.m_Data.shapeRotation; set => m_PS.m_Data.shapeRotation = value; }
         }
 
         public struct VelocityOverLifetimeModule
@@ -289,7 +246,6 @@ namespace UnityEngine
             public MinMaxCurve x { get => m_PS.m_Data.velX; set => m_PS.m_Data.velX = value; }
             public MinMaxCurve y { get => m_PS.m_Data.velY; set => m_PS.m_Data.velY = value; }
             public MinMaxCurve z { get => m_PS.m_Data.velZ; set => m_PS.m_Data.velZ = value; }
-            public MinMaxCurve speedModifier { get => m_PS.m_Data.speedModifier; set => m_PS.m_Data.speedModifier = value; }
             public ParticleSystemSimulationSpace space { get => m_PS.m_Data.velSpace; set => m_PS.m_Data.velSpace = value; }
         }
 
@@ -301,14 +257,6 @@ namespace UnityEngine
             public MinMaxGradient color { get => m_PS.m_Data.colColor; set => m_PS.m_Data.colColor = value; }
         }
 
-        public struct SizeOverLifetimeModule
-        {
-            private readonly ParticleSystem m_PS;
-            internal SizeOverLifetimeModule(ParticleSystem ps) { m_PS = ps; }
-            public bool enabled { get => m_PS.m_Data.sizeEnabled; set => m_PS.m_Data.sizeEnabled = value; }
-            public MinMaxCurve size { get => m_PS.m_Data.sizeCurve; set => m_PS.m_Data.sizeCurve = value; }
-        }
-
         public struct TextureSheetAnimationModule
         {
             private readonly ParticleSystem m_PS;
@@ -318,7 +266,6 @@ namespace UnityEngine
             public int numTilesY { get => m_PS.m_Data.numTilesY; set => m_PS.m_Data.numTilesY = Math.Max(1, value); }
             public ParticleSystemAnimationType animation { get => m_PS.m_Data.animation; set => m_PS.m_Data.animation = value; }
             public MinMaxCurve frameOverTime { get => m_PS.m_Data.frameOverTime; set => m_PS.m_Data.frameOverTime = value; }
-            public MinMaxCurve startFrame { get => m_PS.m_Data.startFrame; set => m_PS.m_Data.startFrame = value; }
             public int cycleCount { get => m_PS.m_Data.cycleCount; set => m_PS.m_Data.cycleCount = value; }
             public int rowIndex { get => m_PS.m_Data.rowIndex; set => m_PS.m_Data.rowIndex = value; }
         }

@@ -28,7 +28,6 @@ namespace UnityEngine
         public bool allowHDR = true;
         public bool allowMSAA = true;
         public bool useOcclusionCulling = true;
-        public int targetDisplay;
 
         private float? m_Aspect;
         private Matrix4x4? m_WorldToCamera, m_Projection;
@@ -46,12 +45,10 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera current => null;
         public static Camera[] allCameras
         {
             get { var l = new List<Camera>(); foreach (Camera c in Alive()) if (c.isActiveAndEnabled) l.Add(c); return l.ToArray(); }
         }
-        public static int allCamerasCount => allCameras.Length;
 
         public Rect pixelRect
         {
@@ -71,7 +68,6 @@ namespace UnityEngine
             get { if (m_Aspect.HasValue) return m_Aspect.Value; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
             set => m_Aspect = value;
         }
-        public void ResetAspect() => m_Aspect = null;
 
         public Matrix4x4 worldToCameraMatrix
         {
@@ -85,7 +81,6 @@ namespace UnityEngine
             set => m_WorldToCamera = value;
         }
         public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-        public void ResetWorldToCameraMatrix() => m_WorldToCamera = null;
         public Matrix4x4 projectionMatrix
         {
             get
@@ -100,7 +95,6 @@ namespace UnityEngine
             }
             set => m_Projection = value;
         }
-        public void ResetProjectionMatrix() => m_Projection = null;
 
         public Matrix4x4 CalculateObliqueMatrix(Vector4 clipPlane)
         {

@@ -23,7 +23,6 @@ namespace UnityEngine
         public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
@@ -61,7 +60,6 @@ namespace UnityEngine
             m_Instanced = true;
         }
 
-        public bool HasPropertyBlock() => m_Block != null;
         public void SetPropertyBlock(MaterialPropertyBlock properties) => m_Block = properties != null ? properties.Copy() : null;
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => SetPropertyBlock(properties);
         public void GetPropertyBlock(MaterialPropertyBlock dest) { if (dest == null) return; dest.Clear(); if (m_Block != null) dest.CopyFrom(m_Block); }
@@ -69,11 +67,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-    }
 
     public class SpriteRenderer : Renderer
     {
@@ -83,8 +76,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public SpriteDrawMode drawMode { get; set; }
         public Vector2 size { get => m_Size; set => m_Size = value; }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public override Bounds bounds
         {
             get { Transform t = transform; return new Bounds(t != null ? t.position : Vector3.zero, new Vector3(m_Size.x, m_Size.y, 0f)); }
@@ -98,9 +89,7 @@ namespace UnityEngine
         public Color endColor { get; set; } = Color.white;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
-        public Gradient colorGradient { get; set; } = new Gradient();
         public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
         public LineTextureMode textureMode { get; set; }
@@ -117,27 +106,9 @@ namespace UnityEngine
             int n = Math.Min(positions.Length, m_Positions.Length);
             Array.Copy(positions, m_Positions, n);
         }
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public void Clear() { }
     }
 
     public class ParticleSystemRenderer : Renderer
     {
-        public Mesh mesh { get; set; }
     }
 }

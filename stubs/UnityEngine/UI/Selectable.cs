@@ -40,7 +40,6 @@ namespace UnityEngine.UI
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
-        [NonSerialized] private bool m_GroupsAllowInteraction = true;
 
         protected Selectable() { }
 
@@ -52,15 +51,15 @@ namespace UnityEngine.UI
         // Interactable only when this and every CanvasGroup up to one that ignores its parents allow it.
         public virtual bool IsInteractable()
         {
-            m_GroupsAllowInteraction = true;
+            if (!m_Interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)
             {
                 CanvasGroup g = t.GetComponent<CanvasGroup>();
                 if (g == null || !g.enabled) continue;
-                if (!g.interactable) { m_GroupsAllowInteraction = false; break; }
+                if (!g.interactable) return false;
                 if (g.ignoreParentGroups) break;
             }
-            return m_GroupsAllowInteraction && m_Interactable;
+            return true;
         }
 
         public virtual void Select()

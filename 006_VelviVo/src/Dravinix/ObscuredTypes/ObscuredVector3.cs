@@ -11,9 +11,9 @@ namespace Dravinix.ObscuredTypes
 
         public ObscuredVector3(Vector3 value) { _value = value; }
 
-        public float x => _value.x;
-        public float y => _value.y;
-        public float z => _value.z;
+        public float x { get => _value.x; set => _value.x = value; }
+        public float y { get => _value.y; set => _value.y = value; }
+        public float z { get => _value.z; set => _value.z = value; }
 
         public static implicit operator ObscuredVector3(Vector3 value) => new ObscuredVector3(value);
         public static implicit operator Vector3(ObscuredVector3 value) => value._value;

@@ -3,7 +3,7 @@ using System;
 
 namespace UIBinding
 {
-    public class UIPropertyAttribute : Attribute { public readonly string Name; public UIPropertyAttribute(string name = null) { Name = name; } }
+    public class UIPropertyAttribute : BindingCore.CodeGeneratorAttribute.UIPropertyAttribute { public UIPropertyAttribute(string name = null) : base(name) { } }
     public class AutoBindingAttribute : Attribute { }
     public class FieldBindingAttribute : Attribute { }
     public class CollectionBindingAttribute : Attribute { }

@@ -12,5 +12,20 @@ namespace UIBinding
             collection.Add(item);
             return item;
         }
+
+        // Removes the items from index count on.
+        public static void RemoveMoreoutItem(Collection collection, int count)
+        {
+            if (collection == null) return;
+            for (int i = collection.ItemsCount - 1; i >= count && i >= 0; i--) collection.Remove(i);
+        }
+    }
+
+    // The same helpers written index.GetItem(list), count.RemoveMoreoutItem(list) and list.RemoveMoreoutItem(count).
+    public static class UIBindingHelperExtensions
+    {
+        public static T GetItem<T>(this int index, Collection<T> collection) where T : ItemContext, new() { return UIBindingHelper.GetItem(index, collection); }
+        public static void RemoveMoreoutItem(this int count, Collection collection) { UIBindingHelper.RemoveMoreoutItem(collection, count); }
+        public static void RemoveMoreoutItem(this Collection collection, int count) { UIBindingHelper.RemoveMoreoutItem(collection, count); }
     }
 }
