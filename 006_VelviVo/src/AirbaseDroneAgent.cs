@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Photon;
 using UnityEngine;
 using Dravinix;
-using LanviRo;
 using BattleFlag;
 using DG.Tweening;
 

@@ -1,6 +1,5 @@
 using Dravinix;
 using Dravinix.ObscuredTypes;
-using LanviRo;
 
 /// <summary>
 /// 气球炸弹属性

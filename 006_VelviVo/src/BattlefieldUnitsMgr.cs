@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dravinix;
 using Dravinix.Base.EF5;
-using DravinixAds;
 
 /// <summary>
 /// Registry of live units; the player's plane is held apart from _otherUnits but is also in

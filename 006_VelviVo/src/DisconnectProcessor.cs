@@ -6,8 +6,6 @@ using Photon.Pun;
 using Dravinix;
 using Dravinix.Audio;
 using Dravinix.Config;
-using Dravinix.OneSDK.Base;
-using Dravinix.OneSDK.Config;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;

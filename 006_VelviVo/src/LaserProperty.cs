@@ -1,6 +1,5 @@
 using Dravinix;
 using Dravinix.ObscuredTypes;
-using LanviRo;
 
 [System.Serializable]
 public class LaserProperty

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Airbase;
 using DG.Tweening;
 using Dravinix.Lutify;
 using UnityEngine;

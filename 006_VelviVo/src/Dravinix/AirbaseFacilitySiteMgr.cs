@@ -1,6 +1,5 @@
 using Pool;
 using System.Collections.Generic;
-using Airbase;
 using PrefabFix;
 using UnityEngine;
 using VelviVo;

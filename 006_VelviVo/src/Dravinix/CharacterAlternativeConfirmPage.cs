@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Realtime;
 using UIBinding;
 using Dravinix.Aot;
 

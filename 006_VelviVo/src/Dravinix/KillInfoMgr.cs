@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Dravinix.Base.EF5;
 using GameController;
 using Photon;
-using Dravinix.AircraftCarrier;
 using Dravinix.ObscuredTypes;
 
 namespace Dravinix

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Photon.Pun;
 using UnityEngine;
-using Dravinix.Base.Movement;
 
 namespace Dravinix
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dravinix.Base.Task;
 using Dravinix.Base.EF5;
-using Dravinix.Inf;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 namespace Dravinix

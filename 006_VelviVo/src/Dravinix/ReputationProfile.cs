@@ -1,4 +1,3 @@
-using RPC;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using RPC;
 using System.Collections.Generic;
 using Dravinix;
 using Dravinix.MiniJSON;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dravinix.Base.Movement;
 
 namespace Dravinix
 {

@@ -3,7 +3,6 @@ using GA;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using Dravinix.Base.EF5;
-using DravinixAds;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;

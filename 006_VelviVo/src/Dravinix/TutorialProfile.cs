@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dravinix.MiniJSON;
 using VelviVo;
-using LanviRo;
 
 namespace Dravinix
 {

@@ -6,7 +6,6 @@ using Dravinix;
 using Dravinix.Base;
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using Dravinix.GameServer;
 using Dravinix.GameFramework;
 
 namespace Dravinix

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CABattleMgr;
 using static Game;
 using Photon;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CABattleMgr;
 using CustomEntry;
 using static Game;
 using Photon;

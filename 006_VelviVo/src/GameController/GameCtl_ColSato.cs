@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CABattleMgr;
 using static Game;
 using Config;
 using Photon;

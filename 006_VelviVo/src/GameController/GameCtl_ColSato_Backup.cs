@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using static Game;
 using GameData;
-using GameEvent;
 using Photon;
 using Dravinix;
 using Dravinix.ObscuredTypes;

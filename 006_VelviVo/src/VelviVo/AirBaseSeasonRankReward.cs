@@ -1,6 +1,5 @@
 using UIBinding;
 using Dravinix;
-using DravinixAds;
 
 namespace VelviVo
 {

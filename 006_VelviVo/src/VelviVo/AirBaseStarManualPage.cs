@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Airbase;
 using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Photon.Realtime;
 using static Dravinix.BattleFlag;
 using Dravinix.GameParameter;
-using Dravinix.PlaneCase;
 using Dravinix.Realtime;
 using Dravinix.Singleton;
 using Dravinix.Aot;

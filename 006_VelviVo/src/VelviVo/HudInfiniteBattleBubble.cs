@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
-using Dravinix.PlaneCase;
 
 namespace VelviVo
 {

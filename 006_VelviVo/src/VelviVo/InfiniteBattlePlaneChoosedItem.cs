@@ -1,5 +1,5 @@
 using Dravinix;
-using static VelviVo.UIBinding;
+using UIBinding;
 using UnityEngine;
 using DG.Tweening;
 using Dravinix.Unity.Particle;
@@ -107,18 +107,18 @@ namespace VelviVo
 			}
 		}
 
-		private readonly global::VelviVo.UIBinding.Property<bool> _privateHavPlaneProperty = new global::VelviVo.UIBinding.Property<bool>();
+		private readonly global::UIBinding.Property<bool> _privateHavPlaneProperty = new global::UIBinding.Property<bool>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneIconProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privatePlaneIconProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneNameProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privatePlaneNameProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privatePlaneLevelProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privatePlaneLevelProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<int> _privateScoreProperty = new global::VelviVo.UIBinding.Property<int>();
+		private readonly global::UIBinding.Property<int> _privateScoreProperty = new global::UIBinding.Property<int>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateTypeIconProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateTypeIconProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateEggActIconProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateEggActIconProperty = new global::UIBinding.Property<string>();
 	}
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
 using Dravinix;
-using DravinixAds;
 using UIBinding;
 using UnityEngine.EventSystems;
 

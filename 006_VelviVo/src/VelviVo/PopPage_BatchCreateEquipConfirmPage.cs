@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Dravinix.MiniJSON;
 using Dravinix;
 using UIBinding;
-using LanviRo;
 
 namespace VelviVo
 {

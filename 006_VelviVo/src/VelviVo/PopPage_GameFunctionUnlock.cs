@@ -76,15 +76,15 @@ namespace VelviVo
 
 		public Image IconImg;
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateIconProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateIconProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateNameProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateNameProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateDescProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateDescProperty = new global::UIBinding.Property<string>();
 
-		private readonly global::VelviVo.UIBinding.BoolProperty _privateHideBgProperty = new global::VelviVo.UIBinding.BoolProperty();
+		private readonly global::UIBinding.BoolProperty _privateHideBgProperty = new global::UIBinding.BoolProperty();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateGlowBgProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateGlowBgProperty = new global::UIBinding.Property<string>();
 
 		private List<FunctionUnlockType> _functionUnLockTypes;
 		private FunctionUnlockType _curType;

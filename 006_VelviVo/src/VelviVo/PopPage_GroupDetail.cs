@@ -1,6 +1,6 @@
 using Dravinix;
 using Dravinix.Realtime;
-using static VelviVo.UIBinding;
+using UIBinding;
 
 namespace VelviVo
 {

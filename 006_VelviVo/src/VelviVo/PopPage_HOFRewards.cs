@@ -1,6 +1,6 @@
 using UnityEngine;
 using Dravinix;
-using static VelviVo.UIBinding;
+using UIBinding;
 
 namespace VelviVo
 {
@@ -34,9 +34,9 @@ namespace VelviVo
 			}
 		}
 
-		private readonly global::VelviVo.UIBinding.IntProperty _privateTeamAvatarProperty = new global::VelviVo.UIBinding.IntProperty();
+		private readonly global::UIBinding.IntProperty _privateTeamAvatarProperty = new global::UIBinding.IntProperty();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateNameProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateNameProperty = new global::UIBinding.Property<string>();
 	}
 
 	/// <summary>
@@ -67,7 +67,7 @@ namespace VelviVo
 
 		public UIBinding.Collection<RuleTips> TipList { get; } = new UIBinding.Collection<RuleTips>();
 
-		private readonly global::VelviVo.UIBinding.Property<string> _privateTitleProperty = new global::VelviVo.UIBinding.Property<string>();
+		private readonly global::UIBinding.Property<string> _privateTitleProperty = new global::UIBinding.Property<string>();
 
 		private readonly UIBinding.Collection<HOFRewardItem> _privateItemList = new UIBinding.Collection<HOFRewardItem>();
 

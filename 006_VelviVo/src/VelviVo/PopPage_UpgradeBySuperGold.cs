@@ -1,5 +1,4 @@
 using UnityEngine;
-using AndroidCallbackHandle;
 using DG.Tweening;
 using Dravinix;
 using GA;

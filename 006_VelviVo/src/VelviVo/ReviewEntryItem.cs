@@ -1,4 +1,3 @@
-using Airbase;
 using UIBinding;
 using UnityEngine;
 using Dravinix;

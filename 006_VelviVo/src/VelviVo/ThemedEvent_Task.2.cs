@@ -11,9 +11,6 @@ using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Profiling;
-using LanviRo;
-using DravinixNetwork;
-using DravinixSDK;
 using FancyScrollView.Example04;
 
 namespace VelviVo

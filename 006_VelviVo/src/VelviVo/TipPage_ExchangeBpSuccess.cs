@@ -4,7 +4,6 @@ using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix.BpMap;
-using LanviRo;
 
 namespace VelviVo
 {

@@ -1,14 +1,9 @@
 using UnityEngine;
 using UIBinding;
 using Dravinix;
-using LanviRo;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static LanviRo.LanviRoStatic;
-using DravinixNetwork;
-using DravinixSDK;
-using DravinixAds;
-using DravinixRealtime;
 using Newtonsoft.Json;
 using BattleFlag;
 

@@ -44,8 +44,32 @@ namespace UnityEngine
 
         public IList<UIVertex> verts => m_Verts;
 
-        public void Invalidate() => m_Verts.Clear();
-        public bool Populate(string str, TextGenerationSettings settings) { Invalidate(); return true; }
+        public int characterCountVisible { get; private set; }
+
+        public void Invalidate() { m_Verts.Clear(); characterCountVisible = 0; }
+        // Counts the characters that fit the extents, wrapping and truncating with the glyph widths below.
+        public bool Populate(string str, TextGenerationSettings settings)
+        {
+            Invalidate();
+            str = str ?? string.Empty;
+            int size = settings.resizeTextForBestFit && settings.resizeTextMinSize > 0 ? settings.resizeTextMinSize : (settings.fontSize > 0 ? settings.fontSize : 14);
+            float scale = settings.scaleFactor > 0f ? settings.scaleFactor : 1f;
+            float lineH = size * (settings.lineSpacing > 0f ? settings.lineSpacing : 1f) * scale;
+            float width = settings.generationExtents.x, height = settings.generationExtents.y;
+            bool wrap = settings.horizontalOverflow == HorizontalWrapMode.Wrap && width > 0f;
+            int maxLines = settings.verticalOverflow == VerticalWrapMode.Truncate && height > 0f ? (int)Math.Floor(height / lineH + 1e-4f) : int.MaxValue;
+            int line = 1, visible = 0; float cur = 0f;
+            foreach (char ch in str)
+            {
+                if (ch == '\n') { line++; cur = 0f; if (line > maxLines) break; visible++; continue; }
+                float w = Width(ch) * size * scale;
+                if (wrap && cur + w > width && cur > 0f) { line++; cur = 0f; }
+                if (line > maxLines) break;
+                cur += w; visible++;
+            }
+            characterCountVisible = visible;
+            return true;
+        }
         public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context) => Populate(str, settings);
         private static float Width(char ch) => ch >= 0x2E80 ? 1f : 0.55f;
         public float GetPreferredWidth(string str, TextGenerationSettings settings)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dravinix.Base.EF5;
-using LanviRo;
 
 namespace Dravinix.Realtime
 {

@@ -1,6 +1,7 @@
 // The game's own WebSocket connection of the realtime client, on WebSocketSharp (own code written from its users): events are queued and handed out on the main thread.
 using System;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using WebSocketSharp;
 
 namespace Dravinix.Realtime
@@ -18,7 +19,7 @@ namespace Dravinix.Realtime
 
         WebSocket _ws;
         readonly ConcurrentQueue<Event> _events = new ConcurrentQueue<Event>();
-        LogLevel _logLevel = LogLevel.Warn;
+        LogLevel _logLevel = LogLevel.Error;
 
         public bool LogEventMsg { get; set; }
 
@@ -41,20 +42,27 @@ namespace Dravinix.Realtime
                 _events.Enqueue(new Event { Kind = EventKind.Close, Code = 1006, Data = e.Message });
                 return;
             }
-            ws.Log.Level = _logLevel;
+            if (ws.Log.Level != _logLevel) ws.Log.Level = _logLevel;
             ws.OnOpen += (s, e) => { if (ws == _ws) _events.Enqueue(new Event { Kind = EventKind.Open }); };
             ws.OnMessage += (s, e) => { if (ws == _ws && e.IsText) _events.Enqueue(new Event { Kind = EventKind.Message, Data = e.Data }); };
             ws.OnError += (s, e) => { if (ws == _ws) _events.Enqueue(new Event { Kind = EventKind.Error, Data = e.Message }); };
             ws.OnClose += (s, e) => { if (ws == _ws) _events.Enqueue(new Event { Kind = EventKind.Close, Code = e.Code, Data = e.Reason }); };
             _ws = ws;
-            ws.ConnectAsync();
+            // The library's own async calls need delegate BeginInvoke, which .NET does not have: run the blocking ones on the pool.
+            Task.Run(() =>
+            {
+                try { ws.Connect(); }
+                catch (Exception e) { if (ws == _ws) _events.Enqueue(new Event { Kind = EventKind.Close, Code = 1006, Data = e.Message }); }
+            });
         }
 
         public bool Send(string text)
         {
             if (!IsOpen) return false;
             if (LogEventMsg) UnityEngine.Debug.Log("Realtime send: " + text);
-            _ws.SendAsync(text, null);
+            var ws = _ws;
+            try { ws.Send(text); }
+            catch (Exception e) { UnityEngine.Debug.LogWarning("Realtime send failed: " + e.Message); return false; }
             return true;
         }
 
@@ -62,7 +70,7 @@ namespace Dravinix.Realtime
         {
             var ws = _ws;
             _ws = null;
-            if (ws != null && ws.ReadyState != WebSocketState.Closed) ws.CloseAsync();
+            if (ws != null && ws.ReadyState != WebSocketState.Closed) Task.Run(() => { try { ws.Close(); } catch (Exception) { } });
         }
 
         public bool TryDequeue(out Event ev)

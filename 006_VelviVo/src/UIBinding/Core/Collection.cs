@@ -1,6 +1,5 @@
 // The game's UI binding framework: observable item lists that collection bindings turn into one view per item (own code).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UIBinding
@@ -37,14 +36,14 @@ namespace UIBinding
         }
     }
 
-    public class Collection<T> : Collection, IEnumerable<T> where T : ItemContext
+    public class Collection<T> : Collection where T : ItemContext
     {
         private readonly List<T> _items = new List<T>();
         private T _selected, _lastSelected;
 
         public int Count { get { return _items.Count; } }
         public override int ItemsCount { get { return _items.Count; } }
-        public List<T> Items { get { return _items; } }
+        public IReadOnlyList<T> Items { get { return _items; } }
 
         public T SelectedItem
         {
@@ -62,9 +61,7 @@ namespace UIBinding
 
         public void Add(T item) { Insert(_items.Count, item); }
 
-        public void AddRange(IEnumerable<T> items) { foreach (T item in items) Add(item); }
-
-        public void Insert(int index, T item)
+        private void Insert(int index, T item)
         {
             _items.Insert(index, item);
             item.Owner = this;
@@ -82,6 +79,7 @@ namespace UIBinding
             RaiseRemove(index);
         }
 
+
         public bool Remove(T item)
         {
             int index = _items.IndexOf(item);
@@ -97,22 +95,6 @@ namespace UIBinding
             RaiseClear();
         }
 
-        public bool Contains(T item) { return _items.Contains(item); }
-        public int IndexOf(T item) { return _items.IndexOf(item); }
-        public int FindIndex(Predicate<T> match) { return _items.FindIndex(match); }
-
-        // Reordering rebuilds the views in the new order.
-        public void Sort(Comparison<T> comparison) { Reorder(() => _items.Sort(comparison)); }
-        public void Sort(IComparer<T> comparer) { Reorder(() => _items.Sort(comparer)); }
-
-        private void Reorder(Action sort)
-        {
-            sort();
-            Renumber(0);
-            RaiseClear();
-            for (int i = 0; i < _items.Count; i++) RaiseInsert(i, _items[i]);
-        }
-
         private void Renumber(int from) { for (int i = from; i < _items.Count; i++) _items[i].PositionIndex = i; }
 
         private void Detach(T item)
@@ -120,8 +102,5 @@ namespace UIBinding
             if (item.Owner == this) item.Owner = null;
             if (_selected == item) _selected = null;
         }
-
-        public IEnumerator<T> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }
     }
 }

@@ -45,7 +45,6 @@ namespace UIBinding
             SetValue((T)Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture), forceChange);
         }
 
-        public override string ToString() { return _value == null ? string.Empty : _value.ToString(); }
     }
 
     public class BoolProperty : Property<bool> { public BoolProperty() { } public BoolProperty(bool value) : base(value) { } }

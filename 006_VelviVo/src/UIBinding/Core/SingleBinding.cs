@@ -13,7 +13,7 @@ namespace UIBinding
 
         public static double GetNumericValue(Property property) { return ToDouble(property?.GetObjectValue()); }
 
-        public static bool GetBoolValue(Property property) { return ToBool(property?.GetObjectValue()); }
+        protected static bool GetBoolValue(Property property) { return ToBool(property?.GetObjectValue()); }
 
         // Writes a text input back into the property, converted to its value type.
         protected void SetTextValue(Property property, string value)

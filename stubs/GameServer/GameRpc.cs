@@ -1,0 +1,136 @@
+// JSON-RPC part of the game-server stand-in: POST /index with {"method","params":[...]}; answers a flat object, errors as "code"/"errorMsg".
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+    public sealed partial class GameServer
+    {
+        private const int MethodNotFoundCode = -32608, CannotParseJsonCode = -32700, UserNotExistCode = -99998;
+
+        // Methods the game's parts call ("Prefix:A,B;..."), read from the client code.
+        private const string KnownMethodList = "CalcBattleResult,CalcPhotonBattleResult,ClientRequest,ClientResponseCallbackMsg,CreatSignature,GetPlayerInfo,GetTerritoryInfo,GetTerritoryLastSeasonRankInfo,Login,ReceiveLeagueMedalStageReward,ReceiveLevelReward,ReceiveVideoAdReward,RemoveRuinedFacilityRecord,RequestReplaceDeclareMsg,SharedPlaneSuccess,SyncPageRecord,TranslateMail,TranslateText,UpdateUserProfile;AirbaseLogic:Attack,BuildFacility,CalcBeAttackByAI,CancelUpgrade,Challenge,ChangeBuff,ChangeEnemy,ChangeSlot,CheckCanChallenge,ConfigAttackPlane,ConfigDefensePlane,ExchangeItem,ExchangeSlot,FinishUpgrade,GetChallengePlayers,GetChallengers,GetLastTop3,GetMyTeamRankInfo,GetTop200Rank,OpenGHostHouse,ReBuildFacility,ReceiveAirbaseLog,ReceiveAllSeasonStageReward,ReceiveGHostHouse,ReceiveProducts,ReceiveSeasonRankReward,ReceiveSeasonReward,ReceiveSeasonStageReward,RecordAirBase,RecycleFacility,RefreshAllFacilities,RefreshSeason,RequestAssist,Revenge,ShowLastSeasonCup,UpgradeFacility,UpgradeNode,ViewBeChallengedAirbase,ViewOtherAirbase,ViewRevengeEnemy;AnniversaryEventLogic:BuyManualLevel,CompleteManualTask,CreateAnniversarySquad,ExchangePartyItem,GetCanJoinSquad,GetSquadInfo,HandlerApply,JoinAnniversarySquad,LeaveSquad,RandomJoinAnniversarySquad,ReceiveAllManualReward,ReceiveAllReward,ReceiveManualReward,ReceiveReward,SearchSquad,TryRefreshManualTask,TryRefreshPartyExchange;AnniversaryRankLogic:BuyScoreBox,Exchange,GetRank,GetTopPlayers,ReceiveFreeGift,ReceiveTask;BattleChestLogic:CancelQueue,JoinUnlockQueue,OpenBattleChest,OpenBattleChestInTutorial,PurchaseBattleChestSlot,UnlockBattleChest;ChampionsLeagueLogic:CheckBattleUnFinish,GetBattleRecord,GetChampionsHistory,GetChampionsStake,GetFinalizationRankInfo,ReceiveSeasonRwd,ReceiveStakeResult,SetHonourWall,Stake;ChampionsLeagueTaskLogic:ReceiveTaskRwd;ChatLogic:SendBattleInviteMsg,SendTeamMsg,SendWorldMsg;ChristmasActLogic:Exchange,GetContributionRankData,ReceiveContributionTaskReward,ReceiveContributionTeamReward,ReceiveLoginReward,ReceiveTreeReward,ReceiveTreeTaskReward;DravinixGameRecommendLogic:ReceiveRecommendTaskReward,RecevieOtherGameTaskReward;EggPlaneLogic:BuyScoreBox,CreateEggPlane,Draw,Exchange,ExchangeBattle,GetDrawRecords,GetRank,GetTopPlayers,ReceiveFreeGift,ReceiveLogin,ReceiveTask,RentEggPlane;EmojiLogic:RequestEmojiData;EquipLotteryLogic:LotteryEquip,SetWishEquip;EtcLogic:RemoteLog;FriendLogic:AcceptGoldFromPlayer,AcceptGoldFromPlayerBatch,AddToBlackList,ApplyForFriend,ApplyForFriendBatch,DissolveFriend,GetRecentMatchList,GetRecommendFriends,GiveGoldToFriend,GiveGoldToFriendBatch,HandleFriendApply,RemoveFromBlackList,RequestUpdateFriendSys,SearchFriends;GameLogic:AsyncUserName,ReceivePlayerLastSeasonRankReward,RecordFunctionUnlock,ReportUser;IAPLogic:GetOrderSign;InfiniteBattleLogic:GetRankInfo,GetSeasonScoreRecord,ReceiveSeasonReward,RentPlane;InviteLogic:Bind,GetInviterInfo,ReceiveTask,RefreshPlayers;LeaderboardLogic:GetTerritoryHisRank,GetTerritoryLastChampion,GetTerritoryTopTeams,GetTopPlayersLeaderboard,GetTopTeamsLeaderboard,SeekDrGhostHistoryRank,SeekDrGhostWeekRank;MailLogic:CollectBattleReport,ReceiveAllSysMailReward,ReceiveSysMailReward,SendTeamMail,SyncBattleReport,SyncMail,SyncSysMail,SyncTeamMail;MapLogic:CollectResource,GetMapLog,JoinColSato,JoinCommonPayActivity,JoinCommonPayActivityInTutorial,JoinLTAct,JoinLtGenVictor,ReceiveColSatoStageReward,ReceiveCommonPayActivity,ReceiveDrGhostBox,ReceiveLTActBoxReward,ReceiveLTActStageReward,ReceiveLtGenVictorBox,ReceiveLtGenVictorStageReward,ReceiveMapExtraBox,ReceiveRndBonusPackage,ReceiveTeamPvpBonus,RecordAttackDrGhost,RefreshMap,ResetColSato,ResetLtGenVictor,UnlockCloud,ViewAirbaseEnemy,WipeOutPos;NewPlaneLotteryLogic:ExchangeItem,GetDrawRecords,LotteryNewPlane;NewbieTaskLogic:HandleNewbieTaskCount,ReceiveTaskRwd;OALogic:BuyScoreBox,CheckBulletin,ChooseReward,ExchangeGiftCode,ExchangeSeasonGiftItem,FestivalExchange,GetMyRank,GetRankList,GetTeamMemberData,GetTopTeamsChallengeMission,ReceiveAllRechargeSign,ReceiveAnyRechargeRwd,ReceiveBattlePassReward,ReceiveBigFightRwd,ReceiveDailyConsumeRwd,ReceiveDailyFFRwd,ReceiveDailyPeriodRwd,ReceiveDailyRechargeRwd,ReceiveDailyShareRwd,ReceiveFestivalLoginRwd,ReceiveFestivalShareRwd,ReceiveFundationRwd270,ReceiveNewFundationRwd,ReceivePersonMissionRwd,ReceivePersonReward,ReceiveRechargeSign,ReceiveRegisterReward,ReceiveSeasonGiftTaskReward,ReceiveSelvabexSignInReward,ReceiveSignInRwd,ReceiveSumConsumeRwd,ReceiveSumFFRwd,ReceiveSumRechargeRwd,ReceiveTreasureSign,ReceiveWeeklyBountyTaskReward,RecruitsActReceiveRwd,SeasonLotteryExchange,SeasonLotteryLottery,SeasonLotteryTransformScore,SelectNewbiePlane,SelvabexSign,SendTicket;PilotAcademyLogic:DisablePilotAcademy,FreezePilotAcademy,ReceiveBenefits,ReceiveCheckpoint,ReceiveConsumption,ReceiveSumTask,ReceiveTask;PlaneCharLogic:ActivateSubSlot,AddAlternative,DeleteAlternative,Development,Giveup,Replace,SetAlternative,SetLocked;PlaneLogic:AddRepoVolume,BatchCreateEquipment,BatchCreateEquipmentInTutorial,BatchReclaimEquipment,CreateEquipment,CreateEquipmentInTutorial,FreshPushPlane,InstallEquipment,ManualFreshPushPlane,PurchasePlane,PurchasePushPlane,ReceiveAcePlaneOpenReward,ReceiveAcePlanePhaseReward,ReclaimEquipment,SellPlane,StrengthenEquipment,UninstallEquipment,UpgradePlaneLevel,UpgradeTech,UpgradeTechInTutorial,UseBpRedeemCard,UseBpRedeemScroll;ProfileLogic:ChangeAlias,ChangeAvatar,CheckReputation,PurchaseAvatar,RefreshAvatar,UpdateReputation;RankCompetitionLogic:GetRankCompetitionRank,PurchaseFreeGift,ReceiveRankCompetitionSubRankStageReward;ReturnLogic:BuyInStore,ManualRefreshStore,ReceiveGoodFortune,ReceiveSumLogin,ReceiveSumRecharge,ReceiveTaskRwd;SpringFestActLogic:Exchange,ReceiveFireworkReward,ReceiveFireworkTaskReward,ReceiveLoginReward,ReceiveTurntableTaskReward,TurntableForward;StoreLogic:AddTriggerBlueprintGift,ExchangeParts,GoldExchange,HonorExchange,MarketFresh,MarketPurchase,OpenIAPChest,PurchaseBlueprintGift,PurchaseExchangeGift,PurchasePremium,PurchaseSupplyIapChest,PurchaseVip,PurchaseWeaponV2,ReceiveFestivalGiftFree,ReceiveFirstPurchaseIAPReward,ReceiveMonthlyReward,ReceiveWeeklyGift;SznManLogic:PurchaseLevel,ReceiveAllSznManLevReward,ReceiveSznManLevReward,StartExperiencePlane,TryRefreshSeason;TaskLogic:ManualReplaceCommonTask,ReceiveAchievementReward,ReceiveCommonTaskReward,ReceiveFreeChest,ReceiveKeyBonus,ReceivePvpBonusPackage,ReceiveScoreChest,RefreshKeyBonusWhenNoTime,RequestRefreshCommonTask,RequestRefreshFreeChest;TeamLogic:ChangeTeamMemberTitle,ChangeTeamName,CreateTeam,Donation,DonationRequest,EditTeam,GetCanJoinedTeams,GetTeam,GetTeamInfo,HandleRequestJoinTeam,KickoutTeamPlayer,LeftTeam,ReceiveTeamGift,ReceiveTeamSeasonChest,ReceiveTeamSeasonReward,RefreshTeamAvatar,RequestJoinTeam,SearchTeam,SyncTeam,SyncTeamLog,UpdateTeamScaleWithNum;TerritoryLogic:AbandonTerritory,BidTerritory,GetHOFTeams,ReceiveTSRwd,ReceiveTerritoryBox,ReceiveTerritoryReward,SyncWarLog;ThemedEventLogic:BuyEgg,Exchange,GetRank,GetRankData,MedalExchange,ReceiveFreeGift,ReceiveLoginReward,ReceiveTaskReward;TutorialLogic:CompleteTutorialStage,GetAirbaseReward,GetFirstReward,SkipTutorialStage";
+
+        private static readonly HashSet<string> s_KnownMethods = BuildKnownMethods();
+        private readonly Dictionary<int, JsonObject> _players = new Dictionary<int, JsonObject>();
+        private readonly Dictionary<string, int> _devicePlayers = new Dictionary<string, int>();
+        private readonly Dictionary<string, int> _tokenPlayers = new Dictionary<string, int>();
+        private int _nextPlayerId = 10001;
+        private int _lastPlayerId;
+
+        private static HashSet<string> BuildKnownMethods()
+        {
+            var set = new HashSet<string>(StringComparer.Ordinal);
+            foreach (var group in KnownMethodList.Split(';'))
+            {
+                var i = group.IndexOf(':');
+                var prefix = i < 0 ? "" : group.Substring(0, i + 1);
+                foreach (var name in (i < 0 ? group : group.Substring(i + 1)).Split(',')) set.Add(prefix + name);
+            }
+            return set;
+        }
+
+        private string Rpc(string body, HttpListenerRequest request, HttpListenerResponse response)
+        {
+            JsonObject result;
+            string method = null;
+            JsonArray args = null;
+            try
+            {
+                var req = JsonNode.Parse(body) as JsonObject;
+                method = (string)req?["method"];
+                args = req?["params"] as JsonArray ?? new JsonArray();
+            }
+            catch (Exception) { }
+            if (method == null) result = Error(CannotParseJsonCode, "Cannot parse json");
+            else if (!s_KnownMethods.Contains(method)) result = Error(MethodNotFoundCode, "Method not found: " + method);
+            else result = Call(method, args, request);
+            var code = result["code"] == null ? 0 : (int)result["code"];
+            response.AddHeader("JsonRPC-Code", code.ToString());
+            Console.WriteLine($"game-server:   rpc {method} -> code {code}");
+            return result.ToJsonString();
+        }
+
+        private JsonObject Call(string method, JsonArray args, HttpListenerRequest request)
+        {
+            switch (method)
+            {
+                case "Login": return Login(args);
+                case "UpdateUserProfile": return PlayerResult(CurrentPlayer(request));
+                case "CreatSignature": return Signature();
+                case "GetPlayerInfo":
+                {
+                    var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;
+                    if (!_players.TryGetValue(id, out var p)) return Error(UserNotExistCode, "user not exist");
+                    var info = new JsonObject { ["id"] = id, ["UserAlias"] = p["UserAlias"]?.DeepClone(), ["Level"] = p["Level"]?.DeepClone(), ["UserAvatar"] = p["UserAvatar"]?.DeepClone() };
+                    return new JsonObject { ["ServerTime"] = Now, ["#result"] = info };
+                }
+                default: return new JsonObject { ["ServerTime"] = Now };
+            }
+        }
+
+        private JsonObject Login(JsonArray args)
+        {
+            var opts = args.Count > 0 ? args[0] as JsonObject : null;
+            var session = opts?["session"]?.ToString();
+            var device = args.Count > 1 ? args[1]?.ToString() : null;
+            int id = 0;
+            var account = session == null ? null : FindBySession(session);
+            if (account != null) id = account.RoleId;
+            else if (device != null) _devicePlayers.TryGetValue(device, out id);
+            if (id == 0) id = _nextPlayerId++;
+            if (device != null) _devicePlayers[device] = id;
+            if (account != null && account.UserToken != null) _tokenPlayers[account.UserToken] = id;
+            var player = GetOrCreatePlayer(id, account?.NickName);
+            _lastPlayerId = id;
+            var result = PlayerResult(player);
+            result["ServerRegion"] = "China";
+            result["WSCRConvId"] = "local-chatroom";
+            result["WSClientIdPrefix"] = "local";
+            result["WSServer"] = $"ws://127.0.0.1:{Port}/realtime";
+            result["WSSign"] = Signature();
+            return result;
+        }
+
+        private JsonObject GetOrCreatePlayer(int id, string name)
+        {
+            if (!_players.TryGetValue(id, out var p))
+            {
+                p = new JsonObject
+                {
+                    ["id"] = id, ["UserAlias"] = name ?? ("Pilot" + id), ["UserAvatar"] = "1", ["Level"] = 1, ["Exp"] = 0,
+                    ["Gold"] = 1000, ["Diamond"] = 100, ["CreditDiamond"] = 0,
+                };
+                _players[id] = p;
+            }
+            return p;
+        }
+
+        // The caller is found by its AccessToken header, then its DeviceId header, then the last login.
+        private JsonObject CurrentPlayer(HttpListenerRequest request)
+        {
+            var token = request.Headers["AccessToken"];
+            var device = request.Headers["DeviceId"];
+            if (!(token != null && _tokenPlayers.TryGetValue(token, out var id)) && !(device != null && _devicePlayers.TryGetValue(device, out id)))
+                id = _lastPlayerId;
+            return id == 0 ? null : GetOrCreatePlayer(id, null);
+        }
+
+        private static JsonObject PlayerResult(JsonObject player)
+        {
+            var result = player == null ? new JsonObject() : (JsonObject)player.DeepClone();
+            result["ServerTime"] = Now;
+            return result;
+        }
+
+        private static JsonObject Signature()
+        {
+            var t = Now;
+            return new JsonObject { ["t"] = t, ["et"] = t + 86400, ["n"] = Guid.NewGuid().ToString("N"), ["s"] = "local-signature" };
+        }
+
+        private static JsonObject Error(int code, string msg) => new JsonObject { ["code"] = code, ["errorMsg"] = msg };
+    }
+}
