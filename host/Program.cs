@@ -11,6 +11,10 @@ namespace Host
     public static class Program
     {
         public const int MainPageShown = 0, StoppedAfterFrames = 2;
+        public const int GameServerPort = 37180;
+        public const float FrameSeconds = 1f / 30f;
+        // The sign-in and billing host the OneSDKMgr prefab holds (data/ServerState.json names the server-state address).
+        public static readonly string SdkHost = $"http://127.0.0.1:{GameServerPort}/";
         static readonly Assembly GameAssembly = Assembly.Load("Game");
 
         public static int Main(string[] args)
@@ -22,15 +26,23 @@ namespace Host
         /// <summary>Runs the game from its first scene; returns MainPageShown or StoppedAfterFrames.</summary>
         public static int Run(int frames)
         {
+            // The game's servers: server state, JSON-RPC game server, sign-in and billing, on 127.0.0.1 only.
+            using var server = GameServerStandIn.GameServer.Start(GameServerPort);
             Console.WriteLine("host: registering scenes Level0 and Level1");
             EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
             Console.WriteLine("host: loading Level0");
             SceneManager.LoadScene("Level0");
+            // Frames run at the engine's pace (30 per second), so the game's web requests have time to be answered.
+            var clock = System.Diagnostics.Stopwatch.StartNew();
             for (int i = 0; i < frames; i++)
             {
-                EngineLoop.Step();
+                EngineLoop.Step(FrameSeconds);
+                var wait = TimeSpan.FromSeconds((i + 1) * FrameSeconds) - clock.Elapsed;
+                if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
+                ReportPages();
                 if (IsMainPageShown())
                 {
                     Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");
@@ -40,6 +52,25 @@ namespace Host
             Console.WriteLine($"host: stopped after {frames} frames; the main page was not shown");
             return StoppedAfterFrames;
         }
+
+        // Prints each page (the launcher's built-in pages and the game's pages) when it is shown or closed.
+        static readonly string[] PageTypes = { "Builtin.UI.BuiltinAbstractPage", "VelviVo.AbstractPage" };
+        static readonly System.Collections.Generic.HashSet<string> ShownPages = new System.Collections.Generic.HashSet<string>();
+        static void ReportPages()
+        {
+            var now = new System.Collections.Generic.HashSet<string>();
+            foreach (var typeName in PageTypes)
+            {
+                var type = GameAssembly.GetType(typeName);
+                var shown = type?.GetField("Shown");
+                if (shown == null) continue;
+                foreach (var page in Object.FindObjectsOfType(type))
+                    if ((bool)shown.GetValue(page)) now.Add(page.name);
+            }
+            foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
+            ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+        }
+        static bool Report(string line) { Console.WriteLine(line); return true; }
 
         static bool IsMainPageShown()
         {
@@ -86,7 +117,18 @@ namespace Host
             SetField(component, "AudioManager", Prefab("AudioManager", "AudioManager"));
             SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "PhotonPlugin"));
             SetField(component, "RealtimeMgrPrefab", Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr"));
+            RegisterOneSdkPrefab();
             level1.SetActive(true);
+        }
+
+        // The OneSDKMgr prefab that Level1 instantiates through the asset package, with the fields its scene data holds.
+        static void RegisterOneSdkPrefab()
+        {
+            var oneSdk = Prefab("OneSDKMgr", "Dravinix.OneSDK.OneSDKMgr");
+            if (oneSdk == null) return;
+            SetField(oneSdk, "IpHost", SdkHost);
+            SetField(oneSdk, "CallingCountryCodeAsset", YooAsset.YooAssets.LoadAssetSync<TextAsset>("CallingCountryCode")?.AssetObject);
+            YooAsset.AssetProvider.Register("OneSDKMgr", oneSdk.gameObject);
         }
 
         // A prefab the scene references: an inactive template carrying the game's component.

@@ -18,6 +18,7 @@ public static class JsonDictionaryExtensions
     public static float TryGetFloat(this IDictionary<string, object> dic, string key, float defaultValue = 0f) => DataUtil.TryGetFloat(dic, key, defaultValue);
     public static float GetFloat(this IDictionary<string, object> dic, string key, float defaultValue = 0f) => DataUtil.TryGetFloat(dic, key, defaultValue);
     public static double TryGetDouble(this IDictionary<string, object> dic, string key, double defaultValue = 0d) => DataUtil.TryGetDouble(dic, key, defaultValue);
+    public static double GetDouble(this IDictionary<string, object> dic, string key, double defaultValue = 0d) => DataUtil.TryGetDouble(dic, key, defaultValue);
     public static long TryGetLong(this IDictionary<string, object> dic, string key, long defaultValue = 0L) => DataUtil.TryGetLong(dic, key, defaultValue);
     public static long GetLong(this IDictionary<string, object> dic, string key, long defaultValue = 0L) => DataUtil.TryGetLong(dic, key, defaultValue);
     public static string TryGetString(this IDictionary<string, object> dic, string key, string defaultValue = "") => DataUtil.TryGetString(dic, key, defaultValue);

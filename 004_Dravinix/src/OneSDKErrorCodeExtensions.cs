@@ -1109,7 +1109,7 @@ namespace Dravinix
         /// IsDefined扩展方法 - 优化版本
         /// 快速定义检查版本 - 直接switch匹配，减少方法调用开销
         /// </summary>
-        public static bool IsDefinedFast(OneSDKErrorCode states)
+        public static bool IsDefinedFast(this OneSDKErrorCode states)
         {
             // True only for the values listed as arms here; every other numeric value gives false,
             // with no exception. This list must match the arms of ToStringFast, ToDisplayFast and

@@ -49,13 +49,13 @@ namespace Dravinix.LanviRo
             {
                 switch ((CouponState)couponInfo.State)
                 {
-                    case CouponState.Available:
+                    case CouponState.Unused:
                         TState.text = LanguageMgr.GetValue("未使用");
                         break;
-                    case CouponState.Used:
+                    case CouponState.Using:
                         TState.text = LanguageMgr.GetValue("使用中");
                         break;
-                    case CouponState.Locked:
+                    case CouponState.Used:
                         TState.text = LanguageMgr.GetValue("已使用");
                         break;
                     case CouponState.Expired:
@@ -66,7 +66,7 @@ namespace Dravinix.LanviRo
 
             // The toggle is disabled but never re-enabled here, so a reused card keeps it off
             // after showing a used coupon.
-            if (SelectToggle && couponInfo.State != (int)CouponState.Available)
+            if (SelectToggle && couponInfo.State != (int)CouponState.Unused)
             {
                 SelectToggle.enabled = false;
             }

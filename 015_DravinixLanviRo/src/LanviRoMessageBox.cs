@@ -34,7 +34,7 @@ namespace Dravinix.LanviRo
         /// <summary>
         /// Passing null for either text hides that button instead of relabeling it.
         /// </summary>
-        public void SetButtonText(string okText, string cancelText)
+        public void SetButtonText(string okText, string cancelText = null)
         {
             if (cancelText != null)
             {

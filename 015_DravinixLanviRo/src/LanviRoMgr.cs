@@ -126,7 +126,7 @@ namespace Dravinix.LanviRo
         public static async void LoginSilent(Action<LoginResult> callback)
         {
             _callback = callback;
-            AccountType loginAccountType = AccountType.Unkown;
+            AccountType loginAccountType = AccountType.Unknown;
             LoginCredential loginCredential = OneSDKAccountMgr.GetSavedLoginCredential();
             Log.Information("loginCredential : {@loginCredential}", loginCredential);
             if (loginCredential != null && loginCredential.AccountType != null)
@@ -168,13 +168,13 @@ namespace Dravinix.LanviRo
 
             // One-key login is tried only when no earlier account type is known, so returning
             // players are not moved to another login method.
-            if (loginAccountType == AccountType.Unkown &&
-                OneSDKMgr.IsAccountTypeSupport(AccountType.OneKeyLogin))
+            if (loginAccountType == AccountType.Unknown &&
+                OneSDKMgr.IsAccountTypeSupport(AccountType.AuthNumber))
             {
                 try
                 {
                     var loginResult = await OneSDKMgr.Inst.ThirdPartSDKLogin(new Dictionary<string, string>(),
-                        AccountType.OneKeyLogin);
+                        AccountType.AuthNumber);
                     if (loginResult.Successful)
                     {
                         LoginSuccess(loginResult);
@@ -187,7 +187,7 @@ namespace Dravinix.LanviRo
                 }
             }
 
-            if (loginAccountType == AccountType.Unkown)
+            if (loginAccountType == AccountType.Unknown)
             {
                 loginAccountType = GetAccountTypeByChannelId(ChannelId);
             }
@@ -197,7 +197,7 @@ namespace Dravinix.LanviRo
                 Log.Debug("loginAccountType : {loginAccountType}", loginAccountType);
                 // Guest, phone and the 255 value have no SDK auto-login. Any of these goes
                 // straight to the login screens.
-                if (loginAccountType == AccountType.Guest || loginAccountType == AccountType.PhoneNumber || (int)loginAccountType == 255)
+                if (loginAccountType == AccountType.Guest || loginAccountType == AccountType.Official || (int)loginAccountType == 255)
                 {
                     break;
                 }
@@ -217,13 +217,13 @@ namespace Dravinix.LanviRo
                     // tries again with the new type.
                     if (loginResult.Code == -1028)
                     {
-                        loginAccountType = AccountTypeExtensions.TryParse(loginResult.Msg, out AccountType newAccountType) ? newAccountType : AccountType.PhoneNumber;
+                        loginAccountType = AccountTypeExtensions.TryParse(loginResult.Msg, out AccountType newAccountType) ? newAccountType : AccountType.Official;
                         continue;
                     }
 
                     Log.Warning("ThirdPartSDKLogin Failed: {@Result}", loginResult);
                     //部分平台会不支持自动登录,直接跳过
-                    if (loginAccountType != AccountType.VK && loginAccountType != AccountType.Email && !Debug.isDebugBuild)
+                    if (loginAccountType != AccountType.VKID && loginAccountType != AccountType.Official && !Debug.isDebugBuild)
                     {
                         var errorCode = (OneSDKErrorCode)loginResult.Code;
                         // A failure in release builds shows a retry box instead of the login
@@ -349,7 +349,7 @@ namespace Dravinix.LanviRo
             }
             OrderData orderData = createOrderResult.Data;
             
-            if (orderData.PayStatus == PayStatus.Success)
+            if (orderData.PayStatus == PayStatus.Paid)
             {
                 LanviRoBasePage.ShowTips(LanguageMgr.GetValue("PurchaseSuccess"));
                 return new PayResult(0, "PurchaseSuccess", orderData);
@@ -379,15 +379,15 @@ namespace Dravinix.LanviRo
             var payResult = await OneSDKMgr.Inst.SDKPay(param, payWay);
             if (!payResult.Successful)
             {
-                if (payResult.Code == (int)OneSDKErrorCode.RestrictServices || 
-                    payResult.Code == (int)OneSDKErrorCode.NotSupportPayWay ||
-                    payResult.Code == (int)OneSDKErrorCode.UserCancel || 
-                    payResult.Code == (int)OneSDKErrorCode.ProductOwned ||
-                    payResult.Code == (int)OneSDKErrorCode.InvalidProduct)
+                if (payResult.Code == (int)OneSDKErrorCode.IapEnvNotReady || 
+                    payResult.Code == (int)OneSDKErrorCode.IapNotSupport ||
+                    payResult.Code == (int)OneSDKErrorCode.IapUserCancel || 
+                    payResult.Code == (int)OneSDKErrorCode.IapOwned ||
+                    payResult.Code == (int)OneSDKErrorCode.ProductNotExistOrNotRequest)
                 {
                     Log.Debug("支付失败: {Error}", payResult.Code);  
                 }
-                else if (payResult.Code == (int)OneSDKErrorCode.ProductOwned)
+                else if (payResult.Code == (int)OneSDKErrorCode.IapOwned)
                 {
                     Log.Debug("商品已拥有");
                 }
@@ -398,7 +398,7 @@ namespace Dravinix.LanviRo
                 Log.Information("购买成功: {Result}", payResult.Data);
                 // Only DirectPay orders verify on the client. Some pay ways wait a set delay
                 // before verifying, then any outstanding orders are supplied without waiting.
-                if (orderData.PayType == PayType.DirectPay)
+                if (orderData.PayType == PayType.BuyItem)
                 {
                     LanviRoBasePage.ShowTips(LanguageMgr.GetValue("PurchaseSuccess"));
                     if(OneSDKMgr.SupportedVerifySDKPayResultPayWays.Contains(payWay))
@@ -454,34 +454,34 @@ namespace Dravinix.LanviRo
                 case "amigo":
                     return AccountType.Amigo;
                 case "downjoy":
-                    return AccountType.DownJoy;
+                    return AccountType.Downjoy;
                 case "baidu":
                     return AccountType.Baidu;
                 case "honor":
                     return AccountType.Honor;
                 case "huawei":
                 case "harmony":
-                    return AccountType.HuaWei;
+                    return AccountType.Huawei;
                 case "selvabex":
                     return AccountType.Selvabex;
                 case "lenovo":
                     return AccountType.Lenovo;
                 case "meizu":
-                    return AccountType.MeiZu;
+                    return AccountType.Meizu;
                 case "qihoo":
                     return AccountType.Qihoo;
                 case "uc":
-                    return AccountType.UC;
+                    return AccountType.Uc;
                 case "yyb":
-                    return AccountType.YSDK;
+                    return AccountType.YYB;
                 case "mi":
-                    return AccountType.XiaoMi;
+                    return AccountType.Mi;
                 case "oppo":
                     return AccountType.Oppo;
                 case "WXMiniGame":
-                    return AccountType.WxMiniGame;
+                    return AccountType.WechatMini;
                 case "DYMiniGame":
-                    return AccountType.TTMiniGame;
+                    return AccountType.DouyinMini;
                 default:
                     return (AccountType)255;
             }

@@ -3,6 +3,7 @@ using Serilog;
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix.OneSDK;
+using static Dravinix.LanviRo.LanviRoBasePage;
 
 namespace Dravinix.LanviRo
 {
@@ -77,8 +78,8 @@ namespace Dravinix.LanviRo
 				var result = await OneSDKMgr.Inst.ChangePassword(
 					_verifyCode,
 					string.IsNullOrEmpty(OneSDKAccountMgr.MobilePhoneNumber)
-						? VerifyCodeType.EMAIL
-						: VerifyCodeType.PHONE,
+						? VerifyCodeType.Email
+						: VerifyCodeType.Phone,
 					PassWord.text);
 				if (result.Successful)
 				{

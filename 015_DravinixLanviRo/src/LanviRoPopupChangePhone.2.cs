@@ -2,6 +2,7 @@ using Serilog;
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix.OneSDK;
+using static Dravinix.LanviRo.LanviRoBasePage;
 
 namespace Dravinix.LanviRo
 {

@@ -77,7 +77,7 @@ namespace Dravinix.LanviRo
                 }
 
                 Log.Debug("Coupons: {@Coupons}", OneSDKAccountMgr.Coupons);
-                var couponInfos = OneSDKAccountMgr.Coupons.FindAll(o => o.State == (int)CouponState.UNUSED);
+                var couponInfos = OneSDKAccountMgr.Coupons.FindAll(o => o.State == (int)CouponState.Unused);
                 couponInfos = couponInfos.OrderBy(o => o.ExpireAt).ToList();
                 if (couponInfos.Count == 0)
                 {

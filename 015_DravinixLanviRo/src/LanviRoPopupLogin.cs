@@ -1,6 +1,7 @@
 using System;
 using Serilog;
 using Dravinix.OneSDK;
+using static Dravinix.LanviRo.LanviRoBasePage;
 
 namespace Dravinix.LanviRo
 {

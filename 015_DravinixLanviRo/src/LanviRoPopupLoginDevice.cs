@@ -3,6 +3,7 @@ using System.Linq;
 using Serilog;
 using UnityEngine;
 using UnityEngine.UI;
+using Dravinix.OneSDK;
 
 namespace Dravinix.LanviRo
 {

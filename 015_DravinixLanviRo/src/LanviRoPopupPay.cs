@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Dravinix.OneSDK;
 using Application = UnityEngine.Application;
+using static Dravinix.LanviRo.LanviRoBasePage;
 
 namespace Dravinix.LanviRo
 {
@@ -84,33 +85,33 @@ namespace Dravinix.LanviRo
 			}
 
 			EditorTestPayToggle.SetActive(Application.isEditor);
-			WechatPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WX));
-			AliPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.ALIPAY));
-			HuaweiPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.HUAWEI));
-			HuaweiHarmonyPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.HUAWEI_HARMONY));
-			MiPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.MI));
-			MeizuPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.MEIZU));
-			QihooPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.QIHOO));
-			LenovoPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.LENOVO));
-			OppoPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.OPPO));
-			SelvabexPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.SELVABEX));
-			GooglePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.GOOGLE));
-			DouyinPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DOUYIN));
-			DouyinMiniPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DOUYIN_MINIAPP_PAY));
-			QQPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.QQ));
-			HonorPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.HONOR));
+			WechatPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WechatPayV2));
+			AliPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.AliPay));
+			HuaweiPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Huawei));
+			HuaweiHarmonyPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.HuaweiHarmony));
+			MiPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Mi));
+			MeizuPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Meizu));
+			QihooPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Qihoo));
+			LenovoPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Lenovo));
+			OppoPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Oppo));
+			SelvabexPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Selvabex));
+			GooglePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Google));
+			DouyinPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DouyinPay));
+			DouyinMiniPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DouyinMiniPay));
+			QQPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.QQPay));
+			HonorPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Honor));
 			YYBPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.YYB));
-			UcPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.UC));
-			RustorePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.RUSTORE));
-			SamsungPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.SAMSUNG));
-			ApplePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.APPLEPAY));
+			UcPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Uc));
+			RustorePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.RuStore));
+			SamsungPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Samsung));
+			ApplePayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.ApplePay));
 
-			WechatMiniPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WX_MINIAPP_PAY));
-			WechatJSAPIPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WX_JSAPI_PAY));
-			DownjoyPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DOWNJOY));
-			BaiduPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.BAIDU));
-			DuokuPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.DUOKU));
-			AmazonPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.AMAZON));
+			WechatMiniPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WechatMiniPay));
+			WechatJSAPIPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.WechatJSAPIPay));
+			DownjoyPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Downjoy));
+			BaiduPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Baidu));
+			DuokuPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Duoku));
+			AmazonPayToggle.SetActive(OneSDKMgr.IsPayWaySupport(PayWay.Amazon));
 			
 			CouponObj.SetActive(Utils.IsSupportCoupon());
 			CouponActivity.SetActive(Utils.IsSupportCoupon());
@@ -201,7 +202,7 @@ namespace Dravinix.LanviRo
 				{
 					if (coupon == null || item.CouponValue > coupon.CouponValue)
 					{
-						if (item.CouponState == CouponState.UNUSED && item.MinOrderAmount <= _orderPrice)
+						if (item.CouponState == CouponState.Unused && item.MinOrderAmount <= _orderPrice)
 						{
 							coupon = item;
 						}

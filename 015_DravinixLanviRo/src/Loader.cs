@@ -10,7 +10,7 @@ namespace Dravinix.LanviRo
     /// <summary>
     /// Resolves asset keys under the "lanviro_res_" prefix and loads them through YooAssets.
     /// </summary>
-    internal static class Loader
+    internal static partial class Loader
     {
         /// <summary>
         /// Keyed by location, so a later load of the same key overwrites the stored handle.

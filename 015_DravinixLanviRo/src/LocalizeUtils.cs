@@ -13,12 +13,12 @@ namespace Dravinix.LanviRo
         {
             return status switch
             {
-                PayStatus.NotPay => LanguageMgr.GetValue(LanviRoLanguageKey.未支付),
-                PayStatus.Success => LanguageMgr.GetValue(LanviRoLanguageKey.已支付),
-                PayStatus.PriceError => LanguageMgr.GetValue(LanviRoLanguageKey.价格不匹配),
-                PayStatus.Refund => LanguageMgr.GetValue(LanviRoLanguageKey.已退款),
-                PayStatus.ParameterError => LanguageMgr.GetValue(LanviRoLanguageKey.参数异常),
-                PayStatus.Cancel => LanguageMgr.GetValue(LanviRoLanguageKey.已取消),
+                PayStatus.Unpaid => LanguageMgr.GetValue(LanviRoLanguageKey.未支付),
+                PayStatus.Paid => LanguageMgr.GetValue(LanviRoLanguageKey.已支付),
+                PayStatus.PaidButPriceNotMatch => LanguageMgr.GetValue(LanviRoLanguageKey.价格不匹配),
+                PayStatus.Refunded => LanguageMgr.GetValue(LanviRoLanguageKey.已退款),
+                PayStatus.ParamInvalid => LanguageMgr.GetValue(LanviRoLanguageKey.参数异常),
+                PayStatus.Cancelled => LanguageMgr.GetValue(LanviRoLanguageKey.已取消),
                 _ => throw new ArgumentOutOfRangeException(nameof(status))
             };
         }

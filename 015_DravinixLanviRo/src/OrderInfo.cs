@@ -66,7 +66,7 @@ namespace Dravinix.LanviRo
 
             // Unpaid: the view shows list price, coupon (only when positive) and the amount due.
             // For example 10 - 2 gives 8. Refresh is offered here but not supplement.
-            if (data.PayStatus == PayStatus.NotPay)
+            if (data.PayStatus == PayStatus.Unpaid)
             {
                 PriceProduct.text = LocalizeUtils.GetPriceString(data.Currency, data.Price);
                 PriceProduct.transform.parent.gameObject.SetActive(true);
@@ -90,7 +90,7 @@ namespace Dravinix.LanviRo
                 SupplementButton.gameObject.SetActive(false);
                 UpdateOrderButton.gameObject.SetActive(true);
             }
-            else if (data.PayStatus == PayStatus.Success)
+            else if (data.PayStatus == PayStatus.Paid)
             {
                 TState.color = Color.gray;
                 
@@ -117,17 +117,17 @@ namespace Dravinix.LanviRo
                 
                 //0=游戏发货中，1=游戏已发货，2=发货异常  NotificationStatus
 
-                if (data.NotifyStatus == NotifyStatus.DeliverGooding)
+                if (data.NotifyStatus == NotifyStatus.Unnotified)
                 {
                     SupplementButton.gameObject.SetActive(true);
                 }
-                else if (data.NotifyStatus == NotifyStatus.DeliverSuccess)
+                else if (data.NotifyStatus == NotifyStatus.Notified)
                 {
                     SupplementButton.gameObject.SetActive(false);
                 }
                 
             }
-            else if (data.PayStatus == PayStatus.Cancel)
+            else if (data.PayStatus == PayStatus.Cancelled)
             {
                 PriceProduct.transform.parent.gameObject.SetActive(true);
                 PriceProduct.text = LocalizeUtils.GetPriceString(data.Currency, data.Price);

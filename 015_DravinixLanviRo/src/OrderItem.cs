@@ -45,7 +45,7 @@ namespace Dravinix.LanviRo
             {
                 TState.text = LocalizeUtils.GetPayStatus(_orderData.PayStatus);
 
-                if (_orderData.PayStatus == PayStatus.NotPay)
+                if (_orderData.PayStatus == PayStatus.Unpaid)
                 {
                     TState.color = Color.red;
                 }

@@ -197,11 +197,11 @@ namespace Dravinix.LanviRo
                 {
                     // A guest creation rate limit gets a modal message box instead of a short tip;
                     // its text key is "OneSDKErrorCode_" plus the enum name.
-                    if (loginResult.Code == (int)OneSDKErrorCode.SERVICE_ERROR_GUEST_CREATION_RATE_LIMIT)
+                    if (loginResult.Code == (int)OneSDKErrorCode.TooManyRequests)
                     {
                         var box = await LanviRoBasePage.ShowPop<LanviRoMessageBox>();
                         box.Show(LanguageMgr.GetValue(LanviRoLanguageKey.提示),
-                            LanguageMgr.GetValue("OneSDKErrorCode_" + OneSDKErrorCode.SERVICE_ERROR_GUEST_CREATION_RATE_LIMIT.ToStringFast()), false);
+                            LanguageMgr.GetValue("OneSDKErrorCode_" + OneSDKErrorCode.TooManyRequests.ToStringFast()), false);
                     }
                     else
                     {
@@ -256,28 +256,28 @@ namespace Dravinix.LanviRo
         /// </summary>
         private void SetOtherLoginState()
         {
-            OneKeyLoginButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.OneKey));
+            OneKeyLoginButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.AuthNumber));
             HuaweiButton.transform.parent.gameObject.SetActive((LanviRoMgr.ChannelId == "huawei"|| LanviRoMgr.ChannelId == "harmony") && OneSDKMgr.IsAccountTypeSupport(AccountType.Huawei));
             QQButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.QQ));
             WechatButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.Wechat));
             DouyinButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.Douyin));
-            MiButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "mi" && OneSDKMgr.IsAccountTypeSupport(AccountType.MiLogin));
-            OppoButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "oppo" && OneSDKMgr.IsAccountTypeSupport(AccountType.OppoLogin));
-            SelvabexButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "selvabex" && OneSDKMgr.IsAccountTypeSupport(AccountType.SelvabexLogin));
-            HonorButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "honor" && OneSDKMgr.IsAccountTypeSupport(AccountType.HonorLogin));
-            YYBButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "yyb" && OneSDKMgr.IsAccountTypeSupport(AccountType.YYBLogin));
-            UcButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "uc" && OneSDKMgr.IsAccountTypeSupport(AccountType.UC));
+            MiButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "mi" && OneSDKMgr.IsAccountTypeSupport(AccountType.Mi));
+            OppoButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "oppo" && OneSDKMgr.IsAccountTypeSupport(AccountType.Oppo));
+            SelvabexButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "selvabex" && OneSDKMgr.IsAccountTypeSupport(AccountType.Selvabex));
+            HonorButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "honor" && OneSDKMgr.IsAccountTypeSupport(AccountType.Honor));
+            YYBButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "yyb" && OneSDKMgr.IsAccountTypeSupport(AccountType.YYB));
+            UcButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "uc" && OneSDKMgr.IsAccountTypeSupport(AccountType.Uc));
             AmazonButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "Amazon_Dravinix" && OneSDKMgr.IsAccountTypeSupport(AccountType.Amazon));
-            BaiduButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "baidu" && OneSDKMgr.IsAccountTypeSupport(AccountType.BaiduLogin));
-            DuokuButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "baidu" && OneSDKMgr.IsAccountTypeSupport(AccountType.DuokuLogin));
-            LenovoButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "lenovo" && OneSDKMgr.IsAccountTypeSupport(AccountType.LenovoLogin));
-            QihooButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "qihoo" && OneSDKMgr.IsAccountTypeSupport(AccountType.QihooLogin));
+            BaiduButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "baidu" && OneSDKMgr.IsAccountTypeSupport(AccountType.Baidu));
+            DuokuButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "baidu" && OneSDKMgr.IsAccountTypeSupport(AccountType.Duoku));
+            LenovoButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "lenovo" && OneSDKMgr.IsAccountTypeSupport(AccountType.Lenovo));
+            QihooButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "qihoo" && OneSDKMgr.IsAccountTypeSupport(AccountType.Qihoo));
             MeizuButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "meizu" && OneSDKMgr.IsAccountTypeSupport(AccountType.Meizu));
-            VKButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.VK));
-            AppleIdButton.transform.parent.gameObject.SetActive(Application.platform == RuntimePlatform.IPhonePlayer && OneSDKMgr.IsAccountTypeSupport(AccountType.AppleID));
+            VKButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.VKID));
+            AppleIdButton.transform.parent.gameObject.SetActive(Application.platform == RuntimePlatform.IPhonePlayer && OneSDKMgr.IsAccountTypeSupport(AccountType.AppleId));
             GoogleButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.Google));
             FacebookButton.transform.parent.gameObject.SetActive(OneSDKMgr.IsAccountTypeSupport(AccountType.Facebook));
-            DownjoyButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "downjoy" && OneSDKMgr.IsAccountTypeSupport(AccountType.DownjoyLogin));
+            DownjoyButton.transform.parent.gameObject.SetActive(LanviRoMgr.ChannelId == "downjoy" && OneSDKMgr.IsAccountTypeSupport(AccountType.Downjoy));
             GameCenterButton.transform.parent.gameObject.SetActive(Application.platform == RuntimePlatform.IPhonePlayer && OneSDKMgr.IsAccountTypeSupport(AccountType.GameCenter));
 
             // Guest login is never offered on WebGL. Elsewhere it shows when Utils allows it, in
@@ -306,7 +306,7 @@ namespace Dravinix.LanviRo
         public async void OnTapAppleIdLogin()
         {
             Serilog.Log.Information("OnTapAppleIdLogin");
-            await ThirdPartSDKLogin(AccountType.AppleID);
+            await ThirdPartSDKLogin(AccountType.AppleId);
         }
 
         public async void OnTapGoogleLogin()
@@ -326,43 +326,43 @@ namespace Dravinix.LanviRo
         public async void OnTapMiLogin()
         {
             Serilog.Log.Information("OnTapMiLogin");
-            await ThirdPartSDKLogin(AccountType.MiLogin);
+            await ThirdPartSDKLogin(AccountType.Mi);
         }
 
         public async void OnTapOppoLogin()
         {
             Serilog.Log.Information("OnTapOppoLogin");
-            await ThirdPartSDKLogin(AccountType.OppoLogin);
+            await ThirdPartSDKLogin(AccountType.Oppo);
         }
 
         public async void OnTapSelvabexLogin()
         {
             Serilog.Log.Information("OnTapSelvabexLogin");
-            await ThirdPartSDKLogin(AccountType.SelvabexLogin);
+            await ThirdPartSDKLogin(AccountType.Selvabex);
         }
 
         public async void OnTapHonorLogin()
         {
             Serilog.Log.Information("OnTapHonorLogin");
-            await ThirdPartSDKLogin(AccountType.HonorLogin);
+            await ThirdPartSDKLogin(AccountType.Honor);
         }
 
         public async void OnTapYYBLogin()
         {
             Serilog.Log.Information("OnTapYYBLogin");
-            await ThirdPartSDKLogin(AccountType.YYBLogin);
+            await ThirdPartSDKLogin(AccountType.YYB);
         }
 
         public async void OnTapUcLogin()
         {
             Serilog.Log.Information("OnTapUcLogin");
-            await ThirdPartSDKLogin(AccountType.UC);
+            await ThirdPartSDKLogin(AccountType.Uc);
         }
 
         public async void OnTapVKLogin()
         {
             Serilog.Log.Information("OnTapVKLogin");
-            await ThirdPartSDKLogin(AccountType.VK);
+            await ThirdPartSDKLogin(AccountType.VKID);
         }
 
         public async void OnTapDouyinLogin()
@@ -374,7 +374,7 @@ namespace Dravinix.LanviRo
         public async void OnTapDownjoyLogin()
         {
             Serilog.Log.Information("OnTapDownjoyLogin");
-            await ThirdPartSDKLogin(AccountType.DownjoyLogin);
+            await ThirdPartSDKLogin(AccountType.Downjoy);
         }
 
 
@@ -387,25 +387,25 @@ namespace Dravinix.LanviRo
         public async void OnTapQihooLogin()
         {
             Serilog.Log.Information("OnTapQihooLogin");
-            await ThirdPartSDKLogin(AccountType.QihooLogin);
+            await ThirdPartSDKLogin(AccountType.Qihoo);
         }
 
         public async void OnTapLenovoLogin()
         {
             Serilog.Log.Information("OnTapLenovoLogin");
-            await ThirdPartSDKLogin(AccountType.LenovoLogin);
+            await ThirdPartSDKLogin(AccountType.Lenovo);
         }
 
         public async void OnTapBaiduLogin()
         {
             Serilog.Log.Information("OnTapBaiduLogin");
-            await ThirdPartSDKLogin(AccountType.BaiduLogin);
+            await ThirdPartSDKLogin(AccountType.Baidu);
         }
 
         public async void OnTapDuokuLogin()
         {
             Serilog.Log.Information("OnTapDuokuLogin");
-            await ThirdPartSDKLogin(AccountType.DuokuLogin);
+            await ThirdPartSDKLogin(AccountType.Duoku);
         }
 
         public async void OnTapAmazonLogin()
@@ -423,7 +423,7 @@ namespace Dravinix.LanviRo
         public async void OnTapOneKeyLogin()
         {
             Serilog.Log.Information("OnTapOneKeyLogin");
-            await ThirdPartSDKLogin(AccountType.OneKey);
+            await ThirdPartSDKLogin(AccountType.AuthNumber);
         }
 
         async UniTask ThirdPartSDKLogin(AccountType accountType, Dictionary<string, string> loginParam = null)
@@ -482,8 +482,8 @@ namespace Dravinix.LanviRo
                 {
                     // Only the account-locked code shows an error tip; user cancel and all other
                     // failure codes end silently.
-                    if (loginResult.Code != (int)OneSDKErrorCode.PROXY_USER_CANCEL &&
-                        loginResult.Code == (int)OneSDKErrorCode.SERVICE_ERROR_ACCOUNT_LOCKED)
+                    if (loginResult.Code != (int)OneSDKErrorCode.SignInCanceled &&
+                        loginResult.Code == (int)OneSDKErrorCode.GameAccountBanned)
                     {
                         LanviRoBasePage.ErrTips(loginResult);
                     }

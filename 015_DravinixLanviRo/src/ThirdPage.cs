@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using AmazingLogin.Sdk.ThirdPlugin;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -252,7 +251,7 @@ namespace Dravinix.LanviRo
             else
             {
                 var verifyPhone = await ShowPop<LanviRoPopupVerifyPhone>();
-                verifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.ChangePhoneNumber);
+                verifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.ChangeMobilePhoneNumber);
                 verifyPhone.GetVerifyToken = async verifyToken =>
                 {
                     var changePhone = await ShowPop<LanviRoPopupChangePhone>();
@@ -309,7 +308,7 @@ namespace Dravinix.LanviRo
             else
             {
                 var popVerifyPhone = await ShowPop<LanviRoPopupVerifyPhone>();
-                popVerifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.ViewRealName);
+                popVerifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.GetRealNameInfo);
                 popVerifyPhone.GetSmsVerifyCode = async verifyCode =>
                 {
                     // The code goes to the phone when one is bound, otherwise to email.
@@ -333,7 +332,7 @@ namespace Dravinix.LanviRo
         public async void OnTapSettingChangePass()
         {
             var popVerifyPhone = await ShowPop<LanviRoPopupVerifyPhone>();
-            popVerifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.ChangePassword);
+            popVerifyPhone.SetVerifyCodeUsage(VerifyCodeUsage.ResetPass);
             popVerifyPhone.GetSmsVerifyCode = async verifyCode =>
             {
                 var popChangePass = await ShowPop<LanviRoPopupChangePass>();

@@ -51,7 +51,7 @@ namespace Dravinix.LanviRo
 
         public static bool RealNameVisible => IsOfficialVersion() || LanviRoMgr.ChannelId == "AppStore_Dravinix_China";
 
-        public static bool IsChannel(ChannelId.ChannelId channelId)
+        public static bool IsChannel(OneSDK.ChannelId channelId)
         {
             // Comparison ignores case, unlike the exact string checks in IsOfficialVersion.
             return string.Equals(LanviRoMgr.ChannelId, channelId.ToStringFast(), StringComparison.OrdinalIgnoreCase);

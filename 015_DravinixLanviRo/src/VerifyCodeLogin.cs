@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix.OneSDK;
+using static Dravinix.LanviRo.LanviRoBasePage;
 
 namespace Dravinix.LanviRo
 {

@@ -122,6 +122,14 @@ public class PageParam : IDictionary<string, object> {
         return hash;
     }
 
+    /// <summary>Parameter bag from ("key", value) pairs, as PageParam.Hash(("title", t), ("msg", m)).</summary>
+    public static PageParam Hash((string key, object value) first, params (string key, object value)[] rest) {
+        var hash = new PageParam(rest.Length + 1);
+        hash[first.key] = first.value;
+        foreach (var (key, value) in rest) hash[key] = value;
+        return hash;
+    }
+
     public static implicit operator PageParam(Hashtable data) {
         var result = new PageParam(data.Count);
         foreach (var key in data.Keys) result.Add(key.ToString(), data[key]);

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Cysharp.Threading.Tasks;
 using Dravinix;
 using Dravinix.GameFramework;
 
@@ -16,6 +17,7 @@ public class ServerRegionStringDictionary : SerializableDictionary<ServerRegion,
 
 public class ServerUrl
 {
+    public const string Free1 = "Free1", Free2 = "Free2", Free3 = "Free3", Global = "Global", Aws0 = "Aws0";
     [JsonIgnore]
     public Uri Uri { get; private set; }
     [JsonProperty("id")]

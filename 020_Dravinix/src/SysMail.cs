@@ -5,7 +5,7 @@ using Dravinix.MiniJSON;
 namespace Dravinix
 {
     //3.2.0 只留 系统消息
-    public class SysMail : DBModel<SysMail>, IMail
+    public partial class SysMail : DBModel<SysMail>, IMail
     {
         public string Title;
         public string Content;

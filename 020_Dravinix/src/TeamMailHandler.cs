@@ -253,7 +253,7 @@ namespace Dravinix
             // Broadcasts only if a row changed, unlike the system mail Read.
             if (MailHandler.SetRead(_tableName, mailId) > 0)
             {
-                mail.ReadStatus = (int)MailReadStatus.JustRead;
+                mail.ReadStatus = (int)MailReadStatus.Read;
                 Broadcast();
             }
         }
@@ -274,7 +274,7 @@ namespace Dravinix
                 {
                     if (mail.id == id)
                     {
-                        mail.ReadStatus = (int)MailReadStatus.JustRead;
+                        mail.ReadStatus = (int)MailReadStatus.Read;
                         break;
                     }
                 }
@@ -312,7 +312,7 @@ namespace Dravinix
             ? 0
             : Mails.Count(
                 mail => mail != null &&
-                        (mail.ReadStatus == (int)MailReadStatus.NotRead));
+                        (mail.ReadStatus == (int)MailReadStatus.UnRead));
 
         private void Broadcast()
         {

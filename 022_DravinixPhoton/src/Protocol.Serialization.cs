@@ -192,7 +192,7 @@ namespace Dravinix.Photon
 
         #region Deserialization
 
-        public static void Deserialize(out byte value, byte[] source, ref int offset)
+        public static void Deserialize(ref byte value, byte[] source, ref int offset)
         {
             value = DeserializeByte(source, ref offset);
         }
@@ -202,20 +202,20 @@ namespace Dravinix.Photon
             return source[offset++];
         }
 
-        public static void Deserialize(out Dravinix.ObscuredTypes.ObscuredByte value, byte[] source, ref int offset)
+        public static void Deserialize(ref Dravinix.ObscuredTypes.ObscuredByte value, byte[] source, ref int offset)
         {
-            byte tmp;
-            Deserialize(out tmp, source, ref offset);
+            byte tmp = 0;
+            Deserialize(ref tmp, source, ref offset);
             value = tmp;
         }
 
-        public static void Deserialize(out bool value, byte[] source, ref int offset)
+        public static void Deserialize(ref bool value, byte[] source, ref int offset)
         {
             // Any byte other than 1, including 2 or 255, reads as false.
             value = source[offset++] == 1;
         }
 
-        public static void Deserialize(out int value, byte[] source, ref int offset)
+        public static void Deserialize(ref int value, byte[] source, ref int offset)
         {
             value = DeserializeInt(source, ref offset);
         }
@@ -228,7 +228,7 @@ namespace Dravinix.Photon
                   | (source[offset++] << 8)
                   | (source[offset++]);
         }
-        public static void Deserialize(out short value, byte[] source, ref int offset)
+        public static void Deserialize(ref short value, byte[] source, ref int offset)
         {
             value = DeserializeShort(source, ref offset);
         }
@@ -239,17 +239,17 @@ namespace Dravinix.Photon
                   | (source[offset++]));
         }
 
-        public static void Deserialize(out float value, byte[] source, ref int offset)
+        public static void Deserialize(ref float value, byte[] source, ref int offset)
         {
             value = DeserializeFloat(source, ref offset);
         }
 
-        public static void Deserialize(out Dravinix.ObscuredTypes.ObscuredFloat value, byte[] source, ref int offset)
+        public static void Deserialize(ref Dravinix.ObscuredTypes.ObscuredFloat value, byte[] source, ref int offset)
         {
             value = DeserializeFloat(source, ref offset);
         }
 
-        public static void Deserialize(out Dravinix.ObscuredTypes.ObscuredInt value, byte[] source, ref int offset)
+        public static void Deserialize(ref Dravinix.ObscuredTypes.ObscuredInt value, byte[] source, ref int offset)
         {
             value = DeserializeInt(source, ref offset);
         }
@@ -287,16 +287,16 @@ namespace Dravinix.Photon
         {
             // Components are read x, y, z to mirror SerializeVector3.
             Vector3 vector3 = new Vector3();
-            Deserialize(out vector3.x, source, ref offset);
-            Deserialize(out vector3.y, source, ref offset);
-            Deserialize(out vector3.z, source, ref offset);
+            Deserialize(ref vector3.x, source, ref offset);
+            Deserialize(ref vector3.y, source, ref offset);
+            Deserialize(ref vector3.z, source, ref offset);
             return vector3;
         }
 
-        public static void Deserialize(out string value, byte[] source, ref int offset)
+        public static void Deserialize(ref string value, byte[] source, ref int offset)
         {
-            short count;
-            Deserialize(out count, source, ref offset);
+            short count = 0;
+            Deserialize(ref count, source, ref offset);
             // An empty string costs only its two-byte zero prefix.
             if (count == 0)
             {

@@ -99,7 +99,7 @@ namespace Dravinix.OneSDK
         /// All fields are copied before the index is bumped, so a reader that sees the new index
         /// also sees the new data.
         /// </summary>
-        public static void SetLoginResult(LoginData loginData, AccountType? accountType )
+        public static void SetLoginResult(LoginData loginData, AccountType? accountType = null)
         {
             Serilog.Log.Debug("SetLoginResult: RoleId:{RoleId}, AccountType:{AccountType}", loginData.RoleId, accountType);
             
@@ -236,7 +236,7 @@ namespace Dravinix.OneSDK
             {
                 var accountType = loginCredential.AccountType.Value;
                 // These account types get no third-party logout call.
-                if (accountType != Dravinix.OneSDK.AccountType.XgLs
+                if (accountType != Dravinix.OneSDK.AccountType.Guest
                 && accountType != Dravinix.OneSDK.AccountType.Official
                 && accountType != Dravinix.OneSDK.AccountType.Unknown)
                 {

@@ -372,7 +372,7 @@ namespace Dravinix.OneSDK
         /// 使用session登录
         /// </summary>
         /// <returns></returns>
-        public async UniTask<LoginResult> LoginWithSession(string session, AccountType? accountType,
+        public async UniTask<LoginResult> LoginWithSession(string session, AccountType? accountType = null,
             Dictionary<string, string> extraData = null)
         {
             Log.Debug("LoginWithSession : {Session}", session);
@@ -1150,7 +1150,7 @@ namespace Dravinix.OneSDK
         /// <summary>
         /// 查询余额
         /// </summary>
-        public async UniTask<QueryBalanceResult> QueryBalance(PayWay payWay, string extraData)
+        public async UniTask<QueryBalanceResult> QueryBalance(PayWay payWay, string extraData = null)
         {
             return await SafeExecute(async () =>
             {
@@ -1490,7 +1490,7 @@ namespace Dravinix.OneSDK
         /// ChannelId is only set here. Calls that send ChannelId or depend on GetPayWay must come
         /// after InitSDK.
         /// </summary>
-        public void InitSDK(string channelId, Dictionary<string, string> sdkInitParam)
+        public void InitSDK(string channelId, Dictionary<string, string> sdkInitParam = null)
         {
             ChannelId = channelId;
             OneSDKBinding.Init(sdkInitParam);

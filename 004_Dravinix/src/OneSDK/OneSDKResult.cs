@@ -15,7 +15,7 @@ namespace Dravinix.OneSDK
         public object Data { get; set; }
 
         [JsonIgnore]
-        public bool Success => Code == (int)OneSDKErrorCode.Success;
+        public bool Success => Code == 0;
 
         public OneSDKResult()
         {
@@ -38,6 +38,6 @@ namespace Dravinix.OneSDK
         /// result seen by every other user.
         /// </summary>
         [JsonIgnore]
-        public static readonly OneSDKResult SuccessResult = new OneSDKResult(OneSDKErrorCode.Success, "Success");
+        public static readonly OneSDKResult SuccessResult = new OneSDKResult(0, "Success");
     }
 }

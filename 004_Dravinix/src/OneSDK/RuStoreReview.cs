@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Serilog;
 using System;
 using UnityEngine;
-using static OneSDKAndroidBinding;
+using static Dravinix.OneSDK.OneSDKAndroidBinding;
 
 namespace Dravinix.OneSDK
 {

@@ -67,7 +67,7 @@ namespace Dravinix
         }
 
         /// <summary>FormatTime wrapped in a rich-text colour tag.</summary>
-        public static string FormatTimeByColor(double seconds, TimeUnitType unit, string color) => $"<color={color}>{FormatTime(seconds, unit)}</color>";
+        public static string FormatTimeByColor(double seconds, TimeUnitType unit = TimeUnitType.Auto, string color = null) => string.IsNullOrEmpty(color) ? FormatTime(seconds, unit) : $"<color={color}>{FormatTime(seconds, unit)}</color>";
 
         /// <summary>Total flight time as hours and minutes ("12h 5m").</summary>
         public static string FormatFlyTime(double seconds)

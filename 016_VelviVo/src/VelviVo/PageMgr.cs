@@ -357,7 +357,7 @@ namespace VelviVo
         /// <param name="pageType">要显示的界面类型</param>
         /// <param name="createIfNot">false:不加载, true:加载显示</param>
         /// <returns></returns>
-        public static AbstractPage GetPage(string pageName, PageType pageType, bool createIfNot = true)
+        public static AbstractPage GetPage(string pageName, PageType pageType = PageType.BasePage, bool createIfNot = true)
         {
             if (!string.IsNullOrEmpty(pageName))
             {

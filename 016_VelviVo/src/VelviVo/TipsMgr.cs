@@ -83,6 +83,8 @@ public class TipsMgr : MonoSingletonAC<TipsMgr>
         this.Create(valueString, color);
     }
 
+    public void Create(string txt, params object[] param) => Create(txt, default(Color), param);
+
     public void Create(string txt, Color color)
     {
         // A direct tip clears every queued tip.

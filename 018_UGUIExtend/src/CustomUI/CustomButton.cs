@@ -21,7 +21,7 @@ namespace CustomUI
 
         protected virtual void PlaySound()
         {
-            if (m_sound == CustomButtonClickSound.DefaultSound)
+            if (m_sound == CustomButtonClickSound.Default)
                 Dravinix.UnitsAudioHelper.PlayUIClip("BtnClip01");
         }
 

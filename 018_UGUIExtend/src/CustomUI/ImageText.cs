@@ -217,8 +217,8 @@ namespace CustomUI
             if (resizeTextForBestFit)
             {
                 TextGenerationSettings settings = GetGenerationSettings(rectTransform.rect.size);
-                bestMinSize = CalcBestFitMin(settings, fontSize, out settings.resizeTextMinSize,
-                    out settings.resizeTextMaxSize);
+                bestMinSize = CalcBestFitMin(settings, fontSize, ref settings.resizeTextMinSize,
+                    ref settings.resizeTextMaxSize);
             }
             else
             {

@@ -160,6 +160,11 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) l.Add(c);
             return l.ToArray();
         }
+        public void GetComponents(Type type, List<Component> results)
+        {
+            results.Clear();
+            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) results.Add(c);
+        }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }

@@ -14,6 +14,7 @@ namespace UnityEngine
         internal int m_Order;
         internal long m_Seq;
         internal Messages.Set m_Msg;
+        public bool useGUILayout { get; set; } = true;
 
         public MonoBehaviour()
         {

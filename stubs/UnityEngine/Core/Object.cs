@@ -98,7 +98,14 @@ namespace UnityEngine
             l.CopyTo(arr);
             return arr;
         }
+        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
+        {
+            return FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
+        }
     }
+
+    public enum FindObjectsInactive { Exclude = 0, Include = 1 }
+    public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
 
     [Flags]
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }

@@ -17,6 +17,9 @@ namespace Dravinix.Realtime
         }
 
         public bool Success => Code == 0;
+        public string ErrorMsg => Msg;
+        // The reply's text as the server sent it.
+        public string RawData;
 
         // A missing key reads as null (callers test "result[key] is ..." on replies that may lack it).
         public new object this[string key]

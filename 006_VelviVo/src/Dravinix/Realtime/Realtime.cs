@@ -214,6 +214,7 @@ namespace Dravinix.Realtime
                     var result = new CommandResult(code, dict.TryGetValue("msg", out var m) ? m as string : null);
                     foreach (var kv in dict)
                         if (kv.Key != "id" && kv.Key != "code" && kv.Key != "msg") result[kv.Key] = kv.Value;
+                    result.RawData = text;
                     p.Tcs.TrySetResult(result);
                 }
                 return;

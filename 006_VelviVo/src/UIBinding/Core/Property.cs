@@ -26,9 +26,12 @@ namespace UIBinding
 
         public T GetValue() { return _value; }
 
-        // Watchers are told only when the value changes, or always when forceChange is set.
-        public void SetValue(T value, bool forceChange = false)
+        // Watchers are told only when the value changes, or always when forceChange is set. The pages name
+        // the force flag in several ways (shouldUpdate, ignoreEvent, force, notifyIfForceSetValue, forceInvoke).
+        public void SetValue(T value, bool forceChange = false, bool shouldUpdate = false, bool ignoreEvent = false,
+            bool force = false, bool notifyIfForceSetValue = false, bool forceInvoke = false)
         {
+            forceChange |= shouldUpdate | ignoreEvent | force | notifyIfForceSetValue | forceInvoke;
             if (!forceChange && EqualityComparer<T>.Default.Equals(_value, value)) return;
             _value = value;
             RaiseChange(forceChange);
