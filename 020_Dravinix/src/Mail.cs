@@ -44,6 +44,9 @@ namespace Dravinix
     {
         UnRead = 0,
         Read = 1,
+        // The mail page's names for the same states.
+        Unread = UnRead,
+        Readed = Read,
     }
     
     /// <summary>
@@ -54,5 +57,8 @@ namespace Dravinix
         None = 0,
         UnReceive = 1,
         Receive = 2,
+        // The mail page's names: Default is a mail whose attachment is still to be received.
+        Default = UnReceive,
+        Received = Receive,
     }
 }

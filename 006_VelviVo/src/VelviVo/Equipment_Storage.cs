@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UIBinding;
 using UnityEngine;
+using Dravinix;
 using DravinixExtension;
 
 namespace VelviVo

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dravinix;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 

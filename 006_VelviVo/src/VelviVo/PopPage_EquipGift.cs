@@ -177,7 +177,7 @@ namespace VelviVo
 				{
 					RewardContentItem rewardContentItem = productByPrimaryKey.Res[i];
 					PopEquipGiftItem item = UIBindingHelper.GetItem(i, ResList);
-					item.Icon = UIDataUtils.GetRewardIcon(rewardContentItem, compose: false);
+					item.Icon = UIDataUtils.GetRewardIcon(rewardContentItem, pile: false);
 					item.Num = rewardContentItem.amount;
 					item.Price = string.Empty;
 					item.rwd = rewardContentItem;
@@ -202,7 +202,7 @@ namespace VelviVo
 					// This changes the product's own reward item, so after the first pass there is
 					// no "X" left to replace.
 					rewardContentItem2.k1 = rewardContentItem2.k1.Replace("X", cat.ToString());
-					item2.Icon = UIDataUtils.GetRewardIcon(rewardContentItem2, compose: false);
+					item2.Icon = UIDataUtils.GetRewardIcon(rewardContentItem2, pile: false);
 					item2.Num = rewardContentItem2.amount;
 					item2.Price = productByPrimaryKey2.Price;
 					item2.rwd = rewardContentItem2;

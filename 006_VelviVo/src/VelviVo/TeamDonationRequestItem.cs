@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Dravinix;
+using Dravinix.Realtime;
 using VelviVo;
 
 namespace VelviVo
