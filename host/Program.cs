@@ -28,6 +28,7 @@ namespace Host
         {
             // The game's servers: server state, JSON-RPC game server, sign-in and billing, on 127.0.0.1 only.
             using var server = GameServerStandIn.GameServer.Start(GameServerPort);
+            using var realtime = RealtimeServerStandIn.RealtimeServer.Start(37180);
             Console.WriteLine("host: registering scenes Level0 and Level1");
             EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
@@ -43,6 +44,7 @@ namespace Host
                 var wait = TimeSpan.FromSeconds((i + 1) * FrameSeconds) - clock.Elapsed;
                 if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
                 ReportPages();
+                TapEnterOnSelectServerPage();
                 if (IsMainPageShown())
                 {
                     Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");
@@ -71,6 +73,48 @@ namespace Host
             ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
         }
         static bool Report(string line) { Console.WriteLine(line); return true; }
+
+        // The player on the server page: with no server chosen yet, taps "change server" and picks the first
+        // server in the list; then taps enter. Each tap calls the page's own handler, as its button would.
+        static bool _changeTapped, _serverPicked, _enterTapped;
+        static void TapEnterOnSelectServerPage()
+        {
+            if (_enterTapped) return;
+            var page = ShownPage("VelviVo.SelectServerPage");
+            if (page == null) return;
+            var serverId = (string)GameAssembly.GetType("Dravinix.GameFramework.GameConfig").GetProperty("ServerId").GetValue(null);
+            if (string.IsNullOrEmpty(serverId))
+            {
+                if (!_changeTapped)
+                {
+                    _changeTapped = true;
+                    Console.WriteLine($"host: the player taps change server on {page.name} (frame {EngineLoop.FrameCount})");
+                    page.GetType().GetMethod("OnTapChangeServer").Invoke(page, null);
+                    return;
+                }
+                var list = ShownPage("VelviVo.PopPage_SelectServer");
+                if (list == null || _serverPicked) return;
+                var items = list.GetType().GetProperty("ItemList").GetValue(list);
+                var first = items.GetType().GetMethod("GetItem").Invoke(items, new object[] { 0 });
+                if (first == null) return;
+                _serverPicked = true;
+                Console.WriteLine($"host: the player picks the first server (frame {EngineLoop.FrameCount})");
+                first.GetType().GetMethod("Click").Invoke(first, null);
+                return;
+            }
+            _enterTapped = true;
+            Console.WriteLine($"host: the player taps enter on {page.name} for server {serverId} (frame {EngineLoop.FrameCount})");
+            page.GetType().GetMethod("OnTapEnterGame").Invoke(page, null);
+        }
+
+        static Component ShownPage(string typeName)
+        {
+            var type = GameAssembly.GetType(typeName);
+            if (type == null) return null;
+            foreach (var page in Object.FindObjectsOfType(type))
+                if ((bool)type.GetField("Shown").GetValue(page)) return (Component)page;
+            return null;
+        }
 
         static bool IsMainPageShown()
         {
@@ -114,8 +158,8 @@ namespace Host
             level1.SetActive(false);
             var component = AddGameComponent(level1, "Level1");
             SetField(component, "UIParent", uiParent);
-            SetField(component, "AudioManager", Prefab("AudioManager", "AudioManager"));
-            SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "PhotonPlugin"));
+            SetField(component, "AudioManager", Prefab("AudioManager", "Dravinix.AudioManager"));
+            SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "Photon.PhotonPlugin"));
             SetField(component, "RealtimeMgrPrefab", Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr"));
             RegisterOneSdkPrefab();
             level1.SetActive(true);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dravinix.MiniJSON;
-using LanguageManager = global::LanguageManager;
 
 namespace Dravinix
 {

@@ -125,7 +125,7 @@ namespace Dravinix
         public List<EggPlaneTaskConfig> TaskList { get; set; } = new();
         public List<EggPlaneBattleExchangeConfig> BattleExchangeList { get; set; } = new();
         public List<EggPlaneExchangeCfgItem> ExchangeList { get; set; } = new();
-        public readonly List<((int, int), RewardContentItem)> RankRewards = new();
+        public readonly List<((int s, int e) range, RewardContentItem reward)> RankRewards = new();
         public List<EggPlaneLootCfgItem> LootList { get; set; } = new();
 
         public EggPlaneConfig()

@@ -124,7 +124,7 @@ namespace Dravinix
             }
         }
 
-        public List<MapPosConfig> GetAllCloudConfigs(int level)
+        public List<MapPosConfig> GetAllCloudConfigs(int level = 0)
         {
             return _cloudConfigs.Values.ToList();
         }

@@ -81,7 +81,7 @@ namespace Dravinix
         /// <summary>
         /// 是否活动开启中
         /// </summary>
-        public bool IsActive(DateTime now, bool isEx)
+        public bool IsActive(DateTime now, bool isEx = false)
         {
             // Both ends are exclusive. isEx selects the longer exchange end time.
             if ((now > StartT))
@@ -99,7 +99,7 @@ namespace Dravinix
         /// <summary>
         /// Measured against the trusted client clock; the result goes negative after the end.
         /// </summary>
-        public double GetLeftTime(bool isEx)
+        public double GetLeftTime(bool isEx = false)
         {
             // 可兑换期间仍显示抽奖按钮和时间
             return ((isEx ? ExEndT : EndT) - MonoSingleton<TimeManager>.Inst.ClientTrustyNowTime)

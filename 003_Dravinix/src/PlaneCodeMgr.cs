@@ -97,7 +97,7 @@ namespace Dravinix
         /// </summary>
         static string ProcessPlaneCode(string planeCode)
         {
-            if (RegexPools.planeCodeRegex.IsMatch(planeCode))
+            if (global::RegexPools.planeCodeRegex.IsMatch(planeCode))
             {
                 return planeCode.Substring(0, planeCode.Length - 2);
             }
@@ -270,7 +270,7 @@ namespace Dravinix
         public float GetPlaneDisplayScale(string planeCode)
         {
             float colourOffset = 0.0f;
-            if (RegexPools.planeCodeRegex.IsMatch(planeCode))
+            if (global::RegexPools.planeCodeRegex.IsMatch(planeCode))
             {
                 colourOffset = (planeCode[planeCode.Length - 1] - 'A') * (0.02f);
                 planeCode = planeCode.Substring(0, planeCode.Length - 2);

@@ -94,7 +94,7 @@ namespace Dravinix {
         /// <summary>
         /// Returns null when the id has no task entry.
         /// </summary>
-        public List<(int, List<RewardContentItem>)> GetTaskInfo(int id)
+        public List<(int req, List<RewardContentItem> rewards)> GetTaskInfo(int id)
         {
             taskDic.TryGetValue(id, out List<(int, List<RewardContentItem>)> item);
             return item;

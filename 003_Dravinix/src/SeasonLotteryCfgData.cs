@@ -144,6 +144,8 @@ namespace Dravinix
             return activeSeason.IsOpen(forLottery);
         }
 
+        public bool IsOpen() => IsOpen(false, out _);
+
         public int GetTransformAmount(string resId)
         {
             return _transformDict.GetValueOrDefault(resId, 0);

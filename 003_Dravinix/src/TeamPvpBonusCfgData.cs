@@ -82,6 +82,14 @@ public class TeamPvpBonusCfgData : TextCfgData {
         }
     }
 
+    public enum ActivityState { NOT_START = 0, SHOWING = State_Open, END = State_Close }
+
+    public void CheckActivityState(out ActivityState state, out double time2Finish) {
+        CheckActivityState(out int s, out int t);
+        state = (ActivityState)s;
+        time2Finish = t;
+    }
+
     public int MaxLevel {
         get {
             return CfgDataCollection.GetTeamChestRewardCfgData().GetMaxBonusLevel();

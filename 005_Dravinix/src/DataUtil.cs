@@ -5,7 +5,7 @@ using System.Text;
 
 namespace Dravinix
 {
-    public class DataUtil
+    public partial class DataUtil
     {
         /// <summary>
         /// 解析整形列表

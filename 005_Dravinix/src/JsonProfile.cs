@@ -3,7 +3,7 @@ namespace Dravinix
     /// <summary>
     /// 所有Json Profile的基类
     /// </summary>
-    public abstract class JsonProfile : IJsonProfile
+    public abstract class JsonProfile : IJsonProfile, IProfile
     {
         private string _jsonContent;
 

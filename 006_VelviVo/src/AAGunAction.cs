@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dravinix;
 using Dravinix.ObscuredTypes;
+using Dravinix.Base.EF5;
 
 /// <summary>
 /// Drives an automated gun: picks the nearest valid enemy, leads it, fires in heat and cooling
@@ -185,16 +186,16 @@ public class AAGunAction : UnitActionBase,INpcAction
         // 开火
         if (Keeper is AirbaseGuardGunHierarchyKeeper guardGunKeeper)
         {
-            GuardGunFire_Base(UnitManager, CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId);
+            GuardGunFire_Base(UnitManager, CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId, true);
         }
         else if (Keeper is AirbaseSuperCannonHierarchyKeeper airbaseSuperCannonHierarchyKeeper)
         {
-            SuperCannonFire_Base(UnitManager, CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId);
+            SuperCannonFire_Base(UnitManager, CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId, true);
             airbaseSuperCannonHierarchyKeeper.OnFire(muzzleTrans);
         }
         else if (Keeper is AirbaseElectroGunHierarchyKeeper electroGunHierarchyKeeper)
         {
-            ElectroGunFire_Base(UnitManager,CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId);
+            ElectroGunFire_Base(UnitManager,CannonProperty, muzzleTrans.position, fireRot, _lastCannonFireId, true);
             electroGunHierarchyKeeper.OnFire(muzzleTrans);
         }
         else

@@ -4,7 +4,6 @@ using Photon;
 using UnityEngine;
 using Dravinix;
 using Dravinix.Network;
-using XLPackage;
 
 /// <summary>
 /// 高射炮代理

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Dravinix;
 using Dravinix.ObscuredTypes;
+using Dravinix.Base.EF5;
 using Random = UnityEngine.Random;
 
 /// <summary>

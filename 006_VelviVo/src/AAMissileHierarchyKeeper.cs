@@ -1,6 +1,5 @@
 using UnityEngine;
 using Dravinix;
-using Game.CloudContainer;
 
 /// <summary>
 /// Missile launcher parts. Takes its collider in OnValidate and finds its barrel and control in

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dravinix;
 using System;
 
 public class AIControl : MonoBehaviour

@@ -76,7 +76,7 @@ public class AdjustSpeedState : AIGlobalState
             !BattlefieldUnitsMgr.Inst.IsTeammate(entity.aiPlaneAction.Camp, entity.aiPlaneAction.InfiniteBattleCamp))    // 敌方
         {
             if (this.preUnitManager != null &&                                              // 目标
-                this.preUnitManager.UnitType == GlobalDefine.UnitType.PLANE &&              // 飞机
+                this.preUnitManager.UnitType != UnitType.Etc &&                    // 飞机
                 this.preUnitManager.Action.IsSpeedUp() &&                                   // 正在加速
                 srcTF.InverseTransformPoint(preTarget.position).z < 0 &&                    // 目标在身后
                 Vector3.Angle(srcTF.forward, preTarget.forward) < 30)

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Photon;
 using UnityEngine;
-using Aquila;
 using Dravinix;
 
 /// <summary>

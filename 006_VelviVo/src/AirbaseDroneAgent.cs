@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Photon;
 using UnityEngine;
 using Dravinix;
-using BattleFlag;
+using static Dravinix.BattleFlag;
 using DG.Tweening;
 
 

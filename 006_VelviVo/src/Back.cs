@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Dravinix;
+using Dravinix.EngineCompatible;
 using Dravinix.OneSDK;
 
 

@@ -97,7 +97,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
             {"_c", _critHit},
             {"_t", MonoSingletonAC<FightTimeMgr>.Inst.TotalFightTime},
             {"_td", (int)_totalDamage},
-            {"c", (byte)TeamID.Blue},
+            {"c", (byte)Camp.Blue},
             {"md", Singleton<UserProfile>.Inst.Medal},
             {"_dc", _playerPlaneDestroyCnt},
             {"ai", 0},
@@ -142,7 +142,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="npcPlaneLevel"></param>
     public void AddEvent_UnitDestroy_AIPlane(int npcPlaneLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.AIPlane, npcPlaneLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_AIPlane, npcPlaneLevel);
     }
 
     /// <summary>
@@ -151,7 +151,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="unitLevel"></param>
     public void AddEvent_UnitDestroy_RadarUnit(int unitLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.RadarUnit, unitLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_RadarUnit, unitLevel);
     }
 
     /// <summary>
@@ -160,7 +160,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="unitLevel"></param>
     public void AddEvent_UnitDestroy_BalloonBomb(int unitLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.BalloonBomb, unitLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_BalloonBomb, unitLevel);
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="unitLevel"></param>
     public void AddEvent_UnitDestroy_AAGun(int unitLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.AAGun, unitLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_AAGun, unitLevel);
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="unitLevel"></param>
     public void AddEvent_UnitDestroy_AAMissile(int unitLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.AAMissile, unitLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_AAMissile, unitLevel);
     }
 
     /// <summary>
@@ -187,7 +187,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     /// <param name="unitLevel"></param>
     public void AddEvent_UnitDestroy_Pilotless(int unitLevel)
     {
-        AddEvent_UnitDestroy((int)BattleEvent.UnitDestroy.Pilotless, unitLevel);
+        AddEvent_UnitDestroy(BattleEventsCode.UnitDestroy_Pilotless, unitLevel);
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     {
         var eventInfo = new Dictionary<string, object>()
         {
-            {"e", (int)BattleEvent.OtherEvent.PassWave},
+            {"e", BattleEventsCode.PassWave},
             {"t", GetTime()},
             {"m", wave}
         };
@@ -214,7 +214,7 @@ public class BattleEventsCollector : Singleton<BattleEventsCollector>
     {
         var eventInfo = new Dictionary<string, object>()
         {
-            {"e", (int)BattleEvent.OtherEvent.MissionResult},
+            {"e", BattleEventsCode.MissionResult},
             {"t", GetTime()},
             {"m", gameResult == GameResult.Lose ? -1 : gameResult == GameResult.Win ? 1 : 0}
         };

@@ -24,7 +24,7 @@ public class BattleResultCalcSimulator
     /// <returns></returns>
     public static BattleResultData CalcResult(string jsonRawParam)
     {
-        GameEtcProfile.CheckDailyRefresh();
+        ProfileMgr.GameEtcProfile.CheckDailyRefresh();
         Dictionary<string, object> myPlayerInfo;
         return CalcBattleResult(jsonRawParam, out myPlayerInfo);
     }
@@ -32,7 +32,7 @@ public class BattleResultCalcSimulator
     public static BattleResultData CalcResult(string jsonRawParam, out Dictionary<string, object> myPlayerInfo)
     {
         myPlayerInfo = null;
-        GameEtcProfile.CheckDailyRefresh();
+        ProfileMgr.GameEtcProfile.CheckDailyRefresh();
         return CalcBattleResult(jsonRawParam, out myPlayerInfo);
     }
 
@@ -91,7 +91,7 @@ public class BattleResultCalcSimulator
         var gainReputation = myPlayerInfoDict?.Get("rv", 0) ?? 0;
 
         // Reputation is applied here for every mode, before any mode-specific calculation.
-        ReputationProfile.AddReputationValue(gainReputation);
+        ProfileMgr.ReputationProfile.AddReputationValue(gainReputation);
         
         if (myPlayerInfoDict != null && myPlayerInfoDict.ContainsKey("ms"))
         {
@@ -209,14 +209,14 @@ public class BattleResultCalcSimulator
                         var bossBoxLevel = mapBR.BoxLevel;
                         mapBR.BoxId = chestId;
 
-                        MapBuildingProfile.Temporary_GenerateBossBox(posID, chestId, bossBoxLevel);
+                        ProfileMgr.MapBuildingProfile.Temporary_GenerateBossBox(posID, chestId, bossBoxLevel);
                         result0 = mapBR;
                     }
                 }
                 else //普通地图产生的宝箱
                 {
                     int chestLevel = CfgDataCollection.GetLeagueBattleChestCfgData().GetLeagueLevelByCheckpoint(missonId);
-                    var chest = BattleChestProfile.SimulateGenerateBattleChest(chestLevel, randomSeed, "other", missonId);
+                    var chest = ProfileMgr.BattleChestProfile.SimulateGenerateBattleChest(chestLevel, randomSeed, "other", missonId);
 
                     if (mapBR != null)
                     {
@@ -225,11 +225,11 @@ public class BattleResultCalcSimulator
 
                         // The map position is cleared only when the result is map mode, whether or
                         // not a chest was produced.
-                        MapBuildingProfile.ClearBuildingAtPosition(posID);
+                        ProfileMgr.MapBuildingProfile.ClearBuildingAtPosition(posID);
 
                         if (chest != null)
                         {
-                            LocalUserProfile.SetBattleChestSlotMissionID(chest.slotId, missonId);
+                            ProfileMgr.LocalUserProfile.SetBattleChestSlotMissionID(chest.slotId, missonId);
                             MarkChestAnim(chest.chestId);
                         }
 
@@ -248,7 +248,7 @@ public class BattleResultCalcSimulator
                 if (!isMiddle && !isActivityChest)
                 {
                     int chestLevel = CfgDataCollection.GetRankEtcCfgData().GetRank(myMedal);
-                    var chest = BattleChestProfile.SimulateGenerateBattleChest(chestLevel, randomSeed, "pvp", 0);
+                    var chest = ProfileMgr.BattleChestProfile.SimulateGenerateBattleChest(chestLevel, randomSeed, "pvp", 0);
 
                     if (pvpBR != null)
                     {
@@ -260,28 +260,28 @@ public class BattleResultCalcSimulator
                     if (chest != null)
                     {
                         // pvp宝箱、missionId = -1
-                        LocalUserProfile.SetBattleChestSlotMissionID(chest.slotId, -1);
+                        ProfileMgr.LocalUserProfile.SetBattleChestSlotMissionID(chest.slotId, -1);
                         MarkChestAnim(chest.chestId);
                     }
                 }
             }
             else if (gameModeStr == "ColSato")
             {
-                GM_ColSatoProfile.Temporary_RecordCompleteStage();
+                ProfileMgr.GM_ColSatoProfile.Temporary_RecordCompleteStage();
             }
             else if (gameModeStr == "LtGenVictor")
             {
-                GM_LtGenVictorProfile.Temporary_RecordCompleteStage();
+                ProfileMgr.GM_LtGenVictorProfile.Temporary_RecordCompleteStage();
             }
         }
 
         if (gameResult != GameResult.Win)
         {
             //补充第一次失败掉落的宝箱
-            if (missonId == 1 && gameModeStr.StartsWith("Map_") && BattleChestProfile.FirstWoodChest)
+            if (missonId == 1 && gameModeStr.StartsWith("Map_") && ProfileMgr.BattleChestProfile.FirstWoodChest)
             {
                 BattleChest chest =
-                    BattleChestProfile.SimulateGenerateBattleChest(0, 0, "other", missonId);
+                    ProfileMgr.BattleChestProfile.SimulateGenerateBattleChest(0, 0, "other", missonId);
                 if (result0 is BattleResultDataMapMode)
                 {
                     var mapBR = result0 as BattleResultDataMapMode;
@@ -314,7 +314,7 @@ public class BattleResultCalcSimulator
             // rate 10 with 20 left of the cap gives 20.
             int teamMoney = killCount * CfgDataCollection.GetMiscCfgData().Kill2TeamMoneyRate;
             int maxTeamMoney = CfgDataCollection.GetMiscCfgData().MaxKill2TeamMoney;
-            int curTeamMoney = GameEtcProfile.RwdTeamMoney;
+            int curTeamMoney = ProfileMgr.GameEtcProfile.RwdTeamMoney;
             int teamMoneyRemain = maxTeamMoney - curTeamMoney;
             teamMoney = teamMoney < teamMoneyRemain ? teamMoney : teamMoneyRemain;
             if (teamMoney > 0)

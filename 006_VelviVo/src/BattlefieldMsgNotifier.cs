@@ -176,7 +176,7 @@ public class BattlefieldMsgNotifier : MonoSingletonAC<BattlefieldMsgNotifier> {
     /// <summary>
     /// 显示游戏刚开始时的 模式介绍和信息说明
     /// </summary>
-    public void ShowGameInfoUseGameModeRes (string info, string subInfo, float delay) {
+    public void ShowGameInfoUseGameModeRes (string info, string subInfo, float delay = 0f) {
 
         Hashtable table = new Hashtable();
         table.Add("delay", delay);

@@ -176,7 +176,7 @@ public class BattlefieldUnitsMgr : MonoSingleton<BattlefieldUnitsMgr> {
 
     public UnitManager GetAirbaseCenter() {
         foreach (var unitManager in _allUnits) {
-            if (unitManager.SpecificType == SpecificType.BaseSector && AirbaseFacilityUtils.GetFacilityType(unitManager.UnitFlag) == 10101) {
+            if (unitManager.SpecificType == SpecificType.BaseSector && (int)AirbaseFacilityUtils.GetFacilityType(unitManager.UnitFlag) == 10101) {
                 return unitManager;
             }
         }

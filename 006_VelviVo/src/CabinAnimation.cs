@@ -1,4 +1,3 @@
-using Media;
 using UnityEngine;
 
 

@@ -48,7 +48,7 @@ public class ChangedUnitData : ByteNetworkData<byte, object>
         for (int i = 0; i < PropertyInfos.Length; i++)
         {
             // Bit i stands for property i, e.g. Score is 2^4 = 16.
-            if ((Flag & (byte)Math.Pow(2, i)) != 0)
+            if ((Flag & (ByteNDataObjectFlag)Math.Pow(2, i)) != 0)
             {
                 builder.Append(PropertyInfos[i].Name + ":" + PropertyInfos[i].GetValue(this)?.ToString());
                 builder.Append("\n");

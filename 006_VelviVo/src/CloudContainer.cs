@@ -5,7 +5,6 @@ using UnityEngine;
 using Dravinix;
 using Dravinix.Base.EF5;
 using Dravinix.Realtime;
-using LogicUnit = ILogicUnit;
 
 /// <summary>
 /// Builds units and the local player plane from configuration, and routes cloud messages through
@@ -225,7 +224,7 @@ public class CloudContainer
             {(byte) UnitParamKey.UnitHashCode, HashCodeMgr.PlayerHashCode},
             {(byte) UnitParamKey.UnitCode, planeCode},
             {(byte) UnitParamKey.Camp, Camp.Me},
-            {(byte) UnitParamKey.InfiniteBattleCamp, (int)InfiniteBattleCamp.Me},
+            {(byte) UnitParamKey.InfiniteBattleCamp, (int)Camp.Me},
             {(byte) UnitParamKey.WorldPos, position},
             {(byte) UnitParamKey.Rotation, rotation},
             {(byte) UnitParamKey.SpecificType, SpecificType.Aircraft},

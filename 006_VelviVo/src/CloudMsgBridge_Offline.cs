@@ -92,7 +92,7 @@ public class CloudMsgBridge_Offline : ICloudMsgBridge
                 {
                     BattleEventsCollector.Inst.RecordTask((int)BattleEventType.SEEK_OUT_AND_DESTROY, 1);
                 }
-                unit.Die();
+                unit.Die(null);
             }
             bftData.Deadly = (byte)(unit.Action.IsAlive ? 0 : 1);
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.CloudContainer;
 using Photon.Pun;
 using UnityEngine;
 using Dravinix;
@@ -44,7 +43,7 @@ public class DamageEventCache : MonoSingletonAC<DamageEventCache>
 						// Moving the next send time forward here keeps each event on a half-second
 						// resend cycle.
 						pair.Value.NextSendTime += _updateInterVal;
-						MsgBridge.ApplyDamage(pair.Value);
+						Game.CloudContainer.MsgBridge.ApplyDamage(pair.Value);
 					}
 				}
 			}

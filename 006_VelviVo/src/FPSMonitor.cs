@@ -111,7 +111,7 @@ public class FPSMonitor : MonoBehaviour
             {
                 if (QualityController.IsSupportQualityLevel(QualityLevel.High))
                 {
-                    QualityController.ApplyQualityLevel(QualityLevel.High);
+                    QualityController.ApplyQualityLevel((int)QualityLevel.High);
                 }
                 FPSController.SetFPSQuality(FPSQuality.FPS_60);
             }
@@ -119,18 +119,18 @@ public class FPSMonitor : MonoBehaviour
             {
                 if (QualityController.IsSupportQualityLevel(QualityLevel.High))
                 {
-                    QualityController.ApplyQualityLevel(QualityLevel.High);
+                    QualityController.ApplyQualityLevel((int)QualityLevel.High);
                 }
                 FPSController.SetFPSQuality(FPSQuality.FPS_30);
             }
             else if (avgerageFPD > FPS[2] && avgerageFPD <= FPS[1])
             {
-                QualityController.ApplyQualityLevel(QualityLevel.Medium);
+                QualityController.ApplyQualityLevel((int)QualityLevel.Medium);
                 FPSController.SetFPSQuality(FPSQuality.FPS_30);
             }
             else if (avgerageFPD < FPS[2])
             {
-                QualityController.ApplyQualityLevel(QualityLevel.Low);
+                QualityController.ApplyQualityLevel((int)QualityLevel.Low);
                 FPSController.SetFPSQuality(FPSQuality.FPS_30);
             }
         }

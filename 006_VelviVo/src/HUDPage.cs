@@ -1284,7 +1284,7 @@ public class HUDPage : AbstractPage
                     return;
                 }
 
-                var energyConsume = _appCfgData.ClimboutConsumption;
+                float energyConsume = _appCfgData.ClimboutConsumption;
                 if (_planeAction != null)
                 {
                     // 从后端属性更改拷贝而来， 这里判断扣除能量值时也需要做相应处理
@@ -1318,7 +1318,7 @@ public class HUDPage : AbstractPage
                     return;
                 }
 
-                var energyConsume = _appCfgData.FlipFlopConsumption;
+                float energyConsume = _appCfgData.FlipFlopConsumption;
                 if (_planeAction != null)
                 {
                     // Uses the same formula as the climb-out, with the backflip reduction as the
@@ -1349,7 +1349,7 @@ public class HUDPage : AbstractPage
                     return;
                 }
 
-                var energyConsume = _appCfgData.HoriRollConsumption;
+                float energyConsume = _appCfgData.HoriRollConsumption;
                 if (_planeAction != null)
                 {
                     // Uses the same formula, with the roll reduction. The left and right rolls
@@ -1379,7 +1379,7 @@ public class HUDPage : AbstractPage
                     return;
                 }
 
-                var energyConsume = _appCfgData.HoriRollConsumption;
+                float energyConsume = _appCfgData.HoriRollConsumption;
                 if (_planeAction != null)
                 {
                     energyConsume *= (1 - ((float) _planeAction.PlaneProperty.AllStuntEnergySubScale)) -
@@ -2940,7 +2940,7 @@ public class HUDPage : AbstractPage
             }
 
             LevelManager.DelayBackToLevel2(0.2f);
-        }, true,autoPopEvenOnWeChatApp:true,extParam:null,cancelBtnName:"H_BTN_Red_S");
+        }, true, pageParam: null, leftBtnImage: "H_BTN_Red_S");
     }
 
     /// <summary>

@@ -332,7 +332,7 @@ public class Han : MonoSingleton<Han> { //Hangar
     /// </summary>
     private string GetMaxIdAndOwnerPlane() {
         var planeList = ProfileMgr.PlaneProfile.GetOwnedPlanes(PlaneCategory.Fighter);
-        Sort.QuikSort(planeList, (s, s1) => ProfileMgr.PlaneProfile.GetPlaneScore(s) < ProfileMgr.PlaneProfile.GetPlaneScore(s1));
+        planeList.QuikSort((s, s1) => ProfileMgr.PlaneProfile.GetPlaneScore(s) < ProfileMgr.PlaneProfile.GetPlaneScore(s1));
         return planeList[0];
     }
 
@@ -452,7 +452,7 @@ public class Han : MonoSingleton<Han> { //Hangar
         Messenger.Broadcast("HangarSwitchRotateMode");
     }
 
-    public void FocusPlane(string planeCode, string eggPlaneCode) {
+    public void FocusPlane(string planeCode, string eggPlaneCode = "") {
         if (!showPlanes.Contains(planeCode)) {
             RefreshShowPlaneNames();
         }
@@ -644,7 +644,7 @@ public class Han : MonoSingleton<Han> { //Hangar
     /// <summary>
     /// Does nothing when the map camera is active, or when OutsideCameraManager does not exist.
     /// </summary>
-    public void Active3DCamera(bool active) {
+    public void Active3DCamera(bool active = true) {
         if (OutsideCameraManager.Exist()) {
             if (OutsideCameraManager.Inst.CurrentCameraType == OutsideCameraType.MapCamera) {
                 return;

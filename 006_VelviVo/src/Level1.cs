@@ -17,6 +17,7 @@ using Dravinix.LanviRo;
 using Dravinix.OneSDK;
 using Cysharp.Threading.Tasks;
 using GA;
+using Utils = Dravinix.Utils;
 
 public class Level1 : MonoSingleton<Level1>
 {

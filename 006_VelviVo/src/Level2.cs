@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Messegers = Messenger;
 using Dravinix;
+using LanviRo = Dravinix.LanviRo;
 using Dravinix.Realtime;
 using VelviVo;
 using Cysharp.Threading.Tasks;

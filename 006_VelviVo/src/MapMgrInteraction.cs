@@ -150,7 +150,7 @@ public class MapMgrInteraction : MonoBehaviour
 
     //本次触屏是否为逼近操作
     public bool InPinch { get; private set; }
-    public Plane plane;
+    public UnityEngine.Plane plane;
     
     private void Awake()
     {
@@ -162,7 +162,7 @@ public class MapMgrInteraction : MonoBehaviour
         _fixedRate = Screen.height / MapRect.height;
         // The plane faces the camera along -forward and passes through the map, so screen rays hit
         // the map surface.
-        plane = new Plane(-transform.forward, transform.position);
+        plane = new UnityEngine.Plane(-transform.forward, transform.position);
         if (ProfileMgr.SeasonProfile.IsReachDivideBoardSeason)
         {
             miniMapBGRenderer = transform.Find("BG_1").GetComponent<MeshRenderer>();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix;
+using Photon;
 using Dravinix.Base.EF5;
 using GameController;
 

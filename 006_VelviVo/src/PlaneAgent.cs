@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Photon;
-using Battle.Scheme;
 using Dravinix;
 
 public abstract class PlaneAgent : Plane, ISerializeModel<SyncState>

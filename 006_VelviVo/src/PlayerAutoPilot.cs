@@ -94,7 +94,7 @@ public class PlayerAutoPilot : MonoBehaviour
     {
         // Each axis is tested separately, so the limit is a square, not a circle; this mode uses
         // the wider 10000 limit.
-        if (BattleContext.GameMode == Base.EF5.GameMode.ShuiJing)
+        if (BattleContext.GameMode == Dravinix.Base.EF5.GameMode.ShuiJing)
         {
             if (Mathf.Abs(pos.x) > HorizLimitAirBase || Mathf.Abs(pos.z) > HorizLimitAirBase)
             {

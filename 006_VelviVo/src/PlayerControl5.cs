@@ -84,7 +84,7 @@ public class PlayerControl5 : MonoBehaviour
         // maxFighterAngle from config for the current plane.
         CfgDataCollection.GetFlyControllerParam().UpdateParams(flyControl.flyControlParams
             , _playerPlaneAction.PlaneProperty.RotateSpeed, ProfileMgr.PlaneProfile.CurrentPlane
-            , ref executeOrder.zoomCameraCombine.DefaultLocalPosition, out localEulerAngles, out maxFighterAngle);
+            , out executeOrder.zoomCameraCombine.DefaultLocalPosition, out localEulerAngles, out maxFighterAngle);
 
         executeOrder.ModelMaster.localEulerAngles = localEulerAngles;
     }
@@ -133,7 +133,7 @@ public class PlayerControl5 : MonoBehaviour
                 _aerobaticsManager.Update();
             }
 
-            flyControl.setGravityMove(inputVector2);
+            flyControl.setGravityMove(inputVector2, true);
             flyControl.setFighterLocal(inputVector2, maxFighterAngle);
             flyControl.DoGeneralFollow();
 

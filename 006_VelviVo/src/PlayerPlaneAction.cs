@@ -6,12 +6,10 @@ using Dravinix;
 using Dravinix.Base.EF5;
 using Dravinix.LanviRo;
 using GameController;
-using GameController.CloudEvents.GoldBox;
-using GameController.CloudEvents.Missile;
-using GameController.Missile;
 using PlaneChar;
 using Dravinix.Aot;
 using Dravinix.ObscuredTypes;
+using Utils = Dravinix.Utils;
 
 
 public class PlayerPlaneAction : PlaneActionBase {
@@ -329,17 +327,17 @@ public class PlayerPlaneAction : PlaneActionBase {
                     _lastCannonLanchTime = Time.time;
 
                     if (_gunTransform2 != null) {
-                        CannonFire_Base(UnitManager, CannonProperty, _isCannonFireLeft ? _gunTransform.position : _gunTransform2.position, _isCannonFireLeft ? _gunTransform.rotation : _gunTransform2.rotation, LastCannonFireId);
+                        CannonFire_Base(UnitManager, CannonProperty, _isCannonFireLeft ? _gunTransform.position : _gunTransform2.position, _isCannonFireLeft ? _gunTransform.rotation : _gunTransform2.rotation, LastCannonFireId, true);
                         // With two guns, shots alternate between the left and right muzzles.
                         _isCannonFireLeft = !_isCannonFireLeft;
                     }
                     else {
-                        CannonFire_Base(UnitManager, CannonProperty, _gunTransform.position, _gunTransform.rotation, LastCannonFireId);
+                        CannonFire_Base(UnitManager, CannonProperty, _gunTransform.position, _gunTransform.rotation, LastCannonFireId, true);
                     }
 
                     CannonProperty.Count--;
 
-                    ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Cannon, CannonProperty.WeaponName);
+                    ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Cannon, CannonProperty.WeaponName, 1);
                     Messenger<string>.Broadcast("PlayerFireCannon", CannonProperty.WeaponName);
 
                     if (Singleton<BattleEventsCollector>.Exist()) {
@@ -613,7 +611,7 @@ public class PlayerPlaneAction : PlaneActionBase {
 
         BombProperty.Count--;
 
-        ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Bomb, BombProperty.WeaponName);
+        ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Bomb, BombProperty.WeaponName, 1);
 
         if (Singleton<BattleEventsCollector>.Exist()) {
             Singleton<BattleEventsCollector>.Inst.ConsumeWeapon(BombProperty.WeaponName, 1);
@@ -677,7 +675,7 @@ public class PlayerPlaneAction : PlaneActionBase {
             if (LeftMissileReloaded) {
                 this._missileFireData.IsLeft = 1;
 
-                MissileFire_Base(LastMissileFireId, UnitManager, MissileProperty, playerControl.speedControl.playerSpeed, playerControl.flyControl.currentRotateSpeed, leftMissile.position, transform.rotation, missileTarget);
+                MissileFire_Base(LastMissileFireId, UnitManager, MissileProperty, playerControl.speedControl.playerSpeed, playerControl.flyControl.currentRotateSpeed, leftMissile.position, transform.rotation, missileTarget, true);
                 _leftMissileFireTime = Time.time;
 
                 Messenger<ShakeType, string, bool>.Broadcast("MissileFireShakeCameraBegin", ShakeType.MissileFire, PlaneCode, true);
@@ -685,7 +683,7 @@ public class PlayerPlaneAction : PlaneActionBase {
             else {
                 this._missileFireData.IsLeft = 0;
 
-                MissileFire_Base(LastMissileFireId, UnitManager, MissileProperty, playerControl.speedControl.playerSpeed, playerControl.flyControl.currentRotateSpeed, rightMissile.position, transform.rotation, missileTarget);
+                MissileFire_Base(LastMissileFireId, UnitManager, MissileProperty, playerControl.speedControl.playerSpeed, playerControl.flyControl.currentRotateSpeed, rightMissile.position, transform.rotation, missileTarget, true);
                 _rightMissileFireTime = Time.time;
 
                 Messenger<ShakeType, string, bool>.Broadcast("MissileFireShakeCameraBegin", ShakeType.MissileFire, PlaneCode, false);
@@ -695,7 +693,7 @@ public class PlayerPlaneAction : PlaneActionBase {
 
             MissileProperty.Count--;
 
-            ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Missile, MissileProperty.WeaponName);
+            ProfileMgr.WeaponProfile.ConsumeWeapon(WeaponType.Missile, MissileProperty.WeaponName, 1);
 
             if (Singleton<BattleEventsCollector>.Exist()) {
                 Singleton<BattleEventsCollector>.Inst.ConsumeWeapon(MissileProperty.WeaponName, 1);

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using EF5.GameElements;
 using UIBinding;
 using UnityEngine;
 using UnityEngine.EventSystems;

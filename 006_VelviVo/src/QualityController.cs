@@ -3,7 +3,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Dravinix;
 using Dravinix.BattleEfx;
-using Dravinix.UnityAssetManage;
 
 /// <summary>
 /// 控制SDK中的AppSettings和其他效果的质量设置

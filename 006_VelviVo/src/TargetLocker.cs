@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Dravinix;
+using Dravinix.Base.EF5;
 
 [System.Serializable]
 public class TargetLocker

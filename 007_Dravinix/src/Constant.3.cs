@@ -62,4 +62,17 @@ public static partial class Constant {
     public const string Mark_BackFromPVPBattle = "BackFromPVPBattle";
     
     public const string MSG_AnniversarySquad = "MSG_AnniversarySquad";
+    // Named by the game's files; not listed above.
+    public const string AirbasePage = "AirbasePage";
+    public const string PHOTON_VER_CHAMPIONSLEAGUE_1 = "PHOTON_VER_CHAMPIONSLEAGUE_1";
+    public const string PHOTON_VER_CHAMPIONSLEAGUE_2 = "PHOTON_VER_CHAMPIONSLEAGUE_2";
+    public const string PHOTON_VER_CHAMPIONSLEAGUE_3 = "PHOTON_VER_CHAMPIONSLEAGUE_3";
+    public const string PopPage_BattleDetail = "PopPage_BattleDetail";
+    public const string PopPage_CreditPage = "PopPage_CreditPage";
+    public const string PopPage_ReplaceAccountConfirmPage = "PopPage_ReplaceAccountConfirmPage";
+    public const string Setting_ChangeNamePage = "Setting_ChangeNamePage";
+    public const string Setting_Language = "Setting_Language";
+    public const string Setting_Privacy = "Setting_Privacy";
+    public const string YOU = "YOU";
+    public const string ReturnSceneName = Mark_ReturnSceneName;
 }

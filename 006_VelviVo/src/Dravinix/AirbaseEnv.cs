@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Dravinix.Lutify;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VelviVo;

@@ -1,7 +1,6 @@
 using Pool;
 using UnityEngine;
 using VelviVo;
-using Grid = VelviVo.Grid;
 
 namespace Dravinix
 {

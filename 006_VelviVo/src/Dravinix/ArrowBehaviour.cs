@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UGUIExtend;
 using Photon;
 using GameController;
-using SceneAnimationData;
 
 namespace Dravinix
 {

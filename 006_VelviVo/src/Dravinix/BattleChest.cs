@@ -38,9 +38,9 @@ namespace Dravinix
             this.slotId = slotId;
         }
 
-        public void SetState(int state)
+        public void SetState(BattleChestState state)
         {
-            this.state = state;
+            this.state = (int)state;
         }
 
         public bool IsWaiting

@@ -319,8 +319,8 @@ namespace Dravinix
             var json = Json.Serialize(battleStatus);
 
             string sign =
-                EncryptUtils
-                    .Md5(json + nonce + Singleton<UserProfile>.Inst.id + Singleton<UserProfile>.Inst.HostNameMd5)
+                Dravinix.OneSDK.MD5
+                    .GetMD5Hash(json + nonce + Singleton<UserProfile>.Inst.id + Singleton<UserProfile>.Inst.HostNameMd5)
                     .ToLower();
             var asyncRPCObj = AsyncJsonRPC.Request("CalcBattleResult", json, nonce, sign);
             asyncRPCObj.OnRequestCompleted(t =>

@@ -1,5 +1,4 @@
 using GA;
-using LPWAsset;
 using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,6 @@
 using Photon.Pun;
 using UnityEngine;
+using Dravinix.Base.EF5;
 
 namespace Dravinix
 {

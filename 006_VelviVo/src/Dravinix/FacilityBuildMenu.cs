@@ -229,7 +229,7 @@ namespace Dravinix
                 {
                     DoUpgrade(true, diamond);
                 });
-            }, new ResCost("diamond", diamond));
+            }, new ResCost("diamond", diamond), string.Empty);
         }
 
         readonly UIBinding.Property<string> _privateTitleProperty = new UIBinding.Property<string>();

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UGUIBinding;
 using VelviVo;
+using Cysharp.Threading.Tasks;
 
 namespace Dravinix
 {
@@ -310,7 +311,7 @@ namespace Dravinix
                         GA.GameAnalysis.GA_AirbaseUpgradeDiamondConsume(diamond);
                     });
                 });
-            }, new ResCost("diamond", diamond));
+            }, new ResCost("diamond", diamond), string.Empty);
         }
 
         private void OnTapUpgrade()
@@ -328,7 +329,7 @@ namespace Dravinix
             AirbaseFacilityData facility = ProfileMgr.AirbaseProfile.GetFacility(Facility.FacilityId);
             if (facility != null)
             {
-                if (facility.CommonType == MultCommonFacilityType.CUP)
+                if (facility.CommonType == AirbaseFacilityCommonType.Cup)
                 {
                     var resId = ResId.GetAirbaseCupResId(Facility.BoundFacilityData.CfgId);
                     PageMgr.ShowTipPage("PopPage_AirbaseCup", PageParam.Hash(

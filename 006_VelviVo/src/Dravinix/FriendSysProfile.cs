@@ -4,6 +4,7 @@ using System.Linq;
 using System;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using Sort = Dravinix.DravinixExtensions;
 
 namespace Dravinix
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dravinix.Lutify;
 
 namespace Dravinix
 {

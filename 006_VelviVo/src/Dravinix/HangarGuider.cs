@@ -962,7 +962,7 @@ namespace Dravinix
                      PageAdapter.ShowStoryDialog(() =>
                          {
                              CompleteStep(Step);
-                         }, new[] { "tHint__DailyMission1", "tHint__DailyMission2", "tHint__DailyMission3" }, indexEvent, true, PageChangeIndexPic: new Dictionary<int, string[]> { { 2, new[] { "Button_Change_Blue", "ChangeTaskButton" } } });
+                         }, new[] { "tHint__DailyMission1", "tHint__DailyMission2", "tHint__DailyMission3" }, indexEvent, true, extraInfo: new Dictionary<int, string[]> { { 2, new[] { "Button_Change_Blue", "ChangeTaskButton" } } });
                 }
                     break;
 

@@ -220,7 +220,7 @@ namespace Dravinix
             var data = this.Facility.BoundFacilityData;
             if (ProfileMgr.GameEtcProfile.IsFacilityRuined(data.Id))
             {
-                if (data.FacilityType == AirbaseFacilityDataType.GarGhost)
+                if (data.FacilityType == AirbaseFacilityType.Center)
                 {
                     TipsMgr.Inst.Create("AirBaseDestroyedTip");
                 }
@@ -303,8 +303,8 @@ namespace Dravinix
             }
             var data = this.Facility.BoundFacilityData;
             var isShowOutput = data.HasProduct;
-            var isAircraft = data.FacilityType == AirbaseFacilityDataType.GarClassAircraft;
-            var isDefense = data.FacilityType == AirbaseFacilityDataType.GarClassDefenseGun;
+            var isAircraft = data.FacilityType == AirbaseFacilityType.AircraftCarrier;
+            var isDefense = data.FacilityType == AirbaseFacilityType.DefenseHangar;
             this.ShowConfig = isAircraft || isDefense;
             this.ShowProgress = data.GetUpgradeState(out _, out _) == AirbaseFacilityUpgradeState.Upgrading;
             if (this.ShowProgress)

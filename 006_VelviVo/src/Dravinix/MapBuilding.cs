@@ -195,7 +195,7 @@ namespace Dravinix
         /// Each call replaces the whole facility map, keyed by facility type. For AI, the map is
         /// rebuilt from config and the given dictionary is ignored.
         /// </summary>
-        public void FillFacility(Dictionary<string, object> facilityDic, bool isAI)
+        public void FillFacility(Dictionary<string, object> facilityDic, bool isAI = false)
         {
             Dictionary<int, AirbaseFacilityData> data = new Dictionary<int, AirbaseFacilityData>();
             if (isAI)

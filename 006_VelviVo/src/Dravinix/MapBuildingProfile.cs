@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Dravinix.MiniJSON;
 using VelviVo;
+using Dravinix.Base.EF5;
 
 namespace Dravinix
 {

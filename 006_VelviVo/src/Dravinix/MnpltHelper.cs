@@ -68,7 +68,7 @@ namespace Dravinix
                 return;
             // Cup facilities open the cup popup instead of a selection state. The click sound
             // plays in both cases.
-            if (facility.BoundFacilityData?.CommonType == (int)FacilityType.Cup)
+            if (facility.BoundFacilityData?.CommonType == AirbaseFacilityCommonType.Cup)
             {
                 var resId = ResId.GetAirbaseCupResId(facility.BoundFacilityData.CfgId);
                 VelviVo.PageMgr.ShowTipPage("PopPage_AirbaseCup",PageParam.Hash("resId",resId,"isMySelf",!facility.IsEnemy));

@@ -177,7 +177,7 @@ namespace Dravinix
             _equipmentAttrWrapper = new EquipmentAttrWrapper(true);
         }
         
-        public void SetEquipment(List<string> equipList, List<string> strengthenEquipList)
+        public void SetEquipment(List<string> equipList, List<string> strengthenEquipList = null)
         {
             // A null equipment list clears equipment bonuses; the strengthen list is passed
             // through as given.

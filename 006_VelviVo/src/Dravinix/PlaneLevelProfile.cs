@@ -145,7 +145,7 @@ namespace Dravinix
         public int GetCanUpgradePlaneNum()
         {
             int count = 0;
-            List<PlaneEtcInfo> info = CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneEtcInfoList();
+            IList<PlaneEtcInfo> info = CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneEtcInfoList();
             for (int i = 0; i < info.Count; i++)
             {
                 if (info[i].IsOpen)

@@ -310,7 +310,7 @@ namespace Dravinix
                 foreach (var path in airbaseLog.Weapons)
                 {
                     var item = UIBindingHelper.GetItem<MapLogWeaponItem>(idx++, WeaponList);
-                    item.Icon = UIDataUtils.GetWeaponSprite(path);
+                    item.Icon = UIDataUtils.GetWeaponSprite(path?.ToString());
                 }
             }
             PageHepler.RemoveMoreoutItem(airbaseLog.Weapons?.Count??0, WeaponList);

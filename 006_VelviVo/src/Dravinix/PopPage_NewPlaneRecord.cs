@@ -4,6 +4,7 @@ using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;
 using VelviVo;
+using Sort = Dravinix.DravinixExtensions;
 
 namespace Dravinix
 {

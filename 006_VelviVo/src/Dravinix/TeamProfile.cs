@@ -8,7 +8,7 @@ using UnityEngine;
 using Dravinix.CfgData;
 using Dravinix.MiniJSON;
 using Dravinix.ObscuredTypes;
-using Dravinix.VelviVo;
+using VelviVo;
 using Random = UnityEngine.Random;
 
 namespace Dravinix

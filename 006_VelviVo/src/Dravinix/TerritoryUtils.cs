@@ -128,7 +128,7 @@ namespace Dravinix {
                 {
                     // Example: at hour 60 in the China cycle, state 1 ends at hour 68, so 28800
                     // seconds remain.
-                    time2Finish = finishSec - secOffset;
+                    time2Finish = (float)(finishSec - secOffset);
                     return period.state;
                 }
             }

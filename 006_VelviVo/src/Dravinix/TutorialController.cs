@@ -883,7 +883,7 @@ namespace Dravinix
 			}
 			bool isShow = !ProfileMgr.LocalUserProfile.GetBattleRealControlPad(GameMode.TMDG);
 			// The pause button is shown only in tilt mode and hidden in control pad mode.
-			UnityUtils.SetGameOjectActive("Canvas/UIParent/BaseParent/HUDPage/TopRight/PosAdapter/Container/PauseBtn", isShow);
+			UnityUtils.SetGameOjectActive("Canvas/UIParent/BaseParent/HUDPage/TopRight/PosAdapter/Container/PauseBtn", isShow, null);
 		}
 
 		void OnConfirmSelectControl()
@@ -942,7 +942,7 @@ namespace Dravinix
 			string bombTrim = ProfileMgr.WeaponProfile.ActiveBombTrim;
 			Vector3 playerPoint = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode.TMDG, GameRoomMgr.Inst.TerrainName);
 			Vector3 playerAngle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode.TMDG, GameRoomMgr.Inst.TerrainName);
-			Keeper = Game.CloudContainer.CreatePlayerPlane(planeType, "", cannonTrim, missileTrim, bombTrim, playerPoint, playerAngle, emplyTrim:1,isHasDecoy: false);
+			Keeper = Game.CloudContainer.CreatePlayerPlane(planeType, "", cannonTrim, missileTrim, bombTrim, playerPoint, playerAngle, lifeCount: 1);
 		}
 
 		/// <summary>

@@ -177,7 +177,7 @@ namespace Dravinix
                     return GameFuncMgr.IsBombWeaponUnlock();
                 case TutorialStage.Airbase_Countdown:
                     // When Han exists, the current plane must be Ready first.
-                    if (MonoSingleton<Han>.Exist() && ProfileMgr.PlaneProfile.GetCurrentPlaneState() != PlaneCarrier.PlaneCarrier.EState.Ready)
+                    if (MonoSingleton<Han>.Exist() && ProfileMgr.PlaneProfile.GetCurrentPlaneState() != PlaneState.Owner)
                     {
                         return false;
                     }

@@ -56,14 +56,14 @@ namespace Dravinix
 		public static void SwitchAccount()
 		{
             // 抖音渠道要重置用户协议
-            if(GameConfigExtensions.IsDouyinChannel())UserAgreementMgr.LoginAgreed = false;
+            if(GameConfigExtensions.IsDouyinChannel())LanviRo.UserAgreementMgr.LoginAgreed = false;
             Logout(clearSavedSession: true);
 		}
 
         /// <summary>
         /// 退出登录
         /// </summary>
-        public static void Logout(bool clearSavedSession)
+        public static void Logout(bool clearSavedSession = false)
 		{
             RichDebug.Debug.Log("Logout", Color.red);
             AppSettings.AutoRotateScreen();

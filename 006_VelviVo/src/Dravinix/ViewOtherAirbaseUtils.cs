@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using DAC0EC51;
 using DG.Tweening;
 using DoNotChange;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
-using Mathfx = global::Mathfx;
 using UnityEngine.EventSystems;
 
 namespace Dravinix {
@@ -252,9 +251,9 @@ namespace Dravinix {
             //为了保证相机过渡主角色中间无遮挡问题 过渡时抬高下相机
             if (_unnaturalDie) {
                 //不会出现bug的原因 Distance全程不会大于initDisPoint
-                watchingStep0Tween = DOTween.To(() => 0, WatchingAniTransition, 1, SmoothTm).SetEase(Ease.InOutSine)
+                watchingStep0Tween = DOTween.To(() => 0f, WatchingAniTransition, 1, SmoothTm).SetEase(Ease.InOutSine)
                     .OnComplete(() => {
-                        watchingStep2Tween = DOTween.To(() => 0, WatchingAniTurnAroundTgt, 1, 3).OnComplete(() => {
+                        watchingStep2Tween = DOTween.To(() => 0f, WatchingAniTurnAroundTgt, 1, 3).OnComplete(() => {
                             watchingCB();
                             CurWatchingTyp = WatchTyp.Manual;
                         });
@@ -262,16 +261,16 @@ namespace Dravinix {
                     .SetDelay(WaitTm);
             }
             else {
-                watchingStep0Tween = DOTween.To(() => 0, WatchingAniTransition, 1, SmoothTm).SetEase(Ease.InOutSine)
+                watchingStep0Tween = DOTween.To(() => 0f, WatchingAniTransition, 1, SmoothTm).SetEase(Ease.InOutSine)
                     .OnComplete(() => {
                         watchingStep1Tween = DOTween
-                            .To(() => 0, (rate) => WatchingAniMove2Tgt(rate, true), 1, MoveTm).SetEase(Ease.OutCubic)
+                            .To(() => 0f, (rate) => WatchingAniMove2Tgt(rate, true), 1, MoveTm).SetEase(Ease.OutCubic)
                             .SetDelay(WaitTm)
                             .OnComplete(() => {
-                                watchingStep2Tween = DOTween.To(() => 0, WatchingAniTurnAroundTgt, 1, 3)
+                                watchingStep2Tween = DOTween.To(() => 0f, WatchingAniTurnAroundTgt, 1, 3)
                                     .OnComplete(() => {
                                         watchingStep3Tween = DOTween
-                                            .To(() => 0, (rate) => WatchingAniMove2Tgt(rate, false), 1, MoveTm)
+                                            .To(() => 0f, (rate) => WatchingAniMove2Tgt(rate, false), 1, MoveTm)
                                             .OnComplete(() => { 
                                                 watchingCB();
                                                 CurWatchingTyp = WatchTyp.Manual;
@@ -419,7 +418,7 @@ namespace Dravinix {
             // A switch already playing is not restarted.
             if (switchCamTween != null && switchCamTween.IsPlaying()) return;
             CurWatchingTyp = WatchTyp.SwitchAni;
-            switchCamTween = DOTween.To(() => 0, rate => {
+            switchCamTween = DOTween.To(() => 0f, rate => {
                     Quaternion euler = Quaternion.Lerp(_switchStartEuler, RealQuaternion, rate);
                     SetCamPosAndEuler(euler);   // 保证动画最后相机和武将与朝向不偏移
                 }, 1, 1)

@@ -18,7 +18,7 @@ namespace Dravinix
             CreateFacilitySelectedCircle();
             // The plane is created after the ring; SearchPointOnTerrain before CreateCurrent uses
             // a default plane.
-            TerrainPlane = new Plane(Vector3.up, new Vector3(0, facilityHeight, 0));
+            TerrainPlane = new UnityEngine.Plane(Vector3.up, new Vector3(0, facilityHeight, 0));
         }
         
         public static void Clean()
@@ -44,7 +44,7 @@ namespace Dravinix
             }
         }
 
-        private static Plane TerrainPlane;
+        private static UnityEngine.Plane TerrainPlane;
 
         public static void SetSelectedEffect(Transform facilityModel)
         {

@@ -10,7 +10,7 @@ namespace GA
     {
         public static string AppId = "YOUR_APP_ID";
 
-        public static float ChargeSuccessWaitingTime = 1f;
+        public static int ChargeSuccessWaitingTime = 1;
 
         private static Dictionary<string, string> ChannelIdNameDic = new Dictionary<string, string>
         {

@@ -1329,7 +1329,7 @@ namespace GA
                     }
                     var battleData = DataUtil.TryGetDictionary(rawMiscData, "Battle");
                     var isQf = DataUtil.TryGetInt(battleData, "QF", 0) == 1;
-                    var territoryName = GAHelper.GetTerritoryName(DataUtil.TryGetInt(battleData, "Territory", 0), truncateName: true);
+                    var territoryName = GAHelper.GetTerritoryName(DataUtil.TryGetInt(battleData, "Territory", 0), needZone: false);
 
                     // Label is reversed from the other modes: any AI in the match gives "AI-".
                     string hasAIStr = hasAI ? "AI-" : "真人-";

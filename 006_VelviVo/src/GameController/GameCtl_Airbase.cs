@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CustomEntry;
 using static Game;
 using Photon;
 using UnityEngine;
@@ -38,7 +37,7 @@ namespace GameController
                     var data = (BroadcastDamageData)content;
                     // The health bar hit animation plays only for self-type damage and only after
                     // the centre facility is known.
-                    if (data.DamageSource == (int)DamageType.Self && CenterFacilityAgent != null)
+                    if (data.DamageSource == (int)DamageSource.Self && CenterFacilityAgent != null)
                     {
                         TargetRectMgr.Inst.GetTargetRect(CenterFacilityAgent.HashCode)?.PlayHPSubAni();
                     }

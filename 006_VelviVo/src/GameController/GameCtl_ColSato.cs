@@ -127,7 +127,7 @@ namespace GameController
                 "dialogText", dialogText, "autoContinue", true, "allowSkip", false, "activeCollider", false, "alpha", 0f
             );
             param["leftFigure"] = FigureTextureEnum.RajSato;
-            PageAdapter.ShowStoryDialogSmall(param);
+            PageAdapter.ShowStoryDialogSmall(param, null);
         }
     }
 }

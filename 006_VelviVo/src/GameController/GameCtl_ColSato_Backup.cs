@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using static Game;
-using GameData;
 using Photon;
 using Dravinix;
 using Dravinix.ObscuredTypes;
@@ -104,7 +103,7 @@ namespace GameController
             Vector3 pos = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 eulerAngles = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(curPlane, eggPlane, cannonTrim, missileTrim, bombTrim, pos, eulerAngles);
+            Game.CloudContainer.CreatePlayerPlane(curPlane, eggPlane, cannonTrim, missileTrim, bombTrim, pos, eulerAngles);
         }
 
         private void CreatePartner()
@@ -121,7 +120,7 @@ namespace GameController
                 unitPos.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(BattlefieldUnitsMgr.Inst.PlayerPosition, GameMode, terrain, 1);
                 unitPos.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitPos.position).eulerAngles;
 
-                CloudContainer.CreateUnit(unitPos);
+                Game.CloudContainer.CreateUnit(unitPos);
             }
         }
 
@@ -182,7 +181,7 @@ namespace GameController
                     unitPos.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(BattlefieldUnitsMgr.Inst.PlayerPosition, GameMode, terrain, count + 1);
                     unitPos.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitPos.position).eulerAngles;
 
-                    CloudContainer.CreateUnit(unitPos);
+                    Game.CloudContainer.CreateUnit(unitPos);
                     count++;
                 }
             }
@@ -204,7 +203,7 @@ namespace GameController
                 targetPos.y = unitPos.position.y;
                 unitPos.angle = Quaternion.LookRotation(targetPos - unitPos.position).eulerAngles;
 
-                CloudContainer.CreateUnit(unitPos);
+                Game.CloudContainer.CreateUnit(unitPos);
 
                 this.Invoke("ShowBossDialog", 1f);
             }

@@ -142,7 +142,7 @@ namespace GameController
             );
             // Set after Hash, on the built parameter object, before the dialog is shown.
             param["leftFigure"] = FigureTextureEnum.Victory;
-            PageAdapter.ShowStoryDialogSmall(param);
+            PageAdapter.ShowStoryDialogSmall(param, null);
         }
         #endregion
     }

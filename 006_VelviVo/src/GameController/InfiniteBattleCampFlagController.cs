@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameMode;
+using Dravinix.Base.EF5;
 using Photon;
-using UGUI.Ext;
 using UnityEngine;
 using Dravinix;
 using Dravinix.MiniJSON;

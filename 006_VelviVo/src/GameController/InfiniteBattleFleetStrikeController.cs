@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameMode;
 using Photon;
 using UnityEngine;
 using Dravinix;

@@ -166,7 +166,7 @@ namespace GameController
             Vector3 pos = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 angle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
         }
 
         IEnumerator CreateInitAi(float delay)
@@ -203,7 +203,7 @@ namespace GameController
             // Faces each plane toward the player's position at spawn time.
             unitPos.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitPos.position).eulerAngles;
 
-            CloudContainer.CreateUnit(unitPos);
+            Game.CloudContainer.CreateUnit(unitPos);
         }
 
         void CreateAiPlaneDelay()
@@ -239,7 +239,7 @@ namespace GameController
                         if (targetAmt.ContainsKey(unitPos.specificType))
                             unitPos.unitFlag = 1;
 
-                        CloudContainer.CreateUnit(unitPos);
+                        Game.CloudContainer.CreateUnit(unitPos);
                         // Spawns are spaced 0.1 s apart.
                         yield return Yielders.GetWaitForSeconds(0.1f);
                     }

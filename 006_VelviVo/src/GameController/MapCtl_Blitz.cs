@@ -85,7 +85,7 @@ namespace GameController
             Vector3 pos = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 angle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
         }
 
         IEnumerator CreateAIFirstWave(float delay)
@@ -129,7 +129,7 @@ namespace GameController
                 unitPos.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(BattlefieldUnitsMgr.Inst.PlayerPosition, GameMode, terrain, idxInWave);
                 unitPos.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitPos.position).eulerAngles;
 
-                CloudContainer.CreateUnit(unitPos);
+                Game.CloudContainer.CreateUnit(unitPos);
                 existAICnt += 1;
                 return true;
             }

@@ -74,7 +74,7 @@ namespace GameController
             Vector3 pos = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 angle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(planeCode, eggPlane, cannonTrim, missileTrim, bombTrim, pos, angle, 1, useTrialPlane);
         }
 
         void NextWave()
@@ -127,7 +127,7 @@ namespace GameController
                     unitPos.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(BattlefieldUnitsMgr.Inst.PlayerPosition, GameMode, terrain, unitIdx + 1);
                     unitPos.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitPos.position).eulerAngles;
 
-                    CloudContainer.CreateUnit(unitPos);
+                    Game.CloudContainer.CreateUnit(unitPos);
 
                     unitIdx++;
                 }
@@ -147,7 +147,7 @@ namespace GameController
                 player.y = unitPos.position.y;
                 unitPos.angle = Quaternion.LookRotation(player - unitPos.position).eulerAngles;
 
-                CloudContainer.CreateUnit(unitPos);
+                Game.CloudContainer.CreateUnit(unitPos);
             }
         }
 

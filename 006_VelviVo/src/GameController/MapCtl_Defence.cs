@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Dravinix;
+using Photon;
 using Dravinix.ObscuredTypes;
 
 namespace GameController
@@ -88,7 +89,7 @@ namespace GameController
             Vector3 birthPosition = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 birthAngle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
         }
 
         /// <summary>
@@ -154,7 +155,7 @@ namespace GameController
                 // Every spawned enemy is turned to face the player's position at spawn time.
                 unitInfo.angle = Quaternion.LookRotation(playerPoint - unitInfo.position).eulerAngles;
                 // 创建驾驶员
-                CloudContainer.CreateUnit(unitInfo);
+                Game.CloudContainer.CreateUnit(unitInfo);
                 existAICnt++;
 
                 // 计入已刷出任务数量

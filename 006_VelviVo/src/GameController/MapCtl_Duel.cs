@@ -1,5 +1,6 @@
 using UnityEngine;
 using Dravinix;
+using Photon;
 using Dravinix.ObscuredTypes;
 
 namespace GameController
@@ -101,7 +102,7 @@ namespace GameController
 
             // The life count passed in is the lives still left, counting this spawn. With a limit
             // of 3 the planes get 3, then 2, then 1.
-            CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, (byte)(revivalLimit - playerRevival), isTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, (byte)(revivalLimit - playerRevival), isTrialPlane);
 
             // Incremented after creation, so it counts the spawns used so far.
             playerRevival++;
@@ -118,7 +119,7 @@ namespace GameController
             aiInfo.angle = Quaternion.LookRotation(playerPoint - aiInfo.position).eulerAngles;
             // Uses the same remaining-lives count as the player's plane.
             aiInfo.lifeCount = (byte)(revivalLimit - aiRevival);
-            CloudContainer.CreateUnit(aiInfo);
+            Game.CloudContainer.CreateUnit(aiInfo);
 
             aiRevival++;
         }

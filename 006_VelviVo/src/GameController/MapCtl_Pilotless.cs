@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Dravinix;
+using Photon;
 using Dravinix.ObscuredTypes;
 
 namespace GameController
@@ -130,7 +131,7 @@ namespace GameController
                 enemyPlaneInfo.unitFlag = isTargetPlane ? 1 : 0;
                 existTargetPlaneCnt++;
             }
-            CloudContainer.CreateUnit(enemyPlaneInfo);
+            Game.CloudContainer.CreateUnit(enemyPlaneInfo);
         }
 
         private void CreateOneAiPlaneDelay()
@@ -177,7 +178,7 @@ namespace GameController
                 pilotlessInfo.unitFlag = isTargetPlane ? 1 : 0;
                 existTargetPlilotlessCnt++;
             }
-            CloudContainer.CreateUnit(pilotlessInfo);
+            Game.CloudContainer.CreateUnit(pilotlessInfo);
         }
 
         private void CreateOnePilotlessDelay()
@@ -200,7 +201,7 @@ namespace GameController
             Vector3 birthAngle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
             // 创建有人机
-            CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
         }
 
         private void UpdateFightStatus()

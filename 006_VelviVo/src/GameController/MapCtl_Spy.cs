@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Dravinix;
+using Photon;
 
 namespace GameController
 {
@@ -56,7 +57,7 @@ namespace GameController
             Vector3 birthPosition = CfgDataCollection.GetBirthPointCfgData().GetPlayerPoint(GameMode, terrain);
             Vector3 birthAngle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
+            Game.CloudContainer.CreatePlayerPlane(currentPlaneCode, naviCode, cannonCode, missileCode, bombCode, birthPosition, birthAngle, 1, isTrialPlane);
 
             // Must run after CreatePlayerPlane, because it reads the new Player from
             // BattlefieldUnitsMgr.
@@ -87,7 +88,7 @@ namespace GameController
                 unitInfo.camp = Camp.RedCamp;
                 unitInfo.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(BattlefieldUnitsMgr.Inst.PlayerPosition, GameMode, terrain, i + 1);
                 unitInfo.angle = Quaternion.LookRotation(BattlefieldUnitsMgr.Inst.PlayerPosition - unitInfo.position).eulerAngles;
-                CloudContainer.CreateUnit(unitInfo);
+                Game.CloudContainer.CreateUnit(unitInfo);
             }
             // The timer display starts with the first wave rather than at mission start, unlike
             // the other modes.

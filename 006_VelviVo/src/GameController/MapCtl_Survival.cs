@@ -81,9 +81,9 @@ namespace GameController
                 GameMode, terrain);
 
             // The player always takes slot idx 1.
-            CloudContainer.CreatePlayerPlane(planeCode, planeStyleCode, 
+            Game.CloudContainer.CreatePlayerPlane(planeCode, planeStyleCode, 
                 cannonTrim, missileTrim, bombTrim, 
-                birthPosition, birthAngle, idx: 1, isTrial: isTrialPlane);
+                birthPosition, birthAngle, lifeCount: 1, planeTrial: isTrialPlane);
         }
 
         void NextWave()
@@ -128,7 +128,7 @@ namespace GameController
                     pos.angle = Quaternion.LookRotation(
                         MonoSingleton<BattlefieldUnitsMgr>.Inst.PlayerPosition 
                         - pos.position).eulerAngles;
-                    CloudContainer.CreateUnit(pos);
+                    Game.CloudContainer.CreateUnit(pos);
                     unitIdx++;
                 }
             }

@@ -86,9 +86,9 @@ namespace GameController
             Vector3 birthAngle = CfgDataCollection.GetBirthPointCfgData().GetPlayerAngle(
                 GameMode, terrain);
 
-            CloudContainer.CreatePlayerPlane(planeCode, planeStyleCode, 
+            Game.CloudContainer.CreatePlayerPlane(planeCode, planeStyleCode, 
                 cannonTrim, missileTrim, bombTrim, 
-                birthPosition, birthAngle, idx: 1, isTrial: isTrialPlane);
+                birthPosition, birthAngle, lifeCount: 1, planeTrial: isTrialPlane);
         }
 
         IEnumerator FirstWave(float delay)
@@ -119,7 +119,7 @@ namespace GameController
             pos.angle = Quaternion.LookRotation(
                 MonoSingleton<BattlefieldUnitsMgr>.Inst.PlayerPosition
                 - pos.position).eulerAngles;
-            CloudContainer.CreateUnit(pos);
+            Game.CloudContainer.CreateUnit(pos);
         }
 
         private void CreateBalloon()
@@ -136,7 +136,7 @@ namespace GameController
             // with this flag.
             pos.unitFlag = 1;
 
-            CloudContainer.CreateUnit(pos);
+            Game.CloudContainer.CreateUnit(pos);
         }
 
         private Vector3 GetBalloonBombBirthPoint()

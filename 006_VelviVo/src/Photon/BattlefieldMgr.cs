@@ -544,7 +544,7 @@ namespace Photon
         {
             foreach (ChangedUnitData data in datas)
             {
-                UpdateUnitData(data);
+                UpdateUnitData(data.Parameters);
             }
         }
 

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Dravinix;
 using Dravinix.Base.EF5;
-using Dravinix.Battlefield;
 using Dravinix.Internals;
 using Dravinix.Realtime;
 using YooAsset;
@@ -426,7 +425,7 @@ namespace Photon
                             {
                                 // 帧率太卡，马上关闭游戏会导致广播信息收不到
                                 Dictionary<byte, object> para = new Dictionary<byte, object>();
-                                para[(byte)ParameterCode.ActorNr] = me.Get((byte)ParameterCode.ActorNr);
+                                para[(byte)ParameterCode.ActorNr] = me.Get<int>((byte)ParameterCode.ActorNr);
                                 para[(byte)ParameterCode.GroupId] = newGroupId;
                                 PhotonClient.RaiseEvent(GameEvent.OnRetainGroup, para);
                                 // Outgoing commands are flushed right away so the retain event
@@ -468,8 +467,8 @@ namespace Photon
                 {
                     yield break; //组队被拒绝者,组队结束前被开除，则不自动进入组队房间
                 }
-                int mAN = me.Get((byte)ParameterCode.ActorNr);
-                int retainAN = data.Get((byte)ParameterCode.ActorNr);
+                int mAN = me.Get<int>((byte)ParameterCode.ActorNr);
+                int retainAN = data.Get<int>((byte)ParameterCode.ActorNr);
                 // Only the client whose ActorNr matches the one sent in the retain event joins the
                 // new group.
                 if (mAN == retainAN)

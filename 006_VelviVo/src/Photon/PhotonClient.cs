@@ -413,7 +413,7 @@ namespace Photon
 		}
 
 		public static bool ShowLog = false;
-		public static void RaiseEvent(byte eventCode, object eventContent, bool sendReliable = true, RaiseEventOptions options = default(RaiseEventOptions))
+		public static void RaiseEvent(byte eventCode, object eventContent = null, bool sendReliable = true, RaiseEventOptions options = default(RaiseEventOptions))
 		{
 			if (ShowLog)
 			{

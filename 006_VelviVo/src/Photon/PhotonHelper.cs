@@ -139,7 +139,7 @@ namespace Photon
 			return ProfileMgr.AirbaseProfile.GetAttackPlanes(requiredCategory);
 		}
 
-		public static string GetCurrentPlane(GameMode gameMode, ActMode actMode, int stage, bool autoStart, int regionId)
+		public static string GetCurrentPlane(GameMode gameMode, ActMode actMode, int stage, bool autoStart = false, int regionId = 0)
 		{
 			// An activity mode takes priority over the game mode. Activity modes not listed below
 			// use the current plane, or its egg plane when one exists.

@@ -3,8 +3,6 @@ using Photon;
 using UnityEngine;
 using Dravinix;
 using Dravinix.Photon;
-using Dravinix.PlayerLifetimeAnalysis;
-using Dravinix.RankedMatch;
 using Dravinix.UnityTimer;
 using VelviVo;
 

@@ -9,7 +9,6 @@ using Dravinix.Effect;
 using Dravinix.GameFramework;
 using Dravinix.LifetimeBaseInterface;
 using Dravinix.Logic;
-using Dravinix.Pangolin;
 using Dravinix.Photon;
 using Dravinix.Realtime;
 

@@ -338,7 +338,7 @@ public class Activity_ChallengeMission : AbstractPage
     {
         var delayWaitTime = .2f;
         yield return Yielders.GetWaitForSeconds(delayWaitTime);
-        scrollRect.Move2TargetPosition(scrollRect.content.GetChild(Mathf.Max(0, idx)) as RectTransform);
+        scrollRect.Move2TargetPosition(scrollRect.content.GetChild(Mathf.Max(0, idx)) as RectTransform, 0.5f);
         yield return Yielders.EndOfFrame;
     }
 
@@ -413,7 +413,7 @@ public class Activity_ChallengeMission : AbstractPage
             }
             item.Des = LanguageManager.GetValue("TD_" + data.TaskId, string.Format("<color=#00328CCC>{0}</color>",data.Count));
             var iconStr_reward = "ChallengeMissionScore:" + data.PersonRwd[rewardLv].ToString();
-            item.SetUpRwdList(iconStr_reward : iconStr_reward);
+            item.SetUpRwdList(iconStr_reward);
             switch (state)
             {
                 case Dravinix.RewardTaskState.Rewardable:

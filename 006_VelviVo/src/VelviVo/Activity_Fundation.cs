@@ -401,7 +401,7 @@ namespace VelviVo
             float delay = 0.2f;
             yield return Yielders.GetWaitForSeconds(delay);
             // The delay gives the bound rows time to be laid out, so the target position is known.
-            this.scrollRect.Move2TargetPosition(this.scrollRect.content.GetChild(Mathf.Max(0, idx)) as RectTransform);
+            this.scrollRect.Move2TargetPosition(this.scrollRect.content.GetChild(Mathf.Max(0, idx)) as RectTransform, 0.5f);
             yield return Yielders.EndOfFrame;
         }
 

@@ -67,7 +67,7 @@ namespace VelviVo
                 MonoSingletonAC<TipsMgr>.Inst.Create(LanguageManager.GetValue("-32061"), Color.red);
                 return;
             }
-            ProfileMgr.GiftCodeExchangeProfile.ExchangeGiftCode(Code).OnRequestSuccess<JsonRPCResult>(t => {
+            ProfileMgr.GiftCodeExchangeProfile.ExchangeGiftCode(Code).OnRequestSuccess(t => {
                 // A success response can still carry an error code. That code string is used as
                 // the language key for the tip.
                 if (t.ContainsKey("EP_GCReward"))

@@ -341,7 +341,7 @@ namespace VelviVo{
                                     HandleCode(a.Code);
                                 }
                             });
-                    }, true, true, buttonBKGSpi:"H_BTN_Red_S");
+                    }, true, true, leftBtnImage:"H_BTN_Red_S");
                 });
         }
         /// <summary>

@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UIBinding;
+using EasingUtils = EasingCurvesUtil;
 
 namespace VelviVo
 {
@@ -163,7 +164,7 @@ namespace VelviVo
         /// </summary>
         public void OnTapInfo()
         {
-            if (!CurrentSeason.IsOpen())
+            if (!CurrentSeason.IsOpen(false))
             {
                 return;
             }
@@ -187,7 +188,7 @@ namespace VelviVo
                     for (int i = 0; i < probList.Count; i++)
                     {
                         var goodsProbItem = probList[i];
-                        var goodsItem = goodsProbItem.item;
+                        var goodsItem = goodsProbItem.Item1;
                         string resName = LocalizeUtils.GetRewardResName(goodsItem);
                         probStrList.Add((
                             $"{resName}x{goodsItem.amount}",

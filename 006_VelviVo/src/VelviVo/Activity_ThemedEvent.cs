@@ -1,4 +1,3 @@
-using Analytics;
 
 namespace VelviVo
 {

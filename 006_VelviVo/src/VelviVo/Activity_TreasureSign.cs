@@ -1,5 +1,4 @@
 using System;
-using Analytics;
 
 namespace VelviVo
 {
@@ -221,7 +220,7 @@ namespace VelviVo
             {
                 var payInfo = Dravinix.CfgDataCollection.GetTreasureSignCfgData().IAP;
                 var id = Dravinix.CfgDataCollection.GetProductIdCfgData().FindProductID(payInfo);
-                IAPManager.PurchaseProduct(id);
+                Dravinix.IAPManager.PurchaseProduct(id);
             }
             else
             {

@@ -1,4 +1,3 @@
-using Analytics;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,7 +86,7 @@ namespace VelviVo
             // After a refill the list scrolls back to its first row.
             if (ScrollRect.content.transform.childCount > 0)
             {
-                ScrollRectExtend.Move2TargetPosition(ScrollRect, ScrollRect.content.transform.GetChild(0).GetComponent<RectTransform>());
+                ScrollRectExtend.Move2TargetPosition(ScrollRect, ScrollRect.content.transform.GetChild(0).GetComponent<RectTransform>(), 0.5f);
             }
         }
         private void OnTapInvite()

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Analytics;
 
 namespace VelviVo
 {
@@ -72,7 +71,7 @@ namespace VelviVo
             // After a refill the list scrolls back to its first row.
             if (ScrollRect.content.transform.childCount > 0)
             {
-                ScrollRectExtend.Move2TargetPosition(ScrollRect, ScrollRect.content.transform.GetChild(0).GetComponent<RectTransform>());
+                ScrollRectExtend.Move2TargetPosition(ScrollRect, ScrollRect.content.transform.GetChild(0).GetComponent<RectTransform>(), 0.5f);
             }
         }
         private void OnTapInvite()

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using UnityEngine;
 using UIBinding;
-using UIDefine;
 using Dravinix;
 
 namespace VelviVo

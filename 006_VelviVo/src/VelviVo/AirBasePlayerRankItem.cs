@@ -113,7 +113,7 @@ namespace VelviVo
             bool isLocal = Singleton<UserProfile>.Inst.IsMe(PlayerId);
             IsLocalPlayer = isLocal;
             // The background is picked by row index, not by rank.
-            BKGSprite = UIDataUtils.GetRankItemBKGIcon(index);
+            BKGSprite = UIDataUtils.GetRankItemBKGIcon(index, false);
             // VIP means the expiry stamp is later than the current server time.
             IsVip = vipTimeStamp > MonoSingleton<TimeManager>.Inst.ServerTimestamp;
             AliasType = PageHepler.GetAliasType(IsVip, Convert.ToInt32(dataList[9]) == 1);

@@ -24,7 +24,7 @@ namespace VelviVo
         {
             int fDataId = AirbaseFacilityTypeUtils.GetFacilityId(AirbaseFacilityType.Commander);
             // The effect and sound play only after the rebuild request finishes.
-            await ProfileMgr.AirbaseProfile.ReBuildFacility(fDataId);
+            await ProfileMgr.AirbaseProfile.ReBuildFacility(fDataId, ProfileMgr.AirbaseProfile.GetFacility(fDataId)?.Slot ?? 0, false);
             // The site manager may not exist after the await, for example if the scene changed.
             if (MonoSingleton<AirbaseFacilitySiteMgr>.Exist())
             {

@@ -45,7 +45,7 @@ namespace VelviVo
                             page.RefreshRewards();
                         }
                     });
-                });
+                }, ResAddType.Receive);
             }
             else
             {
@@ -73,7 +73,7 @@ namespace VelviVo
 							page.RefreshRewards();
 						}
 					});
-				});
+				}, ResAddType.Receive);
 			}
 			else
 			{

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using UIBinding;
 using UnityEngine;
 using Dravinix;
+using HangarStep = Dravinix.TutorialStep;
 
 namespace VelviVo
 {

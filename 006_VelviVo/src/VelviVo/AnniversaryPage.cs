@@ -109,7 +109,9 @@ namespace VelviVo
         {
             "", "Anniversary_Rank", "Anniversary_Manual","Anniversary_Squad","Anniversary_Party"
         };
-        public void OnTapBtn(object[] index)
+        // Tab numbers as other pages name them; the manual's team button opens tab 3, the squad page.
+        public enum TabType { Anniversary_Week = 3 }
+        public void OnTapBtn(params object[] index)
         {
             if (index.Length == 0) return;
             ActiveIndex = (int)index[0];

@@ -271,7 +271,7 @@ namespace VelviVo
         }
         private void OnTapTeam()
         {
-            if (!CheckValid()) return; else if (PageMgr.GetExistedPage("AnniversaryPage") is AnniversaryPage { isActiveAndEnabled: true } page) { page.OnTapBtn(AnniversaryPage.TabType.Anniversary_Week); }
+            if (!CheckValid()) return; else if (PageMgr.GetExistedPage("AnniversaryPage") is AnniversaryPage { isActiveAndEnabled: true } page) { page.OnTapBtn((int)AnniversaryPage.TabType.Anniversary_Week); }
         }
         private void OnTapShowPlane()
         {

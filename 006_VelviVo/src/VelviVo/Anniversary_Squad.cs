@@ -214,13 +214,13 @@ namespace VelviVo
                 if (item.PlayerExist)
                 {
                     var data = list[i];
-                    item.playerId = data.playerId;
-                    item.teamId = data.teamId;
-                    item.Avatar = UIDataUtils.GetAvatarSprite(data.robotId);
+                    item.playerId = data.userId;
+                    item.teamId = data.taskId; // the member's "tId" field
+                    item.Avatar = UIDataUtils.GetAvatarSprite(data.avatar);
                     item.Name = data.name;
                     // Level is derived from stored exp: with expPerLv 100, lv 250 gives 250 / 100
                     // + 1 = 3, and 0 exp is level 1.
-                    item.Level = data.lv / expPerLv + 1;
+                    item.Level = data.exp / expPerLv + 1;
                     item.IsMe = item.playerId == Singleton<UserProfile>.Inst.id;
                     item.IsCaptain = i == 0;
                     if (item.IsCaptain)

@@ -158,7 +158,7 @@ namespace VelviVo
             // so the slot is not unlocked by that tap.
             if(!ResHelper.IsResEnough(cost))
             {
-                PurchaseWorkflow.Inst.StartPurchase(cost);
+                PurchaseWorkflow.Inst.StartPurchase(cost, null);
                 return;
             }
             string title = LanguageManager.GetValue("UnlockSlot");
@@ -171,7 +171,7 @@ namespace VelviVo
                     // leaves it locked.
                     ProfileMgr.BattleChestProfile.UnlockSlot(slotId);
                 });
-            });
+            }, string.Empty);
         }
     }
 }

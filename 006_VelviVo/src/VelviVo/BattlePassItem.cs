@@ -243,7 +243,7 @@ namespace VelviVo
         private void setBgAndRcvState(int btnIdx)
         {
             TaskFinished = (ProfileMgr.BattlePassProfile.GetAmt(btnIdx) >= CfgItem.Amt);
-            NormalRewardReceived = ProfileMgr.BattlePassProfile.IsRewardReceived(btnIdx, PositionIndex);
+            NormalRewardReceived = ProfileMgr.BattlePassProfile.IsRewardReceived(btnIdx, PositionIndex, false);
             ExtRewardReceived = ProfileMgr.BattlePassProfile.IsRewardReceived(btnIdx, PositionIndex, true);
             NormalCanReceive = (!NormalRewardReceived && TaskFinished);
             ExtCanReceive = (!ExtRewardReceived && TaskFinished && ProfileMgr.BattlePassProfile.IsAdvBuy(btnIdx));

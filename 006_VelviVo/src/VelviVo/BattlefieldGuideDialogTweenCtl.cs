@@ -1,4 +1,5 @@
 using UnityEngine;
+using DG.Tweening;
 
 namespace VelviVo
 {

@@ -74,9 +74,9 @@ namespace VelviVo
                 LanguageManager.GetValue("MoveoutBlackListTip", LocalizeUtils.FormatStringHighlight(UserAlias)),
                 string.Empty,
                 "Cancel",
-                leftCallback: null,
+                null,
                 "OK",
-                rightCallback: () =>
+                () =>
                 {
                     // The alias is copied before the request, so the success tip shows the name as
                     // it was at tap time even if the row is reused for someone else before the
@@ -93,7 +93,7 @@ namespace VelviVo
                     });
                 },
                 true, true,
-                param: null,"H_BTN_Red_S");
+                null,"H_BTN_Red_S");
         }
 
         #endregion

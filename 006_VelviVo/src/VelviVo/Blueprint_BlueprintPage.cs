@@ -345,7 +345,7 @@ namespace VelviVo
         void OnTapItem(ItemContext itemContext)
         {
             var item = (BlueprintItem) itemContext;
-            if (item.Template == BlueprintTemplate.AcePlane)
+            if ((BlueprintTemplate)item.Template == BlueprintTemplate.AcePlane)
             {
                 // An ace plane without a star, or with its open reward not yet received, opens the
                 // unlock popup; otherwise it opens the task popup.

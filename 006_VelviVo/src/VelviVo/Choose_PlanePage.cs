@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Dravinix;
 using Dravinix.Base.EF5;
-using Dravinix.LangCategory;
 using Dravinix.Realtime;
 
 namespace VelviVo
@@ -585,7 +584,7 @@ namespace VelviVo
       yield return new WaitForSeconds(0.2f);
       if (scroll != null)
       {
-         scroll.Move2TargetPosition(scroll.content.GetChild(idx) as RectTransform, duration: 0.2f);
+         scroll.Move2TargetPosition(scroll.content.GetChild(idx) as RectTransform, 0.2f);
       }
    }
 

@@ -53,7 +53,7 @@ namespace VelviVo
         /// </summary>
         void OnTapBtn()
         {
-            if (State == (int)ChristmasActProfile.ContributionTeamRewardState.Receivable)
+            if (State == (int)RewardTaskState.Receivable)
             {
                 Client.BlockedRequest("ChristmasActLogic:ReceiveContributionTeamReward", _data.Index).OnRequestCompleted((result) =>
                 {

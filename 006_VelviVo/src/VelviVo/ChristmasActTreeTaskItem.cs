@@ -50,7 +50,7 @@ namespace VelviVo
 
         void OnTapBtn()
         {
-            if (State == (int)ChristmasActProfile.TreeTaskState.Receivable)
+            if (State == (int)RewardTaskState.Receivable)
             {
                 // The reward balance popup and analytics run only on success, so a failed claim
                 // shows nothing.
@@ -60,7 +60,7 @@ namespace VelviVo
                     GA.GameAnalysis.GA_ChristmasAct_ReceiveTreeTaskReward(_data);
                 });
             }
-            else if (State == (int)ChristmasActProfile.TreeTaskState.UnFinish)
+            else if (State == (int)RewardTaskState.Unfinish)
             {
                 PageHepler.TaskJumpTo(_data.Id);
             }

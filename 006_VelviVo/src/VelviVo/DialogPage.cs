@@ -140,7 +140,7 @@ namespace VelviVo
         /// The one-button form. The left and right keys are written as null rather than left out,
         /// so a reused pageParam can't carry a second button's text or action into this dialog.
         /// </summary>
-        public static void Show(string title, string message, string submessage, string centerBtnTxt, Action btnEvtHandle, bool closeVisible = true, bool cancelable = true, PageParam pageParam = null)
+        public static void Show(string title, string message, string submessage = null, string centerBtnTxt = "OK", Action btnEvtHandle = null, bool closeVisible = true, bool cancelable = true, PageParam pageParam = null)
         {
             var pageName = "ConfirmPage";
 

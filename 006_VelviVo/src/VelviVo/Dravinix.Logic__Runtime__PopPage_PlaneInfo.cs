@@ -1101,7 +1101,7 @@ namespace VelviVo
                     ProfileMgr.PlaneProfile.PurchasePlane(_planeCode, flag).OnRequestSuccess((JsonRPCResult task) =>
                     {
                         Messenger<string>.Broadcast("PurchasePlaneSuccess", _planeCode);
-                        PageHepler.ShowNewPlane(_planeCode);
+                        PageHepler.ShowNewPlane(_planeCode, "");
                         Hide();
                         GA.GameAnalysis.GA_PurchasePlane(cost, _planeCode, flag);
                         GA.GameAnalysis.GA_OwnerPlane(_planeCode);

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UIBinding;
 using Dravinix;
 using DG.Tweening;
-using UI;
 using Dravinix.IAP;
 
 namespace VelviVo

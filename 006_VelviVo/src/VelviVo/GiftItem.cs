@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UIBinding;
 using Dravinix;
 using DG.Tweening;
-using UI;
 
 namespace VelviVo
 {

@@ -22,7 +22,7 @@ namespace VelviVo
                             // The exchange request runs only after StartPurchase invokes this
                             // callback; the reward popup waits for server success and shows the
                             // amount fixed at setup.
-                            _ = Client.BlockedRequest("StoreLogic:GoldExchange", _id).OnRequestSuccess(
+                            Client.BlockedRequest("StoreLogic:GoldExchange", _id).OnRequestSuccess(
                                 result =>
                                 {
                                     PageHepler.Workflow_ShowRewardBalance(new ()

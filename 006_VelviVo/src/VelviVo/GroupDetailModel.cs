@@ -1,10 +1,8 @@
 using Photon.Realtime;
 using static Dravinix.BattleFlag;
-using Dravinix.GameParameter;
 using Dravinix.Realtime;
 using Dravinix.Singleton;
 using Dravinix.Aot;
-using Dravinix.DynamicAct;
 using Dravinix.Realtime;
 using Dravinix.Singleton;
 using Photon.Realtime;
@@ -12,7 +10,6 @@ using UnityEngine;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.CfgData;
-using Dravinix.SGPVP;
 
 namespace VelviVo
 {

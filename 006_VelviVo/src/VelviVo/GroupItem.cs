@@ -7,7 +7,6 @@ namespace VelviVo {
     using Dravinix.Aot;
     using Dravinix.Base.EF5;
     using Dravinix.Realtime;
-    using Dravinix.TalkingData;
     
     /// <summary>
     /// One member slot in a team or room. SetUpWithMode must be called first, because the tap

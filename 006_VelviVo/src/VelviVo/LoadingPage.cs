@@ -4,7 +4,7 @@ using UnityEngine;
 using Dravinix;
 using Dravinix.GameFramework;
 using Photon;
-using VelviVo.UIPage;
+using static VelviVo.UIPage;
 
 /// <summary>
 /// Log 加载界面

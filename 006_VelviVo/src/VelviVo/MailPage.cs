@@ -212,7 +212,7 @@ namespace VelviVo
 			IsInTeam = !Singleton<UserProfile>.Inst.InTeam && MailTypeIndex == 1 && GameFuncMgr.IsTeamOpened();
 			// LockPage may have been shown by the team tab. Hiding it here means switching tabs
 			// never leaves the lock overlay on top.
-			PageMgr.Hide("LockPage", reuse: true);
+			PageMgr.Hide("LockPage");
 			
 			RefreshPage();
 		}

@@ -639,7 +639,7 @@ namespace VelviVo
         {
             base.OnFinishBringIn();
             
-            MonoSingleton<AutoPopPageManager>.Inst.AutoPop();
+            MonoSingletonAC<AutoPopPageManager>.Inst.AutoPop();
 
             // The chest animation is skipped when another redirect key is pending, and the
             // newChestFlag pop is skipped too, so the flag survives for a later visit.

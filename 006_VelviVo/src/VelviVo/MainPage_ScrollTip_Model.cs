@@ -244,7 +244,7 @@ namespace VelviVo
             ChampionsLeagueCompetitionType type = default;
             int                            day  = default;
             CfgDataCollection.GetChampionsLeagueCfgData().CheckCurCompetitionBattleLeftTime(
-                ProfileMgr.ChampionsLeagueProfile.ChampionsBattleTimeIndex, ref type, ref day);
+                ProfileMgr.ChampionsLeagueProfile.ChampionsBattleTimeIndex, out type, out day);
             switch (type)
             {
                 // Competition types that are not listed leave the icon and title unchanged.
@@ -412,7 +412,7 @@ namespace VelviVo
                     break;
                 case ScrollTipMode.Challenge:
                     leftTime = CfgDataCollection.GetChampionsLeagueCfgData()
-                                                .CheckCurCompetitionBattleLeftTime(ProfileMgr.ChampionsLeagueProfile.ChampionsBattleTimeIndex, ref type, ref day);
+                                                .CheckCurCompetitionBattleLeftTime(ProfileMgr.ChampionsLeagueProfile.ChampionsBattleTimeIndex, out type, out day);
                     durable = leftTime <= 0;
                     if (!durable)
                     {

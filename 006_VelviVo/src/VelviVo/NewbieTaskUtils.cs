@@ -109,14 +109,14 @@ namespace VelviVo
             // AddListener is called.
             if (_isRegisterEvt)
                 return;
-            Messenger<string>.AddListener(Dravinix.Event.PageDismissEvt, OnPageDismissEvt);
+            Messenger<string>.AddListener(MessengerName.MSG_PageDismissEvt, OnPageDismissEvt);
             _isRegisterEvt = true;
         }
         public static void RemoveListener()
         {
             if (_isRegisterEvt == false)
                 return;
-            Messenger<string>.RemoveListener(Dravinix.Event.PageDismissEvt, OnPageDismissEvt);
+            Messenger<string>.RemoveListener(MessengerName.MSG_PageDismissEvt, OnPageDismissEvt);
             _isRegisterEvt = false;
         }
         public static void Release()

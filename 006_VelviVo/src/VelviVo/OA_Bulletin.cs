@@ -65,7 +65,7 @@ namespace VelviVo
             Refresh();
             // Subscribed here and unsubscribed in OnDismiss, so each bring-in/dismiss pair has to
             // stay balanced or the handler will fire more than once.
-            BtnList.OnItemSelect += new ItemSelectDelegate(this.BtnList_OnItemSelect);
+            BtnList.OnItemSelect += new Action<ItemContext>(this.BtnList_OnItemSelect);
             // On first open the first notice is selected automatically. GetItem(0) on an empty
             // list is passed to the null check in the handler.
             if (this._lastClickBtn == null)
@@ -79,7 +79,7 @@ namespace VelviVo
 
         public override void OnDismiss(bool destroyed)
         {
-            BtnList.OnItemSelect -= new ItemSelectDelegate(this.BtnList_OnItemSelect);
+            BtnList.OnItemSelect -= new Action<ItemContext>(this.BtnList_OnItemSelect);
             base.OnDismiss(destroyed);
 
             Messenger.RemoveListener("UserProfileUpdate", OnUserProfileUpdate);

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UIBinding;
 using Dravinix;
-using Dravinix.Base.GF2;
 using Dravinix.Base.EF5;
 using Dravinix.Realtime;
 
@@ -155,7 +154,7 @@ namespace VelviVo {
             }
         }
 
-        public static void ShowNewPlane(string planeCode, string eggPlaneCode) {
+        public static void ShowNewPlane(string planeCode, string eggPlaneCode = "") {
             // Nothing happens when this singleton does not exist, so no focus, particle or tip.
             if (MonoSingleton<Han>.Exist()) {
                 MonoSingleton<Han>.Inst.FocusPlane(planeCode, eggPlaneCode);
@@ -243,7 +242,7 @@ namespace VelviVo {
                         mainPage.OnTapSocial();
                         // The donate request opens only for a player in a team whose team page
                         // already exists.
-                        if (ProfileMgr.LocalUserProfile.InTeam) {
+                        if (UserProfile.Inst.InTeam) {
                             Social_Team social_Team = PageMgr.GetExistedPage("Social_Team") as Social_Team;
                             if (social_Team != null) {
                                 social_Team.OnTapDonateRequest();
@@ -369,7 +368,7 @@ namespace VelviVo {
             // -1 means the caller gave no league level, so the player's rank is worked out from
             // the current medal score.
             if (leagueLevel == -1) {
-                var userProfile = ProfileMgr.LocalUserProfile;
+                var userProfile = UserProfile.Inst;
                 var curMedalScore = userProfile.Medal;
                 leagueLevel = CfgDataCollection.GetRankEtcCfgData().GetRank(curMedalScore);
             }
@@ -685,7 +684,7 @@ namespace VelviVo {
             return type1 + type2;
         }
 
-        public static void ShowPhotonDisconnectPage(bool needLogout) {
+        public static void ShowPhotonDisconnectPage(bool needLogout = false) {
             PageMgr.Hide("PopPage_TerritoryCountTime");
             PhotonDisconnectPage.Show("ConnectFailed", "ConnectFailedMsg", () => {
                 if (needLogout) {

@@ -36,7 +36,7 @@ namespace VelviVo
                                 // The null-conditional skips the success handler when
                                 // BlockedRequest gives no request, so no tip appears.
                                 Client.BlockedRequest("StoreLogic:ExchangeParts", PartType)
-                                    ?.OnRequestSuccess(_ => {
+                                    .OnRequestSuccess(_ => {
                                         MonoSingletonAC<TipsMgr>.Inst.Create(LanguageManager.GetValue("ExchangeSuccessfulTip", LocalizeUtils.GetCostTypeName(toPartType), convertValue));
                                     });
                             }

@@ -38,7 +38,7 @@ namespace VelviVo
 			string name = "";
 			string desc = "";
 			// SeasonTitle must be "S" followed by digits; any other form makes Parse throw.
-			LocalizeUtils.GetChampionsRewardNameAndDesc(ConstType, System.Int32.Parse(SeasonTitle.Replace("S", "")), ref name, ref desc);
+			LocalizeUtils.GetChampionsRewardNameAndDesc(ConstType, System.Int32.Parse(SeasonTitle.Replace("S", "")), out name, out desc);
 			MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.Top,
 				PageParam.Hash(
 					"title", name,

@@ -69,7 +69,7 @@ namespace VelviVo
             if (IsNewAvatar)
             {
                 Dravinix.ProfileMgr.LocalUserProfile.OwnAvatar = Dravinix.Singleton<Dravinix.UserProfile>.Inst.OwnAvatar;
-                Messenger<List<int>>.Broadcast("MSG_RefrehMarkItem", new List<int>(1) { (int)Dravinix.MarkType.Avatar_new, (int)Dravinix.MarkType.PlayBtnBubble }, MessengerMode.DONT_REQUIRE_LISTENER);
+                Messenger<List<int>>.Broadcast("MSG_RefrehMarkItem", new List<int>(1) { (int)Dravinix.MenuType.Avatar_new, (int)Dravinix.MenuType.PlayBtnBubble }, MessengerMode.DONT_REQUIRE_LISTENER);
             }
             
             if (string.IsNullOrEmpty(NewAvatarId))
@@ -89,7 +89,7 @@ namespace VelviVo
             // Waits one frame so the layout has been rebuilt from the new models before the scroll
             // is moved.
             yield return Yielders.EndOfFrame;
-            scroll.MoveTo(index, 10, ignoreTitle: true);
+            scroll.MoveTo(index, 10);
         }
 
 

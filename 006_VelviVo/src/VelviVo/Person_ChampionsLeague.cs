@@ -66,7 +66,7 @@ namespace VelviVo
 			string desc = "";
 			// SeasonTitle is expected to be "S" followed by digits, e.g. "S3" gives 3; any other
 			// form makes Parse throw.
-			LocalizeUtils.GetChampionsRewardNameAndDesc(ConstType, System.Int32.Parse(SeasonTitle.Replace("S", "")), ref name, ref desc);
+			LocalizeUtils.GetChampionsRewardNameAndDesc(ConstType, System.Int32.Parse(SeasonTitle.Replace("S", "")), out name, out desc);
 			MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.Top,
 				PageParam.Hash(
 					"title", name,

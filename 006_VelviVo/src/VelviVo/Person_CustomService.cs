@@ -178,7 +178,7 @@ namespace VelviVo
 		        MonoSingletonAC<TipsMgr>.Inst.Create("EmptyEmailAccount");
 		        return;
 	        }
-	        if (!RegexPools.EmailRegex.IsMatch(CommonUsedEmail))
+	        if (!Dravinix.RegexPools.EmailRegex.IsMatch(CommonUsedEmail))
 	        {
 		        MonoSingletonAC<TipsMgr>.Inst.Create("IncorrectEmailFormat");
 		        return;

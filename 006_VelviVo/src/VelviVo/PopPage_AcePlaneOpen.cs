@@ -130,7 +130,7 @@ namespace VelviVo
                         GA.GameAnalysis.GA_AcePlane(_planeCode, 101);
                         OnTapClose();
                     });
-                });
+                }, Dravinix.ResAddType.Receive);
             }
             else
             {

@@ -1,4 +1,3 @@
-using Einhander.Arena;
 using UnityEngine;
 using UIBinding;
 using Dravinix;

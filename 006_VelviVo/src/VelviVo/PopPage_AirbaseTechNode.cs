@@ -261,7 +261,7 @@ namespace VelviVo
                 MonoSingletonAC<TipsMgr>.Inst.Create("TechnologyPointsNotEnoughTip");
                 return;
             }
-            var result = await ProfileMgr.AirbaseProfile.UpgradeNode(NodeConfig);
+            var result = await ProfileMgr.AirbaseProfile.UpgradeNode(NodeConfig, 0);
             if (result.Success)
             {
                 UnitsAudioHelper.PlayUIClip("BPUpgrade");

@@ -280,7 +280,7 @@ namespace VelviVo
                                 // before the exchange runs. Example: 5 per exchange and count 3
                                 // checks 15.
                                 PageHepler.CheckExceedBeforeAdd(item.Config.Reward.resId,
-                                    item.Config.Reward.amount * count, exchangeAction);
+                                    item.Config.Reward.amount * count, exchangeAction, ResAddType.Exchange, true);
                                 break;
 
                             case ActivityType.EggPlane:
@@ -298,9 +298,10 @@ namespace VelviVo
                                         {
                                             ProfileMgr.EggPlaneProfile.ExchangeBattle(item.PositionIndex);
                                         },
-                                        blackMask: true,
-                                        closeMask: true,
-                                        btnType: "H_BTN_Red_S"
+                                        true,
+                                        true,
+                                        null,
+                                        "H_BTN_Red_S"
                                     );
                                 }
                                 else
@@ -316,13 +317,14 @@ namespace VelviVo
                                 };
                         
                                 PageHepler.CheckExceedBeforeAdd(item.Config.Reward.resId,
-                                    item.Config.Reward.amount * count, addAciton);
+                                    item.Config.Reward.amount * count, addAciton, ResAddType.Exchange, true);
                                 break;
                         }
                     },
-                    blackMask: true,
-                    closeMask: true,
-                    btnType: "H_BTN_Red_S"
+                    true,
+                    true,
+                    null,
+                    "H_BTN_Red_S"
                 );
             }
         }

@@ -60,12 +60,12 @@ namespace VelviVo
             {
                 var item = ApplyList.GetItem(i);
                 var data = list[i];
-                item.Avatar = UIDataUtils.GetAvatarSprite(data.playerAvatar);
-                item.Name = data.playerName;
+                item.Avatar = UIDataUtils.GetAvatarSprite(data.avatar);
+                item.Name = data.name;
                 // The level comes from integer division, so 250 exp at 100 per level gives level
                 // 2. ExpPerLv must not be zero.
-                item.Level = data.playerExp / CfgDataCollection.GetAnniversaryManualCfgData().ExpPerLv;
-                item.JoinPlayerId = data.playerId;
+                item.Level = data.exp / CfgDataCollection.GetAnniversaryManualCfgData().ExpPerLv;
+                item.JoinPlayerId = data.userId;
             }
         }
 

@@ -208,7 +208,7 @@ namespace VelviVo
         
         public override void OnFinishDismiss(bool destroyed)
         {
-            if (HangarGuider.Exist && HangarGuider.Inst.Step == TutorialState.LAB_CREATE_EQUIP && GameFuncMgr.IsLabOpened()) {
+            if (HangarGuider.Exist && HangarGuider.Inst.Step == TutorialStep.LAB_CREATE_EQUIP && GameFuncMgr.IsLabOpened()) {
                 HangarGuider.Inst.CompleteCurrentState();
             }
             // The callback runs once and is then cleared, so a later dismiss does not call it

@@ -110,7 +110,7 @@ public class PopPage_BattleDetail : AbstractPage
             if (data.PlayerType == 0)
             {
                 // Any camp other than ECampTeam.One is put on the blue side.
-                if (data.Camp == (int)ECampTeam.One)
+                if (data.Camp == (int)Camp.Red)
                 {
                     redTeams.Add(data);
                 }
@@ -155,7 +155,7 @@ public class PopPage_BattleDetail : AbstractPage
         
         // The viewer's camp always comes first. Red 3, blue 1 reads "3:1" for a red viewer and
         // "1:3" for a blue viewer.
-        if (myCamp == (int)ECampTeam.One)
+        if (myCamp == (int)Camp.Red)
         {
             Score = string.Format("{0}:{1}", red, blue);
         }
@@ -175,8 +175,8 @@ public class PopPage_BattleDetail : AbstractPage
         // Set early so a throw in the row loop does not leave the old value. Line 224 replaces it.
         SetDispBattleInfo(true);
         int count = Mathf.Max(redTeams.Count, blueTeams.Count);
-        List<BattleDetailData> leftDatas = myCamp == (int)ECampTeam.One ? redTeams : blueTeams;
-        List<BattleDetailData> rightDatas = myCamp == (int)ECampTeam.One ? blueTeams : redTeams;
+        List<BattleDetailData> leftDatas = myCamp == (int)Camp.Red ? redTeams : blueTeams;
+        List<BattleDetailData> rightDatas = myCamp == (int)Camp.Red ? blueTeams : redTeams;
         // With no rows at all, two empty rows are still drawn so the list is not blank.
         if(count == 0){
             count = 2;

@@ -93,7 +93,7 @@ namespace VelviVo
                 });
                 // This page hides right after the purchase starts, without waiting for either
                 // callback.
-                Hide(necessary: true);
+                Hide(true);
             }
         }
     }

@@ -777,7 +777,7 @@ namespace VelviVo
                                 Hide(true);
                             });
                         }
-                    }, useBlackMask: true, blockClose: true, btnBGSprName: "H_BTN_Red_S");
+                    }, true, true, null, "H_BTN_Red_S");
                 }
                 else
                 {

@@ -48,9 +48,9 @@ namespace VelviVo
 	        }
 	        
 	        if(gameMode == GameMode.ChampionsLeagueGroupCompetition)
-		        SubTitle =	 LanguageManager.GetValue("ChampionCupGroupScrollTitle", args: season);
+		        SubTitle =	 LanguageManager.GetValue("ChampionCupGroupScrollTitle", season);
 	        else if(gameMode == GameMode.ChampionsLeagueFinalCompetition)
-		        SubTitle =	 LanguageManager.GetValue("ChampionCupFinalScrollTitle", args: season);
+		        SubTitle =	 LanguageManager.GetValue("ChampionCupFinalScrollTitle", season);
 	        // The battle id is popped, so it is read only once per showing; it defaults to 0.
 	        championsLeagueBattleId = Param.TryPopGet("championsLeagueBattleId", 0);
 	        GameAnalysis.GA_ChampionsLeague_QuickOver(gameMode, championsLeagueBattleId);

@@ -1,7 +1,6 @@
 using UIBinding;
 using Dravinix;
 using Dravinix.Base.EF5;
-using Dravinix.NetWork;
 
 namespace VelviVo {
     /// <summary>

@@ -161,7 +161,7 @@ namespace VelviVo
         {
             // Ignores taps while the versus page is already open, so a second tap can't start a
             // second match.
-            if (PageMgr.IsPageActive(PageName.PopPage_Versus))
+            if (PageMgr.IsPageActive(global::VelviVo.PageName.PopPage_Versus))
             {
                 return;
             }
@@ -223,7 +223,7 @@ namespace VelviVo
                             // The versus page opens only after the group match command has
                             // succeeded; on failure the player sees a dialog and stays on this
                             // page.
-                            PageMgr.ShowBasePage(PageName.PopPage_Versus, PageParam.Hash("AutoStart", true, "ChampionsLeagueGroupType", CLGroupMgr.MatchGroupType));
+                            PageMgr.ShowBasePage(global::VelviVo.PageName.PopPage_Versus, PageParam.Hash("AutoStart", true, "ChampionsLeagueGroupType", CLGroupMgr.MatchGroupType));
                         });
 
                 }
@@ -252,7 +252,7 @@ namespace VelviVo
             "KnockOutMatchRule",LanguageManager.GetValue("KnockOutMatchRuleIntro",cfgItem.SeasonId,cfgItem.MaxUsePlaneCategory, PlaneCategory._500,cfgItem.MaxUsePlaneCategory),
             "KnockOutScoreRule","KnockOutScoreRuleMsg"
             };
-            PageMgr.ShowPopPage(PageName.PopPage_Info, PageParam.Hash(
+            PageMgr.ShowPopPage(global::VelviVo.PageName.PopPage_Info, PageParam.Hash(
                 "dataArr", dataArr, "title", LanguageManager.GetValue("KnockOutRulesTitle")
                 ));
         }

@@ -679,7 +679,7 @@ namespace VelviVo
                 if (currentGroup != null)
                 {
                     // Preparation groups (GroupId 3 and below) cannot be entered from this button.
-                    if (currentGroup.GroupId <= 3)
+                    if ((int)currentGroup.GroupId <= 3)
                     {
                         return;
                     }
@@ -767,7 +767,7 @@ namespace VelviVo
                 }
 
                 //预备房间
-                if (currentGroup.GroupId <= 3)
+                if ((int)currentGroup.GroupId <= 3)
                 {
                     BattleLeftTime = "";
                     return;
@@ -789,7 +789,7 @@ namespace VelviVo
             else
             {
                 //预备房间
-                if (currentGroup.GroupId <= 3)
+                if ((int)currentGroup.GroupId <= 3)
                 {
                     HavBattleRoom = false;
                     BattleLeftTime = "";
@@ -1187,7 +1187,7 @@ namespace VelviVo
             else//在做赛齐排 按杯内赛况填充
             {
                 //先按分组时A-D 进组优先 再按战斗次序 4 3 1 倒序一次的倒排，再分开1-4 和5-8组
-                List<CLGroup> finalsRankIn8Groups = CLGroupMgr.Inst.GetRankIn8Groups();
+                finalsRankIn8Groups = CLGroupMgr.Inst.GetRankIn8Groups();
                 // Before the finals groups exist, the bracket is filled from the group-stage
                 // results. Groups are ordered by GroupId first and BattleId second, so each pair
                 // of adjacent entries belongs to one group. The index picks below depend on this

@@ -589,7 +589,7 @@ namespace VelviVo
                 else
                 {
                     string name = LanguageManager.GetValue("KnockOutEnteredPlayer", curGroup[i]);
-                    Debuglog.LogWarning("字典不存在玩家信息: " + name);
+                    UnityEngine.Debug.LogWarning("字典不存在玩家信息: " + name);
                 }
             }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ModuleGlobal;
 using Dravinix;
 using Dravinix.Base.EF5;
 

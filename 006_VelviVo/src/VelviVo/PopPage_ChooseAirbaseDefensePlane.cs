@@ -1,6 +1,3 @@
-using ModuleBase;
-using ModuleGlobal;
-using ModuleNetwork;
 using UIBinding;
 using Dravinix;
 

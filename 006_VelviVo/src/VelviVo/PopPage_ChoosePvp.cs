@@ -1,9 +1,5 @@
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Madmin;
-using Mode.Versus;
-using ModuleBase;
-using ModuleGlobal;
 using UIBinding;
 using Dravinix;
 using Dravinix.Base.EF5;

@@ -140,7 +140,7 @@ namespace VelviVo
 			{
 				// Only set when the tutorial controller exists, otherwise IsInTutorial keeps its
 				// previous value.
-				IsInTutorial = (Dravinix.TutorialController.CurFTState) != TutorialFTState.END;
+				IsInTutorial = (Dravinix.TutorialController.CurFTState) != Dravinix.FightTutorialState.END;
 			}
 		}
 		public override void OnBringIn()

@@ -62,7 +62,7 @@ namespace VelviVo
 
             // The icon is chosen from type and rarity before the purchase, since no equipment id
             // exists yet.
-            StandardModel.Icon = UIDataUtils.GetEquipmentIcon(StandardModel.EquipmentType, (int)StandardModel.EquipmentRarity);
+            StandardModel.Icon = UIDataUtils.GetEquipmentIcon(StandardModel.EquipmentType, (int)StandardModel.EquipmentRarity, 0);
             
         }
 
@@ -71,7 +71,7 @@ namespace VelviVo
             base.OnFinishDismiss(destroyed);
             // The hangar guide only advances when it is waiting on this exact step and the lab is
             // open; otherwise closing this page leaves the guide untouched.
-            if (HangarGuider.Exist && HangarGuider.Inst.Step == Step.WaitForCreateEquipConfirm && GameFuncMgr.IsLabOpened())
+            if (HangarGuider.Exist && HangarGuider.Inst.Step == TutorialStep.WaitForCreateEquipConfirm && GameFuncMgr.IsLabOpened())
             {
                 HangarGuider.Inst.CompleteCurrentState();
             }

@@ -214,7 +214,7 @@ namespace VelviVo
 				string currentPlaneCode = MonoSingleton<Han>.Inst.CurrentPlaneCode;
 				// An experience plane whose trial has ended can't start a fight; the player is
 				// sent back to the main page instead.
-				if (!ProfileMgr.PlaneProfile.IsPlaneUsable(currentPlaneCode, includeTestPlane: true) && ProfileMgr.SeasonManualProfile.IsExperiencePlane(currentPlaneCode))
+				if (!ProfileMgr.PlaneProfile.IsPlaneUsable(currentPlaneCode, true) && ProfileMgr.SeasonManualProfile.IsExperiencePlane(currentPlaneCode))
 				{
 					DialogPage.Show("Tip", LanguageManager.GetValue("TestFeaturedPlaneEndedMsg", LocalizeUtils.GetPlaneName(currentPlaneCode, "")), null, "Ok", delegate
 					{

@@ -124,13 +124,13 @@ namespace VelviVo
 					switch (j)
 					{
 					case 0:
-						item2.Init(new RewardContentItem($"gold:{modeChestTotalReward.goldNum}"), refresh: false);
+						item2.Init(new RewardContentItem($"gold:{modeChestTotalReward.goldNum}"), false);
 						break;
 					case 1:
-						item2.Init(new RewardContentItem($"T1:{modeChestTotalReward.chipNum}"), refresh: false);
+						item2.Init(new RewardContentItem($"T1:{modeChestTotalReward.chipNum}"), false);
 						break;
 					case 2:
-						item2.Init(new RewardContentItem($"LT_RY:{modeChestTotalReward.blueprintNum}"), refresh: false);
+						item2.Init(new RewardContentItem($"LT_RY:{modeChestTotalReward.blueprintNum}"), false);
 						break;
 					}
 				}

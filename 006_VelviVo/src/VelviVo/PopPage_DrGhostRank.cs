@@ -222,7 +222,7 @@ namespace VelviVo
 			SubContentVisible = false;
 			while (_lastTabs.Count != 0)
 			{
-				PageMgr.Hide(_lastTabs.Pop(), checkAndRecoverPopPage: true, includeAnimation: false);
+				PageMgr.Hide(_lastTabs.Pop(), withTween: false);
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace VelviVo
 			// Pop throws when the stack is empty, so Back must only be reachable while BackVisible
 			// is true.
 			string key = _lastTabs.Pop();
-			PageMgr.Hide(key, checkAndRecoverPopPage: true, includeAnimation: false);
+			PageMgr.Hide(key, withTween: false);
 			if (_lastTabs.Count != 0)
 			{
 				// The previous page is popped here, then pushed again by ShowTabPage, which keeps

@@ -76,7 +76,7 @@ namespace VelviVo
 				ActId = activeConfig.Id;
 				// The time label is the colon-suffixed "ActivityTime" text followed by the event's
 				// date range only.
-				ActTime = LanguageManager.GetAddColonValue("ActivityTime", AppendPos.After) + ActivityInfo.GetTime(activeConfig.StartTime, activeConfig.EndTime, onlyDate: true);
+				ActTime = LanguageManager.GetAddColonValue("ActivityTime", AppendPos.After) + ActivityInfo.GetTime(activeConfig.StartTime, activeConfig.EndTime);
 				PlaneName = LocalizeUtils.GetPlaneShortName(activeConfig.EggPlaneCode);
 				IsChinese = LanguageManager.IsChineseSimplified();
 			}

@@ -90,7 +90,7 @@ namespace VelviVo
 
         private void DoRequest() {
             Client.BlockedRequest("StoreLogic:PurchaseExchangeGift", product.PrimaryKey)
-                ?.OnRequestSuccess(t => {
+                .OnRequestSuccess(t => {
                     // The page is hidden before the reward page opens, so the reward page is not
                     // left stacked behind it.
                     Hide(false);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BattleFlag;
 using UIBinding;
 using GameController;
 using Photon;

@@ -4,6 +4,7 @@ using System;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Dravinix;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.CfgData;

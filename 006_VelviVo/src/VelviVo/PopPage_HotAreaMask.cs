@@ -135,7 +135,7 @@ namespace VelviVo
                 {
                     // Bubble per-frame checking stays disabled during the two auto-link guide
                     // steps even when the mask is reset.
-                    if (HangarGuider.Inst.Step != HangarGuideStep.AutoLinkConfirmClick && HangarGuider.Inst.Step != HangarGuideStep.AutoLinkComfirmPageShowCheck)
+                    if (HangarGuider.Inst.Step != TutorialStep.AutoLinkConfirmClick && HangarGuider.Inst.Step != TutorialStep.AutoLinkComfirmPageShowCheck)
                     {
                         BubbleManager.Inst.DisableCheckEveryFrame = false;
                     }

@@ -370,7 +370,7 @@ namespace VelviVo
                         v.GameMode = data.GetInt("GameMode");
                         v.BattleModeName = LocalizeUtils.GetInfiniteBattleTag((Dravinix.Base.EF5.GameMode)v.GameMode);
                         v.BattlePlaneCat = LanguageManager.GetValue("BlueprintClass", data["BattleCat"]);
-                        v.BKGSprite = UIDataUtils.GetRankItemBKGIcon(index);
+                        v.BKGSprite = UIDataUtils.GetRankItemBKGIcon(index, false);
                         v.BKGColor = Color.white;
 
                         // Mode 201: camp rank 1 is a win and anything else a loss; three camp

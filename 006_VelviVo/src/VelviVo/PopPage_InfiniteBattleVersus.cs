@@ -103,8 +103,8 @@ namespace VelviVo
             planeList = Param.TryPopGet<List<string>>("planeList");
             CancelBtnTxt = LanguageManager.GetValue("Cancel");
             MatchTimeLeft = "";
-            if (PageMgr.IsPageActive("Territory_NoticeTips")) { PageMgr.Hide("Territory_NoticeTips", fadeAni: false); }
-            if (PageMgr.IsPageActive("ChampionsLeague_NoticeTips")) { PageMgr.Hide("ChampionsLeague_NoticeTips", fadeAni: false); }
+            if (PageMgr.IsPageActive("Territory_NoticeTips")) { PageMgr.Hide("Territory_NoticeTips", withTween: false); }
+            if (PageMgr.IsPageActive("ChampionsLeague_NoticeTips")) { PageMgr.Hide("ChampionsLeague_NoticeTips", withTween: false); }
 
             // hide the map finger control
             if (MonoSingleton<UGUIMapController>.Exist() && MonoSingleton<UGUIMapController>.Inst.InMap)

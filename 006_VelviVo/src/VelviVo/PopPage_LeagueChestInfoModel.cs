@@ -66,7 +66,7 @@ namespace VelviVo
         /// </summary>
         public void OnTapSeasonChest()
         {
-            Dravinix.PageHepler.CallChestBubble(31, Rank);
+            PageHepler.CallChestBubble(31, Rank);
         }
 
         private readonly Property<string> _privateTitleProperty = new Property<string>();

@@ -139,7 +139,7 @@ namespace VelviVo
         public override void OnFinishDismiss(bool destroyed)
         {
             base.OnFinishDismiss(destroyed);
-            if (HangarGuider.Exist && HangarGuider.Inst.Step == EnumHangarGuideState.State_10_5)
+            if (HangarGuider.Exist && HangarGuider.Inst.Step == TutorialStep.State_10_5)
             {
                 PageAdapter.ShowFriendlyDialog(() => { HangarGuider.Inst.CompleteCurrentState(); }, "tHint_UpgradePlane");
                 HangarGuider.Inst.SetSibling();

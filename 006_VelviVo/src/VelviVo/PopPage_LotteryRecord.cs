@@ -72,7 +72,7 @@ namespace VelviVo
             {
                 // Sorts the record in place by its time field (Item2), using the given less-than
                 // comparer.
-                Sort.BubbleSort(record,(x,y) => x.Item2 < y.Item2);
+                DravinixExtensions.BubbleSort(record,(x,y) => x.Item2 < y.Item2);
             }
             
             for (int i=0;i<record.Count;++i)

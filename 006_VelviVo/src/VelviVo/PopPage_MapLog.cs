@@ -161,7 +161,7 @@ namespace VelviVo
         {
             // Slides out to the mirrored position first and destroys the page only when the tween
             // completes.
-            BgTransform.DOAnchorPos(new Vector3(-normalAnchoredPosition.x, normalAnchoredPosition.y), 0.5f).OnComplete(() => { Hide(destroy: true); });
+            BgTransform.DOAnchorPos(new Vector3(-normalAnchoredPosition.x, normalAnchoredPosition.y), 0.5f).OnComplete(() => { Hide(true); });
         }
 
         public override void OnDismiss(bool destroyed)

@@ -364,7 +364,7 @@ namespace VelviVo
             }
             
             base.OnFinishBringIn();
-            if (HangarGuider.Exist && HangarGuider.Inst.Step == GuideId.COMPLETE_PLANECHARA)
+            if (HangarGuider.Exist && HangarGuider.Inst.Step == TutorialStep.COMPLETE_PLANECHARA)
             {
                 HangarGuider.Inst.CompleteCurrentState();
             }

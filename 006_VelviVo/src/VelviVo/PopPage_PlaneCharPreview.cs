@@ -505,7 +505,7 @@ namespace VelviVo
                         else
                         {
                             float minAttr = 0, maxAttr = 0, minAttr2 = 0, maxAttr2 = 0;
-                            rPlaneCharacter.GetPlaneCharMinMaxAttr(ref minAttr, ref maxAttr, ref minAttr2, ref maxAttr2);
+                            rPlaneCharacter.GetPlaneCharMinMaxAttr(out minAttr, out maxAttr, out minAttr2, out maxAttr2);
                             // Magnitudes are shown, so a negative modifier appears as a positive
                             // range; e.g. -0.05..-0.1 shows "5%~10%".
                             minAttr = Mathf.Abs(minAttr);

@@ -342,7 +342,7 @@ namespace VelviVo
 			// The player's own row opens no bubble. The selection is cleared on both paths, so the
 			// list keeps no selected row.
 			RankCompetitionItemContext item = itemcontext as RankCompetitionItemContext;
-			if (item.PlayerId == Single<UserProfile>.Inst.id)
+			if (item.PlayerId == Singleton<UserProfile>.Inst.id)
 			{
 				this.RankList.SelectedItem = null;
 				return;
@@ -732,7 +732,7 @@ namespace VelviVo
 				for (int i = 0; i < topPlayers.Length; i++)
 				{
 					Leaderboard item = topPlayers[i];
-					if (item != null && Single<UserProfile>.Inst.IsMe(item.PlayerId))
+					if (item != null && Singleton<UserProfile>.Inst.IsMe(item.PlayerId))
 					{
 						myRank = i + 1;
 						myScore = item.Medal;
@@ -773,7 +773,7 @@ namespace VelviVo
 						_item.Fame = _item.ShowScore ? Mathf.FloorToInt(item.Medal * fameRate) : item.Medal;
 						_item.Level = CfgDataCollection.GetExpCfgData().GetLevel(item.Exp);
 						_item.BKGColor = Color.white;
-						var isMe = Single<UserProfile>.Inst.IsMe(item.PlayerId);
+						var isMe = Singleton<UserProfile>.Inst.IsMe(item.PlayerId);
 						_item.BKGSprite = UIDataUtils.GetRankItemBKGIcon(i, isMe);
 						if (isMe)
 						{

@@ -441,11 +441,11 @@ namespace VelviVo
         {
             myRank = myRank <= 0 ? -1 : myRank;
             RankChangedRemind = ProfileMgr.LocalUserProfile.GetRookieRivalryRank(curIdx, false) != myRank;
-            var oldRank = ProfileMgr.LocalUserProfile.GetRookieRivalryRank(curIdx);
+            var oldRank = ProfileMgr.LocalUserProfile.GetRookieRivalryRank(curIdx, true);
             if (oldRank != myRank)
             {
                 PageMgr.ShowTipPage("PopPage_RecruitActRankChanged", PageParam.Hash("oldRank", oldRank, "newRank", myRank));
-                ProfileMgr.LocalUserProfile.SetRookieRivalryRank(curIdx, myRank);
+                ProfileMgr.LocalUserProfile.SetRookieRivalryRank(curIdx, myRank, true);
             }
         }
 
@@ -509,7 +509,7 @@ namespace VelviVo
         IEnumerator ScrollMove(int index)
         {
             yield return Yielders.EndOfFrame;
-            TaskRect.Move2TargetPosition(TaskRect.content.GetChild(index).GetComponent<RectTransform>(), maxTime: 0.5f);
+            TaskRect.Move2TargetPosition(TaskRect.content.GetChild(index).GetComponent<RectTransform>(), 0.5f);
         }
 
         public void ClickTaskItem(ItemContext context)

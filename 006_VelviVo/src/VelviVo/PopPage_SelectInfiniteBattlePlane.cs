@@ -386,7 +386,7 @@ namespace VelviVo
                             curSelectedPlaneCodeList.Add(!item.IsEggPlane?item.PlaneCode:item.EggPlaneCode);
                             selectedItems.Add(item);
                             RefreshNoText();
-                        },true,true,style:("H_BTN_Red_S"));
+                        },true,true,null,"H_BTN_Red_S");
                         return;
                     }
                     item.Selected = !item.Selected;

@@ -90,7 +90,7 @@ namespace VelviVo
         private void RefreshFrientList()
         {
             var list = ProfileMgr.FriendSysProfile.GetFriendList();
-            Sort.QuikSort(list, Comparison);
+            DravinixExtensions.QuikSort(list, Comparison);
 
             var index = 0;
             foreach (var player in list)

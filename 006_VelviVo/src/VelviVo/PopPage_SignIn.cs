@@ -132,7 +132,7 @@ namespace VelviVo
                                 if (item != null && item.IsFJ)
                                     GameAnalysis.GA_OwnerPlane(item.data.reward.k2);
                             });
-                        }
+                        }, Dravinix.ResAddType.Receive
                         );
                 }
             }

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using UIBinding;
 using Dravinix;
 using Dravinix.Logic;
-using DRAVINIX;
 using DG.Tweening;
 
 namespace VelviVo

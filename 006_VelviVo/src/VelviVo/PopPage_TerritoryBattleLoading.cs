@@ -98,7 +98,7 @@ namespace VelviVo
                 if (i < realCount)
                 {
                     var data = datas[i];
-                    item.TerritoryBattle(data, isFriend);
+                    item.TerritoryBattle(data, isFriend, string.Empty);
                 }
                 else
                 {

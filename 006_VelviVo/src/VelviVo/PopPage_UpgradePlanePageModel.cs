@@ -139,10 +139,10 @@ namespace VelviVo
 			LevelFrom = LanguageManager.GetValue("Lev", curLevel);
 			LevelTo = LanguageManager.GetValue("Lev", nextLevel);
 
-			PlaneScoreCalcTemp info;
+			Dravinix.PlaneAttrCalc info;
 			// Score excludes equipment effects; the same calc data is then moved to the next level
 			// so both numbers share one basis.
-			ScoreFrom = (int)Dravinix.ProfileMgr.PlaneProfile.GetPlaneScore(actPlaneCode, out info, addEquipEffect: false);
+			ScoreFrom = (int)Dravinix.ProfileMgr.PlaneProfile.GetPlaneScore(actPlaneCode, out info, false);
 			info.SetPlaneLevel(nextLevel);
 			ScoreTo = (int)info.GetPlaneScore(Dravinix.PlaneScoreType.ToUser);
 

@@ -53,7 +53,7 @@ namespace VelviVo
                 var item = UIBindingHelper.GetItem(i, ItemList);
                 // Day numbers are 1-based for the receive state but the reward config index is
                 // 0-based, so day i+1 reads GetSumLoginRwd(i).
-                item.ItemState = (int)ReturnProfile.GetSumLoginReceiveState(i + 1);
+                item.ItemState = (int)ProfileMgr.ReturnProfile.GetSumLoginReceiveState(i + 1);
                 item.DayNum = i + 1;
                 var rwdStr = CfgDataCollection.GetReturnCfgData().GetSumLoginRwd(i);
                 var reward = new RewardContentItem(rwdStr);
@@ -65,7 +65,7 @@ namespace VelviVo
 
             // Day 7 is bound to page-level fields rather than an item; its config entry is a
             // comma-separated pair and only the first two parts are shown.
-            ItemState = (int)ReturnProfile.GetSumLoginReceiveState(7);
+            ItemState = (int)ProfileMgr.ReturnProfile.GetSumLoginReceiveState(7);
             DayNum = 7;
             // Split has no length check, so a day-7 entry without a comma makes rwdStr0[1] throw.
             var rwdStr0 = CfgDataCollection.GetReturnCfgData().GetSumLoginRwd(6).Split(',');
@@ -93,7 +93,7 @@ namespace VelviVo
                 if (ItemState == 1)
                 {
                     // Index 6 is the 0-based index of day 7, matching GetSumLoginRwd(6).
-                    ReturnProfile.ReceiveLoginReward(6);
+                    ProfileMgr.ReturnProfile.ReceiveLoginReward(6);
                 }
                 else if (ItemState == 0)
                 {
@@ -111,7 +111,7 @@ namespace VelviVo
             // Only claimable state 1 acts; other states ignore the tap.
             if (ItemState == 1)
             {
-                ReturnProfile.ReceiveLoginReward(6);
+                ProfileMgr.ReturnProfile.ReceiveLoginReward(6);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace VelviVo
             Scale = LanguageManager.GetValue(iapProduct.Scale.ToString());
             // Remaining buys, e.g. limit 3 with 1 bought gives 2. When LimitCnt is 0 this is zero
             // or negative, so Click treats the pack as sold out.
-            BuyCnt = iapProduct.LimitCnt - IAPRecordProfile.GetBuyCount(iapProduct.PrimaryKey);
+            BuyCnt = iapProduct.LimitCnt - ProfileMgr.IAPRecordProfile.GetBuyCount(iapProduct.PrimaryKey);
 
             List<RewardContentItem> resList = iapProduct.GetIAPResAsList();
             for (int i = 0, count = resList.Count; i < count; i++)

@@ -43,7 +43,7 @@ namespace VelviVo
                 {
                     // BtnIndex selects the tab and itemId the good; the analytics event is sent
                     // only after the request succeeds.
-                    ReturnProfile.BuyStoreItem(BtnIndex, itemId).OnRequestSuccess(t =>
+                    ProfileMgr.ReturnProfile.BuyStoreItem(BtnIndex, itemId).OnRequestSuccess(t =>
                     {
                         GA.GameAnalysis.GA_ReturnStoreBuy(BtnIndex, itemId);
                     });
@@ -106,7 +106,7 @@ namespace VelviVo
         /// </summary>
         private void DisplayItems()
         {
-            curRefreshCnt = ReturnProfile.RefreshCnt;
+            curRefreshCnt = ProfileMgr.ReturnProfile.RefreshCnt;
             var TotalRefreshCnt = CfgDataCollection.GetMiscCfgData().ReturnStoreRefreshCnt;
             // The first refresh is labelled free, the last shows used up, and anything in between
             // shows no text.
@@ -122,7 +122,7 @@ namespace VelviVo
             if (BtnIndex == 0)
             {
                 // 签到宝石商店，商品是变化的。
-                var items = ReturnProfile.GetDiamondStoreGoods();
+                var items = ProfileMgr.ReturnProfile.GetDiamondStoreGoods();
                 // Tab 0 gets its current good ids from the profile and looks each one up in the
                 // tab-0 config.
                 for (int i = 0; i < items.Count; i++)
@@ -149,7 +149,7 @@ namespace VelviVo
                 t.RewardNum = reward.amount;
                 // The profile uses a 1-based store index, so it is BtnIndex + 1, while config and
                 // items use BtnIndex.
-                var buyTimes = ReturnProfile.GetStoreGoodBuyTime(BtnIndex + 1, cfg.id);
+                var buyTimes = ProfileMgr.ReturnProfile.GetStoreGoodBuyTime(BtnIndex + 1, cfg.id);
                 t.CanBuy = buyTimes < cfg.times;
                 // Remaining-of-total text, e.g. limit 5 with 2 bought shows "3/5"; at the limit
                 // shows "SoldOut".
@@ -182,16 +182,16 @@ namespace VelviVo
                             {
                                 // The diamond store is refreshed only in the purchase workflow's
                                 // success callback.
-                                ReturnProfile.RefreshDiamondStore();
+                                ProfileMgr.ReturnProfile.RefreshDiamondStore();
                                 MonoSingletonAC<TipsMgr>.Inst.Create("RefreshedSuccessful", UnityEngine.Color.white);
-                            }); }, true, true, null, btnName:"H_BTN_Red_S");
+                            }); }, true, true, null, "H_BTN_Red_S");
                 }
                 else
                 {
                     PayConfirmPage.ShowPayPage("Tip", "RefreshConfirmMsg", string.Empty, "Cancel", null,
                         price, () => { Singleton<PurchaseWorkflow>.Inst.StartPurchase(price, () =>
                             {
-                                ReturnProfile.RefreshDiamondStore();
+                                ProfileMgr.ReturnProfile.RefreshDiamondStore();
                                 MonoSingletonAC<TipsMgr>.Inst.Create("RefreshedSuccessful", UnityEngine.Color.white);
                             }); }, "RefreshUp", true, true, null);
                 }

@@ -64,14 +64,14 @@ namespace VelviVo
                 float target = cfg.TargetMoneyAmt;
                 // Progress is capped at the target, so a recharge above it shows e.g. "100/100"
                 // rather than "150/100".
-                float cur = Mathf.Clamp(ReturnProfile.GetSumRechargeAmt(), 0f, target);
+                float cur = Mathf.Clamp(ProfileMgr.ReturnProfile.GetSumRechargeAmt(), 0f, target);
                 // A target of 0 gives 0/0 = NaN, and Clamp01 does not make it a valid number.
                 item.Progress = Mathf.Clamp01(cur / target);
                 item.ProgressStr = cur + "/" + cfg.TargetMoneyAmt;
                 // The Global region uses its own requirement text key.
                 item.Tip = LanguageManager.GetValue(GameConfig.Region == ServerRegion.Global ? "ReceiveReturningGiftRequirement_Global" : "ReceiveReturningGiftRequirement", target);
                 item.btnIdx = -1;
-                item.State = (int)ReturnProfile.GetSumRechargeReceiveState(i + 1);
+                item.State = (int)ProfileMgr.ReturnProfile.GetSumRechargeReceiveState(i + 1);
                 // Reward models are written into the item's RewardList, replacing rewards a reused
                 // item shows.
                 MonoSingletonAC<Dravinix.ActivityManager>.Inst.GetActivityRewardModel(cfg.reward, item.RewardList);

@@ -46,7 +46,7 @@ namespace VelviVo
                 if (btnIdx == -1)
                 {
                     // The milestone is identified by its list position, PositionIndex.
-                    ReturnProfile.ReceiveRechargeReward(PositionIndex).OnRequestSuccess(t =>
+                    ProfileMgr.ReturnProfile.ReceiveRechargeReward(PositionIndex).OnRequestSuccess(t =>
                     {
                         GA.GameAnalysis.GA_ReturnRechargeRwd(PositionIndex);
                     });
@@ -54,7 +54,7 @@ namespace VelviVo
                 else
                 {
                     // Task rewards are identified by btnIdx together with PositionIndex.
-                    ReturnProfile.ReceiveTaskReward(btnIdx, PositionIndex);
+                    ProfileMgr.ReturnProfile.ReceiveTaskReward(btnIdx, PositionIndex);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace VelviVo
                 pageParam["ActTypeId"] = 10;
                 // DoExchange runs only when the Confirm button is pressed; Cancel passes null and
                 // does nothing.
-                DialogPage.Show("ConfirmExchange", LanguageManager.GetValue("ConfirmExchangeTip", ResName), string.Empty, "Cancel", null, "Confirm", DoExchange, bUseButtonText: true, hasCloseButton: true, pageParam, "H_BTN_Red_S");
+                DialogPage.Show("ConfirmExchange", LanguageManager.GetValue("ConfirmExchangeTip", ResName), string.Empty, "Cancel", null, "Confirm", DoExchange, true, true, pageParam, "H_BTN_Red_S");
             }
         }
 
@@ -72,7 +72,7 @@ namespace VelviVo
             {
                 ProfileMgr.SeasonLotteryProfile.Exchange(CfgItem.identifier);
                 GA.GameAnalysis.GA_GoldCoreTreasureActivity_ExchangeStore(CfgItem.rewardItem);
-            }, ResAddType.Exchange, showGain: true, updateImmediately: false, testMode: true);
+            }, ResAddType.Exchange, true, false, true);
         }
 
         private readonly Property<string> _privateResIconProperty = new Property<string>();

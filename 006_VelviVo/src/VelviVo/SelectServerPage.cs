@@ -7,6 +7,8 @@ using Dravinix;
 using Dravinix.GameFramework;
 using Dravinix.OneSDK;
 using Dravinix.LanviRo;
+using LocalizeUtils = Dravinix.LocalizeUtils;
+using UserAgreementMgr = Dravinix.UserAgreementMgr;
 
 namespace VelviVo {
 	public class ServerItem : ItemContext {

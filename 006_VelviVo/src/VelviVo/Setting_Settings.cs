@@ -230,7 +230,7 @@ namespace VelviVo
         /// </summary>
         static async void onOK()
         {
-            Dravinix.OneSDK.DRConnectResult dr = await Dravinix.OneSDK.OneSDKMgr.Inst.DeleteRoleData(Identifys.UserId);
+            Dravinix.OneSDK.ApiResult dr = await Dravinix.OneSDK.OneSDKMgr.Inst.DeleteRoleData(Identifys.UserId);
             if (dr.Successful)
             {
                 DialogPage.Show("Tip"

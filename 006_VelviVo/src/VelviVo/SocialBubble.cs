@@ -122,7 +122,7 @@ namespace VelviVo
             Hide(false);
             DialogPage.Show(LanguageKey.Block, LanguageManager.GetValue(LanguageKey.BlockMsg, $"<color=#3e416e>{Alias}</color>"),
                 string.Empty, LanguageKey.Cancel, null, LanguageKey.Ok,
-                () => ProfileMgr.FriendSysProfile.AddToBlackList(playerId), buttonTemp: "H_BTN_Red_S");
+                () => ProfileMgr.FriendSysProfile.AddToBlackList(playerId), true, true, null, "H_BTN_Red_S");
         }
 
         public void ShowAddFriendConfirm()
@@ -152,7 +152,7 @@ namespace VelviVo
             // Compares against TEAMID_NULL, while TeamVisible tests for zero.
             if (teamId == ProfileMgr.TeamProfile.TEAMID_NULL)
             {
-                DialogPage.Show(LanguageKey.Info, LanguageKey.PlayerNotInTeamMsg, string.Empty, LanguageKey.Ok, buttonFlip: true);
+                DialogPage.Show(LanguageKey.Info, LanguageKey.PlayerNotInTeamMsg, string.Empty, LanguageKey.Ok);
             }
             else
             {

@@ -331,7 +331,7 @@ namespace VelviVo
                 string content = GroupMgr.Inst.CurrentGroup.IsMaster() ? "CreatorQuitChatConfirmMsg" : "ParticipatorQuitChatConfirmMsg";
                 // In a group, leaving first asks for confirmation. A master closes the group and a
                 // member leaves it, and the page is left only after the command finishes.
-                DialogPage.Show("Tip", content, style: "H_BTN_Red_S", okAction: () =>
+                DialogPage.Show("Tip", content, string.Empty, "Cancel", null, "Ok", () =>
                 {
                     if (GroupMgr.Inst.CurrentGroup.IsMaster())
                     {
@@ -345,12 +345,12 @@ namespace VelviVo
                     }
                     else
                     {
-                        GroupMgr.Inst.LeaveGroup(isTransferGroup:false).OnCommandSuccess(t =>
+                        GroupMgr.Inst.LeaveGroup(false).OnCommandSuccess(t =>
                         {
                             Return();
                         });
                     }
-                });
+                }, true, true, null, "H_BTN_Red_S");
                 return;
             }
             Return();

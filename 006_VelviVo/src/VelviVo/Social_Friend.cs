@@ -1,4 +1,5 @@
 using Dravinix;
+using Dravinix.Realtime;
 
 namespace VelviVo
 {

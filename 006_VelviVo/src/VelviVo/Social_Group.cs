@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UIBinding;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Dravinix;
 using Dravinix.Base.EF5;
 using Dravinix.Realtime;
@@ -492,8 +491,8 @@ namespace VelviVo
             DialogPage.Show("Tip", "QuitGroupConfirmMsg", "", "Cancel", null, "Ok", () =>
             {
                 // Leaving happens only after the confirm dialog. Cancel does nothing.
-                GroupMgr.Inst.LeaveGroup(popPage: false);
-            },buttonAudioClip1: "H_BTN_Red_S");
+                GroupMgr.Inst.LeaveGroup(false);
+            },true, true, null, "H_BTN_Red_S");
         }
 
         /// <summary>
@@ -865,7 +864,7 @@ namespace VelviVo
             if (GroupMgr.Inst.CurrentGroup?.IsRoomFull() ?? false)
             {
                 DialogPage.Show("Tip", "ConfirmExitTeamTip", string.Empty, "Cancel", null, "Ok",
-                    new Action(LeaveSpectator), buttonAudioClip1: "H_BTN_Red_S");
+                    new Action(LeaveSpectator), true, true, null, "H_BTN_Red_S");
             }
             else
             {
@@ -903,7 +902,7 @@ namespace VelviVo
             if (group?.IsMaster() == true)
             {
                 DialogPage.Show("Tip", "ConfirmTransferLeadershipTip", string.Empty, "Cancel", null, "Ok",
-                    new Action(JoinSpectator), buttonAudioClip1: "H_BTN_Red_S");
+                    new Action(JoinSpectator), true, true, null, "H_BTN_Red_S");
                 return;
             }
 

@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using DG.Tweening;
+using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Dravinix;

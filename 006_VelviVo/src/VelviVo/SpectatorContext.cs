@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Dravinix;
+using Photon;
 using UIBinding;
 
 namespace VelviVo

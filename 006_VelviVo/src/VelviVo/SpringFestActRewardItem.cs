@@ -83,7 +83,7 @@ namespace VelviVo
             this.FreeIcon = data.FreeRewards[0].resId.GetRewardIcon();
             this.FreeAmount = "x" + data.FreeRewards[0].amount.ToString();
             // The second argument true requests the premium track's state for this level.
-            this.FreeState = (int)ProfileMgr.SpringFestActProfile.GetFireworkRewardState(data.Index);
+            this.FreeState = (int)ProfileMgr.SpringFestActProfile.GetFireworkRewardState(data.Index, false);
             this.AdvIcon1 = data.AdvRewards[0].resId.GetRewardIcon();
             this.AdvAmount1 = "x" + data.AdvRewards[0].amount.ToString();
             this.AdvIcon2 = data.AdvRewards[1].resId.GetRewardIcon();

@@ -144,7 +144,7 @@ namespace VelviVo
         {
             // The requested section is popped, so it is used once. A missing or non-positive value
             // only resets the list to the top.
-            int index = Param.TryPopGet(CustomParamKey.To,-1);
+            int index = Param.TryPopGet(CustomParamKey.To, -1);
             if (index <= 0)
             {
                 scrollRect.verticalNormalizedPosition = 1;
@@ -211,7 +211,7 @@ namespace VelviVo
             // edge. For example, a 1000-high viewport, a 300-high target and offsetY 20 give (1000
             // - 300 - 40) * 0.5 = 330.
             Vector2 centerOffset = new Vector2(0, scrollRect.viewport.Height() - target.Height() - offsetY * 2) * 0.5f;
-            scrollRect.Move2TargetPosition(target, duration:0.5f, centerOffset);
+            scrollRect.Move2TargetPosition(target, 0.5f, centerOffset);
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace VelviVo
             reviewOpen = ProfileMgr.GameFunctionProfile.ShowOfferSetInReview(804);
             // Once the anniversary event is advanced, the section stays hidden even in review.
             StandardModel.AnniversaryManualOpen = (isOpen || reviewOpen) && !ProfileMgr.AnniversaryEventProfile.Advanced;
-            if (StandardModel.AnniversaryManualOpen.Get())
+            if (StandardModel.AnniversaryManualOpen)
             {
                 double leftS = isOpen? CfgDataCollection.GetAnniversaryManualCfgData().GetLeftTime() : CustomConstValue.SecondsADay;
                 StandardModel.AnniversaryManualTime = LanguageManager.GetValue("ExpireIn") + TimeFormatter.FormatTime(leftS);
@@ -530,7 +530,7 @@ namespace VelviVo
             var bpGift = ProfileMgr.BlueprintGiftProfile;
             var count = bpGift.Count;
             var gifts = bpGift.GetGiftData();
-            StandardModel.BlueprintGiftOpen.Set(bpGift.IsOpen());
+            StandardModel.BlueprintGiftOpen = bpGift.IsOpen();
             var itemListModel = StandardModel.BlueprintGiftItemList;
             // The loop goes to the larger of the two counts so that slots beyond the current gift
             // count are hidden instead of left showing old gifts.
@@ -673,7 +673,7 @@ namespace VelviVo
 			bool open = ProfileMgr.ExchangeGiftProfile.IsOpen() && leftTime > 0;
 			var reviewGiftIds = ProfileMgr.GameFunctionProfile.GetReviewGiftsByType(IAPType.ExchangeGift);
 			bool hasReviewGift = (reviewGiftIds?.Count ?? 0) > 0;
-			StandardModel.ExchangeGiftOpen.Set(open || hasReviewGift);
+			StandardModel.ExchangeGiftOpen = open || hasReviewGift;
 			if (StandardModel.ExchangeGiftOpen)
 			{
 				StandardModel.ExchangeGiftTime = LanguageManager.GetValue("ExpireIn") + TimeFormatter.FormatTime(open? leftTime : CustomConstValue.SecondsADay);
@@ -746,7 +746,7 @@ namespace VelviVo
 			if (StandardModel.BlueprintBookGiftOpen)
 			{
 				StandardModel.BlueprintBookGiftTime = LanguageManager.GetValue("ExpireIn") + TimeFormatter.FormatTime(leftTime);
-				var giftDatas = ProfileMgr.ExchangeGiftProfile.GetAllGift(withoutExchange: false);
+				var giftDatas = ProfileMgr.ExchangeGiftProfile.GetAllGift(false);
 				var productCfg = CfgDataCollection.GetIAPProductCfgData();
 				giftDatas.QuikSort((l, r) =>
 				{
@@ -895,7 +895,7 @@ namespace VelviVo
 			bool isOpen = CfgDataCollection.GetAnniversaryManualCfgData().IsOpen();
 			bool reviewOpen = ProfileMgr.GameFunctionProfile.ShowOfferSetInReview(iapId);
 			StandardModel.AnniversaryManualOpen = (isOpen || reviewOpen) && !ProfileMgr.AnniversaryEventProfile.Advanced;
-			if (StandardModel.AnniversaryManualOpen.Get())
+			if (StandardModel.AnniversaryManualOpen)
 			{
 				double leftS = isOpen? CfgDataCollection.GetAnniversaryManualCfgData().GetLeftTime() : CustomConstValue.SecondsADay;
 				StandardModel.AnniversaryManualTime = LanguageManager.GetValue("ExpireIn") + TimeFormatter.FormatTime(leftS);

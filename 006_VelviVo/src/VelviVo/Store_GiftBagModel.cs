@@ -1,5 +1,4 @@
 using UIBinding;
-using Defines;
 using Dravinix;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -7,8 +7,6 @@ using Dravinix.IAP;
 using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;
-using UITools;
-using UI;
 using UnityEngine.TextCore;
 
 namespace VelviVo

@@ -87,7 +87,7 @@ namespace VelviVo
 
             var teamPvpBonusState = 0;
             var countdown = 0;
-            CfgDataCollection.GetTeamPvpBonusCfgData().CheckActivityState(ref teamPvpBonusState, ref countdown);
+            CfgDataCollection.GetTeamPvpBonusCfgData().CheckActivityState(out teamPvpBonusState, out countdown);
 
             // Reset first so states that set no progress do not show a previous bar.
             TeamChestProgress = 0;

@@ -57,7 +57,7 @@ namespace VelviVo
         {
             Visible = true;
             _playerId = msg.GetMessageContent("SenderId", 0);
-            Msg = msg.GetMessageContent("TextContent");
+            Msg = msg.GetMessageContent<string>("TextContent");
             IsVip = msg.GetMessageContent("IsVip", false);
             _requestTime = (long)msg["RequestTime"];
             _planeCode = (string)msg["PlaneCode"];
@@ -65,7 +65,7 @@ namespace VelviVo
             IsMe = _playerId == UserProfile.Inst.PlayerId;
             Alias = IsMe
                 ? LanguageManager.GetValue("YOU")
-                : msg.GetMessageContent("SenderAlias");
+                : msg.GetMessageContent<string>("SenderAlias");
             AliasType = PageHepler.GetAliasType(IsVip, msg.GetMessageContent("SMT", false));
             // The limit must be set before SetReceiveNum, which divides by it.
             _limitNuml = (int)msg["Limit"];

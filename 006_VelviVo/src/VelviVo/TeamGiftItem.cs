@@ -27,7 +27,7 @@ namespace VelviVo {
         public void SetUp(IAPType iapType, int index) {
             var teamGiftIap = CfgDataCollection.GetIAPProductCfgData().GetIAPProduct(iapType, index);
             var diamondGift = teamGiftIap.GetIAPRes("R", "diamond");
-            RedPackat = IAP.IAPProductHelper.GetRedPacketCount(teamGiftIap);
+            RedPackat = Dravinix.IAP.IAPProductHelper.GetRedPacketCount(teamGiftIap);
             // Assumes every team gift holds diamonds; a product without them throws here.
             Diamond = diamondGift.amount;
             SetUp(teamGiftIap);

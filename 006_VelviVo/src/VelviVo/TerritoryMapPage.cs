@@ -536,7 +536,7 @@ namespace VelviVo
             // TextInterceptionMgr.Init(true) above must run before Inst is used. The box grows
             // with the text but never shrinks below defaultIntroSize, e.g. text 700 wide gives 700
             // + 26 = 726.
-            var size = TextInterceptionMgr.Inst.GetTextPreferredRectSize2(LeftTime);
+            var size = TextInterceptionMgr.Inst.GetTextPreferredRectSize2(LeftTime, float.MaxValue);
             IntroSize = new Vector2(Mathf.Max(size.x + 20 + 6, defaultIntroSize.x),
                 Mathf.Max(size.y + 7, defaultIntroSize.y));
             marqueeTools.Show();

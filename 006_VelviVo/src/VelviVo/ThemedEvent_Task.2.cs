@@ -208,7 +208,7 @@ namespace VelviVo
             PageHepler.RemoveMoreoutItem(taskList.Count, TaskList);
             _scrollRects.ForEach(scrollRect =>
             {
-                scrollRect.Move2TargetPosition(directIndex);
+                scrollRect.Move2TargetPosition(directIndex, 0.5f);
             });
         }
 	

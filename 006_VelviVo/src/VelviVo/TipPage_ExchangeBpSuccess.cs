@@ -3,7 +3,6 @@ using TMPro;
 using UIBinding;
 using UnityEngine;
 using UnityEngine.UI;
-using Dravinix.BpMap;
 
 namespace VelviVo
 {

@@ -1,5 +1,6 @@
 using DG.Tweening;
 using UIBinding;
+using Dravinix;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

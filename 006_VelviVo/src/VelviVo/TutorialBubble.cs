@@ -3,9 +3,7 @@ using UIBinding;
 using Dravinix;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static LanviRo.LanviRoStatic;
 using Newtonsoft.Json;
-using BattleFlag;
 
 namespace VelviVo
 {

@@ -198,7 +198,7 @@ public class UGUIMapBuilding_Airbase : UGUIMapBuilding
         async void Enter()
         {
             //进入空军基地
-            var result=await ProfileMgr.AirbaseProfile.RequestRefreshAllFacilities(isBattle: true);
+            var result=await ProfileMgr.AirbaseProfile.RequestRefreshAllFacilities(true);
             if (result.Success)
             {
                 Utils.LoadLevel("Level2_Airbase");

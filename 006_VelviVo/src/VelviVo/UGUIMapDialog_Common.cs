@@ -130,7 +130,7 @@ namespace VelviVo
             // stays on screen.
             if(Dravinix.MonoSingletonAC<Dravinix.TutorialMgr>.Inst.IsWork)
             {
-                if(Dravinix.HangarGuider.Inst.Step == Dravinix.HangarGuider.GuideStep.Resource_2_1_Absorb)
+                if(Dravinix.HangarGuider.Inst.Step == Dravinix.TutorialStep.Resource_2_1_Absorb)
                 {
                     return;
                 }

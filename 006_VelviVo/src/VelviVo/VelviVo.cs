@@ -15,7 +15,7 @@ namespace VelviVo
     public class PopPage_CLGSC : AbstractPage
     {
         // Fields
-        private const GameMode GameMode = GameMode.CLGSC;
+        private const GameMode GameMode = Dravinix.Base.EF5.GameMode.CLGSC;
         private ResCost joinCost;
         private int boxId;
         private int cfgSuc;

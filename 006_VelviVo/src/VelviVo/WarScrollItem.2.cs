@@ -455,7 +455,7 @@ namespace VelviVo
             TBUtils.ExitTerritory(() =>
             {
                 Dravinix.MapMgr.EnterMap();
-                MapMgr.Inst.CenterCountry(_regionId, 1, centerNow: true);
+                MapMgr.Inst.CenterCountry(_regionId, 1, true);
             });
         }
 

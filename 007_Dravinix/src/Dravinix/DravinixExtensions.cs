@@ -76,3 +76,12 @@ namespace Dravinix
         public static bool IsSameDay(this DateTime a, DateTime b) => TimeUtil.IsSameDay(a, b);
     }
 }
+
+namespace Dravinix
+{
+    /// <summary>The sorts as the pages call them: Sort.BubbleSort(list, goesAfter).</summary>
+    public static class Sort
+    {
+        public static void BubbleSort<T>(IList<T> list, Func<T, T, bool> goesAfter) => DravinixExtensions.BubbleSort(list, goesAfter);
+    }
+}

@@ -543,6 +543,14 @@ namespace Dravinix
             // This throws on a null resId, unlike IsBlueprintProp.
             return resId.StartsWith("BQ-") || resId.StartsWith("AV-");
         }
+        // Named by the game's files; not listed above.
+        public const string XP = RES_XP;
+        public const string T1 = RES_T1;
+        public const string gold = RES_Gold;
+        public const string JS = RES_JS;
+        public const string SY = RES_SY;
+        public const string GC = RES_GC;
+        public const string ChallengeCoin = AirbaseChallengeCoin;
     }
     #endregion   
 

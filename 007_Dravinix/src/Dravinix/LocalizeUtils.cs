@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CustomAttribute;
 using UnityEngine;
 using Dravinix.Base;
 using Dravinix.Base.EF5;

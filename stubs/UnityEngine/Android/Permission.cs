@@ -3,6 +3,7 @@ namespace UnityEngine.Android
 {
     public struct Permission
     {
+        public const string ExternalStorageWrite = "android.permission.WRITE_EXTERNAL_STORAGE";
         public static bool HasUserAuthorizedPermission(string permission) => false;
     }
 }

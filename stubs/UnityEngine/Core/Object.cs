@@ -52,6 +52,7 @@ namespace UnityEngine
 
         // ---- Destroy ----
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
         {
             if (!IsAlive(obj)) return;

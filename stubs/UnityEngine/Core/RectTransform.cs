@@ -12,7 +12,7 @@ namespace UnityEngine
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
         internal Vector2 m_Anchored;
 
-        internal RectTransform() { }
+        public RectTransform() { }
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; hasChanged = true; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; hasChanged = true; } }

@@ -137,7 +137,7 @@ namespace Dravinix.Realtime
                 var jsonObj = Json.Deserialize(dataStr) as Dictionary<string, object>;
 
                 //判断是否为黑名单
-                if (FriendSysProfile.IsInBlackList(from))
+                if (ProfileMgr.FriendSysProfile.IsInBlackList(from))
                 {
                     return;
                 }

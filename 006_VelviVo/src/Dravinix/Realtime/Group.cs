@@ -19,6 +19,8 @@ namespace Dravinix.Realtime
         public const int Match = 1;
         public const int Room = 2;
         public const int Done = 3;
+        // Named by the game's files; not listed above.
+        public const int Ending = Done;
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ using Dravinix.Base.EF5;
 using Dravinix.CfgData;
 using VelviVo;
 using Dravinix;
-using Core.Assets;
 using Dravinix.GameFramework;
 using Photon;
 using System.Threading.Tasks;

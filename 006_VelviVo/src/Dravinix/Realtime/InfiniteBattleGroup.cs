@@ -182,7 +182,7 @@ namespace Dravinix.Realtime
             foreach (var actorProperty in this.ActorProperties)
             {
                 var cProperties = actorProperty.Value;
-                string name = cProperties.Get(PlayerActorProperty.Name, null);
+                string name = cProperties.Get<string>(PlayerActorProperty.Name, null);
                 bool ready = cProperties.Get(PlayerActorProperty.Ready, false);
                 int pos = cProperties.Get(PlayerActorProperty.Position, 0);
                 actorProperties.AppendFormat("Name: {3} Cid :{1} Pos:{0} Ready:{2}\n",

@@ -216,7 +216,7 @@ namespace Dravinix.Realtime
         public static async Task<CommandResult> GroupAutoMatch(List<string> plane,int rentPlaneCnt,PlaneCategory planeCategory,GameMode gameMode)
         {
             var actorProperty = GroupUtils.GetPlayerProperties(0, "", "",
-            ProfileMgr.WeaponProfile.ActiveCannon,ProfileMgr.WeaponProfile.ActiveMissile,ProfileMgr.WeaponProfile.ActiveBomb,gameMode);
+            ProfileMgr.WeaponProfile.ActiveCannon,ProfileMgr.WeaponProfile.ActiveMissile,ProfileMgr.WeaponProfile.ActiveBomb,gameMode, default);
             actorProperty.Add("172", plane);
             actorProperty.Add("87", rentPlaneCnt);
             if(plane!=null && plane.Count>0)

@@ -50,7 +50,7 @@ namespace UIBinding
             get { return _selected; }
             set { _selected = value; if (value != null) _lastSelected = value; }
         }
-        public T LastSelectedItem { get { return _lastSelected; } }
+        public T LastSelectedItem { get { return _lastSelected; } set { _lastSelected = value; } }
         internal override ItemContext BaseSelectedItem { get { return _selected; } set { _selected = (T)value; } }
         internal override ItemContext BaseLastSelectedItem { set { _lastSelected = (T)value; } }
 

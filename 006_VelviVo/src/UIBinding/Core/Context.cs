@@ -20,7 +20,8 @@ namespace UIBinding
         public virtual void Click() { ClickItem(); }
     }
 
-    // A MonoBehaviour that is itself the data context of a view (pages, page parts).
+    // A MonoBehaviour that is itself the data context of a view (pages, page parts); its view sits beside it.
+    [RequireComponent(typeof(RootModelView))]
     public class MonoBehaviourContext : MonoBehaviour
     {
     }

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's lens-flare components (plain .NET; draws nothing).
+namespace UnityEngine
+{
+    public sealed class FlareLayer : Behaviour { }
+
+    public sealed class LensFlare : Behaviour { }
+}
