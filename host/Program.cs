@@ -32,7 +32,9 @@ namespace Host
             Console.WriteLine("host: registering scenes Level0 and Level1");
             EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
+            EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
+            YooAsset.AssetProvider.Resolver = ResolveAccountUiPrefab;
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
             Console.WriteLine("host: loading Level0");
             SceneManager.LoadScene("Level0");
@@ -44,6 +46,7 @@ namespace Host
                 var wait = TimeSpan.FromSeconds((i + 1) * FrameSeconds) - clock.Elapsed;
                 if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
                 ReportPages();
+                TapThroughAccountLogin();
                 TapEnterOnSelectServerPage();
                 if (IsMainPageShown())
                 {
@@ -107,6 +110,101 @@ namespace Host
             page.GetType().GetMethod("OnTapEnterGame").Invoke(page, null);
         }
 
+        // The player on the account UI's login popup: ticks the agreement box, taps guest login, then on the guest
+        // notice taps "associate later" (the message box's cancel). Each tap calls the handler its button is wired to.
+        static bool _guestTapped, _guestNoticeClosed;
+        static void TapThroughAccountLogin()
+        {
+            if (!_guestTapped && ActiveComponent("Dravinix.LanviRo.PasswordLogin") is Component login)
+            {
+                _guestTapped = true;
+                var toggle = (UnityEngine.UI.Toggle)login.GetType().GetField("AgreementToggle").GetValue(login);
+                if (toggle != null) toggle.isOn = true;
+                login.GetType().GetMethod("OnToggleAgreement").Invoke(login, null);
+                Console.WriteLine($"host: the player agrees to the terms and taps guest login (frame {EngineLoop.FrameCount})");
+                login.GetType().GetMethod("OnTapGuestLogin").Invoke(login, null);
+                return;
+            }
+            if (_guestTapped && !_guestNoticeClosed && ActiveComponent("Dravinix.LanviRo.LanviRoMessageBox") is Component box
+                && box.GetType().GetField("OnActionCancel").GetValue(box) != null)
+            {
+                _guestNoticeClosed = true;
+                Console.WriteLine($"host: the player taps the guest notice's second button (frame {EngineLoop.FrameCount})");
+                box.GetType().GetMethod("OnTapCancel").Invoke(box, null);
+            }
+        }
+
+        static Component ActiveComponent(string typeName)
+        {
+            var type = GameAssembly.GetType(typeName);
+            if (type == null) return null;
+            foreach (var c in Object.FindObjectsOfType(type))
+                if (((Component)c).gameObject.activeInHierarchy) return (Component)c;
+            return null;
+        }
+
+        // The account UI's prefabs ("lanviro_res_<Class>"): the class's component with the children its serialized
+        // fields point to (buttons, inputs, toggles, sub-panels…), as the prefab holds them; built once, kept inactive.
+        static readonly System.Collections.Generic.Dictionary<string, GameObject> AccountUiPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
+        static GameObject _accountUiHolder;
+        static Object ResolveAccountUiPrefab(string location, Type type)
+        {
+            const string prefix = "lanviro_res_", planePrefix = "FighterPrefabs_";
+            if (!type.IsAssignableFrom(typeof(GameObject))) return null;
+            if (AccountUiPrefabs.TryGetValue(location, out var cached)) return cached;
+            // A player plane's prefab carries its hierarchy keeper (the plane's parts and material loader).
+            var component = location.StartsWith(prefix, StringComparison.Ordinal) ? FindGameComponentType(location.Substring(prefix.Length))
+                : location.StartsWith(planePrefix, StringComparison.Ordinal) ? FindGameComponentType("PlayerPlanePrefabHierarchyKeeper") : null;
+            if (component == null) return null;
+            if (_accountUiHolder == null)
+            {
+                _accountUiHolder = new GameObject("[account UI prefabs]");
+                _accountUiHolder.SetActive(false);
+                Object.DontDestroyOnLoad(_accountUiHolder);
+            }
+            var go = Child(_accountUiHolder.transform, location.StartsWith(prefix, StringComparison.Ordinal) ? location.Substring(prefix.Length) : location);
+            FillSerializedFields(go.AddComponent(component), 4);
+            return AccountUiPrefabs[location] = go;
+        }
+
+        static Type FindGameComponentType(string name)
+        {
+            foreach (var t in GameAssembly.GetTypes())
+                if (t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType) return t;
+            return null;
+        }
+
+        static void FillSerializedFields(Component component, int depth)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (var t = component.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
+                foreach (var field in t.GetFields(flags | BindingFlags.DeclaredOnly))
+                {
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (field.GetValue(component) != null) continue;
+                    var ft = field.FieldType;
+                    if (ft == typeof(GameObject))
+                        field.SetValue(component, Child(component, field.Name));
+                    else if (ft == typeof(Transform) || ft == typeof(RectTransform))
+                        field.SetValue(component, Child(component, field.Name).transform);
+                    else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsGenericType && (ft.Assembly != GameAssembly || depth > 0))
+                    {
+                        // Each part sits in its own container, as in the prefab, so hiding a part's parent hides only that part.
+                        var child = Child(Child(component, field.Name + " (holder)").transform, field.Name).AddComponent(ft);
+                        field.SetValue(component, child);
+                        if (ft.Assembly == GameAssembly) FillSerializedFields(child, depth - 1);
+                    }
+                }
+        }
+
+        static GameObject Child(Transform parent, string name) => Child((Component)parent, name);
+        static GameObject Child(Component parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
         static Component ShownPage(string typeName)
         {
             var type = GameAssembly.GetType(typeName);
@@ -158,11 +256,54 @@ namespace Host
             level1.SetActive(false);
             var component = AddGameComponent(level1, "Level1");
             SetField(component, "UIParent", uiParent);
-            SetField(component, "AudioManager", Prefab("AudioManager", "Dravinix.AudioManager"));
+            // The audio prefab: the sound manager, and the music player with its audio source.
+            var audio = Prefab("AudioManager", "Dravinix.AudioManager");
+            if (audio != null)
+            {
+                audio.gameObject.AddComponent<AudioSource>();
+                AddGameComponent(audio.gameObject, "Dravinix.BGMController");
+            }
+            SetField(component, "AudioManager", audio);
             SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "Photon.PhotonPlugin"));
-            SetField(component, "RealtimeMgrPrefab", Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr"));
+            // The realtime prefab: the manager and its realtime client (the login answer names the server address).
+            var realtimeMgr = Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr");
+            if (realtimeMgr != null)
+            {
+                SetField(realtimeMgr, "Realtime", AddGameComponent(realtimeMgr.gameObject, "Dravinix.Realtime.Realtime"));
+                // The realtime services the prefab carries beside the manager (groups, chat, online states, sync).
+                foreach (var name in new[] { "TBGroupMgr", "CLGroupMgr", "GroupMgr", "InfiniteBattleGroupMgr", "TerritoryDataMgr", "OnlineStateMgr", "RealtimeMsgMgr", "IMMgr", "DataSyncMgr" })
+                    AddGameComponent(realtimeMgr.gameObject, "Dravinix.Realtime." + name);
+            }
+            SetField(component, "RealtimeMgrPrefab", realtimeMgr);
+            // The scene's SDK start-up object: it initialises analytics and then reports SDKInit.Inited, which Level1 waits for.
+            AddGameComponent(new GameObject("SDKInit"), "Dravinix.SDKInit");
             RegisterOneSdkPrefab();
             level1.SetActive(true);
+        }
+
+        // The garage scene (loaded additively after login): its UI root, map canvas, Level2 with the mail handler,
+        // and the hangar (Han) with the parts its scene data points to.
+        static void BuildLevel2(Scene scene)
+        {
+            var uiParent = BuildCommon();
+            var mapCanvas = new GameObject("MapCanvas", typeof(RectTransform), typeof(Canvas));
+            var han = new GameObject("Han");
+            han.SetActive(false);
+            var hangar = AddGameComponent(han, "Han");
+            if (hangar != null) FillSerializedFields(hangar, 1);
+            han.SetActive(true);
+            var level2 = new GameObject("Level2");
+            level2.SetActive(false);
+            var component = AddGameComponent(level2, "Level2");
+            SetField(component, "UIParent", uiParent);
+            SetField(component, "MapCanvas", mapCanvas.transform);
+            SetField(component, "UICanvas", uiParent.GetComponent<Canvas>());
+            var mailHolder = new GameObject("MailHandler (prefab)");
+            mailHolder.SetActive(false);
+            var mail = AddGameComponent(Child(mailHolder.transform, "MailHandler"), "Dravinix.MailHandler");
+            if (mail != null) FillSerializedFields(mail, 1);
+            SetField(component, "MailHandler", mail);
+            level2.SetActive(true);
         }
 
         // The OneSDKMgr prefab that Level1 instantiates through the asset package, with the fields its scene data holds.
@@ -171,6 +312,9 @@ namespace Host
             var oneSdk = Prefab("OneSDKMgr", "Dravinix.OneSDK.OneSDKMgr");
             if (oneSdk == null) return;
             SetField(oneSdk, "IpHost", SdkHost);
+            // The app's id and key with the sign-in and billing host (the stand-in accepts any).
+            SetField(oneSdk, "AppId", "local-app");
+            SetField(oneSdk, "AppKey", "local-key");
             SetField(oneSdk, "CallingCountryCodeAsset", YooAsset.YooAssets.LoadAssetSync<TextAsset>("CallingCountryCode")?.AssetObject);
             YooAsset.AssetProvider.Register("OneSDKMgr", oneSdk.gameObject);
         }

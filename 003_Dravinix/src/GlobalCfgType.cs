@@ -48,6 +48,18 @@ namespace Dravinix
         Empty,
         AdvanceNotice,//预告期
         Active,//开始期
+        // Named by the game's files; not listed above.
+        BeginToStart = 3,
+        Effective = 4,
+        IsClosed = 5,
+        IsNotOpenYet = 6,
+        IsOpen = 7,
+        NotStarted = 8,
+        OPEN = 9,
+        Ongoing = 10,
+        Open = 11,
+        Running = 12,
+        open = 13,
     }
 
     public struct SeasonLotteryExchangeCfgItem

@@ -4,7 +4,11 @@ namespace Dravinix
 {
     public enum RankingType
     {
-        RANKING_TERRITORY
+        RANKING_TERRITORY,
+        // Named by the game's files; not listed above.
+        BattleComPower = 1,
+        Endurance = 2,
+        Territory = 3,
     }
 
     public enum TerritoryType
@@ -12,6 +16,11 @@ namespace Dravinix
         Core,
         Periphery,
         New,
+        // Named by the game's files; not listed above.
+        FrontierLine = 3,
+        NewSeason = 4,
+        NewTerritory = 5,
+        Peripheral = 6,
     }
 
     public enum ChampionsLeagueCompetitionType
@@ -22,6 +31,12 @@ namespace Dravinix
         FinalsCompetition,
         EarlyTime2GroupCompetition,
         EarlyTime2FinalsCompetition,
+        // Named by the game's files; not listed above.
+        Promotion = 6,
+        Quarterfinals = 7,
+        RoundOf16 = 8,
+        RoundOf32 = 9,
+        Semifinal = 10,
     }
     /// <summary>
     /// Lowercase member names are kept as they stand; none is last, so t1 and t2 hold 0 and 1.
@@ -31,6 +46,9 @@ namespace Dravinix
         t1,
         t2,
         none,
+        // Named by the game's files; not listed above.
+        FixAmount = 3,
+        Rate = 4,
     }
 
     /// <summary>
@@ -51,6 +69,21 @@ namespace Dravinix
         Airbase = 58,//空军基地
         AirbaseEnemy = 59,// 空军巡逻
         InfiniteBattle = 80,//无限模式
+        // Named by the game's files; not listed above.
+        AirBase = Airbase,
+        BossLevel = 81,
+        InfiniteMap = 82,
+        LtGeneralVictor = 83,
+        MBT_BOSS = 84,
+        MBT_NFTZB = 85,
+        Mission = 86,
+        NormalLevel = 87,
+        NormalMap1 = 88,
+        NormalMap2 = 89,
+        NormalMap3 = 90,
+        NormalMap4 = 91,
+        NormalMap5 = 92,
+        PVPEnemyAirbase = 93,
     }
     /// <summary>
     /// Members count up from DailyTask = 1, so inserting or reordering shifts every later value.
@@ -80,6 +113,50 @@ namespace Dravinix
         MapViktor,
         MapChallenge,
         WeaponAir,
+        // Named by the game's files; not listed above.
+        AreaBall = 24,
+        AreaPlaneModify = 25,
+        AreaWarBerryAward = 26,
+        AreaWarFriend = 27,
+        AreaWarLeaveAward = 28,
+        AreaWarLeaveRank = 29,
+        AreaWarOpen = 30,
+        AreaWarWeeklyBoss = 31,
+        Backyard = 32,
+        BluePrint = 33,
+        BoxButton = 34,
+        ColSato = 35,
+        D_ColSato = 36,
+        DravinixMilitaryChat = 37,
+        Expedition = 38,
+        FigaroChallengeBoss = 39,
+        FightButton = 40,
+        ForwardBase = 41,
+        FriendButton = 42,
+        GameEtcSetting = 43,
+        GateOfStars = 44,
+        ICC = 45,
+        IsotopeFall = 46,
+        League = 47,
+        LoyaltyMedal = 48,
+        NoTimeLimit = 49,
+        PartyLeaveMsg = 50,
+        PlayArea = 51,
+        SR = 52,
+        SendHeart = 53,
+        SpoilTales = 54,
+        StarEclipse = 55,
+        SuperTeamAward = 56,
+        SuperTeamBoss = 57,
+        SuperTeamFight = 58,
+        SuperTeamOpen = 59,
+        TheCrucible = 60,
+        TokenShop = 61,
+        TrailOfGhosts = 62,
+        VauchDock = 63,
+        WORLD_WAR = WorldWar,
+        WeaponBackTab = 64,
+        WeaponFriend = 65,
     }
 
     /// <summary>
@@ -87,7 +164,13 @@ namespace Dravinix
     /// </summary>
     public enum PlaneCharQuality
     {
-        C, B, A, S
+        C, B, A, S,
+        // Named by the game's files; not listed above.
+        Common = 4,
+        Gold = 5,
+        Normal = 6,
+        Rare = 7,
+        SSS = 8,
     }
 
     /// <summary>
@@ -100,7 +183,10 @@ namespace Dravinix
         Attack,
         ToGround,
         Command,
-        None = 99
+        None = 99,
+        // Named by the game's files; not listed above.
+        GetDown = 100,
+        Suevival = 101,
     }
 
     public enum PlaneCharUseMode
@@ -108,7 +194,10 @@ namespace Dravinix
         /// <summary>
         /// Offine is spelled as it stands; values run 1 to 4.
         /// </summary>
-        Full = 1, Offine, Online,AirBase
+        Full = 1, Offine, Online,AirBase,
+        // Named by the game's files; not listed above.
+        Active = 5,
+        TwoActive = 6,
     }
 
     public enum PlaneCharDispType
@@ -117,7 +206,12 @@ namespace Dravinix
         /// Always and Trigger share value 1, so they cannot be told apart after a cast;
         /// TriggerEndByTime follows as 2 and 3 is unused.
         /// </summary>
-        Always = 1, Trigger = 1, TriggerEndByTime, SelfAlways_TeamTrigger = 4
+        Always = 1, Trigger = 1, TriggerEndByTime, SelfAlways_TeamTrigger = 4,
+        // Named by the game's files; not listed above.
+        Circle = 5,
+        Other = 6,
+        Replaceble = 7,
+        Stay = 8,
     }
 
     public enum InviteTaskType
@@ -125,7 +219,12 @@ namespace Dravinix
         Invite,
         Level,
         Plane,
-        Rank
+        Rank,
+        // Named by the game's files; not listed above.
+        AccumulatedRankPointInc = 4,
+        InviteFriend = 5,
+        PlaneCnt = 6,
+        UserLevelup = 7,
     }
 
     public enum PlaneScoreType
@@ -136,7 +235,20 @@ namespace Dravinix
 
     public enum PlaneAvailableLimit
     {
-        unlock, push, gift, time, activity, convert
+        unlock, push, gift, time, activity, convert,
+        // Named by the game's files; not listed above.
+        Campaign = 6,
+        DateRange = 7,
+        EggPlane = 8,
+        Embedded = 9,
+        Event = 10,
+        LimitTimeAndCount = 11,
+        None = 12,
+        PeakLimit = 13,
+        Permanent = 14,
+        Relic = 15,
+        Renew = 16,
+        none = 17,
     }
 
     public enum PilotAcademyType
@@ -144,7 +256,13 @@ namespace Dravinix
         Checkpoint,
         Task,
         Consumption,
-        Benefits
+        Benefits,
+        // Named by the game's files; not listed above.
+        Exchange = 4,
+        Max = 5,
+        OtherBonus = 6,
+        Ship = 7,
+        Weapon = 8,
     }
 
     /// <summary>
@@ -160,7 +278,16 @@ namespace Dravinix
         黄金 = 4,
         铂金 = 5,
         钻石 = 6,
-        王牌 = 7
+        王牌 = 7,
+        // Named by the game's files; not listed above.
+        Ace = 8,
+        Captain = 9,
+        Colonel = 10,
+        Instructor = 11,
+        Major = 12,
+        NewBie = 13,
+        Team = 14,
+        Wing = 15,
     }
 
     /// <summary>
@@ -199,6 +326,9 @@ namespace Dravinix
         //特殊类型
         SubTotalAgility = 1099,//机动减少
         SubTotalSpeed = 1100,//速度减少
+        // Named by the game's files; not listed above.
+        StructureAdd = 1101,
+        StructureSpAdd = 1102,
     }
 
     /// <summary>
@@ -208,7 +338,10 @@ namespace Dravinix
     {
         Facility = 1, //设施
         Buff = 2, //固定Buff
-        OptionalBuff = 3 //可选择Buff
+        OptionalBuff = 3, //可选择Buff
+        // Named by the game's files; not listed above.
+        BuildOption = 4,
+        UnlockBuff = 5,
     }
 
     public enum FacilityAttrType

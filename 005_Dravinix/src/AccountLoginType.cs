@@ -14,5 +14,8 @@ namespace Dravinix
 		WeChat,
 		QQ,
 		SDK,
+		// Named by the game's files; not listed above.
+		NONE = 9,
+		None = 10,
 	}
 }

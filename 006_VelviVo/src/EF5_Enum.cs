@@ -58,6 +58,8 @@ public enum PhotonUnitType : byte
     ShipIsland = 10, // 指挥塔
     AirBaseFacility = 11, // 空军基地
     AirbaseDrone = 12, // 基建无人机 年度航展 25 新增
+    // Named by the game's files; not listed above.
+    PlayerPlane = 13,
 }
 
 public enum PlaneState
@@ -69,7 +71,9 @@ public enum PlaneState
     Featured = 4,
     SecBuy = 5,
     PushPlane = 6,
-    RentEggPlane = 7
+    RentEggPlane = 7,
+    // Named by the game's files; not listed above.
+    RentEggPlanePurchase = 8,
 }
 
 public enum QualityLevel
@@ -109,7 +113,10 @@ public enum SyncStateFlag : byte
 
 public enum TrailType
 {
-    TL, TR
+    TL, TR,
+    // Named by the game's files; not listed above.
+    Left = 2,
+    Right = 4,
 }
 
 public enum UnitType
@@ -118,4 +125,6 @@ public enum UnitType
     RemotePlayerPlane,
     AIPlane,
     Etc,
+    // Named by the game's files; not listed above.
+    LocalBot = 4,
 }

@@ -10,5 +10,11 @@ namespace Dravinix
         /// Values are fixed explicitly; renumbering would misread saved or synced data.
         /// </summary>
         ReviveIng = 1,
+        // Named by the game's files; not listed above.
+        Capture = 2,
+        Dying = 3,
+        Flying = 4,
+        Free = 5,
+        Normal = 6,
     }
 }

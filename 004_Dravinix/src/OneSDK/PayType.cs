@@ -16,5 +16,7 @@ namespace Dravinix.OneSDK
 		/// 充值
 		/// </summary>
 		Recharge,
+		// Named by the game's files; not listed above.
+		Uniform = 2,
 	}
 }

@@ -41,5 +41,7 @@ namespace Dravinix.OneSDK
         DouyinMiniPay = 26,
         HuaweiHarmony = 27,
         EditorTestPay = 99,
+        // Named by the game's files; not listed above.
+        Editor = 100,
     }
 }

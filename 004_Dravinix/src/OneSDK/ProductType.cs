@@ -1,4 +1,4 @@
-namespace Dravinix.OneSDK
+﻿namespace Dravinix.OneSDK
 {
     /// <summary>
     /// 订单类型
@@ -14,5 +14,8 @@ namespace Dravinix.OneSDK
         /// </summary>
         AutoRenewableSubscription = Subscription,      // 苹果自动续订订阅
         NonRenewingSubscription = 3,    // 苹果限时非自动续订订阅
+        // The names the IAP code uses for the first two.
+        Normal = Consumable,
+        Nonconsumables = NonConsumable,
     }
 }

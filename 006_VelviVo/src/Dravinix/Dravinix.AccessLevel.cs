@@ -18,5 +18,7 @@ namespace Dravinix
         Gm,
         [Display("管理员")]
         Admin,
+        // Named by the game's files; not listed above.
+        Player = 5,
     }
 }

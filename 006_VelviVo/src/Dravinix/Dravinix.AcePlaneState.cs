@@ -10,5 +10,7 @@ namespace Dravinix
         Finish,
         HasReward,
         Fighting,
+        // Named by the game's files; not listed above.
+        None = 4,
     }
 }

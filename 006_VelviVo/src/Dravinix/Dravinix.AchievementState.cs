@@ -8,5 +8,8 @@ namespace Dravinix
         Working,
         WaitReceive,
         Received,
+        // Named by the game's files; not listed above.
+        received = Received,
+        waitReceive = WaitReceive,
     }
 }

@@ -10,5 +10,7 @@ namespace Dravinix
         /// </summary>
         NotSeason,
         OngoIng,
+        // Named by the game's files; not listed above.
+        WaitStart = 2,
     }
 }

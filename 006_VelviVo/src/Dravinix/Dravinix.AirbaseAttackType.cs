@@ -14,5 +14,7 @@ namespace Dravinix
         AiAttack,   //AI挑战
         Challenge,  //自由挑战
         Eviction,   //勒令搬迁
+        // Named by the game's files; not listed above.
+        Mobilization = 5,
     }
 }

@@ -10,5 +10,8 @@ namespace Dravinix
         NotResearch,
         ResearchLevel,
         ProsperityNotEnough,
+        // Named by the game's files; not listed above.
+        BothLimit = 5,
+        TechNode = 6,
     }
 }

@@ -5,6 +5,10 @@ namespace Dravinix
         /// <summary>
         /// Myself is 0, the default view.
         /// </summary>
-        Myself, Enemy, Other, Challenge
+        Myself, Enemy, Other, Challenge,
+        // Named by the game's files; not listed above.
+        Level0 = 4,
+        Level1 = 5,
+        Level2 = 6,
     }
 }

@@ -8,5 +8,7 @@ namespace Dravinix
         Empty,      // 空（未开始或者已结束）
         Got,        // 可领取
         Timing,     // 倒计时中
+        // Named by the game's files; not listed above.
+        Unlocked = 3,
     }
 }

@@ -7,5 +7,7 @@ namespace Dravinix
         /// </summary>
         CanBuy,
         Purchased,
+        // Named by the game's files; not listed above.
+        NotPurchased = 2,
     }
 }

@@ -9,5 +9,7 @@ namespace Dravinix
         CanActivate,
         Activated,
         Developmented,
+        // Named by the game's files; not listed above.
+        Unlocked = 4,
     }
 }

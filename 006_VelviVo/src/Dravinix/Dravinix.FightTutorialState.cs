@@ -49,5 +49,8 @@ namespace Dravinix
         e14_ShowWeapon,
         e15_DestroyEnemyComplete,
         e16_ComeBackToHangar,
+        // Named by the game's files; not listed above.
+        END = 516,
+        c00_None = 517,
     }
 }

@@ -16,5 +16,8 @@ namespace Dravinix
         CaolSato,
         LtGenVictor,
         Infinite,
+        // Named by the game's files; not listed above.
+        ActivityAirbase = 11,
+        Airbase = 12,
     }
 }

@@ -7,6 +7,9 @@ namespace Dravinix
         /// </summary>
         NotAchieve,
         Achieved,
-        Received
+        Received,
+        // Named by the game's files; not listed above.
+        Idle = 3,
+        NotAchieved = 4,
     }
 }

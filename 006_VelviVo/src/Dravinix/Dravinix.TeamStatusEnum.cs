@@ -8,5 +8,7 @@ namespace Dravinix
         /// </summary>
         TEAM_UNAVAILABLE = 0,  //不可分配
         TEAM_AVAILABLE = 1,   //可分配
+        // Named by the game's files; not listed above.
+        TeamStatus_CLOSED = 2,
     }
 }

@@ -19,5 +19,9 @@ namespace Dravinix
         /// 自由观战 + 操作
         /// </summary>
         SpectatorSyncAndManual,
+        // Named by the game's files; not listed above.
+        Fixture = 3,
+        Follow = 4,
+        Normal = 5,
     }
 }

@@ -334,7 +334,7 @@ namespace Dravinix
                     if (MonoSingleton<AirbaseFacilitySiteMgr>.Exist())
                     {
                         var facility = MonoSingleton<AirbaseFacilitySiteMgr>.Inst.FindFacility(AirbaseFacilityTypeUtils
-                             .MakeDataId(AirbaseFacilityType.Carrier));
+                             .GetFacilityId(AirbaseFacilityType.Carrier));
                         if (facility is AirbaseCarrierFacility carrierFacility)
                         {
                             carrierFacility.OnAttackPlaneChange();

@@ -296,7 +296,7 @@ namespace Dravinix
                     if (MonoSingleton<AirbaseFacilitySiteMgr>.Exist())
                     {
                         var facility = MonoSingleton<AirbaseFacilitySiteMgr>.Inst.FindFacility(AirbaseFacilityTypeUtils
-                             .MakeDataId(AirbaseFacilityType.HangarDefense));
+                             .GetFacilityId(AirbaseFacilityType.HangarDefense));
                         if (facility is AirbaseHangarFacility hangarFacility)
                         {
                             hangarFacility.OnPlaneChange();

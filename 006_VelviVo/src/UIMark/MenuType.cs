@@ -4,5 +4,8 @@ namespace Dravinix
     public enum MenuType
     {
         Merit,
+        // Named by the game's files; not listed above.
+        Avatar_new = 1,
+        PlayBtnBubble = 2,
     }
 }

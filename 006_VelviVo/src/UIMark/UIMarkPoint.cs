@@ -22,5 +22,7 @@ namespace UIMark
         Point = 0b_001,
         PointNum = 0b_010,
         Custom = 0b_100,
+        // Named by the game's files; not listed above.
+        Default = 0,
     }
 }

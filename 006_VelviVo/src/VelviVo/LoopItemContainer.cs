@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UIBinding;
@@ -26,6 +26,8 @@ namespace VelviVo
 			/// 固定条数
 			/// </summary>
 			FixedCount,
+			// Named by the game's files; not listed above.
+			CalculateIn,
 		}
 
 		/// <summary>

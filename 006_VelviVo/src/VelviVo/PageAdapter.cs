@@ -53,7 +53,7 @@ namespace VelviVo
 			param.Add("handle", finishHandle);
 			PageMgr.ShowTipPage("StoryDialog_UGUI", param);
 		}
-        public static void ShowStoryDialogSmall(PageParam param, Action finishHandle)
+        public static void ShowStoryDialogSmall(PageParam param, Action finishHandle = null)
         {
             param.Add("handle", finishHandle);
             PageMgr.ShowTipPage("StoryDialogSmall_UGUI", param);

@@ -9,5 +9,7 @@ namespace VelviVo
         BattleDetail = 1,
         Plane = 2,
         Emoji = 3,
+        // Named by the game's files; not listed above.
+        Member = 4,
     }
 }

@@ -10,6 +10,15 @@ namespace Dravinix
         Advanced,
         Flag,
         SeasonManual,
-        Activity
+        Activity,
+        // Named by the game's files; not listed above.
+        Default = 6,
+        Default2 = 7,
+        Font = 8,
+        Portait3d = 9,
+        PortaitFrame = 10,
+        Recomend = 11,
+        VIP = 12,
+        Vip = 13,
     }
 }

@@ -7,6 +7,15 @@ namespace Dravinix
 		/// </summary>
 		RoundStake = 1, //决策战投注
 		RankOneStake = 2, //冠英杯第一名投注
+		// Named by the game's files; not listed above.
+		Basic = 3,
+		Champion = 4,
+		Gold = 5,
+		Rank = 6,
+		ScoreRank = 7,
+		Win = 8,
+		byChanmpions = 9,
+		byGroup = 10,
 	}
 
 	public enum ChampionsLeagueStakeResultType
@@ -18,11 +27,24 @@ namespace Dravinix
 		/// Invalid is 9, leaving 3 to 8 unassigned.
 		/// </summary>
 		StakeResult_InvalidResult = 9, // 无效结果
+		// Named by the game's files; not listed above.
+		DefaultStakeTypeWin = 10,
+		GiveUp = 11,
+		Lose = 12,
+		None = 13,
+		RigthGuess = 14,
+		StakePlayerWin = 15,
+		Win = 16,
+		WrongGuess = 17,
 	}
 
 	public enum ChampionsLeagueStakeRecvStateType
 	{
 		NtReceive = 0, // 未领取
 		AlreadyReceive = 1, // 已领取
+		// Named by the game's files; not listed above.
+		NoReceive = 2,
+		Received = 3,
+		Unreceived = 4,
 	}
 }

@@ -16,5 +16,15 @@ namespace Dravinix
 		Laser = 8, // 激光
 		CloudBomb = 9, // 云炸弹
 		Collision = 10, // 碰撞
+		// Named by the game's files; not listed above.
+		BULLET = 11,
+		Ground = 12,
+		Invalid = 13,
+		IslandHit = 14,
+		MISSILE = Missile,
+		OtherAirHit = 15,
+		PilotlessCollision = 16,
+		Scope = 17,
+		Self = 18,
 	}
 }

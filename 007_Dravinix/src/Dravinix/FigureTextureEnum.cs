@@ -17,6 +17,23 @@ namespace Dravinix
 		LtGenVictor = 8,//陆军.维克多			1 不开启
 		LtGenVictorSmall = 9,//陆军.维克多			1 不开启
 		Infinite = 10,
-		InfiniteSmall = 11
+		InfiniteSmall = 11,
+		// Named by the game's files; not listed above.
+		ColSatoBoss = 12,
+		DrGhost = 13,
+		EAC = 14,
+		Empty = 15,
+		Feyerman = 16,
+		Grand_Dr_Ghost = 17,
+		KOK = 18,
+		LtGenVictorBoss = 19,
+		PPI = 20,
+		RajSato = 21,
+		Victory = 22,
+		_11 = 23,
+		figure_UI_12 = 24,
+		figure_UI_13 = 25,
+		figure_UI_14 = 26,
+		figure_UI_15 = 27,
 	}
 }

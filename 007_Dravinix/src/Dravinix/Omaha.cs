@@ -11,6 +11,13 @@ namespace Dravinix
 		Attack = 2,			// Attack	攻击
 		Defense = 3,		// Defense	防御
 		Blance = 4,		// Blance	平衡
+		// Named by the game's files; not listed above.
+		Agile = 5,
+		All = 6,
+		Damage = 7,
+		Defence = 8,
+		None = 9,
+		Protected = 10,
 	}
 
 
@@ -23,6 +30,11 @@ namespace Dravinix
 		Rare = 2,			// Rare	稀有
 		Epic = 3,			// Epic	史诗
 		None,
+		// Named by the game's files; not listed above.
+		Leader = 5,
+		Mythitem = 6,
+		Secret = 7,
+		Uncommon = 8,
 	}
 
 	/// <summary>
@@ -36,6 +48,41 @@ namespace Dravinix
 		crane,				// 起重机
 		radar,				// 雷达
 		none,
+		// Named by the game's files; not listed above.
+		AMS = 5,
+		APU = 6,
+		Airfoil = 7,
+		Armor = armor,
+		AuxiliaryEngine = 8,
+		Blade = 9,
+		Brain = 10,
+		Cabin = 11,
+		Cockpit = 12,
+		Combat = 13,
+		Crane = crane,
+		DecorationEquip = 14,
+		Engine = engine,
+		Engine3 = 15,
+		FuelTank = 16,
+		Fuselage = 17,
+		General = 18,
+		Handle = 19,
+		Implant = 20,
+		Machine = 21,
+		MachineControl = 22,
+		Navi = 23,
+		None = none,
+		Pod = 24,
+		PowerEngine = 25,
+		Radar = radar,
+		Reconnaissance = 26,
+		Rifle = 27,
+		Sabre = 28,
+		Shuriken = 29,
+		Tail = 30,
+		W = 31,
+		Weapon = 32,
+		Wing = 33,
 	}
 
 	/// <summary>
@@ -56,6 +103,19 @@ namespace Dravinix
 		MDmg,	// 导弹伤害
 		CDmg,	// 炮弹伤害
 		NULL,	// 无效
+		// Named by the game's files; not listed above.
+		BombAttack = 13,
+		Empty = 14,
+		None = 15,
+		Sp16Loss = 16,
+		SpBulletKill = 17,
+		SpCorrectionScore = 18,
+		SpDurationAdd = 19,
+		SpMax = 20,
+		SpMax2 = 21,
+		SpStructure = 22,
+		Structure = 23,
+		SubBombAttack = 24,
 	}
 
 	/// <summary>
@@ -75,5 +135,10 @@ namespace Dravinix
 		AttackPower, // 攻击力
 		ShieldPower, // 防御力
 		DamageEnhance, // 伤害增益
+		// Named by the game's files; not listed above.
+		CenterShield = 5,
+		Hp = 6,
+		ReinforceBuff = 7,
+		SpeedUpBuff = 8,
 	}
 }

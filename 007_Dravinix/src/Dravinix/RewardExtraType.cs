@@ -6,7 +6,10 @@ namespace Dravinix
         /// None is 0 and marks no extra reward.
         /// </summary>
         None,
-        ExtraReward
+        ExtraReward,
+        // Named by the game's files; not listed above.
+        DoubleBonus = 2,
+        RewardExtra_BalkenTrigger = 3,
     }
     public enum RewardTaskState
     {
@@ -25,5 +28,8 @@ namespace Dravinix
         ReceivAble = CanReceive, ReceiveAble = CanReceive, CanRecive = CanReceive, CanBeReceived = CanReceive, ReadyToReceive = CanReceive, Receive = CanReceive, Rewardable = CanReceive, Acceptable = CanReceive, CanGet = CanReceive, Pick = CanReceive, Done = CanReceive, Complete = CanReceive, Completed = CanReceive, COMPLETED = CanReceive, Completable = CanReceive, Accomplished = CanReceive, Finish = CanReceive, Activated = CanReceive, LEFT = CanReceive, STATE_IN_PROGRESS = CanReceive, FINISH_NOT_RECEIVED = CanReceive, RewardStateUnreceived = CanReceive, Unreceived = CanReceive, UnReceived = CanReceive, 可领取 = CanReceive,
         RECEIVED = Received, HaveReceived = Received, HasBeenReceived = Received, Rewarded = Received, RewardStateReceived = Received, STATE_COMPLETED = Received, REACHED = Received, Finished = Received,
         TimeOut = Expired, OutOfDate = Expired, Ended = Expired, NotStarted = NotOpen, Wait = NotOpen, Locked = NotOpen, LevelLock = NotOpen, NotReached = NotOpen,
+        // Named by the game's files; not listed above.
+        Forbid = 5,
+        Normal = 6,
     }
 }

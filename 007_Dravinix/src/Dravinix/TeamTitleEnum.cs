@@ -11,5 +11,20 @@ namespace Dravinix
 		Diplomats = 15,                 //外交官
 		TITLE_DEPUTYCOMMANDER = 20,     //副指挥官
 		TITLE_COMMANDER = 30,           //指挥官
+		// Named by the game's files; not listed above.
+		BadgeBearer = 31,
+		Commander = 32,
+		Director = 33,
+		Leader = 34,
+		Member = 35,
+		None = 36,
+		Officer = 37,
+		SquadLeader = 38,
+		Staff = 39,
+		SubLeader = 40,
+		TitleEnum_HEADER = 41,
+		TitleEnum_NONE = 42,
+		TitleEnum_VICE_HEADER = 43,
+		Warrior = 44,
 	}
 }

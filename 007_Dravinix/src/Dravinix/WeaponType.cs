@@ -23,6 +23,26 @@ namespace Dravinix
         /// <summary>
         /// 空
         /// </summary>
-        Null
+        Null,
+        // Named by the game's files; not listed above.
+        BOMB = Bomb,
+        CANNON = Cannon,
+        Force = 4,
+        Laser = 5,
+        LongRange = 6,
+        MISSILE = Missile,
+        Missle = 7,
+        NORMAL = 8,
+        None = 9,
+        Plane = 10,
+        SPECIAL = 11,
+        Sidewinder = 12,
+        SuperCannon = 13,
+        bomb = Bomb,
+        cannon = Cannon,
+        machineGun = 14,
+        missile = Missile,
+        导弹 = 15,
+        炮弹 = 16,
     }
 }

@@ -165,5 +165,15 @@ namespace UIMark
         /// </summary>
         TeamChatUnRead = 224, // 战队聊天未读红点 优先级较低，有同类的优先级较高的，需要去那边改这个的配置
         LeaderboardTab = 225, // 排行榜tab红点 优先级较高
+        // Named by the game's files; not listed above.
+        CheckCommonUserGuideMark = 226,
+        CheckFirstRewardPageRed = 227,
+        CheckPrivacyMark = 228,
+        CheckSettingBindAccountMark = 229,
+        CheckSettingCustomMark = 230,
+        CheckWorldMapMark = 231,
+        CommonlyUsedStoreGiftFeedbackMark = 232,
+        TerritoryPeriodMark = 233,
+        WuShengZhanHighestRank = 234,
     }
 }

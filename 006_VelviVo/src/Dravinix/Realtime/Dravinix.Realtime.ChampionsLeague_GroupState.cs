@@ -17,5 +17,7 @@ namespace Dravinix.Realtime
         /// 99 stays apart from the running values so it never collides with them.
         /// </summary>
         Indeterminacy = 99, // 不确定性，战斗状态未知的异常状态，不同于Waiting的是，这个只是保底任务，表示数据上报成功，但是应答没收到
+        // Named by the game's files; not listed above.
+        Prepare = 100,
     }
 }

@@ -19,5 +19,13 @@ namespace Dravinix.Realtime
         FinalsCompetition_422,  // 八进四 四进二 冠亚军决赛
         FinalsCompetition_Championships,  // 冠亚军 决赛
         FinalsCompetition_ThirdMatch,   // 跟亚军 决赛
+        // Named by the game's files; not listed above.
+        A = 8,
+        D = 9,
+        Four = 10,
+        GroupA = 11,
+        GroupB = 12,
+        GroupC = 13,
+        GroupD = 14,
     }
 }

@@ -1,4 +1,4 @@
-using ExitGames.Client.Photon;
+﻿using ExitGames.Client.Photon;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -750,7 +750,7 @@ namespace Dravinix.Realtime
             RealtimeMgr.Inst.Realtime.RunCommand("ReadyToStart", new Dictionary<string, object>(1) { { "gid", gid}});
         }
 
-        public static Task<CommandResult> GroupAutoMatch(GameMode gameMode, ActMode actMode, int stage, bool isFriendlyBattle, bool autoStart)
+        public static Task<CommandResult> GroupAutoMatch(GameMode gameMode, ActMode actMode, int stage, bool isFriendlyBattle = false, bool autoStart = false)
         {
             string planeCode = PlaneCodeMgr.GetRealPlaneCode(PhotonHelper.GetCurrentPlane(gameMode, actMode, stage, autoStart), out string eggPlaneCode);
             var cannon = ProfileMgr.WeaponProfile.ActiveCannon;
@@ -758,6 +758,25 @@ namespace Dravinix.Realtime
             var bomb = ProfileMgr.WeaponProfile.ActiveBomb;
 
             return GroupAutoMatch(gameMode, actMode, stage, isFriendlyBattle, autoStart, null,null,planeCode,eggPlaneCode, cannon,missile,bomb);
+        }
+
+        // The rematch path (GameRoomMgr) passes the loadout codes it carried in the finished room; the group is
+        // joined with the player's current loadout, as in the overloads above, and the codes ride along in extra.
+        public static Task<CommandResult> GroupAutoMatch(GameMode gameMode, ActMode actMode, int stage, bool isFriendlyBattle, bool autoStart, Dictionary<string, object> extra, string groupId,
+            string planeCategoryCode, string usedPlane, string propIdAndNumbers, string squadronPlaneCategoryCode, string squadronPlaneUsedPlane, string talent)
+        {
+            extra ??= new Dictionary<string, object>();
+            extra["planeCategoryCode"] = planeCategoryCode; extra["usedPlane"] = usedPlane; extra["propIdAndNumbers"] = propIdAndNumbers;
+            extra["squadronPlaneCategoryCode"] = squadronPlaneCategoryCode; extra["squadronPlaneUsedPlane"] = squadronPlaneUsedPlane; extra["talent"] = talent;
+            string planeCode = PlaneCodeMgr.GetRealPlaneCode(PhotonHelper.GetCurrentPlane(gameMode, actMode, stage, autoStart), out string eggPlaneCode);
+            return GroupAutoMatch(gameMode, actMode, stage, isFriendlyBattle, autoStart, extra, groupId, planeCode, eggPlaneCode,
+                ProfileMgr.WeaponProfile.ActiveCannon, ProfileMgr.WeaponProfile.ActiveMissile, ProfileMgr.WeaponProfile.ActiveBomb);
+        }
+
+        public static Task<CommandResult> JoinGroupMatch(string groupId, GameMode gameMode, ActMode actMode, int stage, Camp camp, bool invite,
+            string planeCategoryCode, string usedPlane, string propIdAndNumbers, string squadronPlaneCategoryCode, string squadronPlaneUsedPlane, string talent)
+        {
+            return JoinGroupMatch(groupId, gameMode, actMode, stage, camp, invite);
         }
 
         private static bool CanAllowSpectator(GameMode gameMode, bool isFriendlyBattle)

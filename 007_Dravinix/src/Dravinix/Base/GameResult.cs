@@ -17,5 +17,13 @@ namespace Dravinix.Base
         /// 平局
         /// </summary>
         Planish,
+        // Named by the game's files; not listed above.
+        DRAW = 3,
+        Defeat = 4,
+        Draw = 5,
+        Failure = 6,
+        LOSE = Lose,
+        Victory = 7,
+        WIN = Win,
     }
 }

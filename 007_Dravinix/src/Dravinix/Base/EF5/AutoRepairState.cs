@@ -34,5 +34,20 @@ namespace Dravinix.Base.EF5
         /// 异常
         /// </summary>
         Exception,
+        // Named by the game's files; not listed above.
+        Destroy = 6,
+        EndRepair = 7,
+        Finish = 8,
+        Interrupt = 9,
+        Normal = 10,
+        Repair = 11,
+        RepairCompleted = 12,
+        SelfRepairing = 13,
+        Sinked = 14,
+        StartRepair = 15,
+        VerificationTimeout = 16,
+        Working = 17,
+        complete = 18,
+        none = None,
     }
 }
