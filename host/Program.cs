@@ -224,8 +224,8 @@ namespace Host
         static Transform BuildCommon()
         {
             var uiParent = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
-            new GameObject("BaseParent", typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
-            new GameObject("PopParent", typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
+            foreach (var parent in new[] { "BaseParent", "PopParent", "SurfaceParent", "BlockParent" })
+                new GameObject(parent, typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
             if (GameObject.Find("DontDestroy") == null)
             {
                 var dontDestroy = new GameObject("DontDestroy");

@@ -1,5 +1,6 @@
 // JSON-RPC part of the game-server stand-in: POST /index with {"method","params":[...]}; answers a flat object, errors as "code"/"errorMsg".
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Net;
 using System.Text.Json.Nodes;
@@ -102,6 +103,7 @@ namespace GameServerStandIn
                 {
                     ["id"] = id, ["UserAlias"] = name ?? ("Pilot" + id), ["UserAvatar"] = "1", ["Level"] = 1, ["Exp"] = 0,
                     ["Gold"] = 1000, ["Diamond"] = 100, ["CreditDiamond"] = 0,
+                    ["CreateAt"] = DateTime.UtcNow.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                 };
                 _players[id] = p;
             }

@@ -1,4 +1,4 @@
-namespace Dravinix
+﻿namespace Dravinix
 {
     /// <summary>
     /// 武器类型
@@ -27,14 +27,15 @@ namespace Dravinix
         // Named by the game's files; not listed above.
         BOMB = Bomb,
         CANNON = Cannon,
-        Force = 4,
+        // The loadouts WeaponRecordHelper restores: the planes' air weapon (missiles) and the forces' ground weapon (bombs).
+        Force = Bomb,
         Laser = 5,
         LongRange = 6,
         MISSILE = Missile,
-        Missle = 7,
+        Missle = Missile,
         NORMAL = 8,
         None = 9,
-        Plane = 10,
+        Plane = Missile,
         SPECIAL = 11,
         Sidewinder = 12,
         SuperCannon = 13,
@@ -42,7 +43,7 @@ namespace Dravinix
         cannon = Cannon,
         machineGun = 14,
         missile = Missile,
-        导弹 = 15,
-        炮弹 = 16,
+        导弹 = Missile,
+        炮弹 = Cannon,
     }
 }
