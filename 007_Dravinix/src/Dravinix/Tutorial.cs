@@ -1,4 +1,4 @@
-using Dravinix;
+﻿using Dravinix;
 
 namespace Dravinix
 {
@@ -162,12 +162,12 @@ namespace Dravinix
 		Lv10_StartForgingEngine = 139,
 		MapBuilding_MgrOpen = 140,
 		Market_Bombe = 141,
-		Max = 142,
+		Max = NULL,
 		NONE = 143,
 		NewBie = 144,
 		NewPlayer_End = 145,
 		NewbieReward = 146,
-		None = 147,
+		None = NULL,
 		OpenPlanePage = 148,
 		PLANE_SELECTION = 149,
 		PVP_TRIAL_REWARD = 150,
@@ -266,29 +266,29 @@ namespace Dravinix
 		crystalPresent = 38, //赠送魔晶熔炉
 		engineCreated = 39, //已经获打造MK1引擎，可以进行安装
 		// Named by the game's files; not listed above.
-		Calibrate = 40,
-		CalibrateComplete = 41,
-		ComeBackToHangar = 42,
-		DestroyEnemyComplete = 43,
-		FireCannon = fireCannon,
-		FireMissile = fireMissile,
-		FireWeaponComplete = 44,
-		FlipFlop = 45,
-		FlipFlopComplete = 46,
 		FlyComplete = 47,
-		FlyToLeft = 48,
 		FlyToRight = 49,
-		FlyUpOrDown = 50,
-		FollowMe = 51,
-		IntroPlane = introPlane,
-		IntroRoll = 52,
+		FlipFlopComplete = 46,
+		FireWeaponComplete = 44,
+		FireCannon = fireCannon,
+		DestroyEnemyComplete = 43,
+		CalibrateComplete = 41,
 		LeftRoll = leftRoll,
+		SelectControlPadMode = 54,
 		LeftTilt = leftTilt,
 		RightRoll = rightRoll,
-		RightTilt = rightTilt,
-		RollComplete = 53,
-		SelectControlPadMode = 54,
-		SelectGravityMode = 55,
 		Welcome = 56,
+		FlipFlop = 45,
+		FlyUpOrDown = 50,
+		FollowMe = 51,
+		IntroPlane = 57,
+		SelectGravityMode = 55,
+		RightTilt = rightTilt,
+		IntroRoll = 52,
+		Calibrate = 40,
+		ComeBackToHangar = 42,
+		RollComplete = 53,
+		FlyToLeft = 48,
+		FireMissile = fireMissile,
 	}
 }
