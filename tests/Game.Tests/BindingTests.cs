@@ -1,0 +1,30 @@
+using Builtin.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Part 006's binding framework under a page of part 019: a value set on the page's property reaches the Text its
+    // binding names, formatted as the binding says.
+    public class BindingTests
+    {
+        [Fact]
+        public void PagePropertyReachesItsBoundText()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("BuiltinLoadingPage").AddComponent<BuiltinLoadingPage>();
+            var label = new GameObject("LoadingText", typeof(RectTransform), typeof(Text));
+            label.transform.SetParent(page.transform, false);
+            var binding = label.AddComponent<UGUITextBinding>();
+            binding.Path = "LoadingText";
+            binding.Format = "[{0}]";
+            EngineLoop.Step();
+
+            page.LoadingText = "Connecting";
+            Assert.Equal("[Connecting]", label.GetComponent<Text>().text);
+            page.LoadingText = "Ready";
+            Assert.Equal("[Ready]", label.GetComponent<Text>().text);
+        }
+    }
+}
