@@ -48,7 +48,6 @@ namespace Mono.Data.Sqlite
 
         public SqliteParameter Add(SqliteParameter parameter) { _items.Add(parameter); return parameter; }
         public SqliteParameter Add(string parameterName, DbType dbType) { return Add(new SqliteParameter(parameterName, dbType)); }
-        public SqliteParameter AddWithValue(string parameterName, object value) { return Add(new SqliteParameter(parameterName, value)); }
         public override int Add(object value) { _items.Add((SqliteParameter)value); return _items.Count - 1; }
         public override void AddRange(Array values) { foreach (var v in values) Add(v); }
         public void AddRange(SqliteParameter[] values) { _items.AddRange(values); }

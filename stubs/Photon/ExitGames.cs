@@ -20,7 +20,6 @@ namespace ExitGames.Client.Photon
     public struct SendOptions
     {
         public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public static readonly SendOptions SendUnreliable = new SendOptions { Reliability = false };
         public DeliveryMode DeliveryMode;
         public bool Encrypt;
         public byte Channel;
@@ -43,7 +42,6 @@ namespace ExitGames.Client.Photon
             set { Parameters[key] = value; }
         }
         public int Sender { get { object v = this[SenderKey]; return v is int i ? i : -1; } }
-        public object CustomData { get { return this[CustomDataKey]; } }
     }
 
     public enum DebugLevel : byte { OFF = 0, ERROR = 1, WARNING = 2, INFO = 3, ALL = 5 }

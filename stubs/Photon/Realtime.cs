@@ -113,7 +113,6 @@ namespace Photon.Realtime
         public int PlayerTtl { get; set; }
         public int EmptyRoomTtl { get; set; }
         public Dictionary<int, Player> Players { get { return PlayersById; } }
-        public string[] PropertiesListedInLobby { get { return LobbyProps; } }
 
         public int PlayerCount
         {

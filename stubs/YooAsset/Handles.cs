@@ -95,7 +95,6 @@ namespace YooAsset
 
         internal SceneHandle(string location) : base(location) { }
 
-        public string SceneName { get { return Location; } }
         public Scene SceneObject { get { return IsValid ? _scene : default(Scene); } }
 
         public event Action<SceneHandle> Completed

@@ -13,7 +13,6 @@ namespace YooAsset
     }
 
     public abstract class InitializeParameters { }
-    public class EditorSimulateModeParameters : InitializeParameters { }
     public class OfflinePlayModeParameters : InitializeParameters { }
 
     /// <summary>A finished operation; everything here completes at once.</summary>

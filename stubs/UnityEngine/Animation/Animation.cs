@@ -105,9 +105,6 @@ namespace UnityEngine
         internal int m_Name, m_Path;
         internal float m_Normalized, m_Length, m_Speed;
         internal bool m_Loop;
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
-        public int shortNameHash => m_Name;
-        public int fullPathHash => m_Path;
         public float normalizedTime => m_Normalized;
         public float length => m_Length;
         public float speed => m_Speed;

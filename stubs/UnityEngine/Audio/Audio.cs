@@ -39,7 +39,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
@@ -99,7 +98,6 @@ namespace UnityEngine
         }
         public void Stop() { Advance(); m_Playing = false; m_Paused = false; m_Position = 0f; m_Delay = 0f; m_OneShotRemaining = 0f; }
         public void Pause() { Advance(); if (m_Playing) m_Paused = true; }
-        public void UnPause() { Advance(); m_Paused = false; }
 
         internal override void OnEnabledChanged()
         {

@@ -71,7 +71,6 @@ namespace UnityEngine
             }
         }
         public static string dataPath { get { return Path.GetFullPath(Env("UNITY_DATA_PATH", Path.Combine(Directory.GetCurrentDirectory(), "Data"))); } }
-        public static string streamingAssetsPath { get { return Path.GetFullPath(Env("UNITY_STREAMING_ASSETS_PATH", Path.Combine(dataPath, "StreamingAssets"))); } }
         public static string temporaryCachePath
         {
             get { string p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; }

@@ -24,9 +24,7 @@ namespace UnityEngine.Assertions
     {
         static void Fail(string m, string user) { Debug.LogAssertion(user == null ? m : m + " " + user); }
         public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Assertion failure. Value was False", message); }
-        public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Assertion failure. Value was True", message); }
         public static void IsNull(object value, string message = null) { if (!(value == null || value is Object o && o == null)) Fail("Assertion failure. Value was not Null", message); }
-        public static void IsNotNull(object value, string message = null) { if (value == null || value is Object o && o == null) Fail("Assertion failure. Value was Null", message); }
         public static void AreEqual<T>(T expected, T actual, string message = null) { if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Assertion failure. Values are not equal. Expected: " + expected + " == " + actual, message); }
     }
 }

@@ -35,6 +35,5 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

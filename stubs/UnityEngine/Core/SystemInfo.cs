@@ -28,7 +28,6 @@ namespace UnityEngine
             }
         }
         public static string deviceName { get { return "Android Device"; } }
-        public static string deviceModel { get { return "Generic Android Phone"; } }
         public static string operatingSystem { get { return "Android OS 12 / API-31"; } }
         public static int systemMemorySize { get { return 4096; } }
         public static bool supportsInstancing { get { return true; } }

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? (s_Names[layer] ?? string.Empty) : string.Empty;
         public static int NameToLayer(string layerName)
         {
             if (layerName == null) return -1;

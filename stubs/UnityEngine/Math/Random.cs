@@ -19,7 +19,6 @@ namespace UnityEngine
             st.s3 = st.s2 * 1812433253u + 1u;
             return st;
         }
-        public static void InitState(int seed) { s_State = Seeded(seed); }
         public static State state { get => s_State; set => s_State = value; }
 
         private static uint NextUInt()

@@ -37,14 +37,6 @@ namespace UnityEngine
         protected override Vector3 LocalSize => size;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        protected override Vector3 LocalCenter => center;
-        protected override Vector3 LocalSize => Vector3.one * (radius * 2f);
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -125,7 +117,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
         public Transform transform => collider != null ? collider.transform : (rigidbody != null ? rigidbody.transform : null);
         public GameObject gameObject => collider != null ? collider.gameObject : (rigidbody != null ? rigidbody.gameObject : null);
     }

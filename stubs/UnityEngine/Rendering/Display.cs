@@ -15,7 +15,6 @@ namespace UnityEngine.Sprites
 {
     public static class DataUtility
     {
-        public static Vector4 GetOuterUV(Sprite sprite) => UV(sprite);
         private static Vector4 UV(Sprite s)
         {
             if (s == null || s.texture == null || s.texture.width == 0 || s.texture.height == 0) return new Vector4(0f, 0f, 1f, 1f);

@@ -23,7 +23,6 @@ namespace UnityEngine
         public float scaleFactor;
         public FontStyle fontStyle;
         public TextAnchor textAnchor;
-        public bool alignByGeometry;
         public bool resizeTextForBestFit;
         public int resizeTextMinSize;
         public int resizeTextMaxSize;

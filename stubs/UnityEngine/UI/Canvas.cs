@@ -12,7 +12,6 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public Camera worldCamera { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
         public string sortingLayerName { get; set; } = "Default";
         public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
         public Canvas rootCanvas
@@ -30,7 +29,6 @@ namespace UnityEngine
         }
 
         public static event Action willRenderCanvases;
-        public static void ForceUpdateCanvases() { willRenderCanvases?.Invoke(); }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -44,11 +42,9 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         private Color m_Color = Color.white;
-        public bool cull { get; set; }
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() { return m_Color.a; }
     }
 
     public interface ICanvasRaycastFilter

@@ -96,7 +96,6 @@ namespace UnityEngine.UI
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
 
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; ForceLabelUpdate(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; ForceLabelUpdate(); } }
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; if (value == ContentType.Password) m_InputType = InputType.Password; else if (value != ContentType.Custom) m_InputType = InputType.Standard; ForceLabelUpdate(); } }
         public InputType inputType { get { return m_InputType; } set { m_InputType = value; m_ContentType = ContentType.Custom; ForceLabelUpdate(); } }
@@ -185,7 +184,6 @@ namespace UnityEngine.UI
         protected Dropdown() { }
 
         public RectTransform template { get { return m_Template; } set { m_Template = value; } }
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public int value { get { return m_Value; } set { Set(value, true); } }

@@ -71,7 +71,6 @@ namespace UnityEngine.UI
             if (!useAlpha) targetColor.a = canvasRenderer.GetColor().a;
             canvasRenderer.SetColor(targetColor);
         }
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
 
         protected override void OnEnable() { base.OnEnable(); m_Canvas = null; SetAllDirty(); }
         protected override void OnDisable() { SetLayoutDirty(); base.OnDisable(); }
@@ -98,10 +97,6 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
         public Type type { get { return m_Type; } set { if (m_Type == value) return; m_Type = value; SetVerticesDirty(); } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
-        public bool preserveAspect { get; set; }
 
         public override Texture mainTexture { get { Sprite s = overrideSprite; return s != null ? s.texture : base.mainTexture; } }
 

@@ -65,7 +65,6 @@ namespace UnityEngine.UI
         protected LayoutGroup() { if (m_Padding == null) m_Padding = new RectOffset(); }
 
         public RectOffset padding { get { return m_Padding; } set { SetProperty(ref m_Padding, value); } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { SetProperty(ref m_ChildAlignment, value); } }
         protected RectTransform rectTransform { get { return m_Rect != null ? m_Rect : (m_Rect = transform as RectTransform); } }
         protected List<RectTransform> rectChildren { get { return m_RectChildren; } }
 
@@ -308,7 +307,6 @@ namespace UnityEngine.UI
         public Axis startAxis { get { return m_StartAxis; } set { SetProperty(ref m_StartAxis, value); } }
         public Vector2 cellSize { get { return m_CellSize; } set { SetProperty(ref m_CellSize, value); } }
         public Vector2 spacing { get { return m_Spacing; } set { SetProperty(ref m_Spacing, value); } }
-        public Constraint constraint { get { return m_Constraint; } set { SetProperty(ref m_Constraint, value); } }
         public int constraintCount { get { return m_ConstraintCount; } set { SetProperty(ref m_ConstraintCount, Mathf.Max(1, value)); } }
 
         private float Pad(int axis) { return axis == 0 ? padding.horizontal : padding.vertical; }
@@ -398,8 +396,6 @@ namespace UnityEngine.UI
 
         protected ContentSizeFitter() { }
 
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { if (m_HorizontalFit == value) return; m_HorizontalFit = value; SetDirty(); } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { if (m_VerticalFit == value) return; m_VerticalFit = value; SetDirty(); } }
         private RectTransform rect { get { return m_Rect != null ? m_Rect : (m_Rect = transform as RectTransform); } }
 
         private void Fit(int axis)

@@ -187,7 +187,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return m_Toggles.Find(t => t.isOn) != null; }
-        public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
         public Toggle GetFirstActiveToggle() { return m_Toggles.Find(t => t.isOn); }
 
         public void SetAllTogglesOff(bool sendCallback = true)

@@ -10,7 +10,6 @@ namespace UnityEngine.UI.Extensions
         [SerializeField] protected bool m_ExpandHorizontalSpacing;
 
         public float SpacingX { get { return m_SpacingX; } set { SetProperty(ref m_SpacingX, value); } }
-        public float SpacingY { get { return m_SpacingY; } set { SetProperty(ref m_SpacingY, value); } }
         public bool ExpandHorizontalSpacing { get { return m_ExpandHorizontalSpacing; } set { SetProperty(ref m_ExpandHorizontalSpacing, value); } }
 
         public override void CalculateLayoutInputHorizontal()
