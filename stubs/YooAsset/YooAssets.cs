@@ -92,12 +92,6 @@ namespace YooAsset
             return p;
         }
 
-        public static ResourcePackage GetPackage(string packageName)
-        {
-            ResourcePackage p = TryGetPackage(packageName);
-            if (p == null) UnityEngine.Debug.LogError("Can not found resource package : " + packageName);
-            return p;
-        }
 
         public static ResourcePackage TryGetPackage(string packageName)
         {

@@ -167,11 +167,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            Advance();
-            return new AnimatorStateInfo { m_Name = m_State, m_Path = m_State, m_Normalized = m_StateTime, m_Length = 1f, m_Speed = speed };
-        }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
     }
 }

@@ -373,17 +373,6 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) Step(deltaTime);
         }
 
-        /// <summary>Sends OnApplicationPause(paused) and OnApplicationFocus(!paused) to the live scripts.</summary>
-        public static void SetApplicationPaused(bool paused)
-        {
-            Application.isFocused = !paused;
-            foreach (MonoBehaviour mb in SortedBehaviours())
-            {
-                if (mb.m_Destroyed || !mb.isActiveAndEnabled) continue;
-                Messages.Call(mb, mb.m_Msg.OnApplicationFocus, !paused);
-                Messages.Call(mb, mb.m_Msg.OnApplicationPause, paused);
-            }
-        }
 
         /// <summary>Quits: raises Application.wantsToQuit/quitting and sends OnApplicationQuit to the live scripts.</summary>
         public static bool QuitRequested { get; private set; }

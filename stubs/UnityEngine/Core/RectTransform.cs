@@ -88,26 +88,6 @@ namespace UnityEngine
             if (axis == Axis.Horizontal) sizeDelta = new Vector2(size - ps.x * (m_AnchorMax.x - m_AnchorMin.x), m_SizeDelta.y);
             else sizeDelta = new Vector2(m_SizeDelta.x, size - ps.y * (m_AnchorMax.y - m_AnchorMin.y));
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool h = edge == Edge.Left || edge == Edge.Right;
-            float anchor = (edge == Edge.Top || edge == Edge.Right) ? 1f : 0f;
-            Vector2 a = anchoredPosition;
-            if (h)
-            {
-                anchorMin = new Vector2(anchor, m_AnchorMin.y); anchorMax = new Vector2(anchor, m_AnchorMax.y);
-                sizeDelta = new Vector2(size, m_SizeDelta.y);
-                float x = anchor == 0f ? inset + size * m_Pivot.x : -inset - size * (1f - m_Pivot.x);
-                anchoredPosition = new Vector2(x, a.y);
-            }
-            else
-            {
-                anchorMin = new Vector2(m_AnchorMin.x, anchor); anchorMax = new Vector2(m_AnchorMax.x, anchor);
-                sizeDelta = new Vector2(m_SizeDelta.x, size);
-                float y = anchor == 0f ? inset + size * m_Pivot.y : -inset - size * (1f - m_Pivot.y);
-                anchoredPosition = new Vector2(a.x, y);
-            }
-        }
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements."); return; }

@@ -65,12 +65,6 @@ namespace UnityEngine.UI
         public Vector2 PixelAdjustPoint(Vector2 point) { return point; }
         public Rect GetPixelAdjustedRect() { return rectTransform != null ? rectTransform.rect : new Rect(); }
 
-        // No renderer: a cross-fade lands on its end value at once.
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            if (!useAlpha) targetColor.a = canvasRenderer.GetColor().a;
-            canvasRenderer.SetColor(targetColor);
-        }
 
         protected override void OnEnable() { base.OnEnable(); m_Canvas = null; SetAllDirty(); }
         protected override void OnDisable() { SetLayoutDirty(); base.OnDisable(); }

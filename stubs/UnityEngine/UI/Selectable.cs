@@ -189,13 +189,5 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() { return m_Toggles.Find(t => t.isOn) != null; }
         public Toggle GetFirstActiveToggle() { return m_Toggles.Find(t => t.isOn); }
 
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            m_AllowSwitchOff = old;
-        }
     }
 }
