@@ -1,9 +1,7 @@
 // Typed reads from parsed-JSON and network dictionaries (dict.TryGetInt("k") and the like): a missing key, a null or an unreadable value gives the default.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 using Dravinix;
 using Dravinix.MiniJSON;
 
@@ -57,45 +55,6 @@ public static class JsonDictionaryExtensions
         return defaultValue;
     }
 
-    /// <summary>Readable text of a value: dictionaries as {k: v, ...}, lists as [a, b], others by ToString.</summary>
-    public static string ToStringExt(this object value)
-    {
-        var sb = new StringBuilder();
-        Append(sb, value);
-        return sb.ToString();
-    }
-
-    private static void Append(StringBuilder sb, object value)
-    {
-        switch (value)
-        {
-            case null: sb.Append("null"); return;
-            case string s: sb.Append(s); return;
-            case IDictionary dict:
-                sb.Append('{');
-                bool first = true;
-                foreach (DictionaryEntry e in dict)
-                {
-                    if (!first) sb.Append(", ");
-                    first = false;
-                    Append(sb, e.Key);
-                    sb.Append(": ");
-                    Append(sb, e.Value);
-                }
-                sb.Append('}');
-                return;
-            case IEnumerable list:
-                sb.Append('[');
-                bool firstItem = true;
-                foreach (var item in list)
-                {
-                    if (!firstItem) sb.Append(", ");
-                    firstItem = false;
-                    Append(sb, item);
-                }
-                sb.Append(']');
-                return;
-            default: sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture)); return;
-        }
-    }
+    /// <summary>Readable text of a value for the log: its JSON form.</summary>
+    public static string ToStringExt(this object value) => Json.Serialize(value);
 }
