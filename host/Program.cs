@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 namespace Host
 {
-    public static class Program
+    public static partial class Program
     {
         public const int MainPageShown = 0, StoppedAfterFrames = 2;
         public const int GameServerPort = 37180;
@@ -35,7 +35,11 @@ namespace Host
             EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
             YooAsset.AssetProvider.Resolver = ResolveAccountUiPrefab;
-            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
+                if (scene.name == "Level1") ReportConfigLookup();
+            };
             Console.WriteLine("host: loading Level0");
             SceneManager.LoadScene("Level0");
             // Frames run at the engine's pace (30 per second), so the game's web requests have time to be answered.
@@ -46,8 +50,7 @@ namespace Host
                 var wait = TimeSpan.FromSeconds((i + 1) * FrameSeconds) - clock.Elapsed;
                 if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
                 ReportPages();
-                TapThroughAccountLogin();
-                TapEnterOnSelectServerPage();
+                PlayerTaps();
                 if (IsMainPageShown())
                 {
                     Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");
@@ -56,6 +59,13 @@ namespace Host
             }
             Console.WriteLine($"host: stopped after {frames} frames; the main page was not shown");
             return StoppedAfterFrames;
+        }
+
+        // The config lookup Level1's Init makes, read back from the loaded tables.
+        static void ReportConfigLookup()
+        {
+            var app = GameAssembly.GetType("Dravinix.CfgDataCollection").GetMethod("GetAppCfgData").Invoke(null, null);
+            Console.WriteLine($"host: config AppCfgData.ServerTimezoneOffsetSeconds = {app.GetType().GetProperty("ServerTimezoneOffsetSeconds").GetValue(app)}");
         }
 
         // Prints each page (the launcher's built-in pages and the game's pages) when it is shown or closed.
@@ -76,72 +86,6 @@ namespace Host
             ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
         }
         static bool Report(string line) { Console.WriteLine(line); return true; }
-
-        // The player on the server page: with no server chosen yet, taps "change server" and picks the first
-        // server in the list; then taps enter. Each tap calls the page's own handler, as its button would.
-        static bool _changeTapped, _serverPicked, _enterTapped;
-        static void TapEnterOnSelectServerPage()
-        {
-            if (_enterTapped) return;
-            var page = ShownPage("VelviVo.SelectServerPage");
-            if (page == null) return;
-            var serverId = (string)GameAssembly.GetType("Dravinix.GameFramework.GameConfig").GetProperty("ServerId").GetValue(null);
-            if (string.IsNullOrEmpty(serverId))
-            {
-                if (!_changeTapped)
-                {
-                    _changeTapped = true;
-                    Console.WriteLine($"host: the player taps change server on {page.name} (frame {EngineLoop.FrameCount})");
-                    page.GetType().GetMethod("OnTapChangeServer").Invoke(page, null);
-                    return;
-                }
-                var list = ShownPage("VelviVo.PopPage_SelectServer");
-                if (list == null || _serverPicked) return;
-                var items = list.GetType().GetProperty("ItemList").GetValue(list);
-                var first = items.GetType().GetMethod("GetItem").Invoke(items, new object[] { 0 });
-                if (first == null) return;
-                _serverPicked = true;
-                Console.WriteLine($"host: the player picks the first server (frame {EngineLoop.FrameCount})");
-                first.GetType().GetMethod("Click").Invoke(first, null);
-                return;
-            }
-            _enterTapped = true;
-            Console.WriteLine($"host: the player taps enter on {page.name} for server {serverId} (frame {EngineLoop.FrameCount})");
-            page.GetType().GetMethod("OnTapEnterGame").Invoke(page, null);
-        }
-
-        // The player on the account UI's login popup: ticks the agreement box, taps guest login, then on the guest
-        // notice taps "associate later" (the message box's cancel). Each tap calls the handler its button is wired to.
-        static bool _guestTapped, _guestNoticeClosed;
-        static void TapThroughAccountLogin()
-        {
-            if (!_guestTapped && ActiveComponent("Dravinix.LanviRo.PasswordLogin") is Component login)
-            {
-                _guestTapped = true;
-                var toggle = (UnityEngine.UI.Toggle)login.GetType().GetField("AgreementToggle").GetValue(login);
-                if (toggle != null) toggle.isOn = true;
-                login.GetType().GetMethod("OnToggleAgreement").Invoke(login, null);
-                Console.WriteLine($"host: the player agrees to the terms and taps guest login (frame {EngineLoop.FrameCount})");
-                login.GetType().GetMethod("OnTapGuestLogin").Invoke(login, null);
-                return;
-            }
-            if (_guestTapped && !_guestNoticeClosed && ActiveComponent("Dravinix.LanviRo.LanviRoMessageBox") is Component box
-                && box.GetType().GetField("OnActionCancel").GetValue(box) != null)
-            {
-                _guestNoticeClosed = true;
-                Console.WriteLine($"host: the player taps the guest notice's second button (frame {EngineLoop.FrameCount})");
-                box.GetType().GetMethod("OnTapCancel").Invoke(box, null);
-            }
-        }
-
-        static Component ActiveComponent(string typeName)
-        {
-            var type = GameAssembly.GetType(typeName);
-            if (type == null) return null;
-            foreach (var c in Object.FindObjectsOfType(type))
-                if (((Component)c).gameObject.activeInHierarchy) return (Component)c;
-            return null;
-        }
 
         // The account UI's prefabs ("lanviro_res_<Class>"): the class's component with the children its serialized
         // fields point to (buttons, inputs, toggles, sub-panels…), as the prefab holds them; built once, kept inactive.
@@ -205,15 +149,6 @@ namespace Host
             return go;
         }
 
-        static Component ShownPage(string typeName)
-        {
-            var type = GameAssembly.GetType(typeName);
-            if (type == null) return null;
-            foreach (var page in Object.FindObjectsOfType(type))
-                if ((bool)type.GetField("Shown").GetValue(page)) return (Component)page;
-            return null;
-        }
-
         static bool IsMainPageShown()
         {
             var isPageActive = GameAssembly.GetType("VelviVo.PageMgr")?.GetMethod("IsPageActive", new[] { typeof(string) });
@@ -264,7 +199,10 @@ namespace Host
                 AddGameComponent(audio.gameObject, "Dravinix.BGMController");
             }
             SetField(component, "AudioManager", audio);
-            SetField(component, "PhotonPrefab", Prefab("PhotonPlugin", "Photon.PhotonPlugin"));
+            // The Photon prefab: the plugin with the offline room's server beside it.
+            var photon = Prefab("PhotonPlugin", "Photon.PhotonPlugin");
+            AddGameComponent(photon.gameObject, "Photon.PhotonPluginServer");
+            SetField(component, "PhotonPrefab", photon);
             // The realtime prefab: the manager and its realtime client (the login answer names the server address).
             var realtimeMgr = Prefab("RealtimeMgr", "Dravinix.Realtime.RealtimeMgr");
             if (realtimeMgr != null)
@@ -279,31 +217,6 @@ namespace Host
             AddGameComponent(new GameObject("SDKInit"), "Dravinix.SDKInit");
             RegisterOneSdkPrefab();
             level1.SetActive(true);
-        }
-
-        // The garage scene (loaded additively after login): its UI root, map canvas, Level2 with the mail handler,
-        // and the hangar (Han) with the parts its scene data points to.
-        static void BuildLevel2(Scene scene)
-        {
-            var uiParent = BuildCommon();
-            var mapCanvas = new GameObject("MapCanvas", typeof(RectTransform), typeof(Canvas));
-            var han = new GameObject("Han");
-            han.SetActive(false);
-            var hangar = AddGameComponent(han, "Han");
-            if (hangar != null) FillSerializedFields(hangar, 1);
-            han.SetActive(true);
-            var level2 = new GameObject("Level2");
-            level2.SetActive(false);
-            var component = AddGameComponent(level2, "Level2");
-            SetField(component, "UIParent", uiParent);
-            SetField(component, "MapCanvas", mapCanvas.transform);
-            SetField(component, "UICanvas", uiParent.GetComponent<Canvas>());
-            var mailHolder = new GameObject("MailHandler (prefab)");
-            mailHolder.SetActive(false);
-            var mail = AddGameComponent(Child(mailHolder.transform, "MailHandler"), "Dravinix.MailHandler");
-            if (mail != null) FillSerializedFields(mail, 1);
-            SetField(component, "MailHandler", mail);
-            level2.SetActive(true);
         }
 
         // The OneSDKMgr prefab that Level1 instantiates through the asset package, with the fields its scene data holds.

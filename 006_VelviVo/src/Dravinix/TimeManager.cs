@@ -23,7 +23,8 @@ namespace Dravinix
 
         public static void InitServerTimezoneOffsetSeconds(float seconds) => ServerTimezoneOffsetSeconds = seconds;
 
-        protected override void Construct() { }
+        // Lives across scenes, as GameEnv beside it does.
+        protected override void Construct() => DontDestroyOnLoad(gameObject);
         protected override void Release() { }
 
         /// <summary>Takes the server's current time (Unix seconds) as the trusted time from now on.</summary>
