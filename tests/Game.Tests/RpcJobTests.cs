@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
+using Dravinix;
+using Dravinix.GameFramework;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    static class JobWait
+    {
+        public static T Wait<T>(UniTask<T> task)
+        {
+            for (int i = 0; i < 1000 && task.Status == UniTaskStatus.Pending; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static T Wait<T>(System.Threading.Tasks.Task<T> task)
+        {
+            for (int i = 0; i < 1000 && !task.IsCompleted; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            return task.Result;
+        }
+    }
+
+    // Part 009: the RPC client (Client → AsyncJsonRPC → UnityWebRequestClient → RPCResultProcesser), set up as Level1 sets
+    // it up, against the game-server stand-in.
+    public class RpcJobTests
+    {
+        readonly List<JsonRPCResult> imported = new List<JsonRPCResult>();
+        readonly List<int> networkErrors = new List<int>();
+        readonly List<string> tips = new List<string>();
+        readonly List<bool> blocks = new List<bool>();
+
+        void InitAsLevel1(string url)
+        {
+            EngineLoop.Reset();
+            Identifys.SetUserToken("rpc-token", "0");   // the account login's token, as Level1 sets it before the first call
+            AsyncRPCHelper.Init(imported.Add, (code, msg) => networkErrors.Add(code), tips.Add, blocks.Add);
+            new GameObject("TimeManager", typeof(TimeManager));   // Level1 makes it; every answer's ServerTime resets it
+            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"rpc-test\",\"url\":\"{url}\"}}]}}"));
+            GameConfig.ServerId = "rpc-test";
+        }
+
+        [Fact]
+        public void CallReachesTheServerAndItsResultReachesTheCallerAndTheImport()
+        {
+            using var server = GameServerStandIn.GameServer.Start(37182);
+            InitAsLevel1("http://127.0.0.1:37182/index");
+
+            var login = JobWait.Wait(Client.BlockedRequest("Login", new Dictionary<string, object>(), "rpc-device"));
+            Assert.True(login.Success);
+            Assert.Equal(new[] { false, true }, blocks);
+            Assert.Same(login, Assert.Single(imported));
+            long id = (long)login["id"];
+
+            var info = JobWait.Wait(Client.Request("GetPlayerInfo", id));
+            Assert.True(info.Success);
+            Assert.Equal(id, (long)((Dictionary<string, object>)info["#result"])["id"]);
+            Assert.Empty(networkErrors);
+        }
+
+        [Fact]
+        public void RefusalsGoToTheirHandlers()
+        {
+            using var server = GameServerStandIn.GameServer.Start(37183);
+            InitAsLevel1("http://127.0.0.1:37183/index");
+
+            // An unknown method: the server's error code reaches the caller; it is no network error.
+            var unknown = JobWait.Wait(Client.Request("NoSuchLogic:NoSuchMethod"));
+            Assert.False(unknown.Success);
+            Assert.Equal(-32608, unknown.Code);
+            Assert.Empty(networkErrors);
+
+            // A server that answers an HTTP error, and one that can't be reached: the network error handler.
+            InitAsLevel1("http://127.0.0.1:37183/missing");
+            Assert.Equal(404, JobWait.Wait(Client.Request("Login")).Code);
+            server.Dispose();
+            Assert.Equal(400, JobWait.Wait(Client.Request("Login")).Code);
+            Assert.Equal(new[] { 404, 400 }, networkErrors);
+            Assert.Empty(tips);
+        }
+    }
+}
