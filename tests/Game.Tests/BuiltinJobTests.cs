@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Builtin.UI;
+using CustomUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Part 019: the launcher's built-in UI.
+    public class BuiltinJobTests
+    {
+        static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Step(); }
+
+        static void Level0()
+        {
+            EngineLoop.Reset();
+            typeof(BuiltinConfirmPage).Assembly.GetType("Builtin.UI.BuiltinPageMgr").GetMethod("Clear").Invoke(null, null);   // pages of an earlier world
+            var uiParent = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas));
+            foreach (var parent in new[] { "BaseParent", "PopParent" })
+                new GameObject(parent, typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            new GameObject("LanguageManager").AddComponent<LanguageManager>().SetLanguage(SystemLanguage.English);
+        }
+
+        static void Tap(BuiltinConfirmPage page, string handler) =>
+            typeof(BuiltinConfirmPage).GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(page, null);
+
+        [Fact]
+        public void ConfirmPageRunsOnlyTheTappedButtonsActionAndCancelRunsNone()
+        {
+            Level0();
+            var calls = new List<string>();
+            BuiltinConfirmPage.Show("Tip", "Retry", null, "Cancel", () => calls.Add("left"), "Ok", () => calls.Add("right"));
+            var page = GameObject.Find("BuiltinConfirmPage").GetComponent<BuiltinConfirmPage>();
+            Assert.Equal("Retry", page.Message);
+            Assert.Equal(2, page.BtnNum);
+            Frames(30);
+            Tap(page, "OnTapRightBtn");
+            Frames(30);
+            Assert.False(page.Shown);
+            Assert.Equal(new[] { "right" }, calls);
+
+            // One button, cancelable: closing runs nothing; not cancelable: closing is refused.
+            BuiltinConfirmPage.Show("Tip", "Retry", null, "Ok", () => calls.Add("center"));
+            Frames(30);
+            Tap(page, "ClickClose");
+            Frames(30);
+            Assert.False(page.Shown);
+            BuiltinConfirmPage.Show("Tip", "Retry", null, "Ok", () => calls.Add("center"), true, false);
+            Frames(30);
+            Tap(page, "ClickClose");
+            Frames(30);
+            Assert.True(page.Shown);
+            Tap(page, "OnTapCenterBtn");
+            Frames(30);
+            Assert.Equal(new[] { "right", "center" }, calls);
+        }
+
+        [Fact]
+        public void AScreenSizeChangeRefitsTheCanvasScalerAndTheBackground()
+        {
+            EngineLoop.Reset();
+            try
+            {
+                var canvas = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(CanvasScalerController));
+                var background = new GameObject("Background", typeof(RectTransform)).AddComponent<UGUIBackgroundSizeAdapter>();
+                background.rect = (RectTransform)background.transform;
+                background.originalSize = new Vector2(1000, 500);
+                new GameObject("App").AddComponent<AppSettings>();
+                EngineLoop.Step();
+                Assert.Equal(0f, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);   // 16:9 matches the width
+                Assert.Equal(new Vector2(2160, 1080), background.rect.sizeDelta);           // covers 1920x1080 keeping 2:1
+
+                Screen.SetResolution(2400, 1080, true);   // a wider phone
+                EngineLoop.Step();
+                Assert.Equal(1f, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);
+                Assert.Equal(new Vector2(2400, 1200), background.rect.sizeDelta);
+            }
+            finally { Screen.SetResolution(1920, 1080, true); }
+        }
+
+        [Fact]
+        public void CustomTextLimitsItsPreferredWidthOnlyWhenAsked()
+        {
+            EngineLoop.Reset();
+            var text = new GameObject("Name", typeof(RectTransform)).AddComponent<CustomText>();
+            text.fontSize = 20;
+            text.text = "a long pilot name here";
+            float full = text.preferredWidth;
+            text.LimitPreferredWidth = true;
+            text.MaxPreferredWidth = 100;
+            Assert.True(full > 100);
+            Assert.Equal(100f, text.preferredWidth);
+            text.text = "ab";
+            Assert.Equal(22f, text.preferredWidth, 3);
+        }
+    }
+}
