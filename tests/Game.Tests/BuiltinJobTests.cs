@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using Builtin.UI;
 using CustomUI;
+using Dravinix;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using VelviVo;
 using Xunit;
 
 namespace Game.Tests
@@ -95,6 +98,34 @@ namespace Game.Tests
             Assert.Equal(100f, text.preferredWidth);
             text.text = "ab";
             Assert.Equal(22f, text.preferredWidth, 3);
+        }
+    
+        // The server list the server state answers (ServerStateChecker hands it to ServerConfig.SetServerAddress, as
+        // AppDefine wires it): a server under maintenance shows the quit notice when the player taps enter.
+        [Fact]
+        public void AServerUnderMaintenanceShowsTheQuitNoticeInsteadOfEntering()
+        {
+            Level0();
+            Loader.Init();
+            new GameObject("BGM", typeof(AudioSource), typeof(BGMController));
+            // The dialog prefab "ConfirmPage" carries the DialogPage component (the asset's name is not the class's).
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var dialog = new GameObject("ConfirmPage", typeof(RectTransform), typeof(DialogPage));
+            dialog.transform.SetParent(holder.transform, false);
+            YooAsset.AssetProvider.Register("ui_prefab_ConfirmPage", dialog);
+            ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"up\",\"url\":\"http://127.0.0.1:37186/index\",\"state\":0},{\"id\":\"down\",\"url\":\"http://127.0.0.1:37187/index\",\"state\":1}]}"));
+            ServerConfig.SelectedServer = "down";
+            var page = (SelectServerPage)PageMgr.ShowBasePage("SelectServerPage");
+            var started = false;
+            page.StartAction = () => started = true;
+            Assert.Equal("Signin_icon_Maintain", page.FluencyIcon);
+
+            page.OnTapEnterGame();
+            Frames(10);
+            Assert.False(started);
+            Assert.True(PageMgr.IsPageActive("ConfirmPage"));
+            Assert.Equal("down", ServerConfig.SelectedServer);
         }
     }
 }
