@@ -97,6 +97,7 @@ namespace YooAsset
                 ScriptableObject so = t != null ? ScriptableObject.CreateInstance(t) : null;
                 if (so == null) { error = "Failed to load asset : " + location + " (no " + type.Name + " class for it)"; return null; }
                 so.name = location;
+                FillSerialized(so, 0);
                 return so;
             }
             UnityEngine.Object art = null;
@@ -104,6 +105,26 @@ namespace YooAsset
             catch (Exception e) { error = "Failed to load asset : " + location + " (" + e.Message + ")"; return null; }
             if (art == null) error = "Failed to load asset : " + location + " (cannot make a " + type.Name + ")";
             return art;
+        }
+
+        /// <summary>As Unity's serializer loads an asset: serialized arrays, lists, strings and [Serializable] class fields are never null.</summary>
+        static void FillSerialized(object o, int depth)
+        {
+            for (Type t = o.GetType(); t != null && t != typeof(ScriptableObject) && depth < 7; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (f.GetValue(o) != null || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object v = Activator.CreateInstance(ft);
+                        FillSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
         }
 
         // ---------- prefabs ----------
