@@ -23,6 +23,7 @@ namespace Game.Tests
             Assert.Equal(SystemLanguage.ChineseSimplified, LanguageManager.CurrentLanguage);
             Assert.Equal("雷达已解锁！", LanguageManager.GetValue("FunctionUnlocked", "雷达"));
             Assert.Equal("Lv{0}", LanguageManager.GetValue("Lv{0}", (object[])null));
+            PlayerPrefs.DeleteKey("Language");
         }
 
         [Fact]

@@ -66,6 +66,8 @@ namespace Game.Tests
             PlayerPrefs.SetString("OfficialSessionToken", "not base64!");
             Assert.Null(OfficialAccountRemeber.GetSession());
             OfficialAccountRemeber.Clear();
+            PlayerPrefs.DeleteKey("OfficialUserName");
+            PlayerPrefs.DeleteKey("Binded_u1");
         }
 
         [Fact]
