@@ -88,7 +88,8 @@ namespace Host
         static bool Report(string line) { Console.WriteLine(line); return true; }
 
         // The account UI's prefabs ("lanviro_res_<Class>"): the class's component with the children its serialized
-        // fields point to (buttons, inputs, toggles, sub-panels…), as the prefab holds them; built once, kept inactive.
+        // fields point to (buttons, inputs, toggles, sub-panels…) and its buttons wired to its handlers, as the prefab
+        // holds them; built once, kept inactive.
         static readonly System.Collections.Generic.Dictionary<string, GameObject> AccountUiPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
         static GameObject _accountUiHolder;
         static Object ResolveAccountUiPrefab(string location, Type type)
@@ -139,6 +140,8 @@ namespace Host
                         if (ft.Assembly == GameAssembly) FillSerializedFields(child, depth - 1);
                     }
                 }
+            // The prefab's buttons and toggles call the component's handlers.
+            YooAsset.AssetProvider.WireHandlers(component, FindGameComponentType("LanviRoCustomButton") ?? typeof(UnityEngine.UI.Button));
         }
 
         static GameObject Child(Transform parent, string name) => Child((Component)parent, name);

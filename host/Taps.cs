@@ -2,7 +2,9 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -11,12 +13,78 @@ namespace Host
     {
         static void PlayerTaps()
         {
+            WatchButtonSpringBack();
+            if (PlayPendingTaps()) return;
             TapThroughAccountLogin();
             TapEnterOnSelectServerPage();
         }
 
+        // A tap as the player makes it, through the event system's handlers: pointer down on the control, and a few
+        // frames later (a tenth of a second) pointer up and click; a custom button tweens its press meanwhile.
+        // Taps queue, one finger at a time. A control the game keeps hidden can't be tapped: then the handler it is
+        // wired to is called, as the host did before buttons were wired, and the log says so.
+        const int TapHoldFrames = 3;
+        static readonly System.Collections.Generic.Queue<(Selectable control, Component target, string handler)> PendingTaps =
+            new System.Collections.Generic.Queue<(Selectable, Component, string)>();
+        static int _releaseFrame = -1;
+        static void Tap(Component target, string handler) => PendingTaps.Enqueue((WiredControl(target, handler), target, handler));
+
+        // Presses or releases the tap at the head of the queue; true while taps are pending.
+        static bool PlayPendingTaps()
+        {
+            if (PendingTaps.Count == 0) return false;
+            var (control, target, handler) = PendingTaps.Peek();
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            if (_releaseFrame < 0 && control != null && control.gameObject.activeInHierarchy)
+            {
+                ExecuteEvents.Execute(control.gameObject, data, ExecuteEvents.pointerDownHandler);
+                _releaseFrame = EngineLoop.FrameCount + TapHoldFrames;
+                return true;
+            }
+            if (EngineLoop.FrameCount < _releaseFrame) return true;
+            PendingTaps.Dequeue();
+            if (_releaseFrame < 0)
+            {
+                Console.WriteLine($"host: the control wired to {handler} is hidden on {target.name}; the host calls the handler (frame {EngineLoop.FrameCount})");
+                target.GetType().GetMethod(handler).Invoke(target, null);
+                return true;
+            }
+            _releaseFrame = -1;
+            if (control.transform.localScale != Vector3.one)
+            {
+                Console.WriteLine($"host: {control.GetType().Name} {control.name} pressed in to scale {control.transform.localScale} by its tween (frame {EngineLoop.FrameCount})");
+                _springing = (control.transform, control.transform.localScale);
+            }
+            ExecuteEvents.Execute(control.gameObject, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(control.gameObject, data, ExecuteEvents.pointerClickHandler);
+            return true;
+        }
+
+        // A custom button's release tween (018 CustomButton, DOTween on the player loop): logs the scale it ends at.
+        static (Transform button, Vector3 last) _springing;
+        static void WatchButtonSpringBack()
+        {
+            if (_springing.button == null) return;
+            var now = _springing.button.localScale;
+            if (now != _springing.last) { _springing.last = now; return; }
+            Console.WriteLine($"host: {_springing.button.name} springs back to scale {now}, its release tween's end value (frame {EngineLoop.FrameCount})");
+            _springing = default;
+        }
+
+        // The button (or toggle) of the page's prefab whose persistent call runs this handler of the component.
+        static Selectable WiredControl(Component component, string handler)
+        {
+            foreach (var control in component.GetComponentsInChildren<Selectable>(true))
+            {
+                UnityEngine.Events.UnityEventBase e = control is Button b ? b.onClick : control is Toggle t ? t.onValueChanged : null;
+                for (int i = 0; e != null && i < e.GetPersistentEventCount(); i++)
+                    if (e.GetPersistentTarget(i) == component && e.GetPersistentMethodName(i) == handler) return control;
+            }
+            return null;
+        }
+
         // The player on the server page: with no server chosen yet, taps "change server" and picks the first
-        // server in the list; then taps enter. Each tap calls the page's own handler, as its button would.
+        // server in the list; then taps enter. Each tap clicks the page's button wired to the handler.
         static bool _changeTapped, _serverPicked, _enterTapped;
         static void TapEnterOnSelectServerPage()
         {
@@ -30,7 +98,7 @@ namespace Host
                 {
                     _changeTapped = true;
                     Console.WriteLine($"host: the player taps change server on {page.name} (frame {EngineLoop.FrameCount})");
-                    page.GetType().GetMethod("OnTapChangeServer").Invoke(page, null);
+                    Tap(page, "OnTapChangeServer");
                     return;
                 }
                 var list = ShownPage("VelviVo.PopPage_SelectServer");
@@ -45,22 +113,24 @@ namespace Host
             }
             _enterTapped = true;
             Console.WriteLine($"host: the player taps enter on {page.name} for server {serverId} (frame {EngineLoop.FrameCount})");
-            page.GetType().GetMethod("OnTapEnterGame").Invoke(page, null);
+            Tap(page, "OnTapEnterGame");
         }
 
         // The player on the account UI's login popup: ticks the agreement box, taps guest login, then on the guest
-        // notice taps "associate later" (the message box's cancel). Each tap calls the handler its button is wired to.
+        // notice taps "associate later" (the message box's cancel). Each tap clicks the popup's button or toggle.
+        // The player looks at the popup once it has been up for a frame (its toggle shows the agreement's state).
         static bool _guestTapped, _guestNoticeClosed;
+        static int _loginSeenFrame = -1;
         static void TapThroughAccountLogin()
         {
             if (!_guestTapped && ActiveComponent("Dravinix.LanviRo.PasswordLogin") is Component login)
             {
+                if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;
+                if (EngineLoop.FrameCount == _loginSeenFrame) return;
                 _guestTapped = true;
-                var toggle = (UnityEngine.UI.Toggle)login.GetType().GetField("AgreementToggle").GetValue(login);
-                if (toggle != null) toggle.isOn = true;
-                login.GetType().GetMethod("OnToggleAgreement").Invoke(login, null);
                 Console.WriteLine($"host: the player agrees to the terms and taps guest login (frame {EngineLoop.FrameCount})");
-                login.GetType().GetMethod("OnTapGuestLogin").Invoke(login, null);
+                if (!((Toggle)login.GetType().GetField("AgreementToggle").GetValue(login)).isOn) Tap(login, "OnToggleAgreement");
+                Tap(login, "OnTapGuestLogin");
                 return;
             }
             if (_guestTapped && !_guestNoticeClosed && ActiveComponent("Dravinix.LanviRo.LanviRoMessageBox") is Component box
@@ -68,7 +138,7 @@ namespace Host
             {
                 _guestNoticeClosed = true;
                 Console.WriteLine($"host: the player taps the guest notice's second button (frame {EngineLoop.FrameCount})");
-                box.GetType().GetMethod("OnTapCancel").Invoke(box, null);
+                Tap(box, "OnTapCancel");
             }
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace YooAsset
 {
@@ -131,8 +132,95 @@ namespace YooAsset
                       || (comp != null && typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(comp));
             GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.transform.SetParent(s_Holder.transform, false);
-            if (comp != null) go.AddComponent(comp);
+            if (comp != null)
+            {
+                Component c = go.AddComponent(comp);
+                // The page's buttons are the game's own button class when it has one.
+                if (ui && comp.Assembly != typeof(GameObject).Assembly)
+                {
+                    WireHandlers(c, FindClass("CustomButton", typeof(Button)) ?? typeof(Button));
+                    AddTextBindings(c);
+                }
+            }
             return go;
+        }
+
+        /// <summary>
+        /// Wires a prefab's buttons to the component's handlers (public parameterless OnTap…/OnClick…/OnToggle…/Click… methods of
+        /// the game's classes) by persistent calls, as the prefab's inspector does: a Button or Toggle the component holds in a
+        /// field named after a handler ("GuestButton" → OnTapGuestLogin, "AgreementToggle" → OnToggleAgreement) is wired to it;
+        /// each other handler gets a child of buttonType of its own, named after the handler.
+        /// </summary>
+        public static void WireHandlers(Component component, Type buttonType)
+        {
+            List<MethodInfo> handlers = new List<MethodInfo>();
+            foreach (MethodInfo m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+                if (m.DeclaringType.Assembly != typeof(GameObject).Assembly && m.GetParameters().Length == 0 && m.ReturnType == typeof(void) && !m.IsGenericMethodDefinition
+                    && HandlerPrefix(m.Name) != null && !handlers.Exists(h => h.Name == m.Name)) handlers.Add(m);
+            for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Selectable control = f.FieldType.IsSubclassOf(typeof(Selectable)) ? f.GetValue(component) as Selectable : null;
+                    string x = control == null ? null : ControlName(f.Name);
+                    MethodInfo best = null;
+                    if (!string.IsNullOrEmpty(x))
+                        foreach (MethodInfo h in handlers)
+                            if (h.Name.Substring(HandlerPrefix(h.Name).Length).StartsWith(x, StringComparison.Ordinal) && (best == null || h.Name.Length < best.Name.Length)) best = h;
+                    if (best == null || !Wire(control, component, best)) continue;
+                    handlers.Remove(best);
+                }
+            foreach (MethodInfo h in handlers)
+            {
+                GameObject child = new GameObject(h.Name, typeof(RectTransform));
+                child.transform.SetParent(component.transform, false);
+                Wire((Selectable)child.AddComponent(buttonType), component, h);
+            }
+        }
+
+        /// <summary>The page's texts: a child named after each string property (a field _private&lt;Name&gt;Property) with a Text and the game's UGUITextBinding of that path.</summary>
+        static void AddTextBindings(Component page)
+        {
+            Type binding = FindClass("UGUITextBinding", typeof(Component));
+            if (binding == null) return;
+            for (Type t = page.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.Name.StartsWith("_private", StringComparison.Ordinal) || !f.Name.EndsWith("Property", StringComparison.Ordinal)) continue;
+                    object p = f.GetValue(page);
+                    MethodInfo valueType = p?.GetType().GetMethod("GetValueType");
+                    if (valueType == null || (Type)valueType.Invoke(p, null) != typeof(string)) continue;
+                    string name = f.Name.Substring("_private".Length, f.Name.Length - "_private".Length - "Property".Length);
+                    GameObject child = new GameObject(name, typeof(RectTransform), typeof(Text));
+                    child.transform.SetParent(page.transform, false);
+                    binding.GetField("Path").SetValue(child.AddComponent(binding), name);
+                }
+        }
+
+        static string HandlerPrefix(string name)
+        {
+            foreach (string p in new[] { "OnTap", "OnClick", "OnToggle", "Click" })
+                if (name.StartsWith(p, StringComparison.Ordinal) && name.Length > p.Length && char.IsUpper(name[p.Length])) return p;
+            return null;
+        }
+
+        // The field's name without the control's word: "GuestButton", "ButtonPassLogin", "CloseBtn", "AgreementToggle".
+        static string ControlName(string field)
+        {
+            foreach (string w in new[] { "Button", "Btn", "Toggle" })
+            {
+                if (field.EndsWith(w, StringComparison.Ordinal)) return field.Substring(0, field.Length - w.Length);
+                if (field.StartsWith(w, StringComparison.Ordinal)) return field.Substring(w.Length);
+            }
+            return null;
+        }
+
+        static bool Wire(Selectable control, Component target, MethodInfo handler)
+        {
+            var call = (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, handler);
+            if (control is Button b) UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(b.onClick, call);
+            else if (control is Toggle t) UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(t.onValueChanged, call);
+            else return false;
+            return true;
         }
 
         /// <summary>A non-abstract, non-generic class with this simple name deriving from baseType, in any loaded assembly (game classes preferred).</summary>

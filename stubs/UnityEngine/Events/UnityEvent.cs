@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Events (UnityEvent, UnityAction): listeners run in the order added.
+// Stand-in for UnityEngine.Events (UnityEvent, UnityAction): the serialized persistent calls (a target object and a
+// method name, as a prefab's inspector wires them) run first, then the runtime listeners in the order added.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -8,15 +10,57 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    // One call a prefab holds: the method named on the target, given the event's arguments when it takes them, else none.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+
+        internal void Invoke(object[] args)
+        {
+            if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+            MethodInfo method = Find(m_Target.GetType(), args);
+            if (method != null) method.Invoke(m_Target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+        }
+
+        MethodInfo Find(Type type, object[] args)
+        {
+            MethodInfo none = null;
+            foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (m.Name != m_MethodName || m.IsGenericMethodDefinition) continue;
+                ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length == 0) none = none ?? m;
+                else if (ps.Length == args.Length && Matches(ps, args)) return m;
+            }
+            return none;
+        }
+
+        static bool Matches(ParameterInfo[] ps, object[] args)
+        {
+            for (int i = 0; i < ps.Length; i++)
+                if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i])) return false;
+            return true;
+        }
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> m_Calls = new List<Delegate>();
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         protected void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
         protected void RemoveCall(Delegate d) { m_Calls.RemoveAll(c => c.Equals(d)); }
         // Snapshot, so listeners added or removed while invoking take effect on the next Invoke.
         protected Delegate[] Calls() { return m_Calls.ToArray(); }
+        protected void InvokePersistent(params object[] args) { foreach (var c in m_PersistentCalls.ToArray()) c.Invoke(args); }
         public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
+        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
+        internal void AddPersistentCall(Object target, string methodName) { m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName }); }
     }
 
     [Serializable]
@@ -24,7 +68,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
-        public void Invoke() { foreach (var d in Calls()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(); foreach (var d in Calls()) ((UnityAction)d)(); }
     }
 
     [Serializable]
@@ -32,7 +76,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0) { foreach (var d in Calls()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var d in Calls()) ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]
@@ -40,6 +84,18 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var d in Calls()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (var d in Calls()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine;
+    using UnityEngine.Events;
+
+    // The editor's way of wiring a prefab's event: the call's target object and method become a persistent call.
+    public static class UnityEventTools
+    {
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) { unityEvent.AddPersistentCall(call.Target as Object, call.Method.Name); }
     }
 }
