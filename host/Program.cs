@@ -84,6 +84,18 @@ namespace Host
             }
             foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
             ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+            ReportBoundTexts();
+        }
+
+        // What a shown page's Texts hold through their bindings (read from the Text, once per page and path).
+        static readonly System.Collections.Generic.HashSet<string> ReportedTexts = new System.Collections.Generic.HashSet<string>();
+        static void ReportBoundTexts()
+        {
+            foreach (var page in Object.FindObjectsOfType<VelviVo.AbstractPage>())
+                if (page.Shown)
+                    foreach (var binding in page.GetComponentsInChildren<UGUITextBinding>())
+                        if (binding.Label != null && !string.IsNullOrEmpty(binding.Label.text) && ReportedTexts.Add(page.name + "." + binding.Path))
+                            Console.WriteLine($"host: page {page.name} shows {binding.Path} \"{binding.Label.text}\" in its Text (frame {EngineLoop.FrameCount})");
         }
         static bool Report(string line) { Console.WriteLine(line); return true; }
 

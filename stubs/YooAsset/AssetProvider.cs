@@ -177,7 +177,7 @@ namespace YooAsset
             }
         }
 
-        /// <summary>The page's texts: a child named after each string property (a field _private&lt;Name&gt;Property) with a Text and the game's UGUITextBinding of that path.</summary>
+        /// <summary>The page's texts: a child named after each string property (a field _private&lt;Name&gt;Property; not those naming art: …Icon, …Image…) with a Text and the game's UGUITextBinding of that path.</summary>
         static void AddTextBindings(Component page)
         {
             Type binding = FindClass("UGUITextBinding", typeof(Component));
@@ -190,6 +190,7 @@ namespace YooAsset
                     MethodInfo valueType = p?.GetType().GetMethod("GetValueType");
                     if (valueType == null || (Type)valueType.Invoke(p, null) != typeof(string)) continue;
                     string name = f.Name.Substring("_private".Length, f.Name.Length - "_private".Length - "Property".Length);
+                    if (Array.Exists(new[] { "Icon", "Image", "Sprite", "Texture", "Bg" }, art => name.EndsWith(art, StringComparison.Ordinal))) continue;
                     GameObject child = new GameObject(name, typeof(RectTransform), typeof(Text));
                     child.transform.SetParent(page.transform, false);
                     binding.GetField("Path").SetValue(child.AddComponent(binding), name);
