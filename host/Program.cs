@@ -84,11 +84,24 @@ namespace Host
             }
             foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
             ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+            ReportBoundTexts();
+        }
+
+        // What a shown page's Texts hold through their bindings (read from the Text, once per page and path).
+        static readonly System.Collections.Generic.HashSet<string> ReportedTexts = new System.Collections.Generic.HashSet<string>();
+        static void ReportBoundTexts()
+        {
+            foreach (var page in Object.FindObjectsOfType<VelviVo.AbstractPage>())
+                if (page.Shown)
+                    foreach (var binding in page.GetComponentsInChildren<UGUITextBinding>())
+                        if (binding.Label != null && !string.IsNullOrEmpty(binding.Label.text) && ReportedTexts.Add(page.name + "." + binding.Path))
+                            Console.WriteLine($"host: page {page.name} shows {binding.Path} \"{binding.Label.text}\" in its Text (frame {EngineLoop.FrameCount})");
         }
         static bool Report(string line) { Console.WriteLine(line); return true; }
 
         // The account UI's prefabs ("lanviro_res_<Class>"): the class's component with the children its serialized
-        // fields point to (buttons, inputs, toggles, sub-panels…), as the prefab holds them; built once, kept inactive.
+        // fields point to (buttons, inputs, toggles, sub-panels…) and its buttons wired to its handlers, as the prefab
+        // holds them; built once, kept inactive.
         static readonly System.Collections.Generic.Dictionary<string, GameObject> AccountUiPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
         static GameObject _accountUiHolder;
         static Object ResolveAccountUiPrefab(string location, Type type)
@@ -139,6 +152,8 @@ namespace Host
                         if (ft.Assembly == GameAssembly) FillSerializedFields(child, depth - 1);
                     }
                 }
+            // The prefab's buttons and toggles call the component's handlers.
+            YooAsset.AssetProvider.WireHandlers(component, FindGameComponentType("LanviRoCustomButton") ?? typeof(UnityEngine.UI.Button));
         }
 
         static GameObject Child(Transform parent, string name) => Child((Component)parent, name);
