@@ -61,6 +61,10 @@ namespace GameServerStandIn
                 case "Login": return Login(args);
                 case "UpdateUserProfile": return PlayerResult(CurrentPlayer(request));
                 case "CreatSignature": return Signature();
+                case "MailLogic:SyncMail": case "MailLogic:SyncSysMail": return SyncSysMail(args, request);
+                case "MailLogic:ReceiveSysMailReward": return ReceiveSysMail(args, request, false);
+                case "MailLogic:ReceiveAllSysMailReward": return ReceiveSysMail(args, request, true);
+                case "MailLogic:SyncBattleReport": return SyncBattleReport();
                 case "GetPlayerInfo":
                 {
                     var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;
@@ -85,6 +89,7 @@ namespace GameServerStandIn
             if (device != null) _devicePlayers[device] = id;
             if (account != null && account.UserToken != null) _tokenPlayers[account.UserToken] = id;
             var player = GetOrCreatePlayer(id, account?.NickName);
+            player["GameEtc"] ??= new JsonObject { ["RegVer"] = opts?["version"]?.ToString() }.ToJsonString(); // the version the player registered with
             _lastPlayerId = id;
             var result = PlayerResult(player);
             result["ServerRegion"] = "China";

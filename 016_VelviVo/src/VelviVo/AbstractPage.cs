@@ -485,7 +485,7 @@ namespace VelviVo
                     {
                         // T must have a constructor taking the page; on failure the exception is
                         // logged and nothing is bound.
-                        StandardModel = (T)Activator.CreateInstance(typeof(T),this);
+                        StandardModel = (T)Activator.CreateInstance(typeof(T), new object[] { this });
                         if (StandardModel != null)
                         {
                             View.SetContext(StandardModel, false);
