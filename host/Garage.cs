@@ -81,5 +81,17 @@ namespace Host
             }
             return PagePrefabs[location] = go;
         }
+
+        // Prints the music the game's BGM controller puts on its audio source, each time it changes.
+        static AudioClip _music;
+        static void ReportMusic()
+        {
+            var bgm = GameAssembly.GetType("Dravinix.BGMController");
+            var controller = bgm == null ? null : (Component)Object.FindObjectOfType(bgm);
+            var source = controller != null ? controller.GetComponent<AudioSource>() : null;
+            if (source == null || source.clip == _music || !source.isPlaying) return;
+            _music = source.clip;
+            Console.WriteLine($"host: the BGM controller plays {_music?.name} (volume {source.volume}, loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
+        }
     }
 }

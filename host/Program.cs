@@ -50,8 +50,9 @@ namespace Host
                 var wait = TimeSpan.FromSeconds((i + 1) * FrameSeconds) - clock.Elapsed;
                 if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
                 ReportPages();
+                ReportMusic();
                 PlayerTaps();
-                if (IsMainPageShown())
+                if (IsMainPageShown() && MainPageTapsDone)
                 {
                     Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");
                     return MainPageShown;

@@ -13,7 +13,89 @@ namespace Host
         {
             TapThroughAccountLogin();
             TapEnterOnSelectServerPage();
+            TapThroughMainPage();
         }
+
+        // The player on the main page: opens the settings, the mail (reads the welcome mail and receives its reward)
+        // and the store through the main page's handlers, closing each through its own close handler before the next.
+        static int _mainPageStep;
+        static bool MainPageTapsDone => _mainPageStep == 8;
+        static void TapThroughMainPage()
+        {
+            var main = ShownPage("VelviVo.MainPage");
+            switch (_mainPageStep)
+            {
+                case 0 when main != null && ShownPage("VelviVo.LoadingPage") == null: // once the loading page is gone
+                    ReportMainPage(main);
+                    Console.WriteLine($"host: the player taps settings on MainPage (frame {EngineLoop.FrameCount})");
+                    Tap(main, "OnTapSetting");
+                    break;
+                case 1 when ShownPage("VelviVo.Setting_Settings") is Component settings:
+                    Console.WriteLine($"host: Setting_Settings shows MusicOn={Value(settings, "MusicOn")} SoundOn={Value(settings, "SoundOn")} Language={Value(settings, "Language")}");
+                    Console.WriteLine($"host: the player taps close on PopPage_SettingPage (frame {EngineLoop.FrameCount})");
+                    Tap(ShownPage("VelviVo.PopPage_SettingPage"), "OnTapClose");
+                    break;
+                case 2 when main != null && ShownPage("VelviVo.PopPage_SettingPage") == null:
+                    Console.WriteLine($"host: the player taps mail on MainPage (frame {EngineLoop.FrameCount})");
+                    Tap(main, "OnTapMail");
+                    break;
+                case 3 when ShownPage("VelviVo.MailPage") is Component mail && Value(mail, "HasMail") is true:
+                    var first = Items(mail, "MailItemList")[0];
+                    Console.WriteLine($"host: MailPage lists {Items(mail, "MailItemList").Count} mail(s); the first: \"{Value(first, "MailTitle")}\" IsRead={Value(first, "IsRead")} HasAttachment={Value(first, "HasAttachment")}");
+                    Console.WriteLine($"host: the player taps the first mail, then receive (frame {EngineLoop.FrameCount})");
+                    first.GetType().GetMethod("Click").Invoke(first, null);
+                    Tap(mail, "OnTapReceive");
+                    break;
+                case 4 when ShownPage("VelviVo.MailPage") is Component mail && Value(Items(mail, "MailItemList")[0], "HasAttachment") is false:
+                    var read = Items(mail, "MailItemList")[0];
+                    Console.WriteLine($"host: MailPage now shows the first mail IsRead={Value(read, "IsRead")} HasAttachment={Value(read, "HasAttachment")} IsReceive={Value(mail, "IsReceive")}");
+                    Console.WriteLine($"host: the player taps close on MailPage (frame {EngineLoop.FrameCount})");
+                    Tap(mail, "OnTapClose");
+                    break;
+                case 5 when main != null && ShownPage("VelviVo.MailPage") == null:
+                    ReportMainPage(main);
+                    Console.WriteLine($"host: the player taps the store on MainPage (frame {EngineLoop.FrameCount})");
+                    Tap(main, "ShowStorePage");
+                    break;
+                case 6 when ShownPage("VelviVo.PopPage_Store") is Component store && ShownPage("VelviVo.Store_Discount") is Component discount:
+                    var model = discount.GetType().GetField("StandardModel").GetValue(discount);
+                    var diamonds = Items(model, "DiamondItemList");
+                    Console.WriteLine($"host: PopPage_Store shows Store_Discount with {diamonds.Count} diamond pack(s) (first: {Value(diamonds[0], "Amount")} for {Value(diamonds[0], "Price")}) and {Economy(store.GetType().GetField("StandardModel").GetValue(store))}");
+                    Console.WriteLine($"host: the player taps close on PopPage_Store (frame {EngineLoop.FrameCount})");
+                    Tap(store.GetType().GetField("StandardModel").GetValue(store), "OnTapClose");
+                    break;
+                case 7 when main != null && ShownPage("VelviVo.PopPage_Store") == null:
+                    Console.WriteLine($"host: back on MainPage (frame {EngineLoop.FrameCount})");
+                    break;
+                default: return;
+            }
+            _mainPageStep++;
+        }
+
+        static void ReportMainPage(Component main) =>
+            Console.WriteLine($"host: MainPage shows UserAlias={Value(main, "UserAlias")} Level={Value(main, "Level")} VSPoint={Value(main, "VSPoint")} {Economy(main)}");
+
+        static string Economy(object page)
+        {
+            var text = "";
+            foreach (var item in Items(page, "EconomyList")) text += $"{Value(item, "BindResId")}={Value(item, "ResVal")} ";
+            return text.TrimEnd();
+        }
+
+        static System.Collections.Generic.List<object> Items(object owner, string collection)
+        {
+            var items = owner.GetType().GetProperty(collection).GetValue(owner);
+            var list = new System.Collections.Generic.List<object>();
+            for (int i = 0, n = (int)items.GetType().GetProperty("Count").GetValue(items); i < n; i++)
+                list.Add(items.GetType().GetMethod("GetBaseItem").Invoke(items, new object[] { i }));
+            return list;
+        }
+
+        static object Value(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
+
+        // Calls the handler a button of the page is wired to (the binding calls non-public handlers too).
+        static void Tap(object target, string handler) =>
+            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null);
 
         // The player on the server page: with no server chosen yet, taps "change server" and picks the first
         // server in the list; then taps enter. Each tap calls the page's own handler, as its button would.

@@ -93,6 +93,7 @@ namespace GameServerStandIn
             _lastPlayerId = id;
             var result = PlayerResult(player);
             result["ServerRegion"] = "China";
+            result["HostName"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes($"127.0.0.1:{Port}"))).ToLowerInvariant(); // the game server's host, hashed
             result["WSCRConvId"] = "local-chatroom";
             result["WSClientIdPrefix"] = "local";
             result["WSServer"] = $"ws://127.0.0.1:{Port}/realtime";
