@@ -33,8 +33,10 @@ namespace Host
             EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
             EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
+            RegisterBattleScenes();
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
             YooAsset.AssetProvider.Resolver = ResolveAccountUiPrefab;
+            YooAsset.AssetProvider.Resolver = ResolveBattlePrefab;
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");

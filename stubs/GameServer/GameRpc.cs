@@ -61,6 +61,9 @@ namespace GameServerStandIn
                 case "Login": return Login(args);
                 case "UpdateUserProfile": return PlayerResult(CurrentPlayer(request));
                 case "CreatSignature": return Signature();
+                case "TutorialLogic:CompleteTutorialStage": return CompleteTutorialStage(args, request);
+                case "TutorialLogic:SkipTutorialStage": return SkipTutorialStage(args, request);
+                case "CalcBattleResult": case "CalcPhotonBattleResult": return CalcBattleResult(args, request);
                 case "GetPlayerInfo":
                 {
                     var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;

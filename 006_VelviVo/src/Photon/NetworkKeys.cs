@@ -96,10 +96,10 @@ namespace Photon
         public const byte OptionalCannonProperties = 102;
         public const byte OptionalMissileProperties = 104;
         public const byte ParentHashCode = 187;
-        public const byte Portrait = 105;
+        public const byte Portrait = 56;
         public const byte Rotation = 164;
         public const byte SpecificType = 165;
-        public const byte UnitCode = 107;
+        public const byte UnitCode = 149;
         public const byte UnitFlag = 166;
         public const byte UnitHashCode = 186;
         public const byte UnitProperties = 158;

@@ -1,12 +1,12 @@
-// Stand-in for UnityEngine.Display (plain .NET; one display the size of Screen).
+// Stand-in for UnityEngine.Display (plain .NET; one 1920x1080 display; Screen.SetResolution changes the render size, not the display's).
 namespace UnityEngine
 {
     public class Display
     {
         private static readonly Display s_Main = new Display();
         public static Display main => s_Main;
-        public int systemWidth => Screen.width;
-        public int systemHeight => Screen.height;
+        public int systemWidth => 1920;
+        public int systemHeight => 1080;
     }
 }
 

@@ -1,0 +1,144 @@
+// The battle's scenes as they hold them: the loading scene Level3, the battle scene Level4 with its managers,
+// and the tutorial's terrain; and the battle prefabs the asset package hands out (planes, weapons, effects).
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static partial class Program
+    {
+        // The managers the battle scene holds (the code finds them with FindObjectOfType / MonoSingleton.Inst).
+        static readonly string[] Level4Managers =
+        {
+            "Photon.BattlefieldMgr", "Dravinix.BattleManager", "BattlefieldUnitsMgr", "Dravinix.CameraManager", "ControlInputMgr",
+            "FadeControl", "Dravinix.KillInfoMgr", "InstanceObjMgr", "Dravinix.Radar", "Dravinix.MissileRadar", "Dravinix.EnterAnimMgr",
+            "Dravinix.ExplosionManager", "Dravinix.CameraCloseUp", "Dravinix.OutsideCameraManager", "StatusManager", "Dravinix.TargetRectMgr",
+            "Dravinix.WatchFightMgr", "Dravinix.WorldParticleUnitMgr", "CullingGroupMgr", "Dravinix.BombIndicatorMgr", "Dravinix.OutlineMgr",
+            "Scheduler", "Dravinix.PoolManager", "Dravinix.TextInterceptionMgr",
+        };
+
+        // The battle prefabs by location prefix → the component their root carries; pages of the battle by name.
+        static readonly (string Prefix, string Component)[] BattlePrefabs =
+        {
+            ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
+            ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+        };
+        static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
+        static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
+        static GameObject _battlePrefabHolder;
+
+        // The asset package's battle prefabs: the root's component with the parts its serialized fields point to.
+        static Object ResolveBattlePrefab(string location, Type type)
+        {
+            if (!type.IsAssignableFrom(typeof(GameObject))) return ResolveAccountUiPrefab(location, type);
+            if (BattlePrefabCache.TryGetValue(location, out var cached)) return cached;
+            Type component = null;
+            foreach (var (prefix, name) in BattlePrefabs)
+                if (location.StartsWith(prefix, StringComparison.Ordinal)) component = GameAssembly.GetType(name) ?? FindGameComponentType(name);
+            if (component == null && location.StartsWith("ui_prefab_", StringComparison.Ordinal) && Array.IndexOf(BattlePages, location.Substring(10)) >= 0)
+                component = FindGameComponentType(location.Substring(10));
+            if (component == null) return ResolveAccountUiPrefab(location, type);
+            if (_battlePrefabHolder == null)
+            {
+                _battlePrefabHolder = new GameObject("[battle prefabs]");
+                _battlePrefabHolder.SetActive(false);
+                Object.DontDestroyOnLoad(_battlePrefabHolder);
+            }
+            var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
+            FillBattleFields(go.AddComponent(component), 3);
+            return BattlePrefabCache[location] = go;
+        }
+
+        // What a part's object carries beside the part (its code takes them with GetComponent).
+        static readonly (string Part, Type Beside)[] PartsBeside =
+        {
+            ("KillInfo", typeof(UnityEngine.UI.Image)), ("TwinkleCanvasGroup", typeof(UnityEngine.UI.Image)), ("BoundingEllipse", typeof(LineRenderer)),
+            ("ZoomCameraCombine", typeof(Camera)),
+        };
+
+        // The serialized fields as a prefab holds them: parts (FillSerializedFields), and empty lists and arrays.
+        static void FillBattleFields(Component component, int depth)
+        {
+            FillSerializedFields(component, depth);
+            foreach (var part in component.GetComponentsInChildren<Component>(true))
+                if (part != null && part.GetType().Assembly == GameAssembly) FillPlainFields(part);
+            foreach (var part in component.GetComponentsInChildren<Component>(true))
+                foreach (var (name, beside) in PartsBeside)
+                    if (part != null && part.GetType().Name == name && part.GetComponent(beside) == null) part.gameObject.AddComponent(beside);
+        }
+
+        // Lists, arrays and plain serializable classes a prefab's part holds (empty or default).
+        static void FillPlainFields(Component part)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            for (var t = part.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
+                foreach (var field in t.GetFields(flags | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(part) != null) continue;
+                    var ft = field.FieldType;
+                    if (ft.Assembly == GameAssembly && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        field.SetValue(part, Activator.CreateInstance(ft));
+                    else if (field.FieldType.IsArray) field.SetValue(part, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                    else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                        field.SetValue(part, Activator.CreateInstance(field.FieldType));
+                }
+        }
+
+        static void RegisterBattleScenes()
+        {
+            EngineLoop.RegisterScene(3, "Level3", BuildLevel3);
+            EngineLoop.RegisterScene(4, "Level4", BuildLevel4);
+            EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
+        }
+
+        // The loading scene: its UI root and Level3 with the logo.
+        static void BuildLevel3(Scene scene)
+        {
+            var uiParent = BuildCommon();
+            var level3 = new GameObject("Level3");
+            level3.SetActive(false);
+            var component = AddGameComponent(level3, "Level3");
+            SetField(component, "UIParent", uiParent);
+            SetField(component, "Logo", Child(uiParent, "Logo").AddComponent<UnityEngine.UI.RawImage>());
+            level3.SetActive(true);
+        }
+
+        // The battle scene: UI root with its camera, Level4 and the battle managers.
+        static void BuildLevel4(Scene scene)
+        {
+            var uiParent = BuildCommon();
+            var uiCamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
+            var canvas = uiParent.GetComponent<Canvas>();
+            canvas.worldCamera = uiCamera;
+            var managers = new GameObject("BattleManagers");
+            managers.SetActive(false);
+            foreach (var name in Level4Managers)
+            {
+                var c = AddGameComponent(Child(managers.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
+                if (c != null) FillBattleFields(c, 1);
+            }
+            managers.SetActive(true);
+            var level4 = new GameObject("Level4");
+            level4.SetActive(false);
+            var component = AddGameComponent(level4, "Level4");
+            SetField(component, "UIParent", uiParent);
+            SetField(component, "UICanvas", canvas);
+            level4.SetActive(true);
+        }
+
+        // The terrain scene: ground and sky are art (blank here); the scene's environment objects.
+        static void BuildTerrain(Scene scene)
+        {
+            var env = new GameObject("Environment");
+            env.SetActive(false);
+            foreach (var name in new[] { "Dravinix.GameEnv", "SkyBoxController" })
+            {
+                var c = AddGameComponent(Child(env.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
+                if (c != null) FillBattleFields(c, 1);
+            }
+            env.SetActive(true);
+        }
+    }
+}
