@@ -23,7 +23,13 @@ namespace Host
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+        };
+        // The parts a plane prefab's root carries beside its keeper (the keeper's Root is the root itself).
+        static readonly (string Keeper, string[] Parts)[] RootParts =
+        {
+            ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" }),
+            ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" }),
         };
         static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
         static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -47,7 +53,15 @@ namespace Host
                 Object.DontDestroyOnLoad(_battlePrefabHolder);
             }
             var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
-            FillBattleFields(go.AddComponent(component), 3);
+            var root = go.AddComponent(component);
+            foreach (var (keeper, parts) in RootParts)
+                if (component.Name == keeper)
+                {
+                    SetField(root, "Root", go.transform);
+                    go.AddComponent<AudioSource>();
+                    foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part));
+                }
+            FillBattleFields(root, 3);
             return BattlePrefabCache[location] = go;
         }
 

@@ -9,6 +9,7 @@ namespace ExitGames.Client.Photon
 {
     public static class Protocol
     {
+        static readonly HashSet<byte> s_ReadBack = new HashSet<byte>();
         const byte TNull = 0, TByte = 1, TBool = 2, TShort = 3, TInt = 4, TLong = 5, TFloat = 6, TDouble = 7, TString = 8,
             TByteArr = 9, TIntArr = 10, TArray = 11, THashtable = 12, TDict = 13, TCustom = 14, TRef = 15, TObject = 16;
 
@@ -239,7 +240,9 @@ namespace ExitGames.Client.Photon
                         PhotonPeer.CustomType ct = Custom(B());
                         short len = I16();
                         byte[] data = Bytes(len);
-                        return ct.DeserStream != null ? ct.DeserStream(new StreamBuffer(data), len) : ct.Deser(data);
+                        object read = ct.DeserStream != null ? ct.DeserStream(new StreamBuffer(data), len) : ct.Deser(data);
+                        if (s_ReadBack.Add(ct.Code)) UnityEngine.Debug.Log($"photon: custom type {ct.Type.Name} (code {ct.Code}) read back from {len} bytes through its registered methods");
+                        return read;
                     }
                     case TRef: return _refs[I32()];
                 }

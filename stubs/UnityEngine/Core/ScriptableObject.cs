@@ -34,8 +34,24 @@ namespace UnityEngine
             try { so = (ScriptableObject)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             so.m_Name = "";
+            InitSerializedFields(so);
             EngineLoop.s_ScriptableObjects.Add(so);
             return so;
+        }
+        // As Unity's serializer leaves them: serialized fields of plain serializable classes, lists and arrays are never null.
+        static void InitSerializedFields(object o)
+        {
+            for (Type t = o.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && (ft.IsSerializable || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
+                             && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(o, Activator.CreateInstance(ft));
+                }
         }
         internal void RunCreateMessages()
         {
