@@ -60,8 +60,12 @@ namespace Host
                     SetField(root, "Root", go.transform);
                     go.AddComponent<AudioSource>();
                     foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part));
+                    LinkRootParts(go);
                 }
             FillBattleFields(root, 3);
+            // The player's plane: the model's Master sits under LayerX (ExecuteOrder finds it by name there).
+            if (root.GetType().GetField("LayerX")?.GetValue(root) is Transform layerX && root.GetType().GetField("Master")?.GetValue(root) is Transform master)
+                master.SetParent(layerX, false);
             return BattlePrefabCache[location] = go;
         }
 
@@ -83,6 +87,19 @@ namespace Host
                     if (part != null && part.GetType().Name == name && part.GetComponent(beside) == null) part.gameObject.AddComponent(beside);
         }
 
+        // The root's parts point to each other as the prefab wires them (a serialized field of a part's type gets that part).
+        static void LinkRootParts(GameObject go)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            var parts = go.GetComponents<Component>();
+            foreach (var part in parts)
+                for (var t = part.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
+                    foreach (var field in t.GetFields(flags | System.Reflection.BindingFlags.DeclaredOnly))
+                        if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(part) == null)
+                            foreach (var other in parts)
+                                if (other != part && field.FieldType.IsInstanceOfType(other)) { field.SetValue(part, other); break; }
+        }
+
         // Lists, arrays and plain serializable classes a prefab's part holds (empty or default).
         static void FillPlainFields(Component part)
         {
@@ -100,8 +117,12 @@ namespace Host
                 }
         }
 
+        // Each run starts with the player's taps not yet done (a test process runs the host more than once).
+        static void ResetPlayerTaps() => _changeTapped = _serverPicked = _enterTapped = _guestTapped = _guestNoticeClosed = false;
+
         static void RegisterBattleScenes()
         {
+            ResetPlayerTaps();
             EngineLoop.RegisterScene(3, "Level3", BuildLevel3);
             EngineLoop.RegisterScene(4, "Level4", BuildLevel4);
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
