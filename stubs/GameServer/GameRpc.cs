@@ -65,6 +65,9 @@ namespace GameServerStandIn
                 case "MailLogic:ReceiveSysMailReward": return ReceiveSysMail(args, request, false);
                 case "MailLogic:ReceiveAllSysMailReward": return ReceiveSysMail(args, request, true);
                 case "MailLogic:SyncBattleReport": return SyncBattleReport();
+                case "TutorialLogic:CompleteTutorialStage": return CompleteTutorialStage(args, request);
+                case "TutorialLogic:SkipTutorialStage": return SkipTutorialStage(args, request);
+                case "CalcBattleResult": case "CalcPhotonBattleResult": return CalcBattleResult(args, request);
                 case "GetPlayerInfo":
                 {
                     var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;
