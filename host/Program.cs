@@ -35,6 +35,8 @@ namespace Host
             EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
             YooAsset.AssetProvider.Resolver = ResolveAccountUiPrefab;
+            // The confirm dialog's prefab (DialogPage.Show opens "ConfirmPage") carries the DialogPage component.
+            YooAsset.AssetProvider.Register("ui_prefab_ConfirmPage", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_DialogPage").AssetObject);
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
@@ -83,11 +85,12 @@ namespace Host
                     if ((bool)shown.GetValue(page)) now.Add(page.name);
             }
             foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
-            ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+            ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})")
+                && ReportedTexts.RemoveWhere(t => t.StartsWith(name + ".", StringComparison.Ordinal)) >= 0);
             ReportBoundTexts();
         }
 
-        // What a shown page's Texts hold through their bindings (read from the Text, once per page and path).
+        // What a shown page's Texts hold through their bindings (read from the Text, once per path each time the page is shown).
         static readonly System.Collections.Generic.HashSet<string> ReportedTexts = new System.Collections.Generic.HashSet<string>();
         static void ReportBoundTexts()
         {

@@ -142,6 +142,31 @@ namespace Host
             }
         }
 
+        // The player on the settings page's language tab (behind the main page, which the run does not reach yet, so
+        // nothing calls this): taps the language's item, then the confirm dialog's OK (its right button). The game
+        // sets the language and reloads through Level3, whose LoadingPage then shows its text in the new language
+        // (ReportBoundTexts prints each page's texts each time it is shown, before and after).
+        static bool _languageTapped, _languageConfirmed;
+        static void TapLanguageOnSettingsPage(SystemLanguage language)
+        {
+            if (!_languageTapped && ShownPage("VelviVo.Setting_Language") is VelviVo.Setting_Language page && LanguageManager.CurrentLanguage != language)
+                foreach (var item in page.StandardModel.LanguageItemList.Items)
+                    if (item.language == language)
+                    {
+                        _languageTapped = true;
+                        Console.WriteLine($"host: the player taps {item.Language} on {page.name} (frame {EngineLoop.FrameCount})");
+                        // The item's row is made by the page's collection binding; its button runs the item's Click.
+                        item.Click();
+                        return;
+                    }
+            if (_languageTapped && !_languageConfirmed && ShownPage("VelviVo.DialogPage") is Component dialog)
+            {
+                _languageConfirmed = true;
+                Console.WriteLine($"host: the player confirms the language on {dialog.name} (frame {EngineLoop.FrameCount})");
+                Tap(dialog, "OnTapRightBtn");
+            }
+        }
+
         static Component ActiveComponent(string typeName)
         {
             var type = GameAssembly.GetType(typeName);
