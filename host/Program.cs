@@ -85,8 +85,8 @@ namespace Host
                     if ((bool)shown.GetValue(page)) now.Add(page.name);
             }
             foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
-            ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})")
-                && ReportedTexts.RemoveWhere(t => t.StartsWith(name + ".", StringComparison.Ordinal)) >= 0);
+            ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+            ReportedTexts.RemoveWhere(text => !ShownPages.Contains(text.Substring(0, text.IndexOf('.'))));
             ReportBoundTexts();
         }
 

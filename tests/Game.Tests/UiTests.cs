@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PersistentCallsOfAPrefabTargetTheInstanceAndGetTheEventsValue()
+        public void PersistentCallsOfAPrefabTargetTheInstanceItMakes()
         {
             EngineLoop.Reset();
             var template = new GameObject("Login", typeof(RectTransform));
