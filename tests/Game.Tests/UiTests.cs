@@ -102,7 +102,7 @@ namespace Game.Tests
             Assert.Same(copy, copy.AgreementToggle.onValueChanged.GetPersistentTarget(0));
             Dravinix.LanviRo.UserAgreementMgr.LoginAgreed = false;
             copy.AgreementToggle.isOn = true; // OnToggleAgreement takes no argument: it runs with none
-            Assert.True(Dravinix.LanviRo.UserAgreementMgr.LoginAgreed);
+            Assert.Equal(1, DravinixPlayerPrefs.GetInt("LoginAgreed", 0));
         }
 
         [Fact]
