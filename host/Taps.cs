@@ -45,7 +45,8 @@ namespace Host
             PendingTaps.Dequeue();
             if (_releaseFrame < 0)
             {
-                Console.WriteLine($"host: the control wired to {handler} is hidden on {target.name}; the host calls the handler (frame {EngineLoop.FrameCount})");
+                Console.WriteLine(control == null ? $"host: no control on {target.name} runs {handler}; the host calls the handler (frame {EngineLoop.FrameCount})"
+                    : $"host: the game hides the control wired to {handler} on {target.name}; the host calls the handler (frame {EngineLoop.FrameCount})");
                 target.GetType().GetMethod(handler).Invoke(target, null);
                 return true;
             }
