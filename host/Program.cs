@@ -35,8 +35,9 @@ namespace Host
             EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
             RegisterBattleScenes();
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
-            YooAsset.AssetProvider.Resolver = ResolveAccountUiPrefab;
             YooAsset.AssetProvider.Resolver = ResolveBattlePrefab;
+            // The confirm dialog's prefab (DialogPage.Show opens "ConfirmPage") carries the DialogPage component.
+            YooAsset.AssetProvider.Register("ui_prefab_ConfirmPage", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_DialogPage").AssetObject);
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
@@ -87,10 +88,11 @@ namespace Host
             }
             foreach (var name in now) if (ShownPages.Add(name)) Console.WriteLine($"host: page {name} shown (frame {EngineLoop.FrameCount})");
             ShownPages.RemoveWhere(name => !now.Contains(name) && Report($"host: page {name} closed (frame {EngineLoop.FrameCount})"));
+            ReportedTexts.RemoveWhere(text => !ShownPages.Contains(text.Substring(0, text.IndexOf('.'))));
             ReportBoundTexts();
         }
 
-        // What a shown page's Texts hold through their bindings (read from the Text, once per page and path).
+        // What a shown page's Texts hold through their bindings (read from the Text, once per path each time the page is shown).
         static readonly System.Collections.Generic.HashSet<string> ReportedTexts = new System.Collections.Generic.HashSet<string>();
         static void ReportBoundTexts()
         {

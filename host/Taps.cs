@@ -46,7 +46,8 @@ namespace Host
             PendingTaps.Dequeue();
             if (_releaseFrame < 0)
             {
-                Console.WriteLine($"host: the control wired to {handler} is hidden on {target.name}; the host calls the handler (frame {EngineLoop.FrameCount})");
+                Console.WriteLine(control == null ? $"host: no control on {target.name} runs {handler}; the host calls the handler (frame {EngineLoop.FrameCount})"
+                    : $"host: the game hides the control wired to {handler} on {target.name}; the host calls the handler (frame {EngineLoop.FrameCount})");
                 Tap((object)target, handler);
                 return true;
             }
@@ -222,6 +223,31 @@ namespace Host
                 _guestNoticeClosed = true;
                 Console.WriteLine($"host: the player taps the guest notice's second button (frame {EngineLoop.FrameCount})");
                 Tap(box, "OnTapCancel");
+            }
+        }
+
+        // The player on the settings page's language tab (behind the main page, which the run does not reach yet, so
+        // nothing calls this): taps the language's item, then the confirm dialog's OK (its right button). The game
+        // sets the language and reloads through Level3, whose LoadingPage then shows its text in the new language
+        // (ReportBoundTexts prints each page's texts each time it is shown, before and after).
+        static bool _languageTapped, _languageConfirmed;
+        static void TapLanguageOnSettingsPage(SystemLanguage language)
+        {
+            if (!_languageTapped && ShownPage("VelviVo.Setting_Language") is VelviVo.Setting_Language page && LanguageManager.CurrentLanguage != language)
+                foreach (var item in page.StandardModel.LanguageItemList.Items)
+                    if (item.language == language)
+                    {
+                        _languageTapped = true;
+                        Console.WriteLine($"host: the player taps {item.Language} on {page.name} (frame {EngineLoop.FrameCount})");
+                        // The item's row is made by the page's collection binding; its button runs the item's Click.
+                        item.Click();
+                        return;
+                    }
+            if (_languageTapped && !_languageConfirmed && ShownPage("VelviVo.DialogPage") is Component dialog)
+            {
+                _languageConfirmed = true;
+                Console.WriteLine($"host: the player confirms the language on {dialog.name} (frame {EngineLoop.FrameCount})");
+                Tap(dialog, "OnTapRightBtn");
             }
         }
 
