@@ -72,7 +72,11 @@ namespace Host
             }
             var go = Child(_pagePrefabHolder.transform, page.Name);
             go.AddComponent<CanvasGroup>();
-            FillSerializedFields(go.AddComponent(page), 1);
+            var component = go.AddComponent(page);
+            FillSerializedFields(component, 1);
+            // Its buttons wired to its handlers and its texts bound, as the asset stand-in's page templates carry them.
+            YooAsset.AssetProvider.WireHandlers(component, FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button));
+            YooAsset.AssetProvider.AddTextBindings(component);
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {

@@ -199,7 +199,7 @@ namespace YooAsset
         }
 
         /// <summary>The page's texts: a child named after each string property (a field _private&lt;Name&gt;Property; not those naming art: …Icon, …Image…) with a Text and the game's UGUITextBinding of that path.</summary>
-        static void AddTextBindings(Component page)
+        public static void AddTextBindings(Component page)
         {
             Type binding = FindClass("UGUITextBinding", typeof(Component));
             if (binding == null) return;
