@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using Dravinix;
+using Dravinix.LanviRo;
+using Dravinix.OneSDK;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Part 015: the account UI's pages, shown as the game shows them (LanviRoBasePage.ShowPop with the prefabs the
+    // host builds), their buttons' handlers reaching OneSDK against the sign-in and billing stand-ins, and the tips.
+    public class AccountUiJobTests
+    {
+        static void Frames(int n) { for (int i = 0; i < n; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); } }
+
+        static OneSDKMgr Open(int port)
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            // The account UI's prefabs as the host builds them (its cache holds the objects of an earlier world).
+            var host = typeof(Host.Program);
+            ((System.Collections.IDictionary)host.GetField("AccountUiPrefabs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            YooAsset.AssetProvider.Resolver = (Func<string, Type, UnityEngine.Object>)Delegate.CreateDelegate(typeof(Func<string, Type, UnityEngine.Object>),
+                host.GetMethod("ResolveAccountUiPrefab", BindingFlags.NonPublic | BindingFlags.Static));
+            new GameObject("LanviRoParent", typeof(RectTransform));
+            OneSDKAccountMgr.Logout();
+            var sdk = AccountJobTests.StartSdk(port);
+            JobWait.Wait(Init());
+            return sdk;
+        }
+
+        static async UniTask<bool> Init()
+        {
+            await LanviRoMgr.Init("game", "local", true, true, true, "ui-device", SystemLanguage.English, null);
+            return true;
+        }
+
+        static T Pop<T>() where T : Component
+        {
+            var pop = JobWait.Wait(LanviRoBasePage.ShowPop<T>());
+            Frames(2);
+            return pop;
+        }
+
+        // The tip the page shows next (tips already shown are cleared first by Tap).
+        static string Tip()
+        {
+            for (int i = 0; i < 400; i++)
+            {
+                var tips = UnityEngine.Object.FindObjectsOfType<LanviRoTips>();
+                if (tips.Length > 0) return tips[tips.Length - 1].content.text;
+                Frames(1);
+            }
+            return null;
+        }
+
+        // A tap on a button: the tips on screen are cleared, then the handler the button is wired to runs.
+        static void Tap(Action handler)
+        {
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<LanviRoTips>()) UnityEngine.Object.DestroyImmediate(t.gameObject);
+            handler();
+        }
+
+        static readonly MethodInfo LanguageValue = typeof(LanviRoMgr).Assembly.GetType("Dravinix.LanviRo.LanguageMgr").GetMethod("GetValue", new[] { typeof(string) });
+        static string Text(string key) => (string)LanguageValue.Invoke(null, new object[] { key });
+
+        static void AgreementTicked(BaseLogin login, bool on)
+        {
+            login.AgreementToggle.isOn = on;
+            login.OnToggleAgreement();
+        }
+
+        [Fact]
+        public void LoginPopupChecksItsInputsAndLogsInByVerifyCode()
+        {
+            using var server = GameServer.Start(37190);
+            Open(37190);
+            LoginResult loggedIn = null;
+            LanviRoPopupLogin.OnLoginSuccess = r => loggedIn = r;
+            var popup = Pop<LanviRoPopupLogin>();
+            var byPass = popup.LanviRoSubLogin.PasswordLogin;
+            var byCode = popup.LanviRoSubLogin.VerifyCodeLogin;
+            var phone = "139" + new System.Random().Next(10000000, 99999999);
+
+            AgreementTicked(byPass, true);
+            byPass.InputTypeObject.PhoneNum.text = "";
+            Tap(byPass.OnTapPasswordLogin);
+            Assert.Equal(Text("EmptyPhoneNumber"), Tip());
+            byPass.InputTypeObject.PhoneNum.text = phone;
+            byPass.Password.text = "";
+            Tap(byPass.OnTapPasswordLogin);
+            Assert.Equal(Text("IncorrectPassword"), Tip());
+            byPass.Password.text = "pass-1234";
+            AgreementTicked(byPass, false);
+            Tap(byPass.OnTapPasswordLogin);
+            Assert.Equal(Text("AgreementNotice"), Tip());
+            AgreementTicked(byPass, true);
+            Tap(byPass.OnTapPasswordLogin);   // no such account
+            Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.UserNotExist.ToStringFast()), Tip());
+
+            // By code: a wrong code is refused with the server's reason; the right one signs in and closes the popup.
+            byCode.InputTypeObject.PhoneNum.text = phone;
+            Tap(byCode.OnTapGetCode);
+            Frames(20);
+            var full = byCode.InputTypeObject.GetInputValue(out _);
+            var code = GameServer.LastVerifyCode(full);
+            Assert.NotNull(code);
+            byCode.VerifyCode.text = code == "123456" ? "654321" : "123456";
+            Tap(byCode.OnTapVerifyCodeLogin);
+            Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.VerifyCodeIncorrect.ToStringFast()), Tip());
+            byCode.VerifyCode.text = code;
+            Tap(byCode.OnTapVerifyCodeLogin);
+            Frames(20);
+            Assert.NotNull(loggedIn);
+            Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
+            Assert.True(popup == null);
+        }
+    }
+}
