@@ -121,5 +121,74 @@ namespace Game.Tests
             Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
             Assert.True(popup == null);
         }
+    
+        static string NewPhone() => "137" + new System.Random().Next(10000000, 99999999);
+
+        [Fact]
+        public void RegisterPopupChecksCodeAndPasswordsThenRegistersAndCloses()
+        {
+            using var server = GameServer.Start(37191);
+            Open(37191);
+            var popup = Pop<LanviRoPopupRegister>();
+            var registered = false;
+            popup.OnRegisterSuccess = () => registered = true;
+            var page = popup.LanviRoSubRegister;
+            AgreementTicked(page, true);
+            page.InputTypeObject.PhoneNum.text = NewPhone();
+            Tap(page.OnTapGetCode);
+            Frames(20);
+            var code = GameServer.LastVerifyCode(page.InputTypeObject.GetInputValue(out _));
+
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("EmptyVerifyCode"), Tip());
+            page.VerifyCode.text = code;
+            page.Password.text = "abc";
+            page.Password2.text = "abc";
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("PasswordLengthIncorrect"), Tip());
+            page.Password.text = "pass-1234";
+            page.Password2.text = "pass-4321";
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("InputSamePasswordTip"), Tip());
+            Assert.False(registered);
+
+            page.Password2.text = "pass-1234";
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("RegisterSuccess"), Tip());
+            Frames(5);
+            Assert.True(registered);
+            Assert.True(popup == null);
+        }
+
+        [Fact]
+        public void ResetPasswordPopupRefusesAnUnknownAccountAndResetsAKnownOne()
+        {
+            using var server = GameServer.Start(37192);
+            var sdk = Open(37192);
+            var email = AccountJobTests.NewEmail();
+            AccountJobTests.SignUpAndLogIn(sdk, email);
+            var popup = Pop<LanviRoPopupResetPass>();
+            var page = popup.LanviRoSubResetPass;
+            page.InputTypeObject.PhoneNum.text = NewPhone();   // no account has it
+            Tap(page.OnTapGetCode);
+            Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.UserNotExist.ToStringFast()), Tip());
+
+            page.InputTypeObject.InputTypeDropDown.options = new List<Dropdown.OptionData> { new Dropdown.OptionData("Phone"), new Dropdown.OptionData("Email") };
+            page.InputTypeObject.InputTypeDropDown.value = 1;
+            page.InputTypeObject.OnTapChangeInputType();
+            page.InputTypeObject.Email.text = email;
+            Tap(page.OnTapGetCode);
+            Frames(20);
+            page.VerifyCode.text = GameServer.LastVerifyCode(email);
+            page.Password.text = "new-pass-1";
+            page.Password2.text = "new-pass-2";
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("InputSamePasswordTip"), Tip());
+            page.Password2.text = "new-pass-1";
+            Tap(page.OnTapSubmit);
+            Assert.Equal(Text("ResetPasswordSuccess"), Tip());
+            Frames(5);
+            Assert.True(popup == null);
+        }
     }
 }
