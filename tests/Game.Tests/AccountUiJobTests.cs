@@ -190,5 +190,80 @@ namespace Game.Tests
             Frames(5);
             Assert.True(popup == null);
         }
+    
+        // The popup of this type the page opened (shown by the game's own handlers).
+        static T Shown<T>() where T : Component
+        {
+            for (int i = 0; i < 400; i++)
+            {
+                var found = UnityEngine.Object.FindObjectsOfType<T>();
+                if (found.Length > 0) return found[0];
+                Frames(1);
+            }
+            throw new Xunit.Sdk.XunitException(typeof(T).Name + " was not shown");
+        }
+
+        static ThirdPage AccountCenter()
+        {
+            JobWait.Wait(ShowAccountCenter());
+            Frames(5);
+            return LanviRoBasePage.Page_Cur.GetComponent<ThirdPage>();
+        }
+
+        static async UniTask<bool> ShowAccountCenter()
+        {
+            await LanviRoBasePage.Show(PageType.MainPage);
+            return true;
+        }
+
+        [Fact]
+        public void AccountCenterChangesPasswordAndEmailAfterTheVerifyStep()
+        {
+            using var server = GameServer.Start(37193);
+            var sdk = Open(37193);
+            var email = AccountJobTests.NewEmail();
+            AccountJobTests.SignUpAndLogIn(sdk, email);
+            var center = AccountCenter();
+
+            center.OnTapSettingChangePass();
+            var verify = Shown<LanviRoPopupVerifyPhone>();
+            Tap(verify.GetVerifyCode);
+            Frames(20);
+            Tap(verify.OnTapNextStep);
+            Assert.Equal(Text("EmptyVerifyCode"), Tip());
+            verify.VerifyCode.text = GameServer.LastVerifyCode(email);
+            Tap(verify.OnTapNextStep);
+            var changePass = Shown<LanviRoPopupChangePass>();
+            var session = OneSDKAccountMgr.Session;
+            changePass.PassWord.text = "new-pass-1";
+            changePass.PassWord2.text = "new-pass-2";
+            Tap(changePass.Submit);
+            Assert.Equal(Text("InputSamePasswordTip"), Tip());
+            changePass.PassWord2.text = "new-pass-1";
+            Tap(changePass.Submit);
+            Assert.Equal(Text("UpdatePasswordSuccessfulTip"), Tip());
+            Assert.NotEqual(session, OneSDKAccountMgr.Session);   // a new password gives a new session
+
+            // A new e-mail: the current one's code gives the verify token, then the new one's code binds it.
+            Frames(5);
+            center.OnTapSettingChangeEmail();
+            verify = Shown<LanviRoPopupVerifyPhone>();
+            Tap(verify.GetVerifyCode);
+            Frames(20);
+            verify.VerifyCode.text = GameServer.LastVerifyCode(email);
+            Tap(verify.OnTapNextStep);
+            var changeEmail = Shown<LanviRoPopupChangeEmail>();
+            changeEmail.Email.text = "not-an-email";
+            Tap(changeEmail.GetVerifyCode);
+            Assert.Equal(Text("IncorrectEmailFormat"), Tip());
+            var newEmail = AccountJobTests.NewEmail();
+            changeEmail.Email.text = newEmail;
+            Tap(changeEmail.GetVerifyCode);
+            Frames(20);
+            changeEmail.VerifyCode.text = GameServer.LastVerifyCode(newEmail);
+            Tap(changeEmail.Submit);
+            Assert.Equal(Text("ChangeEmailBindingSuccessfulTip"), Tip());
+            Assert.Equal(newEmail, OneSDKAccountMgr.Email);
+        }
     }
 }
