@@ -265,5 +265,57 @@ namespace Game.Tests
             Assert.Equal(Text("ChangeEmailBindingSuccessfulTip"), Tip());
             Assert.Equal(newEmail, OneSDKAccountMgr.Email);
         }
+    
+        [Fact]
+        public void AccountCenterBindsAPhoneAndThePopupsSetTheUserNameAndRealName()
+        {
+            using var server = GameServer.Start(37194);
+            var sdk = Open(37194);
+            AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
+            var center = AccountCenter();
+
+            // No phone yet: the bind popup opens directly; the phone's own code binds it.
+            center.OnTapSettingChangePhone();
+            var bind = Shown<LanviRoPopupChangePhone>();
+            Tap(bind.GetVerifyCode);
+            Assert.Equal(Text("EmptyPhoneNumber"), Tip());
+            var phone = NewPhone();
+            bind.PhoneNumber.text = phone;
+            Tap(bind.GetVerifyCode);
+            Frames(20);
+            var full = PhoneNumberUtils.GetFullPhoneNumber("86", phone);
+            bind.VerifyCode.text = GameServer.LastVerifyCode(full);
+            Tap(bind.Submit);
+            Assert.Equal(Text("BindPhoneNumberSuccessfulTip"), Tip());
+            Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
+
+            var userName = Pop<LanviRoPopupChangeUserName>();
+            userName.UserName.text = "ace";
+            Tap(userName.Submit);
+            Assert.Equal(Text("用户名格式不正确"), Tip());
+            userName.UserName.text = "topgun01";
+            userName.UserName2.text = "topgun02";
+            Tap(userName.Submit);
+            Assert.Equal(Text("UserNameNotIdenticalTip"), Tip());
+            userName.UserName2.text = "topgun01";
+            Tap(userName.Submit);
+            Assert.Equal(Text("SetUserNameSuccessfulTip"), Tip());
+            Assert.Equal("topgun01", OneSDKAccountMgr.NickName);
+
+            var realName = Pop<LanviRoPopupRealName>();
+            var verified = false;
+            realName.RealNameVerifiedSuccess = () => verified = true;
+            Tap(realName.RealName.OnTapOK);
+            Assert.Equal(Text("IdentityInformationIsNull"), Tip());
+            realName.RealName.Name.text = "Li Lei";
+            realName.RealName.IdNum.text = "110101199013074477";   // month 13
+            Tap(realName.RealName.OnTapOK);
+            Assert.Equal(Text("IDCardNumberIncorrect"), Tip());
+            realName.RealName.IdNum.text = "110101199003074477";
+            Tap(realName.RealName.OnTapOK);
+            Assert.Equal(Text("AccountVerificationSuccessful"), Tip());
+            Assert.True(verified);
+            Assert.True(realName == null);
+        }
     }
 }
