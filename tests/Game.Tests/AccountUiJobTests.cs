@@ -317,5 +317,47 @@ namespace Game.Tests
             Assert.True(verified);
             Assert.True(realName == null);
         }
+    
+        [Fact]
+        public void AccountCenterListsTheUnpaidOrderAndNoCouponsAndDeletingNeedsASecondConfirm()
+        {
+            using var server = GameServer.Start(37195);
+            var sdk = Open(37195);
+            AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
+            Assert.True(JobWait.Wait(sdk.CreateOrder(new IapOrderSignResult
+            {
+                ProductId = "diamond_60", ProductName = "60 Diamonds", Price = "6.00", Currency = "CNY", RoleId = OneSDKAccountMgr.RoleId,
+                PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:37195/notify",
+            }, "{}", "{}", "{}")).Successful);
+            var center = AccountCenter();
+
+            center.OnTapOrderList();
+            Frames(40);
+            var item = Assert.Single(center.Sub_OrderList.OrderItems.Where(i => i.gameObject.activeSelf));
+            Assert.Equal(Text("Unpaid"), item.TState.text);
+            Assert.Equal(Color.red, item.TState.color);
+            Assert.StartsWith("60 Diamonds", item.ItemName.text);
+            item.OnTapInfo();
+            Assert.True(center.OrderInfo.gameObject.activeSelf);
+
+            center.OnTapCoupon();
+            Frames(40);
+            Assert.True(center.Sub_CouponList.NoCouponObj.activeSelf);
+            Assert.False(center.Sub_CouponList.LoadingObj.activeSelf);
+
+            // Deleting: the first confirm only shows the second notice; the second one runs the deletion.
+            var confirm = Pop<LanviRoPopupDeleteConfirm>();
+            ApiResult deleted = null;
+            confirm.OnDeleteConfirmed = async () => deleted = await OneSDKMgr.Inst.DeleteRoleData(OneSDKAccountMgr.RoleId);
+            confirm.Show("first notice", "second notice");
+            confirm.OnTapRightButton();
+            Frames(5);
+            Assert.Null(deleted);
+            Assert.False(confirm == null);
+            confirm.OnTapRightButton();
+            Frames(40);
+            Assert.True(deleted.Successful);
+            Assert.True(confirm == null);
+        }
     }
 }
