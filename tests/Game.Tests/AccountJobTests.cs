@@ -101,6 +101,8 @@ namespace Game.Tests
             Assert.Equal(NotifyStatus.Unnotified, listed.NotifyStatus);
             Assert.Equal((int)OneSDKErrorCode.OrderNotPaid, JobWait.Wait(sdk.VerifySDKPayData(PayWay.AliPay, "{}", token, OneSDKAccountMgr.RoleId)).Code);
             Assert.Equal((int)OneSDKErrorCode.OrderNotExist, JobWait.Wait(sdk.QueryOrder("GS-none")).Code);
+            Assert.True(JobWait.Wait(sdk.QueryBalance(PayWay.AliPay)).Successful);
+            Assert.Equal(0m, OneSDKAccountMgr.AccountBalance.Balance);   // nothing was paid in
         }
     }
 }
