@@ -127,5 +127,20 @@ namespace Game.Tests
             Assert.True(PageMgr.IsPageActive("ConfirmPage"));
             Assert.Equal("down", ServerConfig.SelectedServer);
         }
+    
+        // The state address (data/ServerState.json, the host's port) with no server on it, as under the run lock
+        // outside a host run: the check fails and hands no server list on.
+        [Fact]
+        public void AnUnreachableServerStateFailsTheCheckAndKeepsTheList()
+        {
+            EngineLoop.Reset();
+            object handed = null;
+            var checker = new GameObject("ServerStateChecker").AddComponent<ServerStateChecker>();
+            checker.OnServerUrlUpdate = list => handed = list;
+            var check = checker.CheckServerState();
+            for (int i = 0; i < 500 && check.Status == Cysharp.Threading.Tasks.UniTaskStatus.Pending; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            Assert.False(check.GetAwaiter().GetResult());
+            Assert.Null(handed);
+        }
     }
 }
