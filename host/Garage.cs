@@ -34,9 +34,24 @@ namespace Host
             Transform parent = rig.transform;
             foreach (var name in new[] { "rotateTrans", "tiltTrans", "distanceTrans" })
                 SetField(view, name, parent = Child(parent, name).transform);
-            Child(parent, "Camera3D").AddComponent<Camera>();
+            Child(parent, "Camera3D").AddComponent<Camera>().tag = "MainCamera";
             SetField(AddGameComponent(rig, "Dravinix.CameraCloseUp"), "vc", view);
             han.SetActive(true);
+            // The garage's scenery: the main light, the sea's scrolling texture, the bird flocks and the ambience.
+            var light = new GameObject("Directional Light").AddComponent<Light>();
+            SetField(AddGameComponent(light.gameObject, "MainLightControl"), "MainLight", light);
+            var sea = new GameObject("Sea");
+            sea.SetActive(false);
+            sea.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Sea" };
+            AddGameComponent(sea, "UVAnimation");
+            sea.SetActive(true);
+            var birds = new GameObject("AnimalController");
+            birds.SetActive(false);
+            var bird = Child(_pagePrefabHolder ??= Holder("[garage prefabs]"), "Bird");
+            SetField(AddGameComponent(bird, "Dravinix.BattleEfx.BirdAnimal"), "MeshRenderers", new[] { Child(bird.transform, "Mesh").AddComponent<MeshRenderer>() });
+            SetField(AddGameComponent(birds, "Dravinix.BattleEfx.AnimalController"), "BirdPrefab", bird);
+            birds.SetActive(true);
+            AddGameComponent(new GameObject("GarageEnvSound"), "Dravinix.GarageEnvSound");
             var level2 = new GameObject("Level2");
             level2.SetActive(false);
             var component = AddGameComponent(level2, "Level2");
@@ -56,7 +71,14 @@ namespace Host
         // The game's page prefabs ("ui_prefab_<Page>"): the page's component with the children its serialized fields
         // point to (scroll views, canvas groups, panels…), as the prefab holds them; built once, kept inactive.
         static readonly System.Collections.Generic.Dictionary<string, GameObject> PagePrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
-        static GameObject _pagePrefabHolder;
+        static Transform _pagePrefabHolder;
+        static Transform Holder(string name)
+        {
+            var holder = new GameObject(name);
+            holder.SetActive(false);
+            Object.DontDestroyOnLoad(holder);
+            return holder.transform;
+        }
         static Object ResolvePagePrefab(string location, Type type)
         {
             const string prefix = "ui_prefab_";
@@ -64,13 +86,7 @@ namespace Host
             if (PagePrefabs.TryGetValue(location, out var cached)) return cached;
             var page = GameAssembly.GetType("VelviVo." + location.Substring(prefix.Length));
             if (page == null || !GameAssembly.GetType("VelviVo.AbstractPage").IsAssignableFrom(page)) return null;
-            if (_pagePrefabHolder == null)
-            {
-                _pagePrefabHolder = new GameObject("[page prefabs]");
-                _pagePrefabHolder.SetActive(false);
-                Object.DontDestroyOnLoad(_pagePrefabHolder);
-            }
-            var go = Child(_pagePrefabHolder.transform, page.Name);
+            var go = Child(_pagePrefabHolder ??= Holder("[garage prefabs]"), page.Name);
             go.AddComponent<CanvasGroup>();
             FillSerializedFields(go.AddComponent(page), 1);
             // Each scroll view holds its viewport and the content the list items go under.
@@ -82,16 +98,19 @@ namespace Host
             return PagePrefabs[location] = go;
         }
 
-        // Prints the music the game's BGM controller puts on its audio source, each time it changes.
-        static AudioClip _music;
+        // Prints the music the game's BGM controller and the garage ambience put on their audio sources, as each changes.
+        static readonly System.Collections.Generic.Dictionary<string, AudioClip> Playing = new System.Collections.Generic.Dictionary<string, AudioClip>();
         static void ReportMusic()
         {
-            var bgm = GameAssembly.GetType("Dravinix.BGMController");
-            var controller = bgm == null ? null : (Component)Object.FindObjectOfType(bgm);
-            var source = controller != null ? controller.GetComponent<AudioSource>() : null;
-            if (source == null || source.clip == _music || !source.isPlaying) return;
-            _music = source.clip;
-            Console.WriteLine($"host: the BGM controller plays {_music?.name} (volume {source.volume}, loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
+            foreach (var player in new[] { "Dravinix.BGMController", "Dravinix.GarageEnvSound" })
+            {
+                var type = GameAssembly.GetType(player);
+                var component = type == null ? null : (Component)Object.FindObjectOfType(type);
+                var source = component != null ? component.GetComponent<AudioSource>() : null;
+                if (source == null || !source.isPlaying || (Playing.TryGetValue(player, out var clip) && clip == source.clip)) continue;
+                Playing[player] = source.clip;
+                Console.WriteLine($"host: {type.Name} plays {source.clip?.name} (loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
+            }
         }
     }
 }
