@@ -47,7 +47,8 @@ namespace Host
             sea.SetActive(true);
             var birds = new GameObject("AnimalController");
             birds.SetActive(false);
-            var bird = Child(_pagePrefabHolder ??= Holder("[garage prefabs]"), "Bird");
+            if (_pagePrefabHolder == null) _pagePrefabHolder = Holder("[garage prefabs]");
+            var bird = Child(_pagePrefabHolder, "Bird");
             SetField(AddGameComponent(bird, "Dravinix.BattleEfx.BirdAnimal"), "MeshRenderers", new[] { Child(bird.transform, "Mesh").AddComponent<MeshRenderer>() });
             SetField(AddGameComponent(birds, "Dravinix.BattleEfx.AnimalController"), "BirdPrefab", bird);
             birds.SetActive(true);
@@ -86,7 +87,8 @@ namespace Host
             if (PagePrefabs.TryGetValue(location, out var cached)) return cached;
             var page = GameAssembly.GetType("VelviVo." + location.Substring(prefix.Length));
             if (page == null || !GameAssembly.GetType("VelviVo.AbstractPage").IsAssignableFrom(page)) return null;
-            var go = Child(_pagePrefabHolder ??= Holder("[garage prefabs]"), page.Name);
+            if (_pagePrefabHolder == null) _pagePrefabHolder = Holder("[garage prefabs]");
+            var go = Child(_pagePrefabHolder, page.Name);
             go.AddComponent<CanvasGroup>();
             FillSerializedFields(go.AddComponent(page), 1);
             // Each scroll view holds its viewport and the content the list items go under.
@@ -111,6 +113,14 @@ namespace Host
                 Playing[player] = source.clip;
                 Console.WriteLine($"host: {type.Name} plays {source.clip?.name} (loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
             }
+        }
+
+        // A run starts afresh: the taps' progress, the prefabs and caches of an earlier run in this process are dropped.
+        static void ResetRunState()
+        {
+            foreach (var field in typeof(Program).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (field.Name.StartsWith("_", StringComparison.Ordinal)) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                else if (field.IsInitOnly) field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
         }
     }
 }

@@ -26,6 +26,7 @@ namespace Host
         /// <summary>Runs the game from its first scene; returns MainPageShown or StoppedAfterFrames.</summary>
         public static int Run(int frames)
         {
+            ResetRunState();
             // The game's servers: server state, JSON-RPC game server, sign-in and billing, on 127.0.0.1 only.
             using var server = GameServerStandIn.GameServer.Start(GameServerPort);
             using var realtime = RealtimeServerStandIn.RealtimeServer.Start(37180);

@@ -19,6 +19,7 @@ namespace GameServerStandIn
         private readonly Dictionary<string, int> _devicePlayers = new Dictionary<string, int>();
         private readonly Dictionary<string, int> _tokenPlayers = new Dictionary<string, int>();
         private int _nextPlayerId = 10001;
+        private readonly string _hostName = Guid.NewGuid().ToString("N"); // each stand-in starts empty: a server of its own
         private int _lastPlayerId;
 
         private static HashSet<string> BuildKnownMethods()
@@ -93,7 +94,7 @@ namespace GameServerStandIn
             _lastPlayerId = id;
             var result = PlayerResult(player);
             result["ServerRegion"] = "China";
-            result["HostName"] = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes($"127.0.0.1:{Port}"))).ToLowerInvariant(); // the game server's host, hashed
+            result["HostName"] = _hostName; // the client keeps its local data (mail…) per server
             result["WSCRConvId"] = "local-chatroom";
             result["WSClientIdPrefix"] = "local";
             result["WSServer"] = $"ws://127.0.0.1:{Port}/realtime";
