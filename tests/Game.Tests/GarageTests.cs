@@ -94,5 +94,69 @@ namespace Game.Tests
             Assert.Equal(UnitsAudioHelper.GetAudioClip(BGMController.MainMenuMusic).name, music.clip.name);
             Assert.True(MonoSingleton<GarageEnvSound>.Inst.GetComponent<AudioSource>().isPlaying);
         }
+
+        [Fact]
+        public void TurningMusicOffInTheSettingsMutesTheMainMenuMusicAndOnAgainUnmutesIt()
+        {
+            var settings = (Setting_Settings)PageMgr.GetExistedPage("Setting_Settings");
+            var music = MonoSingleton<BGMController>.Inst.GetComponent<AudioSource>();
+            Assert.False(music.mute);
+            try
+            {
+                settings.ClickMusic();
+                Assert.False(settings.MusicOn);
+                Assert.True(music.mute);
+            }
+            finally { settings.ClickMusic(); }
+            Assert.True(settings.MusicOn);
+            Assert.False(music.mute);
+        }
+
+        [Fact]
+        public void MailPageTabsShowTheirOwnTipWhenTheirListIsEmpty()
+        {
+            PageMgr.ShowBasePage("MailPage");
+            var page = (MailPage)PageMgr.GetExistedPage("MailPage");
+            try
+            {
+                page.OnTapLeftBtn(2);   // battle reports: the server holds none for the pilot
+                Assert.False(page.HasMail);
+                Assert.True(page.IsTipActive);
+                Assert.Equal(LanguageManager.GetValue("NoBattleMail"), page.Tip);
+                page.OnTapLeftBtn(0);   // system mail: the welcome mail
+                Assert.True(page.HasMail);
+                Assert.False(page.IsTipActive);
+            }
+            finally { PageMgr.ShowBasePage("MainPage"); }
+            Assert.True(PageMgr.IsPageActive("MainPage"));
+        }
+    }
+
+    // Part 020's system mail sync: the ids the client still holds as not received go to the server, whose answer
+    // marks those received elsewhere, in the store and in the list, and leaves the rest.
+    public class SysMailSyncTests
+    {
+        static string Mail(int id, string attachment) =>
+            $"{{\"id\":{id},\"Title\":\"t{id}\",\"Content\":\"c{id}\",\"CreateAt\":{100 + id},\"ReceiverId\":7,\"SenderId\":0,\"Type\":0,\"ReceiveStatus\":{(attachment == "" ? 0 : 1)},\"ReadStatus\":0,\"Attachment\":\"{attachment}\"}}";
+
+        [Fact]
+        public void MailReceivedElsewhereIsMarkedReceivedAtTheNextSync()
+        {
+            EngineLoop.Reset();
+            MailHandler.HostNameMd5 = Guid.NewGuid().ToString("N");
+            var handler = new GameObject("SysMailHandler").AddComponent<SysMailHandler>();
+            handler.Init();
+            handler.GetLocalUnStatus();
+            handler.UpdateSyncMailResult(new JsonRPCResult($"{{\"SysMails\":[{Mail(1, "R-gold:5")},{Mail(2, "R-gold:7")},{Mail(3, "")}]}}"));
+            Assert.Equal("1,2", handler.GetLocalUnStatus());
+            Assert.Equal(3, handler.MailsCnt);
+
+            handler.UpdateSyncMailResult(new JsonRPCResult("{\"SysMailStatus\":[{\"id\":2,\"ReceiveStatus\":2,\"ReadStatus\":1}],\"SysMailDelete\":[],\"SysMails\":[]}"));
+            Assert.Equal("1", handler.GetLocalUnStatus());
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.JustReceive, handler.Mails.Single(m => m.id == 2).ReceiveStatus);
+            handler.Init();
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.JustReceive, handler.Mails.Single(m => m.id == 2).ReceiveStatus);
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.NotReceived, handler.Mails.Single(m => m.id == 1).ReceiveStatus);
+        }
     }
 }
