@@ -47,8 +47,9 @@ namespace Host
             sea.SetActive(true);
             var birds = new GameObject("AnimalController");
             birds.SetActive(false);
-            if (_pagePrefabHolder == null) _pagePrefabHolder = Holder("[garage prefabs]");
-            var bird = Child(_pagePrefabHolder, "Bird");
+            var birdHolder = new GameObject("Bird (prefab)");
+            birdHolder.SetActive(false);
+            var bird = Child(birdHolder.transform, "Bird");
             SetField(AddGameComponent(bird, "Dravinix.BattleEfx.BirdAnimal"), "MeshRenderers", new[] { Child(bird.transform, "Mesh").AddComponent<MeshRenderer>() });
             SetField(AddGameComponent(birds, "Dravinix.BattleEfx.AnimalController"), "BirdPrefab", bird);
             birds.SetActive(true);
@@ -69,28 +70,22 @@ namespace Host
             YooAsset.AssetProvider.Resolver = (location, type) => accountUi?.Invoke(location, type) ?? ResolvePagePrefab(location, type);
         }
 
-        // The game's page prefabs ("ui_prefab_<Page>"): the page's component with the children its serialized fields
-        // point to (scroll views, canvas groups, panels…), as the prefab holds them; built once, kept inactive.
+        // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's
+        // serialized fields point to (scroll views, canvas groups, panels…), as the prefab holds them; completed once.
         static readonly System.Collections.Generic.Dictionary<string, GameObject> PagePrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
-        static Transform _pagePrefabHolder;
-        static Transform Holder(string name)
-        {
-            var holder = new GameObject(name);
-            holder.SetActive(false);
-            Object.DontDestroyOnLoad(holder);
-            return holder.transform;
-        }
+        static bool _loadingPagePrefab;
         static Object ResolvePagePrefab(string location, Type type)
         {
             const string prefix = "ui_prefab_";
-            if (!type.IsAssignableFrom(typeof(GameObject)) || !location.StartsWith(prefix, StringComparison.Ordinal)) return null;
+            if (_loadingPagePrefab || !type.IsAssignableFrom(typeof(GameObject)) || !location.StartsWith(prefix, StringComparison.Ordinal)) return null;
             if (PagePrefabs.TryGetValue(location, out var cached)) return cached;
             var page = GameAssembly.GetType("VelviVo." + location.Substring(prefix.Length));
             if (page == null || !GameAssembly.GetType("VelviVo.AbstractPage").IsAssignableFrom(page)) return null;
-            if (_pagePrefabHolder == null) _pagePrefabHolder = Holder("[garage prefabs]");
-            var go = Child(_pagePrefabHolder, page.Name);
-            go.AddComponent<CanvasGroup>();
-            FillSerializedFields(go.AddComponent(page), 1);
+            _loadingPagePrefab = true;
+            var go = (GameObject)YooAsset.YooAssets.LoadAssetSync<GameObject>(location).AssetObject;
+            _loadingPagePrefab = false;
+            if (go.GetComponent<CanvasGroup>() == null) go.AddComponent<CanvasGroup>();
+            FillSerializedFields(go.GetComponent(page), 1);
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {
