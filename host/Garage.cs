@@ -110,6 +110,16 @@ namespace Host
             }
         }
 
+        // What the garage's scenery does on its own: the bird flocks, the main light's layers, the sea's scrolled texture.
+        static void ReportScenery()
+        {
+            var birds = Object.FindObjectOfType(GameAssembly.GetType("Dravinix.BattleEfx.AnimalController"));
+            var light = Object.FindObjectOfType<Light>();
+            var sea = GameObject.Find("Sea")?.GetComponent<MeshRenderer>();
+            Console.WriteLine($"host: the garage's scenery: AnimalController shows birds {birds?.GetType().GetField("_needShowBird").GetValue(birds)}, "
+                + $"main light culling mask {light?.cullingMask}, sea texture offset {sea?.sharedMaterial.GetTextureOffset("_MainTex")} (frame {EngineLoop.FrameCount})");
+        }
+
         // A run starts afresh: the taps' progress, the prefabs and caches of an earlier run in this process are dropped.
         static void ResetRunState()
         {

@@ -27,6 +27,7 @@ namespace Host
             {
                 case 0 when main != null && ShownPage("VelviVo.LoadingPage") == null: // once the loading page is gone
                     ReportMainPage(main);
+                    ReportScenery();
                     Console.WriteLine($"host: the player taps settings on MainPage (frame {EngineLoop.FrameCount})");
                     Tap(main, "OnTapSetting");
                     break;
