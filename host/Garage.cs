@@ -120,12 +120,17 @@ namespace Host
                 + $"main light culling mask {light?.cullingMask}, sea texture offset {sea?.sharedMaterial.GetTextureOffset("_MainTex")} (frame {EngineLoop.FrameCount})");
         }
 
-        // A run starts afresh: the taps' progress, the prefabs and caches of an earlier run in this process are dropped.
+        // A run starts afresh (a test process runs the host more than once): the taps not yet done, and no prefab, page
+        // or music of an earlier run's world (EngineLoop.Reset destroys it).
         static void ResetRunState()
         {
-            foreach (var field in typeof(Program).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                if (field.Name.StartsWith("_", StringComparison.Ordinal)) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                else if (field.IsInitOnly) field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
+            _mainPageStep = 0;
+            _changeTapped = _serverPicked = _enterTapped = _guestTapped = _guestNoticeClosed = false;
+            _accountUiHolder = null;
+            AccountUiPrefabs.Clear();
+            PagePrefabs.Clear();
+            ShownPages.Clear();
+            Playing.Clear();
         }
     }
 }
