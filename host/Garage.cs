@@ -34,9 +34,26 @@ namespace Host
             Transform parent = rig.transform;
             foreach (var name in new[] { "rotateTrans", "tiltTrans", "distanceTrans" })
                 SetField(view, name, parent = Child(parent, name).transform);
-            Child(parent, "Camera3D").AddComponent<Camera>();
+            Child(parent, "Camera3D").AddComponent<Camera>().tag = "MainCamera";
             SetField(AddGameComponent(rig, "Dravinix.CameraCloseUp"), "vc", view);
             han.SetActive(true);
+            // The garage's scenery: the main light, the sea's scrolling texture, the bird flocks and the ambience.
+            var light = new GameObject("Directional Light").AddComponent<Light>();
+            SetField(AddGameComponent(light.gameObject, "MainLightControl"), "MainLight", light);
+            var sea = new GameObject("Sea");
+            sea.SetActive(false);
+            sea.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Sea" };
+            AddGameComponent(sea, "UVAnimation");
+            sea.SetActive(true);
+            var birds = new GameObject("AnimalController");
+            birds.SetActive(false);
+            var birdHolder = new GameObject("Bird (prefab)");
+            birdHolder.SetActive(false);
+            var bird = Child(birdHolder.transform, "Bird");
+            SetField(AddGameComponent(bird, "Dravinix.BattleEfx.BirdAnimal"), "MeshRenderers", new[] { Child(bird.transform, "Mesh").AddComponent<MeshRenderer>() });
+            SetField(AddGameComponent(birds, "Dravinix.BattleEfx.AnimalController"), "BirdPrefab", bird);
+            birds.SetActive(true);
+            AddGameComponent(new GameObject("GarageEnvSound"), "Dravinix.GarageEnvSound");
             var level2 = new GameObject("Level2");
             level2.SetActive(false);
             var component = AddGameComponent(level2, "Level2");
@@ -53,30 +70,22 @@ namespace Host
             YooAsset.AssetProvider.Resolver = (location, type) => accountUi?.Invoke(location, type) ?? ResolvePagePrefab(location, type);
         }
 
-        // The game's page prefabs ("ui_prefab_<Page>"): the page's component with the children its serialized fields
-        // point to (scroll views, canvas groups, panels…), as the prefab holds them; built once, kept inactive.
+        // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's
+        // serialized fields point to (scroll views, canvas groups, panels…), as the prefab holds them; completed once.
         static readonly System.Collections.Generic.Dictionary<string, GameObject> PagePrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
-        static GameObject _pagePrefabHolder;
+        static bool _loadingPagePrefab;
         static Object ResolvePagePrefab(string location, Type type)
         {
             const string prefix = "ui_prefab_";
-            if (!type.IsAssignableFrom(typeof(GameObject)) || !location.StartsWith(prefix, StringComparison.Ordinal)) return null;
+            if (_loadingPagePrefab || !type.IsAssignableFrom(typeof(GameObject)) || !location.StartsWith(prefix, StringComparison.Ordinal)) return null;
             if (PagePrefabs.TryGetValue(location, out var cached)) return cached;
             var page = GameAssembly.GetType("VelviVo." + location.Substring(prefix.Length));
             if (page == null || !GameAssembly.GetType("VelviVo.AbstractPage").IsAssignableFrom(page)) return null;
-            if (_pagePrefabHolder == null)
-            {
-                _pagePrefabHolder = new GameObject("[page prefabs]");
-                _pagePrefabHolder.SetActive(false);
-                Object.DontDestroyOnLoad(_pagePrefabHolder);
-            }
-            var go = Child(_pagePrefabHolder.transform, page.Name);
-            go.AddComponent<CanvasGroup>();
-            var component = go.AddComponent(page);
-            FillSerializedFields(component, 1);
-            // Its buttons wired to its handlers and its texts bound, as the asset stand-in's page templates carry them.
-            YooAsset.AssetProvider.WireHandlers(component, FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button));
-            YooAsset.AssetProvider.AddTextBindings(component);
+            _loadingPagePrefab = true;
+            var go = (GameObject)YooAsset.YooAssets.LoadAssetSync<GameObject>(location).AssetObject;
+            _loadingPagePrefab = false;
+            if (go.GetComponent<CanvasGroup>() == null) go.AddComponent<CanvasGroup>();
+            FillSerializedFields(go.GetComponent(page), 1);
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {
@@ -86,16 +95,42 @@ namespace Host
             return PagePrefabs[location] = go;
         }
 
-        // Prints the music the game's BGM controller puts on its audio source, each time it changes.
-        static AudioClip _music;
+        // Prints the music the game's BGM controller and the garage ambience put on their audio sources, as each changes.
+        static readonly System.Collections.Generic.Dictionary<string, AudioClip> Playing = new System.Collections.Generic.Dictionary<string, AudioClip>();
         static void ReportMusic()
         {
-            var bgm = GameAssembly.GetType("Dravinix.BGMController");
-            var controller = bgm == null ? null : (Component)Object.FindObjectOfType(bgm);
-            var source = controller != null ? controller.GetComponent<AudioSource>() : null;
-            if (source == null || source.clip == _music || !source.isPlaying) return;
-            _music = source.clip;
-            Console.WriteLine($"host: the BGM controller plays {_music?.name} (volume {source.volume}, loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
+            foreach (var player in new[] { "Dravinix.BGMController", "Dravinix.GarageEnvSound" })
+            {
+                var type = GameAssembly.GetType(player);
+                var component = type == null ? null : (Component)Object.FindObjectOfType(type);
+                var source = component != null ? component.GetComponent<AudioSource>() : null;
+                if (source == null || !source.isPlaying || (Playing.TryGetValue(player, out var clip) && clip == source.clip)) continue;
+                Playing[player] = source.clip;
+                Console.WriteLine($"host: {type.Name} plays {source.clip?.name} (loop {source.loop}, mute {source.mute}; frame {EngineLoop.FrameCount})");
+            }
+        }
+
+        // What the garage's scenery does on its own: the bird flocks, the main light's layers, the sea's scrolled texture.
+        static void ReportScenery()
+        {
+            var birds = Object.FindObjectOfType(GameAssembly.GetType("Dravinix.BattleEfx.AnimalController"));
+            var light = Object.FindObjectOfType<Light>();
+            var sea = GameObject.Find("Sea")?.GetComponent<MeshRenderer>();
+            Console.WriteLine($"host: the garage's scenery: AnimalController shows birds {birds?.GetType().GetField("_needShowBird").GetValue(birds)}, "
+                + $"main light culling mask {light?.cullingMask}, sea texture offset {sea?.sharedMaterial.GetTextureOffset("_MainTex")} (frame {EngineLoop.FrameCount})");
+        }
+
+        // A run starts afresh (a test process runs the host more than once): the taps not yet done, and no prefab, page
+        // or music of an earlier run's world (EngineLoop.Reset destroys it).
+        static void ResetRunState()
+        {
+            _mainPageStep = 0;
+            _changeTapped = _serverPicked = _enterTapped = _guestTapped = _guestNoticeClosed = false;
+            _accountUiHolder = null;
+            AccountUiPrefabs.Clear();
+            PagePrefabs.Clear();
+            ShownPages.Clear();
+            Playing.Clear();
         }
     }
 }

@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using System.Linq;
+using Dravinix;
+using UnityEngine;
+using VelviVo;
+using Xunit;
+
+namespace Game.Tests
+{
+    // One run of the host for a pilot who skips the opening battle (the tutorial's own skip, once the login has
+    // imported their data): Level1 takes them to Level2_3D, whose main page shows; the host's player then opens the
+    // settings, the mail and the store from the main page and closes each.
+    public sealed class GarageRun
+    {
+        public readonly int ExitCode;
+        public readonly string Log;
+
+        public GarageRun()
+        {
+            EngineLoop.Reset();
+            ClientData.PlayerId = 0;
+            Action skip = () =>
+            {
+                if (ClientData.PlayerId != 0 && !ProfileMgr.TutorialProfile.IsComplete(TutorialStage.Start))
+                    ProfileMgr.TutorialProfile.SkipTutorialStage(TutorialStage.Start);
+            };
+            Messenger.AddListener("UserProfileUpdate", skip);
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { ExitCode = Host.Program.Run(900); }
+            finally
+            {
+                Console.SetOut(console);
+                Messenger.RemoveListener("UserProfileUpdate", skip);
+            }
+            Log = log.ToString();
+        }
+    }
+
+    public class GarageTests : IClassFixture<GarageRun>
+    {
+        readonly GarageRun _run;
+        public GarageTests(GarageRun run) { _run = run; }
+
+        static string Gold(UIBinding.Collection<EconomyModel> economy) =>
+            Enumerable.Range(0, economy.Count).Select(economy.GetItem).Single(e => e.BindResId == "gold").ResVal;
+
+        [Fact]
+        public void MainPageShowsThePlayersDataImportedAtLogin()
+        {
+            Assert.Equal(Host.Program.MainPageShown, _run.ExitCode);
+            var main = (MainPage)PageMgr.GetExistedPage("MainPage");
+            Assert.True(main.Shown);
+            Assert.Equal("Pilot" + ClientData.PlayerId, main.UserAlias);
+            Assert.Equal(1, main.Level);
+            Assert.Equal(ProfileMgr.GetResAmount("gold").ToString(), Gold(main.EconomyList));
+        }
+
+        [Fact]
+        public void SettingsMailAndStoreOpenFromTheMainPageAndCloseBackToIt()
+        {
+            foreach (var page in new[] { "PopPage_SettingPage", "Setting_Settings", "MailPage", "PopPage_Store", "Store_Discount" })
+            {
+                int shown = _run.Log.LastIndexOf($"host: page {page} shown", StringComparison.Ordinal);
+                Assert.True(shown > _run.Log.IndexOf("host: the player taps settings", StringComparison.Ordinal), page);
+                Assert.True(_run.Log.IndexOf($"host: page {page} closed", shown, StringComparison.Ordinal) > shown, page);
+            }
+            var settings = (Setting_Settings)PageMgr.GetExistedPage("Setting_Settings");
+            Assert.Equal(LocalSettings.MusicOn, settings.MusicOn);
+            Assert.True(PageMgr.IsPageActive("MainPage"));
+            Assert.False(PageMgr.IsPageActive("PopPage_Store"));
+        }
+
+        [Fact]
+        public void TheServersWelcomeMailIsStoredListedReadAndItsRewardReceived()
+        {
+            var handler = MonoSingleton<SysMailHandler>.Inst;
+            handler.Init();   // reloads the list from the SQLite store
+            var welcome = Assert.Single(handler.Mails);
+            Assert.Equal("Welcome", welcome.Title);
+            Assert.Equal((int)SysMail.ReadStatusTypes.JustRead, welcome.ReadStatus);
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.JustReceive, welcome.ReceiveStatus);
+            Assert.Equal(1000 + 500, ProfileMgr.GetResAmount("gold"));   // the new pilot's gold and the mail's reward
+            Assert.Equal(0, handler.MailsCnt);
+        }
+
+        [Fact]
+        public void TheMainMenuMusicAndTheGarageAmbiencePlay()
+        {
+            var music = MonoSingleton<BGMController>.Inst.GetComponent<AudioSource>();
+            Assert.True(music.isPlaying);
+            Assert.Equal(UnitsAudioHelper.GetAudioClip(BGMController.MainMenuMusic).name, music.clip.name);
+            Assert.True(MonoSingleton<GarageEnvSound>.Inst.GetComponent<AudioSource>().isPlaying);
+        }
+
+        [Fact]
+        public void TurningMusicOffInTheSettingsMutesTheMainMenuMusicAndOnAgainUnmutesIt()
+        {
+            var settings = (Setting_Settings)PageMgr.GetExistedPage("Setting_Settings");
+            var music = MonoSingleton<BGMController>.Inst.GetComponent<AudioSource>();
+            Assert.False(music.mute);
+            try
+            {
+                settings.ClickMusic();
+                Assert.False(settings.MusicOn);
+                Assert.True(music.mute);
+            }
+            finally { settings.ClickMusic(); }
+            Assert.True(settings.MusicOn);
+            Assert.False(music.mute);
+        }
+
+        [Fact]
+        public void MailPageTabsShowTheirOwnTipWhenTheirListIsEmpty()
+        {
+            PageMgr.ShowBasePage("MailPage");
+            var page = (MailPage)PageMgr.GetExistedPage("MailPage");
+            try
+            {
+                page.OnTapLeftBtn(2);   // battle reports: the server holds none for the pilot
+                Assert.False(page.HasMail);
+                Assert.True(page.IsTipActive);
+                Assert.Equal(LanguageManager.GetValue("NoBattleMail"), page.Tip);
+                page.OnTapLeftBtn(0);   // system mail: the welcome mail
+                Assert.True(page.HasMail);
+                Assert.False(page.IsTipActive);
+            }
+            finally { PageMgr.ShowBasePage("MainPage"); }
+            Assert.True(PageMgr.IsPageActive("MainPage"));
+        }
+    }
+
+    // Part 020's system mail sync: the ids the client still holds as not received go to the server, whose answer
+    // marks those received elsewhere, in the store and in the list, and leaves the rest.
+    public class SysMailSyncTests
+    {
+        static string Mail(int id, string attachment) =>
+            $"{{\"id\":{id},\"Title\":\"t{id}\",\"Content\":\"c{id}\",\"CreateAt\":{100 + id},\"ReceiverId\":7,\"SenderId\":0,\"Type\":0,\"ReceiveStatus\":{(attachment == "" ? 0 : 1)},\"ReadStatus\":0,\"Attachment\":\"{attachment}\"}}";
+
+        [Fact]
+        public void MailReceivedElsewhereIsMarkedReceivedAtTheNextSync()
+        {
+            EngineLoop.Reset();
+            MailHandler.HostNameMd5 = Guid.NewGuid().ToString("N");
+            var handler = new GameObject("SysMailHandler").AddComponent<SysMailHandler>();
+            handler.Init();
+            handler.GetLocalUnStatus();
+            handler.UpdateSyncMailResult(new JsonRPCResult($"{{\"SysMails\":[{Mail(1, "R-gold:5")},{Mail(2, "R-gold:7")},{Mail(3, "")}]}}"));
+            Assert.Equal("1,2", handler.GetLocalUnStatus());
+            Assert.Equal(3, handler.MailsCnt);
+
+            handler.UpdateSyncMailResult(new JsonRPCResult("{\"SysMailStatus\":[{\"id\":2,\"ReceiveStatus\":2,\"ReadStatus\":1}],\"SysMailDelete\":[],\"SysMails\":[]}"));
+            Assert.Equal("1", handler.GetLocalUnStatus());
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.JustReceive, handler.Mails.Single(m => m.id == 2).ReceiveStatus);
+            handler.Init();
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.JustReceive, handler.Mails.Single(m => m.id == 2).ReceiveStatus);
+            Assert.Equal((int)SysMail.ReceiveStatusTypes.NotReceived, handler.Mails.Single(m => m.id == 1).ReceiveStatus);
+        }
+    }
+}
