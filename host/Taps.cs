@@ -200,30 +200,50 @@ namespace Host
             Tap(page, "OnTapEnterGame");
         }
 
-        // The player on the account UI's login popup: ticks the agreement box, taps guest login, then on the guest
-        // notice taps "associate later" (the message box's cancel). Each tap clicks the popup's button or toggle.
-        // The player looks at the popup once it has been up for a frame (its toggle shows the agreement's state).
-        static bool _guestTapped, _guestNoticeClosed;
-        static int _loginSeenFrame = -1;
+        // The player on the account UI's login popup signs in by phone code, as this build offers (no guest login on a
+        // China build): types the phone number into the code panel's field, ticks the agreement box, taps "get code",
+        // reads the code from the SMS (the sign-in stand-in keeps the last code sent to each number), types it and taps
+        // login. Each tap clicks the panel's button or toggle; typing sets the field's text a character at a time.
+        const string PlayerPhone = "13800138000";
+        static int _loginStep, _loginSeenFrame = -1;
+        static string _smsNumber;
+        // ResetPlayerTaps (Battle.cs) starts each run afresh through the names the guest taps had.
+        static bool _guestTapped { set { _loginStep = 0; _loginSeenFrame = -1; } }
+        static bool _guestNoticeClosed { set { } }
         static void TapThroughAccountLogin()
         {
-            if (!_guestTapped && ActiveComponent("Dravinix.LanviRo.PasswordLogin") is Component login)
+            if (_loginStep > 1 || !(ActiveComponent("Dravinix.LanviRo.VerifyCodeLogin") is Dravinix.LanviRo.VerifyCodeLogin login)) return;
+            if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;
+            if (EngineLoop.FrameCount == _loginSeenFrame) return; // the player looks at the popup once it has been up a frame
+            if (_loginStep == 0)
             {
-                if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;
-                if (EngineLoop.FrameCount == _loginSeenFrame) return;
-                _guestTapped = true;
-                Console.WriteLine($"host: the player agrees to the terms and taps guest login (frame {EngineLoop.FrameCount})");
-                if (!((Toggle)login.GetType().GetField("AgreementToggle").GetValue(login)).isOn) Tap(login, "OnToggleAgreement");
-                Tap(login, "OnTapGuestLogin");
+                Console.WriteLine($"host: the player types the phone number {PlayerPhone} on {login.name} (frame {EngineLoop.FrameCount})");
+                TypeText(login.InputTypeObject.PhoneNum, PlayerPhone);
+                _smsNumber = login.InputTypeObject.GetInputValue(out _);
+                if (!login.AgreementToggle.isOn)
+                {
+                    Console.WriteLine($"host: the player ticks the agreement box (frame {EngineLoop.FrameCount})");
+                    Tap(login, "OnToggleAgreement");
+                }
+                Console.WriteLine($"host: the player taps get code (frame {EngineLoop.FrameCount})");
+                Tap(login, "OnTapGetCode");
+                _loginStep = 1;
                 return;
             }
-            if (_guestTapped && !_guestNoticeClosed && ActiveComponent("Dravinix.LanviRo.LanviRoMessageBox") is Component box
-                && box.GetType().GetField("OnActionCancel").GetValue(box) != null)
-            {
-                _guestNoticeClosed = true;
-                Console.WriteLine($"host: the player taps the guest notice's second button (frame {EngineLoop.FrameCount})");
-                Tap(box, "OnTapCancel");
-            }
+            var code = GameServerStandIn.GameServer.LastVerifyCode(_smsNumber);
+            if (code == null) return;
+            Console.WriteLine($"host: the SMS to {_smsNumber} brings the code {code}; the player types it and taps login (frame {EngineLoop.FrameCount})");
+            TypeText(login.VerifyCode, code);
+            Tap(login, "OnTapVerifyCodeLogin");
+            _loginStep = 2;
+        }
+
+        // Typing into an input field: its text grows a character at a time (each change runs the field's value-changed
+        // listeners), and leaving the field ends the edit.
+        static void TypeText(InputField field, string text)
+        {
+            for (int i = 1; i <= text.Length; i++) field.text = text.Substring(0, i);
+            field.onEndEdit.Invoke(field.text);
         }
 
         // The player on the settings page's language tab (behind the main page, which the run does not reach yet, so

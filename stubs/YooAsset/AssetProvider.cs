@@ -167,20 +167,26 @@ namespace YooAsset
         }
 
         /// <summary>
-        /// Wires a prefab's buttons to the component's handlers (public parameterless OnTap…/OnClick…/OnToggle…/Click… methods of
-        /// the game's classes) by persistent calls, as the prefab's inspector does: a Button or Toggle the component holds in a
-        /// field named after a handler ("GuestButton" → OnTapGuestLogin, "AgreementToggle" → OnToggleAgreement) is wired to it;
-        /// each other handler gets a child of buttonType of its own, named after the handler.
+        /// Wires a prefab's buttons to the component's handlers (parameterless OnTap…/OnClick…/OnToggle…/Click… methods of
+        /// the game's classes, the inherited protected ones such as a page's OnTapClose too) by persistent calls, as the
+        /// prefab's inspector does: a Button or Toggle the component holds in a field named after a handler ("GuestButton" →
+        /// OnTapGuestLogin, "AgreementToggle" → OnToggleAgreement) is wired to it; a "Get…CodeText" text is the label of the
+        /// get-code button (OnTapGetCode or GetVerifyCode), which sits on the text's object; each other handler gets a child
+        /// of buttonType of its own, named after the handler.
         /// </summary>
         public static void WireHandlers(Component component, Type buttonType)
         {
             List<MethodInfo> handlers = new List<MethodInfo>();
-            foreach (MethodInfo m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            foreach (MethodInfo m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 if (m.DeclaringType.Assembly != typeof(GameObject).Assembly && m.GetParameters().Length == 0 && m.ReturnType == typeof(void) && !m.IsGenericMethodDefinition
                     && HandlerPrefix(m.Name) != null && !handlers.Exists(h => h.Name == m.Name)) handlers.Add(m);
             for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (f.Name.StartsWith("Get", StringComparison.Ordinal) && f.Name.EndsWith("CodeText", StringComparison.Ordinal) && f.GetValue(component) is Text label
+                        && label.GetComponent<Selectable>() == null
+                        && (handlers.Find(h => h.Name == "OnTapGetCode") ?? component.GetType().GetMethod("GetVerifyCode", Type.EmptyTypes)) is MethodInfo getCode
+                        && Wire((Selectable)label.gameObject.AddComponent(buttonType), component, getCode)) { handlers.Remove(getCode); continue; }
                     Selectable control = f.FieldType.IsSubclassOf(typeof(Selectable)) ? f.GetValue(component) as Selectable : null;
                     string x = control == null ? null : ControlName(f.Name);
                     MethodInfo best = null;
