@@ -38,6 +38,7 @@ namespace Host
             YooAsset.AssetProvider.Resolver = ResolveBattlePrefab;
             // The confirm dialog's prefab (DialogPage.Show opens "ConfirmPage") carries the DialogPage component.
             YooAsset.AssetProvider.Register("ui_prefab_ConfirmPage", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_DialogPage").AssetObject);
+            RegisterTipsPrefab();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Console.WriteLine($"host: scene {scene.name} loaded (frame {EngineLoop.FrameCount})");
@@ -54,6 +55,7 @@ namespace Host
                 if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);
                 ReportPages();
                 ReportMusic();
+                ReportTips();
                 PlayerTaps();
                 if (IsMainPageShown() && MainPageTapsDone)
                 {
@@ -179,7 +181,8 @@ namespace Host
         static Transform BuildCommon()
         {
             var uiParent = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
-            foreach (var parent in new[] { "BaseParent", "PopParent", "SurfaceParent", "BlockParent" })
+            // TipsParent holds the text tips TipsMgr shows (found by name).
+            foreach (var parent in new[] { "BaseParent", "PopParent", "SurfaceParent", "BlockParent", "TipsParent" })
                 new GameObject(parent, typeof(RectTransform)).transform.SetParent(uiParent.transform, false);
             if (GameObject.Find("DontDestroy") == null)
             {
@@ -250,6 +253,30 @@ namespace Host
             SetField(oneSdk, "AppKey", "local-key");
             SetField(oneSdk, "CallingCountryCodeAsset", YooAsset.YooAssets.LoadAssetSync<TextAsset>("CallingCountryCode")?.AssetObject);
             YooAsset.AssetProvider.Register("OneSDKMgr", oneSdk.gameObject);
+        }
+
+        // The text tip's prefab ("TipsPrefab", loaded by TipsMgr): the tip's canvas group and rect, its TextTipData and its Text.
+        static void RegisterTipsPrefab()
+        {
+            var tip = Prefab("TipsPrefab", "VelviVo.TextTipData");
+            var text = Child(tip, "Text").AddComponent<UnityEngine.UI.Text>();
+            SetField(tip, "canvasGroup", tip.gameObject.AddComponent<CanvasGroup>());
+            SetField(tip, "rectTransform", tip.gameObject.AddComponent<RectTransform>());
+            SetField(tip, "text", text);
+            YooAsset.AssetProvider.Register("ui_prefab_TipsPrefab", tip.gameObject);
+        }
+
+        // Prints each text tip (TipsMgr's TextTipData) when it starts to show.
+        static readonly System.Collections.Generic.Dictionary<VelviVo.TextTipData, string> ShownTips = new System.Collections.Generic.Dictionary<VelviVo.TextTipData, string>();
+        static void ReportTips()
+        {
+            foreach (var tip in Object.FindObjectsOfType<VelviVo.TextTipData>())
+            {
+                var now = tip.IsPlaying ? tip.text.text : null;
+                if (ShownTips.TryGetValue(tip, out var was) && was == now) continue;
+                ShownTips[tip] = now;
+                if (now != null) Console.WriteLine($"host: tip \"{now}\" shows under {tip.transform.parent?.name} (frame {EngineLoop.FrameCount})");
+            }
         }
 
         // A prefab the scene references: an inactive template carrying the game's component.

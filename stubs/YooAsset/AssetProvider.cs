@@ -167,7 +167,7 @@ namespace YooAsset
         }
 
         /// <summary>
-        /// Wires a prefab's buttons to the component's handlers (parameterless OnTap…/OnClick…/OnToggle…/Click… methods of
+        /// Wires a prefab's buttons to the component's handlers (parameterless OnTap…/OnClick…/OnToggle…/Click…/Show…Page methods of
         /// the game's classes, the inherited protected ones such as a page's OnTapClose too) by persistent calls, as the
         /// prefab's inspector does: a Button or Toggle the component holds in a field named after a handler ("GuestButton" →
         /// OnTapGuestLogin, "AgreementToggle" → OnToggleAgreement) is wired to it; a "Get…CodeText" text is the label of the
@@ -228,7 +228,8 @@ namespace YooAsset
         {
             foreach (string p in new[] { "OnTap", "OnClick", "OnToggle", "Click" })
                 if (name.StartsWith(p, StringComparison.Ordinal) && name.Length > p.Length && char.IsUpper(name[p.Length])) return p;
-            return null;
+            // A page's button that opens another page: ShowStorePage, ShowProfilePage…
+            return name.StartsWith("Show", StringComparison.Ordinal) && name.EndsWith("Page", StringComparison.Ordinal) && name.Length > 8 && char.IsUpper(name[4]) ? "Show" : null;
         }
 
         // The field's name without the control's word: "GuestButton", "ButtonPassLogin", "CloseBtn", "AgreementToggle".
