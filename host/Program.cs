@@ -128,7 +128,19 @@ namespace Host
             }
             var go = Child(_accountUiHolder.transform, location.StartsWith(prefix, StringComparison.Ordinal) ? location.Substring(prefix.Length) : location);
             FillSerializedFields(go.AddComponent(component), 4);
+            foreach (var sub in go.GetComponentsInChildren<Dravinix.LanviRo.LanviRoSubLogin>(true))
+            {
+                // The login tabs: each shows its own panel and hides the other.
+                LoginTab(sub.ButtonPassLogin, sub.PasswordLogin, sub.VerifyCodeLogin);
+                LoginTab(sub.ButtonCodeLogin, sub.VerifyCodeLogin, sub.PasswordLogin);
+            }
             return AccountUiPrefabs[location] = go;
+        }
+
+        static void LoginTab(UnityEngine.UI.Button tab, Component shows, Component hides)
+        {
+            UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(tab.onClick, shows.gameObject.SetActive, true);
+            UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(tab.onClick, hides.gameObject.SetActive, false);
         }
 
         static Type FindGameComponentType(string name)

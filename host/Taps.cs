@@ -201,9 +201,10 @@ namespace Host
         }
 
         // The player on the account UI's login popup signs in by phone code, as this build offers (no guest login on a
-        // China build): types the phone number into the code panel's field, ticks the agreement box, taps "get code",
-        // reads the code from the SMS (the sign-in stand-in keeps the last code sent to each number), types it and taps
-        // login. Each tap clicks the panel's button or toggle; typing sets the field's text a character at a time.
+        // China build): taps the code login tab (the popup opens on the password panel), types the phone number, ticks
+        // the agreement box, taps "get code", reads the code from the SMS (the sign-in stand-in keeps the last code sent
+        // to each number), types it and taps login. Each tap clicks the popup's button or toggle; typing sets the field's
+        // text a character at a time.
         const string PlayerPhone = "13800138000";
         static int _loginStep, _loginSeenFrame = -1;
         static string _smsNumber;
@@ -212,10 +213,20 @@ namespace Host
         static bool _guestNoticeClosed { set { } }
         static void TapThroughAccountLogin()
         {
-            if (_loginStep > 1 || !(ActiveComponent("Dravinix.LanviRo.VerifyCodeLogin") is Dravinix.LanviRo.VerifyCodeLogin login)) return;
-            if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;
-            if (EngineLoop.FrameCount == _loginSeenFrame) return; // the player looks at the popup once it has been up a frame
-            if (_loginStep == 0)
+            if (_loginStep == 0 && ActiveComponent("Dravinix.LanviRo.LanviRoSubLogin") is Dravinix.LanviRo.LanviRoSubLogin popup)
+            {
+                if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;
+                if (EngineLoop.FrameCount == _loginSeenFrame) return; // the player looks at the popup once it has been up a frame
+                if (!popup.VerifyCodeLogin.gameObject.activeSelf)
+                {
+                    Console.WriteLine($"host: the login popup shows its password panel; the player taps the code login tab (frame {EngineLoop.FrameCount})");
+                    PendingTaps.Enqueue((popup.ButtonCodeLogin, popup, null));
+                }
+                _loginStep = 1;
+                return;
+            }
+            if (_loginStep == 0 || _loginStep > 2 || !(ActiveComponent("Dravinix.LanviRo.VerifyCodeLogin") is Dravinix.LanviRo.VerifyCodeLogin login)) return;
+            if (_loginStep == 1)
             {
                 Console.WriteLine($"host: the player types the phone number {PlayerPhone} on {login.name} (frame {EngineLoop.FrameCount})");
                 TypeText(login.InputTypeObject.PhoneNum, PlayerPhone);
@@ -227,7 +238,7 @@ namespace Host
                 }
                 Console.WriteLine($"host: the player taps get code (frame {EngineLoop.FrameCount})");
                 Tap(login, "OnTapGetCode");
-                _loginStep = 1;
+                _loginStep = 2;
                 return;
             }
             var code = GameServerStandIn.GameServer.LastVerifyCode(_smsNumber);
@@ -235,7 +246,7 @@ namespace Host
             Console.WriteLine($"host: the SMS to {_smsNumber} brings the code {code}; the player types it and taps login (frame {EngineLoop.FrameCount})");
             TypeText(login.VerifyCode, code);
             Tap(login, "OnTapVerifyCodeLogin");
-            _loginStep = 2;
+            _loginStep = 3;
         }
 
         // Typing into an input field: its text grows a character at a time (each change runs the field's value-changed

@@ -16,10 +16,13 @@ namespace UnityEngine.Events
     {
         public Object m_Target;
         public string m_MethodName;
+        // A bool the prefab gives the method (the inspector's bool mode, e.g. GameObject.SetActive) instead of the event's arguments.
+        public bool m_BoolMode, m_BoolArgument;
 
         internal void Invoke(object[] args)
         {
             if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+            if (m_BoolMode) args = new object[] { m_BoolArgument };
             MethodInfo method = Find(m_Target.GetType(), args);
             if (method != null) method.Invoke(m_Target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
         }
@@ -60,7 +63,7 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
         public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
         public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
-        internal void AddPersistentCall(Object target, string methodName) { m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName }); }
+        internal void AddPersistentCall(Object target, string methodName, bool? argument = null) { m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_BoolMode = argument.HasValue, m_BoolArgument = argument == true }); }
     }
 
     [Serializable]
@@ -97,5 +100,6 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) { unityEvent.AddPersistentCall(call.Target as Object, call.Method.Name); }
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) { unityEvent.AddPersistentCall(call.Target as Object, call.Method.Name, argument); }
     }
 }
