@@ -125,7 +125,9 @@ namespace Host
         static void ResetRunState()
         {
             _mainPageStep = 0;
-            _changeTapped = _serverPicked = _enterTapped = _guestTapped = _guestNoticeClosed = false;
+            _changeTapped = _serverPicked = _enterTapped = false;
+            _loginStep = 0;
+            _loginSeenFrame = -1;
             _accountUiHolder = null;
             AccountUiPrefabs.Clear();
             PagePrefabs.Clear();

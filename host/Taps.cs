@@ -209,9 +209,6 @@ namespace Host
         const string PlayerPhone = "13800138000";
         static int _loginStep, _loginSeenFrame = -1;
         static string _smsNumber;
-        // ResetPlayerTaps (Battle.cs) starts each run afresh through the names the guest taps had.
-        static bool _guestTapped { set { _loginStep = 0; _loginSeenFrame = -1; } }
-        static bool _guestNoticeClosed { set { } }
         static void TapThroughAccountLogin()
         {
             if (_loginStep == 0 && ActiveComponent("Dravinix.LanviRo.LanviRoSubLogin") is Dravinix.LanviRo.LanviRoSubLogin popup)

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The start, as `dotnet run --project host` runs it: launcher, built-in loading page, server state, Level1, guest
-    // sign-in, server selection, the Login RPC importing the player's data, and the realtime login.
+    // The start, as `dotnet run --project host` runs it: launcher, built-in loading page, server state, Level1, sign-in
+    // by phone code, server selection, the Login RPC importing the player's data, and the realtime login.
     public class StartTests
     {
         [Fact]
