@@ -117,12 +117,8 @@ namespace Host
                 }
         }
 
-        // Each run starts with the player's taps not yet done (a test process runs the host more than once).
-        static void ResetPlayerTaps() => _changeTapped = _serverPicked = _enterTapped = _guestTapped = _guestNoticeClosed = false;
-
         static void RegisterBattleScenes()
         {
-            ResetPlayerTaps();
             EngineLoop.RegisterScene(3, "Level3", BuildLevel3);
             EngineLoop.RegisterScene(4, "Level4", BuildLevel4);
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);

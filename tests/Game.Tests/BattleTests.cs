@@ -4,8 +4,38 @@ using Xunit;
 
 namespace Game.Tests
 {
+    // The new player's first battle as the host's start runs it: Level1 sends the player to the tutorial battle,
+    // the offline room's server starts the load, Level3 loads Level4 and the terrain, and the tutorial controller
+    // takes the battle over.
     public class BattleTests
     {
+        // The host runs in its own process: the game's Photon client handler and tutorial state live once per process,
+        // as on a device.
+        [Fact]
+        public void TheNewPlayersTutorialBattleLoadsAndItsControllerStarts()
+        {
+            var log = RunHost(150);
+            Assert.Contains("[Log] StartLoadBattlefield : DefenceTrain", log);
+            Assert.Contains("host: scene Level3 loaded", log);
+            Assert.Contains("host: scene Level4 loaded", log);
+            Assert.Contains("host: scene DefenceTrain loaded", log);
+            Assert.Contains("host: page HUDPage shown", log);
+            Assert.Contains("host: page LoadingPage closed", log);
+        }
+
+        static string RunHost(int frames)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", $"host.dll {frames}")
+            {
+                WorkingDirectory = System.AppContext.BaseDirectory, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            using var host = System.Diagnostics.Process.Start(start);
+            var stderr = host.StandardError.ReadToEndAsync();
+            var log = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return log + stderr.Result;
+        }
+
         // The tutorial stages the server keeps ({"StageName":1}) decide whether the start sends the player to battle.
         [Fact]
         public void TutorialStagesLoadCompleteWaitingAndUnknown()
