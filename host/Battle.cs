@@ -23,13 +23,20 @@ namespace Host
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
         };
-        // The parts a plane prefab's root carries beside its keeper (the keeper's Root is the root itself).
-        static readonly (string Keeper, string[] Parts)[] RootParts =
+        // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
+        // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
+        static readonly (string Keeper, string[] Parts, string[] Nodes)[] RootParts =
         {
-            ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" }),
-            ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" }),
+            // Pages whose code finds their parts by path.
+            ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn" }),
+            ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft", "Top/SwipeRight", "Top/SwipeDown", "Finger", "Handle" }),
+            ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" },
+             new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
+                     "Fighter/FighterRotate/AeroRotate/LayerX/Master/EccentricWheel", "Fighter/TL", "Fighter/TR" }),
+            ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" },
+             new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
         static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
         static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -54,18 +61,9 @@ namespace Host
             }
             var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
             var root = go.AddComponent(component);
-            foreach (var (keeper, parts) in RootParts)
-                if (component.Name == keeper)
-                {
-                    SetField(root, "Root", go.transform);
-                    go.AddComponent<AudioSource>();
-                    foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part));
-                    LinkRootParts(go);
-                }
+            foreach (var (keeper, parts, nodes) in RootParts)
+                if (component.Name == keeper) BuildPrefabNodes(root, parts, nodes);
             FillBattleFields(root, 3);
-            // The player's plane: the model's Master sits under LayerX (ExecuteOrder finds it by name there).
-            if (root.GetType().GetField("LayerX")?.GetValue(root) is Transform layerX && root.GetType().GetField("Master")?.GetValue(root) is Transform master)
-                master.SetParent(layerX, false);
             return BattlePrefabCache[location] = go;
         }
 
@@ -85,6 +83,37 @@ namespace Host
             foreach (var part in component.GetComponentsInChildren<Component>(true))
                 foreach (var (name, beside) in PartsBeside)
                     if (part != null && part.GetType().Name == name && part.GetComponent(beside) == null) part.gameObject.AddComponent(beside);
+        }
+
+        static void BuildPrefabNodes(Component keeper, string[] parts, string[] nodes)
+        {
+            var go = keeper.gameObject;
+            if (parts.Length > 0) go.AddComponent<AudioSource>();
+            foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part));
+            var named = new System.Collections.Generic.Dictionary<string, Transform>();
+            foreach (var node in nodes)
+            {
+                var path = node.Split(':');
+                var at = go.transform;
+                foreach (var name in path[0].Split('/'))
+                {
+                    var next = at.Find(name);
+                    if (next == null) (next = (go.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name)).transform).SetParent(at, false);
+                    named[name] = at = next;
+                }
+                if (path.Length > 1)
+                    foreach (var part in path[1].Split(','))
+                    {
+                        var c = at.gameObject.AddComponent(part == "Camera" ? typeof(Camera) : FindGameComponentType(part));
+                        foreach (var field in keeper.GetType().GetFields())
+                            if (field.FieldType == c.GetType() && field.GetValue(keeper) == null) field.SetValue(keeper, c);
+                    }
+            }
+            LinkRootParts(go);
+            if (parts.Length > 0) keeper.GetType().GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.Invoke(keeper, null);
+            // The keeper's other node fields point to the nodes of their name.
+            foreach (var field in keeper.GetType().GetFields())
+                if (field.FieldType == typeof(Transform) && field.GetValue(keeper) == null && named.TryGetValue(field.Name, out var t)) field.SetValue(keeper, t);
         }
 
         // The root's parts point to each other as the prefab wires them (a serialized field of a part's type gets that part).
@@ -140,15 +169,27 @@ namespace Host
         static void BuildLevel4(Scene scene)
         {
             var uiParent = BuildCommon();
+            // The UI camera looks at the canvas orthographically, one unit a pixel of the 1080-high reference.
             var uiCamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
-            var canvas = uiParent.GetComponent<Canvas>();
+            uiCamera.orthographic = true;
+            uiCamera.orthographicSize = 540;
+            uiCamera.transform.position = new Vector3(0, 0, -100);
+            // The battle's UI root: "Canvas" (with the screen helper and its reference size) holds UIParent.
+            var root = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
+            root.SetActive(false);
+            SetField(AddGameComponent(root, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+            uiParent.SetParent(root.transform, false);
+            root.SetActive(true);
+            var canvas = root.GetComponent<Canvas>();
             canvas.worldCamera = uiCamera;
             var managers = new GameObject("BattleManagers");
             managers.SetActive(false);
             foreach (var name in Level4Managers)
             {
                 var c = AddGameComponent(Child(managers.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
-                if (c != null) FillBattleFields(c, 1);
+                if (name == "Dravinix.CameraManager") SetField(c, "UICamera", uiCamera);
+                // The input manager's joystick is the HUD's, found once the battle UI is up; the scene leaves it empty.
+                if (c != null && name != "ControlInputMgr") FillBattleFields(c, 1);
             }
             managers.SetActive(true);
             var level4 = new GameObject("Level4");

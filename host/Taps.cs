@@ -13,6 +13,7 @@ namespace Host
         {
             TapThroughAccountLogin();
             TapEnterOnSelectServerPage();
+            PlayTutorialBattle();
         }
 
         // The player on the server page: with no server chosen yet, taps "change server" and picks the first
@@ -89,5 +90,44 @@ namespace Host
                 if ((bool)type.GetField("Shown").GetValue(page)) return (Component)page;
             return null;
         }
+
+        // The player in the tutorial battle: on the control page taps the control pad, then confirm; on the fly steps
+        // holds the joystick fully left, right, then up, as a finger on the screen (the game reads Input's touches).
+        static bool _padTapped, _confirmTapped;
+        static string _heldDirection;
+        static void PlayTutorialBattle()
+        {
+            var controller = GameAssembly.GetType("Dravinix.TutorialController");
+            if (controller == null || Object.FindObjectOfType(controller) == null) return;
+            var state = controller.GetProperty("CurFTState").GetValue(null).ToString();
+            if (ShownPage("VelviVo.PopPage_ControlPage") is Component controlPage)
+            {
+                if (!_padTapped)
+                {
+                    _padTapped = true;
+                    Console.WriteLine($"host: the player taps the control pad on {controlPage.name} (frame {EngineLoop.FrameCount})");
+                    controlPage.GetType().GetMethod("ClickControlPad").Invoke(controlPage, null);
+                }
+                else if (!_confirmTapped)
+                {
+                    _confirmTapped = true;
+                    Console.WriteLine($"host: the player taps confirm on {controlPage.name} (frame {EngineLoop.FrameCount})");
+                    controlPage.GetType().GetMethod("ClickConfirm").Invoke(controlPage, null);
+                }
+            }
+            var direction = state == "d02_FlyToLeft" ? "left" : state == "d03_FlyToRight" ? "right" : state == "d04_FlyUpOrDown" ? "up" : null;
+            if (direction == _heldDirection) return;
+            _heldDirection = direction;
+            var stick = ActiveComponent("TouchJoyStick");
+            if (direction == null || stick == null) { Input.SetTouches(); return; }
+            var center = ((Rect)stick.GetType().GetField("RestrictRect").GetValue(stick)).center;
+            var move = direction == "left" ? new Vector2(-1000, 0) : direction == "right" ? new Vector2(1000, 0) : new Vector2(0, 1000);
+            Console.WriteLine($"host: the player holds the joystick {direction} (frame {EngineLoop.FrameCount})");
+            Input.SetTouches(new Touch { fingerId = 1, position = center, phase = TouchPhase.Began });
+            EngineLoop.OnLateUpdate -= _holdStick;
+            _holdStick = () => { Input.SetTouches(new Touch { fingerId = 1, position = center + move, phase = TouchPhase.Moved }); EngineLoop.OnLateUpdate -= _holdStick; };
+            EngineLoop.OnLateUpdate += _holdStick;
+        }
+        static Action _holdStick;
     }
 }

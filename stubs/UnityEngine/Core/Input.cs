@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input (plain .NET): no keys, buttons or touches are ever pressed.
+// Stand-in for UnityEngine.Input (plain .NET): no keys or buttons are ever pressed; the touches are the ones the host
+// feeds (SetTouches), as a touch screen reports them each frame.
 using System;
 
 namespace UnityEngine
@@ -31,10 +32,13 @@ namespace UnityEngine
         public static bool anyKey { get { return false; } }
         public static bool anyKeyDown { get { return false; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        static Touch[] s_Touches = new Touch[0];
+        /// <summary>The touches on the screen from now on (none to lift every finger).</summary>
+        public static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
+        public static int touchCount { get { return s_Touches.Length; } }
+        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static bool touchSupported { get { return true; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        public static Touch GetTouch(int index) { if (index < 0 || index >= s_Touches.Length) throw new ArgumentException("Index out of bounds."); return s_Touches[index]; }
         public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
     }
