@@ -22,8 +22,10 @@ namespace Host
         // The battle prefabs by location prefix → the component their root carries; pages of the battle by name.
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
-            ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+            ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("FighterPrefabs_", "PlayerPlanePrefabHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
+            // Weapon models carry their mesh on the root.
+            ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
@@ -31,10 +33,11 @@ namespace Host
         {
             // Pages whose code finds their parts by path.
             ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn" }),
-            ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft", "Top/SwipeRight", "Top/SwipeDown", "Finger", "Handle" }),
+            ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft/Sprite_hand", "Top/SwipeRight/Sprite_hand", "Top/SwipeDown/Sprite_hand", "Top/TopTitle", "Finger", "Handle" }),
             ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" },
              new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
                      "Fighter/FighterRotate/AeroRotate/LayerX/Master/EccentricWheel", "Fighter/TL", "Fighter/TR" }),
+            ("PlayerPlanePrefabHierarchyKeeper", new string[0], new[] { "CannonGun", "Lz", "DC", "TL", "TR", "ML0", "ML1", "MR0", "MR1" }),
             ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
@@ -48,8 +51,9 @@ namespace Host
             if (!type.IsAssignableFrom(typeof(GameObject))) return ResolveAccountUiPrefab(location, type);
             if (BattlePrefabCache.TryGetValue(location, out var cached)) return cached;
             Type component = null;
+            // An entry ending in "_" names a family of prefabs by prefix, any other entry one prefab.
             foreach (var (prefix, name) in BattlePrefabs)
-                if (location.StartsWith(prefix, StringComparison.Ordinal)) component = GameAssembly.GetType(name) ?? FindGameComponentType(name);
+                if (prefix.EndsWith("_") ? location.StartsWith(prefix, StringComparison.Ordinal) : location == prefix) component = name == "MeshRenderer" ? typeof(MeshRenderer) : GameAssembly.GetType(name) ?? FindGameComponentType(name);
             if (component == null && location.StartsWith("ui_prefab_", StringComparison.Ordinal) && Array.IndexOf(BattlePages, location.Substring(10)) >= 0)
                 component = FindGameComponentType(location.Substring(10));
             if (component == null) return ResolveAccountUiPrefab(location, type);
@@ -110,7 +114,7 @@ namespace Host
                     }
             }
             LinkRootParts(go);
-            if (parts.Length > 0) keeper.GetType().GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.Invoke(keeper, null);
+            if (keeper.GetType().Name.EndsWith("HierarchyKeeper", StringComparison.Ordinal)) keeper.GetType().GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.Invoke(keeper, null);
             // The keeper's other node fields point to the nodes of their name.
             foreach (var field in keeper.GetType().GetFields())
                 if (field.FieldType == typeof(Transform) && field.GetValue(keeper) == null && named.TryGetValue(field.Name, out var t)) field.SetValue(keeper, t);
@@ -126,7 +130,7 @@ namespace Host
                     foreach (var field in t.GetFields(flags | System.Reflection.BindingFlags.DeclaredOnly))
                         if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(part) == null)
                             foreach (var other in parts)
-                                if (other != part && field.FieldType.IsInstanceOfType(other)) { field.SetValue(part, other); break; }
+                                if (other != part && !(other is Transform) && field.FieldType.IsInstanceOfType(other)) { field.SetValue(part, other); break; }
         }
 
         // Lists, arrays and plain serializable classes a prefab's part holds (empty or default).

@@ -115,6 +115,7 @@ namespace Host
                     controlPage.GetType().GetMethod("ClickConfirm").Invoke(controlPage, null);
                 }
             }
+            PlayTutorialManoeuvres(state);
             var direction = state == "d02_FlyToLeft" ? "left" : state == "d03_FlyToRight" ? "right" : state == "d04_FlyUpOrDown" ? "up" : null;
             if (direction == _heldDirection) return;
             _heldDirection = direction;
@@ -129,5 +130,51 @@ namespace Host
             EngineLoop.OnLateUpdate += _holdStick;
         }
         static Action _holdStick;
+
+        // Later steps: swipes for the rolls and the flip (a finger drawn across the screen, fed to the gesture
+        // library), the HUD's missile and cannon buttons, firing at the enemy until it is down, and the guide's
+        // "hangar" button at the end.
+        static readonly System.Collections.Generic.Queue<Action> FingerSteps = new System.Collections.Generic.Queue<Action>();
+        static readonly System.Collections.Generic.HashSet<string> StepsDone = new System.Collections.Generic.HashSet<string>();
+        static void PlayTutorialManoeuvres(string state)
+        {
+            if (FingerSteps.Count > 0) { FingerSteps.Dequeue()(); return; }
+            var hud = ShownPage("HUDPage");
+            Vector2 swipe = state == "e02_LeftRoll" ? new Vector2(-700, 0) : state == "e03_RightRoll" ? new Vector2(700, 0) : state == "e05_FlipFlop" ? new Vector2(0, -700) : Vector2.zero;
+            // The player swipes, and swipes again every two seconds while the step still asks for it.
+            if (swipe != Vector2.zero && (StepsDone.Add(state) || EngineLoop.FrameCount % 60 == 0))
+            {
+                var start = new Vector2(1300, 600);
+                Console.WriteLine($"host: the player swipes {(swipe.x < 0 ? "left" : swipe.x > 0 ? "right" : "down")} (frame {EngineLoop.FrameCount})");
+                FingerGestures.Touch(2, start, true);
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe * 0.5f, true));
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, true));
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, false));
+            }
+            else if (hud != null && state == "e07_FireMissile" && StepsDone.Add(state))
+            {
+                Console.WriteLine($"host: the player taps the missile button (frame {EngineLoop.FrameCount})");
+                hud.GetType().GetMethod("ClickMissileFire").Invoke(hud, null);
+            }
+            else if (hud != null && state == "e08_FireCannon" && StepsDone.Add(state))
+            {
+                Console.WriteLine($"host: the player holds the cannon button (frame {EngineLoop.FrameCount})");
+                hud.GetType().GetMethod("CannonPress").Invoke(hud, null);
+                for (int i = 0; i < 30; i++) FingerSteps.Enqueue(() => { });
+                FingerSteps.Enqueue(() => hud.GetType().GetMethod("CannonRelease").Invoke(hud, null));
+            }
+            else if (hud != null && state == "e14_ShowWeapon" && EngineLoop.FrameCount % 15 == 0)
+            {
+                if (StepsDone.Add(state)) Console.WriteLine($"host: the player fires at the enemy (frame {EngineLoop.FrameCount})");
+                hud.GetType().GetMethod("ClickMissileFire").Invoke(hud, null);
+                hud.GetType().GetMethod("CannonPress").Invoke(hud, null);
+                FingerSteps.Enqueue(() => hud.GetType().GetMethod("CannonRelease").Invoke(hud, null));
+            }
+            else if (state == "e16_ComeBackToHangar" && ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && StepsDone.Add(state))
+            {
+                Console.WriteLine($"host: the player taps the hangar button on {guide.name} (frame {EngineLoop.FrameCount})");
+                guide.GetType().GetMethod("OnTapRightBtn").Invoke(guide, null);
+            }
+        }
     }
 }
