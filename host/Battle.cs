@@ -23,7 +23,7 @@ namespace Host
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("FighterPrefabs_", "PlayerPlanePrefabHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("game_etc_prefab_Trail", "TrailRender"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
         };
@@ -32,12 +32,14 @@ namespace Host
         static readonly (string Keeper, string[] Parts, string[] Nodes)[] RootParts =
         {
             // Pages whose code finds their parts by path.
-            ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn" }),
+            ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn",
+                                                  "Right/PosAdapter/Container/FireBtns/MissileBtn", "Right/PosAdapter/Container/FireBtns/CannonBtn" }),
             ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft/Sprite_hand", "Top/SwipeRight/Sprite_hand", "Top/SwipeDown/Sprite_hand", "Top/TopTitle", "Finger", "Handle" }),
             ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" },
              new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
                      "Fighter/FighterRotate/AeroRotate/LayerX/Master/EccentricWheel", "Fighter/TL", "Fighter/TR" }),
             ("PlayerPlanePrefabHierarchyKeeper", new string[0], new[] { "CannonGun", "Lz", "DC", "TL", "TR", "ML0", "ML1", "MR0", "MR1" }),
+            ("MissileTrace", new[] { "MissileModelManager", "BoxCollider" }, new[] { "M1" }),
             ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
@@ -93,7 +95,7 @@ namespace Host
         {
             var go = keeper.gameObject;
             if (parts.Length > 0) go.AddComponent<AudioSource>();
-            foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part));
+            foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part) ?? typeof(Component).Assembly.GetType("UnityEngine." + part));
             var named = new System.Collections.Generic.Dictionary<string, Transform>();
             foreach (var node in nodes)
             {
@@ -114,7 +116,10 @@ namespace Host
                     }
             }
             LinkRootParts(go);
-            if (keeper.GetType().Name.EndsWith("HierarchyKeeper", StringComparison.Ordinal)) keeper.GetType().GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.Invoke(keeper, null);
+            if (!(keeper is VelviVo.AbstractPage))
+                foreach (var part in go.GetComponents<MonoBehaviour>())
+                    if (part.GetType().Assembly == GameAssembly)
+                        part.GetType().GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.Invoke(part, null);
             // The keeper's other node fields point to the nodes of their name.
             foreach (var field in keeper.GetType().GetFields())
                 if (field.FieldType == typeof(Transform) && field.GetValue(keeper) == null && named.TryGetValue(field.Name, out var t)) field.SetValue(keeper, t);

@@ -106,13 +106,13 @@ namespace Host
                 {
                     _padTapped = true;
                     Console.WriteLine($"host: the player taps the control pad on {controlPage.name} (frame {EngineLoop.FrameCount})");
-                    controlPage.GetType().GetMethod("ClickControlPad").Invoke(controlPage, null);
+                    Tap(controlPage, "ClickControlPad");
                 }
                 else if (!_confirmTapped)
                 {
                     _confirmTapped = true;
                     Console.WriteLine($"host: the player taps confirm on {controlPage.name} (frame {EngineLoop.FrameCount})");
-                    controlPage.GetType().GetMethod("ClickConfirm").Invoke(controlPage, null);
+                    Tap(controlPage, "ClickConfirm");
                 }
             }
             PlayTutorialManoeuvres(state);
@@ -130,6 +130,13 @@ namespace Host
             EngineLoop.OnLateUpdate += _holdStick;
         }
         static Action _holdStick;
+
+        // A tap runs the handler its button is wired to; as in the engine, an exception in it is logged, not fatal.
+        static void Tap(Component target, string handler)
+        {
+            try { target.GetType().GetMethod(handler).Invoke(target, null); }
+            catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+        }
 
         // Later steps: swipes for the rolls and the flip (a finger drawn across the screen, fed to the gesture
         // library), the HUD's missile and cannon buttons, firing at the enemy until it is down, and the guide's
@@ -151,29 +158,29 @@ namespace Host
                 FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, true));
                 FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, false));
             }
-            else if (hud != null && state == "e07_FireMissile" && StepsDone.Add(state))
+            else if (hud != null && state == "e07_FireMissile" && (StepsDone.Add(state) || EngineLoop.FrameCount % 60 == 0))
             {
                 Console.WriteLine($"host: the player taps the missile button (frame {EngineLoop.FrameCount})");
-                hud.GetType().GetMethod("ClickMissileFire").Invoke(hud, null);
+                Tap(hud, "ClickMissileFire");
             }
-            else if (hud != null && state == "e08_FireCannon" && StepsDone.Add(state))
+            else if (hud != null && state == "e08_FireCannon" && (StepsDone.Add(state) || EngineLoop.FrameCount % 90 == 0))
             {
                 Console.WriteLine($"host: the player holds the cannon button (frame {EngineLoop.FrameCount})");
-                hud.GetType().GetMethod("CannonPress").Invoke(hud, null);
+                Tap(hud, "CannonPress");
                 for (int i = 0; i < 30; i++) FingerSteps.Enqueue(() => { });
-                FingerSteps.Enqueue(() => hud.GetType().GetMethod("CannonRelease").Invoke(hud, null));
+                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
             }
             else if (hud != null && state == "e14_ShowWeapon" && EngineLoop.FrameCount % 15 == 0)
             {
                 if (StepsDone.Add(state)) Console.WriteLine($"host: the player fires at the enemy (frame {EngineLoop.FrameCount})");
-                hud.GetType().GetMethod("ClickMissileFire").Invoke(hud, null);
-                hud.GetType().GetMethod("CannonPress").Invoke(hud, null);
-                FingerSteps.Enqueue(() => hud.GetType().GetMethod("CannonRelease").Invoke(hud, null));
+                Tap(hud, "ClickMissileFire");
+                Tap(hud, "CannonPress");
+                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
             }
             else if (state == "e16_ComeBackToHangar" && ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && StepsDone.Add(state))
             {
                 Console.WriteLine($"host: the player taps the hangar button on {guide.name} (frame {EngineLoop.FrameCount})");
-                guide.GetType().GetMethod("OnTapRightBtn").Invoke(guide, null);
+                Tap(guide, "OnTapRightBtn");
             }
         }
     }
