@@ -12,15 +12,20 @@ namespace Game.Tests
         // The host runs in its own process: the game's Photon client handler and tutorial state live once per process,
         // as on a device.
         [Fact]
-        public void TheNewPlayersTutorialBattleLoadsAndItsControllerStarts()
+        public void TheNewPlayersTutorialBattleLoadsAndThePlayerFliesItsFirstSteps()
         {
-            var log = RunHost(150);
+            var log = RunHost(960);
             Assert.Contains("[Log] StartLoadBattlefield : DefenceTrain", log);
             Assert.Contains("host: scene Level3 loaded", log);
             Assert.Contains("host: scene Level4 loaded", log);
             Assert.Contains("host: scene DefenceTrain loaded", log);
-            Assert.Contains("host: page HUDPage shown", log);
             Assert.Contains("host: page LoadingPage closed", log);
+            // The tutorial controller marks the newbie stage on the server when the mission starts.
+            Assert.Contains("game-server:   rpc TutorialLogic:CompleteTutorialStage -> code 0", log);
+            // The player picks the control pad, and each fly step (held for its time) moves the tutorial on.
+            Assert.Contains("host: the player taps confirm on PopPage_ControlPage", log);
+            Assert.Contains("host: the player holds the joystick right", log);
+            Assert.Contains("host: the player holds the joystick up", log);
         }
 
         static string RunHost(int frames)
