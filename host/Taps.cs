@@ -17,6 +17,7 @@ namespace Host
             if (PlayPendingTaps()) return;
             TapThroughAccountLogin();
             TapEnterOnSelectServerPage();
+            PlayTutorialBattle();
             TapThroughMainPage();
         }
 
@@ -164,9 +165,13 @@ namespace Host
         static object Value(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
 
         // Calls the handler a button of the page is wired to (the binding calls non-public handlers too); a model's
-        // handlers, and a control the game keeps hidden, are tapped this way.
-        static void Tap(object target, string handler) =>
-            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null);
+        // handlers, and a control the game keeps hidden, are tapped this way. As in the engine, an exception in a
+        // handler is logged, not fatal.
+        static void Tap(object target, string handler)
+        {
+            try { target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(target, null); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+        }
 
         // The player on the server page: with no server chosen yet, taps "change server" and picks the first
         // server in the list; then taps enter. Each tap clicks the page's button wired to the handler.
@@ -296,6 +301,92 @@ namespace Host
             foreach (var page in Object.FindObjectsOfType(type))
                 if ((bool)type.GetField("Shown").GetValue(page)) return (Component)page;
             return null;
+        }
+
+        // The player in the tutorial battle: on the control page taps the control pad, then confirm; on the fly steps
+        // holds the joystick fully left, right, then up, as a finger on the screen (the game reads Input's touches).
+        static bool _padTapped, _confirmTapped;
+        static string _heldDirection;
+        static void PlayTutorialBattle()
+        {
+            var controller = GameAssembly.GetType("Dravinix.TutorialController");
+            if (controller == null || Object.FindObjectOfType(controller) == null) return;
+            var state = controller.GetProperty("CurFTState").GetValue(null).ToString();
+            if (ShownPage("VelviVo.PopPage_ControlPage") is Component controlPage)
+            {
+                if (!_padTapped)
+                {
+                    _padTapped = true;
+                    Console.WriteLine($"host: the player taps the control pad on {controlPage.name} (frame {EngineLoop.FrameCount})");
+                    Tap(controlPage, "ClickControlPad");
+                }
+                else if (!_confirmTapped)
+                {
+                    _confirmTapped = true;
+                    Console.WriteLine($"host: the player taps confirm on {controlPage.name} (frame {EngineLoop.FrameCount})");
+                    Tap(controlPage, "ClickConfirm");
+                }
+            }
+            PlayTutorialManoeuvres(state);
+            var direction = state == "d02_FlyToLeft" ? "left" : state == "d03_FlyToRight" ? "right" : state == "d04_FlyUpOrDown" ? "up" : null;
+            if (direction == _heldDirection) return;
+            _heldDirection = direction;
+            var stick = ActiveComponent("TouchJoyStick");
+            if (direction == null || stick == null) { Input.SetTouches(); return; }
+            var center = ((Rect)stick.GetType().GetField("RestrictRect").GetValue(stick)).center;
+            var move = direction == "left" ? new Vector2(-1000, 0) : direction == "right" ? new Vector2(1000, 0) : new Vector2(0, 1000);
+            Console.WriteLine($"host: the player holds the joystick {direction} (frame {EngineLoop.FrameCount})");
+            Input.SetTouches(new Touch { fingerId = 1, position = center, phase = TouchPhase.Began });
+            EngineLoop.OnLateUpdate -= _holdStick;
+            _holdStick = () => { Input.SetTouches(new Touch { fingerId = 1, position = center + move, phase = TouchPhase.Moved }); EngineLoop.OnLateUpdate -= _holdStick; };
+            EngineLoop.OnLateUpdate += _holdStick;
+        }
+        static Action _holdStick;
+
+        // Later steps: swipes for the rolls and the flip (a finger drawn across the screen, fed to the gesture
+        // library), the HUD's missile and cannon buttons, firing at the enemy until it is down, and the guide's
+        // "hangar" button at the end.
+        static readonly System.Collections.Generic.Queue<Action> FingerSteps = new System.Collections.Generic.Queue<Action>();
+        static readonly System.Collections.Generic.HashSet<string> StepsDone = new System.Collections.Generic.HashSet<string>();
+        static void PlayTutorialManoeuvres(string state)
+        {
+            if (FingerSteps.Count > 0) { FingerSteps.Dequeue()(); return; }
+            var hud = ShownPage("HUDPage");
+            Vector2 swipe = state == "e02_LeftRoll" ? new Vector2(-700, 0) : state == "e03_RightRoll" ? new Vector2(700, 0) : state == "e05_FlipFlop" ? new Vector2(0, -700) : Vector2.zero;
+            // The player swipes, and swipes again every two seconds while the step still asks for it.
+            if (swipe != Vector2.zero && (StepsDone.Add(state) || EngineLoop.FrameCount % 60 == 0))
+            {
+                var start = new Vector2(1300, 600);
+                Console.WriteLine($"host: the player swipes {(swipe.x < 0 ? "left" : swipe.x > 0 ? "right" : "down")} (frame {EngineLoop.FrameCount})");
+                FingerGestures.Touch(2, start, true);
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe * 0.5f, true));
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, true));
+                FingerSteps.Enqueue(() => FingerGestures.Touch(2, start + swipe, false));
+            }
+            else if (hud != null && state == "e07_FireMissile" && (StepsDone.Add(state) || EngineLoop.FrameCount % 60 == 0))
+            {
+                Console.WriteLine($"host: the player taps the missile button (frame {EngineLoop.FrameCount})");
+                Tap(hud, "ClickMissileFire");
+            }
+            else if (hud != null && state == "e08_FireCannon" && (StepsDone.Add(state) || EngineLoop.FrameCount % 90 == 0))
+            {
+                Console.WriteLine($"host: the player holds the cannon button (frame {EngineLoop.FrameCount})");
+                Tap(hud, "CannonPress");
+                for (int i = 0; i < 30; i++) FingerSteps.Enqueue(() => { });
+                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
+            }
+            else if (hud != null && state == "e14_ShowWeapon" && EngineLoop.FrameCount % 15 == 0)
+            {
+                if (StepsDone.Add(state)) Console.WriteLine($"host: the player fires at the enemy (frame {EngineLoop.FrameCount})");
+                Tap(hud, "ClickMissileFire");
+                Tap(hud, "CannonPress");
+                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
+            }
+            else if (state == "e16_ComeBackToHangar" && ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && StepsDone.Add(state))
+            {
+                Console.WriteLine($"host: the player taps the hangar button on {guide.name} (frame {EngineLoop.FrameCount})");
+                Tap(guide, "OnTapRightBtn");
+            }
         }
     }
 }

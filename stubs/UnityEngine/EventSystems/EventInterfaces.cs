@@ -32,7 +32,10 @@ namespace UnityEngine.EventSystems
             var handlers = new List<T>();
             foreach (var c in target.GetComponents<Component>())
                 if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(h);
-            foreach (var h in handlers) functor(h, eventData);
+            // As in the engine, a handler's exception is logged and the event goes on.
+            foreach (var h in handlers)
+                try { functor(h, eventData); }
+                catch (Exception ex) { Debug.LogException(ex is System.Reflection.TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex); }
             return handlers.Count > 0;
         }
 
