@@ -124,7 +124,8 @@ namespace Host
         // or music of an earlier run's world (EngineLoop.Reset destroys it).
         static void ResetRunState()
         {
-            _mainPageStep = 0;
+            _mainPageStep = _languageSwitches = 0;
+            _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;
             _loginStep = 0;
             _loginSeenFrame = -1;

@@ -135,9 +135,30 @@ namespace Host
                     Console.WriteLine($"host: the player taps close on PopPage_Store (frame {EngineLoop.FrameCount})");
                     Tap(store.GetType().GetField("StandardModel").GetValue(store), "OnTapClose");
                     break;
-                case 7 when main != null && ShownPage("VelviVo.PopPage_Store") == null:
+                case 7 when main != null && ShownPage("VelviVo.PopPage_Store") == null && ShownPage("VelviVo.LoadingPage") == null:
                     Console.WriteLine($"host: back on MainPage (frame {EngineLoop.FrameCount})");
+                    if (_languageSwitches == 2) break;
+                    if (_languageSwitches == 0) _startLanguage = LanguageManager.CurrentLanguage;
+                    // The player changes the language in the settings (and at the end changes it back): the game
+                    // reloads the garage, and its pages show their texts in the new language.
+                    Console.WriteLine($"host: the player taps settings on MainPage to change the language (frame {EngineLoop.FrameCount})");
+                    Tap(main, "OnTapSetting");
+                    _mainPageStep = 20;
+                    return;
+                case 20 when ShownPage("VelviVo.Setting_Settings") is Component settings:
+                    Console.WriteLine($"host: the player taps language on Setting_Settings (frame {EngineLoop.FrameCount})");
+                    Tap(settings, "ClickLanguage");
                     break;
+                case 21:
+                    TapLanguageOnSettingsPage(_languageSwitches == 1 ? _startLanguage
+                        : _startLanguage == SystemLanguage.ChineseSimplified ? SystemLanguage.English : SystemLanguage.ChineseSimplified);
+                    if (!_languageConfirmed) return;
+                    _languageTapped = _languageConfirmed = false;
+                    _languageSwitches++;
+                    break;
+                case 22 when ShownPage("VelviVo.LoadingPage") != null: // the garage reloads
+                    _mainPageStep = 7;
+                    return;
                 default: return;
             }
             _mainPageStep++;
@@ -265,6 +286,8 @@ namespace Host
         // sets the language and reloads through Level3, whose LoadingPage then shows its text in the new language
         // (ReportBoundTexts prints each page's texts each time it is shown, before and after).
         static bool _languageTapped, _languageConfirmed;
+        static SystemLanguage _startLanguage;
+        static int _languageSwitches;
         static void TapLanguageOnSettingsPage(SystemLanguage language)
         {
             if (!_languageTapped && ShownPage("VelviVo.Setting_Language") is VelviVo.Setting_Language page && LanguageManager.CurrentLanguage != language)

@@ -34,6 +34,8 @@ namespace Game.Tests
             {
                 WorkingDirectory = System.AppContext.BaseDirectory, RedirectStandardOutput = true, RedirectStandardError = true,
             };
+            // A fresh install's data folder: nothing the in-process runs stored (language, sign-in) carries over.
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "host-" + System.Guid.NewGuid().ToString("N"));
             using var host = System.Diagnostics.Process.Start(start);
             var stderr = host.StandardError.ReadToEndAsync();
             var log = host.StandardOutput.ReadToEnd();

@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     // One run of the host for a pilot who skips the opening battle (the tutorial's own skip, once the login has
     // imported their data): Level1 takes them to Level2_3D, whose main page shows; the host's player then opens the
-    // settings, the mail and the store from the main page and closes each.
+    // settings, the mail and the store from the main page and closes each, then changes the language and back.
     public sealed class GarageRun
     {
         public readonly int ExitCode;
@@ -29,7 +29,7 @@ namespace Game.Tests
             var console = Console.Out;
             var log = new StringWriter();
             Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(900); }
+            try { ExitCode = Host.Program.Run(1500); }
             finally
             {
                 Console.SetOut(console);
@@ -67,8 +67,6 @@ namespace Game.Tests
                 Assert.True(shown > _run.Log.IndexOf("host: the player taps settings", StringComparison.Ordinal), page);
                 Assert.True(_run.Log.IndexOf($"host: page {page} closed", shown, StringComparison.Ordinal) > shown, page);
             }
-            var settings = (Setting_Settings)PageMgr.GetExistedPage("Setting_Settings");
-            Assert.Equal(LocalSettings.MusicOn, settings.MusicOn);
             Assert.True(PageMgr.IsPageActive("MainPage"));
             Assert.False(PageMgr.IsPageActive("PopPage_Store"));
         }
@@ -98,7 +96,10 @@ namespace Game.Tests
         [Fact]
         public void TurningMusicOffInTheSettingsMutesTheMainMenuMusicAndOnAgainUnmutesIt()
         {
+            ((MainPage)PageMgr.GetExistedPage("MainPage")).OnTapSetting();
+            EngineLoop.Step();
             var settings = (Setting_Settings)PageMgr.GetExistedPage("Setting_Settings");
+            Assert.Equal(LocalSettings.MusicOn, settings.MusicOn);
             var music = MonoSingleton<BGMController>.Inst.GetComponent<AudioSource>();
             Assert.False(music.mute);
             try
