@@ -23,7 +23,8 @@ namespace Host
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("FighterPrefabs_", "PlayerPlanePrefabHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("game_etc_prefab_MissileChunk", "MissileChunk"),
+            ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
         };
@@ -39,10 +40,13 @@ namespace Host
              new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
                      "Fighter/FighterRotate/AeroRotate/LayerX/Master/EccentricWheel", "Fighter/TL", "Fighter/TR" }),
             ("PlayerPlanePrefabHierarchyKeeper", new string[0], new[] { "CannonGun", "Lz", "DC", "TL", "TR", "ML0", "ML1", "MR0", "MR1" }),
-            ("MissileTrace", new[] { "MissileModelManager", "BoxCollider" }, new[] { "M1" }),
+            // The missile trace holds one model for each weapon id (M1…M14); its trail chunk, the trail and one material for each.
+            ("MissileTrace", new[] { "MissileModelManager", "BoxCollider" }, Numbered("M", 14)),
+            ("MissileChunk", new[] { "AraTrail" }, new string[0]),
             ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
+        static string[] Numbered(string prefix, int count) { var names = new string[count]; for (var i = 0; i < count; i++) names[i] = prefix + (i + 1); return names; }
         static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
         static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
         static GameObject _battlePrefabHolder;
@@ -95,7 +99,12 @@ namespace Host
         {
             var go = keeper.gameObject;
             if (parts.Length > 0) go.AddComponent<AudioSource>();
-            foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part) ?? typeof(Component).Assembly.GetType("UnityEngine." + part));
+            foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part) ?? typeof(Component).Assembly.GetType("UnityEngine." + part) ?? typeof(Ara.AraTrail).Assembly.GetType("Ara." + part));
+            if (keeper is MissileChunk chunk)
+            {
+                chunk.Materials = new System.Collections.Generic.List<Material>();
+                for (var i = 0; i < 14; i++) chunk.Materials.Add(new Material((Shader)null) { name = "M" + (i + 1) });
+            }
             var named = new System.Collections.Generic.Dictionary<string, Transform>();
             foreach (var node in nodes)
             {

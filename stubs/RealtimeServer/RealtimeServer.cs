@@ -174,7 +174,8 @@ namespace RealtimeServerStandIn
         {
             switch (cmd.ToLowerInvariant())
             {
-                case "timing": return new JsonObject { ["t"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                // The client reads the time in milliseconds (TimeVerifier sets it against ServerTimestamp_MS).
+                case "timing": return new JsonObject { ["t"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
                 case "jointeam": s.TeamId = Int(data["tid"]); return Ok();
                 case "leftteam": s.TeamId = 0; return Ok();
                 case "getos": return OnlineStates(data["pid"]);
