@@ -16,14 +16,14 @@ namespace Host
             "FadeControl", "Dravinix.KillInfoMgr", "InstanceObjMgr", "Dravinix.Radar", "Dravinix.MissileRadar", "Dravinix.EnterAnimMgr",
             "Dravinix.ExplosionManager", "Dravinix.CameraCloseUp", "Dravinix.OutsideCameraManager", "StatusManager", "Dravinix.TargetRectMgr",
             "Dravinix.WatchFightMgr", "Dravinix.WorldParticleUnitMgr", "CullingGroupMgr", "Dravinix.BombIndicatorMgr", "Dravinix.OutlineMgr",
-            "Scheduler", "Dravinix.PoolManager", "Dravinix.TextInterceptionMgr",
+            "Scheduler", "Dravinix.PoolManager", "Dravinix.TextInterceptionMgr", "Dravinix.TextManager",
         };
 
         // The battle prefabs by location prefix → the component their root carries; pages of the battle by name.
         static readonly (string Prefix, string Component)[] BattlePrefabs =
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("FighterPrefabs_", "PlayerPlanePrefabHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
-            ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("game_etc_prefab_MissileChunk", "MissileChunk"),
+            ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("game_etc_prefab_MissileChunk", "MissileChunk"), ("game_etc_prefab_InstantBullet", "BulletMove"),
             ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
@@ -34,18 +34,20 @@ namespace Host
         {
             // Pages whose code finds their parts by path.
             ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn",
-                                                  "Right/PosAdapter/Container/FireBtns/MissileBtn", "Right/PosAdapter/Container/FireBtns/CannonBtn" }),
-            ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft/Sprite_hand", "Top/SwipeRight/Sprite_hand", "Top/SwipeDown/Sprite_hand", "Top/TopTitle", "Finger", "Handle" }),
+                                                  "Right/PosAdapter/Container/FireBtns/MissileBtn", CannonButton }),
+            ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft/Sprite_hand", "Top/SwipeRight/Sprite_hand", "Top/SwipeDown/Sprite_hand", "Top/TopTitle/Text:Text", "Finger", "Handle" }),
             ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" },
              new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
                      "Fighter/FighterRotate/AeroRotate/LayerX/Master/EccentricWheel", "Fighter/TL", "Fighter/TR" }),
             ("PlayerPlanePrefabHierarchyKeeper", new string[0], new[] { "CannonGun", "Lz", "DC", "TL", "TR", "ML0", "ML1", "MR0", "MR1" }),
             // The missile trace holds one model for each weapon id (M1…M14); its trail chunk, the trail and one material for each.
-            ("MissileTrace", new[] { "MissileModelManager", "BoxCollider" }, Numbered("M", 14)),
-            ("MissileChunk", new[] { "AraTrail" }, new string[0]),
-            ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl" },
+            ("MissileTrace", new[] { "MissileModelManager", "BoxCollider", "MissileBoxCollider" }, Numbered("M", 14)),
+            ("MissileChunk", new[] { "AraTrail" }, new string[0]), ("BulletMove", new[] { "BoxCollider" }, new string[0]),
+            // The enemy's root carries its hit box (sized by AppearanceControl).
+            ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl", "BoxCollider" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
+        const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
         static string[] Numbered(string prefix, int count) { var names = new string[count]; for (var i = 0; i < count; i++) names[i] = prefix + (i + 1); return names; }
         static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
         static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -74,6 +76,17 @@ namespace Host
             foreach (var (keeper, parts, nodes) in RootParts)
                 if (component.Name == keeper) BuildPrefabNodes(root, parts, nodes);
             FillBattleFields(root, 3);
+            // The HUD's cannon button fires while held: its event trigger calls the page's press and release.
+            if (root is HUDPage hud)
+            {
+                var trigger = hud.transform.Find(CannonButton).gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                foreach (var (id, call) in new (UnityEngine.EventSystems.EventTriggerType, UnityEngine.Events.UnityAction)[] { (UnityEngine.EventSystems.EventTriggerType.PointerDown, hud.CannonPress), (UnityEngine.EventSystems.EventTriggerType.PointerUp, hud.CannonRelease) })
+                {
+                    var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = id };
+                    UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(entry.callback, call);
+                    trigger.triggers.Add(entry);
+                }
+            }
             return BattlePrefabCache[location] = go;
         }
 
@@ -81,7 +94,7 @@ namespace Host
         static readonly (string Part, Type Beside)[] PartsBeside =
         {
             ("KillInfo", typeof(UnityEngine.UI.Image)), ("TwinkleCanvasGroup", typeof(UnityEngine.UI.Image)), ("BoundingEllipse", typeof(LineRenderer)),
-            ("ZoomCameraCombine", typeof(Camera)),
+            ("ZoomCameraCombine", typeof(Camera)), ("InGameLabelItem", typeof(UIBinding.RootModelView)),
         };
 
         // The serialized fields as a prefab holds them: parts (FillSerializedFields), and empty lists and arrays.
@@ -100,6 +113,12 @@ namespace Host
             var go = keeper.gameObject;
             if (parts.Length > 0) go.AddComponent<AudioSource>();
             foreach (var part in parts) go.AddComponent(GameAssembly.GetType(part) ?? FindGameComponentType(part) ?? typeof(Component).Assembly.GetType("UnityEngine." + part) ?? typeof(Ara.AraTrail).Assembly.GetType("Ara." + part));
+            // Weapons sit on the weapon layer; a shell's box is a trigger (a missile's code makes its own one).
+            if (keeper is MissileTrace || keeper is BulletMove)
+            {
+                go.layer = LayerMgr.Layer_Weapon;
+                go.GetComponent<BoxCollider>().isTrigger = true;
+            }
             if (keeper is MissileChunk chunk)
             {
                 chunk.Materials = new System.Collections.Generic.List<Material>();
@@ -119,7 +138,7 @@ namespace Host
                 if (path.Length > 1)
                     foreach (var part in path[1].Split(','))
                     {
-                        var c = at.gameObject.AddComponent(part == "Camera" ? typeof(Camera) : FindGameComponentType(part));
+                        var c = at.gameObject.AddComponent(part == "Camera" ? typeof(Camera) : part == "Text" ? typeof(UnityEngine.UI.Text) : FindGameComponentType(part));
                         foreach (var field in keeper.GetType().GetFields())
                             if (field.FieldType == c.GetType() && field.GetValue(keeper) == null) field.SetValue(keeper, c);
                     }
@@ -140,11 +159,15 @@ namespace Host
             const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             var parts = go.GetComponents<Component>();
             foreach (var part in parts)
+            {
+                // Each part fills one field of its type (two fields of a type, as a missile's two colliders, are two parts).
+                var linked = new System.Collections.Generic.HashSet<Component>();
                 for (var t = part.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
                     foreach (var field in t.GetFields(flags | System.Reflection.BindingFlags.DeclaredOnly))
                         if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(part) == null)
                             foreach (var other in parts)
-                                if (other != part && !(other is Transform) && field.FieldType.IsInstanceOfType(other)) { field.SetValue(part, other); break; }
+                                if (other != part && !(other is Transform) && field.FieldType.IsInstanceOfType(other) && linked.Add(other)) { field.SetValue(part, other); break; }
+            }
         }
 
         // Lists, arrays and plain serializable classes a prefab's part holds (empty or default).

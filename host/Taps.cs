@@ -348,6 +348,15 @@ namespace Host
         // "hangar" button at the end.
         static readonly System.Collections.Generic.Queue<Action> FingerSteps = new System.Collections.Generic.Queue<Action>();
         static readonly System.Collections.Generic.HashSet<string> StepsDone = new System.Collections.Generic.HashSet<string>();
+        // A finger pressed on or lifted from the HUD's cannon button (its event trigger fires while held).
+        static void HoldCannon(Component hud, bool down)
+        {
+            var button = hud.transform.Find(CannonButton).gameObject;
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            if (!button.activeInHierarchy) Console.WriteLine($"host: the game hides the cannon button on {hud.name} (frame {EngineLoop.FrameCount})");
+            else if (down) ExecuteEvents.Execute(button, data, ExecuteEvents.pointerDownHandler);
+            else ExecuteEvents.Execute(button, data, ExecuteEvents.pointerUpHandler);
+        }
         static void PlayTutorialManoeuvres(string state)
         {
             if (FingerSteps.Count > 0) { FingerSteps.Dequeue()(); return; }
@@ -371,16 +380,16 @@ namespace Host
             else if (hud != null && state == "e08_FireCannon" && (StepsDone.Add(state) || EngineLoop.FrameCount % 90 == 0))
             {
                 Console.WriteLine($"host: the player holds the cannon button (frame {EngineLoop.FrameCount})");
-                Tap(hud, "CannonPress");
+                HoldCannon(hud, true);
                 for (int i = 0; i < 30; i++) FingerSteps.Enqueue(() => { });
-                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
+                FingerSteps.Enqueue(() => HoldCannon(hud, false));
             }
             else if (hud != null && state == "e14_ShowWeapon" && EngineLoop.FrameCount % 15 == 0)
             {
                 if (StepsDone.Add(state)) Console.WriteLine($"host: the player fires at the enemy (frame {EngineLoop.FrameCount})");
                 Tap(hud, "ClickMissileFire");
-                Tap(hud, "CannonPress");
-                FingerSteps.Enqueue(() => Tap(hud, "CannonRelease"));
+                HoldCannon(hud, true);
+                FingerSteps.Enqueue(() => HoldCannon(hud, false));
             }
             else if (state == "e16_ComeBackToHangar" && ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && StepsDone.Add(state))
             {

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's physics: colliders, Rigidbody, hits and queries (plain .NET; an empty world, queries find nothing).
+// Stand-in for UnityEngine's physics: colliders, Rigidbody, hits and queries (plain .NET; queries find nothing). After each fixed
+// step, colliders whose boxes meet (the way each moved since the last step counted) raise OnTriggerEnter/Stay/Exit when one is a trigger.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +10,48 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        private static readonly List<Collider> s_All = new List<Collider>();
+        private static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+        private Vector3? m_LastCenter;
+
+        public Collider()
+        {
+            if (s_All.Count == 0) EngineLoop.OnFixedUpdate += Triggers;
+            s_All.Add(this);
+        }
+
+        private static void Triggers()
+        {
+            s_All.RemoveAll(c => c == null);
+            var live = s_All.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+            var boxes = live.ConvertAll(c => c.bounds);
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                    if ((live[i].isTrigger || live[j].isTrigger) && live[i].gameObject != live[j].gameObject
+                        && (Swept(live[i], boxes[i]).Intersects(boxes[j]) || Swept(live[j], boxes[j]).Intersects(boxes[i])))
+                        now.Add((live[i], live[j]));
+            foreach (var c in s_All) c.m_LastCenter = null;
+            for (int i = 0; i < live.Count; i++) live[i].m_LastCenter = boxes[i].center;
+            foreach (var pair in now) Touch(pair, s_Touching.Remove(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (var pair in s_Touching) Touch(pair, "OnTriggerExit");
+            s_Touching.Clear();
+            s_Touching.UnionWith(now);
+        }
+
+        // The box stretched back over the way it came since the last step.
+        private static Bounds Swept(Collider c, Bounds b)
+        {
+            if (c.m_LastCenter is Vector3 last) b.Encapsulate(new Bounds(last, b.size));
+            return b;
+        }
+
+        private static void Touch((Collider, Collider) pair, string message)
+        {
+            if (pair.Item1 != null && pair.Item1.gameObject != null) pair.Item1.gameObject.SendMessage(message, pair.Item2, SendMessageOptions.DontRequireReceiver);
+            if (pair.Item2 != null && pair.Item2.gameObject != null) pair.Item2.gameObject.SendMessage(message, pair.Item1, SendMessageOptions.DontRequireReceiver);
+        }
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         protected virtual Vector3 LocalCenter => Vector3.zero;
