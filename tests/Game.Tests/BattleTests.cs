@@ -61,5 +61,14 @@ namespace Game.Tests
             Assert.Equal(GameMode.Normal, GameMode.TMDG);
             Assert.False(GameModeHelper.IsOnlineMode(GameMode.Normal));
         }
+
+        // The tutorial's enemy is made as a Player; the unit factory gives Aircraft its plane properties and
+        // PlayerPlane its AI action: one type under three names.
+        [Fact]
+        public void TheTutorialEnemysTypeIsOneTypeUnderItsNames()
+        {
+            Assert.Equal(SpecificType.Player, SpecificType.Aircraft);
+            Assert.Equal(SpecificType.Player, SpecificType.PlayerPlane);
+        }
     }
 }
