@@ -75,7 +75,8 @@ namespace Host
             var root = go.AddComponent(component);
             foreach (var (keeper, parts, nodes) in RootParts)
                 if (component.Name == keeper) BuildPrefabNodes(root, parts, nodes);
-            FillBattleFields(root, 3);
+            // A missile's fields of its own kind (the missile it chases) are set when it flies, not held by the prefab.
+            FillBattleFields(root, root is MissileTrace ? 0 : 3);
             // The HUD's cannon button fires while held: its event trigger calls the page's press and release.
             if (root is HUDPage hud)
             {
