@@ -71,6 +71,6 @@ namespace GameServerStandIn
         }
 
         private static JsonObject TutorialResult(JsonObject player) =>
-            new JsonObject { ["ServerTime"] = Now, ["TutorialStage"] = player["TutorialStage"]?.DeepClone() };
+            new JsonObject { ["ServerTime"] = NowMs, ["TutorialStage"] = player["TutorialStage"]?.DeepClone() };
     }
 }

@@ -74,9 +74,9 @@ namespace GameServerStandIn
                     var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;
                     if (!_players.TryGetValue(id, out var p)) return Error(UserNotExistCode, "user not exist");
                     var info = new JsonObject { ["id"] = id, ["UserAlias"] = p["UserAlias"]?.DeepClone(), ["Level"] = p["Level"]?.DeepClone(), ["UserAvatar"] = p["UserAvatar"]?.DeepClone() };
-                    return new JsonObject { ["ServerTime"] = Now, ["#result"] = info };
+                    return new JsonObject { ["ServerTime"] = NowMs, ["#result"] = info };
                 }
-                default: return new JsonObject { ["ServerTime"] = Now };
+                default: return new JsonObject { ["ServerTime"] = NowMs };
             }
         }
 
@@ -133,7 +133,7 @@ namespace GameServerStandIn
         private static JsonObject PlayerResult(JsonObject player)
         {
             var result = player == null ? new JsonObject() : (JsonObject)player.DeepClone();
-            result["ServerTime"] = Now;
+            result["ServerTime"] = NowMs;
             return result;
         }
 

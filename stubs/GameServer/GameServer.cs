@@ -144,5 +144,7 @@ namespace GameServerStandIn
 
         private static string Get(Dictionary<string, string> form, string key) => form.TryGetValue(key, out var v) && v.Length > 0 ? v : null;
         private static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        // The server time each answer carries, in milliseconds as the client's clock takes it.
+        private static long NowMs => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
     }
 }

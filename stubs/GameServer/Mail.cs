@@ -46,7 +46,7 @@ namespace GameServerStandIn
             foreach (var mail in box.Where(m => pending.Contains(m["id"].ToString()) && (int)m["ReceiveStatus"] != ReceivePending))
                 statuses.Add(new JsonObject { ["id"] = mail["id"].DeepClone(), ["ReceiveStatus"] = mail["ReceiveStatus"].DeepClone(), ["ReadStatus"] = mail["ReadStatus"].DeepClone() });
             var mails = new JsonArray(box.Where(m => (int)m["id"] > lastId).Select(m => (JsonNode)m.DeepClone()).ToArray());
-            return new JsonObject { ["ServerTime"] = Now, ["SysMails"] = mails, ["SysMailStatus"] = statuses, ["SysMailDelete"] = new JsonArray() };
+            return new JsonObject { ["ServerTime"] = NowMs, ["SysMails"] = mails, ["SysMailStatus"] = statuses, ["SysMailDelete"] = new JsonArray() };
         }
 
         // ReceiveSysMailReward(id) and ReceiveAllSysMailReward("id,id,…"): each mail's attachment is added to the player
@@ -81,7 +81,7 @@ namespace GameServerStandIn
         }
 
         // SyncBattleReport(lastId): the battle reports newer than the client's last id; the stand-in keeps none.
-        private static JsonObject SyncBattleReport() => new JsonObject { ["ServerTime"] = Now, ["BattleReports"] = new JsonArray() };
+        private static JsonObject SyncBattleReport() => new JsonObject { ["ServerTime"] = NowMs, ["BattleReports"] = new JsonArray() };
 
         private const int MailNotReceivableCode = -30101;
     }

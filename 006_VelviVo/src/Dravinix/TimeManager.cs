@@ -27,8 +27,8 @@ namespace Dravinix
         protected override void Construct() => DontDestroyOnLoad(gameObject);
         protected override void Release() { }
 
-        /// <summary>Takes the server's current time (Unix seconds) as the trusted time from now on.</summary>
-        public void ResetServerTime(long serverTimestamp) => _serverOffset = serverTimestamp - DeviceTimestamp;
+        /// <summary>Takes the server's current time (Unix milliseconds, as the game and realtime servers send it) as the trusted time from now on.</summary>
+        public void ResetServerTime(long serverTimestampMs) => _serverOffset = serverTimestampMs / 1000.0 - DeviceTimestamp;
 
         public void UpdateTimezone(double zoneOffsetSeconds) => PlayerTimezone = zoneOffsetSeconds;
 

@@ -177,7 +177,7 @@ namespace Dravinix.Realtime
             Realtime.RunCommandAsync("timing").OnCommandSuccess(t =>
             {
                 if (t.ContainsKey("t"))
-                    MonoSingleton<TimeManager>.Inst.ResetServerTime((long) t["t"] / 1000);
+                    MonoSingleton<TimeManager>.Inst.ResetServerTime((long) t["t"]);
             });
         }
 
