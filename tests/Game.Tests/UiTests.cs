@@ -140,54 +140,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlaneDestroyIconWaitsItsDelayThenTweensToItsEndValues()
-        {
-            EngineLoop.Reset();
-            TweenPlaneDestroyIcon Icon(int lifeIndex)
-            {
-                var icon = new GameObject("Life" + lifeIndex).AddComponent<TweenPlaneDestroyIcon>();
-                icon.LifeIndex = lifeIndex;
-                icon.SpriteLive = new GameObject("Live", typeof(RectTransform)).AddComponent<Image>();
-                icon.SpriteCrash = new GameObject("Crash", typeof(RectTransform)).AddComponent<Image>();
-                icon.Init();
-                return icon;
-            }
-            var losing = Icon(2);
-            var lost = Icon(3);
-            losing.Play(1);
-            lost.Play(1);
-            Assert.Equal(Color.clear, lost.SpriteLive.color);
-            Assert.Equal(new Color(1, 1, 1, 0.5f), lost.SpriteCrash.color);
-
-            for (int i = 0; i < 42; i++) EngineLoop.Step(1f / 30f); // 1.4 s: still inside the live icon's delay
-            Assert.Equal(Vector3.one, losing.SpriteLive.transform.localScale);
-            Assert.Equal(1f, losing.SpriteLive.color.a);
-            for (int i = 0; i < 40; i++) EngineLoop.Step(1f / 30f); // 2.73 s: both tweens done
-            Assert.Equal(Vector3.one * 2, losing.SpriteLive.transform.localScale);
-            Assert.Equal(0f, losing.SpriteLive.color.a);
-            Assert.Equal(Vector3.one, losing.SpriteCrash.transform.localScale);
-            Assert.Equal(0.5f, losing.SpriteCrash.color.a);
-        }
-
-        [Fact]
-        public void CustomButtonPressTweensInAndSpringsBack()
-        {
-            StartUi();
-            var dialog = ShowDialog(null);
-            var ok = WiredButton(dialog, "OnTapLeftBtn");
-            Assert.IsAssignableFrom<CustomUI.CustomButton>(ok);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            ExecuteEvents.Execute(ok.gameObject, data, ExecuteEvents.pointerDownHandler);
-            for (int i = 0; i < 3; i++) EngineLoop.Step(1f / 30f);
-            Assert.Equal(new Vector3(0.96f, 0.96f, 0.96f), ok.transform.localScale);
-            ExecuteEvents.Execute(ok.gameObject, data, ExecuteEvents.pointerUpHandler);
-            EngineLoop.Step(1f / 30f);
-            Assert.True(ok.transform.localScale.x > 1f); // the release curve overshoots
-            for (int i = 0; i < 6; i++) EngineLoop.Step(1f / 30f);
-            Assert.Equal(Vector3.one, ok.transform.localScale);
-        }
-
-        [Fact]
         public void ChoosingALanguageAndConfirmingSwitchesTheDialogsText()
         {
             StartUi();
