@@ -13,10 +13,6 @@ namespace GameServerStandIn
         private const int BadBattleResultCode = -99993;
         private readonly Dictionary<int, List<JsonObject>> _battleResults = new Dictionary<int, List<JsonObject>>();
 
-        /// <summary>The battle results the player posted so far (as the client sent them).</summary>
-        public IReadOnlyList<JsonObject> BattleResults(int playerId) =>
-            _battleResults.TryGetValue(playerId, out var list) ? list : (IReadOnlyList<JsonObject>)Array.Empty<JsonObject>();
-
         // TutorialLogic:CompleteTutorialStage(stage, step): step "1" completes the stage, others mark it waiting (0).
         private JsonObject CompleteTutorialStage(JsonArray args, HttpListenerRequest request)
         {
