@@ -24,7 +24,17 @@ namespace Host
         {
             ("game_etc_prefab_Player", "PlayerPlaneHierarchyKeeper"), ("FighterPrefabs_", "PlayerPlanePrefabHierarchyKeeper"), ("AIFighterPrefabs_", "AIPlaneHierarchyKeeper"),
             ("game_etc_prefab_Trail", "TrailRender"), ("game_etc_prefab_MissileTrace", "MissileTrace"), ("game_etc_prefab_MissileChunk", "MissileChunk"), ("game_etc_prefab_InstantBullet", "BulletMove"),
-            ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"),
+            ("ui_prefab_BattlefieldGuideDialog", "VelviVo.BattlefieldGuideDialog_UGUI"), ("ui_prefab_TargetRect", "Dravinix.TargetRect"),
+            // The explosion effects and wreckage the pool manager keeps.
+            ("game_etc_prefab_PlaneDebris", "Dravinix.PlaneDebris"), ("game_etc_prefab_PlayerPlaneDebris", "Dravinix.PlaneDebris"),
+            ("game_etc_prefab_BigExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_BigExplosionPlayer", "ExplosionParticlesControl"),
+            ("game_etc_prefab_MissileExplosionShort", "ExplosionParticlesControl"), ("game_etc_prefab_MissileExplosionLong", "ExplosionParticlesControl"),
+            ("game_etc_prefab_MissileToTerrainExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_MissileToWaterExplosion", "ExplosionParticlesControl"),
+            ("game_etc_prefab_CannonExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_CannonToTerrainExplosion", "ExplosionParticlesControl"),
+            ("game_etc_prefab_CannonToWaterExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_GroundUnitExplosion", "ExplosionParticlesControl"),
+            ("game_etc_prefab_CarrierExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_DestroyerExplosion", "ExplosionParticlesControl"),
+            ("game_etc_prefab_BombExplosion", "ExplosionParticlesControl"), ("game_etc_prefab_BombExplosion_TerritoryOrBuild", "ExplosionParticlesControl"),
+            ("game_etc_prefab_BombExplosion_Water", "ExplosionParticlesControl"), ("game_etc_prefab_LaserExplosion_Hit", "ExplosionParticlesControl"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
         };

@@ -19,7 +19,7 @@ namespace Host
 
         public static int Main(string[] args)
         {
-            int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+            int frames = args.Length > 0 ? int.Parse(args[0]) : 4000;
             return Run(frames);
         }
 

@@ -414,6 +414,8 @@ namespace Host
                 HoldCannon(hud, true);
                 FingerSteps.Enqueue(() => HoldCannon(hud, false));
             }
+            else if (state == "e15_DestroyEnemyComplete" && StepsDone.Add(state))
+                Console.WriteLine($"host: the enemy is shot down, and the guide says so (frame {EngineLoop.FrameCount})");
             else if (state == "e16_ComeBackToHangar" && ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && StepsDone.Add(state))
             {
                 Console.WriteLine($"host: the player taps the hangar button on {guide.name} (frame {EngineLoop.FrameCount})");

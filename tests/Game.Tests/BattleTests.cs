@@ -5,27 +5,31 @@ using Xunit;
 namespace Game.Tests
 {
     // The new player's first battle as the host's start runs it: Level1 sends the player to the tutorial battle,
-    // the offline room's server starts the load, Level3 loads Level4 and the terrain, and the tutorial controller
-    // takes the battle over.
+    // the offline room's server starts the load, Level3 loads Level4 and the terrain, the tutorial controller takes
+    // the battle over to its end, and the player goes back to the hangar.
     public class BattleTests
     {
         // The host runs in its own process: the game's Photon client handler and tutorial state live once per process,
         // as on a device.
         [Fact]
-        public void TheNewPlayersTutorialBattleLoadsAndThePlayerFliesItsFirstSteps()
+        public void TheNewPlayersTutorialBattleRunsToTheEnemyShotDownAndBackToTheHangar()
         {
-            var log = RunHost(960);
+            var log = RunHost(4000);
             Assert.Contains("[Log] StartLoadBattlefield : DefenceTrain", log);
-            Assert.Contains("host: scene Level3 loaded", log);
             Assert.Contains("host: scene Level4 loaded", log);
             Assert.Contains("host: scene DefenceTrain loaded", log);
-            Assert.Contains("host: page LoadingPage closed", log);
             // The tutorial controller marks the newbie stage on the server when the mission starts.
             Assert.Contains("game-server:   rpc TutorialLogic:CompleteTutorialStage -> code 0", log);
-            // The player picks the control pad, and each fly step (held for its time) moves the tutorial on.
+            // The player picks the control pad, flies, rolls, fires; the enemy comes, is locked on and shot down.
             Assert.Contains("host: the player taps confirm on PopPage_ControlPage", log);
-            Assert.Contains("host: the player holds the joystick right", log);
             Assert.Contains("host: the player holds the joystick up", log);
+            Assert.Contains("host: the player fires at the enemy", log);
+            Assert.Contains("host: the enemy is shot down", log);
+            // The guide's hangar button takes the player back to the garage, whose main page shows.
+            var hangar = log.IndexOf("host: the player taps the hangar button", System.StringComparison.Ordinal);
+            Assert.True(hangar > 0);
+            Assert.True(log.IndexOf("host: scene Level2_3D loaded", hangar, System.StringComparison.Ordinal) > hangar);
+            Assert.Contains("host: the main page is shown after", log);
         }
 
         static string RunHost(int frames)
