@@ -117,6 +117,11 @@ namespace Game.Tests
             Assert.True(EquipmentUtils.IsNatureMatch(EquipmentNature.Defense, PlaneNature.Defense));
             Assert.False(EquipmentUtils.IsNatureMatch(EquipmentNature.Attack, PlaneNature.Agility));
             Assert.Equal("Radar", "radar".ToFirstCharUpper());
+            // The hangar asks for a plane's engine as EquipmentType.Engine; the profile keeps it by its code "E".
+            var equip = new EquipProfile();
+            equip.LoadActiveEquipmentsRecord("{\"B08\":[\"E_1\",\"A_2\"]}");
+            Assert.Equal("E_1", equip.GetActiveEquipment("B08", EquipmentType.Engine));
+            Assert.Equal("A_2", equip.GetActiveEquipment("B08", EquipmentType.Armor));
         }
 
         [Fact]
