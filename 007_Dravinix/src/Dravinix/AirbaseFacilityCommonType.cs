@@ -310,7 +310,7 @@ namespace Dravinix
 		UtilityCubageGachaPar = 19963,
 		aircraft = 19964,
 		artillery = 19965,
-		center = 19983,
+		center = Center,
 		control = 19966,
 		crystalFactory = 19967,
 		defenseBase = 19968,

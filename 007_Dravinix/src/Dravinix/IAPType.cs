@@ -46,7 +46,7 @@ namespace Dravinix
 		RankCompetition = 36,
 		Newbie = 32,
 		FestivalGift = 26,
-		DIAMOND = 42,
+		DIAMOND = Diamond,
 		ExchangeGift = 25,
 		Month = 31,
 		FirstPurchase = 29,

@@ -72,7 +72,7 @@ namespace Dravinix.Base.EF5
         TournamentMode2v2 = 42,
         UNDEF = 43,
         Unknown = 44,
-        none = 50,
+        none = None,
         normal = 45,
         签到活动 = 46,
         累计登录活动 = 47,
