@@ -44,7 +44,7 @@ namespace Host
         {
             // Pages whose code finds their parts by path.
             ("HUDPage", new string[0], new[] { "Left/PosAdapter/Container/Joysticks/Joystick:TouchJoyStick", "TopRight/PosAdapter/Container/PauseBtn",
-                                                  "Right/PosAdapter/Container/FireBtns/MissileBtn", CannonButton }),
+                                                  "Right/PosAdapter/Container/FireBtns/MissileBtn", CannonButton, "TopRight/PosAdapter/Container/Spectator:SpectatorContext" }),
             ("HUDTutorialPage_UGUI", new string[0], new[] { "Top/LeftTilt", "Top/RightTilt", "Top/SwipeLeft/Sprite_hand", "Top/SwipeRight/Sprite_hand", "Top/SwipeDown/Sprite_hand", "Top/TopTitle/Text:Text", "Finger", "Handle" }),
             ("PlayerPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "TargetLockerManager", "PlayerControl5", "ExecuteOrder", "SpeedControl", "PlayerAerobaticControl", "PlayerAutoPilot" },
              new[] { "CameraOffset/CameraAero/MainCamera:Camera,ZoomCameraCombine", "CameraOffset/CameraAero/MainCamera/TrailCamera:Camera", "CameraOffsetTemp", "PlayerTemp",
@@ -58,6 +58,9 @@ namespace Host
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
         };
         const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
+        // The HUD's panels (017 TweenHUDPanelPart) and the off-screen pose each slides in from, as the prefab sets it.
+        static readonly (string Node, Vector3 From)[] HudPanels =
+            { ("Left/PosAdapter/Container", new Vector3(-600, 0, 0)), ("Right/PosAdapter/Container", new Vector3(600, 0, 0)), ("TopRight/PosAdapter/Container", new Vector3(0, 300, 0)) };
         static string[] Numbered(string prefix, int count) { var names = new string[count]; for (var i = 0; i < count; i++) names[i] = prefix + (i + 1); return names; }
         static readonly string[] BattlePages = { "HUDPage", "HUDTutorialPage_UGUI", "BattlefieldGuideDialog_UGUI", "PopPage_ControlPage", "PopPage_CalibratePage" };
         static readonly System.Collections.Generic.Dictionary<string, GameObject> BattlePrefabCache = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -90,6 +93,9 @@ namespace Host
             // The HUD's cannon button fires while held: its event trigger calls the page's press and release.
             if (root is HUDPage hud)
             {
+                // Its panels, listed in PanelParts as the page's OnValidate saved them in the prefab.
+                foreach (var (node, from) in HudPanels) hud.transform.Find(node).gameObject.AddComponent<TweenHUDPanelPart>().FromLocalPosition = from;
+                hud.PanelParts = hud.GetComponentsInChildren<TweenHUDPanelPart>(true);
                 var trigger = hud.transform.Find(CannonButton).gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
                 foreach (var (id, call) in new (UnityEngine.EventSystems.EventTriggerType, UnityEngine.Events.UnityAction)[] { (UnityEngine.EventSystems.EventTriggerType.PointerDown, hud.CannonPress), (UnityEngine.EventSystems.EventTriggerType.PointerUp, hud.CannonRelease) })
                 {
@@ -104,8 +110,8 @@ namespace Host
         // What a part's object carries beside the part (its code takes them with GetComponent).
         static readonly (string Part, Type Beside)[] PartsBeside =
         {
-            ("KillInfo", typeof(UnityEngine.UI.Image)), ("TwinkleCanvasGroup", typeof(UnityEngine.UI.Image)), ("BoundingEllipse", typeof(LineRenderer)),
-            ("ZoomCameraCombine", typeof(Camera)), ("InGameLabelItem", typeof(UIBinding.RootModelView)),
+            ("KillInfo", typeof(UnityEngine.UI.Image)), ("TwinkleCanvasGroup", typeof(UnityEngine.UI.Image)), ("TwinkleCanvasGroup", typeof(CanvasGroup)), ("BoundingEllipse", typeof(LineRenderer)),
+            ("ZoomCameraCombine", typeof(Camera)), ("InGameLabelItem", typeof(UIBinding.RootModelView)), ("SpectatorContext", typeof(UIBinding.RootModelView)),
         };
 
         // The serialized fields as a prefab holds them: parts (FillSerializedFields), and empty lists and arrays.
@@ -117,6 +123,20 @@ namespace Host
             foreach (var part in component.GetComponentsInChildren<Component>(true))
                 foreach (var (name, beside) in PartsBeside)
                     if (part != null && part.GetType().Name == name && part.GetComponent(beside) == null) part.gameObject.AddComponent(beside);
+            // A line renderer draws with the material the prefab gives it.
+            foreach (var line in component.GetComponentsInChildren<LineRenderer>(true))
+                if (line.sharedMaterial == null) line.sharedMaterial = new Material((Shader)null) { name = "Line" };
+        }
+
+        // The HUD's panels slide in when the page is first shown: their pose read once the tween's 0.25 s have passed.
+        static int _hudPanelsReadAt = -1;
+        static void ReportHudPanels()
+        {
+            if (_hudPanelsReadAt < 0 && ShownPages.Contains("HUDPage")) _hudPanelsReadAt = EngineLoop.FrameCount + (int)Math.Ceiling(0.25f / FrameSeconds);
+            if (_hudPanelsReadAt < 0 || EngineLoop.FrameCount < _hudPanelsReadAt || !(ShownPage("HUDPage") is HUDPage hud)) return;
+            foreach (var part in hud.PanelParts)
+                Console.WriteLine($"host: HUDPage's {part.transform.parent.parent.name}/{part.transform.parent.name}/{part.name} tweens in from {part.FromLocalPosition} to {part.transform.localPosition}, scale {part.transform.localScale} (frame {EngineLoop.FrameCount})");
+            _hudPanelsReadAt = int.MaxValue;
         }
 
         static void BuildPrefabNodes(Component keeper, string[] parts, string[] nodes)
@@ -241,7 +261,8 @@ namespace Host
                 var c = AddGameComponent(Child(managers.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
                 if (name == "Dravinix.CameraManager") SetField(c, "UICamera", uiCamera);
                 // The input manager's joystick is the HUD's, found once the battle UI is up; the scene leaves it empty.
-                if (c != null && name != "ControlInputMgr") FillBattleFields(c, 1);
+                // The missile radar's warning holds its twinkling background, a level further down.
+                if (c != null && name != "ControlInputMgr") FillBattleFields(c, name == "Dravinix.MissileRadar" ? 2 : 1);
             }
             managers.SetActive(true);
             var level4 = new GameObject("Level4");

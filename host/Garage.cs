@@ -128,7 +128,7 @@ namespace Host
             _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;
             _loginStep = 0;
-            _loginSeenFrame = -1;
+            _loginSeenFrame = _hudPanelsReadAt = -1;
             _accountUiHolder = null;
             AccountUiPrefabs.Clear();
             PagePrefabs.Clear();

@@ -57,6 +57,7 @@ namespace Host
                 ReportPages();
                 ReportMusic();
                 ReportTips();
+                ReportHudPanels();
                 PlayerTaps();
                 if (IsMainPageShown() && MainPageTapsDone)
                 {

@@ -18,6 +18,8 @@ namespace Game.Tests
             Assert.Contains("[Log] StartLoadBattlefield : DefenceTrain", log);
             Assert.Contains("host: scene Level4 loaded", log);
             Assert.Contains("host: scene DefenceTrain loaded", log);
+            // The HUD's panels (017 TweenHUDPanelPart) slide in from off screen to their place when the page is first shown.
+            Assert.Contains("host: HUDPage's Left/PosAdapter/Container tweens in from (-600.00, 0.00, 0.00) to (0.00, 0.00, 0.00)", log);
             // The tutorial controller marks the newbie stage on the server when the mission starts.
             Assert.Contains("game-server:   rpc TutorialLogic:CompleteTutorialStage -> code 0", log);
             // The player picks the control pad, flies, rolls, fires; the enemy comes, is locked on and shot down.
