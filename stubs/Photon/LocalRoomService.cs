@@ -170,7 +170,7 @@ namespace Photon.Realtime
                 PlayerTtl = o.PlayerTtl, EmptyRoomTtl = o.EmptyRoomTtl, Lobby = lobby ?? TypedLobby.Default, Offline = offline,
                 LobbyProps = o.CustomRoomPropertiesForLobby ?? new string[0]
             };
-            if (o.CustomRoomProperties != null) Merge(r.CustomProperties, Protocol.RoundTrip(o.CustomRoomProperties));
+            if (o.CustomRoomProperties != null) Merge(r.CustomProperties, Protocol.RoundTrip(o.CustomRoomProperties, "CreateRoom's room properties"));
             return r;
         }
 
@@ -392,10 +392,12 @@ namespace Photon.Realtime
                 UnityEngine.Debug.LogWarning("RaiseEvent(" + code + ") failed. Your event is not being sent! Check if your are in a Room");
                 return false;
             }
+            // The content is serialized before it leaves, whoever receives it.
+            object data = Protocol.RoundTrip(content, "RaiseEvent " + code);
             bool toMe = options.Receivers == ReceiverGroup.All || (options.Receivers == ReceiverGroup.MasterClient && r.MasterClientId == Client.LocalPlayer.ActorNumber);
             if (!toMe) return true;
             EventData ev = new EventData { Code = code };
-            ev.Parameters[DataKey] = Protocol.RoundTrip(content);
+            ev.Parameters[DataKey] = data;
             ev.Parameters[SenderKey] = Client.LocalPlayer.ActorNumber;
             if (PhotonNetwork.OfflineModeFlag) Client.DeliverEvent(ev);
             else Later(() => { if (Client.CurrentRoom == r) Client.DeliverEvent(ev); });

@@ -9,7 +9,7 @@ namespace ExitGames.Client.Photon
 {
     public static class Protocol
     {
-        static readonly HashSet<byte> s_ReadBack = new HashSet<byte>();
+        static readonly HashSet<string> s_Shown = new HashSet<string>();
         const byte TNull = 0, TByte = 1, TBool = 2, TShort = 3, TInt = 4, TLong = 5, TFloat = 6, TDouble = 7, TString = 8,
             TByteArr = 9, TIntArr = 10, TArray = 11, THashtable = 12, TDict = 13, TCustom = 14, TRef = 15, TObject = 16;
 
@@ -31,7 +31,7 @@ namespace ExitGames.Client.Photon
         /// registered methods). Values Photon could not send are handed over as they are, because sender and
         /// receiver share the process.
         /// </summary>
-        internal static object RoundTrip(object obj)
+        internal static object RoundTrip(object obj, string op = "an operation")
         {
             if (obj == null) return null;
             try
@@ -40,7 +40,7 @@ namespace ExitGames.Client.Photon
                 StreamBuffer sb = new StreamBuffer(64);
                 new Writer(sb, refs).Value(obj);
                 sb.Position = 0;
-                return new Reader(sb, refs).Value();
+                return new Reader(sb, refs, op).Value();
             }
             catch (Exception e)
             {
@@ -49,9 +49,9 @@ namespace ExitGames.Client.Photon
             }
         }
 
-        internal static Hashtable RoundTrip(Hashtable h)
+        internal static Hashtable RoundTrip(Hashtable h, string op)
         {
-            return h == null ? null : RoundTrip((object)h) as Hashtable ?? h;
+            return h == null ? null : RoundTrip((object)h, op) as Hashtable ?? h;
         }
 
         sealed class Writer
@@ -136,16 +136,7 @@ namespace ExitGames.Client.Photon
                 PhotonPeer.CustomType ct;
                 if (PhotonPeer.TypeDict.TryGetValue(t, out ct))
                 {
-                    byte[] data;
-                    if (ct.SerStream != null)
-                    {
-                        StreamBuffer sb = new StreamBuffer(64);
-                        short len = ct.SerStream(sb, o);
-                        data = sb.ToArray();
-                        if (len != data.Length) throw new InvalidDataException("custom type " + t + " wrote " + data.Length + " bytes but returned " + len);
-                    }
-                    else data = ct.Ser(o) ?? new byte[0];
-                    if (data.Length > short.MaxValue) throw new InvalidDataException("custom type " + t + " too long: " + data.Length);
+                    byte[] data = Written(ct, o);
                     B(TCustom); B(ct.Code); I16((short)data.Length); Bytes(data);
                     return;
                 }
@@ -153,10 +144,26 @@ namespace ExitGames.Client.Photon
             }
         }
 
+        /// <summary>The bytes a custom type's registered serialize method writes for the value.</summary>
+        static byte[] Written(PhotonPeer.CustomType ct, object o)
+        {
+            byte[] data;
+            if (ct.SerStream != null)
+            {
+                StreamBuffer sb = new StreamBuffer(64);
+                short len = ct.SerStream(sb, o);
+                data = sb.ToArray();
+                if (len != data.Length) throw new InvalidDataException("custom type " + ct.Type + " wrote " + data.Length + " bytes but returned " + len);
+            }
+            else data = ct.Ser(o) ?? new byte[0];
+            if (data.Length > short.MaxValue) throw new InvalidDataException("custom type " + ct.Type + " too long: " + data.Length);
+            return data;
+        }
+
         sealed class Reader
         {
-            readonly StreamBuffer _s; readonly List<object> _refs;
-            public Reader(StreamBuffer s, List<object> refs) { _s = s; _refs = refs; }
+            readonly StreamBuffer _s; readonly List<object> _refs; readonly string _op;
+            public Reader(StreamBuffer s, List<object> refs, string op = null) { _s = s; _refs = refs; _op = op; }
 
             byte B() { return _s.ReadByte(); }
             byte[] Bytes(int n)
@@ -241,7 +248,10 @@ namespace ExitGames.Client.Photon
                         short len = I16();
                         byte[] data = Bytes(len);
                         object read = ct.DeserStream != null ? ct.DeserStream(new StreamBuffer(data), len) : ct.Deser(data);
-                        if (s_ReadBack.Add(ct.Code)) UnityEngine.Debug.Log($"photon: custom type {ct.Type.Name} (code {ct.Code}) read back from {len} bytes through its registered methods");
+                        // What was read back is written again: the same bytes mean the receiver got the value that was sent.
+                        if (_op != null && s_Shown.Add(_op + "/" + ct.Code))
+                            UnityEngine.Debug.Log($"photon: {_op} carries {ct.Type.Name}: {len} bytes through its registered serializer, read back "
+                                + (((IStructuralEquatable)data).Equals(Written(ct, read), StructuralComparisons.StructuralEqualityComparer) ? "equal" : "different"));
                         return read;
                     }
                     case TRef: return _refs[I32()];

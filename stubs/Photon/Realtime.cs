@@ -88,7 +88,7 @@ namespace Photon.Realtime
         public bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null)
         {
             if (propertiesToSet == null || propertiesToSet.Count == 0) return false;
-            LocalRoomService.Merge(CustomProperties, Protocol.RoundTrip(propertiesToSet));
+            LocalRoomService.Merge(CustomProperties, Protocol.RoundTrip(propertiesToSet, "SetCustomProperties of a player"));
             return true;
         }
 
@@ -132,7 +132,7 @@ namespace Photon.Realtime
             if (expectedProperties != null)
                 foreach (KeyValuePair<object, object> kv in expectedProperties)
                     if (!Equals(CustomProperties[kv.Key], kv.Value)) return false;
-            LocalRoomService.Merge(CustomProperties, Protocol.RoundTrip(propertiesToSet));
+            LocalRoomService.Merge(CustomProperties, Protocol.RoundTrip(propertiesToSet, "SetCustomProperties of the room"));
             return true;
         }
 
