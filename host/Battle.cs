@@ -203,6 +203,8 @@ namespace Host
             EngineLoop.RegisterScene(3, "Level3", BuildLevel3);
             EngineLoop.RegisterScene(4, "Level4", BuildLevel4);
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
+            // The map missions' terrain (config_map: the mission at p1 flies over HL).
+            EngineLoop.RegisterScene("HL", BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.

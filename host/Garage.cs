@@ -20,9 +20,18 @@ namespace Host
             mapController.SetActive(false);
             var map = AddGameComponent(mapController, "VelviVo.UGUIMapController");
             SetField(map, "MapCanvas", mapCanvas.GetComponent<Canvas>());
-            SetField(map, "Map", Child(mapCanvas.transform, "Map").transform);
+            var mapRect = Child(mapCanvas.transform, "Map").transform;
+            SetField(map, "Map", mapRect);
             FillSerializedFields(map, 0);
             mapController.SetActive(true);
+            // The map's buildings: their places (MapBuildingPosMgr reads its children's names) and the manager that puts
+            // a building from its prefab on each place the player's map holds.
+            var places = Child(mapRect, "MapBuildingPosMgr");
+            places.SetActive(false);
+            Child(places.transform, "p1").transform.localPosition = new Vector3(200, 100, 0);
+            AddGameComponent(places, "Dravinix.MapBuildingPosMgr");
+            places.SetActive(true);
+            AddGameComponent(Child(mapRect, "UGUIMapBuildingMgr"), "VelviVo.UGUIMapBuildingMgr");
             var han = new GameObject("Han");
             han.SetActive(false);
             var hangar = AddGameComponent(han, "Han");
@@ -68,6 +77,9 @@ namespace Host
             level2.SetActive(true);
             var accountUi = YooAsset.AssetProvider.Resolver;
             YooAsset.AssetProvider.Resolver = (location, type) => accountUi?.Invoke(location, type) ?? ResolvePagePrefab(location, type);
+            // The map's mission building and its dialog bubble: prefabs named apart from their classes.
+            YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_Common", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
+            YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
         }
 
         // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's
@@ -125,6 +137,7 @@ namespace Host
         static void ResetRunState()
         {
             _mainPageStep = _languageSwitches = 0;
+            _battleSeenFrame = -1;
             _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;
             _loginStep = 0;

@@ -89,7 +89,7 @@ namespace Host
         // The player on the main page: opens the settings, the mail (reads the welcome mail and receives its reward)
         // and the store through the main page's handlers, closing each through its own close handler before the next.
         static int _mainPageStep;
-        static bool MainPageTapsDone => _mainPageStep == 8;
+        static bool MainPageTapsDone => _mainPageStep == 40;
         static void TapThroughMainPage()
         {
             var main = ShownPage("VelviVo.MainPage");
@@ -137,7 +137,14 @@ namespace Host
                     break;
                 case 7 when main != null && ShownPage("VelviVo.PopPage_Store") == null && ShownPage("VelviVo.LoadingPage") == null:
                     Console.WriteLine($"host: back on MainPage (frame {EngineLoop.FrameCount})");
-                    if (_languageSwitches == 2) break;
+                    if (_languageSwitches == 2)
+                    {
+                        // Last, a battle of the game's own: the fight button opens the map of missions.
+                        Console.WriteLine($"host: the player taps the fight button on MainPage (frame {EngineLoop.FrameCount})");
+                        Tap(main, "ShowGameModePage");
+                        _mainPageStep = 30;
+                        return;
+                    }
                     if (_languageSwitches == 0) _startLanguage = LanguageManager.CurrentLanguage;
                     // The player changes the language in the settings (and at the end changes it back): the game
                     // reloads the garage, and its pages show their texts in the new language.
@@ -159,9 +166,73 @@ namespace Host
                 case 22 when ShownPage("VelviVo.LoadingPage") != null: // the garage reloads
                     _mainPageStep = 7;
                     return;
+                case 30 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.MapMaskPage") == null && Building("p1") is Component building
+                             && !VelviVo.UGUIMapController.Inst.IsBlockBuildingTap():
+                    Console.WriteLine($"host: MapUIPage shows the mission {Value(building, "BuildingData")}; the player taps it (frame {EngineLoop.FrameCount})");
+                    Tap(building, "OnTapBuilding");
+                    break;
+                case 31 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog:
+                    var mission = (Dravinix.MapBuilding_Common)Value(Building("p1"), "BuildingData");
+                    Console.WriteLine($"host: mode chosen: {mission.GameMode} level {mission.MatchLevel} at {mission.PosId} (\"{Value(dialog, "Title")}\"); the player taps attack (frame {EngineLoop.FrameCount})");
+                    Tap(dialog, "OnTapAttackBtn");
+                    break;
+                case 32:
+                    if (!PlayMapBattle()) return;
+                    break;
+                case 33 when ShownPage("VelviVo.MapUIPage") is Component mapPage && ShownPage("VelviVo.LoadingPage") == null:
+                    Console.WriteLine($"host: back in the garage on MapUIPage; the player taps back (frame {EngineLoop.FrameCount})");
+                    Tap(mapPage, "ClickBack");
+                    break;
+                case 34 when main != null && ShownPage("VelviVo.MapUIPage") == null:
+                    Console.WriteLine($"host: back on MainPage after the battle (frame {EngineLoop.FrameCount})");
+                    _mainPageStep = 40;
+                    return;
                 default: return;
             }
             _mainPageStep++;
+        }
+
+        // The map's building at a place, once the building manager has put it there.
+        static Component Building(string posId)
+        {
+            if (!VelviVo.UGUIMapBuildingMgr.Exist()) return null;
+            foreach (var b in VelviVo.UGUIMapBuildingMgr.Inst.Buildings)
+                if (b is VelviVo.UGUIMapBuilding_Common common && common.BuildingData?.PosId == posId && common.gameObject.activeInHierarchy) return common;
+            return null;
+        }
+
+        // The player in the map's battle: once the mode's controller runs, fires missile and cannon at the enemies every
+        // half second (the HUD's buttons, as in the tutorial) and reports the planes every five seconds, until the
+        // controller ends the battle and its result page shows; then taps the page's return button. True when done.
+        static int _battleSeenFrame = -1;
+        static bool PlayMapBattle()
+        {
+            if (FingerSteps.Count > 0) FingerSteps.Dequeue()();
+            var controller = (Component)Object.FindObjectOfType<GameController.MapModeBasicCtl>();
+            var hud = ShownPage("HUDPage");
+            if (_battleSeenFrame < 0 && controller != null && hud != null)
+            {
+                _battleSeenFrame = EngineLoop.FrameCount;
+                Console.WriteLine($"host: battle scene {Photon.GameRoomMgr.Inst.TerrainName} loaded: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, mission {Photon.GameRoomMgr.Inst.MissionID} (frame {EngineLoop.FrameCount})");
+            }
+            if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over)
+            {
+                if (!over.IsAnimationFinished) return false;
+                Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
+                    + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
+                Tap(over, "OnTapMenu");
+                return true;
+            }
+            if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
+            var planes = "";
+            foreach (var unit in BattlefieldUnitsMgr.Inst.GetAllUnits())
+                if (unit != null) planes += $" {unit.UnitType} at {unit.transform.position}";
+            if ((EngineLoop.FrameCount - _battleSeenFrame) % 150 == 0)
+                Console.WriteLine($"host: in battle, the player fires missile and cannon; planes:{planes} (frame {EngineLoop.FrameCount})");
+            Tap(hud, "ClickMissileFire");
+            HoldCannon(hud, true);
+            FingerSteps.Enqueue(() => HoldCannon(hud, false));
+            return false;
         }
 
         static void ReportMainPage(Component main) =>

@@ -71,13 +71,13 @@ namespace Dravinix
         InfiniteBattle = 80,//无限模式
         // Named by the game's files; not listed above.
         AirBase = Airbase,
-        BossLevel = 81,
+        BossLevel = Boss,
         InfiniteMap = 82,
         LtGeneralVictor = 83,
         MBT_BOSS = 84,
         MBT_NFTZB = 85,
-        Mission = 86,
-        NormalLevel = 87,
+        Mission = Normal,
+        NormalLevel = Normal,
         NormalMap1 = 88,
         NormalMap2 = 89,
         NormalMap3 = 90,
