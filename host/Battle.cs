@@ -240,7 +240,10 @@ namespace Host
             managers.SetActive(false);
             foreach (var name in Level4Managers)
             {
-                var c = AddGameComponent(Child(managers.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
+                // The pool manager and the scheduler keep themselves across scenes (DontDestroyOnLoad), so the scene holds
+                // each as a root of its own.
+                var node = name.Substring(name.LastIndexOf('.') + 1);
+                var c = AddGameComponent(name == "Dravinix.PoolManager" || name == "Scheduler" ? new GameObject(node) : Child(managers.transform, node), name);
                 if (name == "Dravinix.CameraManager") SetField(c, "UICamera", uiCamera);
                 // The input manager's joystick is the HUD's, found once the battle UI is up; the scene leaves it empty.
                 if (c != null && name != "ControlInputMgr") FillBattleFields(c, 1);

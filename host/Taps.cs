@@ -224,6 +224,12 @@ namespace Host
                 return true;
             }
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
+            // The mode's guide (the control-switch hint of the first defence level) goes on with a tap on its dialog.
+            if (ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && (EngineLoop.FrameCount - _battleSeenFrame) % 60 == 0)
+            {
+                Console.WriteLine($"host: the player taps the guide's dialog on {guide.name} (frame {EngineLoop.FrameCount})");
+                Tap(guide, "OnTapContinue");
+            }
             var planes = "";
             foreach (var unit in BattlefieldUnitsMgr.Inst.GetAllUnits())
                 if (unit != null) planes += $" {unit.UnitType} at {unit.transform.position}";
