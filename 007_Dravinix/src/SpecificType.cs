@@ -22,7 +22,7 @@ public enum SpecificType : byte
     AABalloon = 14,
     AIBoss = 15,
     AIHero = 16,
-    AIPlane = 17,
+    AIPlane = Player,
     AIPlayer = 18,
     AIRBASE_ROBOT = 19,
     APECasingNot = 20,
