@@ -19,7 +19,7 @@ namespace Host
 
         public static int Main(string[] args)
         {
-            int frames = args.Length > 0 ? int.Parse(args[0]) : 4000;
+            int frames = args.Length > 0 ? int.Parse(args[0]) : 5500;
             return Run(frames);
         }
 

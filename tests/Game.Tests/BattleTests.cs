@@ -14,7 +14,7 @@ namespace Game.Tests
         [Fact]
         public void TheNewPlayersTutorialBattleRunsToTheEnemyShotDownAndBackToTheHangar()
         {
-            var log = RunHost(4000);
+            var log = RunHost(5500);
             Assert.Contains("[Log] StartLoadBattlefield : DefenceTrain", log);
             Assert.Contains("host: scene Level4 loaded", log);
             Assert.Contains("host: scene DefenceTrain loaded", log);
@@ -29,6 +29,16 @@ namespace Game.Tests
             var hangar = log.IndexOf("host: the player taps the hangar button", System.StringComparison.Ordinal);
             Assert.True(hangar > 0);
             Assert.True(log.IndexOf("host: scene Level2_3D loaded", hangar, System.StringComparison.Ordinal) > hangar);
+            // Then a battle of the game's own: the fight button, the map's defence mission, its battle under the mode's
+            // controller, the player's plane and the AI plane flying, the controller's win, the result page and the
+            // result sent to the server, back through the map to the main page.
+            Assert.Contains("host: mode chosen: HandlingTraining level 1 at p1", log);
+            Assert.Contains("host: scene HL loaded", log);
+            Assert.Contains("host: battle scene HL loaded: HandlingTraining run by MapCtl_Defence, mission 1", log);
+            Assert.Matches("host: in battle, the player fires missile and cannon; planes: PlayerPlane at .* AIPlane at ", log);
+            Assert.Contains("host: battle ended: GameResult=Win, PopPage_GameOverMap shows", log);
+            Assert.Contains("game-server:   rpc CalcBattleResult -> code 0", log);
+            Assert.Contains("host: back on MainPage after the battle", log);
             Assert.Contains("host: the main page is shown after", log);
         }
 
