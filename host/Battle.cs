@@ -223,6 +223,8 @@ namespace Host
             EngineLoop.RegisterScene(3, "Level3", BuildLevel3);
             EngineLoop.RegisterScene(4, "Level4", BuildLevel4);
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
+            // The map missions' terrain (config_map: the mission at p1 flies over HL).
+            EngineLoop.RegisterScene("HL", BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.
@@ -258,7 +260,10 @@ namespace Host
             managers.SetActive(false);
             foreach (var name in Level4Managers)
             {
-                var c = AddGameComponent(Child(managers.transform, name.Substring(name.LastIndexOf('.') + 1)), name);
+                // The pool manager and the scheduler keep themselves across scenes (DontDestroyOnLoad), so the scene holds
+                // each as a root of its own.
+                var node = name.Substring(name.LastIndexOf('.') + 1);
+                var c = AddGameComponent(name == "Dravinix.PoolManager" || name == "Scheduler" ? new GameObject(node) : Child(managers.transform, node), name);
                 if (name == "Dravinix.CameraManager") SetField(c, "UICamera", uiCamera);
                 // The input manager's joystick is the HUD's, found once the battle UI is up; the scene leaves it empty.
                 // The missile radar's warning holds its twinkling background, a level further down.
