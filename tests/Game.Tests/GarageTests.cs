@@ -10,7 +10,8 @@ namespace Game.Tests
 {
     // One run of the host for a pilot who skips the opening battle (the tutorial's own skip, once the login has
     // imported their data): Level1 takes them to Level2_3D, whose main page shows; the host's player then opens the
-    // settings, the mail and the store from the main page and closes each, then changes the language and back.
+    // settings, the mail and the store from the main page and closes each, changes the language and back, and flies a
+    // mission from the map.
     public sealed class GarageRun
     {
         public readonly int ExitCode;
@@ -46,6 +47,15 @@ namespace Game.Tests
 
         static string Gold(UIBinding.Collection<EconomyModel> economy) =>
             Enumerable.Range(0, economy.Count).Select(economy.GetItem).Single(e => e.BindResId == "gold").ResVal;
+
+        // The start on the way: sign-in by phone code, server selection, the Login RPC importing the player, realtime login.
+        [Fact]
+        public void StartSignsInImportsThePlayerAndLogsIntoRealtime()
+        {
+            Assert.Equal("local", ServerConfig.SelectedServer);
+            Assert.NotEqual(0, ClientData.PlayerId);
+            Assert.True(MonoSingleton<Dravinix.Realtime.RealtimeMgr>.Inst.IsLogin);
+        }
 
         [Fact]
         public void MainPageShowsThePlayersDataImportedAtLogin()
