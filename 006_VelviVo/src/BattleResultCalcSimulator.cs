@@ -103,7 +103,7 @@ public class BattleResultCalcSimulator
         BattleResultData result0 = null;
         switch (gameMode)
         {
-            case EF5.GameMode.Map_Normal:
+            case EF5.GameMode.Map_Defence:
             case EF5.GameMode.Map_School:
             case EF5.GameMode.Map_Pakistan:
             case EF5.GameMode.Map_Sudan:

@@ -34,9 +34,9 @@ namespace Game.Tests
             // Then a battle of the game's own: the fight button, the map's defence mission, its battle under the mode's
             // controller, the player's plane and the AI plane flying, the controller's win, the result page and the
             // result sent to the server, back through the map to the main page.
-            Assert.Contains("host: mode chosen: HandlingTraining level 1 at p1", log);
+            Assert.Contains("host: mode chosen: Map_Defence level 1 at p1", log);
             Assert.Contains("host: scene HL loaded", log);
-            Assert.Contains("host: battle scene HL loaded: HandlingTraining run by MapCtl_Defence, mission 1", log);
+            Assert.Contains("host: battle scene HL loaded: Map_Defence run by MapCtl_Defence, mission 1", log);
             Assert.Matches("host: in battle, the player fires missile and cannon; planes: PlayerPlane at .* AIPlane at ", log);
             Assert.Contains("host: battle ended: GameResult=Win, PopPage_GameOverMap shows", log);
             Assert.Contains("game-server:   rpc CalcBattleResult -> code 0", log);

@@ -4,16 +4,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The map's defence mission: the map profile makes its mode as 300 + 1, the battle manager picks its controller,
-    // the result calculation finds its level table and the finish page its result page, each under a name of its own.
+    // The map's defence mission: the map profile makes its mode as 300 + 1; the battle's result is sent under the mode's
+    // name, and the result calculation gives a map chest to a mode whose name starts with "Map_".
     public class ModeBattleTests
     {
         [Fact]
-        public void TheDefenceModeIsOneModeUnderItsNames()
+        public void TheDefenceModeIsMadeFromItsNumberAndSentUnderItsMapName()
         {
             Assert.Equal(GameMode.Map_Defence, (GameMode)(300 + 1));
-            foreach (var name in new[] { GameMode.HandlingTraining, GameMode.Defending, GameMode.DEFENCE, GameMode.Map_Normal, GameMode.Mission_Repel })
-                Assert.Equal(GameMode.Map_Defence, name);
+            Assert.Equal("Map_Defence", ((GameMode)(300 + 1)).ToString());
+            Assert.True(GameModeHelper.IsPlaneTrialMode(GameMode.Map_Defence));
             Assert.False(GameModeHelper.IsOnlineMode(GameMode.Map_Defence));
         }
 

@@ -59,7 +59,7 @@ namespace Dravinix
                 case GameMode.Duel:
                     gameObject.AddComponent<MapCtl_Duel>();
                     break;
-                case GameMode.HandlingTraining:
+                case GameMode.Map_Defence:
                     gameObject.AddComponent<MapCtl_Defence>();
                     if (SwitchControlGuider.Check())
                     {

@@ -123,7 +123,7 @@ namespace VelviVo
                     case GameMode.Mission_KillAll_Time:
                     case GameMode.Mission_KillAll_EnemyWave:
                     case GameMode.Mission_Calc_Cost:
-                    case GameMode.Mission_Repel:
+                    case GameMode.Map_Defence:
                     case GameMode.Mission_PointMatch:
                     case GameMode.Mission_SaveShip:
                     case GameMode.Tutorial:

@@ -148,7 +148,7 @@ namespace VelviVo
 	{
 		private static Dictionary<GameMode, string> normalLevelIcon = new Dictionary<GameMode, string>
 		{
-			{GameMode.Defending, "Icon_Mission1_Defensive"},
+			{GameMode.Map_Defence, "Icon_Mission1_Defensive"},
 			{GameMode.Duel, "Icon_Mission2_Duel"},
 			{GameMode.Survival, "Icon_Mission3_Survival"},
 			{GameMode.Blitz, "Icon_Mission4_Blitz"},
@@ -509,7 +509,7 @@ namespace VelviVo
 					tips = LanguageManager.GetValue("Map_Boss_Info", this.Name);
 					return LanguageManager.GetValue("Map_Boss_Intro2", this.Name, LocalizeUtils.GetResourceBaseName(mapBossBuilding.PosId));
 				
-				case GameMode.Defending:
+				case GameMode.Map_Defence:
 					Map_DefenceData mdata = CfgDataCollection.GetMapDefenceDataMgr().GetDefenceData(matchLevel);
 					tips = LanguageManager.GetValue("Map_Defence_Target", mdata.tgtAiAmt);
 					return LanguageManager.GetValue("Map_Defence_Intro");

@@ -207,7 +207,7 @@ namespace Dravinix.BattleResultCalc
             {
                 levelData = CfgDataCollection.GetMapBossDataMgr().GetBossData(missionID);
             }
-            else if (gameMode == GameMode.DEFENCE)
+            else if (gameMode == GameMode.Map_Defence)
             {
                 levelData = CfgDataCollection.GetMapDefenceDataMgr().GetDefenceData(missionID);
             }
