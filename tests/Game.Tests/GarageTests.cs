@@ -54,7 +54,7 @@ namespace Game.Tests
         {
             Assert.Equal("local", ServerConfig.SelectedServer);
             Assert.NotEqual(0, ClientData.PlayerId);
-            Assert.True(MonoSingleton<Dravinix.Realtime.RealtimeMgr>.Inst.IsLogin);
+            Assert.Contains("realtime:   login -> code 0", _run.Log);
         }
 
         [Fact]
