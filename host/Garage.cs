@@ -28,7 +28,7 @@ namespace Host
             // a building from its prefab on each place the player's map holds.
             var places = Child(mapRect, "MapBuildingPosMgr");
             places.SetActive(false);
-            Child(places.transform, "p1").transform.localPosition = new Vector3(200, 100, 0);
+            for (int i = 1; i <= 9; i++) Child(places.transform, "p" + i).transform.localPosition = new Vector3(100 * i, 100, 0);
             AddGameComponent(places, "Dravinix.MapBuildingPosMgr");
             places.SetActive(true);
             AddGameComponent(Child(mapRect, "UGUIMapBuildingMgr"), "VelviVo.UGUIMapBuildingMgr");
@@ -77,8 +77,9 @@ namespace Host
             level2.SetActive(true);
             var accountUi = YooAsset.AssetProvider.Resolver;
             YooAsset.AssetProvider.Resolver = (location, type) => accountUi?.Invoke(location, type) ?? ResolvePagePrefab(location, type);
-            // The map's mission building and its dialog bubble: prefabs named apart from their classes.
-            YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_Common", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
+            // The map's mission and boss buildings and the dialog bubble: prefabs named apart from their classes.
+            foreach (var building in new[] { "ui_prefab_UIMapBuilding_Common", "ui_prefab_UIMapBuilding_Boss" })
+                YooAsset.AssetProvider.Register(building, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
         }
 
@@ -136,7 +137,7 @@ namespace Host
         // or music of an earlier run's world (EngineLoop.Reset destroys it).
         static void ResetRunState()
         {
-            _mainPageStep = _languageSwitches = 0;
+            _mainPageStep = _languageSwitches = _mission = 0;
             _battleSeenFrame = -1;
             _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;

@@ -20,6 +20,7 @@ namespace Host
         public static int Main(string[] args)
         {
             int frames = args.Length > 0 ? int.Parse(args[0]) : 5500;
+            if (args.Length > 1) Missions = args[1..];
             return Run(frames);
         }
 

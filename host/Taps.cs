@@ -89,6 +89,9 @@ namespace Host
         // The player on the main page: opens the settings, the mail (reads the welcome mail and receives its reward)
         // and the store through the main page's handlers, closing each through its own close handler before the next.
         static int _mainPageStep;
+        // The map's missions the player flies, by place (the host's command line names them after the frame count).
+        public static string[] Missions = { "p1" };
+        static int _mission;
         static bool MainPageTapsDone => _mainPageStep == 40;
         static void TapThroughMainPage()
         {
@@ -166,13 +169,13 @@ namespace Host
                 case 22 when ShownPage("VelviVo.LoadingPage") != null: // the garage reloads
                     _mainPageStep = 7;
                     return;
-                case 30 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.MapMaskPage") == null && Building("p1") is Component building
+                case 30 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.MapMaskPage") == null && Building(Missions[_mission]) is Component building
                              && !VelviVo.UGUIMapController.Inst.IsBlockBuildingTap():
                     Console.WriteLine($"host: MapUIPage shows the mission {Value(building, "BuildingData")}; the player taps it (frame {EngineLoop.FrameCount})");
                     Tap(building, "OnTapBuilding");
                     break;
                 case 31 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog:
-                    var mission = (Dravinix.MapBuilding_Common)Value(Building("p1"), "BuildingData");
+                    var mission = (Dravinix.MapBuilding_Common)Value(Building(Missions[_mission]), "BuildingData");
                     Console.WriteLine($"host: mode chosen: {mission.GameMode} level {mission.MatchLevel} at {mission.PosId} (\"{Value(dialog, "Title")}\"); the player taps attack (frame {EngineLoop.FrameCount})");
                     Tap(dialog, "OnTapAttackBtn");
                     break;
@@ -180,6 +183,13 @@ namespace Host
                     if (!PlayMapBattle()) return;
                     break;
                 case 33 when ShownPage("VelviVo.MapUIPage") is Component mapPage && ShownPage("VelviVo.LoadingPage") == null:
+                    if (++_mission < Missions.Length)
+                    {
+                        // The next mission the player chose on the command line, from the same map.
+                        _battleSeenFrame = -1;
+                        _mainPageStep = 30;
+                        return;
+                    }
                     Console.WriteLine($"host: back in the garage on MapUIPage; the player taps back (frame {EngineLoop.FrameCount})");
                     Tap(mapPage, "ClickBack");
                     break;

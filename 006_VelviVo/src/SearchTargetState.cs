@@ -272,7 +272,7 @@ public class SearchTargetState : State
                 }
             }
         }
-        else if (gameMode == GameMode.DUEL)//决斗
+        else if (gameMode == GameMode.Map_Duel)//决斗
         {
             var reviveTime = GameController.MapCtl_Duel.ReviveTime;
             var playerScore = GameController.MapCtl_Duel.GetPlayerScore();

@@ -56,7 +56,7 @@ namespace Dravinix
 
             switch (gameMode)
             {
-                case GameMode.Duel:
+                case GameMode.Map_Duel:
                     gameObject.AddComponent<MapCtl_Duel>();
                     break;
                 case GameMode.Map_Defence:
@@ -66,25 +66,25 @@ namespace Dravinix
                         gameObject.AddComponent<SwitchControlGuider>();
                     }
                     break;
-                case GameMode.HunterKiller:
+                case GameMode.Map_Survival:
                     gameObject.AddComponent<MapCtl_Survival>();
                     break;
-                case GameMode.QuickStrike:
+                case GameMode.Map_Blitz:
                     gameObject.AddComponent<MapCtl_Blitz>();
                     break;
-                case GameMode.Espionage:
+                case GameMode.Map_Spy:
                     gameObject.AddComponent<MapCtl_Spy>();
                     break;
-                case GameMode.CruiseMissile:
+                case GameMode.Map_Sweep:
                     gameObject.AddComponent<MapCtl_Sweep>();
                     break;
-                case GameMode.StealthStrike:
+                case GameMode.Map_Pilotless:
                     gameObject.AddComponent<MapCtl_Pilotless>();
                     break;
-                case GameMode.Airstrike:
+                case GameMode.Map_AirRaid:
                     gameObject.AddComponent<MapCtl_AirRaid>();
                     break;
-                case GameMode.Boss:
+                case GameMode.Map_Boss:
                     gameObject.AddComponent<MapCtl_Boss>();
                     break;
                 case GameMode.Instructuion:
@@ -210,15 +210,15 @@ namespace Dravinix
 
             GameMode gameMode = GameRoomMgr.Inst.GameMode;
 
-            if (gameMode == GameMode.StealthStrike)
+            if (gameMode == GameMode.Map_Pilotless)
             {
                 isFlag = unitManager.UnitFlag == 1;
             }
-            else if (gameMode == GameMode.Airstrike)
+            else if (gameMode == GameMode.Map_AirRaid)
             {
                 isFlag = unitManager.UnitFlag == 1;
             }
-            else if (gameMode == GameMode.CruiseMissile)
+            else if (gameMode == GameMode.Map_Sweep)
             {
                 isFlag = unitManager.UnitFlag == 1;
             }

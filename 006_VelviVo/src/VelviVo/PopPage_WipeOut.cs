@@ -107,21 +107,21 @@ namespace VelviVo
         {
             switch(gameMode)
             {
-                case GameMode.MapDefence:
+                case GameMode.Map_Defence:
                     return CfgDataCollection.GetMapDefenceDataMgr().GetDefenceData(level).reward;
-                case GameMode.MapDuel:
+                case GameMode.Map_Duel:
                     return CfgDataCollection.GetMapDuelDataMgr().GetDuelData(level).reward;
-                case GameMode.MapSurvival:
+                case GameMode.Map_Survival:
                     return CfgDataCollection.GetMapSurvivalDataMgr().GetSurvivalData(level).reward;
-                case GameMode.MapBlitz:
+                case GameMode.Map_Blitz:
                     return CfgDataCollection.GetMapBlitzDataMgr().GetBlitzData(level).reward;
-                case GameMode.MapSweep:
+                case GameMode.Map_Sweep:
                     return CfgDataCollection.GetMapSweepDataMgr().GetSweepData(level).reward;
-                case GameMode.MapPilotless:
+                case GameMode.Map_Pilotless:
                     return CfgDataCollection.GetMapPilotlessDataMgr().GetPilotlessData(level).reward;
-                case GameMode.MapAirRaid:
+                case GameMode.Map_AirRaid:
                     return CfgDataCollection.GetMapAirRaidDataMgr().GetAirRaidData(level).reward;
-                case GameMode.MapBoss:
+                case GameMode.Map_Boss:
                     return CfgDataCollection.GetMapBossDataMgr().GetBossData(level).reward;
                 default:
                     // Modes without a reward table give null, and only stars and experience are

@@ -149,13 +149,13 @@ namespace VelviVo
 		private static Dictionary<GameMode, string> normalLevelIcon = new Dictionary<GameMode, string>
 		{
 			{GameMode.Map_Defence, "Icon_Mission1_Defensive"},
-			{GameMode.Duel, "Icon_Mission2_Duel"},
-			{GameMode.Survival, "Icon_Mission3_Survival"},
-			{GameMode.Blitz, "Icon_Mission4_Blitz"},
-			{GameMode.Hackdown, "Icon_Mission5_SPY"},
-			{GameMode.Sweep, "Icon_Mission6_Cleaning"},
-			{GameMode.Pilotless, "Icon_Mission7_UAV"},
-			{GameMode.AirStrike, "Icon_Mission8_Air_raid"},
+			{GameMode.Map_Duel, "Icon_Mission2_Duel"},
+			{GameMode.Map_Survival, "Icon_Mission3_Survival"},
+			{GameMode.Map_Blitz, "Icon_Mission4_Blitz"},
+			{GameMode.Map_Spy, "Icon_Mission5_SPY"},
+			{GameMode.Map_Sweep, "Icon_Mission6_Cleaning"},
+			{GameMode.Map_Pilotless, "Icon_Mission7_UAV"},
+			{GameMode.Map_AirRaid, "Icon_Mission8_Air_raid"},
 		};
 		
 		private static Dictionary<string, Vector3> iconPositionDic = new Dictionary<string, Vector3>
@@ -499,12 +499,12 @@ namespace VelviVo
 			int matchLevel = BuildingData.MatchLevel;
 			switch (BuildingData.GameMode)
 			{
-				case GameMode.Blitz:
+				case GameMode.Map_Blitz:
 					Map_BlitzData bdata = CfgDataCollection.GetMapBlitzDataMgr().GetBlitzData(matchLevel);
 					tips = LanguageManager.GetValue("Map_Blitz_Info", bdata.tgtAiAmt);
 					return LanguageManager.GetValue("Map_Blitz_Intro");
 
-				case GameMode.Boss:
+				case GameMode.Map_Boss:
 					MapBuilding_Boss mapBossBuilding = this.BuildingData as MapBuilding_Boss;
 					tips = LanguageManager.GetValue("Map_Boss_Info", this.Name);
 					return LanguageManager.GetValue("Map_Boss_Intro2", this.Name, LocalizeUtils.GetResourceBaseName(mapBossBuilding.PosId));
@@ -514,29 +514,29 @@ namespace VelviVo
 					tips = LanguageManager.GetValue("Map_Defence_Target", mdata.tgtAiAmt);
 					return LanguageManager.GetValue("Map_Defence_Intro");
 				
-				case GameMode.Duel:
+				case GameMode.Map_Duel:
 					Map_DuelData map_DuelData = CfgDataCollection.GetMapDuelDataMgr().GetDuelData(matchLevel);
 					// The goal counts one life more than the configured revivals. For example,
 					// revivalTimes 2 gives 3.
 					tips = LanguageManager.GetValue("Map_Duel_Target", map_DuelData.revivalTimes + 1);
 					return LanguageManager.GetValue("Map_Duel_Intro");
 				
-				case GameMode.Pilotless:
+				case GameMode.Map_Pilotless:
 					Map_PilotlessData ppdata = CfgDataCollection.GetMapPilotlessDataMgr().GetPilotlessData(matchLevel);
 					tips = LanguageManager.GetValue("Map_Pilotless_Info", ppdata.targetPlaneAmt, ppdata.targetPilotlessAmt);
 					return LanguageManager.GetValue("Map_Pilotless_Intro");
 				
-				case GameMode.Survival:
+				case GameMode.Map_Survival:
 					Map_SurvivalData map_SurvivalData = CfgDataCollection.GetMapSurvivalDataMgr().GetSurvivalData(matchLevel);
 					tips = LanguageManager.GetValue("Map_Survival_Info", map_SurvivalData.waveList.Count);
 					return LanguageManager.GetValue("Map_Survival_Intro");
 				
-				case GameMode.Sweep:
+				case GameMode.Map_Sweep:
 					Map_SweepData sdata = CfgDataCollection.GetMapSweepDataMgr().GetSweepData(matchLevel);
 					tips = LanguageManager.GetValue("Map_Sweep_Info", sdata.killTgtAmt);
 					return LanguageManager.GetValue("Map_Sweep_Intro");
 				
-				case GameMode.AirStrike:
+				case GameMode.Map_AirRaid:
 					Map_AirRaidData map_AirRaidData = CfgDataCollection.GetMapAirRaidDataMgr().GetAirRaidData(matchLevel);
 					int count = 0;
 					SpecificType type1 = (SpecificType)6;

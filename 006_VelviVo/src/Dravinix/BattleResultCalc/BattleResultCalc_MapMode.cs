@@ -121,7 +121,7 @@ namespace Dravinix.BattleResultCalc
                 }
 
                 int lev = missionID;
-                if (gameMode == GameMode.BOSSATTACK)
+                if (gameMode == GameMode.Map_Boss)
                 {
                     Map_BossData boss = levelData as Map_BossData;
                     if (boss != null)
@@ -164,7 +164,7 @@ namespace Dravinix.BattleResultCalc
                 }
             }
 
-            if (gameMode == GameMode.DUEL)
+            if (gameMode == GameMode.Map_Duel)
             {
                 // In duel mode, the player's "_dc" value is used as the opponent score, and the
                 // player's own kill count is used as the teammate score.
@@ -195,15 +195,15 @@ namespace Dravinix.BattleResultCalc
         private static Map_BasicLevelData GetLevelData(GameMode gameMode, int missionID)
         {
             Map_BasicLevelData levelData = null;
-            if (gameMode == GameMode.AIRRAID)
+            if (gameMode == GameMode.Map_AirRaid)
             {
                 levelData = CfgDataCollection.GetMapAirRaidDataMgr().GetAirRaidData(missionID);
             }
-            else if (gameMode == GameMode.BLITZ)
+            else if (gameMode == GameMode.Map_Blitz)
             {
                 levelData = CfgDataCollection.GetMapBlitzDataMgr().GetBlitzData(missionID);
             }
-            else if (gameMode == GameMode.BOSSATTACK)
+            else if (gameMode == GameMode.Map_Boss)
             {
                 levelData = CfgDataCollection.GetMapBossDataMgr().GetBossData(missionID);
             }
@@ -211,23 +211,23 @@ namespace Dravinix.BattleResultCalc
             {
                 levelData = CfgDataCollection.GetMapDefenceDataMgr().GetDefenceData(missionID);
             }
-            else if (gameMode == GameMode.DUEL)
+            else if (gameMode == GameMode.Map_Duel)
             {
                 levelData = CfgDataCollection.GetMapDuelDataMgr().GetDuelData(missionID);
             }
-            else if (gameMode == GameMode.PILOTLESS)
+            else if (gameMode == GameMode.Map_Pilotless)
             {
                 levelData = CfgDataCollection.GetMapPilotlessDataMgr().GetPilotlessData(missionID);
             }
-            else if (gameMode == GameMode.SPY)
+            else if (gameMode == GameMode.Map_Spy)
             {
                 levelData = CfgDataCollection.GetMapSpyDataMgr().GetSpyData(missionID);
             }
-            else if (gameMode == GameMode.SURVIVAL)
+            else if (gameMode == GameMode.Map_Survival)
             {
                 levelData = CfgDataCollection.GetMapSurvivalDataMgr().GetSurvivalData(missionID);
             }
-            else if (gameMode == GameMode.SWEEP)
+            else if (gameMode == GameMode.Map_Sweep)
             {
                 levelData = CfgDataCollection.GetMapSweepDataMgr().GetSweepData(missionID);
             }
