@@ -225,6 +225,8 @@ namespace Host
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
             // The map missions' terrain (config_map: the mission at p1 flies over HL).
             EngineLoop.RegisterScene("HL", BuildTerrain);
+            // The battle system's terrains (TerrainNameHelper), one of which the event battles fly over at random.
+            foreach (var terrain in new[] { "HY", "CZ", "FM", "DFHL", "TC", "FS", "KS" }) EngineLoop.RegisterScene(terrain, BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.

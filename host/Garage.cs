@@ -29,6 +29,8 @@ namespace Host
             var places = Child(mapRect, "MapBuildingPosMgr");
             places.SetActive(false);
             for (int i = 1; i <= 9; i++) Child(places.transform, "p" + i).transform.localPosition = new Vector3(100 * i, 100, 0);
+            // The DrGhost building, which the game puts on the map itself (MapBuildingProfile's fixed buildings).
+            Child(places.transform, "v3").transform.localPosition = new Vector3(300, 300, 0);
             AddGameComponent(places, "Dravinix.MapBuildingPosMgr");
             places.SetActive(true);
             AddGameComponent(Child(mapRect, "UGUIMapBuildingMgr"), "VelviVo.UGUIMapBuildingMgr");
@@ -80,6 +82,7 @@ namespace Host
             // The map's mission and boss buildings and the dialog bubble: prefabs named apart from their classes.
             foreach (var building in new[] { "ui_prefab_UIMapBuilding_Common", "ui_prefab_UIMapBuilding_Boss" })
                 YooAsset.AssetProvider.Register(building, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
+            YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_DrGhost", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_DrGhost").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
         }
 

@@ -171,13 +171,17 @@ namespace Host
                     return;
                 case 30 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.MapMaskPage") == null && Building(Missions[_mission]) is Component building
                              && !VelviVo.UGUIMapController.Inst.IsBlockBuildingTap():
-                    Console.WriteLine($"host: MapUIPage shows the mission {Value(building, "BuildingData")}; the player taps it (frame {EngineLoop.FrameCount})");
+                    Console.WriteLine($"host: MapUIPage shows the mission {(building is VelviVo.UGUIMapBuilding_Common ? Value(building, "BuildingData") : building.GetType().Name + " at " + building.name)}; the player taps it (frame {EngineLoop.FrameCount})");
                     Tap(building, "OnTapBuilding");
                     break;
                 case 31 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog:
                     var mission = (Dravinix.MapBuilding_Common)Value(Building(Missions[_mission]), "BuildingData");
                     Console.WriteLine($"host: mode chosen: {mission.GameMode} level {mission.MatchLevel} at {mission.PosId} (\"{Value(dialog, "Title")}\"); the player taps attack (frame {EngineLoop.FrameCount})");
                     Tap(dialog, "OnTapAttackBtn");
+                    break;
+                case 31 when ShownPage("VelviVo.PopPage_DrGhost") is Component drGhost:
+                    Console.WriteLine($"host: PopPage_DrGhost shows attacks {Value(drGhost, "LeftTimes")}, best wave {Value(drGhost, "MaxWave")}; the player taps fight (frame {EngineLoop.FrameCount})");
+                    Tap(drGhost, "OnTapFight");
                     break;
                 case 32:
                     if (!PlayMapBattle()) return;
@@ -207,7 +211,7 @@ namespace Host
         {
             if (!VelviVo.UGUIMapBuildingMgr.Exist()) return null;
             foreach (var b in VelviVo.UGUIMapBuildingMgr.Inst.Buildings)
-                if (b is VelviVo.UGUIMapBuilding_Common common && common.BuildingData?.PosId == posId && common.gameObject.activeInHierarchy) return common;
+                if ((b is VelviVo.UGUIMapBuilding_Common common ? common.BuildingData?.PosId : b.name) == posId && b.gameObject.activeInHierarchy) return b;
             return null;
         }
 
@@ -218,7 +222,7 @@ namespace Host
         static bool PlayMapBattle()
         {
             if (FingerSteps.Count > 0) FingerSteps.Dequeue()();
-            var controller = (Component)Object.FindObjectOfType<GameController.MapModeBasicCtl>();
+            var controller = (Component)Object.FindObjectOfType<GameController.BaseMissionController>();
             var hud = ShownPage("HUDPage");
             if (_battleSeenFrame < 0 && controller != null && hud != null)
             {

@@ -153,7 +153,7 @@ public class BattleResultCalcSimulator
                 break;
 	
             //弃用
-            case EF5.GameMode.Pve_DrGhost:
+            case EF5.GameMode.DrGhost:
                 result0 = BattleResultCalc_DrGhost.CalcResult(paramDict, myIdHash);
                 break;
 

@@ -70,6 +70,7 @@ namespace GameServerStandIn
                 case "TutorialLogic:SkipTutorialStage": return SkipTutorialStage(args, request);
                 case "CalcBattleResult": case "CalcPhotonBattleResult": return CalcBattleResult(args, request);
                 case "MapLogic:RefreshMap": return RefreshMap(request);
+                case "MapLogic:RecordAttackDrGhost": return RecordAttackDrGhost(args, request);
                 case "GetPlayerInfo":
                 {
                     var id = args.Count > 0 && int.TryParse(args[0]?.ToString(), out var v) ? v : 0;

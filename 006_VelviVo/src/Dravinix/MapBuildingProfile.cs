@@ -80,9 +80,9 @@ namespace Dravinix
             }
 
             // 添加固定显示存在的关卡基地
-            InsertFixedBuilding(MapBuildingType.NormalMap1, "v3");
-            InsertFixedBuilding(MapBuildingType.NormalMap2, "v4");
-            InsertFixedBuilding(MapBuildingType.NormalMap3, "v5");
+            InsertFixedBuilding(MapBuildingType.DrGhost, "v3");
+            InsertFixedBuilding(MapBuildingType.ColSato, "v4");
+            InsertFixedBuilding(MapBuildingType.LtGenVictor, "v5");
             InsertFixedBuilding(MapBuildingType.NormalMap4, "v6");
             InsertFixedBuilding(MapBuildingType.NormalMap5, "v7");
 

@@ -107,7 +107,7 @@ namespace GameController
                 DelayCreateAI();
                 return;
             }
-            FinishFight(GameResult.Victory);
+            FinishFight(GameResult.Win);
         }
 
         private void DelayCreateAI()
@@ -302,13 +302,13 @@ namespace GameController
         private void OnPlayerDestroy()
         {
             //玩家飞机被摧毁
-            FinishFight(GameResult.Defeat);
+            FinishFight(GameResult.Lose);
         }
 
         private void OnSurrender()
         {
             //任务失败
-            FinishFight(GameResult.Defeat);
+            FinishFight(GameResult.Lose);
         }
         #endregion
     }

@@ -128,6 +128,7 @@ namespace VelviVo
                     case GameMode.Mission_SaveShip:
                     case GameMode.Tutorial:
                     case GameMode.TutorialMission:
+                    case GameMode.DrGhost:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverMap");
                         // Records the completed map position only on a win, for mission and
                         // tutorial maps.

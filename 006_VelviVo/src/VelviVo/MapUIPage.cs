@@ -685,18 +685,18 @@ namespace VelviVo
             // Only the first matching branch opens a page. The order is ColSato, LtGenVictor,
             // DrGhost, limited-time activity, then pay activity. A pending reward reminder and a
             // just-played mode of the same event both lead to that event's page.
-            if (ProfileMgr.GM_ColSatoProfile.NeedRemindReceive() || gameMode == Dravinix.Base.EF5.GameMode.ColSatoBattle)
+            if (ProfileMgr.GM_ColSatoProfile.NeedRemindReceive() || gameMode == Dravinix.Base.EF5.GameMode.ColSato)
             {
                 tmpPage = PageMgr.ShowPopPage("PopPage_ColSato");
                 MonoSingleton<UGUIMapController>.Inst.FocusBuildingImmediate("v4");
             }
             else if (ProfileMgr.GM_LtGenVictorProfile.NeedRemindReceive() ||
-                     gameMode == Dravinix.Base.EF5.GameMode.LtGenVictorBattle)
+                     gameMode == Dravinix.Base.EF5.GameMode.LtGenVictor)
             {
                 tmpPage = PageMgr.ShowPopPage("PopPage_LtGenVictor");
                 MonoSingleton<UGUIMapController>.Inst.FocusBuildingImmediate("v5");
             }
-            else if (ProfileMgr.GM_DrGhostProfile.NeedRemindReceive() || gameMode == Dravinix.Base.EF5.GameMode.GiantBossBattle)
+            else if (ProfileMgr.GM_DrGhostProfile.NeedRemindReceive() || gameMode == Dravinix.Base.EF5.GameMode.DrGhost)
             {
                 tmpPage = PageMgr.ShowPopPage("PopPage_DrGhost");
                 MonoSingleton<UGUIMapController>.Inst.FocusBuildingImmediate("v3");

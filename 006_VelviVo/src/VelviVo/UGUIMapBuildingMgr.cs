@@ -273,7 +273,7 @@ namespace VelviVo
                 case MapBuildingType.ColSato:
                     prefab = buildingPrefab_colSato;
                     break;
-                case MapBuildingType.LtGeneralVictor:
+                case MapBuildingType.LtGenVictor:
                     prefab = buildingPrefab_ltGenVictor;
                     break;
                 case MapBuildingType.CommonPayActivity:
