@@ -125,8 +125,8 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_Territory.CalcResult(paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pvp_OfficerMissionLight:
-            case EF5.GameMode.Pvp_OfficerMissionHeavy:
+            case EF5.GameMode.ColSato:
+            case EF5.GameMode.LtGenVictor:
                 result0 = BattleResultCalc_OfficerMission.CalcResult(paramDict, myIdHash);
                 break;
 
@@ -163,7 +163,7 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_InfiniteBattle.CalcResult(gameModeStr, paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pve_Airbase:
+            case EF5.GameMode.Airbase:
                 result0 = BattleResultCalc_Airbase.CalcResult(paramDict, myIdHash);
                 break;
         }

@@ -332,7 +332,7 @@ namespace Dravinix
                     int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.ACTMODE_2v2_SY).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
-                else if (GameMode == GameMode.GM_LtGenVictor)
+                else if (GameMode == GameMode.LtGenVictor)
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(gameMode);
                     // The arguments are passed as (0, Stage-1, MaxStage-1), which Mathf.Clamp
@@ -541,7 +541,7 @@ namespace Dravinix
                 bool winFlag = (resultInfo.GameResult == GameResult.WIN);
                 if (resultInfo.GameResult == GameResult.WIN)
                 {
-                    if (gameMode == GameMode.GM_LtGenVictor)
+                    if (gameMode == GameMode.LtGenVictor)
                     {
                         // 调用飞机赢得一局游戏，该标记被清空
                         SGData.Put("Mark_OneShot_WinLtGenVictor", true);

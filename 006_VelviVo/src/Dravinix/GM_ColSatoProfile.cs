@@ -188,8 +188,8 @@ namespace Dravinix
         {
             var result = false;
             var maxStage = CfgDataCollection.GetColSatoCfgData().MaxStage;
-            var rewardStageList = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetRewardStageList(nameof(GameMode.B2));
-            // Only stages listed in the B2 reward list count, from 1 up to MaxStage.
+            var rewardStageList = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetRewardStageList(nameof(GameMode.ColSato));
+            // Only stages listed in the ColSato reward list count, from 1 up to MaxStage.
             for (var i = 1; i <= maxStage; i++)
             {
                 if (rewardStageList.Contains(i))

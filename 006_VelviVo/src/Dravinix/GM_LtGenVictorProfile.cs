@@ -12,7 +12,7 @@ namespace Dravinix
     /// </summary>
     public class GM_LtGenVictorProfile : IProfile
     {
-        private GameMode mode = GameMode.GM_LtGenVictor;
+        private GameMode mode = GameMode.LtGenVictor;
 
         private int periodId;
         private int state;// 0 - 未参加过专家挑战  1 - 已参加 专家挑战

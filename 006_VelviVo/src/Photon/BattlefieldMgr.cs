@@ -243,7 +243,7 @@ namespace Photon
                     case EF5.GameMode.Territory:
                         GameController = gameObject.AddComponent<TerritoryController>();
                         break;
-                    case EF5.GameMode.B2CoOp:
+                    case EF5.GameMode.ColSato:
                         GameController = gameObject.AddComponent<GameCtl_ColSato>();
                         break;
                     case EF5.GameMode.LtGenVictor:
@@ -252,7 +252,7 @@ namespace Photon
                     case EF5.GameMode.ScoreChallenge:
                         GameController = gameObject.AddComponent<GameCtl_ScoreChallenge>();
                         break;
-                    case EF5.GameMode.RaidedBattle:
+                    case EF5.GameMode.Airbase:
                         GameController = gameObject.AddComponent<GameCtl_Airbase>();
                         break;
                     // Modes not listed here get no controller. Events are then handled only by
