@@ -225,6 +225,9 @@ namespace Host
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
             // The map missions' terrain (config_map: the mission at p1 flies over HL).
             EngineLoop.RegisterScene("HL", BuildTerrain);
+            // The blitz mission at p4 flies over XS, the spy mission at p5 over HY.
+            EngineLoop.RegisterScene("XS", BuildTerrain);
+            EngineLoop.RegisterScene("HY", BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.

@@ -106,8 +106,8 @@ public class BattleResultCalcSimulator
             case EF5.GameMode.Map_Defence:
             case EF5.GameMode.Map_School:
             case EF5.GameMode.Map_Pakistan:
-            case EF5.GameMode.Map_Sudan:
-            case EF5.GameMode.Map_China:
+            case EF5.GameMode.Map_Blitz:
+            case EF5.GameMode.Map_Spy:
             case EF5.GameMode.Map_USA:
             case EF5.GameMode.Map_Europe:
             case EF5.GameMode.Map_Boss:

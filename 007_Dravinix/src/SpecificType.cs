@@ -27,7 +27,7 @@ public enum SpecificType : byte
     AIRBASE_ROBOT = 19,
     APECasingNot = 20,
     AerialNonHuMan = 21,
-    AerialVehicles = 22,
+    AerialVehicles = Player,
     AirbaseFacility = AirBaseFacility,
     Aircraft = Player,
     AircraftCarrierNormal = 24,

@@ -118,9 +118,9 @@ namespace VelviVo
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverInfiniteBattle");
                         break;
                     case GameMode.Mission_KillBoss:
-                    case GameMode.Mission_KillAll:
+                    case GameMode.Map_Spy:
                     case GameMode.Mission_SaveCaptain:
-                    case GameMode.Mission_KillAll_Time:
+                    case GameMode.Map_Blitz:
                     case GameMode.Mission_KillAll_EnemyWave:
                     case GameMode.Mission_Calc_Cost:
                     case GameMode.Map_Defence:
