@@ -227,6 +227,8 @@ namespace Host
             EngineLoop.RegisterScene("HL", BuildTerrain);
             // The battle system's terrains (TerrainNameHelper), one of which the event battles fly over at random.
             foreach (var terrain in new[] { "HY", "CZ", "FM", "DFHL", "TC", "FS", "KS" }) EngineLoop.RegisterScene(terrain, BuildTerrain);
+            // The blitz mission at p4 flies over XS (the spy mission at p5 over HY).
+            EngineLoop.RegisterScene("XS", BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.
