@@ -214,7 +214,11 @@ namespace Host
         // The player in the map's battle: once the mode's controller runs, fires missile and cannon at the enemies every
         // half second (the HUD's buttons, as in the tutorial) and reports the planes every five seconds, until the
         // controller ends the battle and its result page shows; then taps the page's return button. True when done.
-        static int _battleSeenFrame = -1;
+        // Once the AI plane appears the player holds its fire this many frames (10 s), flying on, so the AI gets to fire;
+        // the AI's missiles and shells are reported as the game's pools put them out.
+        const int HoldFireFrames = 300;
+        static int _battleSeenFrame = -1, _aiSeenFrame;
+        static bool _aiMissileSeen, _aiCannonSeen;
         static bool PlayMapBattle()
         {
             if (FingerSteps.Count > 0) FingerSteps.Dequeue()();
@@ -223,16 +227,20 @@ namespace Host
             if (_battleSeenFrame < 0 && controller != null && hud != null)
             {
                 _battleSeenFrame = EngineLoop.FrameCount;
+                _aiSeenFrame = -1;
+                _aiMissileSeen = _aiCannonSeen = false;
                 Console.WriteLine($"host: battle scene {Photon.GameRoomMgr.Inst.TerrainName} loaded: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, mission {Photon.GameRoomMgr.Inst.MissionID} (frame {EngineLoop.FrameCount})");
             }
             if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over)
             {
                 if (!over.IsAnimationFinished) return false;
+                SteerMapBattle(null);
                 Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
                     + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
                 Tap(over, "OnTapMenu");
                 return true;
             }
+            if (controller != null) ReportAiFire();
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
             // The mode's guide (the control-switch hint of the first defence level) goes on with a tap on its dialog.
             if (ShownPage("VelviVo.BattlefieldGuideDialog_UGUI") is Component guide && (EngineLoop.FrameCount - _battleSeenFrame) % 60 == 0)
@@ -241,14 +249,59 @@ namespace Host
                 Tap(guide, "OnTapContinue");
             }
             var planes = "";
+            Transform player = null, ai = null;
             foreach (var unit in BattlefieldUnitsMgr.Inst.GetAllUnits())
+            {
                 if (unit != null) planes += $" {unit.UnitType} at {unit.transform.position}";
+                if (unit != null && unit.UnitType == UnitType.PlayerPlane) player = unit.transform;
+                if (unit != null && unit.UnitType == UnitType.AIPlane) ai = unit.transform;
+            }
+            if (ai != null && _aiSeenFrame < 0) _aiSeenFrame = EngineLoop.FrameCount;
+            var holding = _aiSeenFrame >= 0 && EngineLoop.FrameCount - _aiSeenFrame < HoldFireFrames;
             if ((EngineLoop.FrameCount - _battleSeenFrame) % 150 == 0)
-                Console.WriteLine($"host: in battle, the player fires missile and cannon; planes:{planes} (frame {EngineLoop.FrameCount})");
+                Console.WriteLine($"host: in battle, the player {(holding ? "holds its fire" : "fires missile and cannon")}; planes:{planes} (frame {EngineLoop.FrameCount})");
+            if (holding) return false;
+            // Past the hold, with the AI plane off its nose, the player turns toward it on the joystick; lets go once it is ahead.
+            var to = player != null && ai != null ? ai.position - player.position : Vector3.zero;
+            SteerMapBattle(Vector3.Angle(player?.forward ?? Vector3.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
             Tap(hud, "ClickMissileFire");
             HoldCannon(hud, true);
             FingerSteps.Enqueue(() => HoldCannon(hud, false));
             return false;
+        }
+
+        // A finger held left or right on the HUD's joystick (the control pad the tutorial chose), or lifted (null).
+        static void SteerMapBattle(string direction)
+        {
+            if (direction == _heldDirection) return;
+            _heldDirection = direction;
+            var stick = ActiveComponent("TouchJoyStick");
+            if (direction == null || stick == null) { Input.SetTouches(); return; }
+            var center = ((Rect)stick.GetType().GetField("RestrictRect").GetValue(stick)).center;
+            Console.WriteLine($"host: the player turns {direction} toward the AI plane on the joystick (frame {EngineLoop.FrameCount})");
+            Input.SetTouches(new Touch { fingerId = 1, position = center, phase = TouchPhase.Began });
+            EngineLoop.OnLateUpdate -= _holdStick;
+            _holdStick = () => { Input.SetTouches(new Touch { fingerId = 1, position = center + new Vector2(direction == "left" ? -1000 : 1000, 0), phase = TouchPhase.Moved }); EngineLoop.OnLateUpdate -= _holdStick; };
+            EngineLoop.OnLateUpdate += _holdStick;
+        }
+
+        // The AI plane's shots as the game makes them: a missile from the missile pool, a shell from the bullet pool, fired by an AI plane.
+        static readonly FieldInfo BulletAttacker = typeof(BulletMove).GetField("_attacker", BindingFlags.Instance | BindingFlags.NonPublic);
+        static void ReportAiFire()
+        {
+            foreach (var missile in Object.FindObjectsOfType<MissileTrace>())
+                if (!_aiMissileSeen && missile.gameObject.activeInHierarchy && missile.Attacker != null && missile.Attacker.UnitType == UnitType.AIPlane)
+                {
+                    _aiMissileSeen = true;
+                    var at = missile.TargetUnitManager == null ? "no locked target" : missile.TargetUnitManager.UnitType == UnitType.PlayerPlane ? "the player" : missile.TargetUnitManager.UnitType.ToString();
+                    Console.WriteLine($"host: the AI plane fires a missile at {at} (frame {EngineLoop.FrameCount})");
+                }
+            foreach (var bullet in Object.FindObjectsOfType<BulletMove>())
+                if (!_aiCannonSeen && bullet.enabled && bullet.gameObject.activeInHierarchy && BulletAttacker.GetValue(bullet) is UnitManager attacker && attacker.UnitType == UnitType.AIPlane)
+                {
+                    _aiCannonSeen = true;
+                    Console.WriteLine($"host: the AI plane fires its cannon at the player (frame {EngineLoop.FrameCount})");
+                }
         }
 
         static void ReportMainPage(Component main) =>

@@ -38,6 +38,8 @@ namespace Game.Tests
             Assert.Contains("host: scene HL loaded", log);
             Assert.Contains("host: battle scene HL loaded: Map_Defence run by MapCtl_Defence, mission 1", log);
             Assert.Matches("host: in battle, the player fires missile and cannon; planes: PlayerPlane at .* AIPlane at ", log);
+            // While the player holds its fire, the AI plane fires at it (its missile or shell out of the game's pools).
+            Assert.Matches("host: the AI plane fires (a missile|its cannon) at the player", log);
             Assert.Contains("host: battle ended: GameResult=Win, PopPage_GameOverMap shows", log);
             Assert.Contains("game-server:   rpc CalcBattleResult -> code 0", log);
             Assert.Contains("host: back on MainPage after the battle", log);
