@@ -11,7 +11,8 @@ namespace Game.Tests
     // One run of the host for a pilot who skips the opening battle (the tutorial's own skip, once the login has
     // imported their data): Level1 takes them to Level2_3D, whose main page shows; the host's player then opens the
     // settings, the mail and the store from the main page and closes each, changes the language and back, and flies a
-    // mission from the map.
+    // mission from the map (on tilt control, which this pilot keeps, the player can't turn to the AI plane after holding
+    // its fire: they meet again once the map's edge turns the player back, about frame 2200).
     public sealed class GarageRun
     {
         public readonly int ExitCode;
@@ -30,7 +31,7 @@ namespace Game.Tests
             var console = Console.Out;
             var log = new StringWriter();
             Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(1500); }
+            try { ExitCode = Host.Program.Run(2500); }
             finally
             {
                 Console.SetOut(console);
