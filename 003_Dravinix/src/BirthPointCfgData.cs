@@ -320,7 +320,7 @@ namespace Dravinix
                 case Dravinix.Base.EF5.GameMode.PVP_STIME:
                     key = "pvp";
                     break;
-                case Dravinix.Base.EF5.GameMode.DuelBattle_VS_AI:
+                case Dravinix.Base.EF5.GameMode.Map_Duel:
                     key = "duel";
                     break;
                 case Dravinix.Base.EF5.GameMode.TourBattle_R:

@@ -104,8 +104,8 @@ public class BattleResultCalcSimulator
         switch (gameMode)
         {
             case EF5.GameMode.Map_Defence:
-            case EF5.GameMode.Map_School:
-            case EF5.GameMode.Map_Pakistan:
+            case EF5.GameMode.Map_Duel:
+            case EF5.GameMode.Map_Survival:
             case EF5.GameMode.Map_Sudan:
             case EF5.GameMode.Map_China:
             case EF5.GameMode.Map_USA:

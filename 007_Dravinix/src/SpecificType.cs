@@ -78,7 +78,7 @@ public enum SpecificType : byte
     KuziSolider = 68,
     LaserBombBoss = 69,
     Leader = 70,
-    LocalNPC = 71,
+    LocalNPC = Player,
     LocalPlayer = 72,
     Ltalex = 73,
     Missile = 74,

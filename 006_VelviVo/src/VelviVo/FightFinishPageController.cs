@@ -121,10 +121,10 @@ namespace VelviVo
                     case GameMode.Mission_KillAll:
                     case GameMode.Mission_SaveCaptain:
                     case GameMode.Mission_KillAll_Time:
-                    case GameMode.Mission_KillAll_EnemyWave:
+                    case GameMode.Map_Survival:
                     case GameMode.Mission_Calc_Cost:
                     case GameMode.Map_Defence:
-                    case GameMode.Mission_PointMatch:
+                    case GameMode.Map_Duel:
                     case GameMode.Mission_SaveShip:
                     case GameMode.Tutorial:
                     case GameMode.TutorialMission:
