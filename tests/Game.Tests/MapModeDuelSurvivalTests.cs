@@ -49,7 +49,7 @@ namespace Game.Tests
             Assert.Equal((GameResult.LOSE, 0, 2, 0), (lost.GameResult, lost.TeammateScore, lost.OpponentScore, lost.VicGold));
         }
 
-        // Survival level 1 is two waves of one level-1 AI plane each within 40 s; a won survival pays the row's reward,
+        // Survival level 1 is two waves of one level-1 AI plane each within 30 s; a won survival pays the row's reward,
         // a lost one (the player shot down, or the time up) pays none.
         [Fact]
         public void TheSurvivalsWavesAndRewardAreReadFromItsRow()
@@ -58,7 +58,7 @@ namespace Game.Tests
             var survival = CfgDataCollection.GetMapSurvivalDataMgr().GetSurvivalData(1);
             Assert.Equal(2, survival.MaxWave);
             Assert.All(survival.waveList, w => Assert.Equal((1, 1), (w.unitList[0].level, w.unitList[0].amount)));
-            Assert.Equal((40, 1f), (survival.time, survival.rewardScale));
+            Assert.Equal((30, 1f), (survival.time, survival.rewardScale));
 
             var won = Result("Map_Survival", 1, 2, 0);
             Assert.Equal((GameResult.WIN, 100, 2), (won.GameResult, won.VicGold, won.KillPlaneCnt));
