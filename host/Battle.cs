@@ -37,6 +37,8 @@ namespace Host
             ("game_etc_prefab_BombExplosion_Water", "ExplosionParticlesControl"), ("game_etc_prefab_LaserExplosion_Hit", "ExplosionParticlesControl"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+            // The map missions' other units: the sweep's balloon bomb, the pilotless mission's drone (an AI plane's keeper).
+            ("etc_unit_prefab_BalloonBomb", "Dravinix.BalloonBombHierarchyKeeper"), ("etc_unit_prefab_P1", "AIPlaneHierarchyKeeper"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
@@ -56,6 +58,9 @@ namespace Host
             // The enemy's root carries its hit box (sized by AppearanceControl).
             ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl", "BoxCollider" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
+            // A prefab named by its location: the drone flies under PilotlessControl and carries no trails or missiles.
+            ("etc_unit_prefab_P1", new[] { "UnitManager", "MissileTarget", "PilotlessControl", "BoxCollider" }, new[] { "Fighter" }),
+            ("BalloonBombHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BalloonBombControl", "CapsuleCollider", "MeshRenderer" }, new string[0]),
         };
         const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
         // The HUD's panels (017 TweenHUDPanelPart) and the off-screen pose each slides in from, as the prefab sets it.
@@ -86,8 +91,9 @@ namespace Host
             }
             var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
             var root = go.AddComponent(component);
+            var key = Array.Exists(RootParts, r => r.Keeper == location) ? location : component.Name;
             foreach (var (keeper, parts, nodes) in RootParts)
-                if (component.Name == keeper) BuildPrefabNodes(root, parts, nodes);
+                if (keeper == key) BuildPrefabNodes(root, parts, nodes);
             // A missile's fields of its own kind (the missile it chases) are set when it flies, not held by the prefab.
             FillBattleFields(root, root is MissileTrace ? 0 : 3);
             // The HUD's cannon button fires while held: its event trigger calls the page's press and release.
@@ -155,6 +161,8 @@ namespace Host
                 chunk.Materials = new System.Collections.Generic.List<Material>();
                 for (var i = 0; i < 14; i++) chunk.Materials.Add(new Material((Shader)null) { name = "M" + (i + 1) });
             }
+            // A balloon takes one of its materials at random.
+            if (keeper is Dravinix.BalloonBombHierarchyKeeper balloon) balloon.Materials = new[] { new Material((Shader)null) { name = "Balloon" } };
             var named = new System.Collections.Generic.Dictionary<string, Transform>();
             foreach (var node in nodes)
             {
@@ -225,6 +233,9 @@ namespace Host
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
             // The map missions' terrain (config_map: the mission at p1 flies over HL).
             EngineLoop.RegisterScene("HL", BuildTerrain);
+            // The sweep mission's terrain (p6) and the pilotless mission's (p7).
+            EngineLoop.RegisterScene("DXG", BuildTerrain);
+            EngineLoop.RegisterScene("PY", BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.

@@ -99,6 +99,8 @@ namespace Host
             _loadingPagePrefab = false;
             if (go.GetComponent<CanvasGroup>() == null) go.AddComponent<CanvasGroup>();
             FillSerializedFields(go.GetComponent(page), 1);
+            // The map's chest, where a chest won in a mission flies to (PopPage_ChestAnim finds it by path).
+            if (page.Name == "MapUIPage") Child(go.transform.Find("Right") ?? Child(go.transform, "Right").transform, "Chest");
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {

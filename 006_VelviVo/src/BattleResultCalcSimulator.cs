@@ -108,8 +108,8 @@ public class BattleResultCalcSimulator
             case EF5.GameMode.Map_Pakistan:
             case EF5.GameMode.Map_Sudan:
             case EF5.GameMode.Map_China:
-            case EF5.GameMode.Map_USA:
-            case EF5.GameMode.Map_Europe:
+            case EF5.GameMode.Map_Sweep:
+            case EF5.GameMode.Map_Pilotless:
             case EF5.GameMode.Map_Boss:
             case EF5.GameMode.Map_Pat:
                 result0 = BattleResultCalc_MapMode.CalcResult(paramDict, myIdHash);

@@ -120,11 +120,11 @@ namespace VelviVo
                     case GameMode.Mission_KillBoss:
                     case GameMode.Mission_KillAll:
                     case GameMode.Mission_SaveCaptain:
-                    case GameMode.Mission_KillAll_Time:
+                    case GameMode.Map_Sweep:
                     case GameMode.Mission_KillAll_EnemyWave:
                     case GameMode.Mission_Calc_Cost:
                     case GameMode.Map_Defence:
-                    case GameMode.Mission_PointMatch:
+                    case GameMode.Map_Pilotless:
                     case GameMode.Mission_SaveShip:
                     case GameMode.Tutorial:
                     case GameMode.TutorialMission:
