@@ -119,10 +119,10 @@ namespace VelviVo
                         break;
                     case GameMode.Mission_KillBoss:
                     case GameMode.Map_Spy:
-                    case GameMode.Mission_SaveCaptain:
+                    case GameMode.Map_Pilotless:
                     case GameMode.Map_Blitz:
                     case GameMode.Map_Survival:
-                    case GameMode.Mission_Calc_Cost:
+                    case GameMode.Map_Sweep:
                     case GameMode.Map_Defence:
                     case GameMode.Map_Duel:
                     case GameMode.Mission_SaveShip:
