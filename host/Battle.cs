@@ -37,6 +37,8 @@ namespace Host
             ("game_etc_prefab_BombExplosion_Water", "ExplosionParticlesControl"), ("game_etc_prefab_LaserExplosion_Hit", "ExplosionParticlesControl"),
             // Weapon models carry their mesh on the root.
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
+            // The air raid's ground target.
+            ("etc_unit_prefab_RadarUnit", "RadarUnitHierarchyKeeper"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
@@ -56,6 +58,8 @@ namespace Host
             // The enemy's root carries its hit box (sized by AppearanceControl).
             ("AIPlaneHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "AIControl", "BoxCollider" },
              new[] { "Fighter/TL", "Fighter/TR", "Fighter/ML0", "Fighter/ML1", "Fighter/MR0", "Fighter/MR1" }),
+            // A ground unit's root carries its model's renderer and its hit box.
+            ("RadarUnitHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BoxCollider", "MeshRenderer" }, new string[0]),
         };
         const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
         // The HUD's panels (017 TweenHUDPanelPart) and the off-screen pose each slides in from, as the prefab sets it.

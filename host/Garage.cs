@@ -80,6 +80,8 @@ namespace Host
             // The map's mission and boss buildings and the dialog bubble: prefabs named apart from their classes.
             foreach (var building in new[] { "ui_prefab_UIMapBuilding_Common", "ui_prefab_UIMapBuilding_Boss" })
                 YooAsset.AssetProvider.Register(building, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
+            // A won boss building becomes the gold resource building.
+            YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_ResGold", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Resource").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
         }
 
@@ -105,6 +107,8 @@ namespace Host
                 scroll.viewport = Child(scroll, "Viewport").GetComponent<RectTransform>();
                 scroll.content = Child(scroll.viewport, "Content").GetComponent<RectTransform>();
             }
+            // The map page's chest, where a won chest flies to (PopPage_ChestAnim finds it by path).
+            if (page.Name == "MapUIPage") Child(Child(go.transform, "Right").transform, "Chest");
             return PagePrefabs[location] = go;
         }
 

@@ -326,7 +326,7 @@ namespace Dravinix
                 case Dravinix.Base.EF5.GameMode.TourBattle_R:
                     key = "sweep";
                     break;
-                case Dravinix.Base.EF5.GameMode.AntiAir_L:
+                case Dravinix.Base.EF5.GameMode.Map_AirRaid:
                     key = "airRaid";
                     break;
                 default:

@@ -111,7 +111,7 @@ public class BattleResultCalcSimulator
             case EF5.GameMode.Map_USA:
             case EF5.GameMode.Map_Europe:
             case EF5.GameMode.Map_Boss:
-            case EF5.GameMode.Map_Pat:
+            case EF5.GameMode.Map_AirRaid:
                 result0 = BattleResultCalc_MapMode.CalcResult(paramDict, myIdHash);
                 break;
 

@@ -18,5 +18,5 @@ public static class DynamicKey
     public const byte PlaneCode = 149;
     public const byte SetModelCode = 135;
     public const byte ShieldEndTime = 138;
-    public const byte UnitProperty = 158;
+    public const byte UnitProperty = 122;
 }

@@ -10,7 +10,7 @@ namespace Dravinix
         public const byte FireWeaponMissileType = 190;
         public const byte InitOrientation = 164;
         public const byte InitPosition = 163;
-        public const byte OnShip = 122;
+        public const byte OnShip = 139;
         public const byte PlaneCode = 149;
         public const byte PlaneSkin = 56;
         public const byte SpecificType = 165;

@@ -102,7 +102,7 @@ namespace Photon
         public const byte UnitCode = 149;
         public const byte UnitFlag = 166;
         public const byte UnitHashCode = 186;
-        public const byte UnitProperties = 158;
+        public const byte UnitProperties = 122;
         public const byte UnitType = 168;
         public const byte WorldPos = 163;
     }

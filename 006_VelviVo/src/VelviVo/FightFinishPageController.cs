@@ -117,13 +117,14 @@ namespace VelviVo
                     case GameMode.InfiniteBattleFleetStrike:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverInfiniteBattle");
                         break;
-                    case GameMode.Mission_KillBoss:
+                    case GameMode.Map_Boss:
                     case GameMode.Mission_KillAll:
                     case GameMode.Mission_SaveCaptain:
                     case GameMode.Mission_KillAll_Time:
                     case GameMode.Mission_KillAll_EnemyWave:
                     case GameMode.Mission_Calc_Cost:
                     case GameMode.Map_Defence:
+                    case GameMode.Map_AirRaid:
                     case GameMode.Mission_PointMatch:
                     case GameMode.Mission_SaveShip:
                     case GameMode.Tutorial:
