@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Dravinix;
+using Dravinix.Base.EF5;
+using UnityEngine;
+using VelviVo;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The map's air raid (p8) and boss (p9) missions, through the steps their controllers and the map take, with the
+    // battle prefabs the host builds.
+    public class MapModeAirRaidBossTests
+    {
+        static void Setup()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            var host = typeof(Host.Program);
+            ((System.Collections.IDictionary)host.GetField("BattlePrefabCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            YooAsset.AssetProvider.Resolver = (Func<string, Type, UnityEngine.Object>)Delegate.CreateDelegate(typeof(Func<string, Type, UnityEngine.Object>),
+                host.GetMethod("ResolveBattlePrefab", BindingFlags.NonPublic | BindingFlags.Static));
+        }
+
+        // MapCtl_AirRaid.CreateEtcAI: level 1's unit pack and the terrain's coordinate give a radar that the unit factory
+        // builds with its table's HP; the type it reports when destroyed is the one the level counts toward its target.
+        [Fact]
+        public void TheAirRaidsRadarIsBuiltWithItsHpAndItsKillCountsTowardTheLevelsTarget()
+        {
+            Setup();
+            var level = CfgDataCollection.GetMapAirRaidDataMgr().GetAirRaidData(1);
+            var pack = CfgDataCollection.GetMapAirRaidUnitCoordMgr().GetEtcUnitPackList(1).Single();
+            var coord = CfgDataCollection.GetEtcUnitCoordCfgData().GetUnitCoord(TerrainName.HL, pack.unitType, pack.GetCoordIdxList(TerrainName.HL).Single());
+            var radar = new CloudContainer().CreateUnit(new UnitPos(pack.unitType, pack.unitLev) { camp = Camp.EnemySideByPlayer, position = coord.Position, angle = coord.Angle }).UnitManager;
+            Assert.IsType<RadarUnitAction>(radar.Action);
+            Assert.Equal(100f, (float)radar.Action.HP);
+            Assert.Equal(new Vector3(0, 1500, 3000), radar.transform.position);
+            Assert.Equal(1, level.tagetAmt[radar.SpecificType]);
+        }
+
+        // UGUIMapBuilding_Common.ShowBoss reads the boss level's data as the map loads; the boss of its last wave is a
+        // plane the unit factory arms and gives its AI.
+        [Fact]
+        public void TheBossBuildingShowsItsLevelAndItsBossIsAnArmedAIPlane()
+        {
+            Setup();
+            var building = new GameObject("p9").AddComponent<UGUIMapBuilding_Common>();
+            building.SetBuildingData(new MapBuilding_Boss { PosId = "p9", BuildingType = MapBuildingType.Boss, GameMode = GameMode.Map_Boss, MatchLevel = 1 });
+            Assert.Equal("1", building.Level);
+            Assert.Equal("Icon_Boss", building.Icon);
+            var boss = CfgDataCollection.GetMapBossDataMgr().GetBossData(1);
+            Assert.Equal(1, boss.MaxWave);
+            var plane = new CloudContainer().CreateUnit(new UnitPos(SpecificType.Boss, boss.bossID) { camp = Camp.EnemySideByPlayer, position = new Vector3(0, 2000, 0) }).UnitManager;
+            Assert.IsType<AIPlaneAction>(plane.Action);
+            Assert.Equal(UnitType.AIPlane, plane.UnitType);
+            Assert.True(((AIPlaneAction)plane.Action).PlaneProperty.TotalHP > 0);
+        }
+    }
+}
