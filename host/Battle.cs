@@ -39,6 +39,8 @@ namespace Host
             ("missile_prefab_", "MeshRenderer"), ("bomb_prefab_", "MeshRenderer"), ("ui_prefab_ArrowRadar", "Dravinix.ArrowBehaviour"), ("ui_prefab_MissileArrowRadar", "Dravinix.ArrowBehaviour"),
             // The map missions' other units: the sweep's balloon bomb, the pilotless mission's drone (an AI plane's keeper).
             ("etc_unit_prefab_BalloonBomb", "Dravinix.BalloonBombHierarchyKeeper"), ("etc_unit_prefab_P1", "AIPlaneHierarchyKeeper"),
+            // The air raid's ground target.
+            ("etc_unit_prefab_RadarUnit", "RadarUnitHierarchyKeeper"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
@@ -61,6 +63,8 @@ namespace Host
             // A prefab named by its location: the drone flies under PilotlessControl and carries no trails or missiles.
             ("etc_unit_prefab_P1", new[] { "UnitManager", "MissileTarget", "PilotlessControl", "BoxCollider" }, new[] { "Fighter" }),
             ("BalloonBombHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BalloonBombControl", "CapsuleCollider", "MeshRenderer" }, new string[0]),
+            // A ground unit's root carries its model's renderer and its hit box.
+            ("RadarUnitHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BoxCollider", "MeshRenderer" }, new string[0]),
         };
         const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
         // The HUD's panels (017 TweenHUDPanelPart) and the off-screen pose each slides in from, as the prefab sets it.

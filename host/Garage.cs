@@ -83,6 +83,8 @@ namespace Host
             foreach (var building in new[] { "ui_prefab_UIMapBuilding_Common", "ui_prefab_UIMapBuilding_Boss" })
                 YooAsset.AssetProvider.Register(building, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Common").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_DrGhost", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_DrGhost").AssetObject);
+            // A won boss building becomes the gold resource building.
+            YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_ResGold", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Resource").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
         }
 

@@ -117,7 +117,7 @@ namespace VelviVo
                     case GameMode.InfiniteBattleFleetStrike:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverInfiniteBattle");
                         break;
-                    case GameMode.Mission_KillBoss:
+                    case GameMode.Map_Boss:
                     case GameMode.Map_Spy:
                     case GameMode.Map_Pilotless:
                     case GameMode.Map_Blitz:
@@ -125,7 +125,7 @@ namespace VelviVo
                     case GameMode.Map_Sweep:
                     case GameMode.Map_Defence:
                     case GameMode.Map_Duel:
-                    case GameMode.Mission_SaveShip:
+                    case GameMode.Map_AirRaid:
                     case GameMode.Tutorial:
                     case GameMode.TutorialMission:
                     case GameMode.DrGhost:
