@@ -268,9 +268,7 @@ namespace Host
             // Past the hold, with the AI plane off its nose, the player turns toward it on the joystick; lets go once it is ahead.
             var to = player != null && ai != null ? ai.position - player.position : Vector3.zero;
             SteerMapBattle(Vector3.Angle(player?.forward ?? Vector3.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
-            Tap(hud, "ClickMissileFire");
-            HoldCannon(hud, true);
-            FingerSteps.Enqueue(() => HoldCannon(hud, false));
+            FireMissileAndCannon(hud);
             return false;
         }
 
@@ -524,6 +522,13 @@ namespace Host
             else if (down) ExecuteEvents.Execute(button, data, ExecuteEvents.pointerDownHandler);
             else ExecuteEvents.Execute(button, data, ExecuteEvents.pointerUpHandler);
         }
+        // The missile button tapped and the cannon button pressed for one frame.
+        static void FireMissileAndCannon(Component hud)
+        {
+            Tap(hud, "ClickMissileFire");
+            HoldCannon(hud, true);
+            FingerSteps.Enqueue(() => HoldCannon(hud, false));
+        }
         static void PlayTutorialManoeuvres(string state)
         {
             if (FingerSteps.Count > 0) { FingerSteps.Dequeue()(); return; }
@@ -554,9 +559,7 @@ namespace Host
             else if (hud != null && state == "e14_ShowWeapon" && EngineLoop.FrameCount % 15 == 0)
             {
                 if (StepsDone.Add(state)) Console.WriteLine($"host: the player fires at the enemy (frame {EngineLoop.FrameCount})");
-                Tap(hud, "ClickMissileFire");
-                HoldCannon(hud, true);
-                FingerSteps.Enqueue(() => HoldCannon(hud, false));
+                FireMissileAndCannon(hud);
             }
             else if (state == "e15_DestroyEnemyComplete" && StepsDone.Add(state))
                 Console.WriteLine($"host: the enemy is shot down, and the guide says so (frame {EngineLoop.FrameCount})");

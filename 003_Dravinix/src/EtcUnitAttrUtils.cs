@@ -12,7 +12,7 @@ namespace Dravinix
         public static int GetKillEtcUnitRewardGold(SpecificType specificType, int level)
         {
             int gold = 0;
-            if (specificType == SpecificType.Radar)
+            if (specificType == SpecificType.RadarUnit)
             {
                 var attr = CfgDataCollection.GetRadarAttrCfgData().GetRadarUnitAttr(level);
                 gold = attr == null ? 0 : attr.gold;

@@ -79,7 +79,7 @@ public class CloudContainer
                     parameters.Add((byte)UnitParamKey.MissileProperties, missileProperty);
                 }
                 break;
-            case SpecificType.Radar:
+            case SpecificType.RadarUnit:
                 {
                     RadarUnitAttr radarAttr = CfgDataCollection.GetRadarAttrCfgData().GetRadarUnitAttr(grade);
 

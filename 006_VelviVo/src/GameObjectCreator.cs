@@ -178,7 +178,7 @@ public static class GameObjectCreator
             case SpecificType.BalloonBomb:
             case SpecificType.AAGun:
             case SpecificType.AAMissile:
-            case SpecificType.Radar:
+            case SpecificType.RadarUnit:
             case SpecificType.FlightDeckShip:
             case SpecificType.DestroyerShip:
             case SpecificType.ShipIsland:
@@ -257,7 +257,7 @@ public static class GameObjectCreator
         bool isOnShip = parameters.ContainsKey((byte)ByteCode.OnShip) && parameters.Get((byte)ByteCode.OnShip, (byte)0) > 0;
         switch (specificType)
         {
-            case SpecificType.Radar:
+            case SpecificType.RadarUnit:
                 prefabName = "RadarUnit";
                 break;
             case SpecificType.BalloonBomb:

@@ -11,8 +11,8 @@ namespace Game.Tests
     // One run of the host for a pilot who skips the opening battle (the tutorial's own skip, once the login has
     // imported their data): Level1 takes them to Level2_3D, whose main page shows; the host's player then opens the
     // settings, the mail and the store from the main page and closes each, changes the language and back, and flies a
-    // mission from the map (on tilt control, which this pilot keeps, the player can't turn to the AI plane after holding
-    // its fire: they meet again once the map's edge turns the player back, about frame 2200).
+    // mission from the map. The pilot has chosen the control pad, as the tutorial's control page has a new player do, so
+    // the player can turn to the AI plane after holding its fire.
     public sealed class GarageRun
     {
         public readonly int ExitCode;
@@ -25,7 +25,10 @@ namespace Game.Tests
             Action skip = () =>
             {
                 if (ClientData.PlayerId != 0 && !ProfileMgr.TutorialProfile.IsComplete(TutorialStage.Start))
+                {
                     ProfileMgr.TutorialProfile.SkipTutorialStage(TutorialStage.Start);
+                    ProfileMgr.LocalUserProfile.IsControlPad = true;
+                }
             };
             Messenger.AddListener("UserProfileUpdate", skip);
             var console = Console.Out;

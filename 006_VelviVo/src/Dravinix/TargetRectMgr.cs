@@ -50,7 +50,7 @@ namespace Dravinix
             }
 
             if (GameModeHelper.IsFleetStrikeMode(gameMode) &&
-                (unitManager.SpecificType == SpecificType.Radar ||
+                (unitManager.SpecificType == SpecificType.RadarUnit ||
                  unitManager.SpecificType == SpecificType.Flag))
             {
                 return false;

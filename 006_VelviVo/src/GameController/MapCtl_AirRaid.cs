@@ -88,8 +88,8 @@ namespace GameController
         {
             BattlefieldMsgNotifier.Inst.RepeatUpdateDisplayTime();
 
-            SpecificType type1 = SpecificType.RadarStation;
-            SpecificType type2 = SpecificType.RadarStation;
+            SpecificType type1 = SpecificType.RadarUnit;
+            SpecificType type2 = SpecificType.RadarUnit;
             int amt1 = 0;
             int amt2 = 0;
 
@@ -99,7 +99,7 @@ namespace GameController
                 string iconName = string.Empty;
                 switch (pair.Key)
                 {
-                    case SpecificType.RadarStation:
+                    case SpecificType.RadarUnit:
                         iconName = "Icon_Radar";
                         break;
 

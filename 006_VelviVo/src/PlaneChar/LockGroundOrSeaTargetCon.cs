@@ -21,7 +21,7 @@ namespace PlaneChar
                 if (item.UnitManager.SpecificType == SpecificType.Tank) {
                     return true;
                 }
-                if (item.UnitManager.SpecificType == SpecificType.Radar) {
+                if (item.UnitManager.SpecificType == SpecificType.RadarUnit) {
                     return true;
                 }
             }
