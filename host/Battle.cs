@@ -237,13 +237,9 @@ namespace Host
             EngineLoop.RegisterScene("DefenceTrain", BuildTerrain);
             // The map missions' terrain (config_map: the mission at p1 flies over HL).
             EngineLoop.RegisterScene("HL", BuildTerrain);
-            // The battle system's terrains (TerrainNameHelper), one of which the event battles fly over at random.
-            foreach (var terrain in new[] { "HY", "CZ", "FM", "DFHL", "TC", "FS", "KS" }) EngineLoop.RegisterScene(terrain, BuildTerrain);
-            // The blitz mission at p4 flies over XS (the spy mission at p5 over HY).
-            EngineLoop.RegisterScene("XS", BuildTerrain);
-            // The sweep mission's terrain (p6) and the pilotless mission's (p7).
-            EngineLoop.RegisterScene("DXG", BuildTerrain);
-            EngineLoop.RegisterScene("PY", BuildTerrain);
+            // The battle system's terrains (TerrainNameHelper), one of which the event battles fly over at random, and the
+            // other missions' (config_map: blitz at p4 over XS, spy at p5 over HY, sweep at p6 over DXG, pilotless at p7 over PY).
+            foreach (var terrain in new[] { "HY", "CZ", "FM", "DFHL", "TC", "FS", "KS", "XS", "DXG", "PY" }) EngineLoop.RegisterScene(terrain, BuildTerrain);
         }
 
         // The loading scene: its UI root and Level3 with the logo.

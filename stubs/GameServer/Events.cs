@@ -1,7 +1,6 @@
 // Event-battle part of the game-server stand-in (MapLogic:RecordAttackDrGhost): each player's DrGhost attacks, kept in
 // the player's "ActivityMode" JSON string ({"DrGhost":{"tms":<attacks>,"cst":<cooling start time>}}), which the
 // player's profile reads at the next login.
-using System;
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -14,9 +13,7 @@ namespace GameServerStandIn
         {
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
-            JsonObject activity;
-            try { activity = JsonNode.Parse(player["ActivityMode"]?.ToString() ?? "{}") as JsonObject ?? new JsonObject(); }
-            catch (Exception) { activity = new JsonObject(); }
+            var activity = (JsonObject)JsonNode.Parse(player["ActivityMode"]?.ToString() ?? "{}");
             var drGhost = activity["DrGhost"] as JsonObject ?? new JsonObject();
             drGhost["tms"] = ((int?)drGhost["tms"] ?? 0) + 1;
             drGhost["cst"] = args.Count > 0 ? args[0]?.DeepClone() : null;
