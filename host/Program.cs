@@ -11,7 +11,7 @@ namespace Host
     public static partial class Program
     {
         public const int MainPageShown = 0, StoppedAfterFrames = 2;
-        public const int GameServerPort = 37180;
+        public const int GameServerPort = 27180;
         public const float FrameSeconds = 1f / 30f;
         // The sign-in and billing host the OneSDKMgr prefab holds (data/ServerState.json names the server-state address).
         public static readonly string SdkHost = $"http://127.0.0.1:{GameServerPort}/";
@@ -30,7 +30,7 @@ namespace Host
             ResetRunState();
             // The game's servers: server state, JSON-RPC game server, sign-in and billing, on 127.0.0.1 only.
             using var server = GameServerStandIn.GameServer.Start(GameServerPort);
-            using var realtime = RealtimeServerStandIn.RealtimeServer.Start(37180);
+            using var realtime = RealtimeServerStandIn.RealtimeServer.Start(27180);
             Console.WriteLine("host: registering scenes Level0 and Level1");
             EngineLoop.RegisterScene(0, "Level0", BuildLevel0);
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);

@@ -30,7 +30,7 @@ namespace GameServerStandIn
             _acceptThread.Start();
         }
 
-        public static GameServer Start(int port = 37180)
+        public static GameServer Start(int port = 27180)
         {
             var server = new GameServer(port);
             s_Current = server;

@@ -49,8 +49,8 @@ namespace Game.Tests
         public void AccountSignsUpLogsInByCodeAndBindsAPhoneOnlyWithItsCode()
         {
             Start();
-            using var server = GameServer.Start(37188);
-            var sdk = StartSdk(37188);
+            using var server = GameServer.Start(27188);
+            var sdk = StartSdk(27188);
             var email = NewEmail();
             SignUpAndLogIn(sdk, email);
             Assert.True(OneSDKAccountMgr.IsLogin);
@@ -79,14 +79,14 @@ namespace Game.Tests
         public void AnOrderStaysUnpaidAndIsNeitherSuppliedNorVerified()
         {
             Start();
-            using var server = GameServer.Start(37189);
-            var sdk = StartSdk(37189);
+            using var server = GameServer.Start(27189);
+            var sdk = StartSdk(27189);
             SignUpAndLogIn(sdk, NewEmail());
 
             var order = JobWait.Wait(sdk.CreateOrder(new IapOrderSignResult
             {
                 ProductId = "diamond_60", ProductName = "60 Diamonds", Price = "6.00", Currency = "CNY", RoleId = OneSDKAccountMgr.RoleId,
-                PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:37189/notify",
+                PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:27189/notify",
             }, "{}", "{}", "{}"));
             Assert.True(order.Successful);
             var token = order.Data.OrderNo;

@@ -79,8 +79,8 @@ namespace Game.Tests
         [Fact]
         public void LoginPopupChecksItsInputsAndLogsInByVerifyCode()
         {
-            using var server = GameServer.Start(37190);
-            Open(37190);
+            using var server = GameServer.Start(27190);
+            Open(27190);
             LoginResult loggedIn = null;
             LanviRoPopupLogin.OnLoginSuccess = r => loggedIn = r;
             var popup = Pop<LanviRoPopupLogin>();
@@ -127,8 +127,8 @@ namespace Game.Tests
         [Fact]
         public void RegisterPopupChecksCodeAndPasswordsThenRegistersAndCloses()
         {
-            using var server = GameServer.Start(37191);
-            Open(37191);
+            using var server = GameServer.Start(27191);
+            Open(27191);
             var popup = Pop<LanviRoPopupRegister>();
             var registered = false;
             popup.OnRegisterSuccess = () => registered = true;
@@ -163,8 +163,8 @@ namespace Game.Tests
         [Fact]
         public void ResetPasswordPopupRefusesAnUnknownAccountAndResetsAKnownOne()
         {
-            using var server = GameServer.Start(37192);
-            var sdk = Open(37192);
+            using var server = GameServer.Start(27192);
+            var sdk = Open(27192);
             var email = AccountJobTests.NewEmail();
             AccountJobTests.SignUpAndLogIn(sdk, email);
             var popup = Pop<LanviRoPopupResetPass>();
@@ -219,8 +219,8 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterChangesPasswordAndEmailAfterTheVerifyStep()
         {
-            using var server = GameServer.Start(37193);
-            var sdk = Open(37193);
+            using var server = GameServer.Start(27193);
+            var sdk = Open(27193);
             var email = AccountJobTests.NewEmail();
             AccountJobTests.SignUpAndLogIn(sdk, email);
             var center = AccountCenter();
@@ -269,8 +269,8 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterBindsAPhoneAndThePopupsSetTheUserNameAndRealName()
         {
-            using var server = GameServer.Start(37194);
-            var sdk = Open(37194);
+            using var server = GameServer.Start(27194);
+            var sdk = Open(27194);
             AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
             var center = AccountCenter();
 
@@ -321,13 +321,13 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterListsTheUnpaidOrderAndNoCouponsAndDeletingNeedsASecondConfirm()
         {
-            using var server = GameServer.Start(37195);
-            var sdk = Open(37195);
+            using var server = GameServer.Start(27195);
+            var sdk = Open(27195);
             AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
             Assert.True(JobWait.Wait(sdk.CreateOrder(new IapOrderSignResult
             {
                 ProductId = "diamond_60", ProductName = "60 Diamonds", Price = "6.00", Currency = "CNY", RoleId = OneSDKAccountMgr.RoleId,
-                PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:37195/notify",
+                PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:27195/notify",
             }, "{}", "{}", "{}")).Successful);
             var center = AccountCenter();
 

@@ -114,7 +114,7 @@ namespace Game.Tests
             var dialog = new GameObject("ConfirmPage", typeof(RectTransform), typeof(DialogPage));
             dialog.transform.SetParent(holder.transform, false);
             YooAsset.AssetProvider.Register("ui_prefab_ConfirmPage", dialog);
-            ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"up\",\"url\":\"http://127.0.0.1:37186/index\",\"state\":0},{\"id\":\"down\",\"url\":\"http://127.0.0.1:37187/index\",\"state\":1}]}"));
+            ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"up\",\"url\":\"http://127.0.0.1:27186/index\",\"state\":0},{\"id\":\"down\",\"url\":\"http://127.0.0.1:27187/index\",\"state\":1}]}"));
             ServerConfig.SelectedServer = "down";
             var page = (SelectServerPage)PageMgr.ShowBasePage("SelectServerPage");
             var started = false;

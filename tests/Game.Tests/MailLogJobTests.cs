@@ -13,7 +13,7 @@ namespace Game.Tests
     // game-server stand-in (the table is made first), then the server's records are stored.
     public class MailLogJobTests
     {
-        const int Port = 37184;
+        const int Port = 27184;
 
         static MailHandler NewMailHandler(int teamId)
         {

@@ -45,8 +45,8 @@ namespace Game.Tests
         [Fact]
         public void CallReachesTheServerAndItsResultReachesTheCallerAndTheImport()
         {
-            using var server = GameServerStandIn.GameServer.Start(37182);
-            InitAsLevel1("http://127.0.0.1:37182/index");
+            using var server = GameServerStandIn.GameServer.Start(27182);
+            InitAsLevel1("http://127.0.0.1:27182/index");
 
             var login = JobWait.Wait(Client.BlockedRequest("Login", new Dictionary<string, object>(), "rpc-device"));
             Assert.True(login.Success);
@@ -63,8 +63,8 @@ namespace Game.Tests
         [Fact]
         public void RefusalsGoToTheirHandlers()
         {
-            using var server = GameServerStandIn.GameServer.Start(37183);
-            InitAsLevel1("http://127.0.0.1:37183/index");
+            using var server = GameServerStandIn.GameServer.Start(27183);
+            InitAsLevel1("http://127.0.0.1:27183/index");
 
             // An unknown method: the server's error code reaches the caller; it is no network error.
             var unknown = JobWait.Wait(Client.Request("NoSuchLogic:NoSuchMethod"));
@@ -73,7 +73,7 @@ namespace Game.Tests
             Assert.Empty(networkErrors);
 
             // A server that answers an HTTP error, and one that can't be reached: the network error handler.
-            InitAsLevel1("http://127.0.0.1:37183/missing");
+            InitAsLevel1("http://127.0.0.1:27183/missing");
             Assert.Equal(404, JobWait.Wait(Client.Request("Login")).Code);
             server.Dispose();
             Assert.Equal(400, JobWait.Wait(Client.Request("Login")).Code);

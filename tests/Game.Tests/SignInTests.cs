@@ -19,8 +19,8 @@ namespace Game.Tests
         public void RegisteredAccountLogsInWithItsPasswordAndAWrongOneIsRefused()
         {
             EngineLoop.Reset();
-            using var server = GameServerStandIn.GameServer.Start(37181);
-            var users = new UserServer(new UnityWebRequestRpcClient("http://127.0.0.1:37181/"));
+            using var server = GameServerStandIn.GameServer.Start(27181);
+            var users = new UserServer(new UnityWebRequestRpcClient("http://127.0.0.1:27181/"));
             string email = $"pilot{Guid.NewGuid():N}@example.org";
 
             Assert.True(Wait(users.RequestEmailVerifyCodeWithSpecialEmailAsync("app", email)).Successful);
