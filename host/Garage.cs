@@ -144,7 +144,8 @@ namespace Host
         // or music of an earlier run's world (EngineLoop.Reset destroys it).
         static void ResetRunState()
         {
-            _mainPageStep = _languageSwitches = _mission = 0;
+            _mainPageStep = _languageSwitches = _mission = _nextName = 0;
+            _job = null;
             _battleSeenFrame = -1;
             _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;

@@ -20,14 +20,15 @@ namespace Host
         public static int Main(string[] args)
         {
             int frames = args.Length > 0 ? int.Parse(args[0]) : 5500;
-            if (args.Length > 1) Missions = args[1..];
-            return Run(frames);
+            return Run(frames, args.Length > 1 ? args[1..] : new string[0]);
         }
 
-        /// <summary>Runs the game from its first scene; returns MainPageShown or StoppedAfterFrames.</summary>
-        public static int Run(int frames)
+        /// <summary>Runs the game from its first scene, then the jobs named (none: the default run's taps); returns
+        /// MainPageShown or StoppedAfterFrames.</summary>
+        public static int Run(int frames, params string[] names)
         {
             ResetRunState();
+            ReadNames(names);
             // The game's servers: server state, JSON-RPC game server, sign-in and billing, on 127.0.0.1 only.
             using var server = GameServerStandIn.GameServer.Start(GameServerPort);
             using var realtime = RealtimeServerStandIn.RealtimeServer.Start(27180);

@@ -101,6 +101,12 @@ namespace Host
                 case 0 when main != null && ShownPage("VelviVo.LoadingPage") == null: // once the loading page is gone
                     ReportMainPage(main);
                     ReportScenery();
+                    if (Names != null)
+                    {
+                        // The jobs named on the command line, in place of the default run's taps.
+                        _mainPageStep = 50;
+                        return;
+                    }
                     Console.WriteLine($"host: the player taps settings on MainPage (frame {EngineLoop.FrameCount})");
                     Tap(main, "OnTapSetting");
                     break;
@@ -199,6 +205,10 @@ namespace Host
                     break;
                 case 34 when main != null && ShownPage("VelviVo.MapUIPage") == null:
                     Console.WriteLine($"host: back on MainPage after the battle (frame {EngineLoop.FrameCount})");
+                    _mainPageStep = Names == null ? 40 : 50;
+                    return;
+                case 50 when PlayNamedJobs(main):
+                    Console.WriteLine($"host: the named jobs are done (frame {EngineLoop.FrameCount})");
                     _mainPageStep = 40;
                     return;
                 default: return;

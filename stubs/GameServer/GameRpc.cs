@@ -52,6 +52,8 @@ namespace GameServerStandIn
             var code = result["code"] == null ? 0 : (int)result["code"];
             response.AddHeader("JsonRPC-Code", code.ToString());
             Console.WriteLine($"game-server:   rpc {method} -> code {code}");
+            // What was sent and what came back, cut short.
+            if (method != null && method != "Login") Console.WriteLine($"game-server:     sent {Short(args?.ToJsonString())}, answered {Short(result.ToJsonString())}");
             return result.ToJsonString();
         }
 
@@ -78,7 +80,10 @@ namespace GameServerStandIn
                     var info = new JsonObject { ["id"] = id, ["UserAlias"] = p["UserAlias"]?.DeepClone(), ["Level"] = p["Level"]?.DeepClone(), ["UserAvatar"] = p["UserAvatar"]?.DeepClone() };
                     return new JsonObject { ["ServerTime"] = NowMs, ["#result"] = info };
                 }
-                default: return new JsonObject { ["ServerTime"] = NowMs };
+                // Each area's methods (stubs/GameServer/<Area>.cs); the others answer the server time alone.
+                default: return ActivityRpc(method, args, request) ?? SocialRpc(method, args, request) ?? PvpRpc(method, args, request)
+                    ?? WorldRpc(method, args, request) ?? AccountRpc(method, args, request) ?? HangarRpc(method, args, request)
+                    ?? new JsonObject { ["ServerTime"] = NowMs };
             }
         }
 
@@ -144,6 +149,8 @@ namespace GameServerStandIn
             var t = Now;
             return new JsonObject { ["t"] = t, ["et"] = t + 86400, ["n"] = Guid.NewGuid().ToString("N"), ["s"] = "local-signature" };
         }
+
+        private static string Short(string text) => text == null || text.Length <= 400 ? text : text.Substring(0, 400) + "…";
 
         private static JsonObject Error(int code, string msg) => new JsonObject { ["code"] = code, ["errorMsg"] = msg };
     }

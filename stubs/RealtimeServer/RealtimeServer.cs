@@ -189,7 +189,8 @@ namespace RealtimeServerStandIn
                 case "getterritorydata": return new JsonObject { ["data"] = new JsonArray() };
                 case "syncconvsmsg": case "syncconvmsg": case "getmoremsg": return new JsonObject { ["data"] = new JsonObject() };
                 case "readytostart": case "readytostart_cl": case "readytostart_ib": return Ok();
-                default: return RunGroup(s, cmd, data) ?? Fail(CodeUnknownCommand, "unknown command " + cmd);
+                // Each area's commands (stubs/RealtimeServer/<Area>.cs), then the groups'.
+                default: return SocialRun(s, cmd, data) ?? PvpRun(s, cmd, data) ?? WorldRun(s, cmd, data) ?? RunGroup(s, cmd, data) ?? Fail(CodeUnknownCommand, "unknown command " + cmd);
             }
         }
 

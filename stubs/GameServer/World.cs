@@ -1,0 +1,15 @@
+// Leaderboards, profile, pilot academy and world war part of the game-server stand-in: each player's state kept in memory, answered from it and from the request.
+using System.Net;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+    public sealed partial class GameServer
+    {
+        // The area's methods; null for another area's.
+        private JsonObject WorldRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
+        {
+            _ => null,
+        };
+    }
+}
