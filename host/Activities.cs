@@ -1,5 +1,10 @@
 // The main page's tasks, chests, sign-in reward and activities: the jobs the host plays by name.
+using System;
+using System.Linq;
+using Dravinix;
 using UnityEngine;
+using VelviVo;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -7,7 +12,331 @@ namespace Host
     {
         static Job ActivityJobs(string name) => name switch
         {
+            "task" => TaskJob,
+            "chest" => ChestJob,
+            "signin" => SignInJob,
+            "signed" => SignedJob,
+            "newbie" => NewbieJob,
+            "oa" => OaJob,
+            "return" => ReturnJob,
+            "recruits" => RecruitsJob,
             _ => null,
         };
+
+        // What the garage scene holds for these pages: the StatusManager (cross-page flags the daily task page and the
+        // main page read), and the daily task page's three task panels (its prefab's commonTasks, slots s1…s3).
+        static void BuildActivityScene()
+        {
+            AddGameComponent(new GameObject("StatusManager"), "StatusManager");
+            var tasks = ((GameObject)ResolvePagePrefab("ui_prefab_DailyTask_TaskCollection", typeof(GameObject))).GetComponent<DailyTask_TaskCollection>();
+            if (tasks.commonTasks != null) return;
+            tasks.commonTasks = new UGUITask_Common[3];
+            for (int i = 0; i < 3; i++)
+            {
+                tasks.commonTasks[i] = Child(tasks.scroll ?? (Component)tasks, "Task" + (i + 1)).AddComponent<UGUITask_Common>();
+                FillSerializedFields(tasks.commonTasks[i], 0);
+            }
+        }
+
+        // A job's steps in order: each step runs once its condition holds (a page shown, an answer come back) and no tap
+        // is pending; true once the last is done.
+        static bool Steps(Component main, params Func<Component, bool>[] steps)
+        {
+            if (JobStep < steps.Length && PendingTaps.Count == 0 && steps[JobStep](main)) JobStep++;
+            return JobStep >= steps.Length;
+        }
+
+        static void Say(string line) => Console.WriteLine($"host: {line} (frame {EngineLoop.FrameCount})");
+        static string Money => $"gold {Value(Player, "Gold")}, diamond {Value(Player, "Diamond")}";
+        // The player's profile (the game's UserProfile, internal to it).
+        static object Player => GameAssembly.GetType("Dravinix.Singleton`1").MakeGenericType(GameAssembly.GetType("Dravinix.UserProfile")).GetProperty("Inst").GetValue(null);
+
+        // Taps a main page button once the main page shows.
+        static Func<Component, bool> FromMain(string handler, string what) => main =>
+        {
+            if (main == null) return false;
+            Say($"the player taps {what} on MainPage ({handler}); {Money}");
+            Tap(main, handler);
+            return true;
+        };
+
+        // Closes a shown page through its close button.
+        static Func<Component, bool> Close(string page) => _ =>
+        {
+            if (!(ShownPage("VelviVo." + page) is Component shown)) return false;
+            Say($"the player taps close on {page}");
+            Tap(shown, "OnTapClose");
+            return true;
+        };
+
+        // Back on the main page once the page is gone.
+        static Func<Component, bool> BackOnMain(string page) => main =>
+        {
+            if (main == null || ShownPage("VelviVo." + page) != null) return false;
+            Say($"back on MainPage; {Money}");
+            return true;
+        };
+
+        // Waits a number of frames (the player looks at the page, or waits for a tween).
+        static int _waitUntil = -1;
+        static Func<Component, bool> Wait(int frames) => _ =>
+        {
+            if (_waitUntil < 0) _waitUntil = EngineLoop.FrameCount + frames;
+            if (EngineLoop.FrameCount < _waitUntil) return false;
+            _waitUntil = -1;
+            return true;
+        };
+
+        // ---------- daily tasks ----------
+        // The daily task page: its tasks with their progress; the player receives the first done one (TaskLogic).
+        static UGUITask_Common _claimedTask;
+        static bool TaskJob(Component main) => Steps(main,
+            FromMain("OnTapTask", "daily tasks"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.DailyTask_TaskCollection") is DailyTask_TaskCollection page)) return false;
+                foreach (var task in page.commonTasks)
+                    Say($"DailyTask_TaskCollection shows task {task.SlotKey} \"{task.TaskName}\": {(task.IsCountDown ? "next in " + task.TimingStr : $"\"{task.Desc}\" {task.Status}, reward {task.RewardAmount} {task.RewardIcon}, score {task.Score}")}, state {task.taskState}");
+                _claimedTask = page.commonTasks.FirstOrDefault(t => t.taskState == CommonTaskState.WaitReceive);
+                if (_claimedTask == null) { Say("no task is done yet"); JobStep = 3; return false; }
+                Say($"the player taps receive on task {_claimedTask.SlotKey}");
+                Tap(_claimedTask, "OnTapReceive");
+                return true;
+            },
+            _ =>
+            {
+                if (ProfileMgr.CommonTaskProfile.GetCommonTaskRecordDetail(_claimedTask.SlotKey).GetCommonTaskState() != CommonTaskState.Timing) return false;
+                Say($"task {_claimedTask.SlotKey} received: CanReceive {_claimedTask.CanReceive}, the task now {ProfileMgr.CommonTaskProfile.GetCommonTaskRecordDetail(_claimedTask.SlotKey).GetCommonTaskState()}; {Money}");
+                return true;
+            },
+            Close("PopPage_DailyTask"),
+            BackOnMain("PopPage_DailyTask"));
+
+        // ---------- chests ----------
+        // The chest page: the player taps the got chest, unlocks it, taps it again and opens it at once for diamonds
+        // (BattleChestLogic); the chest shows its reward.
+        static bool ChestJob(Component main) => Steps(main,
+            FromMain("ClickChest", "chests"),
+            _ => ChestPageTapsSlot(c => c.RealtimeState == BattleChestState.Got),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_UnlockChest") is Component unlock)) return false;
+                Say($"PopPage_UnlockChest shows unlock time {Value(unlock, "LeftTime")}; the player taps unlock");
+                Tap(unlock, "OnTapUnlock");
+                return true;
+            },
+            _ => ChestPageTapsSlot(c => c.RealtimeState == BattleChestState.Timing),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_UnlockChest") is Component unlock)) return false;
+                Say($"PopPage_UnlockChest shows {Value(unlock, "LeftTime")} left, open now for {Value(unlock, "AdvancePrice")} diamond(s); the player taps open");
+                Tap(unlock, "OnTapOpen");
+                return true;
+            },
+            _ =>
+            {
+                if (ShownPage("VelviVo.DialogPage") is Component dialog)
+                {
+                    Say("the player confirms paying on DialogPage");
+                    Tap(dialog, "OnTapRightBtn");
+                    return false;
+                }
+                if (!(ShownPage("VelviVo.PopPage_ChestOpen") is Component open) || RewardResponseHandler.GetTempChestContent().Count == 0) return false;
+                Say($"PopPage_ChestOpen shows the chest; its content: {string.Join(", ", RewardResponseHandler.GetTempChestContent().Select(r => r.resId + " " + r.amount))}; the player taps the chest");
+                Tap(open, "OnTapChest");
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_ChestInclude") is Component include)) return false;
+                Say($"PopPage_ChestInclude shows the reward; {Money}; slot s1 now {ProfileMgr.BattleChestProfile.GetBattleChest("s1").RealtimeState}");
+                return true;
+            },
+            Wait(60),
+            _ =>
+            {
+                foreach (var name in new[] { "PopPage_ChestInclude", "PopPage_ChestBalance" })
+                    if (ShownPage("VelviVo." + name) is Component page) { Say($"the player taps close on {name}"); Tap(page, "OnTapClose"); return false; }
+                return true;
+            },
+            Close("PopPage_Chest"),
+            BackOnMain("PopPage_Chest"));
+
+        // On the chest page, the player taps the chest in the first slot that is in the state.
+        static bool ChestPageTapsSlot(Func<BattleChest, bool> state)
+        {
+            if (!(ShownPage("VelviVo.PopPage_Chest") is PopPage_Chest page) || ShownPage("VelviVo.PopPage_UnlockChest") != null) return false;
+            foreach (var slot in page.ChestList.Items)
+                if (slot.chest != null && state(slot.chest))
+                {
+                    Say($"PopPage_Chest shows {page.ChestList.Count} slot(s); slot {slot.slotId} holds chest {slot.chest.chestId} ({slot.chest.RealtimeState}, {slot.LeftTime}); the player taps it");
+                    slot.Click();
+                    return true;
+                }
+            return false;
+        }
+
+        // ---------- sign-in ----------
+        // The sign-in reward: the main page's game center sign-in (OALogic:SelvabexSign signs the day), then the
+        // activities page's daily sign-in, where the player receives today's reward (OALogic:ReceiveSignInRwd).
+        static bool SignInJob(Component main) => Steps(main,
+            FromMain("OnTapSelvabexRewards", "the sign-in reward"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_SelvabexSignIn") is PopPage_SelvabexSignIn page) || ProfileMgr.SelvabexSignInRewardProfile._day == 0) return false;
+                Say($"PopPage_SelvabexSignIn shows day {ProfileMgr.SelvabexSignInRewardProfile._day} signed; days: {string.Join(", ", page.ItemList.Items.Select(i => $"{i.DayNum} {i.RewardNum} {i.RewardName} state {i.ItemState}"))}");
+                return true;
+            },
+            Close("PopPage_SelvabexSignIn"),
+            BackOnMain("PopPage_SelvabexSignIn"),
+            FromMain("OnTapOA", "activities"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_SignReward") is Component sign)) return false;
+                Say($"PopPage_OA shows Activity_SignReward ({Value(sign, "Time")}); the player taps go");
+                Tap(sign, "OnTapGo");
+                return true;
+            },
+            SignInTapsSign,
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_SignIn") is PopPage_SignIn page) || !page.Signed) return false;
+                Say($"PopPage_SignIn shows today's reward received: Signed {page.Signed}; {Money}");
+                return true;
+            },
+            Close("PopPage_SignIn"),
+            BackOnMain("PopPage_SignIn"));
+
+        // The player taps sign on the daily sign-in page.
+        static bool SignInTapsSign(Component _)
+        {
+            if (!(ShownPage("VelviVo.PopPage_SignIn") is PopPage_SignIn page)) return false;
+            Say($"PopPage_SignIn shows {string.Join(", ", page.ItemList.Items.Select(i => $"day {i.Day}{(i.CanReceive ? " (today)" : "")}{(i.CheckMark ? " received" : "")}"))}; Signed {page.Signed}; the player taps sign");
+            Tap(page, "OnTapSign");
+            return true;
+        }
+
+        // A mistake the page checks for: the player taps sign again once today's reward is received; the page says so.
+        static bool SignedJob(Component main) => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_SignReward") is Component sign)) return false;
+                Say("PopPage_OA shows Activity_SignReward; the player taps go");
+                Tap(sign, "OnTapGo");
+                return true;
+            },
+            SignInTapsSign,
+            Wait(30),
+            Close("PopPage_SignIn"),
+            BackOnMain("PopPage_SignIn"));
+
+        // ---------- newbie tasks ----------
+        // The main page's current newbie task: its page shows the task, its progress and reward; Go takes the player
+        // where it is done (switching the missile counts it: NewbieTaskLogic:HandleNewbieTaskCount); then the main
+        // page's Go receives it (NewbieTaskLogic:ReceiveTaskRwd) where the main page offers it.
+        static bool NewbieJob(Component main) => Steps(main,
+            FromMain("OnTapCurTask", "the current task"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_NewbieTask") is PopPage_NewbieTask page)) return false;
+                Say($"PopPage_NewbieTask shows \"{page.TaskContent}\", rewards: {string.Join(", ", page.ItemList.Items.Select(i => i.Rwd + " " + i.Amount))}; the player taps go");
+                Tap(page, "OnTapGo");
+                return true;
+            },
+            Wait(30),
+            _ =>
+            {
+                foreach (var page in Object.FindObjectsOfType<AbstractPage>())
+                    if (page.Shown && page.name != "MainPage") Say($"page {page.name} is shown after go");
+                return true;
+            });
+    
+        // ---------- the activities page ----------
+        // The activities page: each of its tabs (the daily activities, the newcomer activities, the bulletins) and, on an
+        // activities tab, each activity it lists opens its page.
+        static int _oaTab, _oaAct;
+        static bool OaJob(Component main) => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_OA") is PopPage_OA oa)) return false;
+                if (_oaTab == 3) { _oaTab = 0; return true; }
+                var tab = ShownPage("VelviVo.OA_Activity") as OA_Activity;
+                if (tab != null && _oaAct < tab.BtnList.Count)
+                {
+                    var act = tab.BtnList.GetItem(_oaAct++);
+                    Say($"OA_Activity lists {tab.BtnList.Count} activit(ies); the player taps {act.actType} \"{act.Title}\"");
+                    act.ClickItem();
+                    return false;
+                }
+                if (tab != null && _oaAct > 0 && ShownPage("VelviVo.Activity_" + tab.BtnList.GetItem(_oaAct - 1).actType) is Component shown)
+                    Say($"PopPage_OA shows {shown.name}");
+                _oaAct = 0;
+                Say($"the player taps tab {_oaTab} on PopPage_OA");
+                oa.ClickTabBtn(new object[] { _oaTab++ });
+                return false;
+            },
+            Wait(15),
+            _ =>
+            {
+                foreach (var page in Object.FindObjectsOfType<AbstractPage>())
+                    if (page.Shown && page.name.StartsWith("OA_")) Say($"PopPage_OA shows {page.name}");
+                return true;
+            },
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
+
+        // ---------- the return activity ----------
+        // The return activity's page: its tabs; on the login tab the days and their rewards (a new player has not come
+        // back, so no day is reached: the player's tap on day 1 shows its reward).
+        static bool ReturnJob(Component main) => Steps(main,
+            FromMain("OnTapReturnTask", "the return activity"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page) || !(ShownPage("VelviVo.ReturnActivity_Login") is ReturnActivity_Login login)) return false;
+                Say($"PopPage_ReturnActivity shows tabs {string.Join(", ", page.BtnList.Items.Select(b => b.rtType + " \"" + b.Title + "\""))}");
+                Say($"ReturnActivity_Login shows {string.Join(", ", login.ItemList.Items.Select(i => $"day {i.DayNum} {i.RewardNum} {i.RewardName} state {i.ItemState}"))}; the player taps day 1");
+                login.ItemList.GetItem(0).Click();
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page)) return false;
+                if (_oaTab >= page.BtnList.Count) { _oaTab = 0; return true; }
+                var tab = page.BtnList.GetItem(_oaTab++);
+                Say($"the player taps the {tab.rtType} tab");
+                tab.ClickItem();
+                return false;
+            },
+            Wait(15),
+            _ =>
+            {
+                foreach (var page in Object.FindObjectsOfType<AbstractPage>())
+                    if (page.Shown && page.name.StartsWith("ReturnActivity_")) Say($"PopPage_ReturnActivity shows {page.name}");
+                return true;
+            },
+            Close("PopPage_ReturnActivity"),
+            BackOnMain("PopPage_ReturnActivity"));
+
+        // ---------- recruits ----------
+        // The recruits' rivalry page: the period, the player's rank (OALogic:GetMyRank) and the period's tasks; the player
+        // taps a task not yet done, and the page says so.
+        static bool RecruitsJob(Component main) => Steps(main,
+            FromMain("OnTapRecruitsAct", "recruits"),
+            Wait(30),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_RecruitsAct") is PopPage_RecruitsAct page)) return false;
+                Say($"PopPage_RecruitsAct shows my rank \"{Value(page, "MyRank")}\", time \"{Value(page, "LeftTime")}\"; tasks: {string.Join(", ", page.ItemList.Items.Select(i => $"\"{i.Des}\" {i.ProgressStr} {i.state}"))}");
+                if (page.ItemList.Count == 0) return true;
+                var item = page.ItemList.GetItem(0);
+                Say($"the player taps the task \"{item.Des}\" ({item.state})");
+                item.ClickItem();
+                return true;
+            },
+            Wait(30),
+            Close("PopPage_RecruitsAct"),
+            BackOnMain("PopPage_RecruitsAct"));
     }
 }

@@ -123,6 +123,7 @@ namespace GameServerStandIn
                     ["CreateAt"] = DateTime.UtcNow.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                 };
                 _players[id] = p;
+                NewPlayerActivities(p);
             }
             return p;
         }

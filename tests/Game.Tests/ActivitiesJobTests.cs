@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dravinix;
+using Dravinix.GameFramework;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main page's daily tasks, chests, sign-in, newbie task, recruits and return activity: the profiles' requests
+    // (TaskLogic, BattleChestLogic, OALogic, NewbieTaskLogic, ReturnLogic) against the game-server stand-in, each answer
+    // imported into the profiles as Level1 sets the RPC client up, with the config tables under data/config.
+    public class ActivitiesJobTests
+    {
+        const int Port = 27196;
+        readonly List<string> tips = new List<string>();
+
+        GameServerStandIn.GameServer NewPlayer()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            var server = GameServerStandIn.GameServer.Start(Port);
+            Identifys.SetUserToken("activities-token", "0");
+            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tips.Add, blocked => { });
+            new GameObject("TimeManager", typeof(TimeManager));
+            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"activities-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
+            GameConfig.ServerId = "activities-test";
+            Assert.True(Call("Login", new Dictionary<string, object>(), "activities-device-" + System.Guid.NewGuid()).Success);
+            return server;
+        }
+
+        static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
+        static long Gold => (long)Call("UpdateUserProfile")["Gold"];
+
+        [Fact]
+        public void DoneDailyTaskIsReceivedOnceAndFillsTheScoreChest()
+        {
+            using var server = NewPlayer();
+            var tasks = ProfileMgr.CommonTaskProfile;
+            Assert.Equal(CommonTaskState.WaitReceive, tasks.GetCommonTaskRecordDetail("s1").GetCommonTaskState());
+            Assert.Equal(CommonTaskState.ToBeDone, tasks.GetCommonTaskRecordDetail("s2").GetCommonTaskState());
+            var gold = Gold;
+
+            Assert.True(JobWait.Wait(tasks.ReceiveCommonTaskReward("s1")).Success);
+            Assert.Equal(CommonTaskState.Timing, tasks.GetCommonTaskRecordDetail("s1").GetCommonTaskState());
+            Assert.Equal(gold + 200, Gold);
+            Assert.Equal(10, ProfileMgr.ScoreChestProfile.CurrentScore);
+
+            // Received already, and not done yet: refused, nothing added.
+            Assert.False(JobWait.Wait(tasks.ReceiveCommonTaskReward("s1")).Success);
+            Assert.False(JobWait.Wait(tasks.ReceiveCommonTaskReward("s2")).Success);
+            Assert.Equal(gold + 200, Gold);
+        }
+
+        [Fact]
+        public void GotChestUnlocksThenOpensForItsDiamondsWithTheLeaguesGold()
+        {
+            using var server = NewPlayer();
+            var chests = ProfileMgr.BattleChestProfile;
+            Assert.Equal(BattleChestState.Got, chests.GetBattleChest("s1").RealtimeState);
+            Assert.Equal(BattleChestProfile.FIRST_WOODEN_CHEST, chests.GetBattleChest("s1").chestId);
+            Assert.False(JobWait.Wait(chests.OpenChest("s1")).Success);   // not unlocking yet
+
+            Assert.True(JobWait.Wait(chests.UnlockChest("s1")).Success);
+            Assert.Equal(BattleChestState.Timing, chests.GetBattleChest("s1").RealtimeState);
+            Assert.Equal(2, chests.GetNeedDiamond("s1"));   // 900 s left: a diamond each 600 s
+            var before = Call("UpdateUserProfile");
+
+            var open = JobWait.Wait(chests.OpenChest("s1"));
+            Assert.True(open.Success);
+            Assert.Equal(new[] { ("gold", 100) }, RewardResponseHandler.GetTempChestContent().Select(r => (r.resId, r.amount)));
+            Assert.Equal((long)before["Gold"] + 100, (long)open["Gold"]);
+            Assert.Equal((long)before["Diamond"] - 2, (long)open["Diamond"]);
+            Assert.Equal(BattleChestState.Empty, chests.GetBattleChest("s1").RealtimeState);
+        }
+
+        [Fact]
+        public void SignInRewardIsReceivedOnceADayAndTheGameCenterSignCountsTheDay()
+        {
+            using var server = NewPlayer();
+            var signIn = ProfileMgr.SignInRewardProfile;
+            Assert.Equal(1, signIn.GetActiveRewardDayIdx(out var wait));
+            Assert.Equal(0, wait);
+            var gold = Gold;
+
+            Assert.True(Call("OALogic:ReceiveSignInRwd", 1).Success);
+            Assert.True(signIn.HasReceivedToday());
+            Assert.Equal(gold + 100, Gold);
+            Assert.False(Call("OALogic:ReceiveSignInRwd", 2).Success);   // tomorrow's
+
+            Assert.True(Call("OALogic:SelvabexSign").Success);
+            Assert.True(Call("OALogic:SelvabexSign").Success);
+            Assert.Equal(1, ProfileMgr.SelvabexSignInRewardProfile.GetSignDay());
+            Assert.True(ProfileMgr.SelvabexSignInRewardProfile.GetCurrentDayHasSign());
+            Assert.False(Call("OALogic:ReceiveSelvabexSignInReward", 2).Success);   // a day not signed
+        }
+
+        [Fact]
+        public void NewbieTaskCountsOnlyItsTargetAndIsReceivedOnceDone()
+        {
+            using var server = NewPlayer();
+            var newbie = ProfileMgr.NewbieTaskProfile;
+            Assert.Equal(1, newbie.GetCurTaskId());
+            Assert.False(Call("NewbieTaskLogic:ReceiveTaskRwd", 1).Success);   // not done yet
+
+            Assert.True(Call("NewbieTaskLogic:HandleNewbieTaskCount", 5131).Success);   // another task's target
+            Assert.Equal(0, newbie.GetTaskState(1));
+            newbie.HandleSwitchWeapon(WeaponType.MISSILE, "M1");   // the missile switch the task asks for
+            for (int i = 0; i < 50 && newbie.GetTaskState(1) == 0; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(10); }
+            Assert.Equal(1, newbie.GetTaskState(1));
+            Assert.Equal(1, newbie.GetTaskProgress(1));
+
+            var gold = Gold;
+            Assert.True(Call("NewbieTaskLogic:ReceiveTaskRwd", 1).Success);
+            Assert.Equal(2, newbie.GetCurTaskId());
+            Assert.Equal(gold + 300, Gold);
+        }
+
+        [Fact]
+        public void RecruitsRankAndTasksFollowThePlayersFirstDaysAndANewPlayerHasNoReturn()
+        {
+            using var server = NewPlayer();
+            var rank = Call("OALogic:GetMyRank");
+            Assert.Equal(5, ((List<object>)rank["myInfo"]).Count);
+            Assert.Equal(1, CfgDataCollection.GetRecruitsActCfgData().GetActivePeriodId(ProfileMgr.RecruitsActProfile.CreateAt));
+            Assert.True(CfgDataCollection.GetRecruitsActCfgData().GetPeriodLeftTime(4, true, ProfileMgr.RecruitsActProfile.CreateAt) > 4 * 86400);
+            Assert.False(Call("OALogic:RecruitsActReceiveRwd", 1, 0).Success);   // 0 of 5 done
+
+            Assert.Equal("R-gold:1000,R-diamond:50", CfgDataCollection.GetReturnCfgData().GetSumLoginRwd(6));
+            Assert.Equal(RewardTaskState.Undone, ProfileMgr.ReturnProfile.GetSumLoginReceiveState(1));
+            Assert.False(Call("ReturnLogic:ReceiveSumLogin", 1).Success);
+        }
+    }
+}
