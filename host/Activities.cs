@@ -142,7 +142,7 @@ namespace Host
                     return false;
                 }
                 if (!(ShownPage("VelviVo.PopPage_ChestOpen") is Component open) || RewardResponseHandler.GetTempChestContent().Count == 0) return false;
-                Say($"PopPage_ChestOpen shows the chest; its content: {string.Join(", ", RewardResponseHandler.GetTempChestContent().Select(r => r.resId + " " + r.amount))}; the player taps the chest");
+                Say($"PopPage_ChestOpen shows the chest; its content: {string.Join(", ", RewardResponseHandler.GetTempChestContent().Select(r => r.k2 + " " + r.amount))}; the player taps the chest");
                 Tap(open, "OnTapChest");
                 return true;
             },
@@ -170,7 +170,7 @@ namespace Host
                 if (slot.chest != null && state(slot.chest))
                 {
                     Say($"PopPage_Chest shows {page.ChestList.Count} slot(s); slot {slot.slotId} holds chest {slot.chest.chestId} ({slot.chest.RealtimeState}, {slot.LeftTime}); the player taps it");
-                    slot.Click();
+                    Tap((object)slot, "Click");
                     return true;
                 }
             return false;
@@ -267,7 +267,7 @@ namespace Host
                 {
                     var act = tab.BtnList.GetItem(_oaAct++);
                     Say($"OA_Activity lists {tab.BtnList.Count} activit(ies); the player taps {act.actType} \"{act.Title}\"");
-                    act.ClickItem();
+                    Tap((object)act, "ClickItem");
                     return false;
                 }
                 if (tab != null && _oaAct > 0 && ShownPage("VelviVo.Activity_" + tab.BtnList.GetItem(_oaAct - 1).actType) is Component shown)
@@ -297,7 +297,7 @@ namespace Host
                 if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page) || !(ShownPage("VelviVo.ReturnActivity_Login") is ReturnActivity_Login login)) return false;
                 Say($"PopPage_ReturnActivity shows tabs {string.Join(", ", page.BtnList.Items.Select(b => b.rtType + " \"" + b.Title + "\""))}");
                 Say($"ReturnActivity_Login shows {string.Join(", ", login.ItemList.Items.Select(i => $"day {i.DayNum} {i.RewardNum} {i.RewardName} state {i.ItemState}"))}; the player taps day 1");
-                login.ItemList.GetItem(0).Click();
+                Tap((object)login.ItemList.GetItem(0), "Click");
                 return true;
             },
             _ =>
@@ -306,7 +306,7 @@ namespace Host
                 if (_oaTab >= page.BtnList.Count) { _oaTab = 0; return true; }
                 var tab = page.BtnList.GetItem(_oaTab++);
                 Say($"the player taps the {tab.rtType} tab");
-                tab.ClickItem();
+                Tap((object)tab, "ClickItem");
                 return false;
             },
             Wait(15),
@@ -332,7 +332,7 @@ namespace Host
                 if (page.ItemList.Count == 0) return true;
                 var item = page.ItemList.GetItem(0);
                 Say($"the player taps the task \"{item.Des}\" ({item.state})");
-                item.ClickItem();
+                Tap((object)item, "ClickItem");
                 return true;
             },
             Wait(30),

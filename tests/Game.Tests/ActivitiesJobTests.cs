@@ -18,17 +18,23 @@ namespace Game.Tests
 
         GameServerStandIn.GameServer NewPlayer()
         {
+            var server = GameServerStandIn.GameServer.Start(Port);
+            try { SignIn(); } catch { server.Dispose(); throw; }
+            return server;
+        }
+
+        void SignIn()
+        {
             EngineLoop.Reset();
             Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
             Loader.Init();
-            var server = GameServerStandIn.GameServer.Start(Port);
+            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
             Identifys.SetUserToken("activities-token", "0");
             AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tips.Add, blocked => { });
             new GameObject("TimeManager", typeof(TimeManager));
             ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"activities-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
             GameConfig.ServerId = "activities-test";
             Assert.True(Call("Login", new Dictionary<string, object>(), "activities-device-" + System.Guid.NewGuid()).Success);
-            return server;
         }
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
@@ -70,7 +76,7 @@ namespace Game.Tests
 
             var open = JobWait.Wait(chests.OpenChest("s1"));
             Assert.True(open.Success);
-            Assert.Equal(new[] { ("gold", 100) }, RewardResponseHandler.GetTempChestContent().Select(r => (r.resId, r.amount)));
+            Assert.Equal(new[] { ("gold", 100) }, RewardResponseHandler.GetTempChestContent().Select(r => (r.k2, r.amount)));
             Assert.Equal((long)before["Gold"] + 100, (long)open["Gold"]);
             Assert.Equal((long)before["Diamond"] - 2, (long)open["Diamond"]);
             Assert.Equal(BattleChestState.Empty, chests.GetBattleChest("s1").RealtimeState);
