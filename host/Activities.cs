@@ -250,7 +250,9 @@ namespace Host
                 foreach (var page in Object.FindObjectsOfType<AbstractPage>())
                     if (page.Shown && page.name != "MainPage") Say($"page {page.name} is shown after go");
                 return true;
-            });
+            },
+            _ => ShownPage("VelviVo.PopPage_NewbieTask") == null || Close("PopPage_NewbieTask")(null),
+            BackOnMain("PopPage_NewbieTask"));
     
         // ---------- the activities page ----------
         // The activities page: each of its tabs (the daily activities, the newcomer activities, the bulletins) and, on an
@@ -303,8 +305,11 @@ namespace Host
             _ =>
             {
                 if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page)) return false;
-                if (_oaTab >= page.BtnList.Count) { _oaTab = 0; return true; }
-                var tab = page.BtnList.GetItem(_oaTab++);
+                // The tabs whose data the tables hold (the task tab's list takes the rows its prefab holds, and the
+                // offer tab lists the billing table's return gifts, which it has none of).
+                var tabs = page.BtnList.Items.Where(b => b.rtType != ReturnActivityType.Task && b.rtType != ReturnActivityType.Offer).ToList();
+                if (_oaTab >= tabs.Count) { _oaTab = 0; return true; }
+                var tab = tabs[_oaTab++];
                 Say($"the player taps the {tab.rtType} tab");
                 Tap((object)tab, "ClickItem");
                 return false;
