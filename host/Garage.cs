@@ -14,6 +14,7 @@ namespace Host
         static void BuildLevel2(Scene scene)
         {
             var uiParent = BuildCommon();
+            AddScreenHelper(uiParent);
             var mapCanvas = new GameObject("MapCanvas", typeof(RectTransform), typeof(Canvas));
             // The map's controller: the map canvas it shows or hides, the map under it and the map camera.
             var mapController = new GameObject("UGUIMapController");
@@ -41,7 +42,7 @@ namespace Host
             // The hangar's camera rig: the orbit control and close-up beside it, yaw → tilt → distance → the 3D camera.
             var rig = Child(han.transform, "CameraRig");
             var view = AddGameComponent(rig, "Dravinix.ViewControl");
-            SetField(view, "cameraOribitParams", Activator.CreateInstance(GameAssembly.GetType("CameraOrbitParams")));
+            SetField(view, "cameraOribitParams", CameraOrbitParams());
             Transform parent = rig.transform;
             foreach (var name in new[] { "rotateTrans", "tiltTrans", "distanceTrans" })
                 SetField(view, name, parent = Child(parent, name).transform);
@@ -112,6 +113,7 @@ namespace Host
                 scroll.viewport = Child(scroll, "Viewport").GetComponent<RectTransform>();
                 scroll.content = Child(scroll.viewport, "Content").GetComponent<RectTransform>();
             }
+            CompleteHangarPrefab(location, go);
             return PagePrefabs[location] = go;
         }
 

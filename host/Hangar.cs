@@ -1,5 +1,8 @@
 // The hangar's jobs from the main page (plane info, alteration, weapons, characters, lotteries) the host plays by name.
+using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using VelviVo;
 
 namespace Host
 {
@@ -7,7 +10,257 @@ namespace Host
     {
         static Job HangarJobs(string name) => name switch
         {
+            "tips" => TipsJob,
+            "locked" => LockedJob,
+            "plane" => PlaneJob,
+            "buypoor" => BuyPoorJob,
+            "alter" => AlterJob,
+            "weapon" => WeaponJob,
             _ => null,
         };
+
+        // The hangar camera rig's orbit parameters as the garage scene serializes them: Unity's serializer gives each list
+        // field an empty list where the scene sets no values, so ViewControl's offsets and distances take the code's defaults.
+        static object CameraOrbitParams()
+        {
+            var type = GameAssembly.GetType("CameraOrbitParams");
+            var orbit = Activator.CreateInstance(type);
+            foreach (var field in type.GetFields())
+                if (field.FieldType == typeof(System.Collections.Generic.List<float>)) field.SetValue(orbit, new System.Collections.Generic.List<float>());
+            return orbit;
+        }
+
+        // The garage's UI root carries the screen helper with its reference size, as the battle's does (the main page
+        // lays out the plane dots by it).
+        static void AddScreenHelper(Transform uiRoot) => SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+
+        // What the hangar's page prefabs hold beyond their serialized fields: the plane info's scrolled content sizes
+        // itself to its rows (the page turns its ContentSizeFitter off and on to lay them out again).
+        static void CompleteHangarPrefab(string location, GameObject prefab)
+        {
+            if (location == "ui_prefab_PopPage_PlaneInfo")
+                foreach (var scroll in prefab.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true)) scroll.content.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+        }
+
+        static void Say(string what) => Console.WriteLine($"host: {what} (frame {EngineLoop.FrameCount})");
+
+        // A job's step waits at most this many frames for what it waits for; then the job gives up and says so.
+        const int HangarStepFrames = 600;
+        static int _hangarStep = -1, _hangarStepFrame;
+        static bool HangarStalled(string job)
+        {
+            if (_hangarStep != JobStep) { _hangarStep = JobStep; _hangarStepFrame = EngineLoop.FrameCount; return false; }
+            if (EngineLoop.FrameCount - _hangarStepFrame < HangarStepFrames || PendingTaps.Count > 0) return false;
+            Say($"job {job} waited {HangarStepFrames} frames at step {JobStep} and gives up");
+            _hangarStep = -1;
+            return true;
+        }
+
+        // The player's finger lifted off a blank part of the screen: the event system drops its selection, and a shown
+        // bubble closes (BubbleManager watches the touches).
+        static readonly System.Collections.Generic.Queue<Action> HangarFinger = new System.Collections.Generic.Queue<Action>();
+        static void TapBlank()
+        {
+            EventSystem.current.SetSelectedGameObject(null);
+            var at = new Vector2(40, 40);
+            Input.SetTouches(new Touch { fingerId = 3, position = at, phase = TouchPhase.Began });
+            HangarFinger.Enqueue(() => Input.SetTouches(new Touch { fingerId = 3, position = at, phase = TouchPhase.Ended }));
+            HangarFinger.Enqueue(() => Input.SetTouches());
+        }
+
+        // The main page's tips: the experience bar's, the medal's and the maintenance notice's bubbles, each closed by a
+        // tap on a blank part of the screen.
+        static bool TipsJob(Component main)
+        {
+            if (HangarFinger.Count > 0) { HangarFinger.Dequeue()(); return false; }
+            if (HangarStalled("tips")) return true;
+            switch (JobStep)
+            {
+                case 0 when main != null:
+                    Say("the player taps the experience tip on MainPage");
+                    Tap(main, "OnTapExpTip");
+                    break;
+                case 1 when ShownPage("VelviVo.ExpBubble") is ExpBubble exp:
+                    Say($"ExpBubble shows \"{exp.Title}\" \"{exp.Msg}\" with {exp.ItemList.Count} row(s); the player taps the medal tip on MainPage");
+                    Tap(main, "OnTapTipMedal");
+                    break;
+                case 2 when ShownPage("VelviVo.GeneralBubble") is Component general:
+                    Say($"GeneralBubble shows \"{Value(general, "Title")}\" \"{Value(general, "Msg")}\"; the player taps the maintenance tip on MainPage");
+                    Tap(main, "OnTapMaintain");
+                    break;
+                case 3 when ShownPage("VelviVo.MaintainBubble") is MaintainBubble maintain:
+                    Say($"MaintainBubble shows \"{maintain.Msg}\"; the player taps a blank part of the screen");
+                    TapBlank();
+                    break;
+                case 4 when main != null && BubbleManager.Inst.CurrentBubble == null:
+                    Say("the bubble is closed; back on MainPage");
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
+
+        // The plane on the main page picked by its dot in its category (the category's tab tapped first); true once shown.
+        static int _pickFrame = -100;
+        static bool PickPlane(MainPage main, string plane)
+        {
+            if (main.CurrentPlane == plane) return true;
+            if (EngineLoop.FrameCount - _pickFrame < 30) return false;
+            _pickFrame = EngineLoop.FrameCount;
+            var category = Dravinix.CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneCategory(plane);
+            if (main.CurCategoryIndex != (int)category)
+            {
+                for (int i = 0; i < main.PlaneCategoryList.Count; i++)
+                    if (main.PlaneCategoryList.GetItem(i).category == category)
+                    {
+                        Say($"the player taps the {category} tab on MainPage");
+                        main.PlaneCategoryList.GetItem(i).Click();
+                        return false;
+                    }
+                Say($"MainPage has no {category} tab");
+                return false;
+            }
+            var index = main.CurrentCategoryPlanes.IndexOf(plane);
+            if (index < 0 || index >= main.PageIdxDots.Count) return false;
+            Say($"the player taps dot {index + 1} of {main.PageIdxDots.Count} on MainPage for {plane}");
+            main.PageIdxDots.GetItem(index).Click();
+            return false;
+        }
+
+        static string PlaneLine(MainPage main) =>
+            $"MainPage shows {main.CurrentPlane} \"{main.CurrentPlaneName}\" {main.CurPlaneClass} {main.CurPlaneScore} state {(PlaneState)main.CurPlaneState} cost {main.CostVal} {Economy(main)}";
+
+        // A locked plane's notice: the player picks the plane the medals have not unlocked yet and taps its lock.
+        static bool LockedJob(Component main)
+        {
+            if (HangarStalled("locked")) return true;
+            var page = main as MainPage;
+            var plane = TypedOr("plane", "C03");
+            switch (JobStep)
+            {
+                case 0 when page != null && PickPlane(page, plane):
+                    Say(PlaneLine(page) + $", \"{page.PlaneLockCondition}\"; the player taps the lock");
+                    Tap(main, "ShowPlaneLockedPage");
+                    break;
+                case 1 when ShownPage("VelviVo.DialogPage") is Component dialog:
+                    Say("the player taps OK on DialogPage");
+                    Tap(dialog, "OnTapRightBtn");
+                    break;
+                case 2 when main != null && ShownPage("VelviVo.DialogPage") == null:
+                    Say("back on MainPage");
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
+
+        // Plane info, then buying a plane the player does not own: the info page of the current plane, closed; the
+        // plane picked on the main page, its buy button (the info page), the price paid, the plane owned after.
+        static bool PlaneJob(Component main)
+        {
+            if (HangarStalled("plane")) return true;
+            var page = main as MainPage;
+            var plane = TypedOr("plane", "C02");
+            switch (JobStep)
+            {
+                case 0 when page != null:
+                    Say(PlaneLine(page) + "; the player taps the plane's info");
+                    Tap(main, "OnTapPlaneInfo");
+                    break;
+                case 1 when ShownPage("VelviVo.PopPage_PlaneInfo") is PopPage_PlaneInfo info:
+                    Say($"PopPage_PlaneInfo shows {info.PlaneName} state {(PlaneState)info.CurPlaneState} score {info.PlaneScore}, {info.AttrList.Count} attribute row(s), {info.AttrList6.Count} character row(s); the player taps close");
+                    Tap(info, "OnTapClose");
+                    break;
+                case 2 when page != null && ShownPage("VelviVo.PopPage_PlaneInfo") == null && PickPlane(page, plane):
+                    Say(PlaneLine(page) + "; the player taps buy");
+                    Tap(main, "ShowBuyPlanePage");
+                    break;
+                case 3 when ShownPage("VelviVo.PopPage_PlaneInfo") is PopPage_PlaneInfo info:
+                    Say($"PopPage_PlaneInfo shows {info.PlaneName} state {(PlaneState)info.CurPlaneState} for {info.CostVal} (enough {info.MoneyEnough}); the player taps buy");
+                    Tap(info, "OnTapBuy");
+                    break;
+                case 4 when page != null && ShownPage("VelviVo.PopPage_PlaneInfo") == null:
+                    Say($"the plane {plane} is owned: {Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(plane)}; " + PlaneLine(page));
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
+
+        // Buying a plane with too little gold: the game shows what is missing and the player closes it; nothing is sent.
+        static bool BuyPoorJob(Component main)
+        {
+            if (HangarStalled("buypoor")) return true;
+            var page = main as MainPage;
+            var plane = TypedOr("plane", "B02");
+            switch (JobStep)
+            {
+                case 0 when page != null && PickPlane(page, plane):
+                    Say(PlaneLine(page) + "; the player taps buy");
+                    Tap(main, "ShowBuyPlanePage");
+                    break;
+                case 1 when ShownPage("VelviVo.PopPage_PlaneInfo") is PopPage_PlaneInfo info:
+                    Say($"PopPage_PlaneInfo shows {info.PlaneName} for {info.CostVal} (enough {info.MoneyEnough}); the player taps buy");
+                    Tap(info, "OnTapBuy");
+                    break;
+                case 2 when ShownPage("VelviVo.PopPage_NeedMoreMoney") is PopPage_NeedMoreMoney more:
+                    var lack = "";
+                    foreach (var item in more.LackList.Items) lack += $" {item.ResId}:{item.Val}";
+                    Say($"PopPage_NeedMoreMoney shows the missing{lack} for {more.NeedDiamond} diamond(s) (the player has {Dravinix.ProfileMgr.GetResAmount("diamond")}); the player taps close");
+                    Tap(more, "OnTapClose");
+                    break;
+                case 3 when ShownPage("VelviVo.PopPage_NeedMoreMoney") == null && ShownPage("VelviVo.PopPage_PlaneInfo") is PopPage_PlaneInfo info:
+                    Say($"the plane {plane} is owned: {Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(plane)}; the player taps close on PopPage_PlaneInfo");
+                    Tap(info, "OnTapClose");
+                    break;
+                case 4 when page != null && ShownPage("VelviVo.PopPage_PlaneInfo") == null:
+                    Say(PlaneLine(page));
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
+
+        // The alteration page (techs and equipment).
+        static bool AlterJob(Component main)
+        {
+            if (HangarStalled("alter")) return true;
+            switch (JobStep)
+            {
+                case 0 when main != null:
+                    Say("the player taps alteration on MainPage");
+                    Tap(main, "ShowAlterationPage");
+                    break;
+                case 1 when ShownPage("VelviVo.PopPage_TechPage") is Component tech:
+                    Say("PopPage_TechPage shows");
+                    break;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
+
+        // The weapons page.
+        static bool WeaponJob(Component main)
+        {
+            if (HangarStalled("weapon")) return true;
+            switch (JobStep)
+            {
+                case 0 when main is MainPage page:
+                    Say("the player taps the missile on MainPage");
+                    page.ClickWeapon(new object[] { 0 });
+                    break;
+                case 1 when ShownPage("VelviVo.Main_Weapon") is Component weapon:
+                    Say("Main_Weapon shows");
+                    break;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        }
     }
 }

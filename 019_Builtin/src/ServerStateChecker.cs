@@ -111,6 +111,7 @@ public class ServerStateChecker : MonoSingletonAC<ServerStateChecker>
 
     protected override void Construct()
     {
+        DontDestroyOnLoad(gameObject);
     }
 
     protected override void Release()

@@ -122,6 +122,7 @@ namespace GameServerStandIn
                     ["Gold"] = 1000, ["Diamond"] = 100, ["CreditDiamond"] = 0,
                     ["CreateAt"] = DateTime.UtcNow.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                 };
+                NewHangar(p);
                 _players[id] = p;
             }
             return p;

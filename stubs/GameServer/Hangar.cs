@@ -1,4 +1,9 @@
 // Hangar (planes, equipment, techs, characters, lotteries) part of the game-server stand-in: each player's state kept in memory, answered from it and from the request.
+// The player's hangar lives in the player's JSON strings as the client imports them: "OwnerPlanes" (["C01",…]), with
+// the currencies "Gold" and "Diamond". Prices and rows come from the client's own config tables under data/config.
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -6,10 +11,100 @@ namespace GameServerStandIn
 {
     public sealed partial class GameServer
     {
+        private const int AmountValErrorCode = -50000, CfgDataErrorCode = -50601;
+        // The plane a new player starts with (the client's PlaneProfile.BasePlaneName).
+        private const string BasePlane = "C01";
+
         // The area's methods; null for another area's.
         private JsonObject HangarRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
         {
+            "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
             _ => null,
         };
+
+        // A new player's hangar: the base plane.
+        private static void NewHangar(JsonObject player)
+        {
+            player["OwnerPlanes"] = new JsonArray(BasePlane).ToJsonString();
+        }
+
+        // PlaneLogic:PurchasePlane(planeCode, flag): the plane's price from planeEtcInfo (flag 2, an early purchase, pays
+        // "advCost", the others "cost") is taken from the player's currency, and the plane is owned after.
+        private JsonObject PurchasePlane(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var code = Arg(args, 0);
+            var row = ConfigRow("planeEtcInfo", code, "id");
+            if (row == null) return Error(CfgDataErrorCode, "no such plane: " + code);
+            var owned = JsonList(player, "OwnerPlanes");
+            if (owned.Contains(code)) return Error(AmountValErrorCode, "plane already owned: " + code);
+            var price = row[Arg(args, 1) == "2" ? "advCost" : "cost"];
+            if (!Pay(player, price)) return Error(AmountValErrorCode, "not enough " + price);
+            owned.Add(code);
+            player["OwnerPlanes"] = ToJson(owned);
+            return Changed(player, "OwnerPlanes", "Gold", "Diamond");
+        }
+
+        // Takes a price ("gold:800", "diamond:30") from the player's currency; false, taking nothing, when short.
+        private static bool Pay(JsonObject player, string price)
+        {
+            var pair = (price ?? "").Split(':');
+            if (pair.Length != 2 || !int.TryParse(pair[1], out var amount)) return false;
+            var key = CurrencyKey(pair[0]);
+            if (key == null) return false;
+            var have = (int?)player[key] ?? 0;
+            if (have < amount) return false;
+            player[key] = have - amount;
+            return true;
+        }
+
+        private static string CurrencyKey(string resId) => resId.ToLowerInvariant() switch
+        {
+            "gold" or "r-gold" => "Gold",
+            "diamond" or "r-diamond" => "Diamond",
+            _ => null,
+        };
+
+        // The named keys of the player, with the server time: what changed, for the client to import.
+        private static JsonObject Changed(JsonObject player, params string[] keys)
+        {
+            var result = new JsonObject { ["ServerTime"] = NowMs };
+            foreach (var key in keys) result[key] = player[key]?.DeepClone();
+            return result;
+        }
+
+        private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
+
+        // A player's JSON string holding a list (["C01","C02"]).
+        private static List<string> JsonList(JsonObject player, string key)
+        {
+            var list = new List<string>();
+            try { foreach (var item in JsonNode.Parse(player[key]?.ToString() ?? "[]") as JsonArray ?? new JsonArray()) list.Add(item?.ToString()); }
+            catch (Exception) { }
+            return list;
+        }
+
+        private static string ToJson(List<string> list)
+        {
+            var array = new JsonArray();
+            foreach (var item in list) array.Add(item);
+            return array.ToJsonString();
+        }
+
+        // A row of one of the client's '|'-separated config tables (data/config/config_<name>.json, a header row under
+        // `header`), by its key, as column → value; null when the table or the row is missing.
+        private static Dictionary<string, string> ConfigRow(string table, string key, string header)
+        {
+            var file = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + table + ".json");
+            if (key == null || !File.Exists(file)) return null;
+            var data = JsonNode.Parse(File.ReadAllText(file)) as JsonObject;
+            var names = data?[header]?.ToString().Split('|');
+            var values = data?[key]?.ToString().Split('|');
+            if (names == null || values == null) return null;
+            var row = new Dictionary<string, string>();
+            for (int i = 0; i < names.Length && i < values.Length; i++) row[names[i]] = values[i];
+            return row;
+        }
     }
 }
