@@ -14,7 +14,7 @@ namespace Host
         static void BuildLevel2(Scene scene)
         {
             var uiParent = BuildCommon();
-            AddScreenHelper(uiParent);
+            AddHangarSceneParts(uiParent);
             var mapCanvas = new GameObject("MapCanvas", typeof(RectTransform), typeof(Canvas));
             // The map's controller: the map canvas it shows or hides, the map under it and the map camera.
             var mapController = new GameObject("UGUIMapController");

@@ -30,16 +30,30 @@ namespace Host
             return orbit;
         }
 
-        // The garage's UI root carries the screen helper with its reference size, as the battle's does (the main page
-        // lays out the plane dots by it).
-        static void AddScreenHelper(Transform uiRoot) => SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+        // What the garage scene holds for the hangar's pages: the UI root carries the screen helper with its reference
+        // size, as the battle's does (the main page lays out the plane dots by it), and the status manager (the weapon
+        // pages' switch tween) stands beside it.
+        static void AddHangarSceneParts(Transform uiRoot)
+        {
+            SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+            AddGameComponent(new GameObject("StatusManager"), "StatusManager");
+        }
 
         // What the hangar's page prefabs hold beyond their serialized fields: the plane info's scrolled content sizes
-        // itself to its rows (the page turns its ContentSizeFitter off and on to lay them out again).
+        // itself to its rows (the page turns its ContentSizeFitter off and on to lay them out again); the plane score
+        // tip rolls its score up in a text bound to "Score".
         static void CompleteHangarPrefab(string location, GameObject prefab)
         {
             if (location == "ui_prefab_PopPage_PlaneInfo")
                 foreach (var scroll in prefab.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true)) scroll.content.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+            if (location == "ui_prefab_PlaneScoreUpdateTip")
+            {
+                var roll = Child(prefab.transform, "ScoreRoll");
+                roll.SetActive(false);
+                roll.AddComponent<UnityEngine.UI.Text>();
+                ((UIBindingExtend.UGUIRollTextBinding)roll.AddComponent(typeof(UIBindingExtend.UGUIRollTextBinding))).Path = "Score";
+                roll.SetActive(true);
+            }
         }
 
         static void Say(string what) => Console.WriteLine($"host: {what} (frame {EngineLoop.FrameCount})");
@@ -225,38 +239,85 @@ namespace Host
             return false;
         }
 
-        // The alteration page (techs and equipment).
+        // The alteration page's techs: the current plane's first tech opened and researched one level (the price paid
+        // from gold), then the pages closed back to the main page.
+        static int _techLevel;
         static bool AlterJob(Component main)
         {
             if (HangarStalled("alter")) return true;
+            var plane = Han.Inst.CurrentPlaneCode;
             switch (JobStep)
             {
-                case 0 when main != null:
-                    Say("the player taps alteration on MainPage");
+                // The player researches a plane of their own: the one shown, or else the base plane.
+                case 0 when main is MainPage page && PickPlane(page, Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(page.CurrentPlane) ? page.CurrentPlane : Dravinix.PlaneProfile.BasePlaneName):
+                    Say(PlaneLine(page) + "; the player taps alteration");
                     Tap(main, "ShowAlterationPage");
                     break;
-                case 1 when ShownPage("VelviVo.PopPage_TechPage") is Component tech:
-                    Say("PopPage_TechPage shows");
+                case 1 when ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech && tech.StandardModel.TechItemList.Count > 0:
+                    var first = tech.StandardModel.TechItemList.GetItem(0);
+                    _techLevel = Dravinix.ProfileMgr.TechProfile.GetTechLevel(plane, 1);
+                    Say($"PopPage_TechPage shows {tech.StandardModel.TechItemList.Count} techs of {plane}, the first open {first.IsOpen} at {first.Progress} (can upgrade {first.CanUpgrade}); the player taps it");
+                    first.Click();
                     break;
+                case 2 when ShownPage("VelviVo.PopPage_TechUpgrade") is PopPage_TechUpgrade upgrade:
+                    var cost = "";
+                    foreach (var item in upgrade.CostList.Items) cost += $" {item.Icon} {item.Val}";
+                    Say($"PopPage_TechUpgrade shows \"{upgrade.Title}\" level {upgrade.LevStatus}, next {upgrade.TechAttr} for{cost}; the player taps upgrade");
+                    Tap(upgrade, "OnTapUpgrade");
+                    break;
+                case 3 when Dravinix.ProfileMgr.TechProfile.GetTechLevel(plane, 1) > _techLevel && ShownPage("VelviVo.PopPage_TechUpgrade") is PopPage_TechUpgrade upgrade:
+                    Say($"the tech is at level {Dravinix.ProfileMgr.TechProfile.GetTechLevel(plane, 1)}; PopPage_TechUpgrade shows {upgrade.LevStatus}, gold {Dravinix.ProfileMgr.GetResAmount("gold")}; the player taps close");
+                    Tap(upgrade, "OnTapClose");
+                    break;
+                case 4 when ShownPage("VelviVo.PopPage_TechUpgrade") == null && ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech && ShownPage("VelviVo.PopPage_Alteration") is PopPage_Alteration alter:
+                    var item1 = tech.StandardModel.TechItemList.GetItem(0);
+                    Say($"PopPage_TechPage shows the first tech at {item1.Progress}, progress \"{tech.StandardModel.ProgressLabel}\"; the player taps close on PopPage_Alteration");
+                    Tap((object)alter.StandardModel, "OnTapClose");
+                    break;
+                case 5 when main is MainPage page && ShownPage("VelviVo.PopPage_Alteration") == null:
+                    Say("back on " + PlaneLine(page));
+                    return true;
                 default: return false;
             }
             JobStep++;
             return false;
         }
 
-        // The weapons page.
+        // The weapons page: the missile tab's weapons listed, the player makes one with ammo (or the free one) active, and
+        // goes back to the main page, which shows the weapon chosen.
         static bool WeaponJob(Component main)
         {
             if (HangarStalled("weapon")) return true;
             switch (JobStep)
             {
                 case 0 when main is MainPage page:
-                    Say("the player taps the missile on MainPage");
-                    page.ClickWeapon(new object[] { 0 });
+                    Say($"MainPage shows missile {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps the missile");
+                    // The button passes the tab's index; as in the engine, an exception in the handler is logged.
+                    try { page.ClickWeapon(new object[] { 1 }); }
+                    catch (Exception e) { Debug.LogException(e); }
                     break;
-                case 1 when ShownPage("VelviVo.Main_Weapon") is Component weapon:
-                    Say("Main_Weapon shows");
+                case 1 when ShownPage("VelviVo.Weapon_Missile") is Weapon_Missile missiles && missiles.WeaponList.Count > 0:
+                    var list = "";
+                    UGUIWeaponItemModel pick = null;
+                    foreach (var item in missiles.WeaponList.Items)
+                    {
+                        list += $" {item.weaponCode}(ammo {item.Amount}, active {item.IsActive})";
+                        if (!item.IsActive && (pick == null || item.Amount > pick.Amount)) pick = item;
+                    }
+                    Say($"Main_Weapon shows Weapon_Missile with{list}");
+                    if (pick != null)
+                    {
+                        Say($"the player makes {pick.weaponCode} active");
+                        pick.OnTapActiveWeapon();
+                    }
                     break;
+                case 2 when ShownPage("VelviVo.Main_Weapon") is Main_Weapon weapon:
+                    Say($"the active missile is {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps back");
+                    Tap(weapon, "OnTapBack");
+                    break;
+                case 3 when main is MainPage page && ShownPage("VelviVo.Main_Weapon") == null:
+                    Say($"back on MainPage, missile {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}");
+                    return true;
                 default: return false;
             }
             JobStep++;

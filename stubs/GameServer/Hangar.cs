@@ -19,13 +19,15 @@ namespace GameServerStandIn
         private JsonObject HangarRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
         {
             "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
+            "PlaneLogic:UpgradeTech" or "PlaneLogic:UpgradeTechInTutorial" => UpgradeTech(args, request),
             _ => null,
         };
 
-        // A new player's hangar: the base plane.
+        // A new player's hangar: the base plane, and a few missiles beside the free one.
         private static void NewHangar(JsonObject player)
         {
             player["OwnerPlanes"] = new JsonArray(BasePlane).ToJsonString();
+            player["Weapon"] = new JsonObject { ["M2"] = 5 }.ToJsonString();
         }
 
         // PlaneLogic:PurchasePlane(planeCode, flag): the plane's price from planeEtcInfo (flag 2, an early purchase, pays
@@ -44,6 +46,34 @@ namespace GameServerStandIn
             owned.Add(code);
             player["OwnerPlanes"] = ToJson(owned);
             return Changed(player, "OwnerPlanes", "Gold", "Diamond");
+        }
+
+        // PlaneLogic:UpgradeTech(planeCode, techPos): the owned plane's tech at that position goes one level up, to at most
+        // techMaxLev's level, for the price techPrice names for the plane's nature at the next level ("<pos>_<level>",
+        // scaled by the plane's "tps"). The levels are kept in "OwnerTechnology" ({"C01":{"1":2}}).
+        private JsonObject UpgradeTech(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var code = Arg(args, 0);
+            var pos = Arg(args, 1);
+            var plane = ConfigRow("planeEtcInfo", code, "id");
+            if (plane == null || !JsonList(player, "OwnerPlanes").Contains(code)) return Error(CfgDataErrorCode, "plane not owned: " + code);
+            JsonObject techs;
+            try { techs = JsonNode.Parse(player["OwnerTechnology"]?.ToString() ?? "{}") as JsonObject ?? new JsonObject(); }
+            catch (Exception) { techs = new JsonObject(); }
+            var planeTechs = techs[code] as JsonObject ?? new JsonObject();
+            var next = ((int?)planeTechs[pos] ?? 0) + 1;
+            var max = ConfigTable("techMaxLev")?[pos];
+            if (max == null || next > (int)max) return Error(CfgDataErrorCode, $"tech {pos} has no level {next}");
+            var price = ConfigTable("techPrice")?[plane["nat"]]?[$"{pos}_{next}"]?.ToString();
+            var scale = float.TryParse(plane["tps"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var tps) ? tps : 1f;
+            var pair = (price ?? "").Split(':');
+            if (pair.Length != 2 || !Pay(player, pair[0] + ":" + (int)Math.Ceiling(int.Parse(pair[1]) * scale))) return Error(AmountValErrorCode, "not enough " + price);
+            planeTechs[pos] = next;
+            techs[code] = planeTechs;
+            player["OwnerTechnology"] = techs.ToJsonString();
+            return Changed(player, "OwnerTechnology", "Gold", "Diamond");
         }
 
         // Takes a price ("gold:800", "diamond:30") from the player's currency; false, taking nothing, when short.
@@ -92,13 +122,18 @@ namespace GameServerStandIn
             return array.ToJsonString();
         }
 
+        // One of the client's config tables (data/config/config_<name>.json) as JSON; null when missing.
+        private static JsonObject ConfigTable(string table)
+        {
+            var file = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + table + ".json");
+            return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) as JsonObject : null;
+        }
+
         // A row of one of the client's '|'-separated config tables (data/config/config_<name>.json, a header row under
         // `header`), by its key, as column → value; null when the table or the row is missing.
         private static Dictionary<string, string> ConfigRow(string table, string key, string header)
         {
-            var file = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + table + ".json");
-            if (key == null || !File.Exists(file)) return null;
-            var data = JsonNode.Parse(File.ReadAllText(file)) as JsonObject;
+            var data = key == null ? null : ConfigTable(table);
             var names = data?[header]?.ToString().Split('|');
             var values = data?[key]?.ToString().Split('|');
             if (names == null || values == null) return null;
