@@ -283,8 +283,8 @@ namespace Host
             return false;
         }
 
-        // The weapons page: the missile tab's weapons listed, the player makes one with ammo (or the free one) active, and
-        // goes back to the main page, which shows the weapon chosen.
+        // The weapons page: the missile tab's weapons listed, the player makes the one with the most ammo active (or the
+        // one typed as missile=), and goes back to the main page, which shows the weapon chosen.
         static bool WeaponJob(Component main)
         {
             if (HangarStalled("weapon")) return true;
@@ -302,14 +302,10 @@ namespace Host
                     foreach (var item in missiles.WeaponList.Items)
                     {
                         list += $" {item.weaponCode}(ammo {item.Amount}, active {item.IsActive})";
-                        if (!item.IsActive && (pick == null || item.Amount > pick.Amount)) pick = item;
+                        if (item.weaponCode == TypedOr("missile", null) || (pick == null || item.Amount > pick.Amount) && pick?.weaponCode != TypedOr("missile", null)) pick = item;
                     }
-                    Say($"Main_Weapon shows Weapon_Missile with{list}");
-                    if (pick != null)
-                    {
-                        Say($"the player makes {pick.weaponCode} active");
-                        pick.OnTapActiveWeapon();
-                    }
+                    Say($"Main_Weapon shows Weapon_Missile with{list}; the player makes {pick.weaponCode} active");
+                    pick.OnTapActiveWeapon();
                     break;
                 case 2 when ShownPage("VelviVo.Main_Weapon") is Main_Weapon weapon:
                     Say($"the active missile is {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps back");
