@@ -302,10 +302,11 @@ namespace Host
                     foreach (var item in missiles.WeaponList.Items)
                     {
                         list += $" {item.weaponCode}(ammo {item.Amount}, active {item.IsActive})";
-                        if (item.weaponCode == TypedOr("missile", null) || (pick == null || item.Amount > pick.Amount) && pick?.weaponCode != TypedOr("missile", null)) pick = item;
+                        var wanted = TypedOr("missile", null);
+                        if (wanted != null ? item.weaponCode == wanted : pick == null || item.Amount > pick.Amount) pick = item;
                     }
-                    Say($"Main_Weapon shows Weapon_Missile with{list}; the player makes {pick.weaponCode} active");
-                    pick.OnTapActiveWeapon();
+                    Say($"Main_Weapon shows Weapon_Missile with{list}; the player makes {pick?.weaponCode ?? "none (no such missile)"} active");
+                    pick?.OnTapActiveWeapon();
                     break;
                 case 2 when ShownPage("VelviVo.Main_Weapon") is Main_Weapon weapon:
                     Say($"the active missile is {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps back");
