@@ -23,11 +23,10 @@ namespace GameServerStandIn
             _ => null,
         };
 
-        // A new player's hangar: the base plane, and a few missiles beside the free one.
+        // A new player's hangar: the base plane.
         private static void NewHangar(JsonObject player)
         {
             player["OwnerPlanes"] = new JsonArray(BasePlane).ToJsonString();
-            player["Weapon"] = new JsonObject { ["M2"] = 5 }.ToJsonString();
         }
 
         // PlaneLogic:PurchasePlane(planeCode, flag): the plane's price from planeEtcInfo (flag 2, an early purchase, pays

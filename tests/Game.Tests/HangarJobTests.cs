@@ -109,8 +109,9 @@ namespace Game.Tests
         public void TheWeaponChosenOnMainWeaponIsTheActiveOneBackOnTheMainPage()
         {
             int job = At("host: job weapon");
-            At("host: back on MainPage, missile M2", job);
-            Assert.Equal("M2", ProfileMgr.WeaponProfile.ActiveMissile);
+            At("the player makes M1 active", job);
+            At("host: back on MainPage, missile M1", job);
+            Assert.Equal("M1", ProfileMgr.WeaponProfile.ActiveMissile);
         }
     }
 
