@@ -31,12 +31,11 @@ namespace Host
         }
 
         // What the garage scene holds for the hangar's pages: the UI root carries the screen helper with its reference
-        // size, as the battle's does (the main page lays out the plane dots by it), and the status manager (the weapon
-        // pages' switch tween) stands beside it.
+        // size, as the battle's does (the main page lays out the plane dots by it); the status manager the weapon pages'
+        // switch tween reads is built with the activities' scene parts.
         static void AddHangarSceneParts(Transform uiRoot)
         {
             SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
-            AddGameComponent(new GameObject("StatusManager"), "StatusManager");
         }
 
         // What the hangar's page prefabs hold beyond their serialized fields: the plane info's scrolled content sizes
