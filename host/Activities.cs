@@ -46,7 +46,6 @@ namespace Host
             return JobStep >= steps.Length;
         }
 
-        static void Say(string line) => Console.WriteLine($"host: {line} (frame {EngineLoop.FrameCount})");
         static string Money => $"gold {Value(Player, "Gold")}, diamond {Value(Player, "Diamond")}";
         // The player's profile (the game's UserProfile, internal to it).
         static object Player => GameAssembly.GetType("Dravinix.Singleton`1").MakeGenericType(GameAssembly.GetType("Dravinix.UserProfile")).GetProperty("Inst").GetValue(null);

@@ -55,7 +55,6 @@ namespace Host
             }
         }
 
-        static void Say(string what) => Console.WriteLine($"host: {what} (frame {EngineLoop.FrameCount})");
 
         // A job's step waits at most this many frames for what it waits for; then the job gives up and says so.
         const int HangarStepFrames = 600;

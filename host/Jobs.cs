@@ -38,6 +38,9 @@ namespace Host
         // Each area's jobs, by name (host/<Area>.cs).
         static Job FindJob(string name) => ActivityJobs(name) ?? SocialJobs(name) ?? PvpJobs(name) ?? WorldJobs(name) ?? AccountJobs(name) ?? HangarJobs(name);
 
+        // A line of the log, with the frame it is printed at.
+        static void Say(string line) => Console.WriteLine($"host: {line} (frame {EngineLoop.FrameCount})");
+
         static bool IsPlace(string name) => name.Length > 1 && (name[0] == 'p' || name[0] == 'v') && int.TryParse(name.Substring(1), out _);
 
         // The named jobs in order; a run of places is flown from one visit to the map. True once all are done.

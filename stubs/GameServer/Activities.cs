@@ -42,28 +42,6 @@ namespace GameServerStandIn
             return answer(player);
         }
 
-        private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
-        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : 0;
-
-        // A config table as the client reads it (data/config/config_<name>.json next to the binaries).
-        private static JsonNode Config(string name)
-        {
-            var path = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + name + ".json");
-            return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) : null;
-        }
-
-        // The player's JSON string field as an object, and back.
-        private static JsonObject Doc(JsonObject player, string key) => (JsonObject)JsonNode.Parse(player[key]?.ToString() ?? "{}");
-        private static void Save(JsonObject player, string key, JsonObject doc) => player[key] = doc.ToJsonString();
-
-        // The answer: the server time and the player's fields that changed.
-        private static JsonObject Answer(JsonObject player, params string[] keys)
-        {
-            var result = new JsonObject { ["ServerTime"] = NowMs };
-            foreach (var key in keys) result[key] = player[key]?.DeepClone();
-            return result;
-        }
-
         // Adds a reward string's gold and diamonds to the player; the keys changed.
         private static string[] AddRewards(JsonObject player, string rewards)
         {

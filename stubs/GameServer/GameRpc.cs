@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -150,6 +151,29 @@ namespace GameServerStandIn
         {
             var t = Now;
             return new JsonObject { ["t"] = t, ["et"] = t + 86400, ["n"] = Guid.NewGuid().ToString("N"), ["s"] = "local-signature" };
+        }
+
+        // The request's i-th argument as text, or as a whole number (0 where missing).
+        private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
+        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : 0;
+
+        // A config table as the client reads it (data/config/config_<name>.json next to the binaries).
+        private static JsonNode Config(string name)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + name + ".json");
+            return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) : null;
+        }
+
+        // The player's JSON string field as an object, and back.
+        private static JsonObject Doc(JsonObject player, string key) => (JsonObject)JsonNode.Parse(player[key]?.ToString() ?? "{}");
+        private static void Save(JsonObject player, string key, JsonObject doc) => player[key] = doc.ToJsonString();
+
+        // The answer: the server time and the player's fields that changed.
+        private static JsonObject Answer(JsonObject player, params string[] keys)
+        {
+            var result = new JsonObject { ["ServerTime"] = NowMs };
+            foreach (var key in keys) result[key] = player[key]?.DeepClone();
+            return result;
         }
 
         private static string Short(string text) => text == null || text.Length <= 400 ? text : text.Substring(0, 400) + "…";

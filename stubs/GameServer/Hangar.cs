@@ -44,7 +44,7 @@ namespace GameServerStandIn
             if (!Pay(player, price)) return Error(AmountValErrorCode, "not enough " + price);
             owned.Add(code);
             player["OwnerPlanes"] = ToJson(owned);
-            return Changed(player, "OwnerPlanes", "Gold", "Diamond");
+            return Answer(player, "OwnerPlanes", "Gold", "Diamond");
         }
 
         // PlaneLogic:UpgradeTech(planeCode, techPos): the owned plane's tech at that position goes one level up, to at most
@@ -63,16 +63,16 @@ namespace GameServerStandIn
             catch (Exception) { techs = new JsonObject(); }
             var planeTechs = techs[code] as JsonObject ?? new JsonObject();
             var next = ((int?)planeTechs[pos] ?? 0) + 1;
-            var max = ConfigTable("techMaxLev")?[pos];
+            var max = Config("techMaxLev")?[pos];
             if (max == null || next > (int)max) return Error(CfgDataErrorCode, $"tech {pos} has no level {next}");
-            var price = ConfigTable("techPrice")?[plane["nat"]]?[$"{pos}_{next}"]?.ToString();
+            var price = Config("techPrice")?[plane["nat"]]?[$"{pos}_{next}"]?.ToString();
             var scale = float.TryParse(plane["tps"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var tps) ? tps : 1f;
             var pair = (price ?? "").Split(':');
             if (pair.Length != 2 || !Pay(player, pair[0] + ":" + (int)Math.Ceiling(int.Parse(pair[1]) * scale))) return Error(AmountValErrorCode, "not enough " + price);
             planeTechs[pos] = next;
             techs[code] = planeTechs;
             player["OwnerTechnology"] = techs.ToJsonString();
-            return Changed(player, "OwnerTechnology", "Gold", "Diamond");
+            return Answer(player, "OwnerTechnology", "Gold", "Diamond");
         }
 
         // Takes a price ("gold:800", "diamond:30") from the player's currency; false, taking nothing, when short.
@@ -95,16 +95,6 @@ namespace GameServerStandIn
             _ => null,
         };
 
-        // The named keys of the player, with the server time: what changed, for the client to import.
-        private static JsonObject Changed(JsonObject player, params string[] keys)
-        {
-            var result = new JsonObject { ["ServerTime"] = NowMs };
-            foreach (var key in keys) result[key] = player[key]?.DeepClone();
-            return result;
-        }
-
-        private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
-
         // A player's JSON string holding a list (["C01","C02"]).
         private static List<string> JsonList(JsonObject player, string key)
         {
@@ -121,18 +111,11 @@ namespace GameServerStandIn
             return array.ToJsonString();
         }
 
-        // One of the client's config tables (data/config/config_<name>.json) as JSON; null when missing.
-        private static JsonObject ConfigTable(string table)
-        {
-            var file = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + table + ".json");
-            return File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) as JsonObject : null;
-        }
-
         // A row of one of the client's '|'-separated config tables (data/config/config_<name>.json, a header row under
         // `header`), by its key, as column → value; null when the table or the row is missing.
         private static Dictionary<string, string> ConfigRow(string table, string key, string header)
         {
-            var data = key == null ? null : ConfigTable(table);
+            var data = key == null ? null : Config(table);
             var names = data?[header]?.ToString().Split('|');
             var values = data?[key]?.ToString().Split('|');
             if (names == null || values == null) return null;
