@@ -106,6 +106,7 @@ namespace Host
             FillSerializedFields(go.GetComponent(page), 1);
             // The map page's chest icon, where PopPage_ChestAnim flies a chest won in a mission.
             if (location == "ui_prefab_MapUIPage") Child(Child(go.transform, "Right").transform, "Chest");
+            BuildSocialPrefab(location, go);
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {

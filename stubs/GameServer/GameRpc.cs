@@ -64,7 +64,8 @@ namespace GameServerStandIn
                 case "Login": return Login(args);
                 case "UpdateUserProfile": return PlayerResult(CurrentPlayer(request));
                 case "CreatSignature": return Signature();
-                case "MailLogic:SyncMail": case "MailLogic:SyncSysMail": return SyncSysMail(args, request);
+                case "MailLogic:SyncMail": return WithTeamMails(SyncSysMail(args, request), args.Count > 5 ? args[5] : null, request);
+                case "MailLogic:SyncSysMail": return SyncSysMail(args, request);
                 case "MailLogic:ReceiveSysMailReward": return ReceiveSysMail(args, request, false);
                 case "MailLogic:ReceiveAllSysMailReward": return ReceiveSysMail(args, request, true);
                 case "MailLogic:SyncBattleReport": return SyncBattleReport();
@@ -101,6 +102,7 @@ namespace GameServerStandIn
             if (account != null && account.UserToken != null) _tokenPlayers[account.UserToken] = id;
             var player = GetOrCreatePlayer(id, account?.NickName);
             player["GameEtc"] ??= new JsonObject { ["RegVer"] = opts?["version"]?.ToString() }.ToJsonString(); // the version the player registered with
+            player["FBT"] ??= new JsonArray(0, 0, 0); // until when each chat channel (world, team, friend) is muted: none
             _lastPlayerId = id;
             var result = PlayerResult(player);
             result["ServerRegion"] = "China";

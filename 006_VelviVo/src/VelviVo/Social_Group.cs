@@ -172,7 +172,7 @@ namespace VelviVo
         {
             for (int i = 0; i < gameModeList.Count; i++)
             {
-                GroupModelItem model = ModelList.GetItem(i);
+                GroupModelItem model = UIBindingHelper.GetItem(i, ModelList);
 
                 GameMode gameMode = gameModeList[i];
                 bool isFriendlyBattle = friendlyBattleList[i] == 1;
@@ -202,7 +202,7 @@ namespace VelviVo
                 // The second argument is the restriction type index (0 is plane, 1 is missile, 2
                 // is cannon). UpdateRestrictionItem uses it to choose which slot of
                 // _restrictionIdxArr to write.
-                PlaneRestrictionList.GetItem(i).SetUp(_planeResArr[i], 0);
+                UIBindingHelper.GetItem(i, PlaneRestrictionList).SetUp(_planeResArr[i], 0);
             }
 
             List<string> weaponCodeList = Dravinix.CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponCodeList(WeaponType.Missile);
@@ -218,7 +218,7 @@ namespace VelviVo
             _missileResIconArr.Insert(0, "Icon_Weapon_Missile");
             for (int i = 0; i < _missileResNameArr.Count; i++)
             {
-                MissileRestrictionList.GetItem(i).SetUp(_missileResNameArr[i], 1);
+                UIBindingHelper.GetItem(i, MissileRestrictionList).SetUp(_missileResNameArr[i], 1);
             }
 
             weaponCodeList = Dravinix.CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponCodeList(WeaponType.Cannon);
@@ -231,7 +231,7 @@ namespace VelviVo
             _cannonResIconArr.Insert(0, "Icon_Weapon_Cannon");
             for (int i = 0; i < _cannonResNameArr.Count; i++)
             {
-                CannonRestrictionList.GetItem(i).SetUp(_cannonResNameArr[i], 2);
+                UIBindingHelper.GetItem(i, CannonRestrictionList).SetUp(_cannonResNameArr[i], 2);
             }
         }
 
@@ -511,14 +511,14 @@ namespace VelviVo
                 {
                     if (groupPlayerInfo.Value.Get(GroupMemberInfoDataType.IsSpectator, 0) == 0)
                     {
-                        GroupItem item = GroupItemList.GetItem(index++);
+                        GroupItem item = UIBindingHelper.GetItem(index++, GroupItemList);
                         item.SetUpWithMode(groupPlayerInfo.Key, groupPlayerInfo.Value, GroupMgr.Inst.CurrentGroup, Camp.Auto);
                     }
                 }
 
                 for (; index < GroupMgr.Inst.CurrentGroup.MaxPlayerCount; index++)
                 {
-                    GroupItem item = GroupItemList.GetItem(index);
+                    GroupItem item = UIBindingHelper.GetItem(index, GroupItemList);
                     item.SetUpWithMode(null, null, GroupMgr.Inst.CurrentGroup, Camp.Auto);
                 }
 
@@ -543,12 +543,12 @@ namespace VelviVo
                         // the right side.
                         if (camp == Camp.Left)
                         {
-                            GroupItem item = leftList.GetItem(left_index++);
+                            GroupItem item = UIBindingHelper.GetItem(left_index++, leftList);
                             item.SetUpWithMode(groupPlayerInfo.Key, groupPlayerInfo.Value, GroupMgr.Inst.CurrentGroup, Camp.Auto);
                         }
                         else
                         {
-                            GroupItem item = rightList.GetItem(right_index++);
+                            GroupItem item = UIBindingHelper.GetItem(right_index++, rightList);
                             item.SetUpWithMode(groupPlayerInfo.Key, groupPlayerInfo.Value, GroupMgr.Inst.CurrentGroup, Camp.Auto);
                         }
                     }
@@ -557,12 +557,12 @@ namespace VelviVo
                     int campMax = GroupMgr.Inst.CurrentGroup.MaxPlayerCount / 2;
                     for (; left_index < campMax; left_index++)
                     {
-                        GroupItem item = leftList.GetItem(left_index);
+                        GroupItem item = UIBindingHelper.GetItem(left_index, leftList);
                         item.SetUpWithMode(null, null, GroupMgr.Inst.CurrentGroup, Camp.Left);
                     }
                     for (; right_index < campMax; right_index++)
                     {
-                        GroupItem item = rightList.GetItem(right_index);
+                        GroupItem item = UIBindingHelper.GetItem(right_index, rightList);
                         item.SetUpWithMode(null, null, GroupMgr.Inst.CurrentGroup, Camp.Right);
                     }
 
@@ -817,7 +817,7 @@ namespace VelviVo
                 {
                     if (groupPlayerInfo.Value.Get(GroupMemberInfoDataType.IsSpectator, 0) == 1)
                     {
-                        SpectatorList.GetItem(index++).Avatar = groupPlayerInfo.Value.Get<string>(GroupMemberInfoDataType.AvatarName, null).GetAvatarSprite();
+                        UIBindingHelper.GetItem(index++, SpectatorList).Avatar = groupPlayerInfo.Value.Get<string>(GroupMemberInfoDataType.AvatarName, null).GetAvatarSprite();
                         currCnt++;
                     }
                 }
@@ -826,7 +826,7 @@ namespace VelviVo
                 // visible.
                 while (index < maxCnt)
                 {
-                    SpectatorList.GetItem(index++).Avatar = string.Empty;
+                    UIBindingHelper.GetItem(index++, SpectatorList).Avatar = string.Empty;
                 }
 
                 PageHepler.RemoveMoreoutItem(index, SpectatorList);

@@ -22,9 +22,9 @@ namespace Dravinix
 		SquadLeader = 38,
 		Staff = 39,
 		SubLeader = 40,
-		TitleEnum_HEADER = 41,
-		TitleEnum_NONE = 42,
-		TitleEnum_VICE_HEADER = 43,
+		TitleEnum_HEADER = TITLE_COMMANDER,
+		TitleEnum_NONE = TITLE_NULL,
+		TitleEnum_VICE_HEADER = TITLE_DEPUTYCOMMANDER,
 		Warrior = 44,
 	}
 }
