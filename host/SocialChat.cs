@@ -72,7 +72,7 @@ namespace Host
                 return true;
             }),
             ("emoji-sent", m => WorldMessageShown()),
-        }.Concat(MakeTeam("team-chat").Skip(1).Select(s => s.Item1 == "team-tab" ? ("team-tab", (Step)(m => SocialTab("TeamPage"))) : s)).Concat(new (string, Step)[]
+        }.Concat(MakeTeam("team-chat").Skip(1)).Concat(new (string, Step)[]
         {
             ("team-chat", CloseTeamPages),
             ("team-say", m =>
@@ -105,8 +105,7 @@ namespace Host
         }
 
         static Dravinix.FriendSysProfile Friends => Dravinix.ProfileMgr.FriendSysProfile;
-        static string FriendState => $"friends [{string.Join(", ", Friends.GetFriendList().Select(f => f.UserAlias))}], applies to others [{string.Join(", ", Dravinix.ProfileMgr.FriendSysProfile.GetRecommendList().Count >= 0 ? "" : "")}]"
-            .Replace(", applies to others []", "") + $", applies to the player [{string.Join(", ", Friends.GetOthersApplyList().Select(f => f.UserAlias))}]";
+        static string FriendState => $"friends [{string.Join(", ", Friends.GetFriendList().Select(f => f.UserAlias))}], applies to the player [{string.Join(", ", Friends.GetOthersApplyList().Select(f => f.UserAlias))}]";
 
         // friend: the friend tab (Social_Friend) opens on the friend list; its add tab lists players to add; the player
         // searches a name (friendname=, "Wingman" unless given) and taps add on the one found (the apply waits for that

@@ -189,7 +189,14 @@ namespace Host
             {
                 if (StepFrames > 60 && Page("PopPage_DonateRequest") == null) return JumpTo("log");
                 if (!(Page("PopPage_DonateRequest") is Component request) || StepFrames < 15) return false;
-                var planes = Items(request, "AllowList").Concat(Items(request, "BanList")).Select(i => $"{Value(i, "PlaneCode")}{(Value(i, "CanRequest") is true ? "" : "(not)")}");
+                var planes = Items(request, "AllowList").Concat(Items(request, "BanList")).Select(i => $"{Value(i, "PlaneCode")}{(Value(i, "CanRequest") is true ? "" : "(not)")}").ToList();
+                if (planes.Count == 0)
+                {
+                    // The page lists the planes of the categories normal, special, advanced and hero, which no plane of the
+                    // config carries: there is no plane to ask blueprints for.
+                    Say($"PopPage_DonateRequest shows {Shows(request, "Tip", "CanRequest")} and lists no plane to ask blueprints for");
+                    return JumpTo("log");
+                }
                 Say($"PopPage_DonateRequest shows {Shows(request, "Tip", "CanRequest")} for the planes {string.Join(", ", planes)}; the player taps request");
                 Tap(request, "OnTapRequest");
                 return true;

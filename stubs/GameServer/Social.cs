@@ -105,7 +105,6 @@ namespace GameServerStandIn
             if (_otherPlayerId != 0) return;
             _otherPlayerId = _nextPlayerId++;
             var other = GetOrCreatePlayer(_otherPlayerId, "Wingman");
-            other["Level"] = 10;
             var team = NewTeam(other, "Sky Wolves", "12", TeamAllow, 0, "Open to every pilot.");
             other["TeamId"] = team.Id;
             FriendsOf(other).Applied.Add(PlayerId(asking));
@@ -260,15 +259,24 @@ namespace GameServerStandIn
         }
 
         // SearchTeam(type, text, min medal, min members, max members, join limit): teams whose name holds the text ("Name")
-        // or whose id is the text ("Tag" searches are answered by id), within the member range; with the join limit set,
-        // only those the player may join.
+        // or whose tag it is ("Tag": the team's id written in the tag's letters), within the member range; with the join
+        // limit set, only those the player may join.
         private JsonObject SearchTeams(JsonObject player, JsonArray args)
         {
             var text = ArgText(args, 1) ?? "";
             int minMembers = ArgInt(args, 3), maxMembers = ArgInt(args, 4);
-            var found = _teams.Values.Where(t => (ArgText(args, 0) == "Tag" ? t.Id.ToString() == text : t.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
+            var found = _teams.Values.Where(t => (ArgText(args, 0) == "Tag" ? TagId(text) == t.Id : t.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
                 && t.Titles.Count >= minMembers && t.Titles.Count <= maxMembers && (ArgInt(args, 5) == 0 || CanJoin(t, player)));
             return new JsonObject { ["ServerTime"] = NowMs, ["SearchTeams"] = TeamRows(found) };
+        }
+
+        // The id a tag stands for: each of its letters stands for a digit (the letters of each digit as the client's
+        // TagUtils writes them).
+        private static readonly string[] TagLetters = { "138ZCVU", "BXSQ", "ERT", "KYO", "420", "57", "69", "GDWP", "FNA", "ML" };
+        private static int TagId(string tag)
+        {
+            var id = new string(tag.Select(c => Array.FindIndex(TagLetters, l => l.IndexOf(c) >= 0) is var d && d >= 0 ? (char)('0' + d) : c).ToArray());
+            return int.TryParse(id, out var v) ? v : 0;
         }
 
         // RequestJoinTeam(teamId): an open team takes the player at once; a verifying team puts the request on its pending
