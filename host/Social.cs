@@ -48,8 +48,6 @@ namespace Host
         static int StepFrames => EngineLoop.FrameCount - _stepFrame;
 
         static Component Page(string name) => ShownPage("VelviVo." + name);
-        static string Frame => $"(frame {EngineLoop.FrameCount})";
-        static void Say(string text) => Console.WriteLine($"host: {text} {Frame}");
 
         // A handler the page's button calls with an argument (a tab's index, a step): the prefab's button passes it, which
         // a plain button of the stand-in cannot, so the host calls the handler with it, and says so.
@@ -201,7 +199,7 @@ namespace Host
             var shown = "";
             foreach (var page in UnityEngine.Object.FindObjectsOfType<VelviVo.AbstractPage>())
                 if (page.Shown && (page.name.StartsWith("Social_", StringComparison.Ordinal) || page.name.StartsWith("Friend_", StringComparison.Ordinal) || page.name == "LockPage")) shown += " " + page.name;
-            Console.WriteLine($"host: SocialPage shows tabs{text} (* selected) and the sub-page(s){shown} {Frame}");
+            Say($"SocialPage shows tabs{text} (* selected) and the sub-page(s){shown}");
         }
     }
 }

@@ -155,9 +155,9 @@ namespace GameServerStandIn
             return new JsonObject { ["t"] = t, ["et"] = t + 86400, ["n"] = Guid.NewGuid().ToString("N"), ["s"] = "local-signature" };
         }
 
-        // The request's i-th argument as text, or as a whole number (0 where missing).
+        // The request's i-th argument as text, or as a whole number (a flag as 1 or 0; 0 where missing).
         private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
-        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : 0;
+        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : args.Count > i && args[i] is JsonValue b && b.TryGetValue(out bool t) && t ? 1 : 0;
 
         // A config table as the client reads it (data/config/config_<name>.json next to the binaries).
         private static JsonNode Config(string name)

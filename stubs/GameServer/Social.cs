@@ -60,39 +60,37 @@ namespace GameServerStandIn
             {
                 "TeamLogic:CreateTeam" => CreateTeam(player, args),
                 "TeamLogic:GetTeam" or "TeamLogic:SyncTeam" => TeamResult(player),
-                "TeamLogic:GetTeamInfo" => new JsonObject { ["ServerTime"] = NowMs, ["#result"] = _teams.TryGetValue(ArgInt(args, 0), out var shown) ? TeamDict(shown) : null },
+                "TeamLogic:GetTeamInfo" => new JsonObject { ["ServerTime"] = NowMs, ["#result"] = _teams.TryGetValue(IntArg(args, 0), out var shown) ? TeamDict(shown) : null },
                 "TeamLogic:EditTeam" => EditTeam(player, args),
-                "TeamLogic:ChangeTeamName" => ChangeTeamName(player, ArgText(args, 0)),
-                "TeamLogic:UpdateTeamScaleWithNum" => UpgradeTeam(player, ArgInt(args, 0)),
+                "TeamLogic:ChangeTeamName" => ChangeTeamName(player, Arg(args, 0)),
+                "TeamLogic:UpdateTeamScaleWithNum" => UpgradeTeam(player, IntArg(args, 0)),
                 "TeamLogic:LeftTeam" => LeaveTeam(player),
                 "TeamLogic:SearchTeam" => SearchTeams(player, args),
                 "TeamLogic:GetCanJoinedTeams" => new JsonObject { ["ServerTime"] = NowMs, ["CanJoinTeams"] = TeamRows(_teams.Values.Where(t => CanJoin(t, player))) },
-                "TeamLogic:RequestJoinTeam" => JoinTeam(player, ArgInt(args, 0)),
-                "TeamLogic:HandleRequestJoinTeam" => HandleJoinRequest(player, ArgInt(args, 0) == 1, ArgInt(args, 1)),
-                "TeamLogic:SyncTeamLog" => SyncTeamLog(player, ArgInt(args, 0)),
-                "TeamLogic:DonationRequest" => RequestDonation(player, ArgText(args, 0)),
+                "TeamLogic:RequestJoinTeam" => JoinTeam(player, IntArg(args, 0)),
+                "TeamLogic:HandleRequestJoinTeam" => HandleJoinRequest(player, IntArg(args, 0) == 1, IntArg(args, 1)),
+                "TeamLogic:SyncTeamLog" => SyncTeamLog(player, IntArg(args, 0)),
+                "TeamLogic:DonationRequest" => RequestDonation(player, Arg(args, 0)),
                 "TeamLogic:ReceiveTeamGift" => Error(TeamGiftNotExistCode, "team gift not exist"),
-                "MailLogic:SendTeamMail" => SendTeamMail(player, ArgText(args, 0), ArgText(args, 1)),
+                "MailLogic:SendTeamMail" => SendTeamMail(player, Arg(args, 0), Arg(args, 1)),
                 "MailLogic:SyncTeamMail" => WithTeamMails(new JsonObject { ["ServerTime"] = NowMs }, args.Count > 0 ? args[0] : null, request),
                 "FriendLogic:RequestUpdateFriendSys" => FriendLists(player, new JsonObject { ["ServerTime"] = NowMs }),
-                "FriendLogic:SearchFriends" => FriendLists(player, new JsonObject { ["ServerTime"] = NowMs, ["#searchFriends"] = FriendRows(OtherPlayers(player).Where(p => Alias(p).Contains(ArgText(args, 0) ?? "\0", StringComparison.OrdinalIgnoreCase)), player) }),
+                "FriendLogic:SearchFriends" => FriendLists(player, new JsonObject { ["ServerTime"] = NowMs, ["#searchFriends"] = FriendRows(OtherPlayers(player).Where(p => Alias(p).Contains(Arg(args, 0) ?? "\0", StringComparison.OrdinalIgnoreCase)), player) }),
                 "FriendLogic:GetRecommendFriends" => FriendLists(player, new JsonObject { ["ServerTime"] = NowMs, ["#recommendFriends"] = FriendRows(OtherPlayers(player).Where(p => !FriendsOf(player).Mine.Contains(PlayerId(p))).Take(10), player) }),
                 "FriendLogic:GetRecentMatchList" => new JsonObject { ["ServerTime"] = NowMs, ["#recentMatchList"] = new JsonArray() },
-                "FriendLogic:ApplyForFriend" => ApplyForFriends(player, new[] { ArgInt(args, 0) }),
-                "FriendLogic:ApplyForFriendBatch" => ApplyForFriends(player, (JsonNode.Parse(ArgText(args, 0) ?? "[]") as JsonArray ?? new JsonArray()).Select(n => (int)n)),
-                "FriendLogic:HandleFriendApply" => HandleFriendApply(player, ArgInt(args, 0), ArgInt(args, 1) == 1),
-                "FriendLogic:DissolveFriend" => DissolveFriend(player, ArgInt(args, 0)),
-                "FriendLogic:AddToBlackList" => BlackList(player, ArgInt(args, 0), true),
-                "FriendLogic:RemoveFromBlackList" => BlackList(player, ArgInt(args, 0), false),
-                "ChatLogic:SendWorldMsg" => SendWorldMsg(player, ArgText(args, 0)),
-                "ChatLogic:SendTeamMsg" => SendTeamMsg(player, ArgText(args, 0), ArgInt(args, 1)),
+                "FriendLogic:ApplyForFriend" => ApplyForFriends(player, new[] { IntArg(args, 0) }),
+                "FriendLogic:ApplyForFriendBatch" => ApplyForFriends(player, (JsonNode.Parse(Arg(args, 0) ?? "[]") as JsonArray ?? new JsonArray()).Select(n => (int)n)),
+                "FriendLogic:HandleFriendApply" => HandleFriendApply(player, IntArg(args, 0), IntArg(args, 1) == 1),
+                "FriendLogic:DissolveFriend" => DissolveFriend(player, IntArg(args, 0)),
+                "FriendLogic:AddToBlackList" => BlackList(player, IntArg(args, 0), true),
+                "FriendLogic:RemoveFromBlackList" => BlackList(player, IntArg(args, 0), false),
+                "ChatLogic:SendWorldMsg" => SendWorldMsg(player, Arg(args, 0)),
+                "ChatLogic:SendTeamMsg" => SendTeamMsg(player, Arg(args, 0), IntArg(args, 1)),
                 "ChatLogic:SendBattleInviteMsg" => SendBattleInvite(player, args),
                 _ => new JsonObject { ["ServerTime"] = NowMs },
             };
         }
 
-        private static int ArgInt(JsonArray args, int i) => args.Count > i && int.TryParse(args[i]?.ToString(), out var v) ? v : args.Count > i && args[i] is JsonValue b && b.TryGetValue(out bool t) ? (t ? 1 : 0) : 0;
-        private static string ArgText(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
         private static int PlayerId(JsonObject player) => (int)player["id"];
         private static string Alias(JsonObject player) => (string)player["UserAlias"];
 
@@ -188,9 +186,9 @@ namespace GameServerStandIn
         private JsonObject CreateTeam(JsonObject player, JsonArray args)
         {
             if (TeamOf(player) != null) return Error(AlreadyInTeamCode, "already in team");
-            var name = ArgText(args, 0)?.Trim();
+            var name = Arg(args, 0)?.Trim();
             if (string.IsNullOrEmpty(name) || NameTaken(name, null)) return Error(TeamNameAlreadyExistCode, "team name already exist");
-            NewTeam(player, name, ArgText(args, 1) ?? "11", ArgInt(args, 2), ArgInt(args, 3), ArgText(args, 4));
+            NewTeam(player, name, Arg(args, 1) ?? "11", IntArg(args, 2), IntArg(args, 3), Arg(args, 4));
             return TeamResult(player);
         }
 
@@ -200,10 +198,10 @@ namespace GameServerStandIn
             var team = TeamOf(player);
             if (team == null) return Error(NotInTeamCode, "not in team");
             if (!CanEdit(team, player)) return Error(NoEditTeamPermissionCode, "no edit team permission");
-            team.Avatar = ArgText(args, 0) ?? team.Avatar;
-            team.Type = ArgInt(args, 1);
-            team.Require = ArgInt(args, 2);
-            team.Desc = ArgText(args, 3) ?? "";
+            team.Avatar = Arg(args, 0) ?? team.Avatar;
+            team.Type = IntArg(args, 1);
+            team.Require = IntArg(args, 2);
+            team.Desc = Arg(args, 3) ?? "";
             AddTeamLog(team, "EDIT", Alias(player));
             return TeamResult(player);
         }
@@ -263,10 +261,10 @@ namespace GameServerStandIn
         // limit set, only those the player may join.
         private JsonObject SearchTeams(JsonObject player, JsonArray args)
         {
-            var text = ArgText(args, 1) ?? "";
-            int minMembers = ArgInt(args, 3), maxMembers = ArgInt(args, 4);
-            var found = _teams.Values.Where(t => (ArgText(args, 0) == "Tag" ? TagId(text) == t.Id : t.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
-                && t.Titles.Count >= minMembers && t.Titles.Count <= maxMembers && (ArgInt(args, 5) == 0 || CanJoin(t, player)));
+            var text = Arg(args, 1) ?? "";
+            int minMembers = IntArg(args, 3), maxMembers = IntArg(args, 4);
+            var found = _teams.Values.Where(t => (Arg(args, 0) == "Tag" ? TagId(text) == t.Id : t.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
+                && t.Titles.Count >= minMembers && t.Titles.Count <= maxMembers && (IntArg(args, 5) == 0 || CanJoin(t, player)));
             return new JsonObject { ["ServerTime"] = NowMs, ["SearchTeams"] = TeamRows(found) };
         }
 
@@ -478,10 +476,10 @@ namespace GameServerStandIn
         {
             var msg = new JsonObject
             {
-                ["type"] = "BattleInvite", ["lobby"] = ArgText(args, 0), ["groupId"] = ArgText(args, 1), ["gameMode"] = ArgInt(args, 2), ["actMode"] = ArgInt(args, 3),
-                ["friendlyBattle"] = ArgInt(args, 4) == 1, ["camp"] = ArgInt(args, 5), ["alias"] = ArgText(args, 6), ["avatar"] = ArgText(args, 7), ["from"] = PlayerId(player),
+                ["type"] = "BattleInvite", ["lobby"] = Arg(args, 0), ["groupId"] = Arg(args, 1), ["gameMode"] = IntArg(args, 2), ["actMode"] = IntArg(args, 3),
+                ["friendlyBattle"] = IntArg(args, 4) == 1, ["camp"] = IntArg(args, 5), ["alias"] = Arg(args, 6), ["avatar"] = Arg(args, 7), ["from"] = PlayerId(player),
             };
-            RealtimeServer.PushToPlayer(ArgInt(args, 8), new JsonObject { ["cmd"] = "RealtimeMsg", ["msg"] = msg });
+            RealtimeServer.PushToPlayer(IntArg(args, 8), new JsonObject { ["cmd"] = "RealtimeMsg", ["msg"] = msg });
             return new JsonObject { ["ServerTime"] = NowMs };
         }
     }

@@ -184,7 +184,7 @@ namespace RealtimeServerStandIn
                     foreach (var pid in Ints(data["fid"])) s.Follows.Add(pid);
                     return OnlineStates(data["fid"]);
                 case "updateos": s.OnlineState = Int(data["state"]); PushOnlineState(s); return Ok();
-                // Chat rooms, IM conversations and territory data come from the game server; here they are empty.
+                // Territory data come from the game server; here they are empty.
                 case "substerritorydata": return Ok();
                 case "getterritorydata": return new JsonObject { ["data"] = new JsonArray() };
                 case "readytostart": case "readytostart_cl": case "readytostart_ib": return Ok();
