@@ -86,6 +86,7 @@ namespace Host
             // A won boss building becomes the gold resource building.
             YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_ResGold", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Resource").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
+            BuildWorld(scene);
         }
 
         // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's

@@ -258,9 +258,9 @@ namespace Dravinix
         Consumption,
         Benefits,
         // Named by the game's files; not listed above.
-        Exchange = 4,
+        Exchange = Consumption,
         Max = 5,
-        OtherBonus = 6,
+        OtherBonus = Benefits,
         Ship = 7,
         Weapon = 8,
     }

@@ -360,6 +360,12 @@ public class LanguageManager : MonoSingleton<LanguageManager>
         return GetRT(num.ToString(), richText, val); 
     }
     
+    // The text alone, in bold: "<b>text</b>".
+    public static string GetRT(string str)
+    {
+        return GetRT(str, "b"); 
+    }
+    
     public static string GetRT<T>(T val, Color color)
     { 
         return string.Format("<color=#{0}>{1}</color>",ColorUtility.ToHtmlStringRGBA(color), val.ToString()); 

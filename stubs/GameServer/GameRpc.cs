@@ -121,6 +121,7 @@ namespace GameServerStandIn
                     ["id"] = id, ["UserAlias"] = name ?? ("Pilot" + id), ["UserAvatar"] = "1", ["Level"] = 1, ["Exp"] = 0,
                     ["Gold"] = 1000, ["Diamond"] = 100, ["CreditDiamond"] = 0,
                     ["CreateAt"] = DateTime.UtcNow.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                    ["PilotAcademy"] = NewPilotAcademy(),
                 };
                 _players[id] = p;
             }

@@ -1,4 +1,10 @@
 // Leaderboards, profile, pilot academy and world war part of the game-server stand-in: each player's state kept in memory, answered from it and from the request.
+// Where the real server decides an outcome (a reward, a price), the rule is the one the client's own config tables
+// (data/config, read here as the client reads them) name.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -6,10 +12,350 @@ namespace GameServerStandIn
 {
     public sealed partial class GameServer
     {
+        private const int TaskNotSatisfiedCode = -60103, NeedMoreMoneyCode = -90103, AchievementReceivedCode = -70102;
+
         // The area's methods; null for another area's.
         private JsonObject WorldRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
         {
+            "LeaderboardLogic:GetTopPlayersLeaderboard" => TopPlayers(),
+            "LeaderboardLogic:GetTopTeamsLeaderboard" => TopTeams(args, request),
+            "ProfileLogic:ChangeAlias" => ChangeAlias(args, request),
+            "ProfileLogic:ChangeAvatar" => ChangeAvatar(args, request),
+            "PilotAcademyLogic:ReceiveCheckpoint" => ReceiveAcademyTask(args, request, "checkpoint", "Checkpoint"),
+            "PilotAcademyLogic:ReceiveTask" => ReceiveAcademyTask(args, request, "task", "Task"),
+            "PilotAcademyLogic:ReceiveBenefits" => ReceiveAcademyTask(args, request, "benefits", "Benefits"),
+            "PilotAcademyLogic:ReceiveSumTask" => ReceiveAcademySum(args, request),
+            "PilotAcademyLogic:ReceiveConsumption" => ReceiveAcademyConsumption(args, request),
+            "PilotAcademyLogic:FreezePilotAcademy" => SetAcademyFlag(request, "Frozen", 1),
+            "PilotAcademyLogic:DisablePilotAcademy" => SetAcademyFlag(request, "Valid", 0),
+            "TerritoryLogic:BidTerritory" => BidTerritory(args, request),
+            "TerritoryLogic:SyncWarLog" => SyncWarLog(args),
+            // Teams are the social area's (SocialRpc answers these first); until it does, the world war's team is kept here.
+            "TeamLogic:CreateTeam" => CreateWarTeam(args, request),
+            "TeamLogic:GetTeamInfo" => new JsonObject { ["ServerTime"] = NowMs, ["#result"] = _warTeams.TryGetValue(IntArg(args, 0), out var team) ? team.DeepClone() : null },
             _ => null,
         };
+
+        // A client config table (data/config/config_<name>.json) as the client reads it; null when missing.
+        private static JsonObject ConfigTable(string name)
+        {
+            var path = Path.Combine(YooAsset.AssetProvider.DataDirectory, "config", $"config_{name}.json");
+            return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject : null;
+        }
+
+        // A number however it was made (parsed, or an int, long or double put here), or a numeric string.
+        private static int IntOf(JsonNode node, int fallback = 0) =>
+            node is JsonValue v && double.TryParse(v.ToJsonString().Trim('"'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(long)d : fallback;
+
+        private static int IntArg(JsonArray args, int index) => args.Count > index ? IntOf(args[index]) : 0;
+
+        // A JSON string field of the player's (the client parses these itself), as an object or list.
+        private static JsonNode JsonField(JsonObject owner, string key)
+        {
+            try { return JsonNode.Parse(owner[key]?.ToString() ?? ""); }
+            catch (System.Text.Json.JsonException) { return null; }
+        }
+        private static JsonObject ObjectField(JsonObject owner, string key) => JsonField(owner, key) as JsonObject ?? new JsonObject();
+        private static JsonArray ListField(JsonObject owner, string key) => JsonField(owner, key) as JsonArray ?? new JsonArray();
+
+        // Adds a reward list ("R-gold:100,R-diamond:5") to the player's resources.
+        private static void GrantReward(JsonObject player, string rewards)
+        {
+            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var pair = item.Split(':');
+                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
+                if (key != null && pair.Length > 1) player[key] = IntOf(player[key]) + int.Parse(pair[1]);
+            }
+        }
+
+        // The player's medals this season (MedalRecord's "cur"), as the leaderboard ranks them.
+        private static int MedalOf(JsonObject player) => IntOf(ObjectField(player, "MedalRecord")["cur"]?["T"]);
+
+        // LeaderboardLogic:GetTopPlayersLeaderboard: the server's players by medals, then experience, as rows
+        // [Exp, HasAirbase, Medal, PlayerId, HasSMPrivilege, TeamId, UserAlias, VipTime]; no season has ended here, so no last season.
+        private JsonObject TopPlayers()
+        {
+            var rows = new JsonArray();
+            foreach (var p in _players.Values.OrderByDescending(MedalOf).ThenByDescending(p => IntOf(p["Exp"])).Take(200))
+                rows.Add(new JsonArray(IntOf(p["Exp"]), 0, MedalOf(p), IntOf(p["id"]), 0, IntOf(p["TeamId"]), p["UserAlias"]?.ToString(), 0));
+            return new JsonObject { ["ServerTime"] = NowMs, ["TopPlayers"] = rows, ["LastTopPlayers"] = new JsonArray() };
+        }
+
+        // LeaderboardLogic:GetTopTeamsLeaderboard(board): the teams the server's players are in (as TeamLogic:GetTeamInfo
+        // answers them), by team points, as rows [point, status, avatar, count, id, members, name, require, type]; board 1
+        // (newcomers) lists the teams made in the last 180 days (as the client's TeamProfile.IsNewTeam tells them), board 0 the others.
+        private JsonObject TopTeams(JsonArray args, HttpListenerRequest request)
+        {
+            var board = IntArg(args, 0);
+            var teams = _players.Values.Select(p => IntOf(p["TeamId"])).Where(id => id != 0).Distinct()
+                .Select(id => Call("TeamLogic:GetTeamInfo", new JsonArray(id), request)["#result"] as JsonObject).Where(t => t != null);
+            var rows = new JsonArray();
+            foreach (var t in teams.Where(t => (Now - IntOf(t["CreateAt"]) < 180 * 86400) == (board == 1)).OrderByDescending(t => IntOf(t["TeamPoint"])))
+                rows.Add(new JsonArray(IntOf(t["TeamPoint"]), IntOf(t["Status"]), t["TeamAvatar"]?.ToString() ?? "1", IntOf(t["TeamCount"]), IntOf(t["id"]),
+                    IntOf(t["TeamMemberCount"], 1), t["TeamName"]?.ToString(), IntOf(t["TeamRequire"]), IntOf(t["TeamType"])));
+            return new JsonObject { ["ServerTime"] = NowMs, ["TopTeams"] = rows, ["LastTopTeams"] = new JsonArray() };
+        }
+
+        // ProfileLogic:ChangeAlias(alias): the first change is free, each later one costs the misc table's ChangeNameDiamond;
+        // the count of changes goes back in UserAliasData.
+        private JsonObject ChangeAlias(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            var alias = args.Count > 0 ? args[0]?.ToString()?.Trim() : null;
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            if (string.IsNullOrEmpty(alias)) return Error(TaskNotSatisfiedCode, "empty alias");
+            var data = ObjectField(player, "UserAliasData");
+            var changed = IntOf(data["changed"]);
+            var price = changed < 1 ? 0 : IntOf(ConfigTable("miscCfg")?["ChangeNameDiamond"]);
+            if (IntOf(player["Diamond"]) < price) return Error(NeedMoreMoneyCode, "not enough diamond");
+            player["Diamond"] = IntOf(player["Diamond"]) - price;
+            player["UserAlias"] = alias;
+            data["changed"] = changed + 1;
+            player["UserAliasData"] = data.ToJsonString();
+            return PlayerResult(player);
+        }
+
+        // ProfileLogic:ChangeAvatar(id): the avatar the player chose among its own.
+        private JsonObject ChangeAvatar(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            var avatar = args.Count > 0 ? args[0]?.ToString() : null;
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            if (string.IsNullOrEmpty(avatar) || ConfigTable("avatarData")?[avatar] == null) return Error(TaskNotSatisfiedCode, "no such avatar");
+            player["UserAvatar"] = avatar;
+            return PlayerResult(player);
+        }
+
+        // The pilot academy a new player is enrolled in: registered now, nothing received ("PilotAcademy" as the client reads it).
+        private static JsonObject NewPilotAcademy() => new JsonObject
+        {
+            ["Valid"] = 1, ["Time"] = Now, ["Frozen"] = 0, ["Medal"] = 0, ["Cache"] = "{}",
+            ["Benefits"] = "[]", ["Checkpoint"] = "[]", ["Task"] = "[]", ["Consumption"] = "{}", ["SumTask"] = "[]",
+        };
+
+        private static JsonObject Academy(JsonObject player) => player["PilotAcademy"] as JsonObject ?? (JsonObject)(player["PilotAcademy"] = NewPilotAcademy());
+
+        private static JsonObject AcademyResult(JsonObject player)
+        {
+            var result = PlayerResult(player);
+            result["PilotAcademy"] = Academy(player).DeepClone();
+            return result;
+        }
+
+        // PilotAcademyLogic:ReceiveCheckpoint/ReceiveTask/ReceiveBenefits(combineId): the day's task of the academy table
+        // (major id × 1000 + day, as the client combines them); its reward is added, the id is kept as received and the
+        // academy's medal count (the sum boxes' progress) goes up by one. Progress the server counts itself (the player's
+        // level, task type 102) is checked; a task received before is refused.
+        private JsonObject ReceiveAcademyTask(JsonArray args, HttpListenerRequest request, string section, string list)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var id = IntArg(args, 0);
+            var row = ConfigTable("pilotAcademyData")?[section]?[(section == "benefits" ? 1 : id / 1000).ToString()] as JsonObject;
+            var day = section == "benefits" ? id % 10 : id % 1000;
+            var targets = (row?["targetAmount"]?.ToString() ?? "").Split('/');
+            if (row == null || day < 1 || day > targets.Length) return Error(TaskNotSatisfiedCode, "no such task");
+            var academy = Academy(player);
+            var received = ListField(academy, list);
+            if (received.Any(n => IntOf(n) == id)) return Error(AchievementReceivedCode, "already received");
+            if (IntOf(row["tt"]) == 102 && IntOf(player["Level"]) < int.Parse(targets[day - 1])) return Error(TaskNotSatisfiedCode, "task not done");
+            var ids = row["reward"].ToString().Split(',')[day - 1].Split('/');
+            var counts = row["rewardNum"].ToString().Split(',')[day - 1].Split('/');
+            GrantReward(player, string.Join(",", counts.Select((c, i) => ids[i] + ":" + c)));
+            received.Add(id);
+            academy[list] = received.ToJsonString();
+            academy["Medal"] = IntOf(academy["Medal"]) + 1;
+            return AcademyResult(player);
+        }
+
+        // PilotAcademyLogic:ReceiveSumTask(id): a sum box of the academy's sum table, once the medal count reaches its target.
+        private JsonObject ReceiveAcademySum(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var id = IntArg(args, 0);
+            var row = ConfigTable("pilotAcademySumData")?[id.ToString()] as JsonObject;
+            var academy = Academy(player);
+            var received = ListField(academy, "SumTask");
+            if (row == null || IntOf(academy["Medal"]) < IntOf(row["targetAmount"])) return Error(TaskNotSatisfiedCode, "box not reached");
+            if (received.Any(n => IntOf(n) == id)) return Error(AchievementReceivedCode, "already received");
+            GrantReward(player, row["reward"] + ":" + IntOf(row["rewardNum"]));
+            received.Add(id);
+            academy["SumTask"] = received.ToJsonString();
+            return AcademyResult(player);
+        }
+
+        // PilotAcademyLogic:ReceiveConsumption(day): the day's exchange of the academy table, for its diamonds, up to its count.
+        private JsonObject ReceiveAcademyConsumption(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var day = IntArg(args, 0);
+            var row = ConfigTable("pilotAcademyData")?["consumption"]?[day.ToString()] as JsonObject;
+            var academy = Academy(player);
+            var counts = ObjectField(academy, "Consumption");
+            var done = IntOf(counts[day.ToString()]);
+            if (row == null || done >= IntOf(row["count"])) return Error(AchievementReceivedCode, "exchange used up");
+            if (IntOf(player["Diamond"]) < IntOf(row["needDiamond"])) return Error(NeedMoreMoneyCode, "not enough diamond");
+            player["Diamond"] = IntOf(player["Diamond"]) - IntOf(row["needDiamond"]);
+            GrantReward(player, row["reward"]?.ToString());
+            counts[day.ToString()] = done + 1;
+            academy["Consumption"] = counts.ToJsonString();
+            return AcademyResult(player);
+        }
+
+        // PilotAcademyLogic:FreezePilotAcademy / DisablePilotAcademy: the client found the academy over.
+        private JsonObject SetAcademyFlag(HttpListenerRequest request, string flag, int value)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            Academy(player)[flag] = value;
+            return AcademyResult(player);
+        }
+
+        // The world war: the territories of the territory table (data/config, as the client reads it while no new territory
+        // season has begun), each with its owner, this week's bid and battle, kept here and sent as the client's rows
+        // [id, owner, bidPrice, bidCnt, bidder, defender, btSeq, btState, bTime, tTime, abandon, TeamName, TeamAvatar,
+        // ColorId, BidderTeamName, BidderTeamAvatar]; every change raises the serial number the client compares and goes
+        // out to the realtime stand-in's subscribers. The war logs every team sees, and the teams' war money.
+        private const int BidStateBid = 1, DeclareCfgError = 2, DeclareNotInBid = 3, DeclareNotRepeat = 10, DeclareOutLimitPrice = 13, DeclareHigherPrice = 15, DeclareNotEnoughMoney = 16;
+        private readonly Dictionary<int, JsonArray> _territories = new Dictionary<int, JsonArray>();
+        private readonly List<JsonObject> _warLogs = new List<JsonObject>();
+        private readonly Dictionary<int, int> _teamMoney = new Dictionary<int, int>();
+        private readonly Dictionary<int, JsonObject> _warTeams = new Dictionary<int, JsonObject>();
+        private long _territorySn = 1;
+
+        private Dictionary<int, JsonArray> Territories()
+        {
+            if (_territories.Count > 0) return _territories;
+            foreach (var (key, _) in ConfigTable("territoryOld") ?? new JsonObject())
+                if (int.TryParse(key, out var id))
+                    _territories[id] = new JsonArray(id, 0, 0, 0, 0, 0, 0, 0, 0, 0, "{}", "", 0, 0, "", 0);
+            return _territories;
+        }
+
+        // The territory rows and their serial number, as the realtime stand-in's GetTerritoryData answers them.
+        public static (long Sn, JsonArray Rows) TerritoryData()
+        {
+            var s = s_Current;
+            if (s == null) return (0, new JsonArray());
+            lock (s._gate) return (s._territorySn, new JsonArray(s.Territories().Values.Select(r => r.DeepClone()).ToArray()));
+        }
+
+        // This week's bid sequence: its Monday in the server's zone (UTC+8) as yymmdd, as the client's TerritoryProfile counts it.
+        private static int ThisWeekBidSeq()
+        {
+            var day = DateTime.UtcNow.AddHours(8).Date;
+            var monday = day.AddDays(-(((int)day.DayOfWeek + 6) % 7));
+            return monday.Year % 100 * 10000 + monday.Month * 100 + monday.Day;
+        }
+
+        // Whether a territory's area is in its bid period now, by the territory misc table's weekly period for the area
+        // (tag 0's when the area has none): start hours after Monday 00:00 (UTC+8), lasting duration hours plus delay seconds.
+        private static bool InBidPeriod(int area)
+        {
+            var periods = ConfigTable("territoryMisc")?["China"]?["bidPeriod"] as JsonObject;
+            var period = periods?[area.ToString()] ?? periods?["0"];
+            if (period == null) return false;
+            var now = DateTime.UtcNow.AddHours(8);
+            var start = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7)).AddHours(period["start"]?.GetValue<double>() ?? 0);
+            var end = start.AddHours(period["duration"]?.GetValue<double>() ?? 0).AddSeconds(IntOf(period["delay"]));
+            return now >= start && now < end;
+        }
+
+        private string TeamNameOf(JsonObject team) => team?["TeamName"]?.ToString() ?? "";
+
+        // The player's team as the client's team profile reads it (the social area's TeamLogic:GetTeamInfo answer).
+        private JsonObject TeamOfPlayer(JsonObject player, HttpListenerRequest request)
+        {
+            var teamId = IntOf(player["TeamId"]);
+            return teamId == 0 ? null : Call("TeamLogic:GetTeamInfo", new JsonArray(teamId), request)["#result"] as JsonObject;
+        }
+
+        // TerritoryLogic:BidTerritory(regionId, price): the player's team declares war on a territory of the table in its
+        // area's bid period, at no less than the bid table's base price (or the current bid plus its step) and no more than
+        // its maximum; the fee comes from the team's war money and, for what it lacks, the player's diamonds at the misc
+        // table's DM_TeamMoney rate. Refusals come back as "#Error" with the client's DeclareStatus number. The territory's
+        // row now names the team as this week's bidder, a war log says so, and the change goes to the realtime subscribers.
+        private JsonObject BidTerritory(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var team = TeamOfPlayer(player, request);
+            var region = IntArg(args, 0);
+            var price = IntArg(args, 1);
+            var cells = (ConfigTable("territoryOld")?[region.ToString()]?.ToString() ?? "").Split('/');
+            if (team == null || !Territories().TryGetValue(region, out var row) || cells.Length < 2) return BidRefused(DeclareCfgError);
+            var teamId = IntOf(team["id"]);
+            var bid = ConfigTable("territoryMisc")?["bidPrice"]?[cells[1]];
+            var seq = ThisWeekBidSeq();
+            var current = IntOf(row[6]) == seq ? IntOf(row[2]) : 0;
+            if (!InBidPeriod(int.Parse(cells[0]))) return BidRefused(DeclareNotInBid);
+            if (IntOf(row[6]) == seq && IntOf(row[4]) == teamId) return BidRefused(DeclareNotRepeat);
+            if (bid == null || price > IntOf(bid["max"])) return BidRefused(DeclareOutLimitPrice);
+            if (price < (current > 0 ? current + IntOf(bid["add"]) : IntOf(bid["base"]))) return BidRefused(DeclareHigherPrice);
+            _teamMoney.TryGetValue(teamId, out var money);
+            var rate = ConfigTable("miscCfg")?["DM_TeamMoney"]?.GetValue<double>() ?? 1;
+            var diamonds = price > money ? (int)Math.Ceiling((price - money) / rate) : 0;
+            if (IntOf(player["Diamond"]) < diamonds) return BidRefused(DeclareNotEnoughMoney);
+            player["Diamond"] = IntOf(player["Diamond"]) - diamonds;
+            _teamMoney[teamId] = Math.Max(0, money - price);
+            var rival = IntOf(row[6]) == seq ? IntOf(row[4]) : 0;
+            var ownerName = row[11]?.ToString() ?? "";
+            AddWarLog(rival == 0 ? new JsonObject { ["FST_DEC"] = new JsonArray(TeamNameOf(team), region, ownerName, teamId) }
+                : new JsonObject { ["AG_DEC"] = new JsonArray(TeamNameOf(team), row[14]?.ToString() ?? "", region, ownerName, teamId) });
+            row[2] = price;
+            row[3] = (IntOf(row[6]) == seq ? IntOf(row[3]) : 0) + 1;
+            row[4] = teamId;
+            row[5] = IntOf(row[1]);
+            row[6] = seq;
+            row[7] = BidStateBid;
+            row[8] = Now;
+            row[14] = TeamNameOf(team);
+            row[15] = IntOf(team["TeamAvatar"]);
+            _territorySn++;
+            RealtimeServerStandIn.RealtimeServer.PushTerritoryUpdate(_territorySn, new JsonArray(row.DeepClone()));
+            var result = PlayerResult(player);
+            result["#Territory"] = new JsonArray(row.DeepClone());
+            result["_sn"] = _territorySn;
+            result["#mMNY"] = _teamMoney[teamId];
+            return result;
+        }
+
+        private static JsonObject BidRefused(int status) => new JsonObject { ["ServerTime"] = NowMs, ["#Error"] = status };
+
+        private void AddWarLog(JsonObject content) =>
+            _warLogs.Add(new JsonObject { ["id"] = _warLogs.Count + 1, ["Content"] = content.ToJsonString(), ["CreateAt"] = Now });
+
+        // TerritoryLogic:SyncWarLog(lastId, since): the war logs after the client's last one, from the given time on.
+        private JsonObject SyncWarLog(JsonArray args)
+        {
+            long lastId = args.Count > 0 && long.TryParse(args[0]?.ToString(), out var v) ? v : 0;
+            long since = args.Count > 1 && long.TryParse(args[1]?.ToString(), out var t) ? t : 0;
+            var logs = new JsonArray(_warLogs.Where(l => IntOf(l["id"]) > lastId && (long)l["CreateAt"] >= since).Select(l => (JsonNode)l.DeepClone()).ToArray());
+            return new JsonObject { ["ServerTime"] = NowMs, ["WarLogs"] = logs };
+        }
+
+        // TeamLogic:CreateTeam(name, avatar, type, medal requirement, description), while the social area's stand-in doesn't
+        // answer it: the player commands a new team of its own ("TeamId" and "Team" as the client reads them).
+        private int _nextWarTeamId = 501;
+        private JsonObject CreateWarTeam(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            var name = args.Count > 0 ? args[0]?.ToString()?.Trim() : null;
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            if (string.IsNullOrEmpty(name)) return Error(TaskNotSatisfiedCode, "empty team name");
+            var id = _nextWarTeamId++;
+            var team = new JsonObject
+            {
+                ["id"] = id, ["TeamName"] = name, ["TeamAvatar"] = args.Count > 1 ? args[1]?.ToString() : "1", ["TeamType"] = IntArg(args, 2), ["TeamRequire"] = IntArg(args, 3),
+                ["TeamDesc"] = args.Count > 4 ? args[4]?.ToString() : "", ["TeamPoint"] = 0, ["TeamCount"] = 1, ["TeamMemberCount"] = 1, ["Status"] = 1, ["CreateAt"] = Now,
+                ["TeamMembers"] = new JsonArray(new JsonObject { ["id"] = IntOf(player["id"]), ["UserAlias"] = player["UserAlias"]?.DeepClone(), ["T"] = 3 }),
+            };
+            _warTeams[id] = team;
+            player["TeamId"] = id;
+            return new JsonObject { ["ServerTime"] = NowMs, ["TeamId"] = id, ["Team"] = team.DeepClone() };
+        }
     }
 }

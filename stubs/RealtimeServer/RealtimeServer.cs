@@ -185,8 +185,7 @@ namespace RealtimeServerStandIn
                     return OnlineStates(data["fid"]);
                 case "updateos": s.OnlineState = Int(data["state"]); PushOnlineState(s); return Ok();
                 // Chat rooms, IM conversations and territory data come from the game server; here they are empty.
-                case "joincr": case "getcrhistorymsg": case "substerritorydata": return Ok();
-                case "getterritorydata": return new JsonObject { ["data"] = new JsonArray() };
+                case "joincr": case "getcrhistorymsg": return Ok();
                 case "syncconvsmsg": case "syncconvmsg": case "getmoremsg": return new JsonObject { ["data"] = new JsonObject() };
                 case "readytostart": case "readytostart_cl": case "readytostart_ib": return Ok();
                 // Each area's commands (stubs/RealtimeServer/<Area>.cs), then the groups'.

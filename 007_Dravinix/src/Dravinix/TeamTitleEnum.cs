@@ -13,7 +13,7 @@ namespace Dravinix
 		TITLE_COMMANDER = 30,           //指挥官
 		// Named by the game's files; not listed above.
 		BadgeBearer = 31,
-		Commander = 32,
+		Commander = TITLE_COMMANDER,
 		Director = 33,
 		Leader = 34,
 		Member = 35,

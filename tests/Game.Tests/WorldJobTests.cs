@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dravinix;
+using Dravinix.GameFramework;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using VelviVo;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The leaderboards, the profile, the pilot academy and the world war: the profiles' requests (LeaderboardLogic,
+    // ProfileLogic, PilotAcademyLogic, TerritoryLogic) against the game-server stand-in, each answer imported into the
+    // profiles as Level1 sets the RPC client up, with the config tables under data/config.
+    public class WorldJobTests
+    {
+        const int Port = 27260;
+        readonly List<string> tips = new List<string>();
+
+        GameServerStandIn.GameServer NewPlayer()
+        {
+            var server = GameServerStandIn.GameServer.Start(Port);
+            try { SignIn(); } catch { server.Dispose(); throw; }
+            return server;
+        }
+
+        void SignIn()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
+            Identifys.SetUserToken("world-token", "0");
+            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tips.Add, blocked => { });
+            new GameObject("TimeManager", typeof(TimeManager));
+            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"world-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
+            GameConfig.ServerId = "world-test";
+            Assert.True(Call("Login", new Dictionary<string, object>(), "world-device-" + System.Guid.NewGuid()).Success);
+        }
+
+        static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
+        static long Profile(string key) => (long)Call("UpdateUserProfile")[key];
+        static List<object> Rows(JsonRPCResult result, string key) => (List<object>)result[key];
+        // A value of the game's (internal) player profile, as the pages read it.
+        static object Player(string property)
+        {
+            var type = typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile");
+            return type.GetProperty(property).GetValue(type.BaseType.GetProperty("Inst").GetValue(null));
+        }
+
+        [Fact]
+        public void TopPlayersAndTeamsAreTheServersPlayersAndTheirTeamsOnTheirBoards()
+        {
+            using var server = NewPlayer();
+            var top = Rows(Call("LeaderboardLogic:GetTopPlayersLeaderboard"), "TopPlayers").Select(r => new Leaderboard((List<object>)r)).ToList();
+            var me = Assert.Single(top);
+            Assert.Equal(Profile("id"), me.PlayerId);
+            Assert.StartsWith("Pilot", me.UserAlias);
+            Assert.Equal(0, CfgDataCollection.GetRankEtcCfgData().GetRank(me.Medal));   // no medal yet: no tier of the ladder
+            Assert.Equal(2, CfgDataCollection.GetRankEtcCfgData().GetRank(150));
+
+            Assert.Empty(Rows(Call("LeaderboardLogic:GetTopTeamsLeaderboard", 1), "TopTeams"));
+            Assert.True(Call("TeamLogic:CreateTeam", "Eagles", "11", 0, 0, "").Success);
+            var newcomers = Rows(Call("LeaderboardLogic:GetTopTeamsLeaderboard", 1), "TopTeams").Select(r => new TeamLeaderboard((List<object>)r));
+            Assert.Equal(new[] { ("Eagles", 1) }, newcomers.Select(t => (t.TeamName, t.TeamMemberCount)));
+            Assert.Empty(Rows(Call("LeaderboardLogic:GetTopTeamsLeaderboard", 0), "TopTeams"));   // the elite board: teams older than 180 days
+        }
+
+        [Fact]
+        public void AliasAndAvatarChangesAreKeptAndAnEmptyAliasOrUnknownAvatarIsRefused()
+        {
+            using var server = NewPlayer();
+            Assert.True(ProfileMgr.UserAliasProfile.CanUserAliasChange);
+            Assert.True(Call("ProfileLogic:ChangeAlias", "Ace").Success);
+            Assert.Equal("Ace", ClientData.UserAlias);
+            Assert.False(ProfileMgr.UserAliasProfile.CanUserAliasChange);   // the free change is used
+            Assert.False(Call("ProfileLogic:ChangeAlias", "  ").Success);
+            Assert.Equal("Ace", ClientData.UserAlias);
+
+            Assert.True(ProfileMgr.AvatarProfile.IsOwn("8"));
+            Assert.True(Call("ProfileLogic:ChangeAvatar", "8").Success);
+            Assert.Equal("8", Player("UserAvatar"));
+            Assert.False(Call("ProfileLogic:ChangeAvatar", "99").Success);
+            Assert.Equal("8", Player("UserAvatar"));
+        }
+
+        [Fact]
+        public void AcademyTaskIsReceivedOnceAndItsMedalOpensTheFirstSumBox()
+        {
+            using var server = NewPlayer();
+            var academy = ProfileMgr.PilotAcademyProfile;
+            var cfg = CfgDataCollection.GetPilotAcademyCfgData();
+            Assert.True(academy.PilotAcademyEnable);
+            Assert.False(academy.IsOutOfDate());
+            // The page's four tabs: the day's checkpoints and tasks, its exchange and its daily bonus.
+            Assert.Equal(PilotAcademyType.Consumption, PilotAcademyType.Exchange);
+            Assert.Equal(cfg.GetPilotAcademyInfos((int)PilotAcademyType.Benefits, 1), cfg.GetPilotAcademyInfos((int)PilotAcademyType.OtherBonus, 1));
+            Assert.Equal(1, academy.GetTaskProgress((int)PilotAcademyType.Checkpoint, 1001));   // the player's level
+            Assert.Equal(RewardTaskState.Unfinish, academy.GetSumRwdTaskState(1));
+            var gold = Profile("Gold");
+
+            Assert.True(Call("PilotAcademyLogic:ReceiveCheckpoint", 1001).Success);
+            Assert.True(academy.IsReceived((int)PilotAcademyType.Checkpoint, 1001));
+            Assert.Equal(gold + 100, Profile("Gold"));
+            Assert.Equal(RewardTaskState.ReceivAble, academy.GetSumRwdTaskState(1));
+            Assert.Equal(RewardTaskState.Unfinish, academy.GetSumRwdTaskState(2));
+            Assert.False(Call("PilotAcademyLogic:ReceiveCheckpoint", 1001).Success);   // received already
+            Assert.False(Call("PilotAcademyLogic:ReceiveSumTask", 2).Success);   // three medals needed
+
+            Assert.True(JobWait.Wait(academy.ReceiveSumReward(1)).Success);
+            Assert.Equal(RewardTaskState.Received, academy.GetSumRwdTaskState(1));
+            Assert.Equal(gold + 300, Profile("Gold"));
+        }
+
+        [Fact]
+        public void WarIsDeclaredByATeamsCommanderForTheFeeAndLoggedForTheWarLogPage()
+        {
+            using var server = NewPlayer();
+            int Refusal(JsonRPCResult r) => r.TryGetValue("#Error", out var e) ? System.Convert.ToInt32(e) : 0;
+            Assert.Equal((int)TerritoryInfoPage.DeclareStatus.CfgError, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 50)));   // no team
+
+            Assert.True(Call("TeamLogic:CreateTeam", "Eagles", "11", 0, 0, "").Success);
+            // The territories' rows, as the realtime stand-in's GetTerritoryData hands them to TerritoryDataMgr.
+            ProfileMgr.TerritoryProfile.LoadTerritoryData((List<object>)Dravinix.MiniJSON.Json.Deserialize(GameServerStandIn.GameServer.TerritoryData().Rows.ToJsonString()));
+            Assert.Equal(TeamTitleEnum.Commander, ProfileMgr.TeamProfile.Myself.TeamTitle);   // the team's maker, as the server's title 3
+            Assert.Equal(TerritoryInfoPage.DeclareStatus.Success, TerritoryInfoPage.GetDeclareStatue(2101));
+            Assert.Equal(TerritoryInfoPage.DeclareStatus.OnlyDeclareLev1, TerritoryInfoPage.GetDeclareStatue(1102));
+            Assert.Equal((int)TerritoryInfoPage.DeclareStatus.HigherPrice, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 40)));   // under the base price
+            Assert.Equal((int)TerritoryInfoPage.DeclareStatus.OutLimitPrice, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 600)));
+            var diamonds = Profile("Diamond");
+
+            Assert.Equal(0, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 50)));
+            var record = ProfileMgr.TerritoryProfile.GetTerritoryRegionRecord(1101);
+            Assert.Equal((ProfileMgr.TeamProfile.TeamId, 50, TerritoryBtState.Bid), (record.GetCurrentBidder(ProfileMgr.TerritoryProfile.GetThisWeekBidSeq()), record.bidPrice, record.btState));
+            Assert.Equal(diamonds - 50, Profile("Diamond"));   // no war money: the fee in diamonds, one a unit
+            Assert.Equal(TerritoryInfoPage.DeclareStatus.NotRepeatDeclare, TerritoryInfoPage.GetDeclareStatue(1101));
+            Assert.Equal((int)TerritoryInfoPage.DeclareStatus.NotRepeatDeclare, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 60)));
+            Assert.Equal(ProfileMgr.TeamProfile.TeamId, (int)GameServerStandIn.GameServer.TerritoryData().Rows.Single(r => (int)r[0] == 1101)[4]);   // as the realtime stand-in hands it out
+
+            // The war log page: the declaration, synced into part 020's SQLite table (the mail handler Level2 holds makes
+            // its tables), listed on both tabs (all, the team's).
+            ClientData.HostNameMD5 = System.Guid.NewGuid().ToString("N");
+            var go = new GameObject("MailHandler");
+            var mail = go.AddComponent<MailHandler>();
+            mail.SysMailHandler = go.AddComponent<SysMailHandler>();
+            mail.TeamMailHandler = go.AddComponent<TeamMailHandler>();
+            mail.TeamLogHandler = go.AddComponent<TeamLogHandler>();
+            mail.WarLogHandler = go.AddComponent<WarLogHandler>();
+            mail.BattleReportHandler = go.AddComponent<BattleReportHandler>();
+            mail.LocalSyncInterval = float.MaxValue;
+            mail.Init(playerId => 0);
+            mail.BattleReportHandler.CreateTableIfNotExist();   // what Level2's SyncBattleReport does before the war log's first sync
+            var logs = mail.WarLogHandler;
+            logs.SyncLog();
+            for (int i = 0; i < 100 && (logs.Logs.Count == 0); i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(10); }
+            Assert.Equal("{\"FST_DEC\":[\"Eagles\",1101,\"\",%]}".Replace("%", ProfileMgr.TeamProfile.TeamId.ToString()), Assert.Single(logs.Logs).Content);
+            var page = new GameObject("PopPage_WarLog", typeof(UIBinding.RootModelView)).AddComponent<PopPage_WarLog>();
+            foreach (var tab in new[] { 0, 1 })
+            {
+                page.ClickTabBtn(new object[] { tab });
+                var log = Assert.Single(Assert.Single(page.ItemList.Items).SubList.Items).Log;
+                Assert.Equal(LanguageManager.GetValue("ResultList_Declare", "<b>Eagles</b>", UIDataUtils.FormatRegionLightClr(1101, true), "<b></b>"), log);
+            }
+        }
+    }
+}
