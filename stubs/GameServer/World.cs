@@ -32,7 +32,7 @@ namespace GameServerStandIn
             "TerritoryLogic:SyncWarLog" => SyncWarLog(args),
             // Teams are the social area's (SocialRpc answers these first); until it does, the world war's team is kept here.
             "TeamLogic:CreateTeam" => CreateWarTeam(args, request),
-            "TeamLogic:GetTeamInfo" => new JsonObject { ["ServerTime"] = NowMs, ["#result"] = _warTeams.TryGetValue(IntArg(args, 0), out var team) ? team.DeepClone() : null },
+            "TeamLogic:GetTeamInfo" => new JsonObject { ["ServerTime"] = NowMs, ["#result"] = _warTeams.TryGetValue(NumArg(args, 0), out var team) ? team.DeepClone() : null },
             _ => null,
         };
 
@@ -47,7 +47,7 @@ namespace GameServerStandIn
         private static int IntOf(JsonNode node, int fallback = 0) =>
             node is JsonValue v && double.TryParse(v.ToJsonString().Trim('"'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(long)d : fallback;
 
-        private static int IntArg(JsonArray args, int index) => args.Count > index ? IntOf(args[index]) : 0;
+        private static int NumArg(JsonArray args, int index) => args.Count > index ? IntOf(args[index]) : 0;
 
         // A JSON string field of the player's (the client parses these itself), as an object or list.
         private static JsonNode JsonField(JsonObject owner, string key)
@@ -87,7 +87,7 @@ namespace GameServerStandIn
         // (newcomers) lists the teams made in the last 180 days (as the client's TeamProfile.IsNewTeam tells them), board 0 the others.
         private JsonObject TopTeams(JsonArray args, HttpListenerRequest request)
         {
-            var board = IntArg(args, 0);
+            var board = NumArg(args, 0);
             var teams = _players.Values.Select(p => IntOf(p["TeamId"])).Where(id => id != 0).Distinct()
                 .Select(id => Call("TeamLogic:GetTeamInfo", new JsonArray(id), request)["#result"] as JsonObject).Where(t => t != null);
             var rows = new JsonArray();
@@ -151,7 +151,7 @@ namespace GameServerStandIn
         {
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
-            var id = IntArg(args, 0);
+            var id = NumArg(args, 0);
             var row = ConfigTable("pilotAcademyData")?[section]?[(section == "benefits" ? 1 : id / 1000).ToString()] as JsonObject;
             var day = section == "benefits" ? id % 10 : id % 1000;
             var targets = (row?["targetAmount"]?.ToString() ?? "").Split('/');
@@ -174,7 +174,7 @@ namespace GameServerStandIn
         {
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
-            var id = IntArg(args, 0);
+            var id = NumArg(args, 0);
             var row = ConfigTable("pilotAcademySumData")?[id.ToString()] as JsonObject;
             var academy = Academy(player);
             var received = ListField(academy, "SumTask");
@@ -191,7 +191,7 @@ namespace GameServerStandIn
         {
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
-            var day = IntArg(args, 0);
+            var day = NumArg(args, 0);
             var row = ConfigTable("pilotAcademyData")?["consumption"]?[day.ToString()] as JsonObject;
             var academy = Academy(player);
             var counts = ObjectField(academy, "Consumption");
@@ -219,7 +219,7 @@ namespace GameServerStandIn
         // [id, owner, bidPrice, bidCnt, bidder, defender, btSeq, btState, bTime, tTime, abandon, TeamName, TeamAvatar,
         // ColorId, BidderTeamName, BidderTeamAvatar]; every change raises the serial number the client compares and goes
         // out to the realtime stand-in's subscribers. The war logs every team sees, and the teams' war money.
-        private const int BidStateBid = 1, DeclareCfgError = 2, DeclareNotInBid = 3, DeclareNotRepeat = 10, DeclareOutLimitPrice = 13, DeclareHigherPrice = 15, DeclareNotEnoughMoney = 16;
+        private const int BidStateArranged = 2, BidStateCompleted = 4, BattleDelaySeconds = 60, DeclareCfgError = 2, DeclareNotInBid = 3, DeclareNotRepeat = 10, DeclareOutLimitPrice = 13, DeclareHigherPrice = 15, DeclareNotEnoughMoney = 16;
         private readonly Dictionary<int, JsonArray> _territories = new Dictionary<int, JsonArray>();
         private readonly List<JsonObject> _warLogs = new List<JsonObject>();
         private readonly Dictionary<int, int> _teamMoney = new Dictionary<int, int>();
@@ -277,14 +277,15 @@ namespace GameServerStandIn
         // area's bid period, at no less than the bid table's base price (or the current bid plus its step) and no more than
         // its maximum; the fee comes from the team's war money and, for what it lacks, the player's diamonds at the misc
         // table's DM_TeamMoney rate. Refusals come back as "#Error" with the client's DeclareStatus number. The territory's
-        // row now names the team as this week's bidder, a war log says so, and the change goes to the realtime subscribers.
+        // row now names the team as this week's bidder with its battle set, a war log says so, the change goes to the
+        // realtime subscribers and the battle's group opens.
         private JsonObject BidTerritory(JsonArray args, HttpListenerRequest request)
         {
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             var team = TeamOfPlayer(player, request);
-            var region = IntArg(args, 0);
-            var price = IntArg(args, 1);
+            var region = NumArg(args, 0);
+            var price = NumArg(args, 1);
             var cells = (ConfigTable("territoryOld")?[region.ToString()]?.ToString() ?? "").Split('/');
             if (team == null || !Territories().TryGetValue(region, out var row) || cells.Length < 2) return BidRefused(DeclareCfgError);
             var teamId = IntOf(team["id"]);
@@ -310,12 +311,21 @@ namespace GameServerStandIn
             row[4] = teamId;
             row[5] = IntOf(row[1]);
             row[6] = seq;
-            row[7] = BidStateBid;
-            row[8] = Now;
             row[14] = TeamNameOf(team);
             row[15] = IntOf(team["TeamAvatar"]);
+            // No rival team can outbid it here (the stand-in holds no other team's play): the battle is set at once, a
+            // minute on, and its group opens on the realtime stand-in for the two sides to join.
+            row[7] = BidStateArranged;
+            row[8] = Now + BattleDelaySeconds;
             _territorySn++;
             RealtimeServerStandIn.RealtimeServer.PushTerritoryUpdate(_territorySn, new JsonArray(row.DeepClone()));
+            RealtimeServerStandIn.RealtimeServer.OpenTerritoryBattle(new JsonObject
+            {
+                ["id"] = $"TerritoryBattle_{seq}_{region}", ["state"] = 0, ["territoryId"] = region, ["battleTime"] = IntOf(row[8]), ["seq"] = seq,
+                ["owner"] = IntOf(row[1]), ["defenderId"] = IntOf(row[1]), ["DTN"] = ownerName, ["DTV"] = row[12]?.ToString() ?? "",
+                ["attackerId"] = teamId, ["ATN"] = TeamNameOf(team), ["ATV"] = team["TeamAvatar"]?.ToString() ?? "",
+                ["maxPlayerCount"] = 4, ["attackerMaxSpectatorCount"] = 0, ["defenderMaxSpectatorCount"] = 0,
+            });
             var result = PlayerResult(player);
             result["#Territory"] = new JsonArray(row.DeepClone());
             result["_sn"] = _territorySn;
@@ -323,22 +333,38 @@ namespace GameServerStandIn
             return result;
         }
 
+        // A territory battle's end, as the realtime stand-in tells it at the battle's time: the attacking team sent no one
+        // into its group, so the territory's holder keeps it (the client's war log: "not joined, occupation failed").
+        public static void TerritoryBattleOver(int region, int attackerId, string attackerName)
+        {
+            var s = s_Current;
+            if (s == null) return;
+            lock (s._gate)
+            {
+                if (!s.Territories().TryGetValue(region, out var row)) return;
+                row[7] = BidStateCompleted;
+                s.AddWarLog(new JsonObject { ["ATK"] = new JsonArray(IntOf(row[6]), attackerName, row[11]?.ToString() ?? "", region, 0, 1, attackerId) });
+                s._territorySn++;
+                RealtimeServerStandIn.RealtimeServer.PushTerritoryUpdate(s._territorySn, new JsonArray(row.DeepClone()));
+            }
+        }
+
         private static JsonObject BidRefused(int status) => new JsonObject { ["ServerTime"] = NowMs, ["#Error"] = status };
 
         private void AddWarLog(JsonObject content) =>
             _warLogs.Add(new JsonObject { ["id"] = _warLogs.Count + 1, ["Content"] = content.ToJsonString(), ["CreateAt"] = Now });
 
-        // TerritoryLogic:SyncWarLog(lastId, since): the war logs after the client's last one, from the given time on.
+        // TerritoryLogic:SyncWarLog(lastId, since): the war logs after the client's last one, from the given time on, newest first.
         private JsonObject SyncWarLog(JsonArray args)
         {
             long lastId = args.Count > 0 && long.TryParse(args[0]?.ToString(), out var v) ? v : 0;
             long since = args.Count > 1 && long.TryParse(args[1]?.ToString(), out var t) ? t : 0;
-            var logs = new JsonArray(_warLogs.Where(l => IntOf(l["id"]) > lastId && (long)l["CreateAt"] >= since).Select(l => (JsonNode)l.DeepClone()).ToArray());
+            var logs = new JsonArray(_warLogs.Where(l => IntOf(l["id"]) > lastId && (long)l["CreateAt"] >= since).Reverse().Select(l => (JsonNode)l.DeepClone()).ToArray());
             return new JsonObject { ["ServerTime"] = NowMs, ["WarLogs"] = logs };
         }
 
         // TeamLogic:CreateTeam(name, avatar, type, medal requirement, description), while the social area's stand-in doesn't
-        // answer it: the player commands a new team of its own ("TeamId" and "Team" as the client reads them).
+        // answer it: the player commands a new team of its own, joined now ("TeamId" and "Team" as the client reads them).
         private int _nextWarTeamId = 501;
         private JsonObject CreateWarTeam(JsonArray args, HttpListenerRequest request)
         {
@@ -349,9 +375,12 @@ namespace GameServerStandIn
             var id = _nextWarTeamId++;
             var team = new JsonObject
             {
-                ["id"] = id, ["TeamName"] = name, ["TeamAvatar"] = args.Count > 1 ? args[1]?.ToString() : "1", ["TeamType"] = IntArg(args, 2), ["TeamRequire"] = IntArg(args, 3),
+                ["id"] = id, ["TeamName"] = name, ["TeamAvatar"] = args.Count > 1 ? args[1]?.ToString() : "1", ["TeamType"] = NumArg(args, 2), ["TeamRequire"] = NumArg(args, 3),
                 ["TeamDesc"] = args.Count > 4 ? args[4]?.ToString() : "", ["TeamPoint"] = 0, ["TeamCount"] = 1, ["TeamMemberCount"] = 1, ["Status"] = 1, ["CreateAt"] = Now,
-                ["TeamMembers"] = new JsonArray(new JsonObject { ["id"] = IntOf(player["id"]), ["UserAlias"] = player["UserAlias"]?.DeepClone(), ["T"] = 3 }),
+                ["TeamMembers"] = new JsonArray(new JsonObject
+                {
+                    ["id"] = IntOf(player["id"]), ["UserAlias"] = player["UserAlias"]?.DeepClone(), ["T"] = 3, ["TeamEtc"] = new JsonObject { ["jt"] = Now, ["rjt"] = Now }.ToJsonString(),
+                }),
             };
             _warTeams[id] = team;
             player["TeamId"] = id;

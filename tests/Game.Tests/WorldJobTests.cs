@@ -131,7 +131,7 @@ namespace Game.Tests
 
             Assert.Equal(0, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 50)));
             var record = ProfileMgr.TerritoryProfile.GetTerritoryRegionRecord(1101);
-            Assert.Equal((ProfileMgr.TeamProfile.TeamId, 50, TerritoryBtState.Bid), (record.GetCurrentBidder(ProfileMgr.TerritoryProfile.GetThisWeekBidSeq()), record.bidPrice, record.btState));
+            Assert.Equal((ProfileMgr.TeamProfile.TeamId, 50, TerritoryBtState.Arranged), (record.GetCurrentBidder(ProfileMgr.TerritoryProfile.GetThisWeekBidSeq()), record.bidPrice, record.btState));
             Assert.Equal(diamonds - 50, Profile("Diamond"));   // no war money: the fee in diamonds, one a unit
             Assert.Equal(TerritoryInfoPage.DeclareStatus.NotRepeatDeclare, TerritoryInfoPage.GetDeclareStatue(1101));
             Assert.Equal((int)TerritoryInfoPage.DeclareStatus.NotRepeatDeclare, Refusal(Call("TerritoryLogic:BidTerritory", 1101, 60)));
@@ -161,6 +161,31 @@ namespace Game.Tests
                 var log = Assert.Single(Assert.Single(page.ItemList.Items).SubList.Items).Log;
                 Assert.Equal(LanguageManager.GetValue("ResultList_Declare", "<b>Eagles</b>", UIDataUtils.FormatRegionLightClr(1101, true), "<b></b>"), log);
             }
+        }
+
+        [Fact]
+        public void TerritoryBattleIsRefusedToANewMemberAndLostWithNoAttackerJoined()
+        {
+            using var server = NewPlayer();
+            Assert.True(Call("TeamLogic:CreateTeam", "Eagles", "11", 0, 0, "").Success);
+            Assert.True(Call("TerritoryLogic:BidTerritory", 1101, 50).Success);
+            var record = ProfileMgr.TerritoryProfile.GetTerritoryRegionRecord(1101);
+            Assert.InRange(record.bTime - TimeManager.Inst.ServerTimestamp, 50, 61);   // the battle a minute on
+            Assert.Equal(new List<int> { 1101 }, ProfileMgr.TerritoryProfile.AllBattleInSeq(ProfileMgr.TeamProfile.TeamId, ProfileMgr.TerritoryProfile.GetThisWeekBidSeq()));
+            // A new player's member of under ten hours may not fight yet: the join is refused with the game's tip (the tip
+            // prefab and its parent as the garage scene and the host hold them).
+            typeof(Host.Program).GetMethod("RegisterTipsPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            new GameObject("TipsParent", typeof(RectTransform));
+            Assert.False(TBUtils.CheckJoinRule());
+            Assert.Equal(LanguageManager.GetValue("JoinEmpireWarFailedTip1"), GameObject.Find("TipsParent").GetComponentInChildren<TextTipData>().text.text);
+
+            // At the battle's time no attacker is in its group: the guard keeps the territory, and the war log says so.
+            GameServerStandIn.GameServer.TerritoryBattleOver(1101, ProfileMgr.TeamProfile.TeamId, "Eagles");
+            ProfileMgr.TerritoryProfile.LoadTerritoryData((List<object>)Dravinix.MiniJSON.Json.Deserialize(GameServerStandIn.GameServer.TerritoryData().Rows.ToJsonString()));
+            Assert.Equal((0, TerritoryBtState.Completed), (record.owner, record.btState));
+            var logs = (List<object>)Call("TerritoryLogic:SyncWarLog", 1, 0)["WarLogs"];
+            var content = (string)((Dictionary<string, object>)Assert.Single(logs))["Content"];
+            Assert.Equal($"{{\"ATK\":[{record.btSeq},\"Eagles\",\"\",1101,0,1,{ProfileMgr.TeamProfile.TeamId}]}}", content);
         }
     }
 }
