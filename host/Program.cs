@@ -167,6 +167,9 @@ namespace Host
                         field.SetValue(component, Child(component, field.Name));
                     else if (ft == typeof(Transform) || ft == typeof(RectTransform))
                         field.SetValue(component, Child(component, field.Name).transform);
+                    // A page's view is the one its own object carries, as the prefab points to it.
+                    else if (field.Name == "_view" && component.GetComponent(ft) is Component own)
+                        field.SetValue(component, own);
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.IsGenericType && (ft.Assembly != GameAssembly || depth > 0))
                     {
                         // Each part sits in its own container, as in the prefab, so hiding a part's parent hides only that part.

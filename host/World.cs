@@ -86,7 +86,6 @@ namespace Host
             // The pilot academy's task list: one row a task, under its scroll view's content, bound through the page's view
             // (the RootModelView its object carries, as the page's _view names it).
             var academy = (GameObject)ResolvePagePrefab("ui_prefab_PopPage_PilotAcademy", typeof(GameObject));
-            SetField(academy.GetComponent<PopPage_PilotAcademy>(), "_view", academy.GetComponent<UIBinding.RootModelView>());
             var row = Child(academy.transform, "PilotAcademyItem");
             row.SetActive(false);
             var rows = academy.GetComponent<PopPage_PilotAcademy>().scrollRect.content.gameObject.AddComponent<UGUIItemCollectionBinding>();
