@@ -29,8 +29,8 @@ namespace Host
             var places = Child(mapRect, "MapBuildingPosMgr");
             places.SetActive(false);
             for (int i = 1; i <= 9; i++) Child(places.transform, "p" + i).transform.localPosition = new Vector3(100 * i, 100, 0);
-            // The DrGhost building, which the game puts on the map itself (MapBuildingProfile's fixed buildings).
-            Child(places.transform, "v3").transform.localPosition = new Vector3(300, 300, 0);
+            // The buildings the game puts on the map itself (MapBuildingProfile's fixed buildings: DrGhost at v3 … the airbase at v9).
+            for (int i = 3; i <= 9; i++) Child(places.transform, "v" + i).transform.localPosition = new Vector3(100 * i, 300, 0);
             AddGameComponent(places, "Dravinix.MapBuildingPosMgr");
             places.SetActive(true);
             AddGameComponent(Child(mapRect, "UGUIMapBuildingMgr"), "VelviVo.UGUIMapBuildingMgr");
@@ -86,6 +86,7 @@ namespace Host
             // A won boss building becomes the gold resource building.
             YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_ResGold", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Resource").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
+            RegisterPvpPrefabs();
         }
 
         // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's

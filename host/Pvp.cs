@@ -1,5 +1,9 @@
-// The PvP and online battles' jobs the host plays by name.
+// The PvP and online battles' jobs the host plays by name: the PvP page's modes (pvp = 1v1, pvp2 = 2v2, pvp4 = 4v4),
+// each matched through the realtime stand-in and flown in an online Photon room to its result; and the prefabs the
+// garage's PvP page and the map's other buildings load.
+using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -7,7 +11,105 @@ namespace Host
     {
         static Job PvpJobs(string name) => name switch
         {
+            "pvp" => PvpJob("OnTap1v1"),
+            "pvp2" => PvpJob("OnTap2v2"),
+            "pvp4" => PvpJob("OnTap4v4"),
             _ => null,
         };
+
+        // The PvP page's prefab (the game asks for "PopPage_ChoosePvpPage", whose class is PopPage_ChoosePvp) and the
+        // map buildings' prefabs, named apart from their classes; called once by the garage scene's builder.
+        static void RegisterPvpPrefabs()
+        {
+            var choosePvp = (GameObject)ResolvePagePrefab("ui_prefab_PopPage_ChoosePvp", typeof(GameObject));
+            // Its mode buttons (1v1, 2v2, 4v4), wired to their handlers as the prefab holds them.
+            var page = choosePvp.GetComponent(GameAssembly.GetType("VelviVo.PopPage_ChoosePvp"));
+            foreach (var handler in new[] { "OnTap1v1", "OnTap2v2", "OnTap4v4" })
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Child(page, handler).AddComponent(FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button))).onClick,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
+            YooAsset.AssetProvider.Register("ui_prefab_PopPage_ChoosePvpPage", choosePvp);
+            // The buildings the game puts on the map at v4…v9, each prefab carrying its building's class.
+            foreach (var (prefab, building) in new[] { ("ColSato", "ColSato"), ("LtGenVictor", "LtGenVictor"), ("CPA", "CommonPayActivity"),
+                         ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
+                YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_" + prefab, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_" + building).AssetObject);
+        }
+
+        // The player on the PvP page: taps the PvP button on MainPage, reads the page, taps the mode; the versus page
+        // waits for the match; then the online battle is flown to its result page, whose return button goes back.
+        static Job PvpJob(string mode) => main =>
+        {
+            switch (JobStep)
+            {
+                case 0 when main != null:
+                    Console.WriteLine($"host: the player taps PvP on MainPage (frame {EngineLoop.FrameCount})");
+                    Tap(main, "ShowChoosePvpPage");
+                    break;
+                case 1 when ShownPage("VelviVo.PopPage_ChoosePvp") is Component page:
+                    Console.WriteLine($"host: PopPage_ChoosePvp shows Title \"{Value(page, "Title")}\" 2v2 \"{Value(page, "BtnSprite_2v2")}\" 4v4 \"{Value(page, "BtnSprite_4v4")}\" "
+                        + $"rank \"{Value(page, "MilitaryStr")}\" medal {Value(page, "Medal")}; the player taps {mode} (frame {EngineLoop.FrameCount})");
+                    Tap(page, mode);
+                    break;
+                case 2 when ShownPage("VelviVo.PopPage_Versus") is Component versus:
+                    Console.WriteLine($"host: PopPage_Versus shows the match {Value(versus, "MatchTimeLeft")} cancel \"{Value(versus, "CancelBtnTxt")}\"; the player waits (frame {EngineLoop.FrameCount})");
+                    _battleSeenFrame = -1;
+                    break;
+                case 3:
+                    if (!PlayOnlineBattle()) return false;
+                    break;
+                case 4 when ShownPage("VelviVo.MapUIPage") is Component map && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
+                    // The garage comes back with the map open; its back button returns to the main page.
+                    Console.WriteLine($"host: back in the garage on MapUIPage; the player taps back (frame {EngineLoop.FrameCount})");
+                    Tap(map, "ClickBack");
+                    return false;
+                case 4 when main != null && ShownPage("VelviVo.LoadingPage") == null:
+                    ReportMainPage(main);
+                    Console.WriteLine($"host: back on MainPage after the PvP battle (frame {EngineLoop.FrameCount})");
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
+        };
+
+        // The player in an online battle: once the mode's controller runs, flies toward the nearest enemy plane and fires
+        // missile and cannon every half second, reporting the planes every five seconds, until the result page shows;
+        // then taps its return button. True when done.
+        static bool PlayOnlineBattle()
+        {
+            if (FingerSteps.Count > 0) FingerSteps.Dequeue()();
+            var controller = Object.FindObjectOfType<GameController.BaseOnlineMissileController>();
+            var hud = ShownPage("HUDPage");
+            if (_battleSeenFrame < 0 && controller != null && hud != null)
+            {
+                _battleSeenFrame = EngineLoop.FrameCount;
+                Console.WriteLine($"host: online battle over {Photon.GameRoomMgr.Inst.TerrainName} in room {Photon.GameRoomMgr.Inst.RoomName}: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, "
+                    + $"my camp {Photon.GameRoomMgr.Inst.MyCamp} (frame {EngineLoop.FrameCount})");
+            }
+            if (ShownPage("VelviVo.PopPage_GameOverVersus") is VelviVo.PopPage_GameOverPage over)
+            {
+                if (!over.IsAnimationFinished) return false;
+                SteerMapBattle(null);
+                Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
+                    + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
+                Tap(over, "OnTapMenu");
+                return true;
+            }
+            if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
+            var planes = "";
+            Transform player = null, enemy = null;
+            foreach (var unit in BattlefieldUnitsMgr.Inst.GetAllUnits())
+            {
+                if (unit == null) continue;
+                planes += $" {unit.UnitType}#{unit.HashCode} at {unit.transform.position}";
+                if (unit.IsMyself) player = unit.transform;
+                else if (unit.Camp != Photon.GameRoomMgr.Inst.MyCamp && unit.gameObject.activeInHierarchy) enemy = unit.transform;
+            }
+            if ((EngineLoop.FrameCount - _battleSeenFrame) % 150 == 0)
+                Console.WriteLine($"host: in battle, the player fires missile and cannon; planes:{planes} (frame {EngineLoop.FrameCount})");
+            var to = player != null && enemy != null ? enemy.position - player.position : Vector3.zero;
+            SteerMapBattle(player == null || Vector3.Angle(player.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
+            FireMissileAndCannon(hud);
+            return false;
+        }
     }
 }

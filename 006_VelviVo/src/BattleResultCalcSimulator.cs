@@ -115,9 +115,9 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_MapMode.CalcResult(paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pvp_3v3:
-            case EF5.GameMode.Pvp_5v5:
-            case EF5.GameMode.Pvp_10v10:
+            case EF5.GameMode.PHOTON_VER_1V1:
+            case EF5.GameMode.PHOTON_VER_2V2:
+            case EF5.GameMode.PHOTON_VER_4V4:
                 result0 = BattleResultCalc_Pvp.CalcResult(paramDict, myIdHash);
                 break;
 

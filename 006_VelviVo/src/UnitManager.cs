@@ -90,7 +90,7 @@ public class UnitManager : MonoBehaviour
                 // Any other specific type of AI plane gets no action, and the InitUnitAction call
                 // below then throws on null.
                 if (specificType == SpecificType.PlayerPlane ||
-                    specificType == SpecificType.AIPlane ||
+                    specificType == SpecificType.AIPlayer ||
                     specificType == SpecificType.Image ||
                     specificType == SpecificType.GeneralCombat)
                 {

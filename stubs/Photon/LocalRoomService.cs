@@ -45,7 +45,8 @@ namespace Photon.Realtime
             List<string> expired = null;
             foreach (KeyValuePair<string, Room> kv in Rooms)
                 if (kv.Value.RemoveAtMs >= 0 && NowMs >= kv.Value.RemoveAtMs) (expired ??= new List<string>()).Add(kv.Key);
-            if (expired != null) foreach (string k in expired) Rooms.Remove(k);
+            if (expired != null) foreach (string k in expired) { RoomBattle.Forget(Rooms[k]); Rooms.Remove(k); }
+            RoomBattle.Tick();
 
             if (!PhotonNetwork.IsMessageQueueRunning) return;
             int frame = UnityEngine.Time.frameCount;
@@ -229,6 +230,7 @@ namespace Photon.Realtime
         {
             if (created) Client.Each<IMatchmakingCallbacks>(t => t.OnCreatedRoom());
             Client.Each<IMatchmakingCallbacks>(t => t.OnJoinedRoom());
+            if (!Client.CurrentRoom.Offline) RoomBattle.OnJoined(Client.CurrentRoom);
         }
 
         static void Resolve(Action a)
@@ -383,6 +385,19 @@ namespace Photon.Realtime
         }
 
         // ---------- events ----------
+        /// <summary>An event the room's server sends to this client (sender 0, the room), after the replies already queued; its content travels through the serializer.</summary>
+        internal static void ServerEvent(Room r, byte code, object content)
+        {
+            Later(() =>
+            {
+                if (Client.CurrentRoom != r) return;
+                EventData ev = new EventData { Code = code };
+                ev.Parameters[DataKey] = Protocol.RoundTrip(content, "event " + code);
+                ev.Parameters[SenderKey] = 0;
+                Client.DeliverEvent(ev);
+            });
+        }
+
         /// <summary>Delivers the event to this client's callback targets when it is among the receivers; the content travels through the serializer.</summary>
         internal static bool RaiseEvent(byte code, object content, RaiseEventOptions options)
         {
@@ -394,6 +409,7 @@ namespace Photon.Realtime
             }
             // The content is serialized before it leaves, whoever receives it.
             object data = Protocol.RoundTrip(content, "RaiseEvent " + code);
+            if (!r.Offline) RoomBattle.OnRaised(r, code, data);
             bool toMe = options.Receivers == ReceiverGroup.All || (options.Receivers == ReceiverGroup.MasterClient && r.MasterClientId == Client.LocalPlayer.ActorNumber);
             if (!toMe) return true;
             EventData ev = new EventData { Code = code };

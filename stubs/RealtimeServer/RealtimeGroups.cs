@@ -107,13 +107,9 @@ namespace RealtimeServerStandIn
                 case "becomespectator": case "leavespectator":
                     ((JsonObject)my.Aps[s.Cid])[KeyPlayerType] = lc == "becomespectator" ? 1 : 0;
                     return Changed(my, s);
-                case "startmatch": case "startmatch_cl": case "developmentstartmatch_ib":
+                case "startmatch_cl": case "developmentstartmatch_ib":
                     my.Props["state"] = 1;
                     my.Props["matchBegin"] = true;
-                    return Changed(my, s);
-                case "cancelmatch":
-                    my.Props["state"] = 0;
-                    my.Props["matchBegin"] = false;
                     return Changed(my, s);
                 case "broadcasttochannel":
                     if (data["declarInfo"] is JsonObject info) foreach (var kv in info) my.DeclarInfo[kv.Key] = kv.Value?.DeepClone();

@@ -188,7 +188,7 @@ namespace RealtimeServerStandIn
                 case "joincr": case "getcrhistorymsg": case "substerritorydata": return Ok();
                 case "getterritorydata": return new JsonObject { ["data"] = new JsonArray() };
                 case "syncconvsmsg": case "syncconvmsg": case "getmoremsg": return new JsonObject { ["data"] = new JsonObject() };
-                case "readytostart": case "readytostart_cl": case "readytostart_ib": return Ok();
+                case "readytostart_cl": case "readytostart_ib": return Ok();
                 // Each area's commands (stubs/RealtimeServer/<Area>.cs), then the groups'.
                 default: return SocialRun(s, cmd, data) ?? PvpRun(s, cmd, data) ?? WorldRun(s, cmd, data) ?? RunGroup(s, cmd, data) ?? Fail(CodeUnknownCommand, "unknown command " + cmd);
             }

@@ -83,8 +83,8 @@ namespace Dravinix
             InsertFixedBuilding(MapBuildingType.DrGhost, "v3");
             InsertFixedBuilding(MapBuildingType.ColSato, "v4");
             InsertFixedBuilding(MapBuildingType.LtGenVictor, "v5");
-            InsertFixedBuilding(MapBuildingType.NormalMap4, "v6");
-            InsertFixedBuilding(MapBuildingType.NormalMap5, "v7");
+            InsertFixedBuilding(MapBuildingType.CommonPayActivity, "v6");
+            InsertFixedBuilding(MapBuildingType.LimitedTimeActivity, "v7");
 
             // 解析被攻击建筑标记
             AnalyzeAttackedBuilding();
@@ -92,7 +92,7 @@ namespace Dravinix
             AnalyzeNewAppearBuilding();
 
             // 解锁情报机构
-            InsertFixedBuilding(MapBuildingType.InfiniteMap, "v8");
+            InsertFixedBuilding(MapBuildingType.InfiniteBattle, "v8");
 
             InsertFixedBuilding(MapBuildingType.AirBase, "v9");
 

@@ -73,15 +73,15 @@ namespace GameController
 
 					GameMode gameMode = MonoSingletonAC<GameRoomMgr>.Inst.GameMode;
 					// Any mode not listed leaves killGold at 0, so no gold text is shown.
-					if (gameMode == GameMode.H1VS1 || gameMode == GameMode.PVE_1v1)
+					if (gameMode == GameMode.PHOTON_VER_1V1)
 					{
 						killGold = CfgDataCollection.GetRankEtcCfgData().Get1v1KillGold(rank);
 					}
-					else if (gameMode == GameMode.H2VS2)
+					else if (gameMode == GameMode.PHOTON_VER_2V2)
 					{
 						killGold = CfgDataCollection.GetRankEtcCfgData().Get2v2KillGold(rank);
 					}
-					else if (gameMode == GameMode.H4VS4)
+					else if (gameMode == GameMode.PHOTON_VER_4V4)
 					{
 						killGold = CfgDataCollection.GetRankEtcCfgData().Get4v4KillGold(rank);
 					}

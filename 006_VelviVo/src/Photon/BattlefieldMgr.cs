@@ -221,9 +221,9 @@ namespace Photon
 
                 switch (MonoSingletonAC<GameRoomMgr>.Inst.GameMode)
                 {
-                    case EF5.GameMode.Pvp1v1:
-                    case EF5.GameMode.Pvp2v2:
-                    case EF5.GameMode.Pvp3v3:
+                    case EF5.GameMode.PHOTON_VER_1V1:
+                    case EF5.GameMode.PHOTON_VER_2V2:
+                    case EF5.GameMode.PHOTON_VER_4V4:
                         GameController = gameObject.AddComponent<PvpController>();
                         break;
                     case EF5.GameMode.DeathMatch:

@@ -188,9 +188,9 @@ namespace Photon
 						? PlaneCategory.CampaignFinal
 						: PlaneCategory.Campaign
 					);
-				case GameMode.Cooperate:
-				case GameMode.Team2V2:
-				case GameMode.OneVOne:
+				case GameMode.PHOTON_VER_4V4:
+				case GameMode.PHOTON_VER_2V2:
+				case GameMode.PHOTON_VER_1V1:
 				{
 					var planeCode = "";
 					if (autoStart)

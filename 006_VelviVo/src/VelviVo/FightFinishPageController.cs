@@ -107,9 +107,9 @@ namespace VelviVo
                 // null, so the flow goes straight on to the minimum delay and the level-up check.
                 switch (gameMode)
                 {
-                    case GameMode.CampFight:
-                    case GameMode.SingleScuffle:
-                    case GameMode.PVP:
+                    case GameMode.PHOTON_VER_1V1:
+                    case GameMode.PHOTON_VER_2V2:
+                    case GameMode.PHOTON_VER_4V4:
                         gameOverPage = PageHepler.ShowGameOverPage(actMode == ActMode.Normal ? "PopPage_GameOverVersus" : "PopPage_GameOverLevelChallenge");
                         break;
                     case GameMode.InfiniteBattleCampFlag:

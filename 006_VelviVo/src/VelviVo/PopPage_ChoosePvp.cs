@@ -214,17 +214,17 @@ namespace VelviVo
 
         private void OnTapVersus1V1()
         {
-            EnterPvpGame(GameMode.VS1V1);
+            EnterPvpGame(GameMode.PHOTON_VER_1V1);
         }
 
         private void OnTapVersus2V2()
         {
-            EnterPvpGame(GameMode.VS2V2);
+            EnterPvpGame(GameMode.PHOTON_VER_2V2);
         }
         
         private void OnTapVersus4V4()
         {
-            EnterPvpGame(GameMode.VS4V4);
+            EnterPvpGame(GameMode.PHOTON_VER_4V4);
         }
 
         private void EnterPvpGame(GameMode pvpMode)

@@ -178,12 +178,12 @@ namespace VelviVo
             
                 VersusIcon = "VS_1";
                 gameMode = curGroup.GameMode;
-                Is4V4 = gameMode == GameMode.FourVS_FourDouble;
+                Is4V4 = gameMode == GameMode.PHOTON_VER_4V4;
 
                 MatchBeginText = string.Empty;
                 // One-on-one style modes use a single slot per side, and all other slots are
                 // hidden.
-                if (gameMode == GameMode.PVP || gameMode == GameMode.ChampionsLeague || gameMode == GameMode.ChampionsLeague_Group
+                if (gameMode == GameMode.PHOTON_VER_1V1 || gameMode == GameMode.ChampionsLeague || gameMode == GameMode.ChampionsLeague_Group
                     || gameMode == GameMode.ChampionsLeague_Final
                     || gameMode == GameMode.ChampionsLeague_1v1 || gameMode == GameMode.ChampionsLeague_1v1_Normal
                     || gameMode == GameMode.ChampionsLeague_1v1_Final
@@ -237,7 +237,7 @@ namespace VelviVo
                         }
                     }
                 }
-                else if (gameMode == GameMode.ArenaSingle)
+                else if (gameMode == GameMode.PHOTON_VER_2V2)
                 {
                     // 对战类型
                     UIBindingHelper.GetItem<UGUIVersusItem>(0, Friend).Init(true, LanguageManager.GetValue("WaitingTeammate"));
@@ -261,7 +261,7 @@ namespace VelviVo
                         }
                     }
                 }
-                else if (gameMode == GameMode.FourVS_FourDouble)
+                else if (gameMode == GameMode.PHOTON_VER_4V4)
                 {
                     // 对战类型
                     UIBindingHelper.GetItem<UGUIVersusItem>(0, Friend).Init(true, LanguageManager.GetValue("WaitingTeammate"));

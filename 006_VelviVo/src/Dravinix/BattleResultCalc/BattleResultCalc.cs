@@ -159,7 +159,7 @@ namespace Dravinix.BattleResultCalc
                 var playerData1 = keyValuePair.Value as Dictionary<string, object>;
                 if (playerData1.Get("_pt", 0) == 0) // 是否是玩家，如果是玩家，就继续计算战后数据，_pt 数值主要是 0 和 1 ，0 代表着玩家控制飞机，1 代表着我方 AI 控制飞机（在这个方法下1不会存在）
                 {
-                    if ((Camp)playerData1.Get("c", 0) == Camp.Pirates) // 计算双方阵营平均勋章数
+                    if ((Camp)playerData1.Get("c", 0) == Camp.Blue) // 计算双方阵营平均勋章数
                     {
                         opponentMedalAvg += playerData1.Get("md", 0);
                         opponentCnt += 1;
@@ -217,15 +217,15 @@ namespace Dravinix.BattleResultCalc
 
                             // Modes without their own table, such as ChampionsLeague, count the
                             // kill and add no kill gold.
-                            if (gameMode == EF5.GameMode.OneVOne || gameMode == EF5.GameMode.CrossBattle)
+                            if (gameMode == EF5.GameMode.PHOTON_VER_1V1 || gameMode == EF5.GameMode.CrossBattle)
                             {
                                 killGold = CfgDataCollection.GetRankEtcCfgData().Get1v1KillGold(targetRank);
                             }
-                            else if (gameMode == EF5.GameMode.TwoVTwo)
+                            else if (gameMode == EF5.GameMode.PHOTON_VER_2V2)
                             {
                                 killGold = CfgDataCollection.GetRankEtcCfgData().Get2v2KillGold(targetRank);
                             }
-                            else if (gameMode == EF5.GameMode.FourVFour)
+                            else if (gameMode == EF5.GameMode.PHOTON_VER_4V4)
                             {
                                 killGold = CfgDataCollection.GetRankEtcCfgData().Get4v4KillGold(targetRank);
                             }
@@ -246,11 +246,11 @@ namespace Dravinix.BattleResultCalc
             // profile's PlayerId rather than curPlayerHashCode.
             if (blueHp > redHp)
             {
-                gameResult = playerCamp == Camp.Pirates ? GameResult.Win : GameResult.Lose;
+                gameResult = playerCamp == Camp.Blue ? GameResult.Win : GameResult.Lose;
             }
             else if (redHp > blueHp)
             {
-                gameResult = playerCamp == Camp.Air ? GameResult.Win : GameResult.Lose;
+                gameResult = playerCamp == Camp.Red ? GameResult.Win : GameResult.Lose;
             }
             else if (gameMode == EF5.GameMode.CrossBattle || gameMode == EF5.GameMode.ChampionsLeague || gameMode == EF5.GameMode.OpenChampionsLeague)
             {
@@ -272,14 +272,14 @@ namespace Dravinix.BattleResultCalc
                 if (isBaseBattleReward && playerIsMain)
                 {
                     int medalValue = 0;
-                    var extraMedalPercent = gameResult == GameResult.Win && gameMode == EF5.GameMode.FourVFour ? 0.2f : 0; // 四人单排，24年10月18日，由于调整匹配算法原因，策划临时添加的补偿功能。
+                    var extraMedalPercent = gameResult == GameResult.Win && gameMode == EF5.GameMode.PHOTON_VER_4V4 ? 0.2f : 0; // 四人单排，24年10月18日，由于调整匹配算法原因，策划临时添加的补偿功能。
                     int extraMedal = 0;
 
                     // Pirates pass teammateMedalAvg, which is the Pirates camp average, since the
                     // loop puts Pirates into the opponent sums; the other camps pass the Pirates
                     // average through opponentMedalAvg. Either way the player is measured against
                     // the Pirates side.
-                    if (playerCamp == Camp.Pirates)
+                    if (playerCamp == Camp.Blue)
                     {
                         medalValue = CalcMedal(gameResult, medal, teammateMedalAvg, extraMedalPercent, out extraMedal);
                     }
@@ -338,8 +338,8 @@ namespace Dravinix.BattleResultCalc
             calcResult.GameResult = gameResult;
             // Blue HP belongs to Pirates and red HP to Air, the same mapping used for the result
             // above.
-            calcResult.TeammateScore = playerCamp == Camp.Pirates ? blueHp : redHp;
-            calcResult.OpponentScore = playerCamp == Camp.Air ? blueHp : redHp;
+            calcResult.TeammateScore = playerCamp == Camp.Blue ? blueHp : redHp;
+            calcResult.OpponentScore = playerCamp == Camp.Red ? blueHp : redHp;
 
             if (gameMode == EF5.GameMode.CrossBattle || gameMode == EF5.GameMode.ChampionsLeague || gameMode == EF5.GameMode.OpenChampionsLeague)
             {
@@ -348,8 +348,8 @@ namespace Dravinix.BattleResultCalc
                 float.TryParse(battleData["blueHp"].ToString(), out var fBluehp);
                 float.TryParse(battleData["redHp"].ToString(), out var fRedhp);
 
-                calcResult.MyHp = playerCamp == Camp.Pirates ? fBluehp : fRedhp;
-                calcResult.OtherHp = playerCamp == Camp.Air ? fBluehp : fRedhp;
+                calcResult.MyHp = playerCamp == Camp.Blue ? fBluehp : fRedhp;
+                calcResult.OtherHp = playerCamp == Camp.Red ? fBluehp : fRedhp;
 
                 calcResult.Cause = battleData.Get("cause", 0);
             }
