@@ -28,6 +28,8 @@ namespace Host
                 UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Child(page, handler).AddComponent(FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button))).onClick,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
             YooAsset.AssetProvider.Register("ui_prefab_PopPage_ChoosePvpPage", choosePvp);
+            // The plane picker's page with its fixed tabs.
+            ((GameObject)ResolvePagePrefab("ui_prefab_Choose_PlanePage", typeof(GameObject))).AddComponent<PrefabRows>();
             // The buildings the game puts on the map at v4…v9, each prefab carrying its building's class.
             foreach (var (prefab, building) in new[] { ("ColSato", "ColSato"), ("LtGenVictor", "LtGenVictor"), ("CPA", "CommonPayActivity"),
                          ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
@@ -71,6 +73,14 @@ namespace Host
             return false;
         };
 
+        // The battle's result page shown (the versus, mission or other mode's result page).
+        static VelviVo.PopPage_GameOverPage ShownResultPage()
+        {
+            foreach (var page in Object.FindObjectsOfType<VelviVo.PopPage_GameOverPage>())
+                if (page.Shown) return page;
+            return null;
+        }
+
         // The player in an online battle: once the mode's controller runs, flies toward the nearest enemy plane and fires
         // missile and cannon every half second, reporting the planes every five seconds, until the result page shows;
         // then taps its return button. True when done.
@@ -85,7 +95,7 @@ namespace Host
                 Console.WriteLine($"host: online battle over {Photon.GameRoomMgr.Inst.TerrainName} in room {Photon.GameRoomMgr.Inst.RoomName}: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, "
                     + $"my camp {Photon.GameRoomMgr.Inst.MyCamp} (frame {EngineLoop.FrameCount})");
             }
-            if (ShownPage("VelviVo.PopPage_GameOverVersus") is VelviVo.PopPage_GameOverPage over)
+            if (ShownResultPage() is VelviVo.PopPage_GameOverPage over)
             {
                 if (!over.IsAnimationFinished) return false;
                 SteerMapBattle(null);

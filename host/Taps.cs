@@ -189,6 +189,9 @@ namespace Host
                     Console.WriteLine($"host: PopPage_DrGhost shows attacks {Value(drGhost, "LeftTimes")}, best wave {Value(drGhost, "MaxWave")}; the player taps fight (frame {EngineLoop.FrameCount})");
                     Tap(drGhost, "OnTapFight");
                     break;
+                case 31 when PlayOtherPlace(Missions[_mission]) is bool placeDone: // the buildings at v4…v9 (host/PvpPlaces.cs)
+                    if (placeDone) _mainPageStep = 33;
+                    return;
                 case 32:
                     if (!PlayMapBattle()) return;
                     break;

@@ -70,7 +70,7 @@ namespace GameServerStandIn
                 case "MailLogic:SyncBattleReport": return SyncBattleReport();
                 case "TutorialLogic:CompleteTutorialStage": return CompleteTutorialStage(args, request);
                 case "TutorialLogic:SkipTutorialStage": return SkipTutorialStage(args, request);
-                case "CalcBattleResult": case "CalcPhotonBattleResult": return CalcBattleResult(args, request);
+                case "CalcBattleResult": return CalcBattleResult(args, request);
                 case "MapLogic:RefreshMap": return RefreshMap(request);
                 case "MapLogic:RecordAttackDrGhost": return RecordAttackDrGhost(args, request);
                 case "GetPlayerInfo":

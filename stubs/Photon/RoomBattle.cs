@@ -3,9 +3,11 @@
 // waits for, built from that data and from what the client sends: StartLoadBattlefield once the player has joined;
 // after BattleSceneLoaded the time (SyncTime), the active players, each actor's unit (UnitsJoinBattlefield) and the
 // score (UpdateBattlefieldInfo); for each ApplyDamage the damage (UpdateDamageContent) and the unit's new HP and lives
-// (UpdateUnitData); and GameOverAndPostResult once one side has no lives left or the room's time is up, with the
-// battle's status as the game's result calculation reads it. Other players are not simulated: a virtual actor is the
-// game's own robot, which the room's master client flies.
+// (UpdateUnitData); in a mission mode (ColSato, LtGenVictor) the waves of NPC planes its mission table lists, one wave
+// joining the battlefield (UnitJoinBattlefield, the wave's number in UpdateBattlefieldInfo) once the last is shot down;
+// and GameOverAndPostResult once one side has no lives left or the room's time is up, with the battle's status as the
+// game's result calculation reads it. Other players are not simulated: a virtual actor is the game's own robot and an
+// NPC plane the game's own AI plane, both flown by the room's master client.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,16 +23,18 @@ namespace Photon.Realtime
     internal static class RoomBattle
     {
         // The game's event codes (its PlaneEventCode) and the keys of its room, actor and unit data.
-        const byte EvSyncActive = 3, EvSceneLoaded = 4, EvDamageContent = 12, EvStartLoad = 15, EvUnitData = 16, EvUnitsJoin = 21,
+        const byte EvSyncActive = 3, EvSceneLoaded = 4, EvDamageContent = 12, EvStartLoad = 15, EvUnitData = 16, EvUnitJoin = 20, EvUnitsJoin = 21,
             EvApplyDamage = 47, EvSyncTime = 50, EvBattlefieldInfo = 63, EvGameOverAndPost = 67;
         const byte KeyActorProps = 0, KeyRoomProps = 1, KeyCamp = 37, KeyGameMode = 47, KeyActMode = 66, KeyStage = 67, KeyFriendly = 68,
             KeyName = 7, KeyPlayerId = 52, KeyLevel = 191, KeyMedal = 182, KeyIsMaster = 90, KeyPlayersInRoom = 91, KeyActorNr = 101,
             KeyHp = 103, KeyLives = 121, KeyProperty = 122, KeyKills = 128, KeyDeaths = 129, KeyTotalLives = 132, KeyRedScore = 136,
             KeyBlueScore = 137, KeyMaxGameTime = 145, KeyOvertime = 146, KeyPlane = 149, KeyTerrain = 175, KeyHash = 186, KeyCannon = 189,
             KeyMissile = 190, KeyUnitType = 193, KeyVirtual = 197, KeyAutoStart = 213, KeyRematch = 214, KeyClientId = 217, KeyCoord = 162,
-            KeySkin = 56;
+            KeySkin = 56, KeyGrade = 100, KeyWave = 143, KeyMaxWave = 144;
         // The game's camps (Red 1, Blue 2) and its player unit type (PhotonUnitType.Player).
-        const int CampRed = 1, CampBlue = 2, UnitPlayer = 0;
+        const int CampRed = 1, CampBlue = 2, UnitPlayer = 0, UnitNpcPlane = 1;
+        // The mission modes (the game's GameMode.ColSato and LtGenVictor) and their mission tables.
+        static readonly Dictionary<int, string> s_Missions = new Dictionary<int, string> { [61] = "config_colSatoMission.json", [62] = "config_ltGenVictorMission.json" };
         // A room's time (ms) and each actor's lives: one life each, and the battle ends when a side has none left.
         const int MaxGameTimeMs = 180000;
         const byte LivesEach = 1;
@@ -38,15 +42,17 @@ namespace Photon.Realtime
         sealed class Fighter
         {
             public byte Hash; public string ClientId; public int Camp; public bool Virtual;
-            public float Hp; public byte Lives = LivesEach, Kills, Deaths; public int Medal;
+            public float Hp; public byte Lives = LivesEach, Kills, Deaths; public int Medal, Grade;
             public Dictionary<byte, object> Actor, Unit;
         }
 
         sealed class Battle
         {
             public JsonObject Data; public readonly List<Fighter> Fighters = new List<Fighter>();
-            public long StartMs = -1; public bool Over; public int ResultId;
-            public readonly List<(byte Killer, byte Victim)> Kills = new List<(byte, byte)>();
+            public long StartMs = -1, TimeMs = MaxGameTimeMs; public bool Over;
+            public readonly List<(byte Killer, int Victim)> Kills = new List<(byte, int)>();
+            // A mission's waves (each a list of AI grade and count), the wave flying now, and the next unit number.
+            public List<List<(int Grade, int Count)>> Waves; public int Wave; public byte NextHash;
         }
 
         static readonly Dictionary<Room, Battle> s_Battles = new Dictionary<Room, Battle>();
@@ -87,11 +93,13 @@ namespace Photon.Realtime
                 b.Fighters.Add(f);
                 actorList.Add(f.Actor);
             }
+            b.NextHash = next;
+            LoadMission(b, Int(data["gameMode"]), Int(data["stage"], actors.Count > 0 ? Int(actors[0]?["props"]?["67"]) : 0));
             var roomProps = new Dictionary<byte, object>
             {
                 [KeyGameMode] = Int(data["gameMode"]), [KeyActMode] = Int(data["actMode"]), [KeyStage] = Int(data["stage"]),
                 [KeyTerrain] = data["terrain"]?.ToString() ?? "HY", [KeyFriendly] = Bool(data["friendlyBattle"]), [KeyAutoStart] = Bool(data["autoStart"]),
-                [KeyRematch] = false, [KeyMaxGameTime] = MaxGameTimeMs, [KeyOvertime] = 0,
+                [KeyRematch] = false, [KeyMaxGameTime] = (int)b.TimeMs, [KeyOvertime] = 0,
             };
             Debug.Log($"photon: room {r.Name} starts loading its battlefield: mode {roomProps[KeyGameMode]} over {roomProps[KeyTerrain]}, {b.Fighters.Count} actors ("
                 + string.Join(", ", b.Fighters.ConvertAll(f => $"#{f.Hash} {f.Actor[KeyName]} {(f.Camp == CampBlue ? "blue" : "red")}{(f.Virtual ? " virtual" : "")}")) + ")");
@@ -109,6 +117,7 @@ namespace Photon.Realtime
                 var active = new List<byte>();
                 foreach (var f in b.Fighters)
                 {
+                    if (f.Actor == null) continue;
                     units.Add(f.Unit);
                     if (!f.Virtual) active.Add(f.Hash);
                 }
@@ -117,6 +126,7 @@ namespace Photon.Realtime
                 Send(r, EvSyncActive, active.ToArray());
                 Send(r, EvUnitsJoin, units.ToArray());
                 SendScore(r, b);
+                if (b.Waves != null) StartWave(r, b);
             }
             else if (code == EvApplyDamage && content != null) Damage(r, b, content);
         }
@@ -125,7 +135,7 @@ namespace Photon.Realtime
         internal static void Tick()
         {
             foreach (var kv in s_Battles)
-                if (!kv.Value.Over && kv.Value.StartMs >= 0 && LocalRoomService.NowMs - kv.Value.StartMs >= MaxGameTimeMs) End(kv.Key, kv.Value, "time is up");
+                if (!kv.Value.Over && kv.Value.StartMs >= 0 && LocalRoomService.NowMs - kv.Value.StartMs >= kv.Value.TimeMs) End(kv.Key, kv.Value, "time is up", false);
         }
 
         /// <summary>The room is gone (its last player left): so is its battle.</summary>
@@ -146,15 +156,17 @@ namespace Photon.Realtime
                 f.Deaths++;
                 var killer = b.Fighters.Find(x => x.Hash == attacker);
                 if (killer != null) killer.Kills++;
-                b.Kills.Add((attacker, target));
-                Debug.Log($"photon: #{target} {f.Actor[KeyName]} is shot down by #{attacker}; {f.Lives} lives left");
+                b.Kills.Add((attacker, f.Actor == null ? f.Grade : target));
+                Debug.Log($"photon: #{target} {(f.Actor == null ? "NPC plane of grade " + f.Grade : f.Actor[KeyName])} is shot down by #{attacker}; {f.Lives} lives left");
             }
             Send(r, EvDamageContent, Make("BroadcastDamageData", ("HashCode", target), ("DamageSource", Field(data, "DamageSource")), ("AttackHashCode", attacker),
                 ("CritMultiplier", Field(data, "CritMultiplier")), ("Damage", damage), ("Deadly", (byte)(deadly ? 1 : 0))));
             Send(r, EvUnitData, new Dictionary<byte, object> { [KeyHash] = target, [KeyHp] = f.Hp, [KeyLives] = f.Lives, [KeyDeaths] = f.Deaths, [KeyKills] = f.Kills });
             if (!deadly) return;
             SendScore(r, b);
-            if (!b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) End(r, b, (f.Camp == CampBlue ? "blue" : "red") + " has no lives left");
+            if (b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) return;
+            if (f.Camp == CampRed && b.Waves != null && b.Wave < b.Waves.Count) StartWave(r, b);
+            else End(r, b, (f.Camp == CampBlue ? "blue" : "red") + " has no lives left", f.Camp == CampRed);
         }
 
         static int Score(Battle b, int camp)
@@ -164,18 +176,89 @@ namespace Photon.Realtime
             return n;
         }
 
-        static void SendScore(Room r, Battle b) =>
-            Send(r, EvBattlefieldInfo, new Dictionary<byte, object> { [KeyRedScore] = Score(b, CampRed), [KeyBlueScore] = Score(b, CampBlue) });
+        static void SendScore(Room r, Battle b)
+        {
+            var info = new Dictionary<byte, object> { [KeyRedScore] = Score(b, CampRed), [KeyBlueScore] = Score(b, CampBlue) };
+            if (b.Waves != null) { info[KeyWave] = b.Wave; info[KeyMaxWave] = b.Waves.Count; }
+            Send(r, EvBattlefieldInfo, info);
+        }
+
+        // A mission mode's level in its table: its waves ("<AI grade>x<count>,…") and its time (s).
+        static void LoadMission(Battle b, int mode, int level)
+        {
+            if (!s_Missions.TryGetValue(mode, out var file)) return;
+            var levels = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", file)))?["levels"] as JsonObject;
+            var data = levels?[Math.Max(1, level).ToString()] as JsonObject;
+            if (data == null) return;
+            b.Waves = new List<List<(int, int)>>();
+            foreach (var wave in data["wave"] as JsonArray ?? new JsonArray())
+            {
+                var units = new List<(int, int)>();
+                foreach (var unit in wave.ToString().Split(','))
+                {
+                    var x = unit.Split('x');
+                    units.Add((int.Parse(x[0]), x.Length > 1 ? int.Parse(x[1]) : 1));
+                }
+                b.Waves.Add(units);
+            }
+            if (Int(data["time"]) > 0) b.TimeMs = Int(data["time"]) * 1000L;
+        }
+
+        // The next wave's NPC planes join the battlefield on the red side, each an AI plane of its grade (the plane the AI
+        // table names for that grade, its properties as the game's AI property calculation makes them).
+        static void StartWave(Room r, Battle b)
+        {
+            var wave = b.Waves[b.Wave++];
+            int index = 0;
+            foreach (var (grade, count) in wave)
+                for (int i = 0; i < count; i++)
+                {
+                    var f = new Fighter { Virtual = true, Camp = CampRed, Hash = b.NextHash++, Grade = grade };
+                    f.Unit = NpcUnitOf(f, index++);
+                    b.Fighters.Add(f);
+                }
+            Debug.Log($"photon: wave {b.Wave} of {b.Waves.Count}: {index} NPC plane(s) join the battlefield");
+            SendScore(r, b);
+            foreach (var f in b.Fighters) if (f.Actor == null && f.Lives > 0) Send(r, EvUnitJoin, f.Unit);
+        }
+
+        static Dictionary<byte, object> NpcUnitOf(Fighter f, int index)
+        {
+            var plane = AiPlane(f.Grade);
+            var args = new object[] { f.Grade, plane, null, null, null };
+            Type.GetType("Dravinix.PropertyCfg, Game").GetMethod("ConfigAIPlaneWithSimpleAttr").Invoke(null, args);
+            f.Hp = Float(Field(args[2], "OriginalHP")) + Float(Field(args[2], "ExtraHP"));
+            var at = BirthPoint(3 + 2 * index);
+            return new Dictionary<byte, object>
+            {
+                [KeyHash] = f.Hash, [KeyCamp] = f.Camp, [KeyUnitType] = (byte)UnitNpcPlane, [KeyTotalLives] = LivesEach, [KeyLives] = f.Lives,
+                [KeyHp] = f.Hp, [KeyCoord] = Make("Coord", ("Position", at), ("Angle", new Vector3(0, Mathf.Atan2(-at.x, -at.z) * Mathf.Rad2Deg, 0))),
+                [KeyPlane] = plane, [KeyCannon] = args[4], [KeyMissile] = args[3], [KeyProperty] = args[2], [KeyGrade] = f.Grade,
+            };
+        }
+
+        // The plane the AI table (config_aiPlaneAttr) names first for a grade.
+        static string AiPlane(int grade)
+        {
+            var rows = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", "config_aiPlaneAttr.json"))) as JsonArray;
+            for (int i = 1; rows != null && i < rows.Count; i++)
+            {
+                var cells = rows[i].ToString().Split(',');
+                if (cells.Length > 1 && int.TryParse(cells[0], out var id) && id == grade) return cells[1].Split('|')[0];
+            }
+            return "";
+        }
 
         // The battle's status as the game's result calculation reads it (mode, players by unit, each side's score, the
         // kills), with a result id and a signature for the master client to post.
-        static void End(Room r, Battle b, string why)
+        static void End(Room r, Battle b, string why, bool blueWins)
         {
             b.Over = true;
             var players = new JsonObject();
             var idMap = new JsonObject();
             foreach (var f in b.Fighters)
             {
+                if (f.Actor == null) continue;
                 idMap[f.Hash.ToString()] = f.ClientId;
                 players[f.Hash.ToString()] = new JsonObject { ["c"] = f.Camp, ["md"] = f.Medal, ["act"] = ActName(Convert.ToInt32(f.Actor[KeyActMode])), ["_pt"] = 0, ["k"] = f.Kills, ["d"] = f.Deaths };
             }
@@ -184,7 +267,7 @@ namespace Photon.Realtime
             var status = new JsonObject
             {
                 ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = Int(b.Data["stage"]), ["idMap"] = idMap, ["Players"] = players,
-                ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = 0 }, ["Events"] = events,
+                ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = b.Waves != null && blueWins ? 1 : 0 }, ["Events"] = events,
             };
             var content = status.ToJsonString();
             long resultId = s_NextResultId++;
