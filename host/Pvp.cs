@@ -21,19 +21,27 @@ namespace Host
         // map buildings' prefabs, named apart from their classes; called once by the garage scene's builder.
         static void RegisterPvpPrefabs()
         {
-            var choosePvp = (GameObject)ResolvePagePrefab("ui_prefab_PopPage_ChoosePvp", typeof(GameObject));
             // Its mode buttons (1v1, 2v2, 4v4), wired to their handlers as the prefab holds them.
-            var page = choosePvp.GetComponent(GameAssembly.GetType("VelviVo.PopPage_ChoosePvp"));
-            foreach (var handler in new[] { "OnTap1v1", "OnTap2v2", "OnTap4v4" })
-                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Child(page, handler).AddComponent(FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button))).onClick,
-                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
+            var choosePvp = (GameObject)ResolvePagePrefab("ui_prefab_PopPage_ChoosePvp", typeof(GameObject));
+            WireButtons(choosePvp, "VelviVo.PopPage_ChoosePvp", "OnTap1v1", "OnTap2v2", "OnTap4v4");
             YooAsset.AssetProvider.Register("ui_prefab_PopPage_ChoosePvpPage", choosePvp);
+            // The plane picker's confirm button.
+            WireButtons((GameObject)ResolvePagePrefab("ui_prefab_PopPage_Choose", typeof(GameObject)), "VelviVo.PopPage_Choose", "ConfirmSelect");
             // The plane picker's page with its fixed tabs.
             ((GameObject)ResolvePagePrefab("ui_prefab_Choose_PlanePage", typeof(GameObject))).AddComponent<PrefabRows>();
             // The buildings the game puts on the map at v4…v9, each prefab carrying its building's class.
             foreach (var (prefab, building) in new[] { ("ColSato", "ColSato"), ("LtGenVictor", "LtGenVictor"), ("CPA", "CommonPayActivity"),
                          ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
                 YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_" + prefab, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_" + building).AssetObject);
+        }
+
+        // A page prefab's buttons wired to handlers whose names the asset package does not take for a button's.
+        static void WireButtons(GameObject prefab, string pageType, params string[] handlers)
+        {
+            var page = prefab.GetComponent(GameAssembly.GetType(pageType));
+            foreach (var handler in handlers)
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Child(page, handler).AddComponent(FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button))).onClick,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
         }
 
         // The player on the PvP page: taps the PvP button on MainPage, reads the page, taps the mode; the versus page

@@ -52,7 +52,7 @@ namespace Photon.Realtime
             public long StartMs = -1, TimeMs = MaxGameTimeMs; public bool Over;
             public readonly List<(byte Killer, int Victim)> Kills = new List<(byte, int)>();
             // A mission's waves (each a list of AI grade and count), the wave flying now, and the next unit number.
-            public List<List<(int Grade, int Count)>> Waves; public int Wave; public byte NextHash;
+            public List<List<(int Grade, int Count)>> Waves; public int Wave, Stage; public byte NextHash;
         }
 
         static readonly Dictionary<Room, Battle> s_Battles = new Dictionary<Room, Battle>();
@@ -94,10 +94,12 @@ namespace Photon.Realtime
                 actorList.Add(f.Actor);
             }
             b.NextHash = next;
-            LoadMission(b, Int(data["gameMode"]), Int(data["stage"], actors.Count > 0 ? Int(actors[0]?["props"]?["67"]) : 0));
+            // The stage: the room's, else the one its first actor plays (the actor's "67").
+            b.Stage = Int(data["stage"], actors.Count > 0 ? Int(actors[0]?["props"]?["67"]) : 0);
+            LoadMission(b, Int(data["gameMode"]), b.Stage);
             var roomProps = new Dictionary<byte, object>
             {
-                [KeyGameMode] = Int(data["gameMode"]), [KeyActMode] = Int(data["actMode"]), [KeyStage] = Int(data["stage"]),
+                [KeyGameMode] = Int(data["gameMode"]), [KeyActMode] = Int(data["actMode"]), [KeyStage] = b.Stage,
                 [KeyTerrain] = data["terrain"]?.ToString() ?? "HY", [KeyFriendly] = Bool(data["friendlyBattle"]), [KeyAutoStart] = Bool(data["autoStart"]),
                 [KeyRematch] = false, [KeyMaxGameTime] = (int)b.TimeMs, [KeyOvertime] = 0,
             };
@@ -266,7 +268,7 @@ namespace Photon.Realtime
             foreach (var (killer, victim) in b.Kills) events.Add(new JsonObject { ["e"] = 100, ["p1"] = killer, ["p2"] = victim });
             var status = new JsonObject
             {
-                ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = Int(b.Data["stage"]), ["idMap"] = idMap, ["Players"] = players,
+                ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = b.Stage, ["idMap"] = idMap, ["Players"] = players,
                 ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = b.Waves != null && blueWins ? 1 : 0 }, ["Events"] = events,
             };
             var content = status.ToJsonString();
