@@ -14,6 +14,7 @@ namespace Host
             "pvp" => PvpJob("OnTap1v1"),
             "pvp2" => PvpJob("OnTap2v2"),
             "pvp4" => PvpJob("OnTap4v4"),
+            "champions" => ChampionsJob,
             _ => null,
         };
 
@@ -42,6 +43,40 @@ namespace Host
             foreach (var handler in handlers)
                 UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Child(page, handler).AddComponent(FindGameComponentType("CustomButton") ?? typeof(UnityEngine.UI.Button))).onClick,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
+        }
+
+        // The player on the Champions League page: taps its entry on MainPage, reads the season's stages, opens the stake
+        // page and reads its round stakes, closes both.
+        static bool ChampionsJob(Component main)
+        {
+            switch (JobStep)
+            {
+                case 0 when main != null:
+                    Console.WriteLine($"host: the player taps the Champions League on MainPage (frame {EngineLoop.FrameCount})");
+                    Tap(main, "OnTapChampions");
+                    break;
+                case 1 when ShownPage("VelviVo.ChampionsLeaguePage") is Component league:
+                    Console.WriteLine($"host: ChampionsLeaguePage shows Title \"{Value(league, "Title")}\" knockout {Value(league, "FinalizationTime")} (now {Value(league, "IsInFinalization")}), "
+                        + $"groups {Value(league, "GroupCompetitionTime")} (now {Value(league, "InGroupCompetition")}), finals {Value(league, "FinalsCompetitionTime")} (now {Value(league, "InFinalsCompetition")}), "
+                        + $"tab {Value(league, "Index")}; the player taps stake (frame {EngineLoop.FrameCount})");
+                    Tap(league, "OnTapStake");
+                    break;
+                case 2 when ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake && ShownPage("VelviVo.PopPage_ChampionsRoundStake") is Component round:
+                    Console.WriteLine($"host: PopPage_ChampionsStake shows tab {Value(stake, "ActiveIndex")}: PopPage_ChampionsRoundStake lists {Items(round, "Eight2FourList").Count} 8-to-4 and "
+                        + $"{Items(round, "Four2TwoList").Count} 4-to-2 stake(s); the player closes it (frame {EngineLoop.FrameCount})");
+                    Tap(stake, "OnTapClose");
+                    break;
+                case 3 when ShownPage("VelviVo.PopPage_ChampionsStake") == null && ShownPage("VelviVo.ChampionsLeaguePage") is Component league:
+                    Console.WriteLine($"host: the player closes ChampionsLeaguePage (frame {EngineLoop.FrameCount})");
+                    Tap(league, "OnTapClose");
+                    break;
+                case 4 when main != null:
+                    Console.WriteLine($"host: back on MainPage after the Champions League (frame {EngineLoop.FrameCount})");
+                    return true;
+                default: return false;
+            }
+            JobStep++;
+            return false;
         }
 
         // The player on the PvP page: taps the PvP button on MainPage, reads the page, taps the mode; the versus page

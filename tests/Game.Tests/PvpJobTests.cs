@@ -5,11 +5,13 @@ using Dravinix;
 using Dravinix.Base;
 using Dravinix.Base.EF5;
 using Dravinix.BattleResultCalc;
+using Dravinix.GameFramework;
 using Dravinix.MiniJSON;
 using ExitGames.Client.Photon;
 using Photon;
 using Photon.Pun;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -116,6 +118,53 @@ namespace Game.Tests
                 Assert.Equal(GameResult.WIN, BattleResultCalc_OfficerMission.CalcResult(status, me.Get<byte>(186)).GameResult);
             }
             finally { leave(); }
+        }
+    
+        // The event's page joins through the game-server stand-in: the week's event and its period open now come back into
+        // the player's profile; a posted battle result the room reports won counts the next stage, a lost one does not.
+        [Fact]
+        public void JoiningAMissionEventRecordsItsPeriodAndOnlyAWonRoomResultCountsAStage()
+        {
+            using var server = GameServerStandIn.GameServer.Start(27231);
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
+            Identifys.SetUserToken("pvp-token", "0");
+            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tip => { }, on => { });
+            new GameObject("TimeManager", typeof(TimeManager));
+            ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"pvp-test\",\"url\":\"http://127.0.0.1:27231/index\"}]}"));
+            GameConfig.ServerId = "pvp-test";
+            Assert.True(JobWait.Wait(Client.Request("Login", new Dictionary<string, object>(), "pvp-device")).Success);
+
+            ProfileMgr.GM_ColSatoProfile.JoinColSato();
+            for (int i = 0; i < 200 && !ProfileMgr.GM_ColSatoProfile.IsJoined(); i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            Assert.True(ProfileMgr.GM_ColSatoProfile.IsJoined());
+            Assert.Equal(TimeManager.Inst.ClientWeekFirstDay.ToString("yyyy-MM-dd"), ProfileMgr.GM_ColSatoProfile.GetActiveWeekStr());
+
+            string Status(int win) => "{\"GameMode\":\"ColSato\",\"MissionID\":1,\"idMap\":{\"1\":\"me\"},\"Players\":{\"1\":{\"c\":2}},\"Battle\":{\"Blue\":0,\"Red\":0,\"Win\":" + win + "}}";
+            Assert.True(JobWait.Wait(Client.Request("CalcPhotonBattleResult", Status(0), 1L, "sign")).Success);
+            Assert.Equal(0, ProfileMgr.GM_ColSatoProfile.Stage);
+            Assert.True(JobWait.Wait(Client.Request("CalcPhotonBattleResult", Status(1), 2L, "sign")).Success);
+            Assert.Equal(1, ProfileMgr.GM_ColSatoProfile.Stage);
+        }
+    
+        // The Champions League page's season: the table's season holds now in its group stage, so the page opens on the
+        // group stage's tab and its stake page offers the group rounds, whose battles (8-to-4, then 4-to-2 on the stage's
+        // next day) come from the stage's days and times after the knockout's daily start.
+        [Fact]
+        public void TheChampionsLeagueSeasonIsInItsGroupStageWithItsStakeRoundsInOrder()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            new GameObject("TimeManager", typeof(TimeManager));
+            Loader.Init();
+            var season = CfgDataCollection.GetChampionsLeagueCfgData().CheckActiveSeason();
+            Assert.NotNull(season);
+            Assert.Equal((false, true, false), (season.IsInFinalization(), season.IsInGroupCompetition(), season.IsInFinalsCompetition()));
+            var first = season.GetGroupCompetitionFirstBattleTime(0);
+            Assert.Equal(first.AddDays(1), season.GetGroupCompetitionFour2TwoBattleTime(0));
+            Assert.True(season.GetGroupCompetitionFirstDayThirdBattleTime(0) > first);
         }
     }
 }
