@@ -70,17 +70,21 @@ namespace Photon.Realtime
             s_Battles[r] = b;
             var me = PhotonNetwork.LocalPlayer;
             byte next = (byte)Math.Max(r.NextActorNumber, me.ActorNumber + 1);
+            bool meTaken = false;
             var actorList = new List<Dictionary<byte, object>>();
             foreach (var node in actors)
             {
                 var a = (JsonObject)node;
                 bool isVirtual = a["virtual"]?.GetValue<bool>() == true;
                 var props = a["props"] as JsonObject ?? new JsonObject();
-                // The one real player is this client; the virtual actors take the next actor numbers.
+                // The room's first real player is this client (no other client joins in process); the other actors take the
+                // next actor numbers.
+                bool mine = !isVirtual && !meTaken;
+                meTaken |= mine;
                 var f = new Fighter
                 {
                     Virtual = isVirtual, ClientId = props["217"]?.ToString(), Camp = a["camp"]?.ToString() == "Red" ? CampRed : CampBlue,
-                    Hash = isVirtual ? next++ : (byte)me.ActorNumber, Medal = Int(props["182"]),
+                    Hash = mine ? (byte)me.ActorNumber : next++, Medal = Int(props["182"]),
                 };
                 f.Actor = new Dictionary<byte, object>
                 {

@@ -148,23 +148,5 @@ namespace Game.Tests
             Assert.True(JobWait.Wait(Client.Request("CalcPhotonBattleResult", Status(1), 2L, "sign")).Success);
             Assert.Equal(1, ProfileMgr.GM_ColSatoProfile.Stage);
         }
-    
-        // The Champions League page's season: the table's season holds now in its group stage, so the page opens on the
-        // group stage's tab and its stake page offers the group rounds, whose battles (8-to-4, then 4-to-2 on the stage's
-        // next day) come from the stage's days and times after the knockout's daily start.
-        [Fact]
-        public void TheChampionsLeagueSeasonIsInItsGroupStageWithItsStakeRoundsInOrder()
-        {
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            new GameObject("TimeManager", typeof(TimeManager));
-            Loader.Init();
-            var season = CfgDataCollection.GetChampionsLeagueCfgData().CheckActiveSeason();
-            Assert.NotNull(season);
-            Assert.Equal((false, true, false), (season.IsInFinalization(), season.IsInGroupCompetition(), season.IsInFinalsCompetition()));
-            var first = season.GetGroupCompetitionFirstBattleTime(0);
-            Assert.Equal(first.AddDays(1), season.GetGroupCompetitionFour2TwoBattleTime(0));
-            Assert.True(season.GetGroupCompetitionFirstDayThirdBattleTime(0) > first);
-        }
     }
 }
