@@ -241,7 +241,7 @@ namespace Dravinix.BattleResultCalc
             var winner = battleData.Get("Win", 0);
             var isBaseBattleReward = true;
             var gameResult = GameResult.Draw;
-            // Higher HP decides the winner: Blue wins for Pirates, Red wins for Air. On equal HP
+            // Higher HP decides the winner: Blue wins for the blue camp, Red for the red camp. On equal HP
             // only the listed league modes use the Win id, and it is compared to the local
             // profile's PlayerId rather than curPlayerHashCode.
             if (blueHp > redHp)
@@ -275,10 +275,10 @@ namespace Dravinix.BattleResultCalc
                     var extraMedalPercent = gameResult == GameResult.Win && gameMode == EF5.GameMode.PHOTON_VER_4V4 ? 0.2f : 0; // 四人单排，24年10月18日，由于调整匹配算法原因，策划临时添加的补偿功能。
                     int extraMedal = 0;
 
-                    // Pirates pass teammateMedalAvg, which is the Pirates camp average, since the
-                    // loop puts Pirates into the opponent sums; the other camps pass the Pirates
+                    // Blue players pass teammateMedalAvg, which is the blue camp average, since the
+                    // loop puts the blue camp into the opponent sums; the other camps pass the blue
                     // average through opponentMedalAvg. Either way the player is measured against
-                    // the Pirates side.
+                    // the blue side.
                     if (playerCamp == Camp.Blue)
                     {
                         medalValue = CalcMedal(gameResult, medal, teammateMedalAvg, extraMedalPercent, out extraMedal);
@@ -336,7 +336,7 @@ namespace Dravinix.BattleResultCalc
             calcResult.KillPlaneCnt = killNum;
             calcResult.AddReward("gold", gold);
             calcResult.GameResult = gameResult;
-            // Blue HP belongs to Pirates and red HP to Air, the same mapping used for the result
+            // Blue HP belongs to the blue camp and red HP to the red camp, the same mapping used for the result
             // above.
             calcResult.TeammateScore = playerCamp == Camp.Blue ? blueHp : redHp;
             calcResult.OpponentScore = playerCamp == Camp.Red ? blueHp : redHp;
