@@ -138,15 +138,7 @@ namespace Host
                 Console.WriteLine($"host: online battle over {Photon.GameRoomMgr.Inst.TerrainName} in room {Photon.GameRoomMgr.Inst.RoomName}: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, "
                     + $"my camp {Photon.GameRoomMgr.Inst.MyCamp} (frame {EngineLoop.FrameCount})");
             }
-            if (ShownResultPage() is VelviVo.PopPage_GameOverPage over)
-            {
-                if (!over.IsAnimationFinished) return false;
-                SteerMapBattle(null);
-                Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
-                    + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
-                Tap(over, "OnTapMenu");
-                return true;
-            }
+            if (ShownResultPage() is VelviVo.PopPage_GameOverPage over) return TapReturnOnResult(over);
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
             var planes = "";
             Transform player = null, enemy = null;

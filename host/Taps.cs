@@ -248,15 +248,7 @@ namespace Host
                 _aiMissileSeen = _aiCannonSeen = false;
                 Console.WriteLine($"host: battle scene {Photon.GameRoomMgr.Inst.TerrainName} loaded: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, mission {Photon.GameRoomMgr.Inst.MissionID} (frame {EngineLoop.FrameCount})");
             }
-            if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over)
-            {
-                if (!over.IsAnimationFinished) return false;
-                SteerMapBattle(null);
-                Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
-                    + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
-                Tap(over, "OnTapMenu");
-                return true;
-            }
+            if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over) return TapReturnOnResult(over);
             if (controller != null) ReportAiFire();
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
             // The mode's guide (the control-switch hint of the first defence level) goes on with a tap on its dialog.
@@ -283,6 +275,18 @@ namespace Host
             SteerMapBattle(Vector3.Angle(player?.forward ?? Vector3.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
             FireMissileAndCannon(hud);
             return false;
+        }
+
+        // Once the battle's result page has played its animation, the player lets go of the stick and taps its return
+        // button; true then.
+        static bool TapReturnOnResult(VelviVo.PopPage_GameOverPage over)
+        {
+            if (!over.IsAnimationFinished) return false;
+            SteerMapBattle(null);
+            Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
+                + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
+            Tap(over, "OnTapMenu");
+            return true;
         }
 
         // A finger held left or right on the HUD's joystick (the control pad the tutorial chose), or lifted (null).
