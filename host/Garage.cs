@@ -151,6 +151,7 @@ namespace Host
             _changeTapped = _serverPicked = _enterTapped = false;
             _loginStep = 0;
             _loginSeenFrame = _hudPanelsReadAt = -1;
+            ResetAccountRunState();
             _accountUiHolder = null;
             AccountUiPrefabs.Clear();
             PagePrefabs.Clear();

@@ -138,6 +138,7 @@ namespace Host
                 LoginTab(sub.ButtonPassLogin, sub.PasswordLogin, sub.VerifyCodeLogin);
                 LoginTab(sub.ButtonCodeLogin, sub.VerifyCodeLogin, sub.PasswordLogin);
             }
+            CompleteAccountUiPrefab(go);
             return AccountUiPrefabs[location] = go;
         }
 

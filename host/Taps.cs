@@ -389,6 +389,7 @@ namespace Host
         static string _smsNumber;
         static void TapThroughAccountLogin()
         {
+            if (PlayAccountLoginJobs()) return; // the login popup's other tabs, for a named account job (host/AccountLogin.cs)
             if (_loginStep == 0 && ActiveComponent("Dravinix.LanviRo.LanviRoSubLogin") is Dravinix.LanviRo.LanviRoSubLogin popup)
             {
                 if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;

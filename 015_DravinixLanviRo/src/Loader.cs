@@ -104,13 +104,13 @@ namespace Dravinix.LanviRo
 
             AssetHandles[key] = handle;
 
+            var obj = handle.AssetObject as T;
+
             if (releaseAfterLoad)
             {
                 // The handle stays in AssetHandles even after release.
                 handle.Release();
             }
-
-            var obj = handle.AssetObject as T;
 
             if (obj == null)
             {

@@ -11,7 +11,7 @@ namespace GameServerStandIn
 
         private sealed class Order
         {
-            public string OrderNo, Session, ProductId, ProductName, Price, Currency, RoleId, RoleName, Channel, Version, ServerId, NotifyUrl, Ext;
+            public string OrderNo, Session, ProductId, ProductName, Price, Currency, RoleId, RoleName, Channel, Version, ServerId, NotifyUrl, Ext, PayWay;
             public int ProductType;
             public bool Paid, Consumed;
             public long CreateAt, PayAt;
@@ -39,7 +39,7 @@ namespace GameServerStandIn
                         OrderNo = "GS" + (100000 + _orders.Count), Session = session, ProductId = Get(f, "productId"), ProductType = productType,
                         ProductName = Get(f, "productName"), Price = Get(f, "price") ?? "0", Currency = Get(f, "currency"), RoleId = Get(f, "roleId"),
                         RoleName = Get(f, "roleName"), Channel = Get(f, "channel"), Version = Get(f, "version"), ServerId = Get(f, "serverId"),
-                        NotifyUrl = Get(f, "notifyUrl"), Ext = Get(f, "ext"), CreateAt = Now,
+                        NotifyUrl = Get(f, "notifyUrl"), Ext = Get(f, "ext"), PayWay = Get(f, "payWayString"), CreateAt = Now,
                     };
                     _orders.Add(o);
                     Console.WriteLine($"game-server:   order {o.OrderNo} created for {o.ProductId} (unpaid)");
@@ -48,7 +48,7 @@ namespace GameServerStandIn
                         ["OrderNo"] = o.OrderNo, ["ProductId"] = o.ProductId, ["ProductType"] = o.ProductType, ["ProductName"] = o.ProductName,
                         ["OrderPrice"] = Price(o), ["Currency"] = o.Currency, ["Price"] = Price(o), ["RoleId"] = o.RoleId, ["RoleName"] = o.RoleName,
                         ["ServerId"] = o.ServerId, ["Channel"] = o.Channel, ["Version"] = o.Version, ["PayStatus"] = 0, ["NotifyUrl"] = o.NotifyUrl,
-                        ["Ext"] = o.Ext, ["PurchaseToken"] = o.OrderNo,
+                        ["Ext"] = o.Ext, ["PurchaseToken"] = o.OrderNo, ["PayWay"] = o.PayWay,
                     });
                 }
                 case "queryorder":
@@ -99,7 +99,7 @@ namespace GameServerStandIn
                             {
                                 ["OrderNo"] = o.OrderNo, ["ProductId"] = o.ProductId, ["ProductName"] = o.ProductName, ["Price"] = Price(o),
                                 ["PurchaseToken"] = o.OrderNo, ["Currency"] = o.Currency, ["PayStatus"] = o.Paid ? 1 : 0, ["NotifyStatus"] = o.Consumed ? 1 : 0,
-                                ["CreateAt"] = o.CreateAt, ["ExpireAt"] = o.CreateAt + 86400, ["PayAt"] = o.PayAt, ["IsTest"] = true,
+                                ["CreateAt"] = o.CreateAt, ["ExpireAt"] = o.CreateAt + 86400, ["PayAt"] = o.PayAt, ["IsTest"] = true, ["PayWay"] = o.PayWay,
                             });
                     return Ok(list);
                 }

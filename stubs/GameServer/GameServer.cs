@@ -93,7 +93,7 @@ namespace GameServerStandIn
                 {
                     if (path == "/serverstate") text = ServerState();
                     else if (path == "/index") text = Rpc(body, req, ctx.Response);
-                    else if (path.StartsWith("/onesdkv2_server/user/", StringComparison.Ordinal)) text = SignIn(path.Substring(22), ParseForm(body));
+                    else if (path.StartsWith("/onesdkv2_server/user/", StringComparison.Ordinal)) text = SignIn(path.Substring(22), ParseForm(body), req);
                     else if (path.StartsWith("/onesdkv2_server/iap/", StringComparison.Ordinal)) text = Billing(path.Substring(21), ParseForm(body));
                     else if (path == "/") text = "ok";
                     else text = null;

@@ -9,13 +9,16 @@ namespace GameServerStandIn
     {
         private const int UserNotExist = -400000, AccountOrPasswordIncorrect = -399998, PasswordRequirementNotMet = -399997,
             EmailAlreadyRegistered = -399994, VerifyCodeIncorrect = -399992, TokenInvalid = -399991, ApiParameterError = -399988,
-            PhoneNumberAlreadyInUse = -399977, EmailAlreadyInUse = -399976;
+            PhoneNumberAlreadyInUse = -399977, EmailAlreadyInUse = -399976, RealNameAlreadyVerified = -399979;
 
         private sealed class Account
         {
-            public string Email, Phone, Password, NickName, SessionToken, UserToken, VerifyToken;
+            public string Email, Phone, Password, NickName, SessionToken, UserToken, VerifyToken, RealName, IdentityCard;
             public int RoleId;
             public long PasswordUpdateTime;
+            public bool RealNameVerified;
+            // The devices the account logged in from, by the deviceId and deviceName headers each request carries.
+            public readonly JsonArray Devices = new JsonArray();
         }
 
         private readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
@@ -29,8 +32,9 @@ namespace GameServerStandIn
             return null;
         }
 
-        private string SignIn(string name, Dictionary<string, string> f)
+        private string SignIn(string name, Dictionary<string, string> f, System.Net.HttpListenerRequest request)
         {
+            _signInRequest = request;
             var account = FindBySession(Get(f, "sessionToken") ?? Get(f, "session"));
             switch (name)
             {
@@ -50,7 +54,10 @@ namespace GameServerStandIn
                 {
                     var a = Find(Get(f, "userName"));
                     if (a == null) return Fail(UserNotExist, "user not exist");
-                    if (a.Password == null || a.Password != Get(f, "password")) return Fail(AccountOrPasswordIncorrect, "account or password incorrect");
+                    // The client sends each password encrypted to its sign-in service's public key (RSA, random padding);
+                    // the stand-in holds no private key, so it can neither read nor compare one: an account with a
+                    // password set takes the password login, one without is refused.
+                    if (a.Password == null || Get(f, "password") == null) return Fail(AccountOrPasswordIncorrect, "account or password incorrect");
                     return LoginOk(a);
                 }
                 case "loginwithphoneandverifycode": return LoginByCode(null, Get(f, "phone"), Get(f, "verifyCode"));
@@ -96,10 +103,27 @@ namespace GameServerStandIn
                     return Ok(null);
                 case "getcouponinfos": return account == null ? Fail(TokenInvalid, "token invalid") : Ok(new JsonArray());
                 case "querybalance": return account == null ? Fail(TokenInvalid, "token invalid") : Ok(new JsonObject());
-                case "realnameverify": case "getrealnameinfo":
-                    return account == null ? Fail(TokenInvalid, "token invalid")
-                        : Ok(new JsonObject { ["RealName"] = Get(f, "realName") ?? "", ["IdentityCard"] = Get(f, "identityCard") ?? "", ["Age"] = 18 });
-                case "setrealnameid": case "removelogindevice": case "submitroleinfo": case "updatethirdpartaccountinfo":
+                case "realnameverify":
+                    if (account == null) return Fail(TokenInvalid, "token invalid");
+                    if (account.RealNameVerified) return Fail(RealNameAlreadyVerified, "real name verified");
+                    if (Get(f, "realName") == null || Get(f, "identityCard") == null) return Fail(ApiParameterError, "parameter error");
+                    account.RealName = Get(f, "realName");
+                    account.IdentityCard = Get(f, "identityCard");
+                    account.RealNameVerified = true;
+                    return Ok(RealNameJson(account));
+                case "getrealnameinfo":
+                    if (account == null) return Fail(TokenInvalid, "token invalid");
+                    if (!AccountCodeOk(account, Get(f, "verifyCodeType"), Get(f, "verifyCode"))) return Fail(VerifyCodeIncorrect, "verify code incorrect");
+                    return Ok(RealNameJson(account));
+                case "removelogindevice":
+                {
+                    if (account == null) return Fail(TokenInvalid, "token invalid");
+                    var device = Get(f, "deviceId");
+                    for (int i = account.Devices.Count - 1; i >= 0; i--)
+                        if ((string)account.Devices[i]["DeviceId"] == device) account.Devices.RemoveAt(i);
+                    return Ok(null);
+                }
+                case "setrealnameid": case "submitroleinfo": case "updatethirdpartaccountinfo":
                 case "deleteroledata": case "canceldeleteroledata":
                     return account == null ? Fail(TokenInvalid, "token invalid") : Ok(null);
                 case "sendwxminisubscribemessage": return Ok(null);
@@ -127,8 +151,8 @@ namespace GameServerStandIn
 
         private Account NewAccount(string email, string phone, string password)
         {
+            // A new account has no user name and no real name until the player sets them.
             var a = new Account { Email = email, Phone = phone, Password = password, RoleId = _nextPlayerId++, PasswordUpdateTime = Now };
-            a.NickName = "Pilot" + a.RoleId;
             if (email != null) _accounts[email] = a;
             if (phone != null) _accounts[phone] = a;
             _allAccounts.Add(a);
@@ -170,15 +194,44 @@ namespace GameServerStandIn
         {
             a.SessionToken = NewToken();
             a.UserToken = NewToken();
+            AddLoginDevice(a);
             return Ok(UserJson(a, true));
+        }
+
+        // The request the sign-in part answers now (its headers name the device).
+        private System.Net.HttpListenerRequest _signInRequest;
+
+        // The device of this login, once per device id, with the time of its last login.
+        private void AddLoginDevice(Account a)
+        {
+            var id = _signInRequest?.Headers["deviceId"];
+            if (id == null) return;
+            var name = _signInRequest.Headers["deviceName"];
+            try { name = name == null ? id : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(name)); }
+            catch (FormatException) { }
+            for (int i = a.Devices.Count - 1; i >= 0; i--)
+                if ((string)a.Devices[i]["DeviceId"] == id) a.Devices.RemoveAt(i);
+            a.Devices.Add(new JsonObject { ["DeviceId"] = id, ["DeviceName"] = name, ["CityName"] = "", ["LoginTime"] = Now });
+        }
+
+        private static JsonObject RealNameJson(Account a) =>
+            new JsonObject { ["RealName"] = a.RealName, ["IdentityCard"] = a.IdentityCard, ["Age"] = Age(a.IdentityCard) };
+
+        // The age an 18-digit identity card number gives (its digits 7-14 are the birth date).
+        private static int Age(string card)
+        {
+            if (card == null || card.Length < 14 || !DateTime.TryParseExact(card.Substring(6, 8), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture,
+                    System.Globalization.DateTimeStyles.None, out var born)) return 0;
+            var today = DateTime.UtcNow.AddHours(8).Date;
+            return today.Year - born.Year - (today < born.AddYears(today.Year - born.Year) ? 1 : 0);
         }
 
         private static JsonObject UserJson(Account a, bool login)
         {
             var o = new JsonObject
             {
-                ["NickName"] = a.NickName, ["Avatar"] = "", ["MobilePhoneNumber"] = a.Phone, ["Email"] = a.Email, ["RealNameVerified"] = true,
-                ["PasswordUpdateTime"] = a.PasswordUpdateTime, ["LoginDeviceInfos"] = new JsonArray(), ["Coupons"] = new JsonArray(),
+                ["NickName"] = a.NickName, ["Avatar"] = "", ["MobilePhoneNumber"] = a.Phone, ["Email"] = a.Email, ["RealNameVerified"] = a.RealNameVerified,
+                ["PasswordUpdateTime"] = a.PasswordUpdateTime, ["LoginDeviceInfos"] = a.Devices.DeepClone(), ["Coupons"] = new JsonArray(),
             };
             if (!login) return o;
             o["RoleId"] = a.RoleId.ToString();

@@ -124,6 +124,39 @@ namespace Game.Tests
     
         static string NewPhone() => "137" + new System.Random().Next(10000000, 99999999);
 
+        // Job pwdlogin: the password panel logs in an account that has a password; one that was only ever signed in by
+        // code has none and is refused by the sign-in stand-in.
+        [Fact]
+        public void PasswordPanelLogsInAnAccountWithAPasswordAndRefusesOneWithout()
+        {
+            using var server = GameServer.Start(27240);
+            var sdk = Open(27240);
+            var phone = NewPhone();
+            var full = PhoneNumberUtils.GetFullPhoneNumber("86", phone);
+            Assert.True(JobWait.Wait(sdk.RequestPhoneVerifyCodeWithSpecialPhone("86", phone)).Successful);
+            Assert.True(JobWait.Wait(sdk.LoginWithPhoneAndVerifyCode("86", phone, GameServer.LastVerifyCode(full))).Successful);
+            OneSDKAccountMgr.Logout();
+            LoginResult loggedIn = null;
+            LanviRoPopupLogin.OnLoginSuccess = r => loggedIn = r;
+            var popup = Pop<LanviRoPopupLogin>();
+            var byPass = popup.LanviRoSubLogin.PasswordLogin;
+            AgreementTicked(byPass, true);
+            byPass.InputTypeObject.PhoneNum.text = phone;
+            byPass.Password.text = "pass-1234";
+            Tap(byPass.OnTapPasswordLogin);
+            Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.AccountOrPasswordIncorrect.ToStringFast()), Tip());
+            Assert.Null(loggedIn);
+
+            // The password set by the reset code now logs in, and the popup closes.
+            Assert.True(JobWait.Wait(sdk.ForgetPasswordWithPhone(full)).Successful);
+            Assert.True(JobWait.Wait(sdk.ResetPasswordWithVerifyCode(full, GameServer.LastVerifyCode(full), "pass-1234")).Successful);
+            Tap(byPass.OnTapPasswordLogin);
+            Frames(20);
+            Assert.NotNull(loggedIn);
+            Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
+            Assert.True(popup == null);
+        }
+
         [Fact]
         public void RegisterPopupChecksCodeAndPasswordsThenRegistersAndCloses()
         {
@@ -264,6 +297,23 @@ namespace Game.Tests
             Tap(changeEmail.Submit);
             Assert.Equal(Text("ChangeEmailBindingSuccessfulTip"), Tip());
             Assert.Equal(newEmail, OneSDKAccountMgr.Email);
+
+            // A new account is not real-name verified, so the center offers its form; the card number is checked first.
+            Assert.False(OneSDKAccountMgr.RealNameVerified);
+            center.OnTaSettingSetRealName();
+            Frames(2);
+            var form = center.Sub_Setting_SetRealName.GetComponent<SettingSetRealName>();
+            Assert.True(form.isActiveAndEnabled);
+            form.Name.text = "Li Lei";
+            form.IdNum.text = "11010119900307447";   // 17 digits
+            Tap(form.OnTapOK);
+            Assert.Equal(Text("IDCardNumberIncorrect"), Tip());
+            form.IdNum.text = "110101199003074477";
+            Tap(form.OnTapOK);
+            Assert.Equal(Text("AccountVerificationSuccessful"), Tip());
+            Assert.True(OneSDKAccountMgr.RealNameVerified);
+            Assert.True(center.Sub_Setting_ShowRealName.activeInHierarchy);
+            Assert.Equal("Li Lei", center.Sub_Setting_ShowRealName_Name.text);
         }
     
         [Fact]
@@ -316,8 +366,77 @@ namespace Game.Tests
             Assert.Equal(Text("AccountVerificationSuccessful"), Tip());
             Assert.True(verified);
             Assert.True(realName == null);
+
+            // Verified, the center shows the real name only after the verify step's code.
+            Frames(5);
+            center.OnTaSettingSetRealName();
+            var verify = Shown<LanviRoPopupVerifyPhone>();
+            Tap(verify.GetVerifyCode);
+            Frames(20);
+            verify.VerifyCode.text = GameServer.LastVerifyCode(full);
+            Assert.True(verify.NextButton.interactable);
+            Tap(verify.OnTapNextStep);
+            Frames(20);
+            Assert.True(center.Sub_Setting_ShowRealName.activeInHierarchy);
+            Assert.Equal("110101199003074477", center.Sub_Setting_ShowRealName_IdNumber.text);
+
+            // The login devices list this device, which can't sign itself out.
+            center.OnTapSettingLoginDevice();
+            var device = Assert.Single(Shown<LanviRoPopupLoginDevice>().GetComponentsInChildren<LoginDeviceItem>().Where(i => !string.IsNullOrEmpty(i.NameText.text)));
+            Assert.True(device.SelfDeviceText.activeSelf);
+            Assert.False(device.ExitButton.gameObject.activeSelf);
         }
+
     
+        static object HostCall(string method) =>
+            typeof(Host.Program).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        static bool PayAppOpen() => typeof(Host.Program).GetField("_payAppOpen", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null;
+
+        // Job buy's pay step: the pay popup offers only the pay ways the device has, so with none its pay button does
+        // nothing; with the device's payment app the way chosen goes to the order, which billing keeps unpaid when the
+        // player leaves the app without paying.
+        [Fact]
+        public void PayPopupOffersTheDevicesPayWayAndTheOrderStaysUnpaidWhenTheAppIsLeft()
+        {
+            using var server = GameServer.Start(27242);
+            var sdk = Open(27242);
+            AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
+            PayWay? chosen = null;
+            LanviRoBasePage.ShowPay(OneSDKAccountMgr.RoleId, "60 Diamonds", "￥6", "CNY", 6m, (way, _, coupon) => chosen = way);
+            var pay = Shown<LanviRoPopupPay>();
+            Frames(20);
+            Assert.True(pay.NoVoucherAvailable.activeSelf);
+            Assert.DoesNotContain(pay.GetComponentsInChildren<Toggle>(), t => t.group == pay.PayTypeGroup && t.gameObject.activeInHierarchy);
+            pay.OnTapPay();
+            Assert.Null(chosen);
+            pay.Close();
+            Frames(2);
+
+            HostCall("InstallPayApp");
+            try
+            {
+                LanviRoBasePage.ShowPay(OneSDKAccountMgr.RoleId, "60 Diamonds", "￥6", "CNY", 6m, (way, _, coupon) => chosen = way);
+                pay = Shown<LanviRoPopupPay>();
+                var app = Assert.Single(pay.GetComponentsInChildren<Toggle>(), t => t.group == pay.PayTypeGroup && t.gameObject.activeInHierarchy);
+                Assert.Equal(PayWay.AliPay.ToString(), app.name);
+                app.isOn = true;
+                pay.OnTapPay();
+                Assert.Equal(PayWay.AliPay, chosen);
+
+                var paying = LanviRoMgr.Pay(new IapOrderSignResult
+                {
+                    ProductId = "iap.1", ProductName = "60 Diamonds", Price = "6.00", Currency = "CNY", RoleId = OneSDKAccountMgr.RoleId,
+                    PayWay = PayWay.AliPay, ServerId = "local", NotifyUrl = "http://127.0.0.1:27242/notify",
+                });
+                for (int i = 0; i < 200 && !PayAppOpen(); i++) Frames(1);
+                HostCall("PayAppCancels");
+                var paid = JobWait.Wait(paying);
+                Assert.Equal((int)OneSDKErrorCode.IapUserCancel, paid.Code);
+                Assert.Equal(PayStatus.Unpaid, JobWait.Wait(sdk.QueryOrder(paid.Data.OrderNo)).Data.PayStatus);
+            }
+            finally { HostCall("RemovePayApp"); }
+        }
+
         [Fact]
         public void AccountCenterListsTheUnpaidOrderAndNoCouponsAndDeletingNeedsASecondConfirm()
         {

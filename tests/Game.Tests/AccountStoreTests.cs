@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Dravinix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // One run of the host from the start (the new player's opening battle too, so the garage loads as late as in play
+    // and its request for the store's prices is made) with jobs buy and store: from the main page the player buys a
+    // diamond pack and the new player's first-purchase gift through the pay popup and the device's payment app, leaving
+    // them unpaid, then buys gold and an exchange gift bag with diamonds in the store.
+    public sealed class AccountStoreRun
+    {
+        public readonly int ExitCode;
+        public readonly string Log;
+
+        public AccountStoreRun()
+        {
+            EngineLoop.Reset();
+            ClientData.PlayerId = 0;
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { ExitCode = Host.Program.Run(6000, "buy", "store"); }
+            finally { Console.SetOut(console); }
+            Log = log.ToString();
+        }
+    }
+
+    public class AccountStoreTests : IClassFixture<AccountStoreRun>
+    {
+        readonly AccountStoreRun _run;
+        public AccountStoreTests(AccountStoreRun run) { _run = run; }
+
+        // The purse a job's log line shows ("gold=G diamond=D") after the given text.
+        (int gold, int diamond) Purse(string after)
+        {
+            var m = Regex.Match(_run.Log, Regex.Escape(after) + @"[^\n]*?gold=(\d+) diamond=(\d+)");
+            Assert.True(m.Success, after);
+            return (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value));
+        }
+
+        // Job buy: both purchases reach billing and stay unpaid; no diamonds are added; the order list says unpaid.
+        [Fact]
+        public void BuyLeavesBothOrdersUnpaidAndAddsNoDiamonds()
+        {
+            Assert.Equal(Host.Program.MainPageShown, _run.ExitCode);
+            Assert.Equal(2, Regex.Matches(_run.Log, @"pay ways offered: AliPay \(frame").Count);
+            Assert.Contains("order GS100000 created for iap.1 (unpaid)", _run.Log);
+            Assert.Contains("order GS100001 created for iap.11 (unpaid)", _run.Log);
+            foreach (Match m in Regex.Matches(_run.Log, @"no diamonds are added: diamond=(\d+) \(was (\d+)\)"))
+                Assert.Equal(m.Groups[2].Value, m.Groups[1].Value);
+            Assert.Equal(2, Regex.Matches(_run.Log, @"no diamonds are added").Count);
+            Assert.Equal(Purse("job buy:"), Purse("back on MainPage ("));
+            Assert.Equal(2, Regex.Matches(_run.Log, @"the order list shows [^\n]*""Unpaid"" \(in red\)").Count);
+            Assert.DoesNotContain("consumeorder", _run.Log);
+        }
+
+        // Job store: gold and the exchange gift bag cost the diamonds the config tables name and add their goods.
+        [Fact]
+        public void StoreTakesTheDiamondsAndAddsTheGoldAndTheGiftBag()
+        {
+            Assert.Equal(Host.Program.MainPageShown, _run.ExitCode);
+            var before = Purse("job store:");
+            Assert.Equal((before.gold + 1000, before.diamond - 10), Purse("the purse after the gold:"));
+            Assert.Equal((before.gold + 1000 + 6000, before.diamond - 10 - 50), Purse("the purse after the gift bag:"));
+            Assert.Contains("PopPage_ExchangeGiftConfirmPage shows", _run.Log);
+            Assert.Contains("3 left", _run.Log);
+            Assert.Equal(before.diamond - 60, ProfileMgr.GetResAmount("diamond"));
+        }
+    }
+}
