@@ -82,7 +82,8 @@ namespace Host
             () => AccountCenterPage() is ThirdPage c && AccountSay("the account center shows; the player taps its assets tab") && AccountTappedControl(c.Sub_ToggleCoupon, c),
             () => AccountCenterPage().Sub_Order.activeInHierarchy && AccountSay("the player taps the order list") && AccountTapped(AccountCenterPage(), "OnTapOrderList") && AccountMark(),
             () => (ReportOrders(AccountCenterPage()) || AccountWaited(150)) && AccountSay($"the game's query of uncompleted orders (Level2 at each garage load) asks only for the pay ways that keep them; "
-                + $"this build pays by {OneSDKMgr.Inst.GetPayWay()} (SupportQueryUncompletedOrder={OneSDKMgr.Inst.SupportQueryUncompletedOrder}); the player closes the account center") && AccountTapped(AccountCenterPage(), "Close"),
+                + (OneSDKMgr.Inst.ChannelId == null ? "the SDK has no channel" : $"this build pays by {OneSDKMgr.Inst.GetPayWay()} (SupportQueryUncompletedOrder={OneSDKMgr.Inst.SupportQueryUncompletedOrder})")
+                + "; the player closes the account center") && AccountTapped(AccountCenterPage(), "Close"),
             () => AccountCenterPage() == null && ShownPage("VelviVo.PopPage_SettingPage") is Component page && AccountSay("the player closes the settings") && AccountTapped(page, "OnTapClose"),
             () => main != null && AccountDo(RemovePayApp) && AccountSay($"back on MainPage ({AccountPurse()})"));
 

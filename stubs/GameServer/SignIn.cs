@@ -54,10 +54,9 @@ namespace GameServerStandIn
                 {
                     var a = Find(Get(f, "userName"));
                     if (a == null) return Fail(UserNotExist, "user not exist");
-                    // The client sends each password encrypted to its sign-in service's public key (RSA, random padding);
-                    // the stand-in holds no private key, so it can neither read nor compare one: an account with a
-                    // password set takes the password login, one without is refused.
-                    if (a.Password == null || Get(f, "password") == null) return Fail(AccountOrPasswordIncorrect, "account or password incorrect");
+                    var sent = Get(f, "password");
+                    if (a.Password == null || sent == null || (sent != a.Password && !(Encrypted(sent) && Encrypted(a.Password))))
+                        return Fail(AccountOrPasswordIncorrect, "account or password incorrect");
                     return LoginOk(a);
                 }
                 case "loginwithphoneandverifycode": return LoginByCode(null, Get(f, "phone"), Get(f, "verifyCode"));
@@ -133,6 +132,12 @@ namespace GameServerStandIn
                 default: return null;
             }
         }
+
+        // A password as the client's SDK sends it: encrypted to its sign-in service's public key (RSA-1024 with random
+        // padding, in base64). The stand-in holds no private key, so it can't read or compare two such: an encrypted
+        // password logs in an account whose password was set encrypted too. Others are compared as sent.
+        private static bool Encrypted(string password) =>
+            Convert.TryFromBase64String(password, new byte[password.Length], out var length) && length == 128;
 
         private Account Find(string key) => key != null && _accounts.TryGetValue(key, out var a) ? a : null;
         private bool CodeOk(string key, string code) => key != null && code != null && _verifyCodes.TryGetValue(key, out var c) && c == code;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Dravinix;
 using UnityEngine;
@@ -7,10 +8,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // One run of the host from the start (the new player's opening battle too, so the garage loads as late as in play
-    // and its request for the store's prices is made) with jobs buy and store: from the main page the player buys a
-    // diamond pack and the new player's first-purchase gift through the pay popup and the device's payment app, leaving
-    // them unpaid, then buys gold and an exchange gift bag with diamonds in the store.
+    // One run of the host with jobs buy and store, for a pilot who skips the opening battle (the tutorial's own skip,
+    // as GarageRun does): from the main page the player buys a diamond pack and the new player's first-purchase gift
+    // through the pay popup and the device's payment app, leaving them unpaid, then buys gold and an exchange gift bag
+    // with diamonds in the store.
     public sealed class AccountStoreRun
     {
         public readonly int ExitCode;
@@ -20,11 +21,33 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             ClientData.PlayerId = 0;
+            Action skip = () =>
+            {
+                if (ClientData.PlayerId != 0 && !ProfileMgr.TutorialProfile.IsComplete(TutorialStage.Start))
+                {
+                    ProfileMgr.TutorialProfile.SkipTutorialStage(TutorialStage.Start);
+                    ProfileMgr.LocalUserProfile.IsControlPad = true;
+                }
+            };
+            // The garage asks for the store's prices as it loads, at most once each RequestInterval seconds from the
+            // last time (0 in a new process). With the skip it loads within the first seconds, so the interval is
+            // lifted for this run, and the last time is put back to a new process's.
+            var lastRequest = typeof(IAPManager).GetField("_lastRequestTime", BindingFlags.NonPublic | BindingFlags.Static);
+            lastRequest.SetValue(null, 0f);
+            var interval = IAPManager.RequestInterval;
+            IAPManager.RequestInterval = 0f;
+            Messenger.AddListener("UserProfileUpdate", skip);
             var console = Console.Out;
             var log = new StringWriter();
             Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(6000, "buy", "store"); }
-            finally { Console.SetOut(console); }
+            try { ExitCode = Host.Program.Run(2500, "buy", "store"); }
+            finally
+            {
+                Console.SetOut(console);
+                Messenger.RemoveListener("UserProfileUpdate", skip);
+                IAPManager.RequestInterval = interval;
+                lastRequest.SetValue(null, 0f);
+            }
             Log = log.ToString();
         }
     }
