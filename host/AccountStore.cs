@@ -1,8 +1,8 @@
 // Jobs buy and store, in the store the main page opens.
 // buy: a diamond pack (Store_Discount) and the new player's first-purchase gift (Store_GiftBag) through the game's own
 // purchase (DiamondItem/BaseIAPItem → IAPManager → IAPOneSDK → LanviRoMgr.Pay): the pay popup with its coupons shows,
-// the player picks the device's payment app and pays; the order billing creates stays unpaid, since the player leaves
-// the payment app without paying, so no diamonds are added; then the account center's order list shows the orders unpaid.
+// the player picks the device's payment app and taps pay now; billing creates the order unpaid, the player leaves the
+// payment app without paying, so no diamonds are added; then the account center's order list shows the orders unpaid.
 // store: gold (Store_Discount) and an exchange gift bag (Store_GiftBag) bought with diamonds through StoreLogic: the
 // price is taken and the goods added, as the reward page and the store's economy bar show.
 using Dravinix;
