@@ -249,14 +249,15 @@ namespace Host
                 var empty = new[] { "GroupItemList", "LeftGroupList", "RightGroupList", "LeftGroupList_1", "RightGroupList_1" }
                     .SelectMany(l => Items(group, l)).FirstOrDefault(i => Value(i, "HasPlayer") is false);
                 if (empty == null) return JumpTo("ready");
-                TapItem(empty, "an empty place of the room");
+                Say("the player taps invite on an empty place of the room");
+                Tap(empty, "OnTapInvite");
                 return true;
             }),
             ("invitees", m =>
             {
                 if (StepFrames > 60 && Page("PopPage_Invite") == null) return true;
                 if (!(Page("PopPage_Invite") is Component invite) || StepFrames < 30) return false;
-                Say($"PopPage_Invite lists {Items(invite, "ItemList").Count} player(s) to invite: {string.Join("; ", Items(invite, "ItemList").Select(i => Shows(i, "UserAlias", "IsOnline")))}; the player taps close");
+                Say($"PopPage_Invite shows {Shows(invite, "TabIndex", "NoData", "Tips")} and lists {Items(invite, "ItemList").Count} player(s) to invite: {string.Join("; ", Items(invite, "ItemList").Select(i => Shows(i, "UserAlias", "IsOnline")))}; the player taps close");
                 Tap(invite, "OnTapClose");
                 return true;
             }),

@@ -189,11 +189,10 @@ namespace Host
             {
                 if (StepFrames > 60 && Page("PopPage_DonateRequest") == null) return JumpTo("log");
                 if (!(Page("PopPage_DonateRequest") is Component request) || StepFrames < 15) return false;
-                var planes = Items(request, "AllowList").Concat(Items(request, "BanList")).Select(i => $"{Value(i, "PlaneCode")}{(Value(i, "CanRequest") is true ? "" : "(not)")}").ToList();
+                var planes = Items(request, "AllowList").Concat(Items(request, "BanList")).Cast<VelviVo.DonationBpModel>()
+                    .Select(i => $"{i.PlaneCode} {i.BpProgressStr}{(i.CanRequest ? "" : $" (not: reason {i.reason})")}").ToList();
                 if (planes.Count == 0)
                 {
-                    // The page lists the planes of the categories normal, special, advanced and hero, which no plane of the
-                    // config carries: there is no plane to ask blueprints for.
                     Say($"PopPage_DonateRequest shows {Shows(request, "Tip", "CanRequest")} and lists no plane to ask blueprints for");
                     return JumpTo("log");
                 }
@@ -206,6 +205,7 @@ namespace Host
                 if (StepFrames < 60) return false;
                 var mine = MyTeam.GetTeamMember(Dravinix.ClientData.PlayerId)?.DonationRequestProfile;
                 Say($"the player's request stands for {mine?.PlaneCode} ({mine?.ReceiveNum}/{mine?.LimitNum} blueprints; the other members give them), in the team chat's {MyTeam.DonationMessages.Count} donation message(s)");
+                if (Page("Social_Team") is Component team) Say($"Social_Team shows {Shows(team, "CanRequestDonation", "DonationButtonText")}");
                 return true;
             }),
             ("log", m =>

@@ -68,10 +68,10 @@ namespace Dravinix
 
         private void ResetNeedRankLevelDic(Dictionary<PlaneCategory, int> dict)
         {
-            dict[PlaneCategory.Fighter] = 0;
-            dict[PlaneCategory.Attacker] = 0;
-            dict[PlaneCategory.Bomber] = 0;
-            dict[PlaneCategory.Plane] = 0;
+            dict[PlaneCategory.C] = 0;
+            dict[PlaneCategory.B] = 0;
+            dict[PlaneCategory.A] = 0;
+            dict[PlaneCategory.S] = 0;
         }
 
         /// <summary>
@@ -90,10 +90,10 @@ namespace Dravinix
             dataDic = new Dictionary<int, RankEtcCfgItem>();
             requestNeedRankLevelDic = new Dictionary<PlaneCategory, int>(4)
             {
-                { PlaneCategory.Fighter, 0 },
-                { PlaneCategory.Attacker, 0 },
-                { PlaneCategory.Bomber, 0 },
-                { PlaneCategory.Plane, 0 }
+                { PlaneCategory.C, 0 },
+                { PlaneCategory.B, 0 },
+                { PlaneCategory.A, 0 },
+                { PlaneCategory.S, 0 }
             };
         }
 

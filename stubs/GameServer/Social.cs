@@ -320,12 +320,16 @@ namespace GameServerStandIn
         }
 
         // DonationRequest(planeCode): the member asks the team for blueprints of a plane; the request stands in the member's
-        // "DR" until the others have given what it asks (one blueprint a member, up to the team's other members).
+        // "DR" until the others have given what it asks: as many as the rank table's "bpReq" names for the plane's category
+        // (planeEtcInfo's "cat") at the player's rank (the stand-in keeps no medals: the first rank, as the client takes a
+        // new player's).
         private JsonObject RequestDonation(JsonObject player, string planeCode)
         {
             var team = TeamOf(player);
             if (team == null) return Error(NotInTeamCode, "not in team");
-            team.Donations[PlayerId(player)] = new JsonObject { ["rt"] = Now, ["pcode"] = planeCode, ["rn"] = 0, ["lt"] = Math.Max(1, team.Titles.Count - 1), ["tmid"] = team.Id };
+            var category = ConfigRow("planeEtcInfo", planeCode, "id")?["cat"];
+            var limit = category == null ? 0 : (int?)(Config("rankEtcData") as JsonObject)?.OrderBy(r => int.Parse(r.Key)).FirstOrDefault().Value?["bpReq"]?[category] ?? 0;
+            team.Donations[PlayerId(player)] = new JsonObject { ["rt"] = Now, ["pcode"] = planeCode, ["rn"] = 0, ["lt"] = limit, ["tmid"] = team.Id };
             return TeamResult(player);
         }
 

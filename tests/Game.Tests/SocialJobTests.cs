@@ -74,8 +74,11 @@ namespace Game.Tests
             Loader.Init();
             var page = new GameObject("Social_Group").AddComponent<Social_Group>();
             page.OnCreate();
-            // Ranked Campaign and Leader, then friendly Solo, Campaign and Leader; the plane classes after "unlimited".
+            // Ranked 2V2 and 4V4, then friendly 1V1, 2V2 and 4V4, each named as the group modes are (the language's keys
+            // here); the plane classes after "unlimited".
             Assert.Equal(new[] { false, false, true, true, true }, page.ModelList.Items.Select(m => m.IsFriendBattle));
+            Assert.Equal(new[] { "PVP2Group", "PVP4Group", "1V1Training", "2V2Training", "4V4Training" },
+                page.ModelList.Items.Select(m => System.Text.RegularExpressions.Regex.Replace(m.Text, "<[^>]*>", "")));
             Assert.Equal(new[] { "S", "A", "B", "C" }, page.PlaneRestrictionList.Items.Skip(1).Select(i => i.Label));
             Assert.Equal(CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponCodeList(WeaponType.Missile).Count + 1, page.MissileRestrictionList.Count);
             Assert.Equal(new[] { 0, 1, 2 }, new[] { page.PlaneRestrictionList, page.MissileRestrictionList, page.CannonRestrictionList }.Select(l => l.GetItem(0).RestrictionIndex));
@@ -195,6 +198,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDonationPageListsThePlayersPlanesAndSendsTheRequestTheTeamKeepsAndRefusesAPlaneNotOwned()
+        {
+            using var server = GameServerStandIn.GameServer.Start(Port);
+            SignIn("donation-device");
+            Assert.True(Call("TeamLogic:CreateTeam", "Aces High", "11", 0, 0, "").Success);
+            var page = new GameObject("PopPage_DonateRequest").AddComponent<PopPage_DonateRequest>();
+            page.OnCreate();
+            page.OnBringIn();
+            // The planes of the categories C, B, A and S a new player may ask for: the owned base plane may be asked for,
+            // the others unlocked but not owned stand in the ban list (reason 5).
+            var allowed = Assert.Single(page.AllowList.Items);
+            Assert.Equal("C01", allowed.PlaneCode);
+            Assert.Equal("0/10", allowed.BpProgressStr);
+            Assert.Contains(page.BanList.Items, i => i.PlaneCode == "S01" && i.reason == 5);
+            Assert.True(page.CanRequest);
+
+            page.OnTapRequest();
+            Frames(5);
+            var request = ProfileMgr.TeamProfile.GetTeamMember(ClientData.PlayerId).DonationRequestProfile;
+            Assert.Equal(("C01", 0, 10), (request.PlaneCode, request.ReceiveNum, request.LimitNum));
+
+            // A plane the player does not own: the page says so and sends nothing.
+            page.BanList.Items.First(i => i.PlaneCode == "S01").Click();
+            page.OnTapRequest();
+            Assert.Equal("NotOwnPlane", Tip);
+        }
+
+        [Fact]
         public void TheOtherAccountsApplyIsAcceptedAndTheFriendRemovedAndASecondApplyIsNotSent()
         {
             using var server = GameServerStandIn.GameServer.Start(Port);
@@ -258,11 +289,13 @@ namespace Game.Tests
             using var realtime = RealtimeServerStandIn.RealtimeServer.Start(Port);
             SignIn("group-device");
             RealtimeLogin();
-            Assert.True(JobWait.Wait(GroupMgr.GroupAutoMatch(GameMode.Solo, ActMode.Practise, 0, true)).Success);
+            Assert.True(JobWait.Wait(GroupMgr.GroupAutoMatch(GameMode.PHOTON_VER_1V1, ActMode.Practise, 0, true)).Success);
             var group = GroupMgr.Inst.CurrentGroup;
             Assert.True(group.IsMaster());
             Assert.True(group.IsFriendlyBattle);
             Assert.Single(group.ActorProperties);
+            // A friendly 1V1 room holds both sides: one place each.
+            Assert.Equal(2, group.MaxPlayerCount);
 
             Assert.True(JobWait.Wait(GroupMgr.Inst.ChangeOpinion(true)).Success);
             Assert.True(GroupMgr.Inst.CurrentGroup.IsAllReady());

@@ -166,10 +166,10 @@ namespace VelviVo
             
             var planeCodeList = new List<string>();
 
-            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.normal));
-            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.special));
-            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.advanced));
-            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.hero));
+            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.C));
+            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.B));
+            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.A));
+            planeCodeList.AddRange(CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneList(PlaneCategory.S));
             
 
             int count = planeCodeList.Count;

@@ -111,16 +111,16 @@ namespace VelviVo
         string blueStr = "<color=#B3DEE4FF>{0}</color>";
         /// <summary>
         /// The five mode buttons are indexed in parallel by this list and friendlyBattleList; index
-        /// i is gameModeList[i] with friendlyBattleList[i]. Indexes 0 and 1 are ranked Campaign and
-        /// Leader, 2 is Solo, and 3 and 4 are the friendly versions of Campaign and Leader.
+        /// i is gameModeList[i] with friendlyBattleList[i]. Indexes 0 and 1 are ranked 2V2 and
+        /// 4V4, 2 is 1V1, and 3 and 4 are the friendly versions of 2V2 and 4V4.
         /// </summary>
         List<GameMode> gameModeList = new List<GameMode>()
         {
-            GameMode.Campaign,
-            GameMode.Leader,
-            GameMode.Solo,
-            GameMode.Campaign,
-            GameMode.Leader
+            GameMode.PHOTON_VER_2V2,
+            GameMode.PHOTON_VER_4V4,
+            GameMode.PHOTON_VER_1V1,
+            GameMode.PHOTON_VER_2V2,
+            GameMode.PHOTON_VER_4V4
         };
         /// <summary>
         /// A value of 1 marks the button at the same index as a friendly battle. Keep this list the
@@ -244,7 +244,7 @@ namespace VelviVo
             MissileRestrictionList.OnItemSelect += OnRestrictionItemSelected;
             CannonRestrictionList.OnItemSelect += OnRestrictionItemSelected;
 
-            // With no team yet, the Leader mode button at index 1 is the default. Otherwise the
+            // With no team yet, the 4V4 mode button at index 1 is the default. Otherwise the
             // button matching the group's mode and friendly flag is selected.
             HasRoom = (GroupMgr.Inst.CurrentGroup != null);
             if (!HasRoom)
@@ -289,13 +289,13 @@ namespace VelviVo
         }
 
         /// <summary>
-        /// Returns 0 for ranked (single team list, yellow text), 2 for a friendly Leader battle,
+        /// Returns 0 for ranked (single team list, yellow text), 2 for a friendly 4V4 battle,
         /// and 1 for any other friendly battle (both shown as two camps in blue). For example,
-        /// Leader with isFriendlyBattle true gives 2, and Solo with false gives 0.
+        /// 4V4 with isFriendlyBattle true gives 2, and 1V1 with false gives 0.
         /// </summary>
         private static int GetGameModelType(GameMode gameMode, bool isFriendlyBattle)
         {
-            if (gameMode == GameMode.Leader && isFriendlyBattle)
+            if (gameMode == GameMode.PHOTON_VER_4V4 && isFriendlyBattle)
             {
                 return 2;
             }
@@ -309,13 +309,13 @@ namespace VelviVo
         }
 
         /// <summary>
-        /// This maps the current mode back to a button index. Solo is fixed at 2. Otherwise the
+        /// This maps the current mode back to a button index. 1V1 is fixed at 2. Otherwise the
         /// first match in gameModeList is taken and 3 is added for friendly; for example, friendly
-        /// Leader gives 1 + 3 = 4.
+        /// 4V4 gives 1 + 3 = 4.
         /// </summary>
         private int GetModeIndexByMode()
         {
-            if (_gameMode == GameMode.Solo)
+            if (_gameMode == GameMode.PHOTON_VER_1V1)
             {
                 return 2;
             }
@@ -530,7 +530,7 @@ namespace VelviVo
             {
                 int left_index = 0;
                 int right_index = 0;
-                // Friendly Leader (type 2) uses a separate pair of lists from the other friendly
+                // Friendly 4V4 (type 2) uses a separate pair of lists from the other friendly
                 // modes (type 1).
                 Collection<GroupItem> leftList = ModelType == 1 ? LeftGroupList : LeftGroupList_1;
                 Collection<GroupItem> rightList = ModelType == 1 ? RightGroupList : RightGroupList_1;
@@ -798,9 +798,9 @@ namespace VelviVo
 
         private void RefreshSpectate(Group group, Dictionary<string, Dictionary<string, object>> actorProperties)
         {
-            // Spectator slots appear only for modes that support spectators, or for friendly Solo.
+            // Spectator slots appear only for modes that support spectators, or for friendly 1V1.
             // Otherwise the previous spectator state is left unchanged.
-            CanSpectate = (_gameMode.IsModeWithSpectator() || (_gameMode == GameMode.Solo && group.IsFriendlyBattle));
+            CanSpectate = (_gameMode.IsModeWithSpectator() || (_gameMode == GameMode.PHOTON_VER_1V1 && group.IsFriendlyBattle));
             if (!CanSpectate)
             {
                 return;
