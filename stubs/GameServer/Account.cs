@@ -23,17 +23,10 @@ namespace GameServerStandIn
             _ => null,
         };
 
-        // A table of the client's config, as the client reads it (data/config/config_<name>.json), or an empty one.
-        private static JsonObject ClientTable(string name)
-        {
-            var path = Path.Combine(AppContext.BaseDirectory, "data", "config", "config_" + name + ".json");
-            return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject ?? new JsonObject() : new JsonObject();
-        }
-
         // A row of iapData by its primary key, as column name → value ("primaryKey" names the columns); null if absent.
         private static Dictionary<string, string> IapRow(string primaryKey)
         {
-            var table = ClientTable("iapData");
+            var table = (Config("iapData") as JsonObject ?? new JsonObject());
             if (primaryKey == null || !(table["primaryKey"] is JsonNode head) || !(table[primaryKey] is JsonNode row)) return null;
             var names = head.ToString().Split('/');
             var values = row.ToString().Split('/');
@@ -43,25 +36,6 @@ namespace GameServerStandIn
         }
 
         private static int Int(string text) => int.TryParse(text, out var v) ? v : 0;
-
-        // Adds a reward list ("R-gold:1000,R-diamond:60") to the player: gold and diamonds, the resources the player's data holds.
-        private static void AddRewards(JsonObject player, string rewards)
-        {
-            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var pair = item.Split(':');
-                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
-                if (key != null && pair.Length > 1) player[key] = (int)player[key] + Int(pair[1]);
-            }
-        }
-
-        // The changed fields of the player, with the server time.
-        private static JsonObject Changed(JsonObject player, params string[] keys)
-        {
-            var result = new JsonObject { ["ServerTime"] = NowMs };
-            foreach (var key in keys) result[key] = player[key]?.DeepClone();
-            return result;
-        }
 
         // GetOrderSign(serverId, channel, productId, productType, productName, payWay, microPrice, currency, couponId, ext):
         // the signed order the client hands to billing's createorder, for the player who asks, at the price it names.
@@ -95,11 +69,11 @@ namespace GameServerStandIn
             if (player["ExchangeGift"] == null)
             {
                 var gifts = new JsonObject();
-                foreach (var row in ClientTable("iapData"))
+                foreach (var row in (Config("iapData") as JsonObject ?? new JsonObject()))
                     if (row.Key != "primaryKey" && row.Value?.ToString().StartsWith("ExchangeGift/", StringComparison.Ordinal) == true) gifts[row.Key] = 0;
                 player["ExchangeGift"] = new JsonObject { ["sTime"] = Now, ["bpsTime"] = 0, ["gift"] = gifts, ["blueprintGift"] = new JsonObject() }.ToJsonString();
             }
-            return Changed(player, "MarketCurID", "MarketCurList", "ExchangeGift");
+            return Answer(player, "MarketCurID", "MarketCurList", "ExchangeGift");
         }
 
         // GoldExchange(id): the diamonds goldExchangeData names for the row are taken and its gold added.
@@ -108,13 +82,13 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             var id = args.Count > 0 ? args[0]?.ToString() : null;
-            if (id == null || !(ClientTable("goldExchangeData")[id] is JsonObject row)) return Error(GoodsNotExistCode, "goods not exist");
+            if (id == null || !(Config("goldExchangeData")?[id] is JsonObject row)) return Error(GoodsNotExistCode, "goods not exist");
             int diamond = Int(row["Diamond"]?.ToString()), gold = Int(row["Gold"]?.ToString());
             if ((int)player["Diamond"] < diamond) return Error(ResNotEnoughCode, "diamond not enough");
             player["Diamond"] = (int)player["Diamond"] - diamond;
             player["Gold"] = (int)player["Gold"] + gold;
             Console.WriteLine($"game-server:   gold exchange {id}: -{diamond} diamond, +{gold} gold for player {player["id"]}");
-            return Changed(player, "Gold", "Diamond");
+            return Answer(player, "Gold", "Diamond");
         }
 
         // PurchaseExchangeGift(primaryKey): an open exchange gift bag of iapData, within its limit: its costDiamond is taken,
@@ -136,7 +110,7 @@ namespace GameServerStandIn
             gifts[key] = bought + 1;
             player["ExchangeGift"] = offer.ToJsonString();
             Console.WriteLine($"game-server:   exchange gift {key}: -{cost} diamond, +{row["rwd"]} for player {player["id"]}");
-            return Changed(player, "Gold", "Diamond", "ExchangeGift");
+            return Answer(player, "Gold", "Diamond", "ExchangeGift");
         }
     }
 }

@@ -15,8 +15,8 @@ namespace GameServerStandIn
         // The area's methods; null for another area's.
         private JsonObject PvpRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
         {
-            "MapLogic:JoinColSato" => JoinMission(request, "ColSato", "config_colSatoPeriod.json"),
-            "MapLogic:JoinLtGenVictor" => JoinMission(request, "LtGenVictor", "config_ltGenVictorPeriod.json"),
+            "MapLogic:JoinColSato" => JoinMission(request, "ColSato", "colSatoPeriod"),
+            "MapLogic:JoinLtGenVictor" => JoinMission(request, "LtGenVictor", "ltGenVictorPeriod"),
             "MapLogic:ResetColSato" => ResetMission(request, "ColSato"),
             "MapLogic:ResetLtGenVictor" => ResetMission(request, "LtGenVictor"),
             "CalcPhotonBattleResult" => CalcPhotonBattleResult(args, request),
@@ -26,11 +26,9 @@ namespace GameServerStandIn
         // The client's dates are the server zone's (the game's appCfg ServerTimezoneOffsetSeconds).
         private static DateTime ServerZoneNow()
         {
-            var cfg = JsonNode.Parse(File.ReadAllText(ConfigFile("config_appCfg.json")));
+            var cfg = Config("appCfg");
             return DateTime.UtcNow.AddSeconds((double?)cfg?["ServerTimezoneOffsetSeconds"] ?? 0);
         }
-
-        private static string ConfigFile(string name) => Path.Combine(AppContext.BaseDirectory, "data", "config", name);
 
         // Joining a mission event: the period of its weekly table open now (from days/hours/minutes after Monday 00:00,
         // for "sustain" hours), and this week.
@@ -41,7 +39,7 @@ namespace GameServerStandIn
             var now = ServerZoneNow();
             var monday = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
             int period = 0;
-            foreach (var p in JsonNode.Parse(File.ReadAllText(ConfigFile(periodTable)))?["period"] as JsonArray ?? new JsonArray())
+            foreach (var p in Config(periodTable)?["period"] as JsonArray ?? new JsonArray())
             {
                 var from = p?["from"];
                 var start = monday.AddDays((int)from["days"]).AddHours((int)from["hours"]).AddMinutes((int)from["minutes"]);

@@ -34,17 +34,6 @@ namespace GameServerStandIn
             _ => null,
         };
 
-        // A client config table (data/config/config_<name>.json) as the client reads it; null when missing.
-        private static JsonObject ConfigTable(string name)
-        {
-            var path = Path.Combine(YooAsset.AssetProvider.DataDirectory, "config", $"config_{name}.json");
-            return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject : null;
-        }
-
-        // A number however it was made (parsed, or an int, long or double put here), or a numeric string.
-        private static int IntOf(JsonNode node, int fallback = 0) =>
-            node is JsonValue v && double.TryParse(v.ToJsonString().Trim('"'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(long)d : fallback;
-
         private static int NumArg(JsonArray args, int index) => args.Count > index ? IntOf(args[index]) : 0;
 
         // A JSON string field of the player's (the client parses these itself), as an object or list.
@@ -55,17 +44,6 @@ namespace GameServerStandIn
         }
         private static JsonObject ObjectField(JsonObject owner, string key) => JsonField(owner, key) as JsonObject ?? new JsonObject();
         private static JsonArray ListField(JsonObject owner, string key) => JsonField(owner, key) as JsonArray ?? new JsonArray();
-
-        // Adds a reward list ("R-gold:100,R-diamond:5") to the player's resources.
-        private static void GrantReward(JsonObject player, string rewards)
-        {
-            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var pair = item.Split(':');
-                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
-                if (key != null && pair.Length > 1) player[key] = IntOf(player[key]) + int.Parse(pair[1]);
-            }
-        }
 
         // The player's medals this season (MedalRecord's "cur"), as the leaderboard ranks them.
         private static int MedalOf(JsonObject player) => IntOf(ObjectField(player, "MedalRecord")["cur"]?["T"]);
@@ -105,7 +83,7 @@ namespace GameServerStandIn
             if (string.IsNullOrEmpty(alias)) return Error(TaskNotSatisfiedCode, "empty alias");
             var data = ObjectField(player, "UserAliasData");
             var changed = IntOf(data["changed"]);
-            var price = changed < 1 ? 0 : IntOf(ConfigTable("miscCfg")?["ChangeNameDiamond"]);
+            var price = changed < 1 ? 0 : IntOf(Config("miscCfg")?["ChangeNameDiamond"]);
             if (IntOf(player["Diamond"]) < price) return Error(NeedMoreMoneyCode, "not enough diamond");
             player["Diamond"] = IntOf(player["Diamond"]) - price;
             player["UserAlias"] = alias;
@@ -120,7 +98,7 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             var avatar = args.Count > 0 ? args[0]?.ToString() : null;
             if (player == null) return Error(UserNotExistCode, "user not exist");
-            if (string.IsNullOrEmpty(avatar) || ConfigTable("avatarData")?[avatar] == null) return Error(TaskNotSatisfiedCode, "no such avatar");
+            if (string.IsNullOrEmpty(avatar) || Config("avatarData")?[avatar] == null) return Error(TaskNotSatisfiedCode, "no such avatar");
             player["UserAvatar"] = avatar;
             return PlayerResult(player);
         }
@@ -150,7 +128,7 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             var id = NumArg(args, 0);
-            var row = ConfigTable("pilotAcademyData")?[section]?[(section == "benefits" ? 1 : id / 1000).ToString()] as JsonObject;
+            var row = Config("pilotAcademyData")?[section]?[(section == "benefits" ? 1 : id / 1000).ToString()] as JsonObject;
             var day = section == "benefits" ? id % 10 : id % 1000;
             var targets = (row?["targetAmount"]?.ToString() ?? "").Split('/');
             if (row == null || day < 1 || day > targets.Length) return Error(TaskNotSatisfiedCode, "no such task");
@@ -160,7 +138,7 @@ namespace GameServerStandIn
             if (IntOf(row["tt"]) == 102 && IntOf(player["Level"]) < int.Parse(targets[day - 1])) return Error(TaskNotSatisfiedCode, "task not done");
             var ids = row["reward"].ToString().Split(',')[day - 1].Split('/');
             var counts = row["rewardNum"].ToString().Split(',')[day - 1].Split('/');
-            GrantReward(player, string.Join(",", counts.Select((c, i) => ids[i] + ":" + c)));
+            AddRewards(player, string.Join(",", counts.Select((c, i) => ids[i] + ":" + c)));
             received.Add(id);
             academy[list] = received.ToJsonString();
             academy["Medal"] = IntOf(academy["Medal"]) + 1;
@@ -173,12 +151,12 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             var id = NumArg(args, 0);
-            var row = ConfigTable("pilotAcademySumData")?[id.ToString()] as JsonObject;
+            var row = Config("pilotAcademySumData")?[id.ToString()] as JsonObject;
             var academy = Academy(player);
             var received = ListField(academy, "SumTask");
             if (row == null || IntOf(academy["Medal"]) < IntOf(row["targetAmount"])) return Error(TaskNotSatisfiedCode, "box not reached");
             if (received.Any(n => IntOf(n) == id)) return Error(AchievementReceivedCode, "already received");
-            GrantReward(player, row["reward"] + ":" + IntOf(row["rewardNum"]));
+            AddRewards(player, row["reward"] + ":" + IntOf(row["rewardNum"]));
             received.Add(id);
             academy["SumTask"] = received.ToJsonString();
             return AcademyResult(player);
@@ -190,14 +168,14 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             var day = NumArg(args, 0);
-            var row = ConfigTable("pilotAcademyData")?["consumption"]?[day.ToString()] as JsonObject;
+            var row = Config("pilotAcademyData")?["consumption"]?[day.ToString()] as JsonObject;
             var academy = Academy(player);
             var counts = ObjectField(academy, "Consumption");
             var done = IntOf(counts[day.ToString()]);
             if (row == null || done >= IntOf(row["count"])) return Error(AchievementReceivedCode, "exchange used up");
             if (IntOf(player["Diamond"]) < IntOf(row["needDiamond"])) return Error(NeedMoreMoneyCode, "not enough diamond");
             player["Diamond"] = IntOf(player["Diamond"]) - IntOf(row["needDiamond"]);
-            GrantReward(player, row["reward"]?.ToString());
+            AddRewards(player, row["reward"]?.ToString());
             counts[day.ToString()] = done + 1;
             academy["Consumption"] = counts.ToJsonString();
             return AcademyResult(player);
@@ -226,7 +204,7 @@ namespace GameServerStandIn
         private Dictionary<int, JsonArray> Territories()
         {
             if (_territories.Count > 0) return _territories;
-            foreach (var (key, _) in ConfigTable("territoryOld") ?? new JsonObject())
+            foreach (var (key, _) in Config("territoryOld") as JsonObject ?? new JsonObject())
                 if (int.TryParse(key, out var id))
                     _territories[id] = new JsonArray(id, 0, 0, 0, 0, 0, 0, 0, 0, 0, "{}", "", 0, 0, "", 0);
             return _territories;
@@ -252,7 +230,7 @@ namespace GameServerStandIn
         // (tag 0's when the area has none): start hours after Monday 00:00 (UTC+8), lasting duration hours plus delay seconds.
         private static bool InBidPeriod(int area)
         {
-            var periods = ConfigTable("territoryMisc")?["China"]?["bidPeriod"] as JsonObject;
+            var periods = Config("territoryMisc")?["China"]?["bidPeriod"] as JsonObject;
             var period = periods?[area.ToString()] ?? periods?["0"];
             if (period == null) return false;
             var now = DateTime.UtcNow.AddHours(8);
@@ -283,10 +261,10 @@ namespace GameServerStandIn
             var team = TeamOfPlayer(player, request);
             var region = NumArg(args, 0);
             var price = NumArg(args, 1);
-            var cells = (ConfigTable("territoryOld")?[region.ToString()]?.ToString() ?? "").Split('/');
+            var cells = (Config("territoryOld")?[region.ToString()]?.ToString() ?? "").Split('/');
             if (team == null || !Territories().TryGetValue(region, out var row) || cells.Length < 2) return BidRefused(DeclareCfgError);
             var teamId = IntOf(team["id"]);
-            var bid = ConfigTable("territoryMisc")?["bidPrice"]?[cells[1]];
+            var bid = Config("territoryMisc")?["bidPrice"]?[cells[1]];
             var seq = ThisWeekBidSeq();
             var current = IntOf(row[6]) == seq ? IntOf(row[2]) : 0;
             if (!InBidPeriod(int.Parse(cells[0]))) return BidRefused(DeclareNotInBid);
@@ -294,7 +272,7 @@ namespace GameServerStandIn
             if (bid == null || price > IntOf(bid["max"])) return BidRefused(DeclareOutLimitPrice);
             if (price < (current > 0 ? current + IntOf(bid["add"]) : IntOf(bid["base"]))) return BidRefused(DeclareHigherPrice);
             _teamMoney.TryGetValue(teamId, out var money);
-            var rate = ConfigTable("miscCfg")?["DM_TeamMoney"]?.GetValue<double>() ?? 1;
+            var rate = Config("miscCfg")?["DM_TeamMoney"]?.GetValue<double>() ?? 1;
             var diamonds = price > money ? (int)Math.Ceiling((price - money) / rate) : 0;
             if (IntOf(player["Diamond"]) < diamonds) return BidRefused(DeclareNotEnoughMoney);
             player["Diamond"] = IntOf(player["Diamond"]) - diamonds;
