@@ -277,9 +277,10 @@ namespace Host
         // The territory battle: as the world job, the player's team declares war on the territory (unless it has this week);
         // the server sets the battle a minute on and opens its group; the player joins the war (TerritoryPage lists the
         // team's battles, against the territory's guard) and taps join on the battle: the game refuses a member of under
-        // ten hours (its own rule for a new player's team); at the battle's time the stand-in ends it without a fight (the
-        // attackers sent no one: the guard keeps the territory), the battle's row shows its result, and the war log page
-        // lists it before the player leaves the map.
+        // ten hours (its own rule for a new player's team: the team's maker joined it as it made it); the player opens its
+        // side to spectators and spectates instead; at the battle's time the stand-in ends it without a fight (the
+        // attackers sent no one: the guard keeps the territory; the spectator is told there is no one to watch), the
+        // battle's row shows its result, and the war log page lists it before the player leaves the map.
         static bool TerritoryJob(Component main) => WorldSteps(main, DeclareWarSteps.Concat(TerritoryBattleSteps).Concat(WarLogSteps).ToArray());
 
         static bool _declared;
@@ -355,6 +356,37 @@ namespace Host
                 Tell($"the player taps join on the battle for {page.ItemList.GetItem(0).Territory}");
                 Tap((object)page.ItemList.GetItem(0), "OnTapJoin");
             }),
+            // Refused as a fighter, the player (its team's commander) opens its side's seats to spectators and joins as one:
+            // the game's spectating takes no join rule.
+            m => Shown<TerritoryPage>() is TerritoryPage page && Waited(30) && Do(() =>
+            {
+                var row = page.ItemList.GetItem(0);
+                Tell($"the battle's row: spectating open {row.SpectateOpen}, the player may set it {row.CanSetGroup}; the player taps the spectate setting");
+                Tap((object)row, "OnTapSpectateSet");
+            }),
+            m => ShownPage("VelviVo.PopPage_GroupSpectateSetting") is PopPage_GroupSpectateSetting set && Waited(15) && Do(() =>
+            {
+                Tell($"PopPage_GroupSpectateSetting shows \"{set.Title}\", spectators allowed {set.AllowSpectate}; the player taps open and confirm");
+                Tap((object)set, "SetOpen");
+                Tap(set, "OnTapConfirm");
+            }),
+            m => ShownPage("VelviVo.PopPage_GroupSpectateSetting") == null && Shown<TerritoryPage>() is TerritoryPage page && page.ItemList.GetItem(0).SpectateOpen && Waited(15) && Do(() =>
+            {
+                var row = page.ItemList.GetItem(0);
+                Tell($"the battle's row: spectating open {row.SpectateOpen}, the player may spectate {row.CanSpectate}, spectators {row.SpectatorMemberCnt}; the player taps spectate");
+                Tap((object)row, "OnTapJoinSpectator");
+            }),
+            m => Shown<TerritoryPage>() is TerritoryPage page && page.ItemList.GetItem(0).IsSpectator && Waited(15) && Do(() =>
+            {
+                ReportWar(page);
+                Tell("the player waits for the battle's time");
+            }),
+            // At the battle's time no attacker has joined: the battle is over without a fight and its spectators are told so.
+            m => ShownPage("VelviVo.DialogPage") is Component dialog && Do(() =>
+            {
+                Tell($"{dialog.name} shows \"{Value(dialog, "Title")}\": \"{Value(dialog, "Message")}\"; the player taps OK");
+                Tap(dialog, "OnTapRightBtn");
+            }),
             m => Shown<TerritoryPage>() is TerritoryPage page && page.ItemList.Count > 0 && page.ItemList.GetItem(0).GetLeftTime() <= 0 && page.ItemList.GetItem(0).JoinWar == 3 && Waited(30) && Do(() =>
             {
                 ReportWar(page);
@@ -388,7 +420,7 @@ namespace Host
         {
             var rows = Enumerable.Range(0, page.ItemList.Count).Select(page.ItemList.GetItem);
             Tell($"TerritoryPage lists {page.ItemList.Count} battle(s) of the team: " + string.Join("; ", rows.Select(r =>
-                $"{r.Territory} against \"{r.LegionName}\" at {r.LocalWarTime} (in {r.GetLeftTime()} s), members {r.MemberCnt}, " + (r.JoinWar == 3 ? $"over: {r.ResultIcon}" : r.JoinWar == 2 ? "joined" : "not joined"))));
+                $"{r.Territory} against \"{r.LegionName}\" at {r.LocalWarTime} (in {r.GetLeftTime()} s), members {r.MemberCnt}, " + (r.JoinWar == 3 ? $"over: {r.ResultIcon}" : r.JoinWar == 2 ? "joined" : r.IsSpectator ? $"spectating ({r.SpectatorMemberCnt})" : "not joined"))));
         }
 
         // The player taps a territory on the world map: the map's interaction finds the territory's collider under the

@@ -121,7 +121,7 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_Pvp.CalcResult(paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pvp_Territory:
+            case EF5.GameMode.Territory:
                 result0 = BattleResultCalc_Territory.CalcResult(paramDict, myIdHash);
                 break;
 

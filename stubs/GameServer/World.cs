@@ -308,9 +308,10 @@ namespace GameServerStandIn
             return result;
         }
 
-        // A territory battle's end, as the realtime stand-in tells it at the battle's time: the attacking team sent no one
-        // into its group, so the territory's holder keeps it (the client's war log: "not joined, occupation failed").
-        public static void TerritoryBattleOver(int region, int attackerId, string attackerName)
+        // A territory battle's end, as the realtime stand-in tells it: fought in its room (the attackers won or lost), or not,
+        // when the attacking team sent no one into its group and the territory's holder keeps it (the client's war log: "not
+        // joined, occupation failed"). Won, the territory's row names the attacking team as its owner from now on.
+        public static void TerritoryBattleOver(int region, int attackerId, string attackerName, bool fought = false, bool attackersWon = false)
         {
             var s = s_Current;
             if (s == null) return;
@@ -318,7 +319,13 @@ namespace GameServerStandIn
             {
                 if (!s.Territories().TryGetValue(region, out var row)) return;
                 row[7] = BidStateCompleted;
-                s.AddWarLog(new JsonObject { ["ATK"] = new JsonArray(IntOf(row[6]), attackerName, row[11]?.ToString() ?? "", region, 0, 1, attackerId) });
+                s.AddWarLog(new JsonObject { ["ATK"] = new JsonArray(IntOf(row[6]), attackerName, row[11]?.ToString() ?? "", region, attackersWon ? 1 : 0, fought ? 0 : 1, attackerId) });
+                if (attackersWon)
+                {
+                    row[1] = attackerId;
+                    row[11] = row[14]?.DeepClone();
+                    row[12] = row[15]?.DeepClone();
+                }
                 s._territorySn++;
                 RealtimeServerStandIn.RealtimeServer.PushTerritoryUpdate(s._territorySn, new JsonArray(row.DeepClone()));
             }

@@ -20,7 +20,7 @@ using UnityEngine;
 
 namespace Photon.Realtime
 {
-    internal static class RoomBattle
+    internal static partial class RoomBattle
     {
         // The game's event codes (its PlaneEventCode) and the keys of its room, actor and unit data.
         const byte EvSyncActive = 3, EvSceneLoaded = 4, EvDamageContent = 12, EvStartLoad = 15, EvUnitData = 16, EvUnitJoin = 20, EvUnitsJoin = 21,
@@ -107,6 +107,7 @@ namespace Photon.Realtime
                 [KeyTerrain] = data["terrain"]?.ToString() ?? "HY", [KeyFriendly] = Bool(data["friendlyBattle"]), [KeyAutoStart] = Bool(data["autoStart"]),
                 [KeyRematch] = false, [KeyMaxGameTime] = (int)b.TimeMs, [KeyOvertime] = 0,
             };
+            if (data["territoryId"] != null) roomProps[KeyTerritoryId] = Int(data["territoryId"]);
             Debug.Log($"photon: room {r.Name} starts loading its battlefield: mode {roomProps[KeyGameMode]} over {roomProps[KeyTerrain]}, {b.Fighters.Count} actors ("
                 + string.Join(", ", b.Fighters.ConvertAll(f => $"#{f.Hash} {f.Actor[KeyName]} {(f.Camp == CampBlue ? "blue" : "red")}{(f.Virtual ? " virtual" : "")}")) + ")");
             Send(r, EvStartLoad, new Dictionary<byte, object> { [KeyRoomProps] = roomProps, [KeyActorProps] = actorList.ToArray() });
@@ -275,6 +276,7 @@ namespace Photon.Realtime
                 ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = b.Stage, ["idMap"] = idMap, ["Players"] = players,
                 ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = b.Waves != null && blueWins ? 1 : 0 }, ["Events"] = events,
             };
+            if (b.Data["territoryId"] != null) TerritoryOver(b, status);
             var content = status.ToJsonString();
             long resultId = s_NextResultId++;
             Debug.Log($"photon: the battle in room {r.Name} is over ({why}): {content}");

@@ -26,7 +26,7 @@ namespace RealtimeServerStandIn
 
         private static readonly HashSet<string> s_InGroupCommands = new HashSet<string>(StringComparer.Ordinal)
         {
-            "updateactorproperty", "updateactorproperty_cl", "updateactorproperty_tb", "updategroupproperty", "updategroupproperty_tb", "kickingroup", "kickingroup_tb",
+            "updateactorproperty", "updateactorproperty_cl", "updateactorproperty_tb", "updategroupproperty", "kickingroup", "kickingroup_tb",
             "becomespectator", "leavespectator", "startmatch", "startmatch_cl", "developmentstartmatch_ib", "cancelmatch", "broadcasttochannel", "chatingroup", "readytip",
         };
 
@@ -79,19 +79,12 @@ namespace RealtimeServerStandIn
                     if (data["actorProperty"] is JsonObject props) foreach (var kv in props) ap[kv.Key] = kv.Value?.DeepClone();
                     return Changed(my, s);
                 }
-                case "updategroupproperty": case "updategroupproperty_tb":
+                case "updategroupproperty":
                 {
                     var props = data["groupProperty"] as JsonObject ?? new JsonObject();
                     foreach (var kv in props)
-                        if (kv.Key == "allowSpectator" && my.Kind == Kind.TB)
-                            my.Props[Int(props["teamId"]) == Int(my.Props["attackerId"]) ? "attackerMaxSpectatorCount" : "defenderMaxSpectatorCount"] = Bool(kv.Value) ? 4 : 0;
-                        else if (kv.Key == "allowSpectator") my.Props["maxSpectatorCount"] = Bool(kv.Value) ? SpectatorLimit(my) : 0;
+                        if (kv.Key == "allowSpectator") my.Props["maxSpectatorCount"] = Bool(kv.Value) ? SpectatorLimit(my) : 0;
                         else if (kv.Key != "teamId") my.Props[kv.Key] = kv.Value?.DeepClone();
-                    if (my.Kind == Kind.TB)
-                    {
-                        var gp = new JsonObject { ["id"] = my.Id, ["attackerMaxSpectatorCount"] = my.Props["attackerMaxSpectatorCount"]?.DeepClone(), ["defenderMaxSpectatorCount"] = my.Props["defenderMaxSpectatorCount"]?.DeepClone() };
-                        foreach (var o in Watchers(my)) Push(o, new JsonObject { ["cmd"] = "UpdateGroupProperty_TB", ["groupProperty"] = gp.DeepClone() });
-                    }
                     return Changed(my, s);
                 }
                 case "kickingroup": case "kickingroup_tb":

@@ -1,7 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dravinix;
+using Dravinix.Base;
+using Dravinix.Base.EF5;
+using Dravinix.BattleResultCalc;
 using Dravinix.GameFramework;
+using ExitGames.Client.Photon;
+using Photon;
+using Photon.Pun;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using VelviVo;
@@ -164,7 +171,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TerritoryBattleIsRefusedToANewMemberAndLostWithNoAttackerJoined()
+        public void TerritoryBattleIsRefusedToANewMemberAndLostForItsSpectatorWithNoAttackerJoined()
         {
             using var server = NewPlayer();
             Assert.True(Call("TeamLogic:CreateTeam", "Eagles", "11", 0, 0, "").Success);
@@ -186,6 +193,69 @@ namespace Game.Tests
             var logs = (List<object>)Call("TerritoryLogic:SyncWarLog", 1, 0)["WarLogs"];
             var content = (string)((Dictionary<string, object>)Assert.Single(logs))["Content"];
             Assert.Equal($"{{\"ATK\":[{record.btSeq},\"Eagles\",\"\",1101,0,1,{ProfileMgr.TeamProfile.TeamId}]}}", content);
+            // Its spectator (the attacking side, red) gets the battle's data: the game's result calculation reads it as the
+            // territory's battle, lost, and only watched.
+            new GameObject("RealtimeMgr").AddComponent<Dravinix.Realtime.RealtimeMgr>();
+            ClientData.ClientId = "local_world_1";
+            var quick = "{\"GameMode\":\"Territory\",\"idMap\":{\"1\":\"local_world_1\"},\"Players\":{\"1\":{\"c\":1,\"_pt\":1}},\"Events\":[],"
+                + "\"Battle\":{\"Territory\":1101,\"Win\":2,\"Red\":0,\"Blue\":0,\"owner\":0,\"bidder\":" + ProfileMgr.TeamProfile.TeamId + "}}";
+            var result = (Dravinix.BattleResultCalc.BattleResultDataTerritory)BattleResultCalcSimulator.CalcResult(quick, out var watched);
+            Assert.Equal((GameResult.Lose, 1101, 1L), (result.GameResult, result.TerritoryId, System.Convert.ToInt64(watched["_pt"])));
+        }
+
+        // A fought territory battle: the room the realtime stand-in's StartGame hands a member who may fight (the team's red
+        // side against the territory table's guard robot, blue) loads in the game's territory mode with the territory's id,
+        // which the game's room manager keeps; the player's hit that downs the guard ends it, and the game's territory result
+        // reads the attackers' win with the kill and the territory level's attacker rewards.
+        [Fact]
+        public void ATerritoryRoomCarriesItsTerritoryAndDowningTheGuardIsTheAttackersWin()
+        {
+            const string me = "local_world_10001";
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            new GameObject("TimeManager", typeof(TimeManager));
+            CustomTypes.Register();
+            ClientData.ClientId = me;
+            new GameObject("RealtimeMgr").AddComponent<Dravinix.Realtime.RealtimeMgr>();
+            HashCodeMgr.Reset();   // as Level1 does
+            var got = new List<EventData>();
+            Action<EventData> receive = got.Add;
+            PhotonNetwork.NetworkingClient.EventReceived += receive;
+            if (!MonoSingletonAC<PhotonClientHandler>.Exist()) new GameObject("PhotonClientHandler", typeof(PhotonClientHandler));
+            try
+            {
+                var joined = PhotonHelper.JoinOrCreateRoom("127.0.0.1", Guid.NewGuid().ToString(), "{\"terrain\":\"HY\",\"gameMode\":51,\"actMode\":0,\"territoryId\":1101,\"actors\":["
+                    + "{\"camp\":\"Red\",\"virtual\":false,\"props\":{\"217\":\"" + me + "\",\"52\":10001,\"7\":\"Pilot\",\"69\":1002,\"189\":\"C1\",\"190\":\"M1\",\"66\":0,\"191\":1,\"149\":\"C01\",\"161\":1}},"
+                    + "{\"camp\":\"Blue\",\"virtual\":true,\"props\":{\"217\":\"guard_1\",\"52\":0,\"7\":\"Guard 1\",\"149\":\"C01\",\"191\":1,\"69\":0}}]}", false);
+                for (int i = 0; i < 60 && !joined.IsCompleted; i++) EngineLoop.Step();
+                Assert.True(joined.IsCompleted && joined.Result);
+                object Next(byte code)
+                {
+                    for (int i = 0; i < 60 && !got.Exists(e => e.Code == code); i++) EngineLoop.Step();
+                    var ev = got.First(e => e.Code == code);
+                    got.Remove(ev);
+                    return ev[ev.CustomDataKey];
+                }
+
+                var load = (Dictionary<byte, object>)Next(PlaneEventCode.StartLoadBattlefield);
+                Assert.Equal(GameMode.Territory, ((Dictionary<byte, object>)load[1]).Get<GameMode>(47));
+                MonoSingletonAC<GameRoomMgr>.Inst.StartLoadBattlefield(load).MoveNext();   // as the Photon plugin starts it
+                Assert.Equal((GameMode.Territory, 1101, Camp.Red), (MonoSingletonAC<GameRoomMgr>.Inst.GameMode, MonoSingletonAC<GameRoomMgr>.Inst.TerritoryId, MonoSingletonAC<GameRoomMgr>.Inst.MyCamp));
+
+                PhotonClient.RaiseEvent(PlaneEventCode.BattleSceneLoaded);
+                var units = (Dictionary<byte, object>[])Next(PlaneEventCode.UnitsJoinBattlefield);
+                var mine = units.Single(u => ((Dictionary<byte, object>)u[0]).Get<string>(217) == me);
+                var guard = units.Single(u => u != mine);
+                PhotonClient.RaiseEvent(PlaneEventCode.ApplyDamage, new MissileDamageData { HashCode = guard.Get<byte>(186), AttackerHashCode = mine.Get<byte>(186), Damage = guard.Get<float>(103), FireId = 1 });
+                var status = (Dictionary<string, object>)Dravinix.MiniJSON.Json.Deserialize((string)((object[])Next(PlaneEventCode.GameOverAndPostResult))[0]);
+                Assert.Equal("Territory", status["GameMode"]);
+                var result = (BattleResultDataTerritory)BattleResultCalc_Territory.CalcResult(status, mine.Get<byte>(186));
+                var rwd = CfgDataCollection.GetTerritoryBattleRwdCfgData();
+                Assert.Equal((GameResult.Win, 1101, 1, rwd.GetCfgValue(1, "awe")), (result.GameResult, result.TerritoryId, result.KillPlaneCnt, result.Exp));
+                Assert.Equal(rwd.GetCfgValue(1, "kg") + rwd.GetCfgValue(1, "awg"), result.Rewards.Single(r => r.CostType == "gold").CostValue);
+            }
+            finally { PhotonNetwork.NetworkingClient.EventReceived -= receive; PhotonNetwork.Disconnect(); EngineLoop.Run(0.2f); }
         }
     }
 }

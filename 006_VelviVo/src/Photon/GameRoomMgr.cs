@@ -197,7 +197,7 @@ namespace Photon
                 NeedReloadTerrainScene = false;
             }
             // TerritoryId is only read for territory games and otherwise keeps its previous value.
-            if (GameMode == GameMode.PhotonTerritory)
+            if (GameMode == GameMode.Territory)
             {
                 TerritoryId = _gameProperties.Get<int>((byte)CustomParameterCode.TerritoryId);
             }

@@ -369,7 +369,7 @@ namespace Dravinix.BattleResultCalc
     {
         /// <summary>
         /// Territory result. Win, loss and rewards are read from the territory level table, with
-        /// Air as attacker keys (a*) and others as defender keys (d*). The player's entry in
+        /// Red (the attackers) as attacker keys (a*) and others as defender keys (d*). The player's entry in
         /// Players must exist.
         /// </summary>
         public static BattleResultData CalcResult(Dictionary<string, object> rawData, int curPlayerHashCode)
@@ -393,8 +393,8 @@ namespace Dravinix.BattleResultCalc
             var playerIsMain = playerData.Get("_pt", 0) == 0; 
 
             GameResult gameResult = GameResult.Draw;
-            // Win 0 or any value that maps to Camp.None leaves the result as Draw.
-            if (winCamp != Camp.None) gameResult = playerCamp == winCamp ? GameResult.Win : GameResult.Lose;
+            // Win 0 (Camp.Null: no side won) leaves the result as Draw.
+            if (winCamp != Camp.Null) gameResult = playerCamp == winCamp ? GameResult.Win : GameResult.Lose;
             
             var killNum = 0;
             var killGold = 0;
@@ -421,37 +421,37 @@ namespace Dravinix.BattleResultCalc
 
                 if (gameResult == GameResult.Win)
                 {
-                    extraGold = playerCamp == Camp.Air ?
+                    extraGold = playerCamp == Camp.Red ?
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "awg") : territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwg");
                     
-                    exp = playerCamp == Camp.Air ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "awe"): 
+                    exp = playerCamp == Camp.Red ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "awe"): 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwe");
                     
-                    boxLevel = playerCamp == Camp.Air ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "awb"): 
+                    boxLevel = playerCamp == Camp.Red ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "awb"): 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwb");
                 }
                 else if (gameResult == GameResult.Lose)
                 {
-                    extraGold = playerCamp == Camp.Air ?
+                    extraGold = playerCamp == Camp.Red ?
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "alg") : 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dlg");
                     
-                    exp = playerCamp == Camp.Air ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "ale"): 
+                    exp = playerCamp == Camp.Red ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "ale"): 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dle");
                     
-                    boxLevel = playerCamp == Camp.Air ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "alb"): 
+                    boxLevel = playerCamp == Camp.Red ?  territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "alb"): 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dlb");
                 }
                 else
                 {
-                    // On a draw Air gets its loss values and the other side gets its win values.
-                    extraGold = playerCamp == Camp.Air ? 
+                    // On a draw Red gets its loss values and the other side gets its win values.
+                    extraGold = playerCamp == Camp.Red ? 
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "alg") :territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwg");
                     
-                    exp = playerCamp == Camp.Air ?  
+                    exp = playerCamp == Camp.Red ?  
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "ale"): territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwe");
                     
-                    boxLevel = playerCamp == Camp.Air ?  
+                    boxLevel = playerCamp == Camp.Red ?  
                         territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "alb"): territoryBattleRwdCfgData.GetCfgValue(territoryLevel, "dwb");
                 }
                 
@@ -460,11 +460,11 @@ namespace Dravinix.BattleResultCalc
                 boxId = 3010 + territoryLevel;
             }
 
-            // A draw counts as a win for Pirates only after rewards are chosen, so Pirates still
+            // A draw counts as a win for Blue only after rewards are chosen, so Blue still
             // receive the draw rewards picked above.
             if (gameResult == GameResult.Draw)
             {
-                if (playerCamp == Camp.Pirates)
+                if (playerCamp == Camp.Blue)
                 {
                     gameResult = GameResult.Win;
                 }
@@ -481,8 +481,8 @@ namespace Dravinix.BattleResultCalc
             calcResult.Bidder = battleData.Get("bidder", 0);
             calcResult.Owner = battleData.Get("owner", 0);
             calcResult.BoxId = boxId;
-            calcResult.TeammateScore = playerCamp == Camp.Pirates ? blueHp : redHp;
-            calcResult.OpponentScore = playerCamp == Camp.Air ? blueHp : redHp;
+            calcResult.TeammateScore = playerCamp == Camp.Blue ? blueHp : redHp;
+            calcResult.OpponentScore = playerCamp == Camp.Red ? blueHp : redHp;
             return calcResult;
         }
     }
