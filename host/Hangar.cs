@@ -16,6 +16,7 @@ namespace Host
             "buypoor" => BuyPoorJob,
             "alter" => AlterJob,
             "weapon" => WeaponJob,
+            "equip" => EquipJob,
             _ => null,
         };
 

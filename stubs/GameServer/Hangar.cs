@@ -20,13 +20,14 @@ namespace GameServerStandIn
         {
             "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
             "PlaneLogic:UpgradeTech" or "PlaneLogic:UpgradeTechInTutorial" => UpgradeTech(args, request),
-            _ => null,
+            _ => EquipmentRpc(method, args, request),
         };
 
         // A new player's hangar: the base plane.
         private static void NewHangar(JsonObject player)
         {
             player["OwnerPlanes"] = new JsonArray(BasePlane).ToJsonString();
+            NewEquipment(player);
         }
 
         // PlaneLogic:PurchasePlane(planeCode, flag): the plane's price from planeEtcInfo (flag 2, an early purchase, pays

@@ -149,7 +149,7 @@ namespace VelviVo
             equipmentRarity = (EquipmentRarity)(PositionIndex + 1);
             var equipRarityID = (int)equipmentRarity;
             EquipmentIcon = UIDataUtils.GetEquipmentIcon(type, equipRarityID, 0);
-            // Localisation key is type name plus rarity, for example "Rifle_2".
+            // Localisation key is type name plus rarity, for example "armor_2".
             EquipmentLevel = LanguageManager.GetValue(type.ToString() + "_" + equipRarityID);
 
             var cfgData = CfgDataCollection.GetEquipmentSynthesizeCfgData();

@@ -59,10 +59,10 @@ namespace VelviVo
         /// </summary>
         private EquipmentType[] typeList = new[]
         {
-            EquipmentType.Blade,
-            EquipmentType.Shuriken,
-            EquipmentType.Rifle,
-            EquipmentType.Sabre
+            EquipmentType.armor,
+            EquipmentType.engine,
+            EquipmentType.crane,
+            EquipmentType.radar
         };
 
         public override void OnCreate()

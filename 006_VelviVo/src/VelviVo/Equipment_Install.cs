@@ -291,14 +291,14 @@ namespace VelviVo {
         protected readonly UIBinding.Property<string> _privateEggActIconProperty = new UIBinding.Property<string>();
         #region Fields
         /// <summary>
-        /// Tab order for ActiveIndex: index 0 is Handle, 1 Wing, 2 Tail, 3 Pod. ActiveIndex must
+        /// Tab order for ActiveIndex: index 0 is armor, 1 engine, 2 crane, 3 radar. ActiveIndex must
         /// stay within 0..3 or Refresh and OnTapTopBtn index past the end.
         /// </summary>
         private EquipmentType[] typeList = new EquipmentType[] {
-            EquipmentType.Handle,
-            EquipmentType.Wing,
-            EquipmentType.Tail,
-            EquipmentType.Pod
+            EquipmentType.armor,
+            EquipmentType.engine,
+            EquipmentType.crane,
+            EquipmentType.radar
         };
         private List<string> _showPlanes = new List<string>();
         /// <summary>
