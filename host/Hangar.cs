@@ -17,6 +17,7 @@ namespace Host
             "alter" => AlterJob,
             "weapon" => WeaponJob,
             "equip" => EquipJob,
+            "char" => CharJob,
             _ => null,
         };
 

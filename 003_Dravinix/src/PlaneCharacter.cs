@@ -79,12 +79,12 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// Level is 1-based. For non-Normal qualities, levels past the previous quality's max level
+        /// Level is 1-based. For qualities above C, levels past the previous quality's max level
         /// are shifted down by that amount, e.g. with a max of 10, level 12 reads index 1.
         /// </summary>
         public float GetValue01(int level, PlaneCharacterMiscCfgData miscCfgData)
         {
-            if (CharQuality != PlaneCharQuality.Normal)
+            if (CharQuality != PlaneCharQuality.C)
             {
                 int maxLevel = miscCfgData.GetQualityMaxLevel(CharQuality - 1);
                 if (level > maxLevel)
@@ -98,7 +98,7 @@ namespace Dravinix
 
         public float GetValue02(int level, PlaneCharacterMiscCfgData miscCfgData)
         {
-            if (CharQuality != PlaneCharQuality.Normal)
+            if (CharQuality != PlaneCharQuality.C)
             {
                 int maxLevel = miscCfgData.GetQualityMaxLevel(CharQuality - 1);
                 if (level > maxLevel)

@@ -82,13 +82,13 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// Quality ranges are contiguous. For example, if Common maps to 10 and the next quality to
+        /// Quality ranges are contiguous. For example, if C maps to 10 and the next quality to
         /// 20, that quality spans 11..20. This relies on quality enum values being consecutive,
         /// with every quality present.
         /// </summary>
         public void GetPlaneCharQualityMinMaxLevel(PlaneCharQuality quality, out int min, out int max)
         {
-            if (quality == PlaneCharQuality.Common)
+            if (quality == PlaneCharQuality.C)
             {
                 min = 1;
                 max = qualityArea[quality];

@@ -166,9 +166,7 @@ namespace Dravinix
     {
         C, B, A, S,
         // Named by the game's files; not listed above.
-        Common = 4,
         Gold = 5,
-        Normal = 6,
         Rare = 7,
         SSS = 8,
     }
