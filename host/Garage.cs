@@ -88,6 +88,7 @@ namespace Host
             // A won boss building becomes the gold resource building.
             YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_ResGold", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_Resource").AssetObject);
             YooAsset.AssetProvider.Register("ui_prefab_MapDialog_Common", ResolvePagePrefab("ui_prefab_UGUIMapDialog_Common", typeof(GameObject)));
+            BuildWorld(scene);
         }
 
         // The game's page prefabs ("ui_prefab_<Page>"): the asset package's page template, with the children the page's
@@ -108,6 +109,7 @@ namespace Host
             FillSerializedFields(go.GetComponent(page), 1);
             // The map page's chest icon, where PopPage_ChestAnim flies a chest won in a mission.
             if (location == "ui_prefab_MapUIPage") Child(Child(go.transform, "Right").transform, "Chest");
+            BuildSocialPrefab(location, go);
             // Each scroll view holds its viewport and the content the list items go under.
             foreach (var scroll in go.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
             {

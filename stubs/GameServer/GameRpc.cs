@@ -65,7 +65,8 @@ namespace GameServerStandIn
                 case "Login": return Login(args);
                 case "UpdateUserProfile": return PlayerResult(CurrentPlayer(request));
                 case "CreatSignature": return Signature();
-                case "MailLogic:SyncMail": case "MailLogic:SyncSysMail": return SyncSysMail(args, request);
+                case "MailLogic:SyncMail": return WithTeamMails(SyncSysMail(args, request), args.Count > 5 ? args[5] : null, request);
+                case "MailLogic:SyncSysMail": return SyncSysMail(args, request);
                 case "MailLogic:ReceiveSysMailReward": return ReceiveSysMail(args, request, false);
                 case "MailLogic:ReceiveAllSysMailReward": return ReceiveSysMail(args, request, true);
                 case "MailLogic:SyncBattleReport": return SyncBattleReport();
@@ -102,6 +103,7 @@ namespace GameServerStandIn
             if (account != null && account.UserToken != null) _tokenPlayers[account.UserToken] = id;
             var player = GetOrCreatePlayer(id, account?.NickName);
             player["GameEtc"] ??= new JsonObject { ["RegVer"] = opts?["version"]?.ToString() }.ToJsonString(); // the version the player registered with
+            player["FBT"] ??= new JsonArray(0, 0, 0); // until when each chat channel (world, team, friend) is muted: none
             _lastPlayerId = id;
             var result = PlayerResult(player);
             result["ServerRegion"] = "China";
@@ -122,6 +124,7 @@ namespace GameServerStandIn
                     ["id"] = id, ["UserAlias"] = name ?? ("Pilot" + id), ["UserAvatar"] = "1", ["Level"] = 1, ["Exp"] = 0,
                     ["Gold"] = 1000, ["Diamond"] = 100, ["CreditDiamond"] = 0,
                     ["CreateAt"] = DateTime.UtcNow.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                    ["PilotAcademy"] = NewPilotAcademy(),
                 };
                 NewHangar(p);
                 _players[id] = p;
@@ -153,9 +156,9 @@ namespace GameServerStandIn
             return new JsonObject { ["t"] = t, ["et"] = t + 86400, ["n"] = Guid.NewGuid().ToString("N"), ["s"] = "local-signature" };
         }
 
-        // The request's i-th argument as text, or as a whole number (0 where missing).
+        // The request's i-th argument as text, or as a whole number (a flag as 1 or 0; 0 where missing).
         private static string Arg(JsonArray args, int i) => args.Count > i ? args[i]?.ToString() : null;
-        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : 0;
+        private static int IntArg(JsonArray args, int i) => int.TryParse(Arg(args, i), out var v) ? v : args.Count > i && args[i] is JsonValue b && b.TryGetValue(out bool t) && t ? 1 : 0;
 
         // A config table as the client reads it (data/config/config_<name>.json next to the binaries).
         private static JsonNode Config(string name)

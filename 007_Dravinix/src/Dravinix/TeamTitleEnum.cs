@@ -13,7 +13,7 @@ namespace Dravinix
 		TITLE_COMMANDER = 30,           //指挥官
 		// Named by the game's files; not listed above.
 		BadgeBearer = 31,
-		Commander = 32,
+		Commander = TITLE_COMMANDER,
 		Director = 33,
 		Leader = 34,
 		Member = 35,
@@ -22,9 +22,9 @@ namespace Dravinix
 		SquadLeader = 38,
 		Staff = 39,
 		SubLeader = 40,
-		TitleEnum_HEADER = 41,
-		TitleEnum_NONE = 42,
-		TitleEnum_VICE_HEADER = 43,
+		TitleEnum_HEADER = TITLE_COMMANDER,
+		TitleEnum_NONE = TITLE_NULL,
+		TitleEnum_VICE_HEADER = TITLE_DEPUTYCOMMANDER,
 		Warrior = 44,
 	}
 }
