@@ -18,6 +18,7 @@ namespace Host
             "weapon" => WeaponJob,
             "equip" => EquipJob,
             "char" => CharJob,
+            "lottery" => LotteryJob,
             _ => null,
         };
 

@@ -20,7 +20,7 @@ namespace GameServerStandIn
         {
             "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
             "PlaneLogic:UpgradeTech" or "PlaneLogic:UpgradeTechInTutorial" => UpgradeTech(args, request),
-            _ => EquipmentRpc(method, args, request) ?? CharRpc(method, args, request),
+            _ => EquipmentRpc(method, args, request) ?? CharRpc(method, args, request) ?? LotteryRpc(method, args, request),
         };
 
         // A new player's hangar: the base plane.
