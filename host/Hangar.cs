@@ -284,15 +284,18 @@ namespace Host
             return false;
         }
 
-        // The weapons page: the missile tab's weapons listed, the player makes the one with the most ammo active (or the
-        // one typed as missile=), and goes back to the main page, which shows the weapon chosen.
+        // The weapons page: the missile tab's weapons listed; the player picks one not active (or the one typed as
+        // missile=), buys its ammo on PopPage_BuyWeapon when none is left (the purchase makes it active), else makes it
+        // active, and goes back to the main page, which shows the weapon chosen.
+        static string _weaponPick;
         static bool WeaponJob(Component main)
         {
             if (HangarStalled("weapon")) return true;
+            var weapons = Dravinix.ProfileMgr.WeaponProfile;
             switch (JobStep)
             {
                 case 0 when main is MainPage page:
-                    Say($"MainPage shows missile {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps the missile");
+                    Say($"MainPage shows missile {weapons.ActiveMissile}; the player taps the missile");
                     // The button passes the tab's index; as in the engine, an exception in the handler is logged.
                     try { page.ClickWeapon(new object[] { 1 }); }
                     catch (Exception e) { Debug.LogException(e); }
@@ -300,21 +303,48 @@ namespace Host
                 case 1 when ShownPage("VelviVo.Weapon_Missile") is Weapon_Missile missiles && missiles.WeaponList.Count > 0:
                     var list = "";
                     UGUIWeaponItemModel pick = null;
+                    var wanted = TypedOr("missile", null);
                     foreach (var item in missiles.WeaponList.Items)
                     {
                         list += $" {item.weaponCode}(ammo {item.Amount}, active {item.IsActive})";
-                        var wanted = TypedOr("missile", null);
-                        if (wanted != null ? item.weaponCode == wanted : pick == null || item.Amount > pick.Amount) pick = item;
+                        if (pick == null && (wanted != null ? item.weaponCode == wanted : !item.IsActive)) pick = item;
                     }
-                    Say($"Main_Weapon shows Weapon_Missile with{list}; the player makes {pick?.weaponCode ?? "none (no such missile)"} active");
-                    pick?.OnTapActiveWeapon();
+                    _weaponPick = pick?.weaponCode;
+                    if (pick == null)
+                    {
+                        Say($"Main_Weapon shows Weapon_Missile with{list}; the player picks none (no such missile)");
+                        JobStep = 5;
+                        return false;
+                    }
+                    if (pick.Amount <= 0 && pick.weaponCode != Dravinix.WeaponPropertyCfgData.FreeMissile)
+                    {
+                        Say($"Main_Weapon shows Weapon_Missile with{list}; {pick.weaponCode} has no ammo: the player taps buy on it");
+                        pick.OnTapBuy();
+                        break;
+                    }
+                    Say($"Main_Weapon shows Weapon_Missile with{list}; the player makes {pick.weaponCode} active");
+                    pick.OnTapActiveWeapon();
+                    JobStep = 5;
+                    return false;
+                case 2 when ShownPage("VelviVo.PopPage_BuyWeapon") is PopPage_BuyWeapon buy:
+                    Say($"PopPage_BuyWeapon shows \"{buy.Title}\" holding {buy.CurrentAmount}, {buy.PurchaseAmount} for {buy.CostIcon} {buy.CostVal} (enough {buy.MoneyEnough}); the player taps buy");
+                    Tap(buy, "OnTapPurchase");
                     break;
-                case 2 when ShownPage("VelviVo.Main_Weapon") is Main_Weapon weapon:
-                    Say($"the active missile is {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}; the player taps back");
+                case 3 when ShownPage("VelviVo.PopPage_BuyWeapon") is PopPage_BuyWeapon buy && weapons.GetAmountLeft(_weaponPick) > 0:
+                    Say($"{_weaponPick} has {weapons.GetAmountLeft(_weaponPick)} missile(s), the active missile is {weapons.ActiveMissile}, gold {Dravinix.ProfileMgr.GetResAmount("gold")}; PopPage_BuyWeapon shows holding {buy.CurrentAmount}; the player taps close");
+                    Tap(buy, "OnTapClose");
+                    break;
+                case 4 when ShownPage("VelviVo.PopPage_BuyWeapon") == null && ShownPage("VelviVo.Weapon_Missile") is Weapon_Missile missiles:
+                    var after = "";
+                    foreach (var item in missiles.WeaponList.Items) after += $" {item.weaponCode}(ammo {item.Amount}, active {item.IsActive})";
+                    Say($"Weapon_Missile shows{after}");
+                    break;
+                case 5 when ShownPage("VelviVo.Main_Weapon") is Main_Weapon weapon:
+                    Say($"the active missile is {weapons.ActiveMissile}; the player taps back");
                     Tap(weapon, "OnTapBack");
                     break;
-                case 3 when main is MainPage page && ShownPage("VelviVo.Main_Weapon") == null:
-                    Say($"back on MainPage, missile {Dravinix.ProfileMgr.WeaponProfile.ActiveMissile}");
+                case 6 when main is MainPage page && ShownPage("VelviVo.Main_Weapon") == null:
+                    Say($"back on MainPage, missile {weapons.ActiveMissile}");
                     return true;
                 default: return false;
             }

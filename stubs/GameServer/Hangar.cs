@@ -20,6 +20,7 @@ namespace GameServerStandIn
         {
             "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
             "PlaneLogic:UpgradeTech" or "PlaneLogic:UpgradeTechInTutorial" => UpgradeTech(args, request),
+            "StoreLogic:PurchaseWeaponV2" => PurchaseWeapon(args, request),
             _ => EquipmentRpc(method, args, request) ?? CharRpc(method, args, request) ?? LotteryRpc(method, args, request),
         };
 
@@ -74,6 +75,24 @@ namespace GameServerStandIn
             techs[code] = planeTechs;
             player["OwnerTechnology"] = techs.ToJsonString();
             return Answer(player, "OwnerTechnology", "Gold", "Diamond");
+        }
+
+        // StoreLogic:PurchaseWeaponV2(weaponCode, chunk): chunk times the ammo weaponPrice names ("Amt") for chunk times its
+        // price ("CostType", "CostValue"); the counts are kept in "Weapon" ({"M2":5}). A free weapon is not sold.
+        private JsonObject PurchaseWeapon(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var code = Arg(args, 0);
+            var chunk = Math.Max(1, IntArg(args, 1));
+            var row = code == null ? null : Config("weaponPrice")?[code];
+            var amount = (int?)row?["Amt"] ?? 0;
+            if (amount <= 0) return Error(CfgDataErrorCode, "no such weapon on sale: " + code);
+            if (!Pay(player, row["CostType"] + ":" + (int)row["CostValue"] * chunk)) return Error(AmountValErrorCode, "not enough " + row["CostType"]);
+            var weapons = Doc(player, "Weapon");
+            weapons[code] = ((int?)weapons[code] ?? 0) + amount * chunk;
+            Save(player, "Weapon", weapons);
+            return Answer(player, "Weapon", "Gold", "Diamond");
         }
 
         // Takes a price ("gold:800", "diamond:30") from the player's currency; false, taking nothing, when short.

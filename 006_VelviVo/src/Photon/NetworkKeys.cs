@@ -93,8 +93,8 @@ namespace Photon
         public const byte LifeCount = 121;
         public const byte MissileProperties = 190;
         public const byte OptionalBombProperties = 225;
-        public const byte OptionalCannonProperties = 102;
-        public const byte OptionalMissileProperties = 104;
+        public const byte OptionalCannonProperties = 126;
+        public const byte OptionalMissileProperties = 125;
         public const byte ParentHashCode = 187;
         public const byte Portrait = 56;
         public const byte Rotation = 164;
