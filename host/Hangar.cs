@@ -158,9 +158,10 @@ namespace Host
                     Say(PlaneLine(page) + $", \"{page.PlaneLockCondition}\"; the player taps the lock");
                     Tap(main, "ShowPlaneLockedPage");
                     break;
+                // The notice has one button, the centre one (the right one, hidden, keeps the last two-button dialog's action).
                 case 1 when ShownPage("VelviVo.DialogPage") is Component dialog:
                     Say("the player taps OK on DialogPage");
-                    Tap(dialog, "OnTapRightBtn");
+                    Tap(dialog, "OnTapCenterBtn");
                     break;
                 case 2 when main != null && ShownPage("VelviVo.DialogPage") == null:
                     Say("back on MainPage");
@@ -254,7 +255,7 @@ namespace Host
                     Say(PlaneLine(page) + "; the player taps alteration");
                     Tap(main, "ShowAlterationPage");
                     break;
-                case 1 when ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech && tech.StandardModel.TechItemList.Count > 0:
+                case 1 when TechTabShown() is PopPage_TechPage tech && tech.StandardModel.TechItemList.Count > 0:
                     var first = tech.StandardModel.TechItemList.GetItem(0);
                     _techLevel = Dravinix.ProfileMgr.TechProfile.GetTechLevel(plane, 1);
                     Say($"PopPage_TechPage shows {tech.StandardModel.TechItemList.Count} techs of {plane}, the first open {first.IsOpen} at {first.Progress} (can upgrade {first.CanUpgrade}); the player taps it");

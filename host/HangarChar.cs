@@ -16,6 +16,21 @@ namespace Host
             return slots;
         }
 
+        // The alteration page's tech tab; the page opens on the tab it showed last, so the player taps the tech tab when
+        // another shows.
+        static int _techTabFrame = -100;
+        static PopPage_TechPage TechTabShown()
+        {
+            if (ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech) return tech;
+            if (ShownPage("VelviVo.PopPage_Alteration") is PopPage_Alteration alter && EngineLoop.FrameCount - _techTabFrame > 30)
+            {
+                _techTabFrame = EngineLoop.FrameCount;
+                Say("the player taps the tech tab on PopPage_Alteration");
+                alter.StandardModel.ClickButton(1);
+            }
+            return null;
+        }
+
         // The character page's item for the slot's character (0) or the one researched (1), as a line.
         static string CharItemLine(PopPage_PlaneCharDev dev, int index)
         {
@@ -36,7 +51,7 @@ namespace Host
                     Say(PlaneLine(page) + "; the player taps alteration");
                     Tap(main, "ShowAlterationPage");
                     break;
-                case 1 when ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech && tech.StandardModel.PlaneCharList.Count > CharSlot:
+                case 1 when TechTabShown() is PopPage_TechPage tech && tech.StandardModel.PlaneCharList.Count > CharSlot:
                     Say($"PopPage_TechPage shows {plane}'s character slots{CharSlots(tech)}; the player taps slot {CharSlot}");
                     tech.StandardModel.PlaneCharList.GetItem(CharSlot).Click();
                     break;
