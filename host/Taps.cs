@@ -189,6 +189,9 @@ namespace Host
                     Console.WriteLine($"host: PopPage_DrGhost shows attacks {Value(drGhost, "LeftTimes")}, best wave {Value(drGhost, "MaxWave")}; the player taps fight (frame {EngineLoop.FrameCount})");
                     Tap(drGhost, "OnTapFight");
                     break;
+                case 31 when PlayOtherPlace(Missions[_mission]) is bool placeDone: // the buildings at v4…v9 (host/PvpPlaces.cs)
+                    if (placeDone) _mainPageStep = 33;
+                    return;
                 case 32:
                     if (!PlayMapBattle()) return;
                     break;
@@ -245,15 +248,7 @@ namespace Host
                 _aiMissileSeen = _aiCannonSeen = false;
                 Console.WriteLine($"host: battle scene {Photon.GameRoomMgr.Inst.TerrainName} loaded: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, mission {Photon.GameRoomMgr.Inst.MissionID} (frame {EngineLoop.FrameCount})");
             }
-            if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over)
-            {
-                if (!over.IsAnimationFinished) return false;
-                SteerMapBattle(null);
-                Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
-                    + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
-                Tap(over, "OnTapMenu");
-                return true;
-            }
+            if (ShownPage("VelviVo.PopPage_GameOverMap") is VelviVo.PopPage_GameOverPage over) return TapReturnOnResult(over);
             if (controller != null) ReportAiFire();
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
             // The mode's guide (the control-switch hint of the first defence level) goes on with a tap on its dialog.
@@ -280,6 +275,18 @@ namespace Host
             SteerMapBattle(Vector3.Angle(player?.forward ?? Vector3.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
             FireMissileAndCannon(hud);
             return false;
+        }
+
+        // Once the battle's result page has played its animation, the player lets go of the stick and taps its return
+        // button; true then.
+        static bool TapReturnOnResult(VelviVo.PopPage_GameOverPage over)
+        {
+            if (!over.IsAnimationFinished) return false;
+            SteerMapBattle(null);
+            Console.WriteLine($"host: battle ended: GameResult={Dravinix.FightStatusDataMgr.GameResult}, {over.name} shows Result \"{over.Result}\" SubTitle \"{over.SubTitle}\" "
+                + $"rewards gold={Dravinix.FightStatusDataMgr.RewardGold} exp={Dravinix.FightStatusDataMgr.RewardExp}; the player taps return (frame {EngineLoop.FrameCount})");
+            Tap(over, "OnTapMenu");
+            return true;
         }
 
         // A finger held left or right on the HUD's joystick (the control pad the tutorial chose), or lifted (null).
@@ -389,6 +396,7 @@ namespace Host
         static string _smsNumber;
         static void TapThroughAccountLogin()
         {
+            if (PlayAccountLoginJobs()) return; // the login popup's other tabs, for a named account job (host/AccountLogin.cs)
             if (_loginStep == 0 && ActiveComponent("Dravinix.LanviRo.LanviRoSubLogin") is Dravinix.LanviRo.LanviRoSubLogin popup)
             {
                 if (_loginSeenFrame < 0) _loginSeenFrame = EngineLoop.FrameCount;

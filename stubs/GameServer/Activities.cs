@@ -42,21 +42,6 @@ namespace GameServerStandIn
             return answer(player);
         }
 
-        // Adds a reward string's gold and diamonds to the player; the keys changed.
-        private static string[] AddRewards(JsonObject player, string rewards)
-        {
-            var keys = new List<string>();
-            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var pair = item.Split(':');
-                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
-                if (key == null || pair.Length < 2) continue;
-                player[key] = (int)player[key] + int.Parse(pair[1]);
-                if (!keys.Contains(key)) keys.Add(key);
-            }
-            return keys.ToArray();
-        }
-
         // The calendar day (server zone, UTC+8) of a time in seconds.
         private static DateTime Day(double seconds) => DateTimeOffset.FromUnixTimeSeconds((long)seconds).UtcDateTime.AddHours(8).Date;
 

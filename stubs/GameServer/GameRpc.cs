@@ -72,7 +72,7 @@ namespace GameServerStandIn
                 case "MailLogic:SyncBattleReport": return SyncBattleReport();
                 case "TutorialLogic:CompleteTutorialStage": return CompleteTutorialStage(args, request);
                 case "TutorialLogic:SkipTutorialStage": return SkipTutorialStage(args, request);
-                case "CalcBattleResult": case "CalcPhotonBattleResult": return CalcBattleResult(args, request);
+                case "CalcBattleResult": return CalcBattleResult(args, request);
                 case "MapLogic:RefreshMap": return RefreshMap(request);
                 case "MapLogic:RecordAttackDrGhost": return RecordAttackDrGhost(args, request);
                 case "GetPlayerInfo":
@@ -178,6 +178,25 @@ namespace GameServerStandIn
             foreach (var key in keys) result[key] = player[key]?.DeepClone();
             return result;
         }
+
+        // Adds a reward string's gold and diamonds to the player; the keys changed.
+        private static string[] AddRewards(JsonObject player, string rewards)
+        {
+            var keys = new List<string>();
+            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var pair = item.Split(':');
+                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
+                if (key == null || pair.Length < 2) continue;
+                player[key] = IntOf(player[key]) + int.Parse(pair[1]);
+                if (!keys.Contains(key)) keys.Add(key);
+            }
+            return keys.ToArray();
+        }
+
+        // A number however it was made (parsed, or an int, long or double put here), or a numeric string.
+        private static int IntOf(JsonNode node, int fallback = 0) =>
+            node is JsonValue v && double.TryParse(v.ToJsonString().Trim('"'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(long)d : fallback;
 
         private static string Short(string text) => text == null || text.Length <= 400 ? text : text.Substring(0, 400) + "…";
 
