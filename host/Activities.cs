@@ -24,10 +24,24 @@ namespace Host
         };
 
         // What the garage scene holds for these pages: the StatusManager (cross-page flags the daily task page and the
-        // main page read), and the daily task page's three task panels (its prefab's commonTasks, slots s1…s3).
-        static void BuildActivityScene()
+        // main page read), the screen helper (the main page lays out its plane dots by it when the player comes back from
+        // the plane's close-up), the UI camera beside the hangar's 3D camera (the close-up page tells the two apart by their
+        // culling masks, its prefab's laymask2d and laymask3d, to take the picture the player shares), the share page's
+        // picture (its prefab's RawImage), and the daily task
+        // page's three task panels (its prefab's commonTasks, slots s1…s3).
+        static void BuildActivityScene(Transform uiRoot)
         {
-            AddGameComponent(new GameObject("StatusManager"), "StatusManager");
+            // (The hangar's scene parts add the same two, the screen helper with the UI's reference size on the UI root.)
+            if (Object.FindObjectOfType<StatusManager>() == null) AddGameComponent(new GameObject("StatusManager"), "StatusManager");
+            if (Object.FindObjectOfType<ScreenHelper>() == null) SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+            var uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+            uiCamera.cullingMask = LayerMask.GetMask("UI", "Capture");
+            var closeUp = ((GameObject)ResolvePagePrefab("ui_prefab_CloseUpPage", typeof(GameObject))).GetComponent<CloseUpPage>();
+            closeUp.laymask2d = uiCamera.cullingMask;
+            closeUp.laymask3d = Camera.main.cullingMask;
+            // The share page's picture.
+            var share = ((GameObject)YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_SharePage").AssetObject).GetComponent<SharePage>();
+            if (share.RawImage == null) share.RawImage = Child(share, "RawImage").AddComponent<UnityEngine.UI.RawImage>();
             var tasks = ((GameObject)ResolvePagePrefab("ui_prefab_DailyTask_TaskCollection", typeof(GameObject))).GetComponent<DailyTask_TaskCollection>();
             if (tasks.commonTasks != null) return;
             tasks.commonTasks = new UGUITask_Common[3];
@@ -255,8 +269,11 @@ namespace Host
             BackOnMain("PopPage_NewbieTask"));
     
         // ---------- the activities page ----------
-        // The activities page: each of its tabs (the daily activities, the newcomer activities, the bulletins) and, on an
-        // activities tab, each activity it lists opens its page.
+        // The activities page: each of its tabs (the newcomer activities, the daily activities, the bulletins) and, on an
+        // activities tab, each activity it lists opens its page. Then one reward of each kind it shows: the daily window's
+        // (OALogic:ReceiveDailyPeriodRwd), today's sign-in (OALogic:ReceiveSignInRwd, on the sign-in page its go opens) and
+        // the daily share's: go takes the player to the plane's close-up, where the player takes a picture and shares it
+        // (SharedPlaneSuccess), then back on the page the player receives it (OALogic:ReceiveDailyShareRwd).
         static int _oaTab, _oaAct;
         static bool OaJob(Component main) => Steps(main,
             FromMain("OnTapOA", "activities"),
@@ -284,10 +301,119 @@ namespace Host
             {
                 foreach (var page in Object.FindObjectsOfType<AbstractPage>())
                     if (page.Shown && page.name.StartsWith("OA_")) Say($"PopPage_OA shows {page.name}");
+                Say("the player taps tab 1 on PopPage_OA");
+                ((PopPage_OA)ShownPage("VelviVo.PopPage_OA")).ClickTabBtn(new object[] { 1 });
+                return true;
+            },
+            OaTapsActivity(ActivityType.DailyPeriod),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_DailyPeriod") is Activity_DailyPeriod page)) return false;
+                Say($"Activity_DailyPeriod shows {string.Join(", ", page.TargetList.Items.Select(w => $"{w.Tip} {string.Join(" ", w.RewardList.Items.Select(r => r.Amount + " " + r.Icon))} state {(DailyPeriodRwdState)w.State}"))}");
+                _oaWindow = page.TargetList.Items.FirstOrDefault(w => w.State == (int)DailyPeriodRwdState.CanReceive);
+                if (_oaWindow == null) { Say("no window's reward can be received now"); return true; }
+                Say($"the player taps receive on the window {_oaWindow.Tip}");
+                Tap((object)_oaWindow, "OnTapBtn");
+                return true;
+            },
+            _ =>
+            {
+                if (_oaWindow != null && _oaWindow.State != (int)DailyPeriodRwdState.Received) return false;
+                if (_oaWindow != null) Say($"Activity_DailyPeriod shows the window {_oaWindow.Tip} state {(DailyPeriodRwdState)_oaWindow.State}; {Money}");
+                return true;
+            },
+            Wait(15),
+            OaTapsActivity(ActivityType.SignReward),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_SignReward") is Component sign)) return false;
+                Say($"Activity_SignReward shows {Value(sign, "Time")}; the player taps go");
+                Tap(sign, "OnTapGo");
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_SignIn") is PopPage_SignIn page)) return false;
+                if (page.Signed) { Say("PopPage_SignIn shows today's reward received already"); return true; }
+                return SignInTapsSign(null);
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_SignIn") is PopPage_SignIn page) || !page.Signed) return false;
+                Say($"PopPage_SignIn shows today's reward received: Signed {page.Signed}; {Money}");
+                return true;
+            },
+            Close("PopPage_SignIn"),
+            BackOnMain("PopPage_SignIn"),
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.DailyShare),
+            OaShareTapsGo("shares today 0"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.CloseUpPage") is Component closeUp)) return false;
+                Say($"CloseUpPage shows the plane {Value(closeUp, "CurrentPlaneName")} of {Value(closeUp, "UserAlias")}; the player taps capture");
+                Tap(closeUp, "ClickCapture");
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("SharePage") is Component share)) return false;
+                Say($"SharePage shows the picture; the player taps share");
+                Tap(share, "ClickShare");
+                return true;
+            },
+            _ =>
+            {
+                if (ProfileMgr.DailyShareRwdProfile.GetTodaySharedCount() == 0) return false;
+                Say($"the share is counted: {ProfileMgr.DailyShareRwdProfile.GetTodaySharedCount()} today, the reward {TaskState((int)ProfileMgr.DailyShareRwdProfile.GetActivePeriodTaskState())}; the player taps close on SharePage");
+                Tap(ShownPage("SharePage"), "OnTapClose");
+                return true;
+            },
+            _ =>
+            {
+                if (ShownPage("SharePage") != null || !(ShownPage("VelviVo.CloseUpPage") is Component closeUp)) return false;
+                Say("the player taps back on CloseUpPage");
+                Tap(closeUp, "ClickBack");
+                return true;
+            },
+            BackOnMain("CloseUpPage"),
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.DailyShare),
+            OaShareTapsGo("the share done"),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_DailyShare") is Activity_DailyShare page) || page.State != (int)RewardTaskState.Received) return false;
+                Say($"Activity_DailyShare shows {page.ProgressStr}, state {TaskState(page.State)}; {Money}");
                 return true;
             },
             Close("PopPage_OA"),
             BackOnMain("PopPage_OA"));
+
+        static DailyPeriodModel _oaWindow;
+
+        // A reward task's state (RewardTaskState) as the page shows it.
+        static string TaskState(int state) => state switch { 0 => "not done", 1 => "can receive", 2 => "received", 3 => "expired", _ => state.ToString() };
+
+        // On the activities page's activities tab, the player taps the activity.
+        static Func<Component, bool> OaTapsActivity(ActivityType type) => _ =>
+        {
+            if (ShownPage("VelviVo.Activity_" + type) != null) return true;
+            if (!(ShownPage("VelviVo.OA_Activity") is OA_Activity tab)) return false;
+            var act = tab.BtnList.Items.FirstOrDefault(a => a.actType == type);
+            if (act == null) return false;
+            Say($"OA_Activity lists {string.Join(", ", tab.BtnList.Items.Select(a => a.actType + (a.MarkCnt == "" ? "" : $" ({a.MarkCnt})")))}; the player taps {type}");
+            Tap((object)act, "ClickItem");
+            return false;
+        };
+
+        // The daily share page: its progress and state; the player taps go.
+        static Func<Component, bool> OaShareTapsGo(string when) => _ =>
+        {
+            if (!(ShownPage("VelviVo.Activity_DailyShare") is Activity_DailyShare page)) return false;
+            Say($"Activity_DailyShare ({when}) shows {page.ProgressStr}, reward {string.Join(" ", page.RewardList.Items.Select(r => r.Amount + " " + r.Icon))}, state {TaskState(page.State)}; the player taps go");
+            Tap(page, "OnTapGo");
+            return true;
+        };
 
         // ---------- the return activity ----------
         // The return activity's page: its tabs; on the login tab the days and their rewards (a new player has not come

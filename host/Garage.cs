@@ -65,7 +65,7 @@ namespace Host
             SetField(AddGameComponent(birds, "Dravinix.BattleEfx.AnimalController"), "BirdPrefab", bird);
             birds.SetActive(true);
             AddGameComponent(new GameObject("GarageEnvSound"), "Dravinix.GarageEnvSound");
-            BuildActivityScene();
+            BuildActivityScene(uiParent);
             var level2 = new GameObject("Level2");
             level2.SetActive(false);
             var component = AddGameComponent(level2, "Level2");

@@ -1,8 +1,8 @@
 // Tasks, chests, sign-in and activities part of the game-server stand-in: each player's state kept in memory, answered from it and from the request.
 // The state lives in the player's JSON strings the client's profiles read: "CommonTask" (daily task slots), "BattleChest"
-// (chest slots), "OAProfile" (the activities: "SignIn", "SelvabexSignIn", "NewbieTask", "Return", "RecruitsAct", …) and
-// "SznMan" (the season manual). Rewards and targets come from the config tables under data/config, as the client reads them:
-// a reward string "R-gold:100,R-diamond:10" adds to the player's gold and diamonds.
+// (chest slots), "OAProfile" (the activities: "SignIn", "SelvabexSignIn", "DailyPeriod", "DailyShare", "NewbieTask", "Return",
+// "RecruitsAct", …) and "SznMan" (the season manual). Rewards and targets come from the config tables under data/config, as
+// the client reads them: a reward string "R-gold:100,R-diamond:10" (or R-JB, R-ZS) adds to the player's gold and diamonds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,9 @@ namespace GameServerStandIn
             "BattleChestLogic:OpenBattleChest" => WithPlayer(request, p => OpenBattleChest(p, Arg(args, 0))),
             "OALogic:ReceiveSignInRwd" => WithPlayer(request, p => ReceiveSignInRwd(p, IntArg(args, 0))),
             "OALogic:SelvabexSign" => WithPlayer(request, SelvabexSign),
+            "OALogic:ReceiveDailyPeriodRwd" => WithPlayer(request, p => ReceiveDailyPeriodRwd(p, IntArg(args, 0))),
+            "SharedPlaneSuccess" => WithPlayer(request, SharedPlaneSuccess),
+            "OALogic:ReceiveDailyShareRwd" => WithPlayer(request, ReceiveDailyShareRwd),
             "OALogic:ReceiveSelvabexSignInReward" => WithPlayer(request, p => ReceiveSelvabexSignInReward(p, IntArg(args, 0))),
             "NewbieTaskLogic:HandleNewbieTaskCount" => WithPlayer(request, p => HandleNewbieTaskCount(p, IntArg(args, 0))),
             "NewbieTaskLogic:ReceiveTaskRwd" => WithPlayer(request, p => ReceiveNewbieTaskRwd(p, IntArg(args, 0))),
@@ -71,7 +74,7 @@ namespace GameServerStandIn
             foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
                 var pair = item.Split(':');
-                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
+                var key = pair[0] == "R-gold" || pair[0] == "R-JB" ? "Gold" : pair[0] == "R-diamond" || pair[0] == "R-ZS" ? "Diamond" : null;
                 if (key == null || pair.Length < 2) continue;
                 player[key] = (int)player[key] + int.Parse(pair[1]);
                 if (!keys.Contains(key)) keys.Add(key);
@@ -88,6 +91,9 @@ namespace GameServerStandIn
         private void NewPlayerActivities(JsonObject player)
         {
             if (player["CommonTask"] != null) return;
+            // The plane a new player starts with (the client's PlaneProfile.BasePlaneName), which the daily share's
+            // picture shows; the hangar's part keeps the planes.
+            player["OwnerPlanes"] ??= new JsonArray("C01").ToJsonString();
             var slots = new JsonObject();
             foreach (var (id, task) in ((JsonObject)Config("commonTask") ?? new JsonObject()).Select(kv => (kv.Key, (JsonObject)kv.Value)))
             {
@@ -224,6 +230,51 @@ namespace GameServerStandIn
             sign["rcv"] = (int)sign["rcv"] | (1 << day);
             Save(player, "OAProfile", oa);
             return Answer(player, AddRewards(player, (string)Config("selvabexSignInReward")?["reward"]?[day.ToString()]).Append("OAProfile").ToArray());
+        }
+
+        // ---------- the activities page's daily rewards (OALogic) ----------
+        // ReceiveDailyPeriodRwd(id): a daily window's reward (dailyPeriodRwd: "s" its start hour, "h" its hours), once a
+        // day while the window is open; "DailyPeriod" keeps the day's last receipt ("tm") and the windows received (bit id).
+        private JsonObject ReceiveDailyPeriodRwd(JsonObject player, int id)
+        {
+            var cfg = ((JsonArray)Config("dailyPeriodRwd"))?.FirstOrDefault(w => (int)w["id"] == id);
+            var hour = (Now + 8 * 3600) % 86400 / 3600.0;
+            if (cfg == null || hour < (double)cfg["s"] || hour > (double)cfg["s"] + (double)cfg["h"]) return Error(NotReceivableCode, "the window is not open");
+            var oa = Doc(player, "OAProfile");
+            var period = oa["DailyPeriod"] as JsonObject ?? new JsonObject { ["tm"] = 0.0, ["rcv"] = 0 };
+            var mask = Day((double)period["tm"]) == Day(Now) ? (int)period["rcv"] : 0;
+            if ((mask & (1 << id)) != 0) return Error(NotReceivableCode, "today's reward of the window already received");
+            oa["DailyPeriod"] = new JsonObject { ["tm"] = Now, ["rcv"] = mask | (1 << id) };
+            Save(player, "OAProfile", oa);
+            return Answer(player, AddRewards(player, (string)cfg["rwd"]).Append("OAProfile").ToArray());
+        }
+
+        // SharedPlaneSuccess(): the player shared a picture of the plane; "DailyShare" counts the day's shares ("amt",
+        // from the day of "tm"), whether its reward is received ("rcv") and all shares ("tc").
+        private JsonObject SharedPlaneSuccess(JsonObject player)
+        {
+            var oa = Doc(player, "OAProfile");
+            var share = oa["DailyShare"] as JsonObject ?? new JsonObject { ["tm"] = 0.0, ["amt"] = 0, ["rcv"] = 0, ["tc"] = 0 };
+            var today = Day((double)share["tm"]) == Day(Now);
+            oa["DailyShare"] = new JsonObject
+            {
+                ["tm"] = Now, ["amt"] = (today ? (int)share["amt"] : 0) + 1, ["rcv"] = today ? (int)share["rcv"] : 0, ["tc"] = (int)share["tc"] + 1,
+            };
+            Save(player, "OAProfile", oa);
+            return Answer(player, "OAProfile");
+        }
+
+        // ReceiveDailyShareRwd(): the day's share reward, once, after a share that day: the 100 gold the daily share page
+        // shows (R-JB:100).
+        private JsonObject ReceiveDailyShareRwd(JsonObject player)
+        {
+            var oa = Doc(player, "OAProfile");
+            var share = oa["DailyShare"] as JsonObject;
+            if (share == null || Day((double)share["tm"]) != Day(Now) || (int)share["amt"] < 1) return Error(NotReceivableCode, "nothing shared today");
+            if ((int)share["rcv"] != 0) return Error(NotReceivableCode, "today's share reward already received");
+            share["rcv"] = 1;
+            Save(player, "OAProfile", oa);
+            return Answer(player, AddRewards(player, "R-JB:100").Append("OAProfile").ToArray());
         }
 
         // ---------- newbie tasks (NewbieTaskLogic) ----------

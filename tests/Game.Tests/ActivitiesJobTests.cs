@@ -104,6 +104,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DailyWindowAndShareRewardsAreReceivedOnceADay()
+        {
+            using var server = NewPlayer();
+            var period = ProfileMgr.DailyPeriodRwdProfile;
+            var share = ProfileMgr.DailyShareRwdProfile;
+            Assert.Equal(DailyPeriodRwdState.CanReceive, period.GetPeriodState(1));   // the all-day window
+            var gold = Gold;
+
+            Assert.True(Call("OALogic:ReceiveDailyPeriodRwd", 1).Success);
+            Assert.Equal(DailyPeriodRwdState.Received, period.GetPeriodState(1));
+            Assert.False(Call("OALogic:ReceiveDailyPeriodRwd", 1).Success);   // received already
+            Assert.False(Call("OALogic:ReceiveDailyPeriodRwd", 2).Success);   // no such window
+
+            Assert.False(Call("OALogic:ReceiveDailyShareRwd").Success);   // nothing shared yet
+            Assert.True(Call("SharedPlaneSuccess").Success);
+            Assert.Equal(1, share.GetTodaySharedCount());
+            Assert.Equal(RewardTaskState.CanReceive, share.GetActivePeriodTaskState());
+            Assert.True(Call("OALogic:ReceiveDailyShareRwd").Success);
+            Assert.Equal(RewardTaskState.Received, share.GetActivePeriodTaskState());
+            Assert.False(Call("OALogic:ReceiveDailyShareRwd").Success);
+            Assert.Equal(gold + 200, Gold);
+        }
+
+        [Fact]
         public void NewbieTaskCountsOnlyItsTargetAndIsReceivedOnceDone()
         {
             using var server = NewPlayer();
