@@ -20,14 +20,20 @@ namespace Host
             "oa" => OaJob,
             "return" => ReturnJob,
             "recruits" => RecruitsJob,
+            "sznman" => SznManJob,
+            "christmas" => EventLoginJob(ActivityType.ChristmasAct, "ChristmasActPage", "ChristmasAct_Login"),
+            "spring" => EventLoginJob(ActivityType.SpringFestAct, "SpringFestActPage", "SpringFestAct_Login"),
+            "themed" => EventLoginJob(ActivityType.ThemedEvent, "ThemedEventPage", "ThemedEvent_Login"),
+            "anniv" => AnnivJob,
+            "rank" => RankJob,
             _ => null,
         };
 
         // What the garage scene holds for these pages: the StatusManager (cross-page flags the daily task page and the
         // main page read), the screen helper (the main page lays out its plane dots by it when the player comes back from
         // the plane's close-up), the UI camera beside the hangar's 3D camera (the close-up page tells the two apart by their
-        // culling masks, its prefab's laymask2d and laymask3d, to take the picture the player shares), the share page's
-        // picture (its prefab's RawImage), and the daily task
+        // culling masks, its prefab's laymask2d and laymask3d, to take the picture the player shares), the main page's
+        // event tips, the recruits page's task rows, the share page's picture (its prefab's RawImage), and the daily task
         // page's three task panels (its prefab's commonTasks, slots s1…s3).
         static void BuildActivityScene(Transform uiRoot)
         {
@@ -39,6 +45,21 @@ namespace Host
             var closeUp = ((GameObject)ResolvePagePrefab("ui_prefab_CloseUpPage", typeof(GameObject))).GetComponent<CloseUpPage>();
             closeUp.laymask2d = uiCamera.cullingMask;
             closeUp.laymask3d = Camera.main.cullingMask;
+            // The main page's tips of the open events (MainPage_ScrollTip_<event>): each prefab carries the tip's model.
+            var tip = YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_MainPage_ScrollTip_Model").AssetObject;
+            foreach (var name in new[] { "SM", "AN", "RC", "TE", "CA", "SA" }) YooAsset.AssetProvider.Register("ui_prefab_MainPage_ScrollTip_" + name, tip);
+            // The recruits page's task list: its scroll's content makes a row for each task from the row template beside it
+            // (the page scrolls to the first row to receive); the page's view, which its bindings find, is on the page.
+            var recruits = ((GameObject)ResolvePagePrefab("ui_prefab_PopPage_RecruitsAct", typeof(GameObject))).GetComponent<PopPage_RecruitsAct>();
+            if (recruits.TaskRect.content.GetComponent<UGUIItemCollectionBinding>() == null)
+            {
+                recruits._view = recruits.GetComponent<UIBinding.RootModelView>();
+                var row = Child(recruits.TaskRect, "TaskItem");
+                row.SetActive(false);
+                var rows = recruits.TaskRect.content.gameObject.AddComponent<UGUIItemCollectionBinding>();
+                rows.Path = "ItemList";
+                rows.ItemTemplate = row;
+            }
             // The share page's picture.
             var share = ((GameObject)YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_SharePage").AssetObject).GetComponent<SharePage>();
             if (share.RawImage == null) share.RawImage = Child(share, "RawImage").AddComponent<UnityEngine.UI.RawImage>();
@@ -415,9 +436,149 @@ namespace Host
             return true;
         };
 
+        // ---------- the season manual ----------
+        // The season manual from the activities page: its activity shows the season and its planes; go opens the manual
+        // (SznManLogic:TryRefreshSeason starts the open season for the player), which shows each level's rewards; the
+        // player receives the first open level's common reward (SznManLogic:ReceiveSznManLevReward).
+        static SeasonManualRewardContext _sznLevel;
+        static bool SznManJob(Component main) => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.SeasonManual),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_SeasonManual") is Activity_SeasonManual act)) return false;
+                Say($"Activity_SeasonManual shows season {act.SeasonId} ({act.Time}), its planes {act.LeftName} and {act.RightName}; the player taps go");
+                Tap(act, "OnTapGo");
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.SeasonManualPage") is SeasonManualPage page) || ProfileMgr.SeasonManualProfile.GetSeasonId() == 0 || page.RewardList.Count == 0) return false;
+                Say($"SeasonManualPage shows season {ProfileMgr.SeasonManualProfile.GetSeasonId()}, score {page.Score}, level {page.CurLevel}; levels: {string.Join(", ", page.RewardList.Items.Select(l => $"{l.Level} common {l.CommonAmt} {l.CommonIcon} state {l.CommonState}, rare {l.RareAmt} {l.RareIcon} state {l.RareState}{(l.IsOpen ? "" : " (locked)")}"))}");
+                _sznLevel = page.RewardList.Items.FirstOrDefault(l => l.CommonState == 1);
+                if (_sznLevel == null) { Say("no level's reward can be received"); return true; }
+                Say($"the player taps level {_sznLevel.Level}'s common reward");
+                Tap(_sznLevel, "OnTapCommon");
+                return true;
+            },
+            Wait(30),
+            _ =>
+            {
+                if (_sznLevel != null) Say($"SeasonManualPage shows level {_sznLevel.Level}'s common reward state {_sznLevel.CommonState}; {Money}");
+                return Close("SeasonManualPage")(null);
+            },
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
+
+        // ---------- the events the activities page lists ----------
+        // An event with login rewards (Christmas, the spring festival, the themed event), from the activities page: its
+        // activity shows the event's dates; go opens the event's page on its login tab, which shows each day's reward; the
+        // player receives the first day reached (<Event>Logic:ReceiveLoginReward) and the tab shows it received.
+        static ActivityRewardModel _eventDay;
+        static Job EventLoginJob(ActivityType type, string eventPage, string loginPage) => main => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(type),
+            EventTapsGo(type),
+            _ =>
+            {
+                if (ShownPage("VelviVo." + eventPage) == null || !(ShownPage("VelviVo." + loginPage) is Component login) || Items(login, "RewardList").Count == 0) return false;
+                var days = Items(login, "RewardList").Cast<ActivityRewardModel>().ToList();
+                Say($"{eventPage} shows {loginPage}: {string.Join(", ", days.Select(d => $"{Value(d, "Title")} {d.Amount} {d.Icon} state {TaskState(d.State)}"))}");
+                _eventDay = days.FirstOrDefault(d => d.State == (int)RewardTaskState.CanReceive);
+                if (_eventDay == null) { Say("no day's reward can be received"); return true; }
+                Say($"the player taps {Value(_eventDay, "Title")}'s reward");
+                Tap(_eventDay, "Click");
+                return true;
+            },
+            _ =>
+            {
+                if (_eventDay != null && _eventDay.State != (int)RewardTaskState.Received) return false;
+                if (_eventDay != null) Say($"{loginPage} shows {Value(_eventDay, "Title")}'s reward {TaskState(_eventDay.State)}; {Money}");
+                return true;
+            },
+            Close(eventPage),
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
+
+        // The event's activity on the activities page: its dates; the player taps go.
+        static Func<Component, bool> EventTapsGo(ActivityType type) => _ =>
+        {
+            if (!(ShownPage("VelviVo.Activity_" + type) is Component act)) return false;
+            Say($"Activity_{type} shows {Value(act, "Time")}; the player taps go");
+            Tap(act, "OnTapGo");
+            return true;
+        };
+
+        // The anniversary from the activities page: go opens its page on the manual, which shows the manual's level and its
+        // tiers' rewards; the player receives the first tier reached (AnniversaryEventLogic:ReceiveManualReward).
+        static AnniversaryManualRewardItem _annivTier;
+        static bool AnnivJob(Component main) => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.Anniversary8),
+            EventTapsGo(ActivityType.Anniversary8),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Anniversary_Manual") is Anniversary_Manual manual) || manual.RewardList.Count == 0) return false;
+                Say($"AnniversaryPage shows Anniversary_Manual: level {manual.Level}, {manual.Status}; tiers {string.Join(", ", manual.RewardList.Items.Take(5).Select(t => $"{t.Level} {t.RwdAmount} {t.IconRwd} state {t.State}"))}, …");
+                _annivTier = manual.RewardList.Items.FirstOrDefault(t => t.State == 1);
+                if (_annivTier == null) { Say("no tier's reward can be received"); return true; }
+                Say($"the player taps tier {_annivTier.Level}'s reward");
+                Tap(_annivTier, "OnClickRwd");
+                return true;
+            },
+            _ =>
+            {
+                if (_annivTier != null && _annivTier.State != 3) return false;
+                if (_annivTier != null) Say($"Anniversary_Manual shows tier {_annivTier.Level} state {_annivTier.State} (received); {Money}");
+                return true;
+            },
+            Close("AnniversaryPage"),
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
+
+        // The rank competition from the activities page: go opens the competition on the open class; its gift opens the
+        // class's packs, where the player takes the free one (RankCompetitionLogic:PurchaseFreeGift).
+        static IAPGiftsItemContext _rankGift;
+        static bool RankJob(Component main) => Steps(main,
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.RankCompetition),
+            EventTapsGo(ActivityType.RankCompetition),
+            _ => ShownPage("VelviVo.PopPage_RankCompetition") != null,
+            Wait(15),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_RankCompetition") is PopPage_RankCompetition page)) return false;
+                Say($"PopPage_RankCompetition shows the class {Value(page, "ActiveIndex")} ({Value(page, "ActivityTime")}), my rank \"{Value(page, "Rank")}\", fame {Value(page, "Fame")}, the gift {(page.CanBuyGift ? "open" : "closed")}; the player taps the gift");
+                Tap(page, "OnTapSumChest");
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.IAPGiftsPage") is IAPGiftsPage gifts) || gifts.GoodsList.Count == 0) return false;
+                Say($"IAPGiftsPage shows {string.Join(", ", gifts.GoodsList.Items.Select(g => $"{g.Price}{(g.CanBuy ? "" : " (" + g.SoldStr + ")")}"))}");
+                _rankGift = gifts.GoodsList.Items.FirstOrDefault(g => g.CanBuy);
+                if (_rankGift == null) { Say("no gift can be taken"); return true; }
+                Say($"the player taps the {_rankGift.Price} gift");
+                Tap(_rankGift, "Click");
+                return true;
+            },
+            _ =>
+            {
+                if (_rankGift != null && _rankGift.CanBuy) return false;
+                if (_rankGift != null) Say($"IAPGiftsPage shows the gift {_rankGift.SoldStr}; {Money}");
+                return true;
+            },
+            Close("IAPGiftsPage"),
+            Close("PopPage_RankCompetition"),
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
+
         // ---------- the return activity ----------
         // The return activity's page: its tabs; on the login tab the days and their rewards (a new player has not come
-        // back, so no day is reached: the player's tap on day 1 shows its reward).
+        // back, so no day is reached: the player's tap on day 1 shows its reward); then each tab in turn, and what the task
+        // tab (the day's tasks, their progress and state) and the offer tab (the return gifts, their price and buys left)
+        // show.
+        static int _returnTab = -1, _returnTapFrame;
         static bool ReturnJob(Component main) => Steps(main,
             FromMain("OnTapReturnTask", "the return activity"),
             _ =>
@@ -430,44 +591,71 @@ namespace Host
             },
             _ =>
             {
-                if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page)) return false;
-                // The tabs whose data the tables hold (the task tab's list takes the rows its prefab holds, and the
-                // offer tab lists the billing table's return gifts, which it has none of).
-                var tabs = page.BtnList.Items.Where(b => b.rtType != ReturnActivityType.Task && b.rtType != ReturnActivityType.Offer).ToList();
-                if (_oaTab >= tabs.Count) { _oaTab = 0; return true; }
-                var tab = tabs[_oaTab++];
+                if (!(ShownPage("VelviVo.PopPage_ReturnActivity") is PopPage_ReturnActivity page) || EngineLoop.FrameCount < _returnTapFrame + 5) return false;
+                if (_returnTab >= 0)
+                {
+                    foreach (var shown in Object.FindObjectsOfType<AbstractPage>().Where(p => p.Shown && p.name.StartsWith("ReturnActivity_")))
+                        Say($"PopPage_ReturnActivity shows {shown.name}{shown switch
+                        {
+                            ReturnActivity_Task task => ": " + string.Join(", ", task.ItemList.Items.Select(t => $"\"{t.Tip}\" {t.ProgressStr} state {TaskState(t.State)}")),
+                            ReturnActivity_Offer offer => ": " + string.Join(", ", offer.ItemList.Items.Select(o => $"\"{o.Name}\" {o.Price}, {o.BuyCnt} of {o.LimitCnt} left")),
+                            _ => "",
+                        }}");
+                }
+                if (++_returnTab >= page.BtnList.Count) { _returnTab = -1; return true; }
+                var tab = page.BtnList.GetItem(_returnTab);
                 Say($"the player taps the {tab.rtType} tab");
                 Tap((object)tab, "ClickItem");
+                _returnTapFrame = EngineLoop.FrameCount;
                 return false;
-            },
-            Wait(15),
-            _ =>
-            {
-                foreach (var page in Object.FindObjectsOfType<AbstractPage>())
-                    if (page.Shown && page.name.StartsWith("ReturnActivity_")) Say($"PopPage_ReturnActivity shows {page.name}");
-                return true;
             },
             Close("PopPage_ReturnActivity"),
             BackOnMain("PopPage_ReturnActivity"));
 
         // ---------- recruits ----------
-        // The recruits' rivalry page: the period, the player's rank (OALogic:GetMyRank) and the period's tasks; the player
-        // taps a task not yet done, and the page says so.
+        // The recruits' rivalry page: the period, the player's rank (OALogic:GetMyRank) and the rank rewards; its task tab
+        // shows the period's tasks and their progress; the player taps a task not yet done, and the page says so. Then the
+        // invite page the activities page lists (the ace academy): its invite code, its task tabs, and its players tab,
+        // which asks who the player invited (InviteLogic:RefreshPlayers).
         static bool RecruitsJob(Component main) => Steps(main,
             FromMain("OnTapRecruitsAct", "recruits"),
             Wait(30),
             _ =>
             {
                 if (!(ShownPage("VelviVo.PopPage_RecruitsAct") is PopPage_RecruitsAct page)) return false;
-                Say($"PopPage_RecruitsAct shows my rank \"{Value(page, "MyRank")}\", time \"{Value(page, "LeftTime")}\"; tasks: {string.Join(", ", page.ItemList.Items.Select(i => $"\"{i.Des}\" {i.ProgressStr} {i.state}"))}");
-                if (page.ItemList.Count == 0) return true;
+                Say($"PopPage_RecruitsAct shows my rank \"{Value(page, "MyRank")}\", time \"{Value(page, "LeftTime")}\"; rank rewards: {string.Join(", ", page.RankInfoList.Items.Select(r => $"{r.RankStr} {string.Join(" ", r.RwdList.Items.Select(w => Value(w, "Amount") + " " + Value(w, "Icon")))}"))}; the player taps the task tab");
+                page.OnTapTopBtn(new object[] { 1 });
+                return true;
+            },
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.PopPage_RecruitsAct") is PopPage_RecruitsAct page) || page.ItemList.Count == 0) return false;
+                Say($"PopPage_RecruitsAct shows tasks: {string.Join(", ", page.ItemList.Items.Select(i => $"\"{i.Des}\" {i.ProgressStr} {i.BtnText}"))}");
                 var item = page.ItemList.GetItem(0);
-                Say($"the player taps the task \"{item.Des}\" ({item.state})");
+                Say($"the player taps the task \"{item.Des}\" ({item.BtnText})");
                 Tap((object)item, "ClickItem");
                 return true;
             },
             Wait(30),
             Close("PopPage_RecruitsAct"),
-            BackOnMain("PopPage_RecruitsAct"));
+            BackOnMain("PopPage_RecruitsAct"),
+            FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.PilotLeague),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_PilotLeague") is Activity_PilotLeague page) || page.TabList.Count == 0) return false;
+                Say($"Activity_PilotLeague shows my invite code {ProfileMgr.InviteProfile.GetInviteCode()}, {Value(page, "InviteInfo")}, can bind {page.CanBind}; invite tasks: {string.Join(", ", page.TaskList.Items.Select(t => $"\"{t.Des}\" {t.ProgressStr} {t.BtnText}"))}; the player taps the players tab");
+                Tap((object)page.TabList.GetItem(2), "ClickItem");
+                return true;
+            },
+            Wait(30),
+            _ =>
+            {
+                if (!(ShownPage("VelviVo.Activity_PilotLeague") is Activity_PilotLeague page)) return false;
+                Say($"Activity_PilotLeague shows {page.PlayerList.Count} invited player(s){string.Concat(page.PlayerList.Items.Select(p => $", {p.UserAlias} level {p.Level}"))}");
+                return true;
+            },
+            Close("PopPage_OA"),
+            BackOnMain("PopPage_OA"));
     }
 }

@@ -2,7 +2,7 @@
 // The state lives in the player's JSON strings the client's profiles read: "CommonTask" (daily task slots), "BattleChest"
 // (chest slots), "OAProfile" (the activities: "SignIn", "SelvabexSignIn", "DailyPeriod", "DailyShare", "NewbieTask", "Return",
 // "RecruitsAct", …) and "SznMan" (the season manual). Rewards and targets come from the config tables under data/config, as
-// the client reads them: a reward string "R-gold:100,R-diamond:10" (or R-JB, R-ZS) adds to the player's gold and diamonds.
+// the client reads them: a reward string "R-gold:100,R-diamond:10" (or gold, JB, diamond, ZS) adds to the player's gold and diamonds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +34,15 @@ namespace GameServerStandIn
             "OALogic:GetMyRank" => WithPlayer(request, GetMyRank),
             "OALogic:RecruitsActReceiveRwd" => WithPlayer(request, p => RecruitsActReceiveRwd(p, IntArg(args, 0), IntArg(args, 1))),
             "ReturnLogic:ReceiveSumLogin" => WithPlayer(request, p => ReceiveReturnSumLogin(p, IntArg(args, 0))),
+            "SznManLogic:TryRefreshSeason" => WithPlayer(request, TryRefreshSznMan),
+            "ChristmasActLogic:ReceiveLoginReward" => WithPlayer(request, p => ReceiveChristmasLoginReward(p, IntArg(args, 0))),
+            "SpringFestActLogic:ReceiveLoginReward" => WithPlayer(request, p => ReceiveOaEventLoginReward(p, "SpringFestAct", "springFestAct", IntArg(args, 0))),
+            "ThemedEventLogic:ReceiveLoginReward" => WithPlayer(request, p => ReceiveOaEventLoginReward(p, "ThemedEvent", "themedEvent", IntArg(args, 0))),
+            "AnniversaryEventLogic:ReceiveManualReward" => WithPlayer(request, p => ReceiveAnniversaryManualReward(p, IntArg(args, 0))),
+            "RankCompetitionLogic:PurchaseFreeGift" => WithPlayer(request, p => PurchaseRankCompetitionFreeGift(p, Arg(args, 0))),
+            "RankCompetitionLogic:GetRankCompetitionRank" => WithPlayer(request, p => GetRankCompetitionRank(p, Arg(args, 0), IntArg(args, 1))),
+            "InviteLogic:RefreshPlayers" => WithPlayer(request, RefreshInvitePlayers),
+            "SznManLogic:ReceiveSznManLevReward" => WithPlayer(request, p => ReceiveSznManLevReward(p, IntArg(args, 0), IntArg(args, 1))),
             _ => null,
         };
 
@@ -42,6 +51,7 @@ namespace GameServerStandIn
             var player = CurrentPlayer(request);
             if (player == null) return Error(UserNotExistCode, "user not exist");
             NewPlayerActivities(player);
+            OpenEvents(player);
             return answer(player);
         }
 
@@ -74,7 +84,8 @@ namespace GameServerStandIn
             foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
                 var pair = item.Split(':');
-                var key = pair[0] == "R-gold" || pair[0] == "R-JB" ? "Gold" : pair[0] == "R-diamond" || pair[0] == "R-ZS" ? "Diamond" : null;
+                var id = pair[0].StartsWith("R-") ? pair[0].Substring(2) : pair[0];
+                var key = id == "gold" || id == "JB" ? "Gold" : id == "diamond" || id == "ZS" ? "Diamond" : null;
                 if (key == null || pair.Length < 2) continue;
                 player[key] = (int)player[key] + int.Parse(pair[1]);
                 if (!keys.Contains(key)) keys.Add(key);
@@ -87,13 +98,15 @@ namespace GameServerStandIn
 
         // A new player's activities, set once: the daily task slots (the first task of each slot in the table; a sign-in
         // task counts the sign-in of this day), the first wooden chest the tutorial battle gives in chest slot s1, this
-        // week's sign-in, the game center sign-in and the first newbie task.
+        // week's sign-in, the game center sign-in and the first newbie task; then the open events' state.
         private void NewPlayerActivities(JsonObject player)
         {
             if (player["CommonTask"] != null) return;
             // The plane a new player starts with (the client's PlaneProfile.BasePlaneName), which the daily share's
             // picture shows; the hangar's part keeps the planes.
             player["OwnerPlanes"] ??= new JsonArray("C01").ToJsonString();
+            // This server's function switches: the pilot alliance (the invite page) is open on every channel.
+            player["GameFunction"] ??= new JsonObject { ["PilotAlliance"] = "*" }.ToJsonString();
             var slots = new JsonObject();
             foreach (var (id, task) in ((JsonObject)Config("commonTask") ?? new JsonObject()).Select(kv => (kv.Key, (JsonObject)kv.Value)))
             {
@@ -127,6 +140,7 @@ namespace GameServerStandIn
                 },
                 ["RecruitsAct"] = new JsonObject { ["task"] = new JsonObject(), ["mask"] = new JsonObject() },
             });
+            OpenEvents(player);
         }
 
         // ---------- daily tasks (TaskLogic) ----------
@@ -344,6 +358,27 @@ namespace GameServerStandIn
             return Answer(player, AddRewards(player, rewards).Append("OAProfile").ToArray());
         }
 
+        // ---------- the invite page (InviteLogic) ----------
+        // RefreshPlayers(): the players of this server who bound the player as their inviter ("Invite" {"Inviter": id}),
+        // and the avatar of the player's own inviter.
+        private JsonObject RefreshInvitePlayers(JsonObject player)
+        {
+            var id = (int)player["id"];
+            var inviter = (int?)player["Invite"]?["Inviter"] ?? 0;
+            var players = _players.Values.Where(p => (int?)p["Invite"]?["Inviter"] == id).Select(p => (JsonNode)new JsonObject
+            {
+                ["id"] = (int)p["id"], ["UserAlias"] = (string)p["UserAlias"], ["Exp"] = (int)p["Exp"], ["Medal"] = 0, ["Vip"] = 0,
+                ["PlaneCnt"] = JsonNode.Parse((string)p["OwnerPlanes"] ?? "[]").AsArray().Count, ["SMT"] = 0,
+            });
+            var result = Answer(player);
+            result["InviteData"] = new JsonObject
+            {
+                ["InviterAvatar"] = _players.TryGetValue(inviter, out var by) ? by["UserAvatar"]?.DeepClone() : "",
+                ["Players"] = new JsonArray(players.ToArray()),
+            };
+            return result;
+        }
+
         // ---------- the return activity (ReturnLogic) ----------
         // ReceiveSumLogin(day): a returning player's login-day reward; the activity ("Return": its start "stm" and login
         // days) is on only for a player the server has seen come back, which a new player is not.
@@ -357,6 +392,189 @@ namespace GameServerStandIn
             login["rcv"] = (int)login["rcv"] | (1 << day);
             Save(player, "OAProfile", oa);
             return Answer(player, AddRewards(player, (string)rewards[day - 1]).Append("OAProfile").ToArray());
+        }
+
+        // ---------- the season manual (SznManLogic) ----------
+        // A table's time, wall-clock in the server's zone (UTC+8), in seconds.
+        private static double ZoneTime(JsonNode time) => (DateTime.Parse((string)time) - DateTime.UnixEpoch).TotalSeconds - 8 * 3600;
+
+        // The season of seasonManualMisc open now, or null.
+        private static JsonNode ActiveSznMan() => (Config("seasonManualMisc")?["season"] as JsonArray)?.FirstOrDefault(
+            season => ZoneTime(season["s"]) < Now && Now < ZoneTime(season["e"]));
+
+        // TryRefreshSeason(): a player whose manual is an earlier season's starts the open season's ("SznMan": the season
+        // "id", its score "sc", the privilege ticket "ti", the levels' received rewards "recLev", bit 0 common, bit 1 rare).
+        private JsonObject TryRefreshSznMan(JsonObject player)
+        {
+            var season = ActiveSznMan();
+            var manual = Doc(player, "SznMan");
+            if (season != null && ((int?)manual["id"] ?? 0) < (int)season["id"])
+                Save(player, "SznMan", new JsonObject { ["id"] = (int)season["id"], ["sc"] = 0, ["ti"] = 0, ["recLev"] = new JsonObject() });
+            return Answer(player, "SznMan");
+        }
+
+        // ReceiveSznManLevReward(level, flag): a level's common (flag 0, "r2") or, with the ticket, rare (flag 1, "r1")
+        // reward of seasonManualReward_<season>, once the season's score reaches the level's "sc".
+        private JsonObject ReceiveSznManLevReward(JsonObject player, int level, int flag)
+        {
+            var manual = Doc(player, "SznMan");
+            var season = ActiveSznMan();
+            var table = season == null ? null : Config("seasonManualReward_" + (int)season["id"]);
+            var row = table?[level.ToString()]?.ToString().Split('/');
+            var title = table?["lv"]?.ToString().Split('/').ToList();
+            if (row == null || (int?)manual["id"] != (int)season["id"] || (flag != 0 && flag != 1)) return Error(NotReceivableCode, "no such level reward this season");
+            if (int.Parse(row[title.IndexOf("sc")]) > (int)manual["sc"]) return Error(NotReceivableCode, "level not reached");
+            if (flag == 1 && (int)manual["ti"] == 0) return Error(NotReceivableCode, "the rare reward needs the privilege");
+            var received = (int?)manual["recLev"][level.ToString()] ?? 0;
+            if ((received & (1 << flag)) != 0) return Error(NotReceivableCode, "level reward already received");
+            manual["recLev"][level.ToString()] = received | (1 << flag);
+            Save(player, "SznMan", manual);
+            return Answer(player, AddRewards(player, row[title.IndexOf(flag == 0 ? "r2" : "r1")]).Append("SznMan").ToArray());
+        }
+
+        // ---------- the events the activities page lists ----------
+        // An event's table ("st", "et"), when open now.
+        private static JsonNode OpenEvent(string table)
+        {
+            var cfg = Config(table);
+            return cfg?["st"] != null && ZoneTime(cfg["st"]) < Now && Now < ZoneTime(cfg["et"]) ? cfg : null;
+        }
+
+        // The open events' state, kept per player: the login days of the Christmas, spring festival and themed events (each
+        // counts a day the player comes during the event: "ChristmasAct" "Login" {"amt", "rcv"}, OAProfile's "SpringFestAct"
+        // and "ThemedEvent" "login" {"cnt", "rcv"}, "tm" the day last counted), the anniversary manual's exp and received
+        // tiers ("AnniversaryEvent"), and the rank competition's free gifts taken ("RankCompetition" "IapRecord").
+        private static void OpenEvents(JsonObject player)
+        {
+            if (OpenEvent("christmasAct") is JsonNode christmas)
+            {
+                var act = player["ChristmasAct"] as JsonObject ?? new JsonObject();
+                var login = (JsonObject)JsonNode.Parse((string)act["Login"] ?? "{}");
+                if ((int?)login["id"] != (int)christmas["id"]) login = new JsonObject { ["id"] = (int)christmas["id"], ["amt"] = 0, ["rcv"] = 0, ["tm"] = 0.0 };
+                if (CountDay(login, "amt")) { act["Login"] = login.ToJsonString(); player["ChristmasAct"] = act; }
+            }
+            var oa = Doc(player, "OAProfile");
+            var changed = false;
+            foreach (var (key, table) in new[] { ("SpringFestAct", "springFestAct"), ("ThemedEvent", "themedEvent") })
+            {
+                if (!(OpenEvent(table) is JsonNode cfg)) continue;
+                var evt = oa[key] as JsonObject;
+                if ((int?)evt?["id"] != (int)cfg["id"]) oa[key] = evt = new JsonObject { ["id"] = (int)cfg["id"], ["login"] = new JsonObject { ["cnt"] = 0, ["rcv"] = 0, ["tm"] = 0.0 } };
+                changed |= CountDay((JsonObject)evt["login"], "cnt");
+            }
+            if (changed) Save(player, "OAProfile", oa);
+            if (OpenEvent("anniversarymanual") != null && player["AnniversaryEvent"] == null)
+                player["AnniversaryEvent"] = new JsonObject { ["Exp"] = 0, ["Advanced"] = 0, ["ManualReward"] = new JsonArray(Enumerable.Repeat(0, 30).Select(n => (JsonNode)n).ToArray()).ToJsonString() };
+            if (OpenRankCompetition() != null && player["RankCompetition"] == null)
+                player["RankCompetition"] = new JsonObject { ["isOpen"] = true, ["IapRecord"] = new JsonObject(), ["SubRankRecord"] = new JsonObject() };
+        }
+
+        // One more day counted once a calendar day; true when counted.
+        private static bool CountDay(JsonObject login, string count)
+        {
+            if ((double)login["tm"] > 0 && Day((double)login["tm"]) == Day(Now)) return false;
+            login[count] = (int)login[count] + 1;
+            login["tm"] = (double)Now;
+            return true;
+        }
+
+        // A login day's reward: a day counted ("amt"/"cnt" days reached), not yet received (bit index of "rcv").
+        private static JsonObject ReceiveLoginDay(JsonObject player, JsonObject login, string count, JsonNode cfg, int index)
+        {
+            var rewards = cfg?["login"]?["rwd"] as JsonArray;
+            if (rewards == null || index < 0 || index >= rewards.Count || index >= (int)login[count]) return Error(NotReceivableCode, "login day not reached");
+            if (((int)login["rcv"] & (1 << index)) != 0) return Error(NotReceivableCode, "login reward already received");
+            login["rcv"] = (int)login["rcv"] | (1 << index);
+            return new JsonObject { ["keys"] = new JsonArray(AddRewards(player, (string)rewards[index]).Select(k => (JsonNode)k).ToArray()) };
+        }
+
+        // ChristmasActLogic:ReceiveLoginReward(index).
+        private JsonObject ReceiveChristmasLoginReward(JsonObject player, int index)
+        {
+            var act = player["ChristmasAct"] as JsonObject;
+            if (act == null || OpenEvent("christmasAct") == null) return Error(NotReceivableCode, "the event is not open");
+            var login = (JsonObject)JsonNode.Parse((string)act["Login"]);
+            var done = ReceiveLoginDay(player, login, "amt", OpenEvent("christmasAct"), index);
+            if (done["code"] != null) return done;
+            act["Login"] = login.ToJsonString();
+            return Answer(player, ((JsonArray)done["keys"]).Select(k => (string)k).Append("ChristmasAct").ToArray());
+        }
+
+        // SpringFestActLogic / ThemedEventLogic:ReceiveLoginReward(index): the event kept in OAProfile under its key.
+        private JsonObject ReceiveOaEventLoginReward(JsonObject player, string key, string table, int index)
+        {
+            var oa = Doc(player, "OAProfile");
+            if (!(oa[key]?["login"] is JsonObject login) || OpenEvent(table) == null) return Error(NotReceivableCode, "the event is not open");
+            var done = ReceiveLoginDay(player, login, "cnt", OpenEvent(table), index);
+            if (done["code"] != null) return done;
+            Save(player, "OAProfile", oa);
+            return Answer(player, ((JsonArray)done["keys"]).Select(k => (string)k).Append("OAProfile").ToArray());
+        }
+
+        // AnniversaryEventLogic:ReceiveManualReward(index): tier index + 1 of anniversarymanual's "rwd", once the manual's
+        // level (one more than each "exp" earned) reaches it; a tier of type 2 needs the advanced manual.
+        private JsonObject ReceiveAnniversaryManualReward(JsonObject player, int index)
+        {
+            var cfg = OpenEvent("anniversarymanual");
+            var evt = player["AnniversaryEvent"] as JsonObject;
+            var tier = (cfg?["rwd"] as JsonArray)?.FirstOrDefault(r => (int)r["lv"] == index + 1);
+            if (evt == null || tier == null) return Error(NotReceivableCode, "no such tier");
+            var received = (JsonArray)JsonNode.Parse((string)evt["ManualReward"]);
+            if ((int)evt["Exp"] / Math.Max(1, (int)cfg["exp"]) + 1 <= index) return Error(NotReceivableCode, "tier not reached");
+            if ((int)tier["t"] == 2 && (int)evt["Advanced"] != 1) return Error(NotReceivableCode, "the tier needs the advanced manual");
+            if ((int)received[index] != 0) return Error(NotReceivableCode, "tier reward already received");
+            received[index] = 1;
+            evt["ManualReward"] = received.ToJsonString();
+            return Answer(player, AddRewards(player, (string)tier["r"]).Append("AnniversaryEvent").ToArray());
+        }
+
+        // The rank competition of rankCompetitionActData open now, or null.
+        private static JsonNode OpenRankCompetition() => (Config("rankCompetitionActData")?["actList"] as JsonObject)?.Select(kv => kv.Value)
+            .FirstOrDefault(act => ZoneTime(act["st"]) <= Now && Now < ZoneTime(act["et"]));
+
+        // RankCompetitionLogic:PurchaseFreeGift(cat): while the class's stage is open, the free competition packs of
+        // iapData (RankCompetition, no price) not yet taken for the class.
+        private JsonObject PurchaseRankCompetitionFreeGift(JsonObject player, string cat)
+        {
+            var stage = OpenRankCompetition()?[cat ?? ""];
+            var record = player["RankCompetition"]?["IapRecord"] as JsonObject;
+            if (stage == null || record == null || !(ZoneTime(stage["st"]) <= Now && Now < ZoneTime(stage["et"]))) return Error(NotReceivableCode, "the class's stage is not open");
+            var taken = record[cat] as JsonObject ?? new JsonObject();
+            var packs = IapPacks("RankCompetition").Where(p => double.Parse(p.pack["price_CNY"]) <= 0 && taken[p.key] == null).ToList();
+            if (packs.Count == 0) return Error(NotReceivableCode, "no free gift left");
+            var keys = new List<string>();
+            foreach (var (key, pack) in packs)
+            {
+                taken[key] = 1;
+                keys.AddRange(AddRewards(player, pack["rwd"]));
+            }
+            record[cat] = taken;
+            return Answer(player, keys.Append("RankCompetition").ToArray());
+        }
+
+        // GetRankCompetitionRank(class, board): the class's board (-1 the class's fame, 0…2 kills, victories, damage): the
+        // players of this server with a score there ("RankCompetition" "Score" {class: {board: score}}), highest first, as
+        // [exp, score, id, privilege, team, alias, vip]; and the player's own score.
+        private JsonObject GetRankCompetitionRank(JsonObject player, string cat, int board)
+        {
+            static int Score(JsonObject p, string c, int b) => (int?)p["RankCompetition"]?["Score"]?[c ?? ""]?[b.ToString()] ?? 0;
+            var top = new JsonArray(_players.Values.Where(p => Score(p, cat, board) > 0).OrderByDescending(p => Score(p, cat, board)).Take(100)
+                .Select(p => (JsonNode)new JsonArray((int)p["Exp"], Score(p, cat, board), (int)p["id"], 0, 0, (string)p["UserAlias"], 0)).ToArray());
+            var result = Answer(player);
+            result["RankKey"] = cat;
+            result["SubRankFlag"] = board;
+            result["TopPlayers"] = top;
+            result["PlayerScore"] = Score(player, cat, board);
+            return result;
+        }
+
+        // The iapData packs of a type: primary key and columns by the header's names.
+        private static IEnumerable<(string key, Dictionary<string, string> pack)> IapPacks(string type)
+        {
+            var table = (JsonObject)Config("iapData");
+            var head = ((string)table["primaryKey"]).Split('/');
+            foreach (var (key, row) in table.Where(kv => kv.Key != "primaryKey").Select(kv => (kv.Key, ((string)kv.Value).Split('/'))))
+                if (row[0] == type) yield return (key, head.Select((h, i) => (h, i)).ToDictionary(c => c.h, c => c.i < row.Length ? row[c.i] : ""));
         }
     }
 }

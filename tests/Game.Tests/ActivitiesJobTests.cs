@@ -128,6 +128,86 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SeasonManualStartsTheOpenSeasonAndGivesALevelsRewardOnce()
+        {
+            using var server = NewPlayer();
+            var manual = ProfileMgr.SeasonManualProfile;
+            Assert.Equal(1, CfgDataCollection.GetSeasonManualCfgData().GetActiveSeasonId());
+            Assert.False(Call("SznManLogic:ReceiveSznManLevReward", 1, 0).Success);   // the season not started for the player
+
+            Assert.True(Call("SznManLogic:TryRefreshSeason").Success);
+            Assert.Equal(1, manual.GetSeasonId());
+            Assert.Equal(1, manual.GetCanReceiveRewardCount());   // level 1's common reward; the rare one needs the ticket
+            var gold = Gold;
+            Assert.False(Call("SznManLogic:ReceiveSznManLevReward", 1, 1).Success);
+            Assert.False(Call("SznManLogic:ReceiveSznManLevReward", 2, 0).Success);   // score 0 of 100
+            Assert.True(Call("SznManLogic:ReceiveSznManLevReward", 1, 0).Success);
+            Assert.True(manual.IsReceivedCommonReward(1));
+            Assert.False(Call("SznManLogic:ReceiveSznManLevReward", 1, 0).Success);
+            Assert.Equal(gold + 100, Gold);
+            Assert.True(Call("SznManLogic:TryRefreshSeason").Success);   // the same season: kept
+            Assert.True(manual.IsReceivedCommonReward(1));
+        }
+
+        [Fact]
+        public void OpenEventsCountTheFirstLoginDayWhoseRewardIsReceivedOnce()
+        {
+            using var server = NewPlayer();
+            Assert.Equal(RewardTaskState.CanReceive, ProfileMgr.ChristmasActProfile.GetLoginTaskState(0));
+            Assert.Equal(RewardTaskState.Unfinish, ProfileMgr.ChristmasActProfile.GetLoginTaskState(1));   // one day come
+            Assert.Equal(RewardTaskState.CanReceive, ProfileMgr.SpringFestActProfile.GetLoginTaskState(0));
+            Assert.Equal(RewardTaskState.CanReceive, ProfileMgr.ThemedEventProfile.GetLoginTaskState(0));
+            var gold = Gold;
+
+            foreach (var logic in new[] { "ChristmasActLogic", "SpringFestActLogic", "ThemedEventLogic" })
+            {
+                Assert.False(Call(logic + ":ReceiveLoginReward", 1).Success);   // day 2 not reached
+                Assert.True(Call(logic + ":ReceiveLoginReward", 0).Success);
+                Assert.False(Call(logic + ":ReceiveLoginReward", 0).Success);
+            }
+            Assert.Equal(RewardTaskState.Received, ProfileMgr.ChristmasActProfile.GetLoginTaskState(0));
+            Assert.Equal(RewardTaskState.Received, ProfileMgr.SpringFestActProfile.GetLoginTaskState(0));
+            Assert.Equal(RewardTaskState.Received, ProfileMgr.ThemedEventProfile.GetLoginTaskState(0));
+            Assert.Equal(gold + 300, Gold);
+            Call("UpdateUserProfile");   // a later request the same day counts no other day
+            Assert.Equal(RewardTaskState.Unfinish, ProfileMgr.ChristmasActProfile.GetLoginTaskState(1));
+        }
+
+        [Fact]
+        public void AnniversaryManualGivesItsReachedTierOnce()
+        {
+            using var server = NewPlayer();
+            var anniversary = ProfileMgr.AnniversaryEventProfile;
+            Assert.True(CfgDataCollection.GetAnniversaryManualCfgData().IsOpen());
+            Assert.True(anniversary.CanReceiveManualReward(0));
+            var gold = Gold;
+
+            Assert.False(Call("AnniversaryEventLogic:ReceiveManualReward", 1).Success);   // tier 2 needs 100 exp
+            Assert.True(Call("AnniversaryEventLogic:ReceiveManualReward", 0).Success);
+            Assert.False(anniversary.CanReceiveManualReward(0));
+            Assert.False(Call("AnniversaryEventLogic:ReceiveManualReward", 0).Success);
+            Assert.Equal(gold + 100, Gold);
+        }
+
+        [Fact]
+        public void RankCompetitionFreeGiftIsTakenOnceAClassAndTheBoardListsNoScorelessPlayer()
+        {
+            using var server = NewPlayer();
+            var rank = Call("RankCompetitionLogic:GetRankCompetitionRank", "C", -1);
+            Assert.Equal("C", rank["RankKey"]);
+            Assert.Empty((List<object>)rank["TopPlayers"]);
+            Assert.Equal(0L, System.Convert.ToInt64(rank["PlayerScore"]));
+            var gold = Gold;
+
+            Assert.False(Call("RankCompetitionLogic:PurchaseFreeGift", "X").Success);   // no such class
+            Assert.True(Call("RankCompetitionLogic:PurchaseFreeGift", "C").Success);
+            Assert.True(ProfileMgr.RankCompetitionProfile.IsProductPurchased("C", 3601));
+            Assert.False(ProfileMgr.RankCompetitionProfile.IsProductPurchased("B", 3601));
+            Assert.False(Call("RankCompetitionLogic:PurchaseFreeGift", "C").Success);
+            Assert.Equal(gold + 100, Gold);
+        }
+
+        [Fact]
         public void NewbieTaskCountsOnlyItsTargetAndIsReceivedOnceDone()
         {
             using var server = NewPlayer();

@@ -56,7 +56,15 @@ namespace UIBinding
 
         // Out of range gives null.
         public T GetItem(int index) { return index >= 0 && index < _items.Count ? _items[index] : null; }
-        public TItem GetItem<TItem>(int index) where TItem : ItemContext { return GetItem(index) as TItem; }
+        // The item at index, or a new one appended when the collection is shorter (its callers fill rows this way, as
+        // UIBindingHelper.GetItem does, and trim the rest with RemoveMoreoutItem).
+        public TItem GetItem<TItem>(int index) where TItem : ItemContext, new()
+        {
+            if (index < _items.Count) return GetItem(index) as TItem;
+            var item = new TItem();
+            Add((T)(ItemContext)item);
+            return item;
+        }
         public override ItemContext GetBaseItem(int index) { return GetItem(index); }
 
         public void Add(T item) { Insert(_items.Count, item); }
