@@ -208,6 +208,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReturnTaskTabMakesARowForEachTaskOfItsTable()
+        {
+            using var server = NewPlayer();
+            var tab = new GameObject("ReturnActivity_Task").AddComponent<VelviVo.ReturnActivity_Task>();
+            tab.OnBringIn();   // the daily tasks' tab
+            var tasks = CfgDataCollection.GetReturnCfgData().GetTaskList(0);
+            Assert.NotEmpty(tasks);
+            Assert.Equal(tasks.Count, tab.ItemList.Count);
+            Assert.Equal("0/" + tasks[0].targetAmount, tab.ItemList.GetItem(0).ProgressStr);
+            tab.OnDismiss(false);
+        }
+
+        [Fact]
         public void NewbieTaskCountsOnlyItsTargetAndIsReceivedOnceDone()
         {
             using var server = NewPlayer();
