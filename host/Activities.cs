@@ -225,6 +225,7 @@ namespace Host
             Close("PopPage_SelvabexSignIn"),
             BackOnMain("PopPage_SelvabexSignIn"),
             FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.SignReward),
             _ =>
             {
                 if (!(ShownPage("VelviVo.Activity_SignReward") is Component sign)) return false;
@@ -254,6 +255,7 @@ namespace Host
         // A mistake the page checks for: the player taps sign again once today's reward is received; the page says so.
         static bool SignedJob(Component main) => Steps(main,
             FromMain("OnTapOA", "activities"),
+            OaTapsActivity(ActivityType.SignReward),
             _ =>
             {
                 if (!(ShownPage("VelviVo.Activity_SignReward") is Component sign)) return false;
@@ -287,7 +289,25 @@ namespace Host
                 return true;
             },
             _ => ShownPage("VelviVo.PopPage_NewbieTask") == null || Close("PopPage_NewbieTask")(null),
-            BackOnMain("PopPage_NewbieTask"));
+            BackOnMain("PopPage_NewbieTask"),
+            main =>
+            {
+                if (!(main is MainPage page)) return false;
+                Say($"MainPage shows the task \"{page.CurTask}\": HasTask {page.HasTask}, CanReceive {page.CanReceive}");
+                if (!page.CanReceive) { Say("the main page offers no receive (it offers the newbie tasks once the Shop1 tutorial is complete)"); JobStep++; return true; }
+                _newbieTask = ProfileMgr.NewbieTaskProfile.GetCurTaskId();
+                Say("the player taps go on MainPage");
+                Tap(page, "OnTapGo");
+                return true;
+            },
+            _ =>
+            {
+                if (ProfileMgr.NewbieTaskProfile.GetCurTaskId() == _newbieTask) return false;
+                Say($"task {_newbieTask} received; the next task {ProfileMgr.NewbieTaskProfile.GetCurTaskId()}; {Money}");
+                return true;
+            });
+
+        static int _newbieTask;
     
         // ---------- the activities page ----------
         // The activities page: each of its tabs (the newcomer activities, the daily activities, the bulletins) and, on an
