@@ -186,7 +186,8 @@ namespace GameServerStandIn
             foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
                 var pair = item.Split(':');
-                var key = pair[0] == "R-gold" ? "Gold" : pair[0] == "R-diamond" ? "Diamond" : null;
+                var id = pair[0].StartsWith("R-") ? pair[0].Substring(2) : pair[0];
+                var key = id == "gold" || id == "JB" ? "Gold" : id == "diamond" || id == "ZS" ? "Diamond" : null;
                 if (key == null || pair.Length < 2) continue;
                 player[key] = IntOf(player[key]) + int.Parse(pair[1]);
                 if (!keys.Contains(key)) keys.Add(key);
