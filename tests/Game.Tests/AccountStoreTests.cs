@@ -19,16 +19,6 @@ namespace Game.Tests
 
         public AccountStoreRun()
         {
-            EngineLoop.Reset();
-            ClientData.PlayerId = 0;
-            Action skip = () =>
-            {
-                if (ClientData.PlayerId != 0 && !ProfileMgr.TutorialProfile.IsComplete(TutorialStage.Start))
-                {
-                    ProfileMgr.TutorialProfile.SkipTutorialStage(TutorialStage.Start);
-                    ProfileMgr.LocalUserProfile.IsControlPad = true;
-                }
-            };
             // The garage asks for the store's prices as it loads, at most once each RequestInterval seconds from the
             // last time (0 in a new process). With the skip it loads within the first seconds, so the interval is
             // lifted for this run, and the last time is put back to a new process's.
@@ -36,19 +26,12 @@ namespace Game.Tests
             lastRequest.SetValue(null, 0f);
             var interval = IAPManager.RequestInterval;
             IAPManager.RequestInterval = 0f;
-            Messenger.AddListener("UserProfileUpdate", skip);
-            var console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(2500, "buy", "store"); }
+            try { (ExitCode, Log) = SkippedStart.Run(2500, "buy", "store"); }
             finally
             {
-                Console.SetOut(console);
-                Messenger.RemoveListener("UserProfileUpdate", skip);
                 IAPManager.RequestInterval = interval;
                 lastRequest.SetValue(null, 0f);
             }
-            Log = log.ToString();
         }
     }
 

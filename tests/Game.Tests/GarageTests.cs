@@ -20,27 +20,7 @@ namespace Game.Tests
 
         public GarageRun()
         {
-            EngineLoop.Reset();
-            ClientData.PlayerId = 0;
-            Action skip = () =>
-            {
-                if (ClientData.PlayerId != 0 && !ProfileMgr.TutorialProfile.IsComplete(TutorialStage.Start))
-                {
-                    ProfileMgr.TutorialProfile.SkipTutorialStage(TutorialStage.Start);
-                    ProfileMgr.LocalUserProfile.IsControlPad = true;
-                }
-            };
-            Messenger.AddListener("UserProfileUpdate", skip);
-            var console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(2500); }
-            finally
-            {
-                Console.SetOut(console);
-                Messenger.RemoveListener("UserProfileUpdate", skip);
-            }
-            Log = log.ToString();
+            (ExitCode, Log) = SkippedStart.Run(2500);
         }
     }
 
