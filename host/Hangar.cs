@@ -1,4 +1,4 @@
-// The hangar's jobs from the main page (plane info, alteration, weapons, characters, lotteries) the host plays by name.
+// The hangar's jobs from the main page (plane info, alteration, weapons, characters, lotteries, rented planes) the host plays by name.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,6 +19,8 @@ namespace Host
             "equip" => EquipJob,
             "char" => CharJob,
             "lottery" => LotteryJob,
+            "rent" => RentJob,
+            "rentpoor" => RentPoorJob,
             _ => null,
         };
 
@@ -35,19 +37,24 @@ namespace Host
 
         // What the garage scene holds for the hangar's pages: the UI root carries the screen helper with its reference
         // size, as the battle's does (the main page lays out the plane dots by it); the status manager the weapon pages'
-        // switch tween reads is built with the activities' scene parts.
+        // switch tween reads is built with the activities' scene parts. The main page's scroll tip of the special-plane
+        // event is a prefab named apart from its class (the tip's model).
         static void AddHangarSceneParts(Transform uiRoot)
         {
             SetField(AddGameComponent(uiRoot.gameObject, "ScreenHelper"), "UISize", new Vector2(1920, 1080));
+            YooAsset.AssetProvider.Register("ui_prefab_MainPage_ScrollTip_EGP", YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_MainPage_ScrollTip_Model").AssetObject);
         }
 
         // What the hangar's page prefabs hold beyond their serialized fields: the plane info's scrolled content sizes
         // itself to its rows (the page turns its ContentSizeFitter off and on to lay them out again); the plane score
-        // tip rolls its score up in a text bound to "Score".
+        // tip rolls its score up in a text bound to "Score"; the special-plane draw's wheel steps slower toward its
+        // result and its landing twinkles, by the curves the prefab serializes.
         static void CompleteHangarPrefab(string location, GameObject prefab)
         {
             if (location == "ui_prefab_PopPage_PlaneInfo")
                 foreach (var scroll in prefab.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true)) scroll.content.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+            if (location == "ui_prefab_EggPlane_Draw")
+                foreach (var curve in new[] { "curve", "twinkleCurve" }) SetField(prefab.GetComponent<EggPlane_Draw>(), curve, AnimationCurve.Linear(0, 0, 1, 1));
             if (location == "ui_prefab_PlaneScoreUpdateTip")
             {
                 var roll = Child(prefab.transform, "ScoreRoll");

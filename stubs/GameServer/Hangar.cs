@@ -21,7 +21,8 @@ namespace GameServerStandIn
             "PlaneLogic:PurchasePlane" => PurchasePlane(args, request),
             "PlaneLogic:UpgradeTech" or "PlaneLogic:UpgradeTechInTutorial" => UpgradeTech(args, request),
             "StoreLogic:PurchaseWeaponV2" => PurchaseWeapon(args, request),
-            _ => EquipmentRpc(method, args, request) ?? CharRpc(method, args, request) ?? LotteryRpc(method, args, request),
+            _ => EquipmentRpc(method, args, request) ?? CharRpc(method, args, request) ?? LotteryRpc(method, args, request)
+                ?? EggPlaneRpc(method, args, request),
         };
 
         // A new player's hangar: the base plane.

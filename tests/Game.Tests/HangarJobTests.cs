@@ -12,7 +12,8 @@ namespace Game.Tests
 {
     // One run of the host for a pilot who skips the opening battle, playing the hangar's jobs from the main page: the
     // alteration's tech, the weapon, the lab's equipment, the plane characters, the equipment lottery, the tips, a locked
-    // plane's notice, plane info and buying, and buying short of gold.
+    // plane's notice, plane info and buying, buying short of gold, and renting the special-plane event's plane without
+    // a blueprint and with one.
     public sealed class HangarRun
     {
         public readonly int ExitCode;
@@ -31,7 +32,7 @@ namespace Game.Tests
             var console = Console.Out;
             var log = new StringWriter();
             Console.SetOut(log);
-            try { ExitCode = Host.Program.Run(3000, "alter", "weapon", "equip", "char", "lottery", "tips", "locked", "plane", "buypoor"); }
+            try { ExitCode = Host.Program.Run(3000, "alter", "weapon", "equip", "char", "lottery", "tips", "locked", "plane", "buypoor", "rentpoor", "rent"); }
             finally
             {
                 Console.SetOut(console);
@@ -153,8 +154,31 @@ namespace Game.Tests
             At("the player taps EquipLottery", job);
             At("sent [0], answered", job);
             At("PopPage_BatchCreateEquipConfirmPage shows the piece drawn", job);
+            At("diamond 90; the player taps close", job);
             At("the lottery's record holds 1 draw(s)", job);
-            Assert.Equal(90, ProfileMgr.GetResAmount("diamond"));
+        }
+
+        [Fact]
+        public void RentingWithNoBlueprintIsRefusedOnThePageAndNothingIsSent()
+        {
+            int job = At("host: job rentpoor");
+            At("DialogPage shows \"NOTENOUGHEGGBLUEPRINT\"", job);
+            At("host: back on MainPage shows B02", job);
+            Assert.DoesNotContain("rpc EggPlaneLogic:", _run.Log.Substring(job, At("host: job rent ", job) - job));
+        }
+
+        [Fact]
+        public void TheEventsPlaneIsRentedForTheBlueprintItsDrawGives()
+        {
+            int job = At("host: job rent ");
+            At("DialogPage shows \"NOTENOUGHEGGBLUEPRINT\"", job);
+            At("rpc EggPlaneLogic:Draw -> code 0", job);
+            At("EggPlane_Draw shows blueprints 1/100", job);
+            At("sent [\"B0211\",1], answered", job);
+            At("host: B0211 is rented: blueprints 0, renting B0211 True", job);
+            At("host: back on MainPage shows B02 \"planeName_B0211\" Class: B Score: 1 state Owner", job);
+            Assert.True(ProfileMgr.EggPlaneProfile.IsRentingEggPlane("B0211"));
+            Assert.Equal(80, ProfileMgr.GetResAmount("diamond"));
         }
     }
 
@@ -327,6 +351,35 @@ namespace Game.Tests
             Assert.False(Call("StoreLogic:PurchaseWeaponV2", "M1", 1).Success);
             Assert.Equal(RPCCode.AmountValError, Call("StoreLogic:PurchaseWeaponV2", "M2", 9).Code);
             Assert.Equal(2 * price.Amount, ProfileMgr.WeaponProfile.GetAmountLeft("M2"));
+        }
+
+        [Fact]
+        public void TheEventsDrawTakesItsTablePriceAndItsPlaneIsRentedABlueprintADay()
+        {
+            using var server = GameServerStandIn.GameServer.Start(Port);
+            Boot();
+            var act = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
+            var egg = ProfileMgr.EggPlaneProfile;
+            // The draw gives the table's one reward, the event's blueprint, for its price.
+            var draw = (Dictionary<string, object>)Call("EggPlaneLogic:Draw", false)["draw"];
+            Assert.Equal(new object[] { 0L }, ((List<object>)draw["indexes"]).ToArray());
+            Assert.Equal((1, 100 - act.OnePrice), (egg.BlueprintNum, ProfileMgr.GetResAmount("diamond")));
+
+            // Two days need two blueprints, and only the event's plane is rented: refused, nothing taken.
+            Assert.Equal(RPCCode.AmountValError, Call("EggPlaneLogic:RentEggPlane", act.EggPlaneCode, 2).Code);
+            Assert.False(Call("EggPlaneLogic:RentEggPlane", act.PlaneCode, 1).Success);
+            Assert.Equal(1, egg.BlueprintNum);
+            Assert.False(egg.IsRentingEggPlane(act.EggPlaneCode));
+
+            // A day for the blueprint; another day, for the next blueprint, runs on from the first's end.
+            Assert.True(Call("EggPlaneLogic:RentEggPlane", act.EggPlaneCode, 1).Success);
+            Assert.Equal(0, egg.BlueprintNum);
+            Assert.InRange(egg.GetRentingEggPlaneLeftTime(act.EggPlaneCode), 86390, 86400);
+            Assert.True(Call("EggPlaneLogic:Draw", false).Success);
+            Assert.True(Call("EggPlaneLogic:RentEggPlane", act.EggPlaneCode, 1).Success);
+            Assert.InRange(egg.GetRentingEggPlaneLeftTime(act.EggPlaneCode), 2 * 86400 - 10, 2 * 86400);
+            Assert.True(ProfileMgr.PlaneProfile.IsPlaneUsable(act.PlaneCode, true));
+            Assert.False(ProfileMgr.PlaneProfile.IsPlaneOwned(act.PlaneCode));
         }
     }
 }
