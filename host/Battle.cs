@@ -95,6 +95,7 @@ namespace Host
             }
             var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
             var root = go.AddComponent(component);
+            if (component.Name == "AIPlaneHierarchyKeeper") go.layer = LayerMask.NameToLayer("FightUnit"); // a plane's hit box is on the fight-unit layer, as the flags' triggers ask
             var key = Array.Exists(RootParts, r => r.Keeper == location) ? location : component.Name;
             foreach (var (keeper, parts, nodes) in RootParts)
                 if (keeper == key) BuildPrefabNodes(root, parts, nodes);

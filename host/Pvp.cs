@@ -15,6 +15,7 @@ namespace Host
             "pvp2" => PvpJob("OnTap2v2"),
             "pvp4" => PvpJob("OnTap4v4"),
             "champions" => ChampionsJob,
+            "flag" => FlagJob,
             _ => null,
         };
 
@@ -34,6 +35,43 @@ namespace Host
             foreach (var (prefab, building) in new[] { ("ColSato", "ColSato"), ("LtGenVictor", "LtGenVictor"), ("CPA", "CommonPayActivity"),
                          ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
                 YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_" + prefab, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_" + building).AssetObject);
+            RegisterFlagPrefabs();
+        }
+
+        // The camp-flag battle's flag and the light at its base: the flag's cloth renders the camp's texture and its trigger
+        // box (on the flag layer, scaled with the flag) meets the planes that capture it.
+        static void RegisterFlagPrefabs()
+        {
+            var holder = new GameObject("[flag prefabs]");
+            holder.SetActive(false);
+            Object.DontDestroyOnLoad(holder);
+            var flag = Child(holder.transform, "Flag");
+            flag.layer = LayerMask.NameToLayer("Flag");
+            var keeper = flag.AddComponent<Dravinix.FlagHierarchyKeeper>();
+            keeper.Renderer = Child(flag.transform, "Cloth").AddComponent<MeshRenderer>();
+            keeper.Renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            keeper.FlagTop = Child(flag.transform, "FlagTop").transform;
+            var box = flag.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(20, 20, 20);
+            YooAsset.AssetProvider.Register("game_etc_prefab_Flag", flag);
+            var light = Child(holder.transform, "FlagLightBase");
+            light.AddComponent<Dravinix.FlagLightBaseHierarchyKeeper>().Renderers = new Renderer[] { Child(light.transform, "Light").AddComponent<MeshRenderer>() };
+            YooAsset.AssetProvider.Register("game_etc_prefab_FlagLightBase", light);
+            // The flag's arrow on the radar (the radar's arrow) and its label on the screen (a text).
+            YooAsset.AssetProvider.Register("ui_prefab_FlagArrow", ResolveBattlePrefab("ui_prefab_ArrowRadar", typeof(GameObject)));
+            var label = Child(holder.transform, "FlagTargetRect").AddComponent<Dravinix.FlagTargetRect>();
+            FillBattleFields(label, 1);
+            YooAsset.AssetProvider.Register("ui_prefab_FlagTargetRect", label.gameObject);
+            // The HUD's "+1" over each camp's score, shown when the camp captures a flag.
+            var hud = ((GameObject)ResolveBattlePrefab("ui_prefab_HUDPage", typeof(GameObject))).GetComponent<HUDPage>();
+            hud.AddOneCaptureFlagText = new System.Collections.Generic.List<CustomUI.CustomText>();
+            for (int camp = 1; camp <= 3; camp++)
+            {
+                var text = Child(hud.transform, "CaptureFlag" + camp).AddComponent<CustomUI.CustomText>();
+                text.gameObject.SetActive(false);
+                hud.AddOneCaptureFlagText.Add(text);
+            }
         }
 
         // A page prefab's buttons wired to handlers whose names the asset package does not take for a button's.
@@ -45,33 +83,69 @@ namespace Host
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), page, handler));
         }
 
+        // The capture-flag battle (part 011's battle flags): the infinite battle's building on the map (v8), whose round
+        // today is the camp-flag battle, flown from the map as the places are.
+        static bool FlagJob(Component main)
+        {
+            if (main == null) return false;
+            if (JobStep++ > 0) return true;
+            Missions = new[] { "v8" };
+            _mission = 0;
+            _battleSeenFrame = -1;
+            Say("the player taps the fight button on MainPage for the infinite battle's camp-flag round");
+            Tap(main, "ShowGameModePage");
+            _mainPageStep = 30;
+            return false;
+        }
+
         // The player on the Champions League page: taps its entry on MainPage, reads the season's stages, opens the stake
-        // page and reads its round stakes, closes both.
+        // page and reads its round stakes; stakes gold on the attacker of the first round open to stakes (the gold picker,
+        // then the confirmation), sees the stake on the round; closes both.
+        static object _stakedRound;
         static bool ChampionsJob(Component main)
         {
             switch (JobStep)
             {
                 case 0 when main != null:
-                    Console.WriteLine($"host: the player taps the Champions League on MainPage (frame {EngineLoop.FrameCount})");
+                    Say("the player taps the Champions League on MainPage");
                     Tap(main, "OnTapChampions");
                     break;
                 case 1 when ShownPage("VelviVo.ChampionsLeaguePage") is Component league:
-                    Console.WriteLine($"host: ChampionsLeaguePage shows Title \"{Value(league, "Title")}\" knockout {Value(league, "FinalizationTime")} (now {Value(league, "IsInFinalization")}), "
+                    Say($"ChampionsLeaguePage shows Title \"{Value(league, "Title")}\" knockout {Value(league, "FinalizationTime")} (now {Value(league, "IsInFinalization")}), "
                         + $"groups {Value(league, "GroupCompetitionTime")} (now {Value(league, "InGroupCompetition")}), finals {Value(league, "FinalsCompetitionTime")} (now {Value(league, "InFinalsCompetition")}), "
-                        + $"tab {Value(league, "Index")}; the player taps stake (frame {EngineLoop.FrameCount})");
+                        + $"tab {Value(league, "Index")}; the player taps stake");
                     Tap(league, "OnTapStake");
                     break;
-                case 2 when ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake && ShownPage("VelviVo.PopPage_ChampionsRoundStake") is Component round:
-                    Console.WriteLine($"host: PopPage_ChampionsStake shows tab {Value(stake, "ActiveIndex")}: PopPage_ChampionsRoundStake lists {Items(round, "Eight2FourList").Count} 8-to-4 and "
-                        + $"{Items(round, "Four2TwoList").Count} 4-to-2 stake(s); the player closes it (frame {EngineLoop.FrameCount})");
+                case 2 when ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake && ShownPage("VelviVo.PopPage_ChampionsRoundStake") is Component round && Items(round, "Eight2FourList").Count > 0:
+                    _stakedRound = Items(round, "Eight2FourList").Find(item => (bool)Value(item, "CanStake"));
+                    Say($"PopPage_ChampionsStake shows tab {Value(stake, "ActiveIndex")}: PopPage_ChampionsRoundStake lists {Items(round, "Eight2FourList").Count} 8-to-4 and "
+                        + $"{Items(round, "Four2TwoList").Count} 4-to-2 stake(s), \"{Value(round, "StakeStage")}\" {Value(round, "LeftTime")}; "
+                        + (_stakedRound == null ? "none is open to stakes" : $"the player stakes on the attacker of battle {((Dravinix.Realtime.CLGroup)_stakedRound.GetType().GetField("Group").GetValue(_stakedRound)).BattleId} "
+                            + $"({Value(_stakedRound, "AttackerName")} against {Value(_stakedRound, "DefenderName")})"));
+                    if (_stakedRound == null) { JobStep = 5; return false; }
+                    Tap(_stakedRound, "OnTapStakeAttacker");
+                    break;
+                case 3 when ShownPage("VelviVo.PopPage_SelectStakeGlod") is Component gold && Items(gold, "GoldList").Count > 0:
+                    var golds = string.Join(", ", Items(gold, "GoldList").ConvertAll(item => Value(item, "CoinNum")));
+                    Say($"PopPage_SelectStakeGlod offers {golds} gold, \"{Value(gold, "StakeTips")}\"; the player takes the first and taps sure");
+                    Tap(gold, "OnTapSure");
+                    break;
+                case 4 when ShownPage("VelviVo.DialogPage") is Component dialog:
+                    Say("the player confirms the stake on DialogPage");
+                    Tap(dialog, "OnTapRightBtn");
+                    break;
+                case 5 when ShownPage("VelviVo.DialogPage") == null && (_stakedRound == null || (int)Value(_stakedRound, "AttackerStakeCoin") > 0) && ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake:
+                    if (_stakedRound != null)
+                        Say($"PopPage_ChampionsRoundStake shows the stake: {Value(_stakedRound, "AttackerStakeCoin")} gold on the attacker ({Value(_stakedRound, "AttackerStakeCnt")} stake(s)), "
+                            + $"open to stakes {Value(_stakedRound, "CanStake")}; the player closes it");
                     Tap(stake, "OnTapClose");
                     break;
-                case 3 when ShownPage("VelviVo.PopPage_ChampionsStake") == null && ShownPage("VelviVo.ChampionsLeaguePage") is Component league:
-                    Console.WriteLine($"host: the player closes ChampionsLeaguePage (frame {EngineLoop.FrameCount})");
+                case 6 when ShownPage("VelviVo.PopPage_ChampionsStake") == null && ShownPage("VelviVo.ChampionsLeaguePage") is Component league:
+                    Say("the player closes ChampionsLeaguePage");
                     Tap(league, "OnTapClose");
                     break;
-                case 4 when main != null:
-                    Console.WriteLine($"host: back on MainPage after the Champions League (frame {EngineLoop.FrameCount})");
+                case 7 when main != null:
+                    Say("back on MainPage after the Champions League");
                     return true;
                 default: return false;
             }
@@ -127,6 +201,8 @@ namespace Host
         // The player in an online battle: once the mode's controller runs, flies toward the nearest enemy plane and fires
         // missile and cannon every half second, reporting the planes every five seconds, until the result page shows;
         // then taps its return button. True when done.
+        const int FlagHoldFrames = 2700;
+        static bool _flagCaptured;
         static bool PlayOnlineBattle()
         {
             if (FingerSteps.Count > 0) FingerSteps.Dequeue()();
@@ -135,22 +211,38 @@ namespace Host
             if (_battleSeenFrame < 0 && controller != null && hud != null)
             {
                 _battleSeenFrame = EngineLoop.FrameCount;
+                _flagCaptured = false;
                 Console.WriteLine($"host: online battle over {Photon.GameRoomMgr.Inst.TerrainName} in room {Photon.GameRoomMgr.Inst.RoomName}: {Photon.GameRoomMgr.Inst.GameMode} run by {controller.GetType().Name}, "
                     + $"my camp {Photon.GameRoomMgr.Inst.MyCamp} (frame {EngineLoop.FrameCount})");
             }
             if (ShownResultPage() is VelviVo.PopPage_GameOverPage over) return TapReturnOnResult(over);
             if (controller == null || hud == null || (EngineLoop.FrameCount - _battleSeenFrame) % 15 != 0) return false;
             var planes = "";
+            var campFlag = controller as GameController.InfiniteBattleCampFlagController;
             Transform player = null, enemy = null;
             foreach (var unit in BattlefieldUnitsMgr.Inst.GetAllUnits())
             {
                 if (unit == null) continue;
                 planes += $" {unit.UnitType}#{unit.HashCode} at {unit.transform.position}";
                 if (unit.IsMyself) player = unit.transform;
-                else if (unit.Camp != Photon.GameRoomMgr.Inst.MyCamp && unit.gameObject.activeInHierarchy) enemy = unit.transform;
+                else if ((campFlag != null ? unit.InfiniteBattleCamp != Photon.GameRoomMgr.Inst.MyInfiniteBattleCamp : unit.Camp != Photon.GameRoomMgr.Inst.MyCamp) && unit.gameObject.activeInHierarchy) enemy = unit.transform;
             }
+            // In the camp-flag battle the player holds its fire at first, while the planes go for the flags: until a camp
+            // has captured one, or for a while at most.
+            var flags = campFlag?.FlagKeepers;
+            if (flags != null && flags.Exists(flag => flag.BattleFlag.flagStatus != Dravinix.BattleFlagStatus.AtTheBase)) _flagCaptured = true;
+            var holding = flags != null && EngineLoop.FrameCount - _battleSeenFrame < FlagHoldFrames && !_flagCaptured;
             if ((EngineLoop.FrameCount - _battleSeenFrame) % 150 == 0)
-                Console.WriteLine($"host: in battle, the player fires missile and cannon; planes:{planes} (frame {EngineLoop.FrameCount})");
+            {
+                Console.WriteLine($"host: in battle, the player {(holding ? "holds its fire" : "fires missile and cannon")}; planes:{planes} (frame {EngineLoop.FrameCount})");
+                if (flags != null)
+                {
+                    var shown = "";
+                    foreach (var flag in flags) shown += $" flag {flag.FlagIndex} {flag.BattleFlag.flagStatus} at {flag.transform.position}{(flag.Renderer.gameObject.activeSelf ? "" : " (hidden)")};";
+                    Console.WriteLine($"host: the camp-flag battle shows camp scores {campFlag.GetCampScore(1)}/{campFlag.GetCampScore(2)}/{campFlag.GetCampScore(3)},{shown} (frame {EngineLoop.FrameCount})");
+                }
+            }
+            if (holding) return false;
             var to = player != null && enemy != null ? enemy.position - player.position : Vector3.zero;
             SteerMapBattle(player == null || Vector3.Angle(player.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
             FireMissileAndCannon(hud);

@@ -16,20 +16,26 @@ namespace Host
         {
             "v4" => PlayMissionEvent("VelviVo.PopPage_ColSato"),
             "v5" => PlayMissionEvent("VelviVo.PopPage_LtGenVictor"),
+            "v6" => PlayMissionEvent("VelviVo.PopPage_CPA", "OnTapFight"),
+            "v7" => PlayMissionEvent("VelviVo.PopPage_CLGSC", "OnTapFight"),
+            "v8" => PlayInfiniteBattle(),
             _ => null,
         };
 
-        // A mission event's page (ColSato, LtGenVictor): the player joins the week's event if not yet joined, chooses a
-        // plane of the stage's class on the plane picker the page opens, taps attack; the match's room flies the stage's
-        // waves; the result page's return button takes the player back to the map.
-        static bool PlayMissionEvent(string pageType)
+        // A mission event's page (ColSato, LtGenVictor) or a paid activity's (the common pay activity's class challenge,
+        // the limited-time activity's score challenge): the player joins the week's event or the activity if not yet
+        // joined, chooses a plane of the stage's class on the plane picker the page opens (where the page takes one),
+        // taps attack (or fight); the match's room flies the stage's waves or the challenge; the result page's return
+        // button takes the player back to the map.
+        static bool PlayMissionEvent(string pageType, string attack = "OnTapAttack")
         {
             var page = ShownPage(pageType);
+            var choosesPlane = page != null && page.GetType().GetProperty("PlaneName") != null;
             switch (_placeStep)
             {
                 case 0 when page != null:
                     Console.WriteLine($"host: {page.name} shows Title \"{Value(page, "Title")}\" State {Value(page, "State")} stages {Value(page, "CurWin")}/{Value(page, "MaxWin")} "
-                        + $"time left \"{Value(page, "LeftTime")}\" (frame {EngineLoop.FrameCount})");
+                        + $"time left \"{Value(page, "LeftTime")}\"{((int)Value(page, "State") == 1 && page.GetType().GetProperty("JoinVal") != null ? $" join price {Value(page, "JoinVal")}" : "")} (frame {EngineLoop.FrameCount})");
                     if ((int)Value(page, "State") == 1)
                     {
                         Console.WriteLine($"host: the player taps join on {page.name} (frame {EngineLoop.FrameCount})");
@@ -42,13 +48,13 @@ namespace Host
                     first.GetType().GetMethod("Click").Invoke(first, null);
                     Tap(choose, "ConfirmSelect");
                     return false;
-                case 1 when page != null && (int)Value(page, "State") == 2 && string.IsNullOrEmpty((string)Value(page, "PlaneName")) && ShownPage("VelviVo.PopPage_Choose") == null && PendingTaps.Count == 0:
+                case 1 when choosesPlane && (int)Value(page, "State") == 2 && string.IsNullOrEmpty((string)Value(page, "PlaneName")) && ShownPage("VelviVo.PopPage_Choose") == null && PendingTaps.Count == 0:
                     Console.WriteLine($"host: {page.name} shows State 2 with no plane chosen; the player taps choose plane (frame {EngineLoop.FrameCount})");
                     Tap(page, "OnTapChoosePlane");
                     return false;
-                case 1 when page != null && (int)Value(page, "State") == 2 && !string.IsNullOrEmpty((string)Value(page, "PlaneName")) && ShownPage("VelviVo.PopPage_Choose") == null:
-                    Console.WriteLine($"host: {page.name} shows State 2 with plane \"{Value(page, "PlaneName")}\"; the player taps attack (frame {EngineLoop.FrameCount})");
-                    Tap(page, "OnTapAttack");
+                case 1 when page != null && (int)Value(page, "State") == 2 && (!choosesPlane || !string.IsNullOrEmpty((string)Value(page, "PlaneName"))) && ShownPage("VelviVo.PopPage_Choose") == null:
+                    Console.WriteLine($"host: {page.name} shows State 2{(choosesPlane ? $" with plane \"{Value(page, "PlaneName")}\"" : "")}; the player taps {attack} (frame {EngineLoop.FrameCount})");
+                    Tap(page, attack);
                     _battleSeenFrame = -1;
                     break;
                 case 2:
@@ -62,6 +68,61 @@ namespace Host
                         Tap(page, "OnTapClose");
                         return false;
                     }
+                    _placeStep = 0;
+                    return true;
+                default: return false;
+            }
+            _placeStep++;
+            return false;
+        }
+    }
+
+    public static partial class Program
+    {
+        // The infinite battle's page (v8): the player taps its first plane slot, picks an owned plane of the round's class
+        // on the plane picker and confirms, taps match; the versus page waits for the match; the round's battle (the
+        // camp-flag battle: flags and camps) is flown in its online room to its result page, whose return button takes
+        // the player back to the map.
+        static bool PlayInfiniteBattle()
+        {
+            var page = ShownPage("VelviVo.PopPage_InfiniteBattle");
+            switch (_placeStep)
+            {
+                case 0 when page != null && Items(page, "PlaneList").Count > 0:
+                    Say($"PopPage_InfiniteBattle shows Title \"{Value(page, "Title")}\" \"{Value(page, "LeftTime")}\" season score {Value(page, "SeasonScore")} rank {Value(page, "SeasonRank")}, "
+                        + $"{Items(page, "PlaneList").Count} plane slot(s), \"{Value(page, "WarnTips")}\"; the player taps the first slot");
+                    Items(page, "PlaneList")[0].GetType().GetMethod("Click").Invoke(Items(page, "PlaneList")[0], null);
+                    break;
+                case 1 when ShownPage("VelviVo.PopPage_SelectInfiniteBattlePlane") is Component picker && Items(picker, "OwnPlaneList").Count > 0:
+                    object owned = null;
+                    var listed = "";
+                    foreach (var item in Items(picker, "OwnPlaneList"))
+                    {
+                        listed += $" {item.GetType().GetField("PlaneCode").GetValue(item)}{((bool)Value(item, "Owned") ? " (owned)" : "")}";
+                        if (owned == null && (bool)Value(item, "Owned")) owned = item;
+                    }
+                    if (owned == null)
+                    {
+                        Say($"PopPage_SelectInfiniteBattlePlane lists{listed}, none owned");
+                        return false;
+                    }
+                    Say($"PopPage_SelectInfiniteBattlePlane lists{listed} of the round's class and {Items(picker, "NtOwnPlaneList").Count} to rent "
+                        + $"(\"{Value(picker, "PlaneRentTips")}\"); the player picks {owned.GetType().GetField("PlaneCode").GetValue(owned)}{((bool)Value(owned, "Selected") ? " (chosen before)" : "")} and taps OK");
+                    if (!(bool)Value(owned, "Selected")) owned.GetType().GetMethod("Click").Invoke(owned, null);
+                    Tap(picker, "OnTapOK");
+                    break;
+                case 2 when page != null && ShownPage("VelviVo.PopPage_SelectInfiniteBattlePlane") == null && (bool)Value(page, "CanTapBtn"):
+                    Say($"PopPage_InfiniteBattle shows the chosen plane {Value(Items(page, "PlaneList")[0], "PlaneName")}, \"{Value(page, "WarnTips")}\"; the player taps match");
+                    Tap(page, "OnTapMatch");
+                    break;
+                case 3 when ShownPage("VelviVo.PopPage_InfiniteBattleVersus") is Component versus && Items(versus, "Players").Count > 0:
+                    Say($"PopPage_InfiniteBattleVersus lists {Items(versus, "Players").Count} player(s), \"{Value(versus, "MatchTips")}\"; the player waits");
+                    _battleSeenFrame = -1;
+                    break;
+                case 4:
+                    if (!PlayOnlineBattle()) return false;
+                    break;
+                case 5 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
                     _placeStep = 0;
                     return true;
                 default: return false;

@@ -49,17 +49,17 @@ namespace Dravinix
         AdvanceNotice,//预告期
         Active,//开始期
         // Named by the game's files; not listed above.
-        BeginToStart = 3,
-        Effective = 4,
-        IsClosed = 5,
-        IsNotOpenYet = 6,
-        IsOpen = 7,
-        NotStarted = 8,
-        OPEN = 9,
-        Ongoing = 10,
-        Open = 11,
-        Running = 12,
-        open = 13,
+        BeginToStart = AdvanceNotice,
+        Effective = Active,
+        IsClosed = Empty,
+        IsNotOpenYet = AdvanceNotice,
+        IsOpen = Active,
+        NotStarted = AdvanceNotice,
+        OPEN = Active,
+        Ongoing = Active,
+        Open = Active,
+        Running = Active,
+        open = Active,
     }
 
     public struct SeasonLotteryExchangeCfgItem

@@ -324,14 +324,14 @@ namespace Dravinix
         public GameMode GetGameMode()
         {
             if (BattleTypeEnum == InfiniteBattleTypeEnum.CampFlagInfiniteBattle)
-                return GameMode.InfiniteBattle_CampFlagInfiniteBattle;
+                return GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG;
             
             if (BattleTypeEnum == InfiniteBattleTypeEnum.FleetStrikeInfiniteBattle)
-                return GameMode.InfiniteBattle_FleetStrikeInfiniteBattle;
+                return GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE;
             
             // Any battle type other than camp flag or fleet strike falls through to single
             // scuffle.
-            return GameMode.InfiniteBattle_SingleScuffleInfiniteBattle;
+            return GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE;
         }
 
         /// <summary>

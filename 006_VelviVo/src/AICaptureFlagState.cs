@@ -18,7 +18,7 @@ public class AICaptureFlagState : AIGlobalState
 
     public override void AIEnter(AIEntity entity)
     {
-        needCheckThisState = BattleContext.GameMode == GameMode.InfiniteBattle;
+        needCheckThisState = BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG;
         if (needCheckThisState)
         {
             campFlagController = BattlefieldMgr.Inst.GameController as GameController.InfiniteBattleCampFlagController;

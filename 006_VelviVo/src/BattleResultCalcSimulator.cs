@@ -130,9 +130,9 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_OfficerMission.CalcResult(paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pve_LimitedTimeActivity_Gard:
-            case EF5.GameMode.Pve_LimitedTimeActivity_Gard_Extreme:
-            case EF5.GameMode.Pve_LimitedTimeActivity_Passcode:
+            case EF5.GameMode.CLG_SC:
+            case EF5.GameMode.CLG_BB:
+            case EF5.GameMode.CLG_SDW:
                 result0 = BattleResultCalc_LimitedTimeActivity.CalcResult(paramDict, myIdHash);
                 break;
             
@@ -157,9 +157,9 @@ public class BattleResultCalcSimulator
                 result0 = BattleResultCalc_DrGhost.CalcResult(paramDict, myIdHash);
                 break;
 
-            case EF5.GameMode.Pve_InfiniteBattle_Campaign:
-            case EF5.GameMode.Pve_InfiniteBattle_CampFlag:
-            case EF5.GameMode.Pve_InfiniteBattle_SingleScuffle:
+            case EF5.GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE:
+            case EF5.GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG:
+            case EF5.GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE:
                 result0 = BattleResultCalc_InfiniteBattle.CalcResult(gameModeStr, paramDict, myIdHash);
                 break;
 

@@ -96,7 +96,7 @@ public class MissileWarning : MonoBehaviour
         {
             // 警示颜色为阵营颜色
             InfiniteBattleCampFlagController controller = null;
-            if (BattleContext.GameMode == GameMode.InfinitewarCampFlag)
+            if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
             {
                 controller = BattlefieldMgr.Inst.GameController as InfiniteBattleCampFlagController;
             }

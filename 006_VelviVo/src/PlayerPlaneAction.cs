@@ -722,7 +722,7 @@ public class PlayerPlaneAction : PlaneActionBase {
         UnitManager bestTarget = null;
         float lockDisSqrRunTime = _missileLockDisSqr;
 
-        if (BattleContext.GameMode == GameMode.InfiniteBattleField) {
+        if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG) {
             var campFlagController = MonoSingleton<Photon.BattlefieldMgr>.Inst.GameController as InfiniteBattleCampFlagController;
             if (campFlagController.HavLockRngAdd() && campFlagController.IsCampAAMissileAlive(InfiniteBattleCamp)) {
                 // The lock range is widened by the configured ratio. With LockDistance 1000 and an
@@ -897,7 +897,7 @@ public class PlayerPlaneAction : PlaneActionBase {
     public int EnemyCntDis022000 { get; private set; } = 0;
 
     private bool IsTeammate(UnitManager unitManager) {
-        if (BattleContext.GameMode == GameMode.InfiniteBattleField ||
+        if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG ||
             BattleContext.GameMode == GameMode.InfiniteRevivalMode) {
             return InfiniteBattleCamp == unitManager.InfiniteBattleCamp;
         }

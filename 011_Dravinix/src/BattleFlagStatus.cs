@@ -11,10 +11,10 @@ namespace Dravinix
         /// </summary>
         ReviveIng = 1,
         // Named by the game's files; not listed above.
-        Capture = 2,
-        Dying = 3,
-        Flying = 4,
-        Free = 5,
-        Normal = 6,
+        Capture = ReviveIng,
+        Dying = ReviveIng,
+        Flying = AtTheBase,
+        Free = AtTheBase,
+        Normal = AtTheBase,
     }
 }

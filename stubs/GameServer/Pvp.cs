@@ -13,6 +13,9 @@ namespace GameServerStandIn
 {
     public sealed partial class GameServer
     {
+        // Codes of a refused join: no such activity (or none open now), not enough to pay.
+        private const int BadActivityCode = -99601, NotEnoughCode = -99602;
+
         // The area's methods; null for another area's.
         private JsonObject PvpRpc(string method, JsonArray args, HttpListenerRequest request) => method switch
         {
@@ -20,7 +23,11 @@ namespace GameServerStandIn
             "MapLogic:JoinLtGenVictor" => JoinMission(request, "LtGenVictor", "ltGenVictorPeriod"),
             "MapLogic:ResetColSato" => ResetMission(request, "ColSato"),
             "MapLogic:ResetLtGenVictor" => ResetMission(request, "LtGenVictor"),
+            "MapLogic:JoinLTAct" => JoinPaidActivity(args, request, true),
+            "MapLogic:JoinCommonPayActivity" => JoinPaidActivity(args, request, false),
             "CalcPhotonBattleResult" => CalcPhotonBattleResult(args, request),
+            "ChampionsLeagueLogic:Stake" => LeagueStake(args, request),
+            "ChampionsLeagueLogic:GetChampionsStake" => CurrentPlayer(request) is JsonObject staker ? LeagueStakes(staker) : Error(UserNotExistCode, "user not exist"),
             _ => null,
         };
 
@@ -62,6 +69,115 @@ namespace GameServerStandIn
             return new JsonObject { ["ServerTime"] = NowMs, ["ActivityMode"] = player["ActivityMode"].DeepClone() };
         }
 
+        // Joining a paid activity (the limited-time activity of a game mode, JoinLTAct, or the common pay activity of an
+        // act mode, JoinCommonPayActivity), by its name: the activity's ticket (config_battleActivityTicket) prices the join,
+        // the first of a period (a limited-time activity's period open now) or of a week (a common pay activity) free when
+        // the ticket says "ff"; the join is kept in the player's "ActivityMode" under the name with no wins or losses yet.
+        private JsonObject JoinPaidActivity(JsonArray args, HttpListenerRequest request, bool limited)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            var name = Arg(args, 0) ?? "";
+            var ticket = Config("battleActivityTicket")?[name] as JsonObject;
+            if (ticket == null) return Error(BadActivityCode, "no such activity");
+            var activity = Activity(player);
+            var record = activity[name] as JsonObject ?? new JsonObject();
+            var now = ServerZoneNow();
+            long nowS = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            int period = 0, repeat = IntOf(record["rpt"]);
+            if (limited)
+            {
+                foreach (var p in Config("limitedTimeActPeriod")?[name] as JsonArray ?? new JsonArray())
+                    if (DateTime.TryParse(p?["s"]?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var from) && now >= from && now < from.AddHours((double)p["h"]))
+                        period = IntOf(p["id"]);
+                if (period == 0) return Error(BadActivityCode, "activity not open");
+                if (IntOf(record["prd"]) != period) repeat = 0;
+            }
+            else if (WeekOf(IntOf(record["fjt"])) != WeekOf(nowS)) repeat = 0;
+            var price = (ticket["pri"]?.ToString() ?? "gold:0").Split(':');
+            int cost = IntOf(ticket["ff"]) == 1 && repeat < 1 ? 0 : IntOf(JsonValue.Create(price.Length > 1 ? price[1] : "0"));
+            var currency = price[0].EndsWith("diamond", StringComparison.OrdinalIgnoreCase) ? "Diamond" : "Gold";
+            if (IntOf(player[currency]) < cost) return Error(NotEnoughCode, "not enough " + currency);
+            player[currency] = IntOf(player[currency]) - cost;
+            record["st"] = 1;
+            record["rpt"] = repeat + 1;
+            record["suc"] = 0;
+            record["fai"] = 0;
+            record["rcv"] = 0;
+            if (limited) record["prd"] = period;
+            else
+            {
+                record["djc"] = DayOf(IntOf(record["jt"])) == DayOf(nowS) ? IntOf(record["djc"]) + 1 : 1;
+                record["jt"] = nowS;
+                if (repeat == 0) record["fjt"] = nowS;
+            }
+            activity[name] = record;
+            player["ActivityMode"] = activity.ToJsonString();
+            Console.WriteLine($"game-server:   player {player["id"]} joins {name} for {cost} {currency}");
+            return Answer(player, "ActivityMode", currency);
+        }
+
+        // The server zone's day and week (from Monday) of a unix time.
+        private static DateTime DayOf(long seconds) => DateTimeOffset.FromUnixTimeSeconds(seconds).UtcDateTime.AddSeconds((double?)Config("appCfg")?["ServerTimezoneOffsetSeconds"] ?? 0).Date;
+        private static DateTime WeekOf(long seconds) { var day = DayOf(seconds); return day.AddDays(-(((int)day.DayOfWeek + 6) % 7)); }
+
+        // A paid activity's battle counts a win or a loss for the player's side in the activity's record (the limited-time
+        // activity of the battle's mode, or the common pay activity of the player's act mode).
+        private static bool CountActivityBattle(JsonObject player, JsonObject status, string name, string hash)
+        {
+            var activity = Activity(player);
+            if (!(activity[name] is JsonObject record) || IntOf(record["st"]) != 1) return false;
+            int camp = IntOf(status["Players"]?[hash]?["c"]), blue = IntOf(status["Battle"]?["Blue"]), red = IntOf(status["Battle"]?["Red"]);
+            bool won = blue != red && (blue > red) == (camp == 2);
+            record[won ? "suc" : "fai"] = IntOf(record[won ? "suc" : "fai"]) + 1;
+            player["ActivityMode"] = activity.ToJsonString();
+            Console.WriteLine($"game-server:   {name} of player {player["id"]}: {(won ? "a win" : "a loss")}, {record["suc"]} won, {record["fai"]} lost");
+            return true;
+        }
+
+        // ChampionsLeagueLogic:Stake(battle id, player staked on, stake type, gold): the player stakes gold on a player of a
+        // league round (its battle id names its stage and group: stage * 10 + group, as the realtime stand-in builds the
+        // league's groups); once a battle, and only on its two players; the gold is taken; a right guess on a round pays
+        // the stake times the round's stake scale (1.5, the game's ChampionsLeagueCfgData.RoundStakeScale).
+        private const float LeagueRoundStakeScale = 1.5f;
+        private JsonObject LeagueStake(JsonArray args, HttpListenerRequest request)
+        {
+            var player = CurrentPlayer(request);
+            if (player == null) return Error(UserNotExistCode, "user not exist");
+            int battle = IntArg(args, 0), on = IntArg(args, 1), type = IntArg(args, 2), gold = IntArg(args, 3);
+            var stakes = player["ChampionsStakes"] as JsonArray ?? new JsonArray();
+            foreach (var st in stakes) if (IntOf(st?["StakeId"]) == battle && IntOf(st["StakeType"]) == type) return Error(BadActivityCode, "already staked");
+            if (gold <= 0 || battle <= 0 || on <= 0) return Error(BadActivityCode, "bad stake");
+            if (IntOf(player["Gold"]) < gold) return Error(NotEnoughCode, "not enough Gold");
+            player["Gold"] = IntOf(player["Gold"]) - gold;
+            stakes.Add(new JsonObject
+            {
+                ["id"] = stakes.Count + 1, ["StakeId"] = battle, ["StakePlayerId"] = on, ["StakeType"] = type, ["StakeGold"] = gold,
+                ["StakeMultiple"] = LeagueRoundStakeScale, ["StakeResult"] = 0, ["RcvState"] = 0, ["GroupId"] = battle % 10, ["Stage"] = battle / 10,
+            });
+            player["ChampionsStakes"] = stakes;
+            Console.WriteLine($"game-server:   player {player["id"]} stakes {gold} gold on player {on} in league battle {battle} (stage {battle / 10}, group {battle % 10})");
+            var answer = LeagueStakes(player);
+            answer["Gold"] = player["Gold"]?.DeepClone();
+            return answer;
+        }
+
+        // The player's league stakes, and how many stakes each player of a battle has from the server's players.
+        private JsonObject LeagueStakes(JsonObject player)
+        {
+            var counts = new Dictionary<(int Battle, int On), int>();
+            foreach (var p in _players.Values)
+                foreach (var st in p["ChampionsStakes"] as JsonArray ?? new JsonArray())
+                {
+                    var key = (IntOf(st?["StakeId"]), IntOf(st?["StakePlayerId"]));
+                    counts[key] = (counts.TryGetValue(key, out var n) ? n : 0) + 1;
+                }
+            var cnts = new JsonArray();
+            foreach (var kv in counts) cnts.Add(new JsonObject { ["BattleId"] = kv.Key.Battle, ["Player01Id"] = kv.Key.On, ["Player01IdCnt"] = kv.Value });
+            var stake = new JsonObject { ["ChampionsStakeInfos"] = (player["ChampionsStakes"] as JsonArray ?? new JsonArray()).DeepClone(), ["ChampionsStakeCnts"] = cnts };
+            return new JsonObject { ["ServerTime"] = NowMs, ["ChampionsStake"] = stake };
+        }
+
         private static JsonObject Activity(JsonObject player) => JsonNode.Parse(player["ActivityMode"]?.ToString() ?? "{}") as JsonObject ?? new JsonObject();
 
         // CalcPhotonBattleResult(content, resultId, sign): the room's battle status is kept as any battle result is; a
@@ -85,6 +201,17 @@ namespace GameServerStandIn
                     changed.Add("ActivityMode");
                 }
             }
+            if (mode == "PHOTON_INFINITE_BATTLE_CAMPFLAG")
+                foreach (var kv in status["idMap"] as JsonObject ?? new JsonObject())
+                    if (PlayerOfClient(kv.Value?.ToString()) is JsonObject p)
+                    {
+                        var keys = SettleCampFlag(p, status, kv.Key);
+                        if (p == player) changed.AddRange(keys);
+                    }
+            foreach (var kv in status["idMap"] as JsonObject ?? new JsonObject())
+                if (PlayerOfClient(kv.Value?.ToString()) is JsonObject p
+                    && CountActivityBattle(p, status, s_VersusKillGold.ContainsKey(mode ?? "") ? status["Players"]?[kv.Key]?["act"]?.ToString() ?? "" : mode ?? "", kv.Key) && p == player)
+                    changed.Add("ActivityMode");
             if (s_VersusKillGold.ContainsKey(mode ?? ""))
                 foreach (var kv in status["idMap"] as JsonObject ?? new JsonObject())
                     if (PlayerOfClient(kv.Value?.ToString()) is JsonObject p)
@@ -170,6 +297,62 @@ namespace GameServerStandIn
             Console.WriteLine($"game-server:   versus result of player {player["id"]}: {(result > 0 ? "win" : result < 0 ? "loss" : "draw")}, {kills} kill(s), "
                 + $"medals {medals:+#;-#;0} (now {cur["T"]}), gold +{gold}, exp +{exp}");
             return new[] { "BattleRecord", "Gold", "Exp", "MedalRecord" };
+        }
+
+        // A camp-flag battle settled for one of its players, by the rules its result page shows (the game's infinite battle
+        // result calculation and the camp-flag table): each flag the player captured earns the flag gold; while a season of
+        // the infinite battle table is on, each kill earns the kill gold, and the camp's place and the player's place in
+        // the battle's score lists earn their rewards and season score. The season's score is kept in "InfiniteSeason".
+        private static string[] SettleCampFlag(JsonObject player, JsonObject status, string hash)
+        {
+            var table = Config("infiniteBattleCampFlag");
+            var battle = status["Battle"] as JsonObject ?? new JsonObject();
+            int camp = IntOf(status["Players"]?[hash]?["c"]), gold = IntOf(battle["CaptureFlagCntDict"]?[hash]) * IntOf(table?["flagGold"]), score = 0;
+            var now = ServerZoneNow();
+            bool season = false;
+            foreach (var kv in Config("infiniteBattle") as JsonObject ?? new JsonObject())
+                season |= DateTime.TryParse(kv.Value?["startTime"]?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var from)
+                    && DateTime.TryParse(kv.Value?["endTime"]?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out var to) && now >= from && now <= to;
+            if (season)
+            {
+                foreach (var e in status["Events"] as JsonArray ?? new JsonArray())
+                    if (IntOf(e?["e"]) == 100 && e["p1"]?.ToString() == hash) gold += IntOf(table?["killGold"]);
+                int campRank = Place(battle["CampScoreList"], camp), playerRank = Place(battle["PlayerScoreList"], int.Parse(hash));
+                foreach (var row in table?["battleCampRewards"] as JsonArray ?? new JsonArray())
+                    if (IntOf(row?["rk"]) == campRank) { score += IntOf(row["sc"]); gold += RewardGold(row["rwd"]?.ToString()); break; }
+                foreach (var row in table?["battlePlayerRewards"] as JsonArray ?? new JsonArray())
+                    if (IntOf(row?["s"]) <= playerRank && playerRank <= IntOf(row?["e"])) { score += IntOf(row["sc"]); gold += RewardGold(row["rwd"]?.ToString()); break; }
+            }
+            player["Gold"] = IntOf(player["Gold"]) + gold;
+            var seasonRecord = player["InfiniteSeason"] as JsonObject ?? new JsonObject { ["Score"] = 0, ["RcvState"] = 0, ["InfiniteRank"] = 0 };
+            seasonRecord["Score"] = IntOf(seasonRecord["Score"]) + score;
+            player["InfiniteSeason"] = seasonRecord;
+            Console.WriteLine($"game-server:   camp-flag result of player {player["id"]}: camp {camp}, gold +{gold}, season score +{score} (now {seasonRecord["Score"]})");
+            return new[] { "Gold", "InfiniteSeason" };
+        }
+
+        // A 1-based place in a score list (best first) by its "Owner"; past the end when not listed.
+        private static int Place(JsonNode list, int owner)
+        {
+            int place = 1;
+            foreach (var item in list as JsonArray ?? new JsonArray())
+            {
+                if (IntOf(item?["Owner"]) == owner) break;
+                place++;
+            }
+            return place;
+        }
+
+        // The gold of a reward list ("R-gold:60,…").
+        private static int RewardGold(string rewards)
+        {
+            int gold = 0;
+            foreach (var item in (rewards ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var pair = item.Split(':');
+                if (pair.Length > 1 && pair[0].EndsWith("gold", StringComparison.OrdinalIgnoreCase)) gold += IntOf(JsonValue.Create(pair[1]));
+            }
+            return gold;
         }
 
         // The medal change against the opponents' average, both capped at the table's top (8000): a win earns

@@ -20,7 +20,7 @@ using UnityEngine;
 
 namespace Photon.Realtime
 {
-    internal static class RoomBattle
+    internal static partial class RoomBattle
     {
         // The game's event codes (its PlaneEventCode) and the keys of its room, actor and unit data.
         const byte EvSyncActive = 3, EvSceneLoaded = 4, EvDamageContent = 12, EvStartLoad = 15, EvUnitData = 16, EvUnitJoin = 20, EvUnitsJoin = 21,
@@ -94,6 +94,7 @@ namespace Photon.Realtime
                     [KeyPlayersInRoom] = actors.Count,
                 };
                 f.Unit = UnitOf(f, props, Int(data["gameMode"]), b.Fighters.Count);
+                CampFlagActor(b, f, a);
                 b.Fighters.Add(f);
                 actorList.Add(f.Actor);
             }
@@ -133,8 +134,10 @@ namespace Photon.Realtime
                 Send(r, EvUnitsJoin, units.ToArray());
                 SendScore(r, b);
                 if (b.Waves != null) StartWave(r, b);
+                CampFlagStart(r, b);
             }
             else if (code == EvApplyDamage && content != null) Damage(r, b, content);
+            else if (code == EvCaptureFlag) CampFlagCapture(r, b, content);
         }
 
         /// <summary>Each frame: a battle whose time is up ends.</summary>
@@ -142,6 +145,7 @@ namespace Photon.Realtime
         {
             foreach (var kv in s_Battles)
                 if (!kv.Value.Over && kv.Value.StartMs >= 0 && LocalRoomService.NowMs - kv.Value.StartMs >= kv.Value.TimeMs) End(kv.Key, kv.Value, "time is up", false);
+                else if (!kv.Value.Over) CampFlagTick(kv.Key, kv.Value);
         }
 
         /// <summary>The room is gone (its last player left): so is its battle.</summary>
@@ -165,12 +169,13 @@ namespace Photon.Realtime
                 b.Kills.Add((attacker, f.Actor == null ? f.Grade : target));
                 Debug.Log($"photon: #{target} {(f.Actor == null ? "NPC plane of grade " + f.Grade : f.Actor[KeyName])} is shot down by #{attacker}; {f.Lives} lives left");
             }
+            CampFlagHit(b, attacker, damage, deadly);
             Send(r, EvDamageContent, Make("BroadcastDamageData", ("HashCode", target), ("DamageSource", Field(data, "DamageSource")), ("AttackHashCode", attacker),
                 ("CritMultiplier", Field(data, "CritMultiplier")), ("Damage", damage), ("Deadly", (byte)(deadly ? 1 : 0))));
             Send(r, EvUnitData, new Dictionary<byte, object> { [KeyHash] = target, [KeyHp] = f.Hp, [KeyLives] = f.Lives, [KeyDeaths] = f.Deaths, [KeyKills] = f.Kills });
             if (!deadly) return;
             SendScore(r, b);
-            if (b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) return;
+            if (CampFlagDown(r, b) || b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) return;
             if (f.Camp == CampRed && b.Waves != null && b.Wave < b.Waves.Count) StartWave(r, b);
             else End(r, b, (f.Camp == CampBlue ? "blue" : "red") + " has no lives left", f.Camp == CampRed);
         }
@@ -184,6 +189,7 @@ namespace Photon.Realtime
 
         static void SendScore(Room r, Battle b)
         {
+            if (CampFlagScore(r, b)) return;
             var info = new Dictionary<byte, object> { [KeyRedScore] = Score(b, CampRed), [KeyBlueScore] = Score(b, CampBlue) };
             if (b.Waves != null) { info[KeyWave] = b.Wave; info[KeyMaxWave] = b.Waves.Count; }
             Send(r, EvBattlefieldInfo, info);
@@ -275,6 +281,7 @@ namespace Photon.Realtime
                 ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = b.Stage, ["idMap"] = idMap, ["Players"] = players,
                 ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = b.Waves != null && blueWins ? 1 : 0 }, ["Events"] = events,
             };
+            CampFlagStatus(b, status);
             var content = status.ToJsonString();
             long resultId = s_NextResultId++;
             Debug.Log($"photon: the battle in room {r.Name} is over ({why}): {content}");
@@ -289,8 +296,13 @@ namespace Photon.Realtime
             return mode.ToString();
         }
 
-        // An actor's activity mode as the result names it: ActMode.None (0), else its number.
-        static string ActName(int actMode) => actMode == 0 ? "None" : actMode.ToString();
+        // An actor's activity mode as the result names it: the first name the game's ActMode declares for its value.
+        static string ActName(int actMode)
+        {
+            foreach (var f in Type.GetType("Dravinix.Base.EF5.ActMode, Game").GetFields(BindingFlags.Public | BindingFlags.Static))
+                if (Convert.ToInt32(f.GetValue(null)) == actMode) return f.Name;
+            return actMode.ToString();
+        }
 
         // An actor's unit: its camp, lives, HP and place, and its plane's and weapons' properties as the game's own
         // property calculation makes them from the actor's loadout (a virtual actor's from the AI table at its level).

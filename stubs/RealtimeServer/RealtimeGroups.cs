@@ -65,7 +65,6 @@ namespace RealtimeServerStandIn
                     foreach (var g in _groups.Values) if (g.Kind == Kind.TB && cities.Contains(Int(g.Props["territoryId"]))) list.Add(Dict(g));
                     return Ok("groups", list);
                 }
-                case "subscribegroup_cl": return Ok("groups", new JsonArray());
                 case "unsubscribegroup_cl": return Ok();
             }
 

@@ -184,7 +184,7 @@ namespace RealtimeServerStandIn
                     foreach (var pid in Ints(data["fid"])) s.Follows.Add(pid);
                     return OnlineStates(data["fid"]);
                 case "updateos": s.OnlineState = Int(data["state"]); PushOnlineState(s); return Ok();
-                case "readytostart_cl": case "readytostart_ib": return Ok();
+                case "readytostart_cl": return Ok();
                 // Each area's commands (stubs/RealtimeServer/<Area>.cs), then the groups'.
                 default: return SocialRun(s, cmd, data) ?? PvpRun(s, cmd, data) ?? WorldRun(s, cmd, data) ?? RunGroup(s, cmd, data) ?? Fail(CodeUnknownCommand, "unknown command " + cmd);
             }

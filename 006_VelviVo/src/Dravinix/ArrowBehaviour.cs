@@ -151,7 +151,7 @@ namespace Dravinix
 
             if (!BattleContext.IsTeammate(targetUnit, playerUnit))
             {
-                if (BattleContext.GameMode == GameMode.InfiniteGraveyardPvpCamp)
+                if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
                 {
                     if (BattlefieldMgr.Inst.GameController is InfiniteBattleCampFlagController campFlagController)
                     {

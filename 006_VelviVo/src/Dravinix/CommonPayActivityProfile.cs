@@ -9,7 +9,7 @@ namespace Dravinix
     public class CommonPayActivityProfile : IProfile
     {
         // 需要关联的活动
-        public static readonly ActMode[] relativeModes = new[] {ActMode.GiftLevelFund, ActMode.FirstPay, ActMode.BuyMonthCard, ActMode.BuyLifeCard };
+        public static readonly ActMode[] relativeModes = new[] {ActMode.C_2v2, ActMode.B_2v2, ActMode.A_2v2, ActMode.S_2v2 };
         
         // 判断活动模式是否需要关联活动
         public static bool IsRelativeMode(ActMode actMode)

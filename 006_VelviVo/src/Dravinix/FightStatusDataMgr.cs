@@ -311,25 +311,25 @@ namespace Dravinix
                 if (actMode == "C_2v2")
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(actMode);
-                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.ACTMODE_2v2_3).SuccessCnt;
+                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.C_2v2).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
                 else if (actMode == "B_2v2")
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(actMode);
-                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.ACTMODE_2v2_2).SuccessCnt;
+                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.B_2v2).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
                 else if (actMode == "A_2v2")
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(actMode);
-                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.ACTMODE_2v2_1).SuccessCnt;
+                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.A_2v2).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
                 else if (actMode == "S_2v2")
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(actMode);
-                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.ACTMODE_2v2_SY).SuccessCnt;
+                    int tmpAdd = ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.S_2v2).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
                 else if (GameMode == GameMode.LtGenVictor)
@@ -341,22 +341,22 @@ namespace Dravinix
                     int tmpAdd = Mathf.Clamp(0, ProfileMgr.GM_LtGenVictorProfile.Stage - 1, CfgDataCollection.GetLtGenVictorCfgData().MaxStage - 1);
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
-                else if (GameMode == GameMode.GM_LTFIGHT_S1)
+                else if (GameMode == GameMode.CLG_SC)
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(gameMode);
-                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.GM_LTFIGHT_S1).SuccessCnt;
+                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.CLG_SC).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
-                else if (GameMode == GameMode.GM_LTFIGHT_S2)
+                else if (GameMode == GameMode.CLG_BB)
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(gameMode);
-                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.GM_LTFIGHT_S2).SuccessCnt;
+                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.CLG_BB).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
-                else if (GameMode == GameMode.GM_LTFIGHT_S3)
+                else if (GameMode == GameMode.CLG_SDW)
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(gameMode);
-                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.GM_LTFIGHT_S3).SuccessCnt;
+                    int tmpAdd = ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.CLG_SDW).SuccessCnt;
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
             }

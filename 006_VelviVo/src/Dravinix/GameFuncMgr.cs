@@ -174,10 +174,10 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetMiscCfgData();
             switch (mode)
             {
-                case ActMode.签到活动: return cfg.UnlockActC;
-                case ActMode.首日登陆活动: return cfg.UnlockActB;
-                case ActMode.超值限时活动: return cfg.UnlockActA;
-                case ActMode.累计登录活动: return cfg.UnlockActS;
+                case ActMode.C_2v2: return cfg.UnlockActC;
+                case ActMode.B_2v2: return cfg.UnlockActB;
+                case ActMode.A_2v2: return cfg.UnlockActA;
+                case ActMode.S_2v2: return cfg.UnlockActS;
                 default: return cfg.UnlockActC;
             }
         }

@@ -203,7 +203,7 @@ namespace Dravinix
                         }
                         else
                         {
-                            if (BattleContext.GameMode == GameMode.ObserverInfinite)
+                            if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
                             {
                                 InfiniteBattleCampFlagController camp = MonoSingleton<BattlefieldMgr>.Inst.GameController as InfiniteBattleCampFlagController;
                                 if (camp != null)
@@ -235,7 +235,7 @@ namespace Dravinix
                         // an enemy's loss to the left.
                         if (GameRoomMgr.Inst.IsTeammate(unit))
                         {
-                            if (BattleContext.GameMode == GameMode.ObserverInfinite)
+                            if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
                             {
 
                                 if (unitIsPlayer || attackerIsAAMissile)

@@ -14,9 +14,9 @@ namespace Dravinix
         /// Only these modes are loaded and checked for reminders.
         /// </summary>
         private static GameMode[] relativeModes = new GameMode[] {
-            GameMode.Mode_SpecialForces,
-            GameMode.Mode_Meteorite,
-            GameMode.Mode_VSBattle
+            GameMode.CLG_SC,
+            GameMode.CLG_BB,
+            GameMode.CLG_SDW
         };
 
         public static bool IsRelativeMode(GameMode gameMode)

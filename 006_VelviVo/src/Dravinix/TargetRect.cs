@@ -349,8 +349,7 @@ namespace Dravinix
                 switch (mode)
                 {
                     case GameMode.SingleMission: SetAlias(global::LanguageManager.GetValue("EnemyPlane")); break;
-                    case GameMode.InfiniteBattleCampFlag:
-                    case GameMode.AlphaInfiniteBattleCampFlag:
+                    case GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG:
                         // In camp flag modes, only NPC aircraft are renamed. Player aircraft keep
                         // the alias from their unit.
                         if (unitManager.UnitFlag == (int)InfiniteBattleAircraftFlag.NPC) SetAlias(global::LanguageManager.GetValue("Wingman"));
@@ -376,7 +375,7 @@ namespace Dravinix
 
             AliasText.transform.localPosition = AliasTextPosDefault;
 
-            if (mode == GameMode.InfiniteBattleCampFlag)
+            if (mode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
             {
                 ScoreObj.SetActive(true);
                 // The NPC flag picks both the icon and the fixed score text, 1 for an NPC and 2

@@ -44,7 +44,7 @@ namespace Dravinix
 
         private bool CanHasTargetRect(GameMode gameMode, UnitManager unitManager)
         {
-            if (gameMode == GameMode.InfiniteBattle && unitManager.SpecificType == SpecificType.Flag)
+            if (gameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG && unitManager.SpecificType == SpecificType.Flag)
             {
                 return false;
             }
@@ -114,7 +114,7 @@ namespace Dravinix
                 _targetRects.Add(unitManager.HashCode, targetRect);
             }
 
-            if (BattleContext.GameMode == GameMode.InfiniteBattle && BattlefieldMgr.Inst.GameController)
+            if (BattleContext.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG && BattlefieldMgr.Inst.GameController)
             {
                 var gameController = (BattlefieldMgr.Inst.GameController as InfiniteBattleCampFlagController);
                 foreach (var flag in gameController.FlagKeepers)

@@ -231,13 +231,13 @@ namespace Photon
                     case EF5.GameMode.FriendlyInvitation:
                         GameController = gameObject.AddComponent<PvpController>();
                         break;
-                    case EF5.GameMode.Infinite_CampFlag:
+                    case EF5.GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG:
                         GameController = gameObject.AddComponent<InfiniteBattleCampFlagController>();
                         break;
-                    case EF5.GameMode.Infinite_Melee:
+                    case EF5.GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE:
                         GameController = gameObject.AddComponent<InfiniteBattleSingleScuffleController>();
                         break;
-                    case EF5.GameMode.Infinite_Fleet:
+                    case EF5.GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE:
                         GameController = gameObject.AddComponent<InfiniteBattleFleetStrikeController>();
                         break;
                     case EF5.GameMode.Territory:
@@ -249,7 +249,7 @@ namespace Photon
                     case EF5.GameMode.LtGenVictor:
                         GameController = gameObject.AddComponent<GameCtl_LtGenVictor>();
                         break;
-                    case EF5.GameMode.ScoreChallenge:
+                    case EF5.GameMode.CLG_SC:
                         GameController = gameObject.AddComponent<GameCtl_ScoreChallenge>();
                         break;
                     case EF5.GameMode.Airbase:

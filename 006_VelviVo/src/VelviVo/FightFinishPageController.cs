@@ -112,9 +112,9 @@ namespace VelviVo
                     case GameMode.PHOTON_VER_4V4:
                         gameOverPage = PageHepler.ShowGameOverPage(actMode == ActMode.Normal ? "PopPage_GameOverVersus" : "PopPage_GameOverLevelChallenge");
                         break;
-                    case GameMode.InfiniteBattleCampFlag:
-                    case GameMode.InfiniteBattleSingleScuffle:
-                    case GameMode.InfiniteBattleFleetStrike:
+                    case GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG:
+                    case GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE:
+                    case GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverInfiniteBattle");
                         break;
                     case GameMode.Map_Boss:
@@ -143,9 +143,9 @@ namespace VelviVo
                     case GameMode.LtGenVictor:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverLtGenVictor");
                         break;
-                    case GameMode.LimitActivityCampFlag:
-                    case GameMode.LimitActivitySingleScuffle:
-                    case GameMode.LimitActivityFleetStrike:
+                    case GameMode.CLG_SC:
+                    case GameMode.CLG_BB:
+                    case GameMode.CLG_SDW:
                         gameOverPage = PageHepler.ShowGameOverPage("PopPage_GameOverLimitActivity");
                         break;
                     case GameMode.ChampionsLeague_CampFlag:

@@ -588,7 +588,7 @@ namespace VelviVo
                 {
                     // With no group yet, auto-match first, then open the group page once the
                     // command succeeds.
-                    GroupMgr.GroupAutoMatch(GameMode.GM_CP, displayActMode, CurWin).OnCommandSuccess(t =>
+                    GroupMgr.GroupAutoMatch(GameMode.PHOTON_VER_2V2, displayActMode, CurWin).OnCommandSuccess(t =>
                     {
                         PageMgr.ShowPopPage("PopPage_GroupDetail", PageParam.Hash("title", Title));
                     });
@@ -623,17 +623,17 @@ namespace VelviVo
             PlaneCategory category = (PlaneCategory)(-1);
             switch (aMode)
             {
-                case ActMode.GM_Bomb:
-                    category = PlaneCategory.Bomb;
+                case ActMode.C_2v2:
+                    category = PlaneCategory.C;
                     break;
-                case ActMode.GM_Buffer:
-                    category = PlaneCategory.Buffer;
+                case ActMode.B_2v2:
+                    category = PlaneCategory.B;
                     break;
-                case ActMode.GM_Mine:
-                    category = PlaneCategory.Mine;
+                case ActMode.A_2v2:
+                    category = PlaneCategory.A;
                     break;
-                case ActMode.GM_Confuse:
-                    category = PlaneCategory.Confuse;
+                case ActMode.S_2v2:
+                    category = PlaneCategory.S;
                     break;
             }
             return category;
@@ -697,7 +697,7 @@ namespace VelviVo
                 // With no group, fighting means solo auto-match.
                 if (MonoSingleton<GroupMgr>.Inst.CurrentGroup == null)
                 {
-                    GroupMgr.GroupAutoMatch(GameMode.GM_CP, displayActMode, CurWin, false, true).OnCommandSuccess(t => { });
+                    GroupMgr.GroupAutoMatch(GameMode.PHOTON_VER_2V2, displayActMode, CurWin, false, true).OnCommandSuccess(t => { });
                     return;
                 }
 
@@ -830,7 +830,7 @@ namespace VelviVo
                     {
                         Hide(false);
 
-                        PageMgr.ShowBasePage("PopPage_Versus", PageParam.Hash("GameMode", GameMode.GM_CP,"AutoStart",false));
+                        PageMgr.ShowBasePage("PopPage_Versus", PageParam.Hash("GameMode", GameMode.PHOTON_VER_2V2,"AutoStart",false));
                     }
 
                 }

@@ -141,7 +141,7 @@ namespace VelviVo
                 Result = isVict ? LanguageManager.GetValue("Result_MapComplete") : LanguageManager.GetValue("GAMEOVER");
                 ResultColor = isVict ? new Color32(193, 239, 114, 255) : new Color32(255, 136, 105, 255);
             }
-            else if (gameMode == GameMode.InfiniteBattle)
+            else if (gameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
             {
                 // In this branch a draw is checked before win or lose, because isVict is false for
                 // both draw and loss.
@@ -152,7 +152,7 @@ namespace VelviVo
                     FightStatusDataMgr.GameResult);
                 SubTitle = LanguageManager.GetValue("AirSupremacy_CaptureFlag");
             }
-            else if (gameMode == GameMode.InfiniteBattleSingle)
+            else if (gameMode == GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE)
             {
                 Result = LocalizeUtils.GetInfiniteBattleRankStr(FightStatusDataMgr.InfiniteBattleRank);
                 // Single mode has no win or loss of its own. Ranks 1 to 3 use the victory colour,
@@ -163,7 +163,7 @@ namespace VelviVo
                     GameResult.Win);
                 SubTitle = LanguageManager.GetValue("AirSupremacy_Scuffle");
             }
-            else if (gameMode == GameMode.InfiniteBattleNewPlayer)
+            else if (gameMode == GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE)
             {
                 Result = FightStatusDataMgr.GameResult == GameResult.Draw ? LanguageManager.GetValue("Result_Planish")
                     : isVict ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
@@ -320,7 +320,7 @@ namespace VelviVo
                     dict.Add("_td", territoryController.GetPlayerDamage(ply.HashCode));
                     dict.Add("_tdr", territoryController.GetPlayerBeDamage(ply.HashCode));
                 }
-                else if (FightStatusDataMgr.GameMode == GameMode.InfiniteBattle)
+                else if (FightStatusDataMgr.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
                 {
                     var infiniteController = BattlefieldMgr.Inst.GameController as GameController.InfiniteBattleCampFlagController;
                     dict.Add("_td", infiniteController.GetPlayerDamage(ply.HashCode));
@@ -332,7 +332,7 @@ namespace VelviVo
                     // infinite-battle camp.
                     dict["c"] = ply.InfiniteBattleCamp;
                 }
-                else if (FightStatusDataMgr.GameMode == GameMode.InfiniteBattleSingle)
+                else if (FightStatusDataMgr.GameMode == GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE)
                 {
                     var singleController = BattlefieldMgr.Inst.GameController as GameController.InfiniteBattleSingleScuffleController;
                     dict.Add("_td", singleController.GetPlayerDamage(ply.HashCode));
@@ -340,7 +340,7 @@ namespace VelviVo
                     dict.Add("_lc", ply.TotalLifeCount);
                     dict.Add("_r", singleController.GetPlayerRank(ply.HashCode));
                 }
-                else if (FightStatusDataMgr.GameMode == GameMode.InfiniteBattleNewPlayer)
+                else if (FightStatusDataMgr.GameMode == GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE)
                 {
                     var strikeController = BattlefieldMgr.Inst.GameController as GameController.InfiniteBattleFleetStrikeController;
                     var playerData = strikeController.GetPlayerRecord(ply.HashCode);
@@ -369,19 +369,19 @@ namespace VelviVo
                 {"id", UserProfile.Inst.id},
                 {"w", FightStatusDataMgr.GameResult == GameResult.Win ? 1 : FightStatusDataMgr.GameResult == GameResult.Draw ? 0 : -1}
             };
-            if (FightStatusDataMgr.GameMode == GameMode.InfiniteBattle)
+            if (FightStatusDataMgr.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
             {
                 var infiniteController = BattlefieldMgr.Inst.GameController as GameController.InfiniteBattleCampFlagController;
                 detailDat.Add("_s1", infiniteController.GetCampScore(1));
                 detailDat.Add("_s2", infiniteController.GetCampScore(2));
                 detailDat.Add("_s3", infiniteController.GetCampScore(3));
             }
-            else if (FightStatusDataMgr.GameMode == GameMode.InfiniteBattleNewPlayer)
+            else if (FightStatusDataMgr.GameMode == GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE)
             {
                 detailDat.Add("_s1", FightStatusDataMgr.TeammateScore);
                 detailDat.Add("_s2", FightStatusDataMgr.OpponentScore);
             }
-            else if (FightStatusDataMgr.GameMode != GameMode.InfiniteBattleSingle)
+            else if (FightStatusDataMgr.GameMode != GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE)
             {
                 detailDat.Add("_s1",
                     GameRoomMgr.Inst.MyCamp == Camp.Blue ? FightStatusDataMgr.TeammateScore : FightStatusDataMgr.OpponentScore);

@@ -291,15 +291,15 @@ namespace VelviVo
 
                 // MatchTimeLeft is only set for these three modes; for any other mode it stays
                 // empty as set in OnBringIn.
-                if (group.GameMode == GameMode.AirSupremacy_CTFFirstStrike)
+                if (group.GameMode == GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG)
                 {
                     MatchTimeLeft = MatchSucc ? LanguageManager.GetValue("AceSupBattleEnterTip") : LanguageManager.GetValue("AirSupremacy_CaptureFlagBattleStartTip");
                 }
-                else if (group.GameMode == GameMode.AirSupremacy_GraveyardScuffle)
+                else if (group.GameMode == GameMode.PHOTON_INFINITE_BATTLE_SINGLESCUFFLE)
                 {
                     MatchTimeLeft = MatchSucc ? LanguageManager.GetValue("AceSupBattleEnterTip") : LanguageManager.GetValue("AirSupremacy_ScuffleBattleStartTip");
                 }
-                else if (group.GameMode == GameMode.AirSupremacy_FleetRaid)
+                else if (group.GameMode == GameMode.PHOTON_INFINITE_BATTLE_FLEETSTRIKE)
                 {
                     MatchTimeLeft = MatchSucc ? LanguageManager.GetValue("AceSupBattleEnterTip") : LanguageManager.GetValue("AirSupremacy_FleetRaidStartTip");
                 }

@@ -183,7 +183,7 @@ namespace VelviVo
                 MatchBeginText = string.Empty;
                 // One-on-one style modes use a single slot per side, and all other slots are
                 // hidden.
-                if (gameMode == GameMode.PHOTON_VER_1V1 || gameMode == GameMode.ChampionsLeague || gameMode == GameMode.ChampionsLeague_Group
+                if (gameMode == GameMode.PHOTON_VER_1V1 || gameMode == GameMode.CLG_SC || gameMode == GameMode.ChampionsLeague || gameMode == GameMode.ChampionsLeague_Group
                     || gameMode == GameMode.ChampionsLeague_Final
                     || gameMode == GameMode.ChampionsLeague_1v1 || gameMode == GameMode.ChampionsLeague_1v1_Normal
                     || gameMode == GameMode.ChampionsLeague_1v1_Final

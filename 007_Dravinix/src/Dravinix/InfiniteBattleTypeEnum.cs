@@ -11,15 +11,15 @@ namespace Dravinix
 		// Named by the game's files; not listed above.
 		Battle = 4,
 		CAMP_FLAG = CampFlag,
-		CampFlagInfiniteBattle = 5,
+		CampFlagInfiniteBattle = CampFlag,
 		EndlessTower = 6,
 		FLEET_STRIKE = FleetStrike,
-		FleetStrikeInfiniteBattle = 7,
-		IBT_CaptureFlag = 8,
-		IBT_FleetRaid = 9,
-		IBT_Scuffle = 10,
+		FleetStrikeInfiniteBattle = FleetStrike,
+		IBT_CaptureFlag = CampFlag,
+		IBT_FleetRaid = FleetStrike,
+		IBT_Scuffle = SingleScuffle,
 		SINGLE_SCUFFLE = SingleScuffle,
-		SingleScuffleInfiniteBattle = 11,
+		SingleScuffleInfiniteBattle = SingleScuffle,
 		TimeLimit = 12,
 	}
 }

@@ -19,18 +19,18 @@ namespace Dravinix.BattleResultCalc
             GameResult gameResult = GameResult.DRAW;
             if (blueTeamScore > redTeamScore)
             {
-                gameResult = curCamp == Camp.CAMP_BLUE ? GameResult.WIN : GameResult.LOSE;
+                gameResult = curCamp == Camp.Blue ? GameResult.WIN : GameResult.LOSE;
             }
             else if (redTeamScore > blueTeamScore)
             {
-                gameResult = curCamp == Camp.CAMP_RED ? GameResult.WIN : GameResult.LOSE;
+                gameResult = curCamp == Camp.Red ? GameResult.WIN : GameResult.LOSE;
             }
 
             battleResultData.GameResult = gameResult;
-            battleResultData.TeammateScore = curCamp == Camp.CAMP_BLUE ? blueTeamScore : redTeamScore;
+            battleResultData.TeammateScore = curCamp == Camp.Blue ? blueTeamScore : redTeamScore;
             // This is the mirror of TeammateScore, so a camp that is neither blue nor red gets red
             // as both its own score and the opponent's.
-            battleResultData.OpponentScore = curCamp == Camp.CAMP_RED ? blueTeamScore : redTeamScore;
+            battleResultData.OpponentScore = curCamp == Camp.Red ? blueTeamScore : redTeamScore;
             
             return battleResultData;
         }
