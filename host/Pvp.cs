@@ -102,6 +102,13 @@ namespace Host
         // page and reads its round stakes; stakes gold on the attacker of the first round open to stakes (the gold picker,
         // then the confirmation), sees the stake on the round; closes both.
         static object _stakedRound;
+        // The round's row as the stake page lists it now (the page makes its rows anew as the profile changes).
+        static object StakeRound(object row)
+        {
+            var battle = ((Dravinix.Realtime.CLGroup)row.GetType().GetField("Group").GetValue(row)).BattleId;
+            var round = ShownPage("VelviVo.PopPage_ChampionsRoundStake");
+            return round == null ? row : Items(round, "Eight2FourList").Find(item => ((Dravinix.Realtime.CLGroup)item.GetType().GetField("Group").GetValue(item))?.BattleId == battle) ?? row;
+        }
         static bool ChampionsJob(Component main)
         {
             switch (JobStep)
@@ -131,10 +138,10 @@ namespace Host
                     Tap(gold, "OnTapSure");
                     break;
                 case 4 when ShownPage("VelviVo.DialogPage") is Component dialog:
-                    Say("the player confirms the stake on DialogPage");
-                    Tap(dialog, "OnTapRightBtn");
+                    Say($"DialogPage asks \"{Value(dialog, "Message")}\"; the player taps {Value(dialog, "CenterBtnTxt")}");
+                    Tap(dialog, "OnTapCenterBtn");
                     break;
-                case 5 when ShownPage("VelviVo.DialogPage") == null && (_stakedRound == null || (int)Value(_stakedRound, "AttackerStakeCoin") > 0) && ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake:
+                case 5 when ShownPage("VelviVo.DialogPage") == null && (_stakedRound == null || (int)Value(_stakedRound = StakeRound(_stakedRound), "AttackerStakeCoin") > 0) && ShownPage("VelviVo.PopPage_ChampionsStake") is Component stake:
                     if (_stakedRound != null)
                         Say($"PopPage_ChampionsRoundStake shows the stake: {Value(_stakedRound, "AttackerStakeCoin")} gold on the attacker ({Value(_stakedRound, "AttackerStakeCnt")} stake(s)), "
                             + $"open to stakes {Value(_stakedRound, "CanStake")}; the player closes it");

@@ -19,6 +19,7 @@ namespace Host
             "v6" => PlayMissionEvent("VelviVo.PopPage_CPA", "OnTapFight"),
             "v7" => PlayMissionEvent("VelviVo.PopPage_CLGSC", "OnTapFight"),
             "v8" => PlayInfiniteBattle(),
+            "v9" => PlayAirbase(),
             _ => null,
         };
 
@@ -125,6 +126,24 @@ namespace Host
                 case 5 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
                     _placeStep = 0;
                     return true;
+                default: return false;
+            }
+            _placeStep++;
+            return false;
+        }
+    }
+
+    public static partial class Program
+    {
+        // The airbase (v9): the building's bubble offers to enter the player's airbase; the player enters it.
+        static bool PlayAirbase()
+        {
+            switch (_placeStep)
+            {
+                case 0 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog:
+                    Say($"the airbase's bubble shows \"{Value(dialog, "Title")}\"; the player taps enter");
+                    Tap(dialog, "OnTapAttackBtn");
+                    break;
                 default: return false;
             }
             _placeStep++;

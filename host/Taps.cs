@@ -180,7 +180,7 @@ namespace Host
                     Console.WriteLine($"host: MapUIPage shows the mission {(building is VelviVo.UGUIMapBuilding_Common ? Value(building, "BuildingData") : building.GetType().Name + " at " + building.name)}; the player taps it (frame {EngineLoop.FrameCount})");
                     Tap(building, "OnTapBuilding");
                     break;
-                case 31 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog:
+                case 31 when ShownPage("VelviVo.UGUIMapDialog_Common") is Component dialog && Building(Missions[_mission]) is VelviVo.UGUIMapBuilding_Common:
                     var mission = (Dravinix.MapBuilding_Common)Value(Building(Missions[_mission]), "BuildingData");
                     Console.WriteLine($"host: mode chosen: {mission.GameMode} level {mission.MatchLevel} at {mission.PosId} (\"{Value(dialog, "Title")}\"); the player taps attack (frame {EngineLoop.FrameCount})");
                     Tap(dialog, "OnTapAttackBtn");

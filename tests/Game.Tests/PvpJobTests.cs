@@ -122,10 +122,10 @@ namespace Game.Tests
     
         // The event's page joins through the game-server stand-in: the week's event and its period open now come back into
         // the player's profile; a posted battle result the room reports won counts the next stage, a lost one does not.
-        [Fact]
-        public void JoiningAMissionEventRecordsItsPeriodAndOnlyAWonRoomResultCountsAStage()
+        // A new player signed in to the game-server stand-in (port 27231), its data imported as the game's client does.
+        static GameServerStandIn.GameServer SignIn()
         {
-            using var server = GameServerStandIn.GameServer.Start(27231);
+            var server = GameServerStandIn.GameServer.Start(27231);
             EngineLoop.Reset();
             Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
             Loader.Init();
@@ -136,7 +136,21 @@ namespace Game.Tests
             ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"pvp-test\",\"url\":\"http://127.0.0.1:27231/index\"}]}"));
             GameConfig.ServerId = "pvp-test";
             Assert.True(JobWait.Wait(Client.Request("Login", new Dictionary<string, object>(), "pvp-device")).Success);
+            return server;
+        }
 
+        static JsonRPCResult Post(string method, params object[] args) => JobWait.Wait(Client.Request(method, args));
+
+        // A room's result as the room's server posts it: the player (hash 1, this client) and one opponent (hash 2).
+        static string Result(string mode, int myCamp, string act, int blue, int red, params (int Killer, int Victim)[] kills) =>
+            $"{{\"GameMode\":\"{mode}\",\"MissionID\":0,\"idMap\":{{\"1\":\"local_x_{ClientData.PlayerId}\",\"2\":\"robot_1\"}},"
+            + $"\"Players\":{{\"1\":{{\"c\":{myCamp},\"md\":{ProfileMgr.MedalProfile.GetCurrentSeasonMedal()},\"act\":\"{act}\",\"_pt\":0}},\"2\":{{\"c\":{3 - myCamp},\"md\":0,\"act\":\"{act}\",\"_pt\":0}}}},"
+            + $"\"Battle\":{{\"Blue\":{blue},\"Red\":{red},\"Win\":0}},\"Events\":[{string.Join(",", kills.Select(k => $"{{\"e\":100,\"p1\":{k.Killer},\"p2\":{k.Victim}}}"))}]}}";
+
+        [Fact]
+        public void JoiningAMissionEventRecordsItsPeriodAndOnlyAWonRoomResultCountsAStage()
+        {
+            using var server = SignIn();
             ProfileMgr.GM_ColSatoProfile.JoinColSato();
             for (int i = 0; i < 200 && !ProfileMgr.GM_ColSatoProfile.IsJoined(); i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
             Assert.True(ProfileMgr.GM_ColSatoProfile.IsJoined());
@@ -147,6 +161,130 @@ namespace Game.Tests
             Assert.Equal(0, ProfileMgr.GM_ColSatoProfile.Stage);
             Assert.True(JobWait.Wait(Client.Request("CalcPhotonBattleResult", Status(1), 2L, "sign")).Success);
             Assert.Equal(1, ProfileMgr.GM_ColSatoProfile.Stage);
+        }
+
+        // The PvP result is settled at the server as the game's own result calculation shows it on the result page: a 1v1
+        // win brings the rank table's kill and win gold, the win experience and the medals; a loss costs medals (at
+        // least 2); past the misc table's count of rewarded wins a day, a win brings the kill gold alone.
+        [Fact]
+        public void AVersusResultIsSettledAtTheServerAsTheResultPageShowsIt()
+        {
+            using var server = SignIn();
+            int Gold() => ProfileMgr.GetResAmount("gold");
+            BattleResultDataPvpMode Shown(string result) => (BattleResultDataPvpMode)BattleResultCalc_Pvp.CalcResult((Dictionary<string, object>)Json.Deserialize(result), 1);
+
+            var win = Result("PHOTON_VER_1V1", 2, "None", 1, 0, (1, 2));
+            var shown = Shown(win);
+            int gold = Gold();
+            Assert.True(Post("CalcPhotonBattleResult", win, 1L, "sign").Success);
+            Assert.Equal((gold + shown.GetRewardCnt("gold"), shown.Medal), (Gold(), ProfileMgr.MedalProfile.GetCurrentSeasonMedal()));
+            Assert.Equal((150, 20), (shown.GetRewardCnt("gold"), shown.Medal));
+
+            var loss = Result("PHOTON_VER_1V1", 2, "None", 0, 1);
+            Assert.Equal(-2, Shown(loss).Medal);
+            Assert.True(Post("CalcPhotonBattleResult", loss, 2L, "sign").Success);
+            Assert.Equal(18, ProfileMgr.MedalProfile.GetCurrentSeasonMedal());
+
+            for (int i = 1; i < CfgDataCollection.GetMiscCfgData().MaxRwdTimesEveryDay; i++) Assert.True(Post("CalcPhotonBattleResult", win, 3L + i, "sign").Success);
+            Assert.Equal(CfgDataCollection.GetMiscCfgData().MaxRwdTimesEveryDay, ProfileMgr.BattleRecordProfile.DailyWinPvpCnt);
+            gold = Gold();
+            Assert.Equal(-1, Shown(Result("PHOTON_VER_1V1", 2, "None", 1, 0, (1, 2))).VicGold);
+            Assert.True(Post("CalcPhotonBattleResult", Result("PHOTON_VER_1V1", 2, "None", 1, 0, (1, 2)), 99L, "sign").Success);
+            Assert.Equal(gold + 50, Gold());
+        }
+
+        // The infinite battle's round today is the camp-flag round of class C (the season of its table), flown in an online
+        // room by three camps: each actor and unit carries its camp; once loaded, the flags stand at their bases; a plane
+        // that captures a flag scores for its camp, all are told the camp and the flag, which no one can capture again
+        // while it revives; the result's camp and player scores rank the camps as the game's result calculation reads them.
+        [Fact]
+        public void ACampFlagRoomsFlagsAreCapturedOnceEachAndScoreForTheCapturingCamp()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            new GameObject("TimeManager", typeof(TimeManager));
+            var round = CfgDataCollection.GetInfiniteBattleCfgData().CheckActiveSeason()?.CheckActiveItem();
+            Assert.Equal((GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG, PlaneCategory.C, 1), (round?.GetGameMode(), round?.BattlePlaneCategory, round?.MinSelectPlaneCnt));
+
+            string Camp(string actor, int camp) => actor.Insert(1, $"\"campId\":{camp},");
+            var got = JoinRoom("{\"terrain\":\"HY\",\"gameMode\":201,\"actors\":[" + Camp(Actor("Blue", false, Me, "Pilot"), 1) + "," + Camp(Actor("Blue", true, "robot_1", "AI 1"), 2) + ","
+                + Camp(Actor("Blue", true, "robot_2", "AI 2"), 3) + "]}", out var leave);
+            try
+            {
+                var actors = (Dictionary<byte, object>[])((Dictionary<byte, object>)Next(got, PlaneEventCode.StartLoadBattlefield))[0];
+                Assert.Equal(new[] { 1, 2, 3 }, actors.Select(a => a.Get<int>(77)));
+                PhotonClient.RaiseEvent(PlaneEventCode.BattleSceneLoaded);
+                var units = (Dictionary<byte, object>[])Next(got, PlaneEventCode.UnitsJoinBattlefield);
+                var flags = (object[])Next(got, PlaneEventCode.UpdateBattleFlagBase);
+                Assert.All((BattleFlag[])flags[0], f => Assert.Equal(BattleFlagStatus.AtTheBase, f.flagStatus));
+                Assert.Equal(3, ((BattleFlagBase[])flags[1]).Length);
+                byte me = units[0].Get<byte>(186), robot = units[1].Get<byte>(186), other = units[2].Get<byte>(186);
+
+                PhotonClient.RaiseEvent(PlaneEventCode.CaptureFlag, new Dictionary<byte, object> { [186] = robot, [107] = 0 });
+                Assert.Equal(2, (int)Next(got, PlaneEventCode.CaptureFlag));
+                Assert.Equal(BattleFlagStatus.ReviveIng, ((BattleFlag[])Next(got, PlaneEventCode.UpdateBattleFlag))[0].flagStatus);
+                PhotonClient.RaiseEvent(PlaneEventCode.CaptureFlag, new Dictionary<byte, object> { [186] = other, [107] = 0 });
+                for (int i = 0; i < 10; i++) EngineLoop.Step();
+                Assert.DoesNotContain(got, e => e.Code == PlaneEventCode.CaptureFlag);
+
+                ShootDown(robot, me, units[1].Get<float>(103));
+                ShootDown(other, me, units[2].Get<float>(103));
+                var status = (Dictionary<string, object>)Json.Deserialize((string)((object[])Next(got, PlaneEventCode.GameOverAndPostResult))[0]);
+                var battle = (Dictionary<string, object>)status["Battle"];
+                Assert.Equal(1, ((Dictionary<string, object>)battle["CaptureFlagCntDict"]).Get(robot.ToString(), 0));
+                var camps = ((List<object>)battle["CampScoreList"]).Cast<Dictionary<string, object>>().ToList();
+                Assert.Equal(camps.OrderByDescending(c => c.Get("Score", 0)).Select(c => c.Get("Owner", 0)), camps.Select(c => c.Get("Owner", 0)));
+                Assert.Equal(CfgDataCollection.GetInfiniteBattleCampFlagCfgData().CaptureFlagScore, camps.Single(c => c.Get("Owner", 0) == 2).Get("Score", 0));
+                var result = BattleResultCalc_InfiniteBattle.CalcResult((string)status["GameMode"], status, me);
+                Assert.Equal((2 * CfgDataCollection.GetInfiniteBattleCampFlagCfgData().KillGold, camps.FindIndex(c => c.Get("Owner", 0) == 1) + 1), (result.KillGold, result.CampRank));
+            }
+            finally { leave(); }
+        }
+
+        // The paid activities on the map (v6, v7): the limited-time activity's score challenge and the common pay activity's
+        // class challenge are joined for free the first time and at the ticket's price after; a room's result counts a win
+        // or a loss in the activity the player joined (the score challenge by the room's mode, the class challenge by the
+        // player's act mode), as the activity's page reads them.
+        [Fact]
+        public void PaidActivitiesAreJoinedFreeFirstAndCountTheirRoomsWinsAndLosses()
+        {
+            using var server = SignIn();
+            void Wait(Func<bool> done) { for (int i = 0; i < 200 && !done(); i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); } }
+            LimitedTimeActivityRecordItem Challenge() => ProfileMgr.LimitedTimeActivityProfile.GetRecord(GameMode.CLG_SC);   // the profile's records are made anew at each load
+            CommonPayActivityRecordItem ClassChallenge() => ProfileMgr.CommonPayActivityProfile.GetActModeRecord(ActMode.C_2v2);
+            Assert.Equal(0, Challenge().GetJoinPrice().CostValue);
+            Challenge().JoinActivity();
+            Wait(() => Challenge().IsJoined());
+            Assert.True(Challenge().IsJoined());
+            Assert.Equal(("gold", 100), (Challenge().GetJoinPrice().CostType, Challenge().GetJoinPrice().CostValue));
+            Assert.True(Post("CalcPhotonBattleResult", Result("CLG_SC", 2, "None", 1, 0, (1, 2)), 1L, "sign").Success);
+            Assert.Equal((1, 0), (Challenge().SuccessCnt, Challenge().FailCnt));
+
+            Assert.Equal(PlaneCategory.C, VelviVo.PopPage_CPA.GetTargetPlaneCategory(ActMode.C_2v2));
+            Assert.True(Post("MapLogic:JoinCommonPayActivity", ActMode.C_2v2.ToString()).Success);
+            Assert.True(ClassChallenge().IsJoined());
+            Assert.True(Post("CalcPhotonBattleResult", Result("PHOTON_VER_2V2", 2, "C_2v2", 0, 1), 2L, "sign").Success);
+            Assert.Equal((0, 1), (ClassChallenge().SuccessCnt, ClassChallenge().FailCnt));
+            Assert.False(Post("MapLogic:JoinLTAct", "CLG_BB").Success);
+        }
+
+        // The Champions League's stake: a stake of gold on a player of a league round is taken from the player's gold and
+        // kept at the server, and comes back as the profile's stake on that round, counted on the player staked on; a
+        // second stake on the same round is refused by the game before it is sent.
+        [Fact]
+        public void ALeagueStakeTakesItsGoldOnceARound()
+        {
+            using var server = SignIn();
+            const int battle = 824030;
+            int gold = ProfileMgr.GetResAmount("gold");
+            ProfileMgr.ChampionsLeagueProfile.StakeGroup(battle, 1, ChampionsLeagueStakeType.Gold, 100);
+            for (int i = 0; i < 200 && ProfileMgr.ChampionsLeagueProfile.GetChampionsLeagueStake(battle, ChampionsLeagueStakeType.Gold, 1) == null; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            var stake = ProfileMgr.ChampionsLeagueProfile.GetChampionsLeagueStake(battle, ChampionsLeagueStakeType.Gold, 1);
+            Assert.Equal((1, 100, Dravinix.Realtime.ChampionsLeague_GroupType.GroupCompetition_A, 82403), (stake.StakePlayerId, stake.StakeGold, stake.GroupType, stake.Stage));
+            Assert.Equal((gold - 100, 1), (ProfileMgr.GetResAmount("gold"), ProfileMgr.ChampionsLeagueProfile.GetChampionsLeagueStakeCnt(battle, 1)));
+            ProfileMgr.ChampionsLeagueProfile.StakeGroup(battle, 2, ChampionsLeagueStakeType.Gold, 100);
+            for (int i = 0; i < 20; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            Assert.Equal(gold - 100, ProfileMgr.GetResAmount("gold"));
         }
     }
 }

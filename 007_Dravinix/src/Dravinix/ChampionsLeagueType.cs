@@ -8,14 +8,14 @@ namespace Dravinix
 		RoundStake = 1, //决策战投注
 		RankOneStake = 2, //冠英杯第一名投注
 		// Named by the game's files; not listed above.
-		Basic = 3,
-		Champion = 4,
-		Gold = 5,
-		Rank = 6,
-		ScoreRank = 7,
-		Win = 8,
-		byChanmpions = 9,
-		byGroup = 10,
+		Basic = RoundStake,
+		Champion = RankOneStake,
+		Gold = RoundStake,
+		Rank = RankOneStake,
+		ScoreRank = RankOneStake,
+		Win = RoundStake,
+		byChanmpions = RankOneStake,
+		byGroup = RoundStake,
 	}
 
 	public enum ChampionsLeagueStakeResultType
