@@ -25,16 +25,7 @@ namespace Game.Tests
 
         void SignIn()
         {
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            Loader.Init();
-            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
-            Identifys.SetUserToken("activities-token", "0");
-            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tips.Add, blocked => { });
-            new GameObject("TimeManager", typeof(TimeManager));
-            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"activities-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
-            GameConfig.ServerId = "activities-test";
-            Assert.True(Call("Login", new Dictionary<string, object>(), "activities-device-" + System.Guid.NewGuid()).Success);
+            GameSignIn.Login(Port, "activities", "activities-device-" + System.Guid.NewGuid(), tips.Add);
         }
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));

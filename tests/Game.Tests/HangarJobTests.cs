@@ -190,16 +190,7 @@ namespace Game.Tests
 
         static void Boot()
         {
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            Loader.Init();
-            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tip => { }, block => { });
-            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1's Init
-            new GameObject("TimeManager", typeof(TimeManager));
-            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"hangar-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
-            GameConfig.ServerId = "hangar-test";
-            Identifys.SetUserToken("hangar-token-" + Guid.NewGuid().ToString("N"), "0");
-            Assert.True(JobWait.Wait(Client.BlockedRequest("Login", new Dictionary<string, object>(), Guid.NewGuid().ToString("N"))).Success);
+            GameSignIn.Login(Port, "hangar", Guid.NewGuid().ToString("N"));
         }
 
         [Fact]

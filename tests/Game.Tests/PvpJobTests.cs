@@ -126,16 +126,7 @@ namespace Game.Tests
         static GameServerStandIn.GameServer SignIn()
         {
             var server = GameServerStandIn.GameServer.Start(27231);
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            Loader.Init();
-            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
-            Identifys.SetUserToken("pvp-token", "0");
-            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tip => { }, on => { });
-            new GameObject("TimeManager", typeof(TimeManager));
-            ServerConfig.SetServerAddress(JObject.Parse("{\"ServerList\":[{\"id\":\"pvp-test\",\"url\":\"http://127.0.0.1:27231/index\"}]}"));
-            GameConfig.ServerId = "pvp-test";
-            Assert.True(JobWait.Wait(Client.Request("Login", new Dictionary<string, object>(), "pvp-device")).Success);
+            GameSignIn.Login(27231, "pvp", "pvp-device");
             return server;
         }
 

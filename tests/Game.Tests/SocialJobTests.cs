@@ -22,18 +22,9 @@ namespace Game.Tests
         // Config, the RPC client and the profile import as Level1 sets them up, and the player signed in on the stand-in.
         static void SignIn(string device)
         {
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            Loader.Init();
-            FilterWordManager.Init();
             ClientData.TeamId = 0;
-            Identifys.SetUserToken("social-token", "0");
-            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // Level1's, before the import
-            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tip => { }, block => { });
-            new GameObject("TimeManager", typeof(TimeManager));
-            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"social-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
-            GameConfig.ServerId = "social-test";
-            Assert.True(Call("Login", new Dictionary<string, object>(), device).Success);
+            GameSignIn.Login(Port, "social", device);
+            FilterWordManager.Init();
             // The tips the pages show (TipsMgr loads the tip's prefab and shows it under TipsParent).
             new GameObject("TipsParent", typeof(RectTransform));
             TipsMgr.UIPrefabLoader = name =>

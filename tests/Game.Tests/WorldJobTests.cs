@@ -33,16 +33,7 @@ namespace Game.Tests
 
         void SignIn()
         {
-            EngineLoop.Reset();
-            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
-            Loader.Init();
-            typeof(ProfileMgr).Assembly.GetType("Dravinix.UserProfile").GetMethod("Init").Invoke(null, null);   // as Level1 does, before the first import
-            Identifys.SetUserToken("world-token", "0");
-            AsyncRPCHelper.Init(ProfileMgr.ImportGameData, (code, msg) => { }, tips.Add, blocked => { });
-            new GameObject("TimeManager", typeof(TimeManager));
-            ServerConfig.SetServerAddress(JObject.Parse($"{{\"ServerList\":[{{\"id\":\"world-test\",\"url\":\"http://127.0.0.1:{Port}/index\"}}]}}"));
-            GameConfig.ServerId = "world-test";
-            Assert.True(Call("Login", new Dictionary<string, object>(), "world-device-" + System.Guid.NewGuid()).Success);
+            GameSignIn.Login(Port, "world", "world-device-" + System.Guid.NewGuid(), tips.Add);
         }
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
