@@ -2632,9 +2632,7 @@ namespace GA
             var eggCfg = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
             var iapCfgData = CfgDataCollection.GetIAPProductCfgData();
             var iapProduct = iapCfgData.GetProductByPrimaryKey(primaryKey);
-            // iapProduct is dereferenced without a check, so an unknown key throws, including the
-            // default key 0 if it is not in the table.
-            if (eggCfg != null && eggCfg.GiftList.Contains(iapProduct.PrimaryKey)) // 蛋机冲刺礼包
+            if (eggCfg != null && eggCfg.GiftList.Contains(primaryKey)) // 蛋机冲刺礼包
             {
                 GA_EggPlane_BuyIAP(iapProduct.PrimaryKey);
             }
