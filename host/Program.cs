@@ -37,6 +37,7 @@ namespace Host
             EngineLoop.RegisterScene(1, "Level1", BuildLevel1);
             EngineLoop.RegisterScene(2, "Level2_3D", BuildLevel2);
             RegisterBattleScenes();
+            RegisterAirbaseScenes();
             EngineLoop.RunRuntimeInitializeMethods(GameAssembly);
             YooAsset.AssetProvider.Resolver = ResolveBattlePrefab;
             // The confirm dialog's prefab (DialogPage.Show opens "ConfirmPage") carries the DialogPage component.

@@ -36,6 +36,7 @@ namespace Host
                          ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
                 YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_" + prefab, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_" + building).AssetObject);
             RegisterFlagPrefabs();
+            RegisterAirbasePrefabs();
         }
 
         // The camp-flag battle's flag and the light at its base: the flag's cloth renders the camp's texture and its trigger

@@ -135,7 +135,8 @@ namespace Host
 
     public static partial class Program
     {
-        // The airbase (v9): the building's bubble offers to enter the player's airbase; the player enters it.
+        // The airbase (v9): the building's bubble offers to enter the player's airbase; the player enters it, reads its
+        // page and goes back to the map.
         static bool PlayAirbase()
         {
             switch (_placeStep)
@@ -144,6 +145,13 @@ namespace Host
                     Say($"the airbase's bubble shows \"{Value(dialog, "Title")}\"; the player taps enter");
                     Tap(dialog, "OnTapAttackBtn");
                     break;
+                case 1 when ShownPage("VelviVo.AirbasePage") is Component airbase && ShownPage("VelviVo.LoadingPage") == null:
+                    Say($"AirbasePage shows {Value(airbase, "UserAlias")}'s airbase, level {Value(airbase, "Level")}, season score {Value(airbase, "SeasonScore")}; the player taps back");
+                    Tap(airbase, "OnTapBack");
+                    break;
+                case 2 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
+                    _placeStep = 0;
+                    return true;
                 default: return false;
             }
             _placeStep++;

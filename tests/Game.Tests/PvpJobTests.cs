@@ -286,5 +286,25 @@ namespace Game.Tests
             for (int i = 0; i < 20; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
             Assert.Equal(gold - 100, ProfileMgr.GetResAmount("gold"));
         }
+
+        // The map's airbase (v9): once the stand-in answers the building's refresh (AirbaseLogic:RefreshAllFacilities), the
+        // airbase scene as the host builds it sets the season cup on its site (the slot table's) and shows the player's
+        // AirbasePage with the player's alias and season score.
+        [Fact]
+        public void TheAirbaseBuildingEntersThePlayersAirbasePage()
+        {
+            using var server = SignIn();
+            Assert.True(JobWait.Wait(ProfileMgr.AirbaseProfile.RequestRefreshAllFacilities(true)).Success);
+            ProfileMgr.LocalUserProfile.ImportLocalUserData();   // as Level1 does
+            new GameObject("AudioManager", typeof(AudioSource), typeof(BGMController));   // the start's music player, started
+            EngineLoop.Step();
+            var host = typeof(Host.Program);
+            host.GetMethod("RegisterAirbasePrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            host.GetMethod("BuildLevel2Airbase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { default(UnityEngine.SceneManagement.Scene) });
+            for (int i = 0; i < 100 && VelviVo.PageMgr.GetExistedPage("AirbasePage") == null; i++) EngineLoop.Step();
+            var page = (VelviVo.AirbasePage)VelviVo.PageMgr.GetExistedPage("AirbasePage");
+            Assert.Equal(("Pilot" + ClientData.PlayerId, "0"), (page.UserAlias, page.SeasonScore));   // the stand-in names a new player so
+            Assert.NotNull(MonoSingleton<AirbaseFacilitySiteMgr>.Inst.FindSite((int)AirbaseFacilityType.Cup).GetComponentInChildren<AirbaseCupFacility>());
+        }
     }
 }

@@ -228,6 +228,21 @@ namespace Dravinix
 
         #endregion
 
+        // The base's collections, empty until the server's profile fills them.
+        public AirbaseProfile()
+        {
+            challengeData = new List<AirbaseChallengeData>();
+            beChallengedData = new List<AirbaseChallengeData>();
+            DefensePlanes = new List<string>();
+            DefenseWeapons = new List<string>();
+            AttackPlanes = new List<string>();
+            AttackWeapons = new List<string>();
+            FacilityId2CupResId = new Dictionary<int, string>();
+            Facility = new Dictionary<int, AirbaseFacilityData>();
+            Node = new Dictionary<int, int>();
+            Buff = new Dictionary<int, float>();
+        }
+
         public readonly List<string> DefensePlanes;
         public readonly List<string> DefenseWeapons;
         public readonly List<string> AttackPlanes;

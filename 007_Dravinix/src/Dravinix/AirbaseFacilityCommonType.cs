@@ -139,7 +139,7 @@ namespace Dravinix
 		TypeUnion = 389,
 		elBase_chip = 393,
 		TypeGuide = 375,
-		奖杯 = 401,
+		奖杯 = Cup,
 		Missilestation = 349,
 		云爆弹 = 394,
 		仓库 = 395,
