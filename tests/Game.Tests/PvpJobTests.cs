@@ -268,13 +268,15 @@ namespace Game.Tests
             Assert.False(Post("MapLogic:JoinLTAct", "CLG_BB").Success);
         }
 
-        // The Champions League's stake: a stake of gold on a player of a league round is taken from the player's gold and
-        // kept at the server, and comes back as the profile's stake on that round, counted on the player staked on; a
-        // second stake on the same round is refused by the game before it is sent.
+        // The Champions League's stake: the tables' season is now in its group stage, whose rounds take stakes; a stake of
+        // gold on a player of a league round is taken from the player's gold and kept at the server, and comes back as the
+        // profile's stake on that round, counted on the player staked on; a second stake on the same round is refused by
+        // the game before it is sent.
         [Fact]
         public void ALeagueStakeTakesItsGoldOnceARound()
         {
             using var server = SignIn();
+            Assert.True(CfgDataCollection.GetChampionsLeagueCfgData().CheckActiveSeason()?.IsInGroupCompetition());
             const int battle = 824030;
             int gold = ProfileMgr.GetResAmount("gold");
             ProfileMgr.ChampionsLeagueProfile.StakeGroup(battle, 1, ChampionsLeagueStakeType.Gold, 100);
