@@ -153,6 +153,9 @@ namespace Host
         static string PlaneLine(MainPage main) =>
             $"MainPage shows {main.CurrentPlane} \"{main.CurrentPlaneName}\" {main.CurPlaneClass} {main.CurPlaneScore} state {(PlaneState)main.CurPlaneState} cost {main.CostVal} {Economy(main)}";
 
+        // The plane the player flies, turned back to after a job that shows another.
+        static string _homePlane;
+
         // A locked plane's notice: the player picks the plane the medals have not unlocked yet and taps its lock.
         static bool LockedJob(Component main)
         {
@@ -161,7 +164,7 @@ namespace Host
             var plane = TypedOr("plane", "C03");
             switch (JobStep)
             {
-                case 0 when page != null && PickPlane(page, plane):
+                case 0 when page != null && (_homePlane ??= page.CurrentPlane) != null && PickPlane(page, plane):
                     Say(PlaneLine(page) + $", \"{page.PlaneLockCondition}\"; the player taps the lock");
                     Tap(main, "ShowPlaneLockedPage");
                     break;
@@ -170,8 +173,9 @@ namespace Host
                     Say("the player taps OK on DialogPage");
                     Tap(dialog, "OnTapCenterBtn");
                     break;
-                case 2 when main != null && ShownPage("VelviVo.DialogPage") == null:
-                    Say("back on MainPage");
+                case 2 when page != null && ShownPage("VelviVo.DialogPage") == null && PickPlane(page, _homePlane):
+                    _homePlane = null;
+                    Say("back on MainPage, on " + page.CurrentPlane);
                     return true;
                 default: return false;
             }
@@ -221,7 +225,7 @@ namespace Host
             var plane = TypedOr("plane", "B02");
             switch (JobStep)
             {
-                case 0 when page != null && PickPlane(page, plane):
+                case 0 when page != null && (_homePlane ??= page.CurrentPlane) != null && PickPlane(page, plane):
                     Say(PlaneLine(page) + "; the player taps buy");
                     Tap(main, "ShowBuyPlanePage");
                     break;
@@ -239,7 +243,8 @@ namespace Host
                     Say($"the plane {plane} is owned: {Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(plane)}; the player taps close on PopPage_PlaneInfo");
                     Tap(info, "OnTapClose");
                     break;
-                case 4 when page != null && ShownPage("VelviVo.PopPage_PlaneInfo") == null:
+                case 4 when page != null && ShownPage("VelviVo.PopPage_PlaneInfo") == null && PickPlane(page, _homePlane):
+                    _homePlane = null;
                     Say(PlaneLine(page));
                     return true;
                 default: return false;
