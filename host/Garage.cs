@@ -32,6 +32,7 @@ namespace Host
             for (int i = 1; i <= 9; i++) Child(places.transform, "p" + i).transform.localPosition = new Vector3(100 * i, 100, 0);
             // The buildings the game puts on the map itself (MapBuildingProfile's fixed buildings: DrGhost at v3 … the airbase at v9).
             for (int i = 3; i <= 9; i++) Child(places.transform, "v" + i).transform.localPosition = new Vector3(100 * i, 300, 0);
+            AddAirbaseEnemyPlaces(places.transform);
             AddGameComponent(places, "Dravinix.MapBuildingPosMgr");
             places.SetActive(true);
             AddGameComponent(Child(mapRect, "UGUIMapBuildingMgr"), "VelviVo.UGUIMapBuildingMgr");

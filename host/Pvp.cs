@@ -31,9 +31,9 @@ namespace Host
             WireButtons((GameObject)ResolvePagePrefab("ui_prefab_PopPage_Choose", typeof(GameObject)), "VelviVo.PopPage_Choose", "ConfirmSelect");
             // The plane picker's page with its fixed tabs.
             ((GameObject)ResolvePagePrefab("ui_prefab_Choose_PlanePage", typeof(GameObject))).AddComponent<PrefabRows>();
-            // The buildings the game puts on the map at v4…v9, each prefab carrying its building's class.
+            // The buildings the game puts on the map at v4…v9 and the enemy airbases at k…, each prefab carrying its building's class.
             foreach (var (prefab, building) in new[] { ("ColSato", "ColSato"), ("LtGenVictor", "LtGenVictor"), ("CPA", "CommonPayActivity"),
-                         ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase") })
+                         ("LTA", "LimitedTimeActivity"), ("InfiniteBattle", "InfiniteBattle"), ("Airbase", "Airbase"), ("PVPEnemyAirbase", "AirbaseEnemy") })
                 YooAsset.AssetProvider.Register("ui_prefab_UIMapBuilding_" + prefab, YooAsset.YooAssets.LoadAssetSync<GameObject>("ui_prefab_UGUIMapBuilding_" + building).AssetObject);
             RegisterFlagPrefabs();
             RegisterAirbasePrefabs();

@@ -44,6 +44,9 @@ namespace Host
             env.SetActive(true);
         }
 
+        // The map's airbase clouds (config_map's k… places), where the airbase season puts the enemy airbases.
+        static void AddAirbaseEnemyPlaces(Transform places) => Child(places, "k1").transform.localPosition = new Vector3(1000, 300, 0);
+
         // The airbase's site and range marks the site manager pools (etc_unit_prefab_<name>), each its component on the root,
         // and the cup's model.
         static void RegisterAirbasePrefabs()

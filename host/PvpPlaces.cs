@@ -136,7 +136,8 @@ namespace Host
     public static partial class Program
     {
         // The airbase (v9): the building's bubble offers to enter the player's airbase; the player enters it, reads its
-        // page and goes back to the map.
+        // page and goes back to the map, where the airbase season has put an enemy airbase on the map's airbase cloud
+        // (k1); the player views it and enters the enemy's airbase.
         static bool PlayAirbase()
         {
             switch (_placeStep)
@@ -149,7 +150,31 @@ namespace Host
                     Say($"AirbasePage shows {Value(airbase, "UserAlias")}'s airbase, level {Value(airbase, "Level")}, season score {Value(airbase, "SeasonScore")}; the player taps back");
                     Tap(airbase, "OnTapBack");
                     break;
-                case 2 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
+                case 2 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null
+                            && Building("k1") is VelviVo.UGUIMapBuilding_AirbaseEnemy enemy && !VelviVo.UGUIMapController.Inst.IsBlockBuildingTap():
+                    Say($"MapUIPage shows the enemy airbase {enemy.UserAlias} (level {enemy.AirbaseLevel}) at k1; the player taps it");
+                    Tap(enemy, "OnTapBuilding");
+                    break;
+                case 3 when ShownPage("VelviVo.AirbaseEnemyBubble") is Component bubble:
+                    Say($"AirbaseEnemyBubble shows viewed {Value(bubble, "HasView")}; the player taps view");
+                    Tap(bubble, "OnTapView");
+                    break;
+                case 4 when ShownPage("Dravinix.AirbaseEnemyPage") is Component enemyPage && ShownPage("VelviVo.LoadingPage") == null:
+                    Say($"AirbaseEnemyPage shows {Value(enemyPage, "UserAlias")}'s airbase; the player taps attack");
+                    Tap(enemyPage, "OnTapAttack");
+                    break;
+                case 5 when ShownPage("Dravinix.PopPage_ChooseAirbaseAttackPlane") is Dravinix.PopPage_ChooseAirbaseAttackPlane deploy:
+                    int usable = 0;
+                    foreach (var slot in Items(deploy, "PlaneList")) if (((Dravinix.SelectPlaneContext)slot).CanUse) usable++;
+                    Say($"no attack plane is configured, so PopPage_ChooseAirbaseAttackPlane opens with {Items(deploy, "PlaneList").Count} plane slot(s), {usable} usable at the airbase's "
+                        + $"attack limit (category {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCategory}, {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCount} plane(s)); the player closes it");
+                    Tap(deploy, "OnTapClose");
+                    break;
+                case 6 when ShownPage("Dravinix.AirbaseEnemyPage") is Component enemyPage && ShownPage("Dravinix.PopPage_ChooseAirbaseAttackPlane") == null:
+                    Say("the player taps back on AirbaseEnemyPage");
+                    Tap(enemyPage, "OnTapBack");
+                    break;
+                case 7 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
                     _placeStep = 0;
                     return true;
                 default: return false;

@@ -28,7 +28,7 @@ namespace GameServerStandIn
             "CalcPhotonBattleResult" => CalcPhotonBattleResult(args, request),
             "ChampionsLeagueLogic:Stake" => LeagueStake(args, request),
             "ChampionsLeagueLogic:GetChampionsStake" => CurrentPlayer(request) is JsonObject staker ? LeagueStakes(staker) : Error(UserNotExistCode, "user not exist"),
-            _ => null,
+            _ => AirbaseRpc(method, args, request),
         };
 
         // The client's dates are the server zone's (the game's appCfg ServerTimezoneOffsetSeconds).

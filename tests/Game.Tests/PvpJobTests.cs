@@ -299,5 +299,21 @@ namespace Game.Tests
             Assert.Equal(("Pilot" + ClientData.PlayerId, "0"), (page.UserAlias, page.SeasonScore));   // the stand-in names a new player so
             Assert.NotNull(MonoSingleton<AirbaseFacilitySiteMgr>.Inst.FindSite((int)AirbaseFacilityType.Cup).GetComponentInChildren<AirbaseCupFacility>());
         }
+
+        // The airbase season (the season table's open season) puts the game's airbase robot (config_airBaseAIPlayer) on the
+        // map's airbase cloud (k1); viewing it marks it viewed at the server, and a place holding no enemy airbase is refused.
+        [Fact]
+        public void TheAirbaseSeasonPutsTheGamesAirbaseRobotOnTheMapsAirbaseCloud()
+        {
+            using var server = SignIn();
+            Assert.True(Post("AirbaseLogic:RefreshAllFacilities", true).Success);   // the airbase building's refresh, unthrottled
+            Assert.Equal(1, ProfileMgr.AirbaseSeasonProfile.ServerSeasonId);
+            Assert.True(ProfileMgr.AirbaseSeasonProfile.CanAttackOther());
+            var enemy = (MapBuilding_AirbaseEnemy)ProfileMgr.MapBuildingProfile.GetMapBuilding("k1");
+            Assert.Equal((true, 1, "AI 1", false), (enemy.IsAI, enemy.PlayerId, enemy.UserAlias, enemy.HasView));
+            Assert.True(JobWait.Wait(ProfileMgr.MapBuildingProfile.ScoutEnemyAirbase("k1")).Success);
+            Assert.True(((MapBuilding_AirbaseEnemy)ProfileMgr.MapBuildingProfile.GetMapBuilding("k1")).HasView);
+            Assert.False(Post("MapLogic:ViewAirbaseEnemy", "p1").Success);
+        }
     }
 }

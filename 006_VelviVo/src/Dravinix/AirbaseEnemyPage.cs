@@ -279,7 +279,7 @@ namespace Dravinix
         {
             MnpltHelper.ExitCurrentState();
             MonoSingleton<BGMController>.Inst.RecoverMainMenuVolume();
-            SGData.Put("DirectEnterMapUI", 1);
+            SGData.Put("DirectEnterMapUI", 1, SGData.DataScope.Game);
             Utils.LoadLevel("Level2_Airbase", "Level2_3D");
         }
 

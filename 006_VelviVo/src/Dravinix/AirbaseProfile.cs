@@ -241,6 +241,7 @@ namespace Dravinix
             Facility = new Dictionary<int, AirbaseFacilityData>();
             Node = new Dictionary<int, int>();
             Buff = new Dictionary<int, float>();
+            BattleTimeInfoDt = new Dictionary<long, int>();
         }
 
         public readonly List<string> DefensePlanes;
