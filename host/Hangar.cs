@@ -153,6 +153,10 @@ namespace Host
         static string PlaneLine(MainPage main) =>
             $"MainPage shows {main.CurrentPlane} \"{main.CurrentPlaneName}\" {main.CurPlaneClass} {main.CurPlaneScore} state {(PlaneState)main.CurPlaneState} cost {main.CostVal} {Economy(main)}";
 
+        // A plane of the player's own: the one shown, or else the base plane.
+        static string OwnedPlane(MainPage page) =>
+            Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(page.CurrentPlane) ? page.CurrentPlane : Dravinix.PlaneProfile.BasePlaneName;
+
         // The plane the player flies, turned back to after a job that shows another.
         static string _homePlane;
 
@@ -262,8 +266,8 @@ namespace Host
             var plane = Han.Inst.CurrentPlaneCode;
             switch (JobStep)
             {
-                // The player researches a plane of their own: the one shown, or else the base plane.
-                case 0 when main is MainPage page && PickPlane(page, Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(page.CurrentPlane) ? page.CurrentPlane : Dravinix.PlaneProfile.BasePlaneName):
+                // The player researches a plane of their own.
+                case 0 when main is MainPage page && PickPlane(page, OwnedPlane(page)):
                     Say(PlaneLine(page) + "; the player taps alteration");
                     Tap(main, "ShowAlterationPage");
                     break;

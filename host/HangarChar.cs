@@ -47,7 +47,7 @@ namespace Host
             var plane = Han.Inst.CurrentPlaneCode;
             switch (JobStep)
             {
-                case 0 when main is MainPage page && PickPlane(page, Dravinix.ProfileMgr.PlaneProfile.IsPlaneOwned(page.CurrentPlane) ? page.CurrentPlane : Dravinix.PlaneProfile.BasePlaneName):
+                case 0 when main is MainPage page && PickPlane(page, OwnedPlane(page)):
                     Say(PlaneLine(page) + "; the player taps alteration");
                     Tap(main, "ShowAlterationPage");
                     break;

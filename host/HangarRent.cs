@@ -132,10 +132,11 @@ namespace Host
         }
 
         // Renting with no blueprint: the game says the blueprints are missing and offers the event's draw; the player
-        // cancels, nothing is sent, and goes back to the main page on the plane's own tab.
+        // cancels, nothing is sent, and goes back to the main page on the plane's own tab, then to the plane they fly.
         static bool RentPoorJob(Component main)
         {
             if (HangarStalled("rentpoor") || JobStep == 99) return true;
+            if (JobStep == 0 && main is MainPage shown) _homePlane ??= shown.CurrentPlane;
             if (JobStep < 3) { TapRentOnTechTab(main); return false; }
             var plane = EventPlane().Value;
             switch (JobStep)
@@ -155,6 +156,9 @@ namespace Host
                     break;
                 case 6 when main is MainPage page && ShownPage("VelviVo.PopPage_Alteration") == null:
                     Say("back on " + PlaneLine(page));
+                    break;
+                case 7 when main is MainPage page && PickPlane(page, _homePlane):
+                    _homePlane = null;
                     return true;
                 default: return false;
             }

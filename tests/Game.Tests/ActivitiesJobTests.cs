@@ -16,17 +16,7 @@ namespace Game.Tests
         const int Port = 27196;
         readonly List<string> tips = new List<string>();
 
-        GameServerStandIn.GameServer NewPlayer()
-        {
-            var server = GameServerStandIn.GameServer.Start(Port);
-            try { SignIn(); } catch { server.Dispose(); throw; }
-            return server;
-        }
-
-        void SignIn()
-        {
-            GameSignIn.Login(Port, "activities", "activities-device-" + System.Guid.NewGuid(), tips.Add);
-        }
+        GameServerStandIn.GameServer NewPlayer() => GameSignIn.NewPlayer(Port, "activities", tips.Add);
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
         static long Gold => (long)Call("UpdateUserProfile")["Gold"];

@@ -25,5 +25,13 @@ namespace Game.Tests
             GameConfig.ServerId = name + "-test";
             Assert.True(JobWait.Wait(Client.BlockedRequest("Login", new Dictionary<string, object>(), device)).Success);
         }
+
+        // A new player: the game-server stand-in started on the port and a new device signed in to it.
+        public static GameServerStandIn.GameServer NewPlayer(int port, string name, System.Action<string> tips)
+        {
+            var server = GameServerStandIn.GameServer.Start(port);
+            try { Login(port, name, name + "-device-" + System.Guid.NewGuid(), tips); } catch { server.Dispose(); throw; }
+            return server;
+        }
     }
 }
