@@ -41,6 +41,9 @@ namespace Host
             ("etc_unit_prefab_BalloonBomb", "Dravinix.BalloonBombHierarchyKeeper"), ("etc_unit_prefab_P1", "AIPlaneHierarchyKeeper"),
             // The air raid's ground target.
             ("etc_unit_prefab_RadarUnit", "RadarUnitHierarchyKeeper"),
+            // An airbase's facility in battle (AirbaseFacility_<its common type>), and the facilities' models and ruins (blank).
+            ("etc_unit_prefab_AirbaseFacility_", "Dravinix.AirBaseFacilityHierarchyKeeper"), ("etc_unit_prefab_指挥部1", "MeshRenderer"), ("etc_unit_prefab_指挥部1_损毁", "MeshRenderer"),
+            ("etc_unit_prefab_航母", "MeshRenderer"), ("etc_unit_prefab_航母_损毁", "MeshRenderer"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).
@@ -65,6 +68,7 @@ namespace Host
             ("BalloonBombHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BalloonBombControl", "CapsuleCollider", "MeshRenderer" }, new string[0]),
             // A ground unit's root carries its model's renderer and its hit box.
             ("RadarUnitHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "BoxCollider", "MeshRenderer" }, new string[0]),
+            ("AirBaseFacilityHierarchyKeeper", new[] { "UnitManager", "MissileTarget", "Dravinix.AirbaseFacilityModelLoader", "BoxCollider" }, new string[0]),
         };
         const string CannonButton = "Right/PosAdapter/Container/FireBtns/CannonBtn";
         // The HUD's panels (017 TweenHUDPanelPart) and the off-screen pose each slides in from, as the prefab sets it.
@@ -96,6 +100,7 @@ namespace Host
             var go = Child(_battlePrefabHolder.transform, location.StartsWith("ui_prefab_", StringComparison.Ordinal) ? location.Substring(10) : location);
             var root = go.AddComponent(component);
             if (component.Name == "AIPlaneHierarchyKeeper") go.layer = LayerMask.NameToLayer("FightUnit"); // a plane's hit box is on the fight-unit layer, as the flags' triggers ask
+            if (component.Name == "AirBaseFacilityHierarchyKeeper") go.layer = LayerMgr.Layer_Building; // a facility's hit box is a building's, where bombs go off
             var key = Array.Exists(RootParts, r => r.Keeper == location) ? location : component.Name;
             foreach (var (keeper, parts, nodes) in RootParts)
                 if (keeper == key) BuildPrefabNodes(root, parts, nodes);

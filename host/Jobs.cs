@@ -22,6 +22,7 @@ namespace Host
         static void ReadNames(string[] args)
         {
             Missions = new[] { "p1" };
+            StayedOnBattlefield = false;
             Typed.Clear();
             Names = null;
             if (args.Length == 0) return;

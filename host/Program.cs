@@ -62,6 +62,11 @@ namespace Host
                 ReportTips();
                 ReportHudPanels();
                 PlayerTaps();
+                if (StayedOnBattlefield)
+                {
+                    Console.WriteLine($"host: the run ends on the airbase battlefield after {EngineLoop.FrameCount} frames");
+                    return MainPageShown;
+                }
                 if (IsMainPageShown() && MainPageTapsDone)
                 {
                     Console.WriteLine($"host: the main page is shown after {EngineLoop.FrameCount} frames");

@@ -252,7 +252,9 @@ namespace Host
             }
             if (holding) return false;
             var to = player != null && enemy != null ? enemy.position - player.position : Vector3.zero;
-            SteerMapBattle(player == null || Vector3.Angle(player.forward, to) < 20f ? null : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
+            // An airbase's facilities stand on the ground: the player dives at one that is more below than beside it.
+            var dive = controller is GameController.GameCtl_Airbase && player != null && Mathf.Abs(Vector3.Dot(player.up, to)) > Mathf.Abs(Vector3.Dot(player.right, to));
+            SteerMapBattle(player == null || Vector3.Angle(player.forward, to) < 20f ? null : dive ? (Vector3.Dot(player.up, to) < 0 ? "down" : "up") : Vector3.Dot(player.right, to) < 0 ? "left" : "right");
             FireMissileAndCannon(hud);
             return false;
         }

@@ -13,7 +13,7 @@ namespace Host
         static void RegisterAirbaseScenes()
         {
             EngineLoop.RegisterScene("Level2_Airbase", BuildLevel2Airbase);
-            EngineLoop.RegisterScene("AB_Pict_zhonghaiB", scene => { });
+            EngineLoop.RegisterScene("AB_Pict_zhonghaiB", BuildTerrain);
         }
 
         // The airbase scene: its UI root and cameras (Level2_Airbase), the airbase's environment with its camera rig
@@ -40,7 +40,7 @@ namespace Host
             controller.MapBoundsVert = new Rect(-5000, -5000, 10000, 10000);
             env.AddComponent<Dravinix.AirbaseEnv>().CameraController = controller;
             AddGameComponent(new GameObject("AirbaseFacilitySiteMgr"), "Dravinix.AirbaseFacilitySiteMgr");
-            AddGameComponent(new GameObject("AirbaseFacilityHudMgr"), "Dravinix.AirbaseFacilityHudMgr");
+            AddGameComponent(new GameObject("AirbaseFacilityHudMgr", typeof(RectTransform)), "Dravinix.AirbaseFacilityHudMgr");
             env.SetActive(true);
         }
 

@@ -135,6 +135,8 @@ namespace Host
 
     public static partial class Program
     {
+        static bool StayedOnBattlefield;
+
         // The airbase (v9): the building's bubble offers to enter the player's airbase; the player enters it, reads its
         // page and goes back to the map, where the airbase season has put an enemy airbase on the map's airbase cloud
         // (k1); the player views it and enters the enemy's airbase.
@@ -167,16 +169,33 @@ namespace Host
                     int usable = 0;
                     foreach (var slot in Items(deploy, "PlaneList")) if (((Dravinix.SelectPlaneContext)slot).CanUse) usable++;
                     Say($"no attack plane is configured, so PopPage_ChooseAirbaseAttackPlane opens with {Items(deploy, "PlaneList").Count} plane slot(s), {usable} usable at the airbase's "
-                        + $"attack limit (category {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCategory}, {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCount} plane(s)); the player closes it");
+                        + $"attack limit (category {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCategory}, {Dravinix.ProfileMgr.AirbaseProfile.MaxAttackPlaneCount} plane(s)); the player taps the first slot");
+                    Items(deploy, "PlaneList")[0].GetType().GetMethod("Click").Invoke(Items(deploy, "PlaneList")[0], null);
+                    break;
+                case 6 when ShownPage("Dravinix.PopPage_ConfigAttack") is Component config && Items(config, "PlaneList").Count > 0:
+                    var card = Items(config, "PlaneList").Find(item => !(bool)Value(item, "CantSelect"));
+                    Say($"PopPage_ConfigAttack lists {Items(config, "PlaneList").Count} plane(s); the player picks {Value(card, "PlaneName")} and confirms");
+                    card.GetType().GetMethod("Click").Invoke(card, null);
+                    Tap(config, "OnTapConfirm");
+                    break;
+                case 7 when ShownPage("Dravinix.PopPage_ChooseAirbaseAttackPlane") is Component deploy && ShownPage("Dravinix.PopPage_ConfigAttack") == null:
+                    Say($"the attack planes are {string.Join(", ", Dravinix.ProfileMgr.AirbaseProfile.AttackPlanes)}; the player closes PopPage_ChooseAirbaseAttackPlane");
                     Tap(deploy, "OnTapClose");
                     break;
-                case 6 when ShownPage("Dravinix.AirbaseEnemyPage") is Component enemyPage && ShownPage("Dravinix.PopPage_ChooseAirbaseAttackPlane") == null:
-                    Say("the player taps back on AirbaseEnemyPage");
-                    Tap(enemyPage, "OnTapBack");
+                case 8 when ShownPage("Dravinix.AirbaseEnemyPage") is Component enemyPage && ShownPage("Dravinix.PopPage_ChooseAirbaseAttackPlane") == null:
+                    Say("the player taps attack on AirbaseEnemyPage again");
+                    Tap(enemyPage, "OnTapAttack");
                     break;
-                case 7 when ShownPage("VelviVo.MapUIPage") != null && ShownPage("VelviVo.LoadingPage") == null && ShownPage("VelviVo.MapMaskPage") == null:
-                    _placeStep = 0;
-                    return true;
+                // The game's finish flow has no result page for the airbase mode: once it is done the player stays on the
+                // battlefield, where the run ends.
+                case 9 when Dravinix.MonoSingleton<Dravinix.BattleManager>.Exist() && Dravinix.BattleManager.Inst.OverPageReady:
+                    Say($"the airbase battle is over: GameResult={Dravinix.FightStatusDataMgr.GameResult}, plunder JS={Dravinix.FightStatusDataMgr.RewardAirBaseJS}; the game opens no result page "
+                        + "for the airbase mode, so the player stays on the battlefield and the run ends");
+                    StayedOnBattlefield = true;
+                    return false;
+                case 9:
+                    PlayOnlineBattle();
+                    return false;
                 default: return false;
             }
             _placeStep++;

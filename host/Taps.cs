@@ -297,10 +297,10 @@ namespace Host
             var stick = ActiveComponent("TouchJoyStick");
             if (direction == null || stick == null) { Input.SetTouches(); return; }
             var center = ((Rect)stick.GetType().GetField("RestrictRect").GetValue(stick)).center;
-            Console.WriteLine($"host: the player turns {direction} toward the AI plane on the joystick (frame {EngineLoop.FrameCount})");
+            Console.WriteLine($"host: the player turns {direction} toward the {(direction == "up" || direction == "down" ? "facility" : "AI plane")} on the joystick (frame {EngineLoop.FrameCount})");
             Input.SetTouches(new Touch { fingerId = 1, position = center, phase = TouchPhase.Began });
             EngineLoop.OnLateUpdate -= _holdStick;
-            _holdStick = () => { Input.SetTouches(new Touch { fingerId = 1, position = center + new Vector2(direction == "left" ? -1000 : 1000, 0), phase = TouchPhase.Moved }); EngineLoop.OnLateUpdate -= _holdStick; };
+            _holdStick = () => { Input.SetTouches(new Touch { fingerId = 1, position = center + (direction == "left" ? new Vector2(-1000, 0) : direction == "right" ? new Vector2(1000, 0) : direction == "down" ? new Vector2(0, -1000) : new Vector2(0, 1000)), phase = TouchPhase.Moved }); EngineLoop.OnLateUpdate -= _holdStick; };
             EngineLoop.OnLateUpdate += _holdStick;
         }
 

@@ -201,6 +201,7 @@ namespace GameServerStandIn
                     changed.Add("ActivityMode");
                 }
             }
+            if (mode == "Airbase") changed.AddRange(SettleAirbaseAttack(player, status));
             if (mode == "PHOTON_INFINITE_BATTLE_CAMPFLAG")
                 foreach (var kv in status["idMap"] as JsonObject ?? new JsonObject())
                     if (PlayerOfClient(kv.Value?.ToString()) is JsonObject p)

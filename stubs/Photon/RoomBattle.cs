@@ -42,7 +42,7 @@ namespace Photon.Realtime
         sealed class Fighter
         {
             public byte Hash; public string ClientId; public int Camp; public bool Virtual;
-            public float Hp; public byte Lives = LivesEach, Kills, Deaths; public int Medal, Grade;
+            public float Hp; public byte Lives = LivesEach, Kills, Deaths; public int Medal, Grade, Facility;
             public Dictionary<byte, object> Actor, Unit;
         }
 
@@ -102,6 +102,7 @@ namespace Photon.Realtime
             // The stage: the room's, else the one its first actor plays (the actor's "67").
             b.Stage = Int(data["stage"], actors.Count > 0 ? Int(actors[0]?["props"]?["67"]) : 0);
             LoadMission(b, Int(data["gameMode"]), b.Stage);
+            AirbaseFacilities(b);
             var roomProps = new Dictionary<byte, object>
             {
                 [KeyGameMode] = Int(data["gameMode"]), [KeyActMode] = Int(data["actMode"]), [KeyStage] = b.Stage,
@@ -109,8 +110,8 @@ namespace Photon.Realtime
                 [KeyRematch] = false, [KeyMaxGameTime] = (int)b.TimeMs, [KeyOvertime] = 0,
             };
             if (data["territoryId"] != null) roomProps[KeyTerritoryId] = Int(data["territoryId"]);
-            Debug.Log($"photon: room {r.Name} starts loading its battlefield: mode {roomProps[KeyGameMode]} over {roomProps[KeyTerrain]}, {b.Fighters.Count} actors ("
-                + string.Join(", ", b.Fighters.ConvertAll(f => $"#{f.Hash} {f.Actor[KeyName]} {(f.Camp == CampBlue ? "blue" : "red")}{(f.Virtual ? " virtual" : "")}")) + ")");
+            Debug.Log($"photon: room {r.Name} starts loading its battlefield: mode {roomProps[KeyGameMode]} over {roomProps[KeyTerrain]}, {actorList.Count} actors ("
+                + string.Join(", ", b.Fighters.FindAll(f => f.Actor != null).ConvertAll(f => $"#{f.Hash} {f.Actor[KeyName]} {(f.Camp == CampBlue ? "blue" : "red")}{(f.Virtual ? " virtual" : "")}")) + ")");
             Send(r, EvStartLoad, new Dictionary<byte, object> { [KeyRoomProps] = roomProps, [KeyActorProps] = actorList.ToArray() });
         }
 
@@ -125,7 +126,7 @@ namespace Photon.Realtime
                 var active = new List<byte>();
                 foreach (var f in b.Fighters)
                 {
-                    if (f.Actor == null) continue;
+                    if (f.Actor == null && f.Facility == 0) continue;
                     units.Add(f.Unit);
                     if (!f.Virtual) active.Add(f.Hash);
                 }
@@ -167,8 +168,8 @@ namespace Photon.Realtime
                 f.Deaths++;
                 var killer = b.Fighters.Find(x => x.Hash == attacker);
                 if (killer != null) killer.Kills++;
-                b.Kills.Add((attacker, f.Actor == null ? f.Grade : target));
-                Debug.Log($"photon: #{target} {(f.Actor == null ? "NPC plane of grade " + f.Grade : f.Actor[KeyName])} is shot down by #{attacker}; {f.Lives} lives left");
+                b.Kills.Add((attacker, f.Actor == null && f.Facility == 0 ? f.Grade : target));
+                Debug.Log($"photon: #{target} {(f.Facility > 0 ? "facility " + f.Facility : f.Actor == null ? "NPC plane of grade " + f.Grade : f.Actor[KeyName])} is shot down by #{attacker}; {f.Lives} lives left");
             }
             CampFlagHit(b, attacker, damage, deadly);
             Send(r, EvDamageContent, Make("BroadcastDamageData", ("HashCode", target), ("DamageSource", Field(data, "DamageSource")), ("AttackHashCode", attacker),
@@ -176,7 +177,7 @@ namespace Photon.Realtime
             Send(r, EvUnitData, new Dictionary<byte, object> { [KeyHash] = target, [KeyHp] = f.Hp, [KeyLives] = f.Lives, [KeyDeaths] = f.Deaths, [KeyKills] = f.Kills });
             if (!deadly) return;
             SendScore(r, b);
-            if (CampFlagDown(r, b) || b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) return;
+            if (CampFlagDown(r, b) || AirbaseDown(r, b, f) || b.Fighters.Exists(x => x.Camp == f.Camp && x.Lives > 0)) return;
             if (f.Camp == CampRed && b.Waves != null && b.Wave < b.Waves.Count) StartWave(r, b);
             else End(r, b, (f.Camp == CampBlue ? "blue" : "red") + " has no lives left", f.Camp == CampRed);
         }
@@ -200,7 +201,7 @@ namespace Photon.Realtime
         static void LoadMission(Battle b, int mode, int level)
         {
             if (!s_Missions.TryGetValue(mode, out var file)) return;
-            var levels = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", file)))?["levels"] as JsonObject;
+            var levels = Table(file)?["levels"] as JsonObject;
             var data = levels?[Math.Max(1, level).ToString()] as JsonObject;
             if (data == null) return;
             b.Waves = new List<List<(int, int)>>();
@@ -253,7 +254,7 @@ namespace Photon.Realtime
         // The plane the AI table (config_aiPlaneAttr) names first for a grade.
         static string AiPlane(int grade)
         {
-            var rows = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", "config_aiPlaneAttr.json"))) as JsonArray;
+            var rows = Table("config_aiPlaneAttr.json") as JsonArray;
             for (int i = 1; rows != null && i < rows.Count; i++)
             {
                 var cells = rows[i].ToString().Split(',');
@@ -280,10 +281,11 @@ namespace Photon.Realtime
             var status = new JsonObject
             {
                 ["GameMode"] = ModeName(Int(b.Data["gameMode"])), ["MissionID"] = b.Stage, ["idMap"] = idMap, ["Players"] = players,
-                ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = b.Waves != null && blueWins ? 1 : 0 }, ["Events"] = events,
+                ["Battle"] = new JsonObject { ["Blue"] = Score(b, CampBlue), ["Red"] = Score(b, CampRed), ["Win"] = (b.Waves != null || b.Data["airbase"] != null) && blueWins ? 1 : 0 }, ["Events"] = events,
             };
             if (b.Data["territoryId"] != null) TerritoryOver(b, status);
             CampFlagStatus(b, status);
+            AirbaseStatus(b, status);
             var content = status.ToJsonString();
             long resultId = s_NextResultId++;
             Debug.Log($"photon: the battle in room {r.Name} is over ({why}): {content}");
@@ -347,13 +349,20 @@ namespace Photon.Realtime
         // The birth points of the game's table (config_birthPoints "points"), taken round by number.
         static Vector3 BirthPoint(int n)
         {
-            var table = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", "config_birthPoints.json")))?["points"] as JsonObject;
-            var text = table?[(1 + (n - 1) % Math.Max(1, table.Count)).ToString()]?.ToString() ?? "0,2000,0";
+            var table = Table("config_birthPoints.json")?["points"] as JsonObject;
+            return Vector3Of(table?[(1 + (n - 1) % Math.Max(1, table.Count)).ToString()]?.ToString() ?? "0,2000,0");
+        }
+
+        // A config table of the game's, as its data file holds it.
+        static JsonNode Table(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", file)));
+
+        // A position as the tables write it ("x,y,z").
+        static Vector3 Vector3Of(string text)
+        {
             var p = text.Split(',');
             return new Vector3(float.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture),
                 float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture));
         }
-
         static void Send(Room r, byte code, object content) => LocalRoomService.ServerEvent(r, code, content);
 
         // A value of one of the game's registered custom types, its fields set by name.

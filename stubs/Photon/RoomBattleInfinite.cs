@@ -49,7 +49,7 @@ namespace Photon.Realtime
             if (!s_CampFlags.TryGetValue(b, out var cf))
             {
                 s_CampFlags[b] = cf = new CampFlagBattle();
-                var table = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "config", "config_infiniteBattleCampFlag.json")));
+                var table = Table("config_infiniteBattleCampFlag.json");
                 cf.KillScore = Int(table?["killScore"]);
                 cf.FlagScore = Int(table?["flagScore"]);
                 cf.DamageScore = table?["damage2Score"] is JsonValue v && v.TryGetValue(out double d) ? (float)d : 0;

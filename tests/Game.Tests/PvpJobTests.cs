@@ -315,5 +315,40 @@ namespace Game.Tests
             Assert.True(((MapBuilding_AirbaseEnemy)ProfileMgr.MapBuildingProfile.GetMapBuilding("k1")).HasView);
             Assert.False(Post("MapLogic:ViewAirbaseEnemy", "p1").Success);
         }
+
+        // The map's airbase attack (v9): the airbase's carrier (its BuffVal in the facility table) limits the attack to one
+        // class-C plane; the server keeps the plane configured and answers the attack on the enemy's place with the room of
+        // its airbase, whose centre joins the battlefield as an airbase facility; the centre's fall wins the attack, and the
+        // won result frees the enemy's place on the map; a place holding no enemy airbase is refused.
+        [Fact]
+        public void AnAirbaseAttackIsWonWhenTheEnemysCentreFalls()
+        {
+            using var server = SignIn();
+            Assert.True(Post("AirbaseLogic:RefreshAllFacilities", true).Success);
+            Assert.Equal((PlaneCategory.C, 1), (ProfileMgr.AirbaseProfile.MaxAttackPlaneCategory, ProfileMgr.AirbaseProfile.MaxAttackPlaneCount));
+            ProfileMgr.AirbaseProfile.ChangeAttackPlane(new List<string> { "C01" });
+            Assert.True(JobWait.Wait(ProfileMgr.AirbaseProfile.ConfigAttackPlane()).Success);
+            var ext = new Dictionary<string, object> { ["47"] = (int)GameMode.Airbase };
+            var client = new Dictionary<int, object> { [217] = Me, [189] = "C1", [190] = "M1" };
+            Assert.False(Post("AirbaseLogic:Attack", "p1", ProfileMgr.AirbaseProfile.AttackPlanes, ext, client).Success);
+            var attack = Post("AirbaseLogic:Attack", "k1", ProfileMgr.AirbaseProfile.AttackPlanes, ext, client);
+            var got = JoinRoom((string)DataUtil.TryGetDictionary(attack, "AttackInfo")["roomData"], out var leave);
+            try
+            {
+                Assert.Equal(GameMode.Airbase, ((Dictionary<byte, object>)((Dictionary<byte, object>)Next(got, PlaneEventCode.StartLoadBattlefield))[1]).Get<GameMode>(47));
+                PhotonClient.RaiseEvent(PlaneEventCode.BattleSceneLoaded);
+                var units = (Dictionary<byte, object>[])Next(got, PlaneEventCode.UnitsJoinBattlefield);
+                var me = units.Single(u => u.Get<PhotonUnitType>(193) == PhotonUnitType.Player);
+                var centre = units.Single(u => u.Get<PhotonUnitType>(193) == PhotonUnitType.AirBaseFacility);
+                Assert.Equal((AirbaseFacilityType.Center, 1000f), (AirbaseFacilityTypeUtils.GetFacilityType(centre.Get<int>(112)), ((UnitProperty)centre[122]).TotalHP));
+                ShootDown(centre.Get<byte>(186), me.Get<byte>(186), centre.Get<float>(103));
+                var status = (string)((object[])Next(got, PlaneEventCode.GameOverAndPostResult))[0];
+                var battle = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(status))["Battle"];
+                Assert.Equal((1L, 1L), ((long)battle["Win"], (long)battle["centerLevel"]));
+                Assert.True(Post("CalcPhotonBattleResult", status, 1L, "sign").Success);
+                Assert.True(((MapBuilding_AirbaseEnemy)ProfileMgr.MapBuildingProfile.GetMapBuilding("k1")).IsEmpty);
+            }
+            finally { leave(); }
+        }
     }
 }

@@ -40,9 +40,9 @@ namespace Dravinix
         {
             if (ModelLoader)
             {
-                AirbaseFacilityTypeUtils.ParseFacilityId(facilityId, out _, out _, out var type);
+                AirbaseFacilityTypeUtils.ParseFacilityId(facilityId, out var cfgId, out _, out var type);
                 FacilityType = type;
-                ModelLoader.LoadModel(facilityId, type, level);
+                ModelLoader.LoadModel(cfgId, type, level);
                 // Renderers are gathered from the loaded model before OnModelLoaded, so subclasses
                 // see the new model.
                 LoadRenderers(ModelLoader.NormalModel);
