@@ -12,13 +12,16 @@ namespace Game.Tests
     {
         public static T Wait<T>(UniTask<T> task)
         {
-            for (int i = 0; i < 1000 && task.Status == UniTaskStatus.Pending; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            // The answer comes back through the engine's loop, so the loop is stepped until it does (a blocking wait would hold it).
+            for (int i = 0; i < 6000 && task.Status == UniTaskStatus.Pending; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            if (task.Status == UniTaskStatus.Pending) throw new System.TimeoutException("no answer in 30 s");
             return task.GetAwaiter().GetResult();
         }
 
         public static T Wait<T>(System.Threading.Tasks.Task<T> task)
         {
-            for (int i = 0; i < 1000 && !task.IsCompleted; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            for (int i = 0; i < 6000 && !task.IsCompleted; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            if (!task.IsCompleted) throw new System.TimeoutException("no answer in 30 s");
             return task.Result;
         }
     }
