@@ -156,7 +156,9 @@ namespace RealtimeServerStandIn
             int.TryParse(i < 0 ? cid : cid.Substring(i + 1), out s.PlayerId);
             _sessions[cid] = s;
             PushOnlineState(s);
-            return new JsonObject();
+            // The Photon server of the client's rooms: this machine, where the rooms are served (the game's own default
+            // names a fixed address).
+            return new JsonObject { ["photon"] = "127.0.0.1" };
         }
 
         // The socket went away: the player leaves any group and shows offline.
