@@ -41,9 +41,8 @@ namespace Host
             ("etc_unit_prefab_BalloonBomb", "Dravinix.BalloonBombHierarchyKeeper"), ("etc_unit_prefab_P1", "AIPlaneHierarchyKeeper"),
             // The air raid's ground target.
             ("etc_unit_prefab_RadarUnit", "RadarUnitHierarchyKeeper"),
-            // An airbase's facility in battle (AirbaseFacility_<its common type>), and the facilities' models and ruins (blank).
-            ("etc_unit_prefab_AirbaseFacility_", "Dravinix.AirBaseFacilityHierarchyKeeper"), ("etc_unit_prefab_指挥部1", "MeshRenderer"), ("etc_unit_prefab_指挥部1_损毁", "MeshRenderer"),
-            ("etc_unit_prefab_航母", "MeshRenderer"), ("etc_unit_prefab_航母_损毁", "MeshRenderer"),
+            // An airbase's facility in battle (AirbaseFacility_<its common type>); its model is the asset package's blank one.
+            ("etc_unit_prefab_AirbaseFacility_", "Dravinix.AirBaseFacilityHierarchyKeeper"),
         };
         // A plane prefab: the parts its root carries beside its keeper, and its child nodes ("path:Part,Part") as the
         // keeper's OnValidate finds them by name (the editor ran it when the prefab was saved).

@@ -5,6 +5,7 @@
 // its level; the battle is won when the centre falls, and at GameOver its status carries what the game's airbase result
 // reads (the centre's level, the plunder, whether the enemy is a robot) and the enemy's place on the map.
 using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -32,7 +33,7 @@ namespace Photon.Realtime
                 var property = Activator.CreateInstance(Type.GetType("UnitProperty, Game"));
                 var hp = property.GetType().GetField("OriginalHP");
                 hp.SetValue(property, hp.FieldType.GetMethod("op_Implicit", new[] { typeof(float) }).Invoke(null, new object[] { f.Hp }));
-                f.Unit = new System.Collections.Generic.Dictionary<byte, object>
+                f.Unit = new Dictionary<byte, object>
                 {
                     [KeyHash] = f.Hash, [KeyCamp] = f.Camp, [KeyUnitType] = (byte)UnitAirbaseFacility, [KeyTotalLives] = LivesEach, [KeyLives] = f.Lives,
                     [KeyHp] = f.Hp, [KeyCoord] = Make("Coord", ("Position", at), ("Angle", Vector3.zero)), [KeyProperty] = property,
