@@ -181,7 +181,12 @@ namespace Game.Tests
             var gold = Gold;
 
             Assert.False(Call("RankCompetitionLogic:PurchaseFreeGift", "X").Success);   // no such class
-            Assert.True(Call("RankCompetitionLogic:PurchaseFreeGift", "C").Success);
+            // As IAPGiftsPage's free gift takes it, its answer counted by the game's analytics (which the running
+            // egg-plane event's gift list takes part in); a throw there fails the test.
+            ProfileMgr.RankCompetitionProfile.PurchaseFreeGift("C");
+            for (int i = 0; i < 6000 && !ProfileMgr.RankCompetitionProfile.IsProductPurchased("C", 3601); i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            EngineLoop.Step();
+            Assert.NotNull(CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig());
             Assert.True(ProfileMgr.RankCompetitionProfile.IsProductPurchased("C", 3601));
             Assert.False(ProfileMgr.RankCompetitionProfile.IsProductPurchased("B", 3601));
             Assert.False(Call("RankCompetitionLogic:PurchaseFreeGift", "C").Success);
