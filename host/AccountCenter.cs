@@ -1,7 +1,8 @@
 // Job account: the account center, opened from the settings page's account button (Setting_Settings.OnTapLanviRo →
 // LanviRoBasePage.Show(PageType.AccountSetting), ThirdPage). On its settings tab the player sets the user name where
-// the page offers it (name=…), binds or changes the e-mail (email=…; first taps get code with the field empty, which the
-// page refuses; an empty or malformed typed e-mail is refused too, and the player gives up on it), changes the phone
+// the page offers it (name=…; one the page refuses, as one not of 6 to 12 characters, and the player closes the popup),
+// binds or changes the e-mail (email=…; first taps get code with the field empty, which the page refuses; an empty or
+// malformed typed e-mail is refused too, and the player gives up on it), changes the phone
 // (phone=…) and the password (newpassword=…) after the verify step, lists the login devices and passes the real-name
 // check where the page offers it (realname=… idcard=…); then closes the account center and the settings.
 using Dravinix.LanviRo;
@@ -47,8 +48,12 @@ namespace Host
                 : AccountSay($"the account has the user name {OneSDKAccountMgr.NickName}; the page offers no change"),
             () => !_nameOffered || ActiveUi<LanviRoPopupChangeUserName>() is LanviRoPopupChangeUserName p
                 && AccountSay($"LanviRoPopupChangeUserName shows; the player types {TypedOr("name", "topgun01")} twice and taps submit")
-                && AccountTyped(p.UserName, TypedOr("name", "topgun01")) && AccountTyped(p.UserName2, TypedOr("name", "topgun01")) && AccountTapped(p, "Submit"),
-            () => (!_nameOffered || ActiveUi<LanviRoPopupChangeUserName>() == null) && ReportAccountInfo(AccountCenterPage()),
+                && AccountTyped(p.UserName, TypedOr("name", "topgun01")) && AccountTyped(p.UserName2, TypedOr("name", "topgun01")) && AccountTapped(p, "Submit") && (_accountTipsBefore = _accountTips) >= 0,
+            // A name the page refuses (its tip says why): the player closes the popup and goes on.
+            () => _nameOffered && ActiveUi<LanviRoPopupChangeUserName>() is LanviRoPopupChangeUserName p
+                ? _accountTips > _accountTipsBefore && AccountSay($"the page refuses the user name \"{p.UserName.text}\" (\"{_accountTip}\"); the player closes the popup")
+                    && AccountTapped(p, "Close") && (_accountTipsBefore = int.MaxValue) < 0
+                : ReportAccountInfo(AccountCenterPage()),
             // The e-mail: bound directly when the account has none, else changed after the verify step.
             () => AccountSay(string.IsNullOrEmpty(OneSDKAccountMgr.Email) ? "the player taps the e-mail to bind one" : "the player taps the e-mail to change it")
                 && AccountTapped(AccountCenterPage(), "OnTapSettingChangeEmail"),

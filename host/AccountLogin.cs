@@ -3,7 +3,9 @@
 // and logs in with the password, in that order whatever the order named (the popup closes at the login). The sign-in
 // stand-in starts empty, so an account is registered first for pwdlogin and resetpwd too. pwdlogin first taps login with
 // the password left empty, which the page refuses (the sign-in stand-in can't tell a wrong password: the client sends it
-// encrypted to its service's key). The popup's other taps (phone code) are then not played.
+// encrypted to its service's key). The popup's other taps (phone code) are then not played. What the page refuses
+// (a password= or user= it won't take, a newpassword= too short) is said, and the player closes that popup: with no
+// account registered it signs in by phone code; with the reset refused it logs in with the password it has.
 using System;
 using Dravinix.LanviRo;
 using UnityEngine;
@@ -21,7 +23,7 @@ namespace Host
         // Plays the login popup for the named jobs; false when none is named (the phone-code login plays it then).
         static bool PlayAccountLoginJobs()
         {
-            if (!AccountNamed("register") && !AccountNamed("pwdlogin") && !AccountNamed("resetpwd")) return false;
+            if (!AccountNamed("register") && !AccountNamed("pwdlogin") && !AccountNamed("resetpwd") || _popupStep == 21) return false;
             if (_loginStep == 3) return true;
             ReportAccountTips();
             var user = TypedOr("user", PlayerPhone);
@@ -46,6 +48,7 @@ namespace Host
                     AccountSay("the player taps get code");
                     AskedForCode(register.InputTypeObject.GetInputValue(out _));
                     Tap(register, "OnTapGetCode");
+                    _accountTipsBefore = _accountTips;
                     break;
                 case 2 when ActiveUi<LanviRoSubRegister>() is LanviRoSubRegister register && NewCode(register.InputTypeObject.GetInputValue(out _)) is string code:
                     AccountSay($"the code {code} comes to {register.InputTypeObject.GetInputValue(out _)}; the player types it, the password {_popupPassword} twice, and taps submit");
@@ -53,6 +56,7 @@ namespace Host
                     TypeText(register.Password, _popupPassword);
                     TypeText(register.Password2, _popupPassword);
                     Tap(register, "OnTapSubmit");
+                    _accountTipsBefore = _accountTips;
                     break;
                 case 3 when ActiveUi<LanviRoPopupRegister>() == null:
                     AccountSay($"the register popup closes; the login popup shows again");
@@ -64,6 +68,16 @@ namespace Host
                     AccountSay("job resetpwd: the player taps forget password on the login popup");
                     Tap(popup.PasswordLogin, "OnTapForgetPassword");
                     break;
+                // What the player typed refused (the tip says why): no account is made, so the player closes the popup
+                // and signs in by phone code, as the default run does; pwdlogin and resetpwd have no account to play on.
+                case 2 or 3 when ActiveUi<LanviRoPopupRegister>() is LanviRoPopupRegister refused && _accountTips > _accountTipsBefore:
+                    AccountSay($"job register: the page refuses what the player typed (\"{_accountTip}\"); no account is made; the player closes the register popup");
+                    Tap(refused, "Close");
+                    _popupStep = 20;
+                    return true;
+                case 20 when ActiveUi<LanviRoPopupRegister>() == null:
+                    AccountSay("the login popup shows again; with no account, pwdlogin and resetpwd are not played; the player signs in by phone code");
+                    break;
                 case 4 when ActiveUi<LanviRoSubResetPass>() is LanviRoSubResetPass reset:
                     TypeAccount(reset.InputTypeObject, user, "LanviRoPopupResetPass");
                     AccountSay("the player taps get code");
@@ -71,15 +85,23 @@ namespace Host
                     Tap(reset, "OnTapGetCode");
                     break;
                 case 5 when ActiveUi<LanviRoSubResetPass>() is LanviRoSubResetPass reset && NewCode(reset.InputTypeObject.GetInputValue(out _)) is string code:
-                    _popupPassword = TypedOr("newpassword", "pass-5678");
-                    AccountSay($"the code {code} comes to {reset.InputTypeObject.GetInputValue(out _)}; the player types it, the new password {_popupPassword} twice, and taps submit");
+                    var newPassword = TypedOr("newpassword", "pass-5678");
+                    AccountSay($"the code {code} comes to {reset.InputTypeObject.GetInputValue(out _)}; the player types it, the new password {newPassword} twice, and taps submit");
                     TypeText(reset.VerifyCode, code);
-                    TypeText(reset.Password, _popupPassword);
-                    TypeText(reset.Password2, _popupPassword);
+                    TypeText(reset.Password, newPassword);
+                    TypeText(reset.Password2, newPassword);
                     Tap(reset, "OnTapSubmit");
+                    _accountTipsBefore = _accountTips;
                     break;
                 case 6 when ActiveUi<LanviRoPopupResetPass>() == null:
                     AccountSay("the reset popup closes; the login popup shows again");
+                    _popupPassword = TypedOr("newpassword", "pass-5678");
+                    _popupStep = 10;
+                    return true;
+                // A new password the page refuses: the player closes the popup and logs in with the password it has.
+                case 6 when ActiveUi<LanviRoPopupResetPass>() is LanviRoPopupResetPass refused && _accountTips > _accountTipsBefore:
+                    AccountSay($"job resetpwd: the page refuses the new password (\"{_accountTip}\"); the player closes the reset popup");
+                    Tap(refused, "Close");
                     _popupStep = 10;
                     return true;
                 case 10 when popup != null && popup.PasswordLogin.gameObject.activeInHierarchy:

@@ -153,6 +153,7 @@ namespace Host
         {
             _mainPageStep = _languageSwitches = _mission = _nextName = 0;
             _job = null;
+            JobGaveUp = null;
             _battleSeenFrame = -1;
             _languageTapped = _languageConfirmed = false;
             _changeTapped = _serverPicked = _enterTapped = false;

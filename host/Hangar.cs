@@ -66,14 +66,15 @@ namespace Host
         }
 
 
-        // A job's step waits at most this many frames for what it waits for; then the job gives up and says so.
+        // A job's step waits at most this many frames for what it waits for; then the job gives up, says so, and the run
+        // ends (StoppedAfterFrames) in place of waiting for the frame limit on a page the job can't leave.
         const int HangarStepFrames = 600;
         static int _hangarStep = -1, _hangarStepFrame;
         static bool HangarStalled(string job)
         {
             if (_hangarStep != JobStep) { _hangarStep = JobStep; _hangarStepFrame = EngineLoop.FrameCount; return false; }
             if (EngineLoop.FrameCount - _hangarStepFrame < HangarStepFrames || PendingTaps.Count > 0) return false;
-            Say($"job {job} waited {HangarStepFrames} frames at step {JobStep} and gives up");
+            Say(JobGaveUp = $"job {job} waited {HangarStepFrames} frames at step {JobStep} and gives up");
             _hangarStep = -1;
             return true;
         }

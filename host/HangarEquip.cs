@@ -12,7 +12,10 @@ namespace Host
             $"spare {Dravinix.ProfileMgr.EquipProfile.GetSpareEquipmentNum()}, on {Han.Inst.CurrentPlaneCode} [{string.Join(",", Dravinix.ProfileMgr.EquipProfile.GetAllActiveEquipments(Han.Inst.CurrentPlaneCode))}], gold {Dravinix.ProfileMgr.GetResAmount("gold")}";
 
         // The lab of the alteration page: the armour tab's first piece created (its price paid), the install tab's spare
-        // piece installed on the plane shown, then strengthened; the pages closed back to the main page.
+        // piece installed on the plane shown (or the next of the player's planes it fits), then strengthened; the pages
+        // closed back to the main page.
+        static string _equipFirstPlane;
+        static int _equipSwitchFrame;
         static bool EquipJob(Component main)
         {
             if (HangarStalled("equip")) return true;
@@ -44,6 +47,8 @@ namespace Host
                     break;
                 case 5 when ShownPage("VelviVo.PopPage_BatchCreateEquipConfirmPage") == null && ShownPage("VelviVo.PopPage_EquipmentPage") is PopPage_EquipmentPage lab:
                     Say("the player taps the install tab on PopPage_EquipmentPage");
+                    _equipFirstPlane = null;
+                    _equipSwitchFrame = EngineLoop.FrameCount;
                     lab.StandardModel.ClickButton(2);
                     break;
                 case 6 when ShownPage("VelviVo.Equipment_Install") is Equipment_Install install && install.ItemList.Count > 0:
@@ -51,6 +56,21 @@ namespace Host
                     Say($"Equipment_Install shows {install.PlaneName}: installed \"{install.EquipIdx}\", {install.ItemList.Count} spare piece(s) that fit, the first {spare.EquipIdx}; the player taps install on it");
                     spare.OnTapInstall();
                     break;
+                // The install tab lists only the pieces whose nature matches the plane: the player steps through its own
+                // planes with the page's arrow until one fits, or, back at the first, closes the pages.
+                case 6 when ShownPage("VelviVo.Equipment_Install") is Equipment_Install install && EngineLoop.FrameCount - _equipSwitchFrame >= 15:
+                    if (_equipFirstPlane == Han.Inst.CurrentPlaneCode)
+                    {
+                        Say($"no plane of the player's fits the piece: Equipment_Install shows \"{install.ItemType}\" on each; the player taps close on PopPage_Alteration");
+                        Tap((object)((PopPage_Alteration)ShownPage("VelviVo.PopPage_Alteration")).StandardModel, "OnTapClose");
+                        JobStep = 11;
+                        return false;
+                    }
+                    _equipFirstPlane ??= Han.Inst.CurrentPlaneCode;
+                    _equipSwitchFrame = EngineLoop.FrameCount;
+                    Say($"Equipment_Install shows {install.PlaneName}: \"{install.ItemType}\"; the player switches to its next plane");
+                    TapWithArgument(install, "SwitchPlane", 1);
+                    return false;
                 case 7 when ShownPage("VelviVo.PayConfirmPage") is PayConfirmPage pay:
                     Say($"PayConfirmPage shows \"{pay.Title}\" \"{pay.Message}\" for {pay.CostIcon} {pay.CostValue}; the player taps confirm");
                     Tap(pay, "OnTapRightBtn");

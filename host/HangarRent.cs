@@ -133,6 +133,7 @@ namespace Host
 
         // Renting with no blueprint: the game says the blueprints are missing and offers the event's draw; the player
         // cancels, nothing is sent, and goes back to the main page on the plane's own tab, then to the plane they fly.
+        // After rent the plane is rented already: its rent offers to prolong the rental, which the player closes and goes back.
         static bool RentPoorJob(Component main)
         {
             if (HangarStalled("rentpoor") || JobStep == 99) return true;
@@ -145,7 +146,12 @@ namespace Host
                     Say($"DialogPage shows \"{Value(dialog, "Title")}\" \"{Value(dialog, "Message")}\"; the player taps cancel");
                     Tap(dialog, "OnTapLeftBtn");
                     break;
-                case 4 when ShownPage("VelviVo.DialogPage") == null && ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech:
+                // A plane rented already (after rent): the tab's rent offers to prolong the rental.
+                case 3 when ShownPage("VelviVo.PopPage_RenewEggPlane") is PopPage_RenewEggPlane renew:
+                    Say($"{plane.egg} is already rented ({RentLine(plane.egg)}): PopPage_RenewEggPlane offers to prolong it {renew.Time} (can renew {renew.CanRenew}); nothing is sent; the player taps close");
+                    Tap(renew, "OnTapClose");
+                    break;
+                case 4 when ShownPage("VelviVo.DialogPage") == null && ShownPage("VelviVo.PopPage_RenewEggPlane") == null && ShownPage("VelviVo.PopPage_TechPage") is PopPage_TechPage tech:
                     Say($"{RentLine(plane.egg)}; PopPage_TechPage shows {EggTabLine(tech)}; the player taps the plane's own tab");
                     try { tech.StandardModel.OnTapEggPlaneSwitch(0); }
                     catch (Exception e) { Debug.LogException(e); }

@@ -13,6 +13,8 @@ namespace Host
         // starts each job; advances JobStep as its taps are done and returns true once the player is back on the main page.
         delegate bool Job(Component main);
         static int JobStep;
+        // What a job that cannot go on said (it gave up at a step): the run ends at once.
+        static string JobGaveUp;
 
         // The names after the frame count (null on the default run) and what the player types.
         public static string[] Names;
@@ -73,6 +75,7 @@ namespace Host
             _nextName++;
             _job = FindJob(name);
             JobStep = 0;
+            _hangarStep = -1;
             Console.WriteLine(_job == null ? $"host: no job is named {name}" : $"host: job {name} (frame {EngineLoop.FrameCount})");
             return false;
         }

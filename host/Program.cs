@@ -62,6 +62,11 @@ namespace Host
                 ReportTips();
                 ReportHudPanels();
                 PlayerTaps();
+                if (JobGaveUp != null)
+                {
+                    Console.WriteLine($"host: the run ends after {EngineLoop.FrameCount} frames: {JobGaveUp}");
+                    return StoppedAfterFrames;
+                }
                 if (StayedOnBattlefield)
                 {
                     Console.WriteLine($"host: the run ends on the airbase battlefield after {EngineLoop.FrameCount} frames");
