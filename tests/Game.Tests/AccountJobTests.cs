@@ -49,7 +49,7 @@ namespace Game.Tests
         public void AccountSignsUpLogsInByCodeAndBindsAPhoneOnlyWithItsCode()
         {
             Start();
-            using var server = GameServer.Start(27188);
+            using var server = JobWait.StartServer(27188);
             var sdk = StartSdk(27188);
             var email = NewEmail();
             SignUpAndLogIn(sdk, email);
@@ -79,7 +79,7 @@ namespace Game.Tests
         public void AnOrderStaysUnpaidAndIsNeitherSuppliedNorVerified()
         {
             Start();
-            using var server = GameServer.Start(27189);
+            using var server = JobWait.StartServer(27189);
             var sdk = StartSdk(27189);
             SignUpAndLogIn(sdk, NewEmail());
 

@@ -79,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void LoginPopupChecksItsInputsAndLogsInByVerifyCode()
         {
-            using var server = GameServer.Start(27190);
+            using var server = JobWait.StartServer(27190);
             Open(27190);
             LoginResult loggedIn = null;
             LanviRoPopupLogin.OnLoginSuccess = r => loggedIn = r;
@@ -107,7 +107,7 @@ namespace Game.Tests
             // By code: a wrong code is refused with the server's reason; the right one signs in and closes the popup.
             byCode.InputTypeObject.PhoneNum.text = phone;
             Tap(byCode.OnTapGetCode);
-            Frames(20);
+            JobWait.Settle();
             var full = byCode.InputTypeObject.GetInputValue(out _);
             var code = GameServer.LastVerifyCode(full);
             Assert.NotNull(code);
@@ -116,7 +116,7 @@ namespace Game.Tests
             Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.VerifyCodeIncorrect.ToStringFast()), Tip());
             byCode.VerifyCode.text = code;
             Tap(byCode.OnTapVerifyCodeLogin);
-            Frames(20);
+            JobWait.Settle();
             Assert.NotNull(loggedIn);
             Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
             Assert.True(popup == null);
@@ -129,7 +129,7 @@ namespace Game.Tests
         [Fact]
         public void PasswordPanelLogsInAnAccountWithAPasswordAndRefusesOneWithout()
         {
-            using var server = GameServer.Start(27240);
+            using var server = JobWait.StartServer(27240);
             var sdk = Open(27240);
             var phone = NewPhone();
             var full = PhoneNumberUtils.GetFullPhoneNumber("86", phone);
@@ -151,7 +151,7 @@ namespace Game.Tests
             Assert.True(JobWait.Wait(sdk.ForgetPasswordWithPhone(full)).Successful);
             Assert.True(JobWait.Wait(sdk.ResetPasswordWithVerifyCode(full, GameServer.LastVerifyCode(full), "pass-1234")).Successful);
             Tap(byPass.OnTapPasswordLogin);
-            Frames(20);
+            JobWait.Settle();
             Assert.NotNull(loggedIn);
             Assert.Equal(full, OneSDKAccountMgr.MobilePhoneNumber);
             Assert.True(popup == null);
@@ -160,7 +160,7 @@ namespace Game.Tests
         [Fact]
         public void RegisterPopupChecksCodeAndPasswordsThenRegistersAndCloses()
         {
-            using var server = GameServer.Start(27191);
+            using var server = JobWait.StartServer(27191);
             Open(27191);
             var popup = Pop<LanviRoPopupRegister>();
             var registered = false;
@@ -169,7 +169,7 @@ namespace Game.Tests
             AgreementTicked(page, true);
             page.InputTypeObject.PhoneNum.text = NewPhone();
             Tap(page.OnTapGetCode);
-            Frames(20);
+            JobWait.Settle();
             var code = GameServer.LastVerifyCode(page.InputTypeObject.GetInputValue(out _));
 
             Tap(page.OnTapSubmit);
@@ -196,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void ResetPasswordPopupRefusesAnUnknownAccountAndResetsAKnownOne()
         {
-            using var server = GameServer.Start(27192);
+            using var server = JobWait.StartServer(27192);
             var sdk = Open(27192);
             var email = AccountJobTests.NewEmail();
             AccountJobTests.SignUpAndLogIn(sdk, email);
@@ -211,7 +211,7 @@ namespace Game.Tests
             page.InputTypeObject.OnTapChangeInputType();
             page.InputTypeObject.Email.text = email;
             Tap(page.OnTapGetCode);
-            Frames(20);
+            JobWait.Settle();
             page.VerifyCode.text = GameServer.LastVerifyCode(email);
             page.Password.text = "new-pass-1";
             page.Password2.text = "new-pass-2";
@@ -252,7 +252,7 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterChangesPasswordAndEmailAfterTheVerifyStep()
         {
-            using var server = GameServer.Start(27193);
+            using var server = JobWait.StartServer(27193);
             var sdk = Open(27193);
             var email = AccountJobTests.NewEmail();
             AccountJobTests.SignUpAndLogIn(sdk, email);
@@ -261,7 +261,7 @@ namespace Game.Tests
             center.OnTapSettingChangePass();
             var verify = Shown<LanviRoPopupVerifyPhone>();
             Tap(verify.GetVerifyCode);
-            Frames(20);
+            JobWait.Settle();
             Tap(verify.OnTapNextStep);
             Assert.Equal(Text("EmptyVerifyCode"), Tip());
             verify.VerifyCode.text = GameServer.LastVerifyCode(email);
@@ -282,7 +282,7 @@ namespace Game.Tests
             center.OnTapSettingChangeEmail();
             verify = Shown<LanviRoPopupVerifyPhone>();
             Tap(verify.GetVerifyCode);
-            Frames(20);
+            JobWait.Settle();
             verify.VerifyCode.text = GameServer.LastVerifyCode(email);
             Tap(verify.OnTapNextStep);
             var changeEmail = Shown<LanviRoPopupChangeEmail>();
@@ -292,7 +292,7 @@ namespace Game.Tests
             var newEmail = AccountJobTests.NewEmail();
             changeEmail.Email.text = newEmail;
             Tap(changeEmail.GetVerifyCode);
-            Frames(20);
+            JobWait.Settle();
             changeEmail.VerifyCode.text = GameServer.LastVerifyCode(newEmail);
             Tap(changeEmail.Submit);
             Assert.Equal(Text("ChangeEmailBindingSuccessfulTip"), Tip());
@@ -319,7 +319,7 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterBindsAPhoneAndThePopupsSetTheUserNameAndRealName()
         {
-            using var server = GameServer.Start(27194);
+            using var server = JobWait.StartServer(27194);
             var sdk = Open(27194);
             AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
             var center = AccountCenter();
@@ -332,7 +332,7 @@ namespace Game.Tests
             var phone = NewPhone();
             bind.PhoneNumber.text = phone;
             Tap(bind.GetVerifyCode);
-            Frames(20);
+            JobWait.Settle();
             var full = PhoneNumberUtils.GetFullPhoneNumber("86", phone);
             bind.VerifyCode.text = GameServer.LastVerifyCode(full);
             Tap(bind.Submit);
@@ -372,11 +372,11 @@ namespace Game.Tests
             center.OnTaSettingSetRealName();
             var verify = Shown<LanviRoPopupVerifyPhone>();
             Tap(verify.GetVerifyCode);
-            Frames(20);
+            JobWait.Settle();
             verify.VerifyCode.text = GameServer.LastVerifyCode(full);
             Assert.True(verify.NextButton.interactable);
             Tap(verify.OnTapNextStep);
-            Frames(20);
+            JobWait.Settle();
             Assert.True(center.Sub_Setting_ShowRealName.activeInHierarchy);
             Assert.Equal("110101199003074477", center.Sub_Setting_ShowRealName_IdNumber.text);
 
@@ -398,13 +398,13 @@ namespace Game.Tests
         [Fact]
         public void PayPopupOffersTheDevicesPayWayAndTheOrderStaysUnpaidWhenTheAppIsLeft()
         {
-            using var server = GameServer.Start(27242);
+            using var server = JobWait.StartServer(27242);
             var sdk = Open(27242);
             AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
             PayWay? chosen = null;
             LanviRoBasePage.ShowPay(OneSDKAccountMgr.RoleId, "60 Diamonds", "￥6", "CNY", 6m, (way, _, coupon) => chosen = way);
             var pay = Shown<LanviRoPopupPay>();
-            Frames(20);
+            JobWait.Settle();
             Assert.True(pay.NoVoucherAvailable.activeSelf);
             Assert.DoesNotContain(pay.GetComponentsInChildren<Toggle>(), t => t.group == pay.PayTypeGroup && t.gameObject.activeInHierarchy);
             pay.OnTapPay();
@@ -440,7 +440,7 @@ namespace Game.Tests
         [Fact]
         public void AccountCenterListsTheUnpaidOrderAndNoCouponsAndDeletingNeedsASecondConfirm()
         {
-            using var server = GameServer.Start(27195);
+            using var server = JobWait.StartServer(27195);
             var sdk = Open(27195);
             AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
             Assert.True(JobWait.Wait(sdk.CreateOrder(new IapOrderSignResult
@@ -451,7 +451,7 @@ namespace Game.Tests
             var center = AccountCenter();
 
             center.OnTapOrderList();
-            Frames(40);
+            JobWait.Settle();
             var item = Assert.Single(center.Sub_OrderList.OrderItems.Where(i => i.gameObject.activeSelf));
             Assert.Equal(Text("Unpaid"), item.TState.text);
             Assert.Equal(Color.red, item.TState.color);
@@ -460,7 +460,7 @@ namespace Game.Tests
             Assert.True(center.OrderInfo.gameObject.activeSelf);
 
             center.OnTapCoupon();
-            Frames(40);
+            JobWait.Settle();
             Assert.True(center.Sub_CouponList.NoCouponObj.activeSelf);
             Assert.False(center.Sub_CouponList.LoadingObj.activeSelf);
 
@@ -474,7 +474,7 @@ namespace Game.Tests
             Assert.Null(deleted);
             Assert.False(confirm == null);
             confirm.OnTapRightButton();
-            Frames(40);
+            JobWait.Settle();
             Assert.True(deleted.Successful);
             Assert.True(confirm == null);
         }

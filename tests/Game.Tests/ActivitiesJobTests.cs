@@ -16,7 +16,7 @@ namespace Game.Tests
         const int Port = 27196;
         readonly List<string> tips = new List<string>();
 
-        GameServerStandIn.GameServer NewPlayer() => GameSignIn.NewPlayer(Port, "activities", tips.Add);
+        System.IDisposable NewPlayer() => GameSignIn.NewPlayer(Port, "activities", tips.Add);
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
         static long Gold => (long)Call("UpdateUserProfile")["Gold"];

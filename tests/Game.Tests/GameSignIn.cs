@@ -27,9 +27,9 @@ namespace Game.Tests
         }
 
         // A new player: the game-server stand-in started on the port and a new device signed in to it.
-        public static GameServerStandIn.GameServer NewPlayer(int port, string name, System.Action<string> tips)
+        public static System.IDisposable NewPlayer(int port, string name, System.Action<string> tips)
         {
-            var server = GameServerStandIn.GameServer.Start(port);
+            var server = JobWait.StartServer(port);
             try { Login(port, name, name + "-device-" + System.Guid.NewGuid(), tips); } catch { server.Dispose(); throw; }
             return server;
         }

@@ -196,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void APlaneCostsWhatItsTableNamesAndIsBoughtOnce()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             Assert.True(ProfileMgr.PlaneProfile.IsPlaneOwned(PlaneProfile.BasePlaneName));
             var gold = ProfileMgr.GetResAmount("gold");
@@ -218,7 +218,7 @@ namespace Game.Tests
         [Fact]
         public void ATechGoesUpOneLevelAtATimeToItsTablesMaximum()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var tech = CfgDataCollection.GetTechCfgData();
             int max = tech.GetTechMaxLev(2);
@@ -241,7 +241,7 @@ namespace Game.Tests
         [Fact]
         public void EquipmentIsMadeForItsPriceInstalledOneOfAKindAndStrengthenedOnce()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var synth = CfgDataCollection.GetEquipmentSynthesizeCfgData();
             var equip = ProfileMgr.EquipProfile;
@@ -271,7 +271,7 @@ namespace Game.Tests
         [Fact]
         public void ACharacterSlotOpensInOrderAndTakesOnlyTheCharacterResearchedForIt()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var chars = ProfileMgr.PlaneCharacterProfile;
             var misc = CfgDataCollection.GetPlaneCharacterMiscCfgData();
@@ -307,7 +307,7 @@ namespace Game.Tests
         [Fact]
         public void TheEquipmentLotteryChargesItsTablePriceAndGivesTheWishedPieceWhenTheCountFills()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var lottery = ProfileMgr.EquipLotteryProfile;
             var act = CfgDataCollection.GetEquipLotteryCfgData().GetActiveActivity(TimeManager.Inst.ClientTrustyNowTime);
@@ -333,7 +333,7 @@ namespace Game.Tests
         [Fact]
         public void AWeaponIsSoldInItsPriceTablesBundlesAndTheFreeOneIsNot()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var price = CfgDataCollection.GetWeaponPriceCfgData().GetWeaponPrice("M2");
             Assert.True(Call("StoreLogic:PurchaseWeaponV2", "M2", 2).Success);
@@ -347,7 +347,7 @@ namespace Game.Tests
         [Fact]
         public void TheEventsDrawTakesItsTablePriceAndItsPlaneIsRentedABlueprintADay()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             Boot();
             var act = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
             var egg = ProfileMgr.EggPlaneProfile;

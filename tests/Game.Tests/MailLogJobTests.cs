@@ -37,17 +37,16 @@ namespace Game.Tests
         }
 
         static JsonRPCResult Result(string json) => new JsonRPCResult(json);
-        static void Frames(int n) { for (int i = 0; i < n; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(10); } }
 
         [Fact]
         public void TeamMailAndTeamLogAreKeptFromTheJoinTimeNewestFirstAndReadMailIsDeleted()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             var mail = NewMailHandler(5);
             mail.Init(playerId => 150);
             mail.TeamLogHandler.SyncLog();
             Assert.Equal(0, mail.TeamMailHandler.GetLocalMailId());
-            Frames(20);
+            JobWait.Settle();
 
             string TeamMail(int id, int at) => $"{{\"id\":{id},\"SenderName\":\"s\",\"SenderTitle\":1,\"Title\":\"t{id}\",\"Content\":\"c\",\"CreateAt\":{at},\"ReceiverId\":7,\"SenderId\":9,\"ReadStatus\":0}}";
             mail.TeamMailHandler.UpdateSyncMailResult(Result($"{{\"TeamMails\":[{TeamMail(1, 100)},{TeamMail(2, 200)},{TeamMail(3, 300)}]}}"));
@@ -69,12 +68,12 @@ namespace Game.Tests
         [Fact]
         public void WarLogsAndBattleReportsAreKeptNewestFirstAndCollectedReportsSurviveDeleteAll()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             var mail = NewMailHandler(0);
             mail.Init(playerId => 0);
             mail.BattleReportHandler.CreateTableIfNotExist();   // what Level2's SyncBattleReport does before its request
             mail.WarLogHandler.SyncLog();
-            Frames(20);
+            JobWait.Settle();
 
             mail.WarLogHandler.UpdateSyncLogResult(Result("{\"WarLogs\":[{\"id\":4,\"Content\":\"x\",\"CreateAt\":100},{\"id\":5,\"Content\":\"y\",\"CreateAt\":200}]}"));
             string Report(int id, int at) => $"{{\"id\":{id},\"GameMode\":1,\"GameResult\":1,\"BattleDetail\":\"\",\"ResultDetail\":\"\",\"CreateAt\":{at},\"PlayerId\":7,\"ReadStatus\":0,\"FriendlyFlag\":0,\"Collect\":0}}";
@@ -89,7 +88,7 @@ namespace Game.Tests
             // The collect toggle asks the server first; then every report is read, and delete keeps the collected one.
             var collected = false;
             mail.BattleReportHandler.Collect(reports[2], on => collected = on);
-            Frames(20);
+            JobWait.Settle();
             Assert.True(collected);
             mail.BattleReportHandler.ReadAll();
             Assert.Equal(0, mail.BattleReportHandler.MailsCnt);

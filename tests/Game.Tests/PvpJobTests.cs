@@ -123,9 +123,9 @@ namespace Game.Tests
         // The event's page joins through the game-server stand-in: the week's event and its period open now come back into
         // the player's profile; a posted battle result the room reports won counts the next stage, a lost one does not.
         // A new player signed in to the game-server stand-in (port 27231), its data imported as the game's client does.
-        static GameServerStandIn.GameServer SignIn()
+        static System.IDisposable SignIn()
         {
-            var server = GameServerStandIn.GameServer.Start(27231);
+            var server = JobWait.StartServer(27231);
             GameSignIn.Login(27231, "pvp", "pvp-device");
             return server;
         }
@@ -295,6 +295,7 @@ namespace Game.Tests
             host.GetMethod("RegisterAirbasePrefabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             host.GetMethod("BuildLevel2Airbase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { default(UnityEngine.SceneManagement.Scene) });
             for (int i = 0; i < 100 && VelviVo.PageMgr.GetExistedPage("AirbasePage") == null; i++) EngineLoop.Step();
+            JobWait.Settle();   // the requests the airbase scene and page sent have their answers
             var page = (VelviVo.AirbasePage)VelviVo.PageMgr.GetExistedPage("AirbasePage");
             Assert.Equal(("Pilot" + ClientData.PlayerId, "0"), (page.UserAlias, page.SeasonScore));   // the stand-in names a new player so
             Assert.NotNull(MonoSingleton<AirbaseFacilitySiteMgr>.Inst.FindSite((int)AirbaseFacilityType.Cup).GetComponentInChildren<AirbaseCupFacility>());

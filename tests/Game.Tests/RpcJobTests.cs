@@ -24,6 +24,26 @@ namespace Game.Tests
             if (!task.IsCompleted) throw new System.TimeoutException("no answer in 30 s");
             return task.Result;
         }
+
+        // The game's async voids (OnRequestSuccess among them) end only when their answers come back through the loop,
+        // and xunit waits for every one the test started once the test returns; so the loop is stepped until none is left.
+        public static void Settle()
+        {
+            var context = System.Threading.SynchronizationContext.Current;
+            var pending = context.GetType().GetField("operationCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            for (int i = 0; i < 6000 && (int)pending.GetValue(context) > 0; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            if ((int)pending.GetValue(context) > 0) throw new System.TimeoutException("no answer in 30 s");
+        }
+
+        // The game-server stand-in on the port, stopped at the test's end once the game's callbacks have had their answers.
+        public static System.IDisposable StartServer(int port) => new Served(GameServerStandIn.GameServer.Start(port));
+
+        sealed class Served : System.IDisposable
+        {
+            readonly GameServerStandIn.GameServer server;
+            public Served(GameServerStandIn.GameServer server) { this.server = server; }
+            public void Dispose() { try { Settle(); } finally { server.Dispose(); } }
+        }
     }
 
     // Part 009: the RPC client (Client → AsyncJsonRPC → UnityWebRequestClient → RPCResultProcesser), set up as Level1 sets

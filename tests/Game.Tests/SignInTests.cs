@@ -19,7 +19,7 @@ namespace Game.Tests
         public void RegisteredAccountLogsInWithItsPasswordAndAWrongOneIsRefused()
         {
             EngineLoop.Reset();
-            using var server = GameServerStandIn.GameServer.Start(27181);
+            using var server = JobWait.StartServer(27181);
             var users = new UserServer(new UnityWebRequestRpcClient("http://127.0.0.1:27181/"));
             string email = $"pilot{Guid.NewGuid():N}@example.org";
 

@@ -78,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void ATeamIsMadeUpgradedRenamedAndLeftAndOnlyItsCommanderMayEditIt()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             SignIn("team-device");
             Assert.True(Call("TeamLogic:CreateTeam", "Aces High", "11", 0, 0, "").Success);
             var team = ProfileMgr.TeamProfile;
@@ -111,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void AnEmptyTeamNameAndABannedWordAreRefusedAsTheGameSaysBeforeAnyRequest()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             SignIn("name-device");
             var create = new GameObject("Team_Create").AddComponent<Team_Create>();
             create.input_Name = new GameObject("Name").AddComponent<InputField>();
@@ -163,7 +163,7 @@ namespace Game.Tests
         [Fact]
         public void TeamMailSentByTheCommanderIsSyncedIntoSqliteForTheTeamsMailPage()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             SignIn("mail-device");
             Assert.True(Call("TeamLogic:CreateTeam", "Aces High", "11", 0, 0, "").Success);
             Assert.True(Call("MailLogic:SendTeamMail", "Training tonight", "All pilots to the hangar.", 30).Success);
@@ -191,7 +191,7 @@ namespace Game.Tests
         [Fact]
         public void TheDonationPageListsThePlayersPlanesAndSendsTheRequestTheTeamKeepsAndRefusesAPlaneNotOwned()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             SignIn("donation-device");
             Assert.True(Call("TeamLogic:CreateTeam", "Aces High", "11", 0, 0, "").Success);
             var page = new GameObject("PopPage_DonateRequest").AddComponent<PopPage_DonateRequest>();
@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.True(page.CanRequest);
 
             page.OnTapRequest();
-            Frames(5);
+            JobWait.Settle();
             var request = ProfileMgr.TeamProfile.GetTeamMember(ClientData.PlayerId).DonationRequestProfile;
             Assert.Equal(("C01", 0, 10), (request.PlaneCode, request.ReceiveNum, request.LimitNum));
 
@@ -219,7 +219,7 @@ namespace Game.Tests
         [Fact]
         public void TheOtherAccountsApplyIsAcceptedAndTheFriendRemovedAndASecondApplyIsNotSent()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             SignIn("friend-device");
             var friends = ProfileMgr.FriendSysProfile;
             friends.RequestSearch("Wing");
@@ -245,7 +245,7 @@ namespace Game.Tests
         [Fact]
         public void WorldMessagesComeBackFromTheChatRoomMaskedAndTeamMessagesThroughTheTeamsConversation()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             using var realtime = RealtimeServerStandIn.RealtimeServer.Start(Port);
             SignIn("chat-device");
             RealtimeLogin();
@@ -276,7 +276,7 @@ namespace Game.Tests
         [Fact]
         public void AGroupIsCreatedWithThePlayerAsMasterItsPropertiesSetAndLeft()
         {
-            using var server = GameServerStandIn.GameServer.Start(Port);
+            using var server = JobWait.StartServer(Port);
             using var realtime = RealtimeServerStandIn.RealtimeServer.Start(Port);
             SignIn("group-device");
             RealtimeLogin();

@@ -24,7 +24,7 @@ namespace Game.Tests
         const int Port = 27260;
         readonly List<string> tips = new List<string>();
 
-        GameServerStandIn.GameServer NewPlayer() => GameSignIn.NewPlayer(Port, "world", tips.Add);
+        System.IDisposable NewPlayer() => GameSignIn.NewPlayer(Port, "world", tips.Add);
 
         static JsonRPCResult Call(string method, params object[] args) => JobWait.Wait(Client.BlockedRequest(method, args));
         static long Profile(string key) => (long)Call("UpdateUserProfile")[key];
