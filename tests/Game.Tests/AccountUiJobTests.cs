@@ -188,7 +188,7 @@ namespace Game.Tests
             page.Password2.text = "pass-1234";
             Tap(page.OnTapSubmit);
             Assert.Equal(Text("RegisterSuccess"), Tip());
-            Frames(5);
+            JobWait.Settle();
             Assert.True(registered);
             Assert.True(popup == null);
         }
@@ -220,7 +220,7 @@ namespace Game.Tests
             page.Password2.text = "new-pass-1";
             Tap(page.OnTapSubmit);
             Assert.Equal(Text("ResetPasswordSuccess"), Tip());
-            Frames(5);
+            JobWait.Settle();
             Assert.True(popup == null);
         }
     
@@ -364,6 +364,7 @@ namespace Game.Tests
             realName.RealName.IdNum.text = "110101199003074477";
             Tap(realName.RealName.OnTapOK);
             Assert.Equal(Text("AccountVerificationSuccessful"), Tip());
+            JobWait.Settle();
             Assert.True(verified);
             Assert.True(realName == null);
 

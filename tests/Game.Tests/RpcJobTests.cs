@@ -27,12 +27,14 @@ namespace Game.Tests
 
         // The game's async voids (OnRequestSuccess among them) end only when their answers come back through the loop,
         // and xunit waits for every one the test started once the test returns; so the loop is stepped until none is left.
+        // Under xunit a handler may run outside a frame, so one more frame ends after the last, and what it destroyed is gone.
         public static void Settle()
         {
             var context = System.Threading.SynchronizationContext.Current;
             var pending = context.GetType().GetField("operationCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             for (int i = 0; i < 6000 && (int)pending.GetValue(context) > 0; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
             if ((int)pending.GetValue(context) > 0) throw new System.TimeoutException("no answer in 30 s");
+            EngineLoop.Step();
         }
 
         // The game-server stand-in on the port, stopped at the test's end once the game's callbacks have had their answers.
