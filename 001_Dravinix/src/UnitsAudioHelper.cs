@@ -31,9 +31,9 @@ namespace Dravinix
                 audioNameDic[id] = xx[0];
                 if (xx.Length > 1)
                 {
-                    // float.Parse follows the current culture and throws on malformed text, which
+                    // float.Parse uses the invariant culture and throws on malformed text, which
                     // stops loading the remaining entries.
-                    audioVolumeDic[id] = float.Parse(xx[1]);
+                    audioVolumeDic[id] = float.Parse(xx[1], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
