@@ -78,9 +78,9 @@ namespace Dravinix
             var delta = curItem.RequireScore - forwardRequireScore;
             curLevelId = curItem.SeasonLevelId;
             // Example: forward needs 100 and current needs 300, so a score of 150 gives 50/200 =
-            // 0.25. If both items are the same level, delta is 0 and the float division yields
-            // infinity or NaN.
-            progress = ((float) score - (float) forwardRequireScore)/delta;
+            // 0.25. If both items are the same level, delta is 0 and progress is reported as
+            // full.
+            progress = delta == 0 ? 1f : ((float) score - (float) forwardRequireScore)/delta;
         }
 
         /// <summary>
