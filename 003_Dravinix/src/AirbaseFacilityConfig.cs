@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace Dravinix
 {
@@ -119,7 +120,7 @@ namespace Dravinix
             // empty.
             if (dataDic.TryGetValue("BuffVal", out var val))
             {
-                BuffValues = val.ToString().Split(',').Select(float.Parse).ToArray();
+                BuffValues = Convert.ToString(val, CultureInfo.InvariantCulture).Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             }
             else
             {
