@@ -23,9 +23,11 @@ namespace Dravinix
             CostPerLv = DataUtil.TryGetInt(data, "cost", 0);
             ActId = DataUtil.TryGetInt(data, "index", 0);
             
-            // Only the two private dictionaries are cleared; RewardSumDict and SpecielRewardList
-            // keep entries from an earlier Load, so a second load double-counts sums.
+            // The private dictionaries, RewardSumDict and SpecielRewardList are cleared so a
+            // second load starts from empty collections.
             _rewardDict.Clear();
+            RewardSumDict.Clear();
+            SpecielRewardList.Clear();
             var rewardList = data["rwd"] as List<object>;
             foreach (var item in rewardList)
             {
