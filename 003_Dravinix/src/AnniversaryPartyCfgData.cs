@@ -105,7 +105,11 @@ namespace Dravinix
                 sumP += 1000 * _lootWeight[v] / totalWeight * 0.001f;
                 p.Add(sumP);
             }
-            // Throws if every loot has hit its limit, since allows and p are then empty.
+            // Returns null if every loot has hit its limit, since allows and p are then empty.
+            if (p.Count == 0)
+            {
+                return null;
+            }
             p[p.Count - 1] = 1f;
             
             float r = ((seed + playerId) % 100) * 0.01f; // 随机数0.00-0.99
