@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Dravinix
 {
@@ -30,8 +31,7 @@ namespace Dravinix
         #endregion
 
         /// <summary>
-        /// IAP, RankRewards, ExchangeItems and BoxRewards are not cleared here, so a repeated Load
-        /// appends duplicates; only ActList is reset.
+        /// IAP, RankRewards, ExchangeItems, BoxRewards and ActList are all reset on each Load.
         /// </summary>
         protected override void Load(string data)
         {
@@ -46,6 +46,10 @@ namespace Dravinix
             BoxScore = DataUtil.TryGetInt(dict, "boxScore");
             BoxLimit = DataUtil.TryGetInt(dict, "boxLimit");
 
+            IAP.Clear();
+            RankRewards.Clear();
+            ExchangeItems.Clear();
+            BoxRewards.Clear();
             var iapStr = DataUtil.TryGetString(dict, "iap");
             var iapStrs = iapStr.Split(",");
             foreach (string s in iapStrs) { this.IAP.Add(int.Parse(s)); }
@@ -102,8 +106,8 @@ namespace Dravinix
             foreach (var item in chestRwd)
             {
                 var rwds = item.Split("|");
-                // Chest entries are "reward|p"; p is parsed with the current culture.
-                var reward = (new RewardContentItem(rwds[0]), float.Parse(rwds[1]));
+                // Chest entries are "reward|p"; p is parsed with the invariant culture.
+                var reward = (new RewardContentItem(rwds[0]), float.Parse(rwds[1], CultureInfo.InvariantCulture));
                 BoxRewards.Add(reward);
             }
         }
