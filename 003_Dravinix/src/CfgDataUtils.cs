@@ -50,9 +50,12 @@ namespace Dravinix
                         fieldInfo.SetValue(instance, Convert.ToSingle(dataValue));
                         break;
                     case TypeCode.String:
-                        // Strings are tried as "(x,y,z)" first and stored as plain strings if that
-                        // fails.
-                        fieldInfo.TrySetVector3(instance, dataValue.ToString());
+                        // String fields take the text as is; other fields are tried as "(x,y,z)"
+                        // first and stored as plain strings if that fails.
+                        if (fieldInfo.FieldType == typeof(string))
+                            fieldInfo.SetValue(instance, dataValue);
+                        else
+                            fieldInfo.TrySetVector3(instance, dataValue.ToString());
                         break;
                     default:
                         // Null values throw on GetType above before reaching this log.
