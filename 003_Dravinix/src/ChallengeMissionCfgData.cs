@@ -21,10 +21,10 @@ namespace Dravinix
             }
             TaskId = DataUtil.TryGetString(info, "taskId", "");
             Count = DataUtil.TryGetString(info, "count", "");
-            // Rewards are '/'-separated ints. A missing or empty field yields "" and makes
-            // Convert.ToInt32 throw.
-            PersonRwd = Array.ConvertAll(DataUtil.TryGetString(info, "prwd", "").Split("/"), Convert.ToInt32).ToList();
-            TeamRwd = Array.ConvertAll(DataUtil.TryGetString(info, "trwd", "").Split("/"), Convert.ToInt32).ToList();
+            // Rewards are '/'-separated ints. A missing or empty field yields an empty
+            // list.
+            PersonRwd = Array.ConvertAll(DataUtil.TryGetString(info, "prwd", "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries), Convert.ToInt32).ToList();
+            TeamRwd = Array.ConvertAll(DataUtil.TryGetString(info, "trwd", "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries), Convert.ToInt32).ToList();
             LocationId = DataUtil.TryGetInt(info, "locationId", -1);
         }
     }
