@@ -414,11 +414,11 @@ namespace Dravinix
             ////获得第二个时间db表配置的秒数
             float offset = (float)Finalization.TimeOffsetsDaily[battleTimeIndex].GetFloat("s");
 
-            // Uses the group schedule and herald length, not the finals ones.
-            var st = this.GroupCompetition.CompetitionBattleTime[0][0].AddSeconds(offset);
+            // Uses the finals schedule and herald length.
+            var st = this.FinalsCompetition.CompetitionBattleTime[0][0].AddSeconds(offset);
 
             var stSec = st.Hour * 3600 + st.Minute * 60 + st.Second;
-            var endSec = stSec + GroupCompetition.HeraldLastTime;
+            var endSec = stSec + FinalsCompetition.HeraldLastTime;
 
             if (seconds >= stSec && seconds <= endSec)
             {
