@@ -76,7 +76,7 @@ namespace Dravinix
                         }
                     }
 
-                    var bpCardProb = boxData["ZHK"] as Dictionary<string, object>;
+                    var bpCardProb = boxData.TryGetValue("ZHK", out var zhkObj) ? zhkObj as Dictionary<string, object> : null;
                     if (bpCardProb != null)
                     {
                         _bpCardProbDic[boxId] = new Dictionary<string, float>();
