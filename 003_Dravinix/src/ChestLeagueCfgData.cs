@@ -49,16 +49,16 @@ namespace Dravinix
                 Parse_Checkpoint(leagueLevel, leagueData["cpl"].ToString(), leagueData["cph"].ToString());
 
                 //蓝图数量
-                Parse_Blueprint(leagueLevel, leagueData["LT"] as Dictionary<string, object>);
+                Parse_Blueprint(leagueLevel, leagueData.ContainsKey("LT") ? leagueData["LT"] as Dictionary<string, object> : null);
 
                 //奖励金币数量
-                Parse_RangeData(_goldDic, leagueLevel, leagueData["gold"] as Dictionary<string, object>);
+                Parse_RangeData(_goldDic, leagueLevel, leagueData.ContainsKey("gold") ? leagueData["gold"] as Dictionary<string, object> : null);
                 
                 //芯片
-                Parse_RangeData(_chipDic, leagueLevel, leagueData["XP"] as Dictionary<string, object>);
+                Parse_RangeData(_chipDic, leagueLevel, leagueData.ContainsKey("XP") ? leagueData["XP"] as Dictionary<string, object> : null);
 
                 //大电机
-                Parse_RangeData(_partDic, leagueLevel, leagueData["DJ"] as Dictionary<string, object>);
+                Parse_RangeData(_partDic, leagueLevel, leagueData.ContainsKey("DJ") ? leagueData["DJ"] as Dictionary<string, object> : null);
             }
         }
 
