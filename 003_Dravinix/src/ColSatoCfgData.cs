@@ -68,9 +68,9 @@ namespace Dravinix
 				if (status > 0)
 				{
 					result.Add((GameMode.ColSato, now < startTime ? startTime : now));
-					// CalcOpenStatus's result is used as a period id here; a status with no
-					// matching id makes GetPeriod return null and this line throws.
-					interval = GetPeriod(status).sustain;
+					// Scanning resumes at the first midnight sample at or after the open period
+					// ends.
+					interval = Math.Max(1, (int)Math.Ceiling(restTime / 86400.0)) * 86400;
 				}
 				now = now.AddSeconds(interval);
 			}

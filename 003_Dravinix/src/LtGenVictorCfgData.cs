@@ -67,8 +67,8 @@ namespace Dravinix
             var result = new List<(GameMode, DateTime)>();
             var t = startTime.AddHours(-startTime.Hour).AddMinutes(-startTime.Minute).AddSeconds(-startTime.Second);
             var ct = t;
-            // Steps one day when closed, or the open period's length when open, so a period is
-            // reported once per probe that falls in it.
+            // Probes each midnight; after an open period it resumes at the first midnight at or
+            // after that period ends.
             while (ct <= endTime)
             {
                 var gap = 86400;
@@ -76,9 +76,7 @@ namespace Dravinix
                 if (cfgId > 0)
                 {
                     result.Add((GameMode.LtGenVictor, ct < startTime ? startTime : ct));
-                    // Assumes the id returned by CalcOpenStatus exists in periodList; a null here
-                    // throws.
-                    gap = GetPeriod(cfgId).sustain;
+                    gap = Math.Max(1, (int)Math.Ceiling(restTime / 86400.0)) * 86400;
                 }
                 ct = ct.AddSeconds(gap);
             }
