@@ -90,12 +90,12 @@ namespace Dravinix
 			var pastSeconds = (int) (now - weekFirstDay).TotalSeconds; //从现在开始一周过了多久
 			//结束时间，过了本周
 			var finishTime = info.offset + info.sustain;
-			// One week is 604800 seconds; a period that runs past the week end stretches the cycle
-			// to finishTime.
+			// One week is 604800 seconds; a period that runs past the week end finishes at
+			// finishTime minus one week in the following week.
 			var weekSeconds = 604800;
 			if (finishTime > weekSeconds)
 			{
-				weekSeconds = finishTime;
+				finishTime -= weekSeconds;
 			}
 			// If the period has already ended this week, the time since it ended is returned;
 			// otherwise the time is counted from its end in the previous cycle.
