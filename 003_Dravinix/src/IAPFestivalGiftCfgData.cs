@@ -175,7 +175,7 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// Same null risk as above. This reads TimeManager.Inst directly with no Exist check,
+        /// This returns 0 when the festival has no active period right now. This reads TimeManager.Inst directly with no Exist check,
         /// unlike Effective.
         /// </summary>
         public double GetActiveFestivalPeriodLeftTime(int festId)
@@ -185,6 +185,8 @@ namespace Dravinix
                 if (item.id == festId)
                 {
                     var period = item.GetActivePeriod();
+                    if (period == null)
+                        return 0;
                     var _endTime = period.startTime.AddHours(period.duration);
                     var _lastTime = _endTime - MonoSingleton<TimeManager>.Inst.ClientTrustyNowTime;
                     return _lastTime.TotalSeconds;
