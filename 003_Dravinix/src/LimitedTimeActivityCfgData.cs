@@ -166,7 +166,9 @@ namespace Dravinix
                 {
                     foreach (var item in periodDataList)
                     {
-                        if (ct >= item.startTime && ct <= item.endTime)
+                        if ((ct >= item.startTime && ct <= item.endTime) ||
+                            (item.startTime > ct && item.endTime < ct.AddSeconds(ONE_SEC * ONE_DAY_SECONDS) &&
+                             item.endTime >= startTime && item.startTime <= endTime))
                         {
                             retVal.Add(new ActModePeriodItem
                             {
