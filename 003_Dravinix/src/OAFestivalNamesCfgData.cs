@@ -11,10 +11,11 @@ namespace Dravinix
         public override string ConfigFileName => "oAFestivalNames";
 
         /// <summary>
-        /// The dictionary is never cleared here, so loading twice throws on the first repeated key.
+        /// The dictionary is cleared first, so loading again replaces the previous names.
         /// </summary>
         protected override void Load(string txt)
         {
+            FestivalNameDic.Clear();
             Dictionary<string, object> clientData = Json.Deserialize(txt) as Dictionary<string, object>;
             if (clientData is not null)
             {
