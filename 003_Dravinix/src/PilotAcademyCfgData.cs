@@ -247,7 +247,7 @@ namespace Dravinix
             var type = (PilotAcademyType)typeIdx;
             //可能傳入可能傳出CombineId, taskId, taskType, 例: UI送出CombineID, comm送出taskId, type
             int curDayIdx = (type == PilotAcademyType.Benefits || type == PilotAcademyType.Consumption)
-                ? conbineTaskId % 10
+                ? conbineTaskId % 1000
                 : conbineTaskId / 1000;
 
             var infoList = GetPilotAcademyInfos(typeIdx, curDayIdx);
