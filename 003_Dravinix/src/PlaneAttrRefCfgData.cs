@@ -44,8 +44,8 @@ namespace Dravinix
                     string[] strArray = kv.Value.ToString().Split('~');
                     Threshold threshold = new Threshold
                     {
-                        Min = float.Parse(strArray[0]),
-                        Max = float.Parse(strArray[1]),
+                        Min = float.Parse(strArray[0], System.Globalization.CultureInfo.InvariantCulture),
+                        Max = float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture),
                     };
                     attrRefDic[attrType] = threshold;
                 }
