@@ -4,6 +4,7 @@ namespace Dravinix
     using UnityEngine;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Globalization;
     using MiniJSON;
 
     /// <summary>
@@ -85,9 +86,9 @@ namespace Dravinix
                     var splits = att1K.Split(',');
                     for (int i = 0; i < splits.Length; i++)
                     {
-                        // Going through decimal means the parse uses the current culture's decimal
-                        // separator.
-                        planeChar.CharValue01List.Add((float)Convert.ToDecimal(splits[i]));
+                        // Going through decimal with the invariant culture, so '.' is always the
+                        // decimal separator.
+                        planeChar.CharValue01List.Add((float)Convert.ToDecimal(splits[i], CultureInfo.InvariantCulture));
                     }
                     // attr2 may be missing or empty, leaving CharValue02List empty but never null.
                     int attr2Index = headLineIndex["attr2"];
@@ -96,7 +97,7 @@ namespace Dravinix
                         var splits2 = infos[attr2Index].Split(',');
                         for (int i = 0; i < splits2.Length; i++)
                         {
-                            planeChar.CharValue02List.Add((float)Convert.ToDecimal(splits2[i]));
+                            planeChar.CharValue02List.Add((float)Convert.ToDecimal(splits2[i], CultureInfo.InvariantCulture));
                         }
                     }
                     data.Add(planeChar);
