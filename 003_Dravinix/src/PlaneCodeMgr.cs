@@ -383,6 +383,12 @@ namespace Dravinix
         {
             string planeName = GetPlaneName(planeCode, eggPlaneCode);
             var planePrefabName = GetPlanePrefabName(planeName, eggPlaneCode);
+            Dictionary<string, string> bombNames;
+            string bombPrefabName;
+            if (this.bombPrefabDic.TryGetValue(planePrefabName, out bombNames) && bombNames.TryGetValue(bombName, out bombPrefabName))
+            {
+                return bombPrefabName;
+            }
             return GetMissilePrefabNameWithPlanePrefabName(planePrefabName, bombName);
         }
 
