@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Dravinix.MiniJSON;
 
@@ -44,9 +45,9 @@ namespace Dravinix
             _scoreItemDic.Clear();
             foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)DataUtil.TryGetDictionary(data, "score"))
             {
-                // float.Parse uses the current culture, so a locale with a comma decimal separator
-                // would break these comma-separated ranges.
-                var rangeData = ((string)pair.Value).Split(',').Select(float.Parse).ToArray();
+                // float.Parse uses the invariant culture, so a locale with a comma decimal separator
+                // does not break these comma-separated ranges.
+                var rangeData = ((string)pair.Value).Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
                 var type = (PlaneScoreType)Enum.Parse(typeof(PlaneScoreType), pair.Key);
                 _scoreItemDic[type] = new PlaneScoreItem { LowerLimit = rangeData[0], UpperLimit = rangeData[1], ScoreFix = rangeData[2] };
             }
@@ -61,7 +62,7 @@ namespace Dravinix
                 foreach (KeyValuePair<string, object> tmpPair in tmpDic)
                 {
                     var attrType = (PlaneAttrType)Enum.Parse(typeof(PlaneAttrType), tmpPair.Key);
-                    var rangeData = ((string)tmpPair.Value).Split(',').Select(float.Parse).ToArray();
+                    var rangeData = ((string)tmpPair.Value).Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
                     attrDataArr[index] = new PlaneScoreAttrItem { AttrType = attrType, IsCore = IsCoreAttr(attrType), LowerLimit = rangeData[0], UpperLimit = rangeData[1], Factor = rangeData[2] };
                     index++;
                 }
