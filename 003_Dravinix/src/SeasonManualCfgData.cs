@@ -141,7 +141,14 @@ namespace Dravinix
         public int GetDayIdxAtGivenTime(double timestamp)
         {
             var season = GetSeasonAtGivenTime(timestamp);
-            return GetDayIdxAtSeason(season);
+            if (season == null)
+            {
+                return 0;
+            }
+            var timezone = TimeManager.PlayerTimezone;
+            var beginTime = TimeUtil.GetOclock00(TimeUtil.GetDateTimeAtZone(season.startTimestamp, timezone));
+            var diff = TimeUtil.GetOclock00(TimeUtil.GetDateTimeAtZone(timestamp, timezone)).Subtract(beginTime);
+            return 1 + diff.Days;
         }
         
         /// <summary>
