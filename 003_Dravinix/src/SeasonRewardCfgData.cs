@@ -47,7 +47,7 @@ namespace Dravinix
             Dictionary<string, object> dict = new Dictionary<string, object>();
             if (type == RankingType.BattleComPower)
             {
-                dict = territoryRwdDicArr[boardIdx];
+                dict = territoryRwdDicArr[boardIdx] ?? dict;
             }
             var rankStr = rank.ToString();
             foreach (var kvp in dict)
