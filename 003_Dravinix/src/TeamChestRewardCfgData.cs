@@ -161,7 +161,11 @@ namespace Dravinix
                 kills = 0;
             }
             var bonusLevel = GetBonusLevel(kills);
-            // At max level the divisor is int.MaxValue, so progress is close to 0, not 1.
+            // At max level there is no next level, so progress reads as full.
+            if (maxLevel > 0 && bonusLevel >= maxLevel)
+            {
+                return 1.0f;
+            }
             return (float)(kills - GetMinKills(bonusLevel))/(float)GetLevelUpNeedKills(bonusLevel);
         }
 
