@@ -50,10 +50,10 @@ namespace Dravinix
 
         public WeaponPrice GetWeaponPrice(string code)
         {
-            // A null slot would throw on .Code here, so every entry is expected to carry data.
+            // Null slots left by skipped entries are passed over.
             for (int i = 0; i < weaponPriceList.Length; i++)
             {
-                if (weaponPriceList[i].Code == code)
+                if (weaponPriceList[i] != null && weaponPriceList[i].Code == code)
                 {
                     return weaponPriceList[i];
                 }
