@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -243,14 +244,14 @@ namespace Dravinix
                             {
                                 //值|期望概率
                                 string[] eles = e.Value.ToString().Split('|');
-                                // Both parts of "value|probability" use float.Parse, which depends
-                                // on the current culture; an entry without '|' throws.
-                                var value = new ValueProbPair(float.Parse(eles[0]), float.Parse(eles[1]));
+                                // Both parts of "value|probability" are parsed with the invariant
+                                // culture; an entry without '|' throws.
+                                var value = new ValueProbPair(float.Parse(eles[0], CultureInfo.InvariantCulture), float.Parse(eles[1], CultureInfo.InvariantCulture));
                                 p.ExtPropertyData[wpt] = value;
                             }
                             else
                             {
-                                p.PropertyData[wpt] = float.Parse(e.Value.ToString());
+                                p.PropertyData[wpt] = float.Parse(Convert.ToString(e.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                             }                            
                         }
                     }
