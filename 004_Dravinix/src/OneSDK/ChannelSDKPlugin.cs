@@ -56,6 +56,8 @@ namespace Dravinix.OneSDK
 
             // May return null or empty; the warning is logged but the value is still returned as
             // is, so callers must check it.
+            if (Plugin == null)
+                return string.Empty;
             var channelId = Plugin.Call<string>("getChannel");
             if (string.IsNullOrEmpty(channelId))
             {
