@@ -38,7 +38,7 @@ namespace Dravinix.OneSDK
                 return string.Empty;
 
             // Null or empty is logged as a warning and still returned.
-            var channelId = Plugin.Call<string>("getChannel");
+            var channelId = Plugin != null ? Plugin.Call<string>("getChannel") : null;
             if (string.IsNullOrEmpty(channelId))
             {
                 Debug.LogWarning("HumeSDKPlugin.GetChannelId: channelId is null or empty");
