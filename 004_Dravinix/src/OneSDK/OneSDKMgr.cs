@@ -1430,7 +1430,7 @@ namespace Dravinix.OneSDK
         /// </summary>
         public PayWay GetPayWay()
         {
-            return ChannelPayWayMap.GetValueOrDefault(ChannelId, PayWay.TestPay);
+            return ChannelId == null ? PayWay.TestPay : ChannelPayWayMap.GetValueOrDefault(ChannelId, PayWay.TestPay);
         }
 
         /// <summary>
