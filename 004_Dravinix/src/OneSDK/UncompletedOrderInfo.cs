@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.Scripting;
 
 namespace Dravinix.OneSDK
@@ -53,14 +54,14 @@ namespace Dravinix.OneSDK
 
         /// <summary>
         /// Every key listed must be present, or the indexer throws KeyNotFoundException; price must
-        /// parse as a decimal under the current culture.
+        /// parse as a decimal under the invariant culture.
         /// </summary>
         public UncompletedOrderInfo(Dictionary<string, string> sdkPayParams, string sdkPayResult)
         {
             OrderNo = sdkPayParams["orderNo"];
             ProductId = sdkPayParams["productId"];
             this.PayWay = sdkPayParams["payWay"];
-            Price = decimal.Parse(sdkPayParams["price"]);
+            Price = decimal.Parse(sdkPayParams["price"], CultureInfo.InvariantCulture);
             Currency = sdkPayParams["currency"];
             RoleId = sdkPayParams["roleId"];
             Channel = sdkPayParams["channel"];
