@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace Dravinix
@@ -30,9 +31,9 @@ namespace Dravinix
         public Coord(Vector3 p)
         {
             Position = p;
-            // Faces the point back toward the origin: a position at (0,0,1) gives yaw 180 - 0 =
-            // 180, and (1,0,0) gives 180 - 90 = 90.
-            Angle = new Vector3(0, 180 - Mathf.Rad2Deg * Mathf.Atan2(Position.x, Position.z), 0);
+            // Faces the point back toward the origin: a position at (0,0,1) gives yaw 180 + 0 =
+            // 180, and (1,0,0) gives 180 + 90 = 270.
+            Angle = new Vector3(0, 180 + Mathf.Rad2Deg * Mathf.Atan2(Position.x, Position.z), 0);
         }
 
         public Coord(string str)
@@ -64,9 +65,9 @@ namespace Dravinix
                 // parse leaves that axis at zero.
                 if (parts.Length == 3)
                 {
-                    float.TryParse(parts[0], out vec.x);
-                    float.TryParse(parts[1], out vec.y);
-                    float.TryParse(parts[2], out vec.z);
+                    float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out vec.x);
+                    float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out vec.y);
+                    float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out vec.z);
                 }
             }
             catch (Exception ex)
