@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 
 namespace Dravinix
 {
@@ -354,9 +355,9 @@ namespace Dravinix
                 }
                 string[] p = valStr.Split(',');
                 // Fewer than three parts throws and yields zero; extra parts are ignored.
-                return new Vector3(float.Parse(p[0]),
-                    float.Parse(p[1]),
-                    float.Parse(p[2]));
+                return new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture),
+                    float.Parse(p[1], CultureInfo.InvariantCulture),
+                    float.Parse(p[2], CultureInfo.InvariantCulture));
             }
             catch
             {
@@ -375,8 +376,8 @@ namespace Dravinix
                 }
                 string[] p = valStr.Split(',');
                 // The Vector3 built here is narrowed to Vector2, dropping its z of 0.
-                return new Vector3(float.Parse(p[0]),
-                    float.Parse(p[1]));
+                return new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture),
+                    float.Parse(p[1], CultureInfo.InvariantCulture));
             }
             catch
             {
