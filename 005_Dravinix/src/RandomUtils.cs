@@ -57,14 +57,22 @@ namespace Dravinix
                 float r = UnityEngine.Random.Range(0f, sum);
                 for (int i = 0; i < walk.Length; ++i)
                 {
-                    // walk is not rebuilt after removal, so later rolls use the original totals
-                    // over a shrunk sum and bias toward earlier items.
+                    // walk is rebuilt after removal, so later rolls use totals over the remaining
+                    // items only.
                     if (!gotten[i] && r < walk[i])
                     {
                         if (!repeat)
                         {
                             gotten[i] = true;
                             sum -= prob[i];
+                            float acc = 0;
+                            for (int j = 0; j < walk.Length; ++j)
+                            {
+                                if (!gotten[j])
+                                    acc += prob[j];
+                                walk[j] = acc;
+                            }
+                            sum = acc;
                         }
                         results.Add(waitForChoose[i]);
                         break;
