@@ -44,7 +44,9 @@ namespace Dravinix
 			// and stays 0.
 			var ss = s.Split(new char[] { separator }, 2);
 			float.TryParse(ss[0], out Min);
-			float.TryParse(ss[1], out Max);
+			Max = 0;
+			if (ss.Length > 1)
+				float.TryParse(ss[1], out Max);
 			Validate();
 		}
 
