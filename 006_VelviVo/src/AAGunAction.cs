@@ -275,15 +275,15 @@ public class AAGunAction : UnitActionBase,INpcAction
                 // frame gives 100 u/s; at 400 units away with shell speed 800, t = 0.5 s, so aim
                 // 50 units ahead.
                 var vel = (targetPosition - _preTargetPos) / Time.deltaTime;
+                _preTargetPos = targetPosition;
                 var t = Vector3.Distance(targetPosition, transform.position) / CannonProperty.Speed;
                 var realTarget = targetPosition + vel * t;
                 _aimTargetPos = realTarget;
                 _aimAtTarget = VirtualBarrel.AimAtTargetPos(realTarget);
                 if (_aimAtTarget)
                 {
-                    // The previous position only advances once the barrel is on target. Until then
-                    // the velocity is measured over more than one frame yet still divided by a
-                    // single deltaTime.
+                    // The previous position advances every frame, so the velocity is measured over
+                    // a single deltaTime.
                     _preTargetPos = _preTarget.position;
                 }
 
@@ -345,9 +345,11 @@ public class AAGunAction : UnitActionBase,INpcAction
         {
             var firePos = transform.position;
             // Ships as well as terrain block the gun's line of fire, and the ray is limited to the
-            // cannon's full range.
-            hasObstacle = Physics.Raycast(firePos, targetTrans.position - firePos,
-                                          CannonProperty.Distance, LayerMgr.LayerMask_Terrain | LayerMgr.LayerMask_Ship);
+            // distance to the target; a hit on the target itself does not count.
+            var toTarget = targetTrans.position - firePos;
+            hasObstacle = Physics.Raycast(firePos, toTarget, out RaycastHit hit,
+                                          toTarget.magnitude, LayerMgr.LayerMask_Terrain | LayerMgr.LayerMask_Ship)
+                          && !hit.transform.IsChildOf(targetTrans);
         }
 
         return hasObstacle;
@@ -598,18 +600,18 @@ public class AAGunAction : UnitActionBase,INpcAction
                                     _lastCannonFireId, false, !_isAirbaseMode);
                 }
 
-                // Only frames that fire add deltaTime, so replay lasts longer in real time than
-                // CannonLeftTime.
-                _cannonContinueTime += Time.deltaTime;
             }
+
+            // Every frame adds deltaTime, so replay lasts CannonLeftTime in real time.
+            _cannonContinueTime += Time.deltaTime;
         }
     }
 
     public void CannonFire(CannonFireData fireData)
     {
-        _isRemoteCannonPressed = fireData.IsCannonPressed.IsTrue();
+        var isCannonPressed = fireData.IsCannonPressed.IsTrue();
 
-        if (_isRemoteCannonPressed)
+        if (isCannonPressed)
         {
             var lastFireId = fireData.FireId;
             // Press reports with an older id than the last one seen are ignored; release reports
@@ -621,6 +623,7 @@ public class AAGunAction : UnitActionBase,INpcAction
 
             _lastCannonFireId = lastFireId;
         }
+        _isRemoteCannonPressed = isCannonPressed;
 
         _cannonLeftTime = fireData.CannonLeftTime;
         _cannonContinueTime = 0;
