@@ -165,8 +165,16 @@ public class AAMissileAction : UnitActionBase, INpcAction
         pos = firePointTransform.position;
         rot = CalcMissileRotation(pos, isAntiMissileSystem);
 
-        MissileFire_Base(_lastMissileFireId, UnitManager, _missileProperty, startSpeed, rotateSpeed, pos, rot,
-                         missileTarget, isLocal);
+        if (IsStunGrenades)
+        {
+            StunGrenadesFire_Base(_lastMissileFireId, UnitManager, _missileProperty, startSpeed, rotateSpeed, pos, rot,
+                                  missileTarget, isLocal);
+        }
+        else
+        {
+            MissileFire_Base(_lastMissileFireId, UnitManager, _missileProperty, startSpeed, rotateSpeed, pos, rot,
+                             missileTarget, isLocal);
+        }
     }
 
     private void DoMissileFire(float startSpeed, Vector3 rotateSpeed, MissileTrace missileTarget, bool isLocal,
@@ -232,8 +240,9 @@ public class AAMissileAction : UnitActionBase, INpcAction
         {
             var firePos = transform.position;
             // Unlike the gun, only terrain blocks missiles, and the ray is limited to the
-            // missile's lock distance.
-            hasObstacle = Physics.Raycast(firePos, targetTrans.position - firePos, _missileProperty.LockDistance, LayerMgr.LayerMask_Terrain);
+            // distance to the target.
+            var toTarget = targetTrans.position - firePos;
+            hasObstacle = Physics.Raycast(firePos, toTarget, toTarget.magnitude, LayerMgr.LayerMask_Terrain);
         }
 
         return hasObstacle;
@@ -318,6 +327,7 @@ public class AAMissileAction : UnitActionBase, INpcAction
             if (missileTrace == null)
             {
                 missileTrace = missile;
+                minValue = (missile.transform.position - transform.position).sqrMagnitude;
             }
             else if (missileTrace.TargetUnitManager == null && missile.TargetUnitManager != null)
             {
