@@ -46,7 +46,7 @@ public class AIControl : MonoBehaviour
 
 	        // Game-mode states are added only for the flag and ship modes.
 	        var gameMode = Dravinix.BattleContext.GameMode;
-	        var isFlagMode = gameMode  == Dravinix.Base.EF5.GameMode.Animus;
+	        var isFlagMode = gameMode  == Dravinix.Base.EF5.GameMode.PHOTON_INFINITE_BATTLE_CAMPFLAG;
 	        if(isFlagMode)
 	        {
 	            Entity.sm.AddGlobalState(new AICaptureFlagState());
