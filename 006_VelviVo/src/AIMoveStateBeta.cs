@@ -196,8 +196,8 @@ public abstract class AIMoveStateBeta : State
 
 		if(param.rotFlag == 1)//看向目标的旋转角度
 		{
-			// LookRotation from target to self, so heading points away from the target.
-			rotation = Quaternion.LookRotation(self.position - target.position);
+			// LookRotation from self to target, so heading points toward the target.
+			rotation = Quaternion.LookRotation(target.position - self.position);
 			tempEuler = rotation.eulerAngles;
 		}
 		else
