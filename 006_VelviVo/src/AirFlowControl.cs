@@ -63,6 +63,11 @@ public class AirFlowControl : MonoBehaviour
 
             return;
         }
+
+        if (!myRenderer.enabled)
+        {
+            myRenderer.enabled = true;
+        }
     }
 
     void SpeedDown()
