@@ -291,7 +291,7 @@ public class BattleResultCalcSimulator
         }
 	
         //团队经验 击杀掉落
-        var killCount = result0!.KillPlaneCnt;
+        var killCount = result0?.KillPlaneCnt ?? 0;
         bool isDropTeamMoney = false;
         if (gameModeStr.StartsWith("PHOTON_VER_"))
         {
