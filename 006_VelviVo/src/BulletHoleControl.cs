@@ -22,7 +22,7 @@ public class BulletHoleControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Disabling stops all coroutines, so the show flags may stay true for slots stopped mid-play.
+    /// Disabling stops all coroutines and clears the show flags of slots stopped mid-play.
     /// </summary>
     private void OnDisable()
     {
@@ -54,6 +54,7 @@ public class BulletHoleControl : MonoBehaviour
     private void SetToInvisiable()
     {
         StopAllCoroutines();
+        System.Array.Clear(_holeIsShow, 0, _holeIsShow.Length);
         foreach (var sprite in Holes)
         {
             SetSpriteEnable(sprite, false);
