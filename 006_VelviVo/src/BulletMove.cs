@@ -69,7 +69,7 @@ public class BulletMove : MonoBehaviour
         var targetDir = targetPos - _lastPosition;
         // A hit counts when the target lies within 5 degrees but behind the last step, i.e. the
         // shell has just passed it.
-        if (Vector3.Dot(moveDir, targetDir) < 0 && Vector3.Angle(moveDir, targetDir) < 5)
+        if (Vector3.Dot(moveDir, targetPos - bulletPos) < 0 && Vector3.Angle(moveDir, targetDir) < 5)
         {
             var targetUnit = aaGun.target.GetComponent<UnitManager>();
             if (targetUnit != null)
