@@ -256,12 +256,12 @@ public class CloudContainer
             parameters.Add((byte) UnitParamKey.OptionalMissileProperties, missilePropertyOption);
         }
 
-        // The main bomb properties fill both the bomb and optional bomb keys; the bomb option from
-        // configuration is not used.
+        // The main bomb properties fill the bomb key; the optional bomb key takes the bomb option from
+        // configuration, or the main bomb properties when no option was produced.
         if (GameModeHelper.CanUseBomb(BattleContext.GameMode))
         {
             parameters[(byte)UnitParamKey.BombProperties] = bombProperty;
-            parameters[(byte)UnitParamKey.OptionalBombProperties] = bombProperty;
+            parameters[(byte)UnitParamKey.OptionalBombProperties] = bombOptionProperties ?? bombProperty;
         }
 
         return GameObjectCreator.CreateLocalPlayer(parameters);
