@@ -93,7 +93,8 @@ namespace Dravinix
                 Dictionary<string, object> msg = Json.Deserialize(webRequest.downloadHandler.text) as Dictionary<string, object>;
                 if (msg != null)
                 {
-                    Dictionary<string, object> data = msg["data"] as Dictionary<string, object>;
+                    object dataObj;
+                    Dictionary<string, object> data = msg.TryGetValue("data", out dataObj) ? dataObj as Dictionary<string, object> : null;
                     double respondTimestamp = MonoSingleton<TimeManager>.Inst.ServerTimestamp_MS;
                     double networkCost = respondTimestamp - requestTimestamp;
                     if (data != null)
