@@ -478,10 +478,8 @@ namespace Dravinix
                     break;
                 case ActivityType.Voucher:
                     var voucherPeriod = CfgDataCollection.GetVoucherCfgData().GetActivePeriod();
-                    // Unlike Init, the voucher switch is not checked here. With the switch off,
-                    // Init leaves id at 0 while this can yield a period id, so the two can
-                    // disagree on every call.
-                    newId = voucherPeriod?.id ?? 0;
+                    // As in Init, both a period and the voucher switch are needed for a non-zero id.
+                    newId = voucherPeriod != null && ProfileMgr.GameFunctionProfile.IsVoucherOpen() ? voucherPeriod.id : 0;
                     break;
                 case ActivityType.ThemedEvent:
                     var themedEventPeriod = CfgDataCollection.GetThemedEventCfgData().GetActivePeriod();
