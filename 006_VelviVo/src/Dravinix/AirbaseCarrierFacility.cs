@@ -88,7 +88,7 @@ namespace Dravinix
                 GameObject go = Loader.EtcUnitPrefabLoader("航母飞机定点");
                 if (go)
                 {
-                    GameObject root = Object.Instantiate(go, transform, true);
+                    GameObject root = Object.Instantiate(go, transform, false);
                     planeRoot = root.transform;
                 }
             }

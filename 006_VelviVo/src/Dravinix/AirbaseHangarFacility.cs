@@ -87,14 +87,13 @@ namespace Dravinix
         // 但在编辑状态下，前期没有加载该预设体，所以需要额外加载
         private void LoadPlanePositionTrans()
         {
-            // Loaded once; the instance is kept under the hangar with its world position
-            // preserved.
+            // Loaded once; the instance is placed under the hangar relative to it.
             if (planeRoot == null)
             {
                 var prefab = Loader.EtcUnitPrefabLoader("机库飞机定点");
                 if (prefab)
                 {
-                    var go = Instantiate(prefab, transform, true);
+                    var go = Instantiate(prefab, transform, false);
                     planeRoot = go.transform;
                 }
             }
