@@ -82,8 +82,7 @@ namespace Dravinix
             _cachedAirbase = ViewOtherAirbaseUtils.OtherAirbaseData;
 
             // Every refresh below reads _cachedAirbase, so they run only when opponent data
-            // exists. A later profile event would still call RefreshBaseInfo against a null
-            // airbase.
+            // exists. Later profile events skip the airbase reads while it is null.
             if (_cachedAirbase != null)
             {
                 RefreshMyProfile();
@@ -140,6 +139,10 @@ namespace Dravinix
 
         private void RefreshBaseInfo()
         {
+            if (_cachedAirbase == null)
+            {
+                return;
+            }
             UserAlias = _cachedAirbase.UserAlias;
             int score = _cachedAirbase.SeasonScore;
             CfgDataCollection.GetAirBaseSeasonStageRewardCfgData().GetProgress(score, out var rewardLevel);
@@ -181,7 +184,7 @@ namespace Dravinix
             // Defaults to 0 when the opponent has no comm tower facility or no facility map.
             int seasonScore = 0;
             AirbaseFacilityData commData = null;
-            _cachedAirbase.Facility?.TryGetValue(facilityId, out commData);
+            _cachedAirbase?.Facility?.TryGetValue(facilityId, out commData);
             if (commData != null)
             {
                 seasonScore = commData.Config.BattleScore;
@@ -340,7 +343,7 @@ namespace Dravinix
 
         private void OnTapAttack()
         {
-            if (!CheckCanAttack(true))
+            if (_cachedAirbase == null || !CheckCanAttack(true))
             {
                 return;
             }
