@@ -122,6 +122,10 @@ namespace Dravinix
             // The building is re-read from the shared static on each profile update, so a replaced
             // enemy is picked up here.
             _building = Level2_Airbase.EnemyBuilding;
+            if (_building == null)
+            {
+                return;
+            }
             IsRevenge = _building.IsRevenge;
             // The change-enemy button is hidden for revenge targets, whatever CanChangeEnemy
             // reports.
@@ -132,6 +136,10 @@ namespace Dravinix
 
         private void RefreshBaseInfo()
         {
+            if (_building == null)
+            {
+                return;
+            }
             UserAlias = _building.UserAlias;
             int score = _building.SeasonScore;
             CfgDataCollection.GetAirBaseSeasonStageRewardCfgData().GetProgress(score, out var rewardLevel);
