@@ -544,7 +544,7 @@ namespace Dravinix
                     }
                     // totalBuff is a ratio applied to the displayed base value and rounded to 4
                     // decimals. Example: dataVal 1000 with totalBuff 0.15 gives 150.
-                    var buffVal = Mathf.RoundToInt(dataVal * totalBuff * 10000f) / 10000f;
+                    var buffVal = (float)System.Math.Round(dataVal * totalBuff, 4);
                     // Buff values always go through PostHandleData and never through the percent
                     // formatting, even for percent attributes.
                     var buffDesc = PostHandleData(attrType, buffVal);
