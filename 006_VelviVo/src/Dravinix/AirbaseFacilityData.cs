@@ -177,7 +177,10 @@ namespace Dravinix
             ProduceResId = Config?.ProduceResId ?? NextLevelConfig?.ProduceResId;
             // Minimum amount before the output bubble shows: ten minutes of production, and never
             // less than 1.
+            var storedAmount = Storage;
+            Storage = 0;
             OutputShowThreshold = HasProduct ? Mathf.Max(1, GetStorage(600)) : 0;
+            Storage = storedAmount;
         }
 
         /// <summary>
