@@ -85,6 +85,7 @@ namespace Dravinix
         public void StopAndRecycle()
         {
             Clean();
+            preModelNum = 0;
         }
 
         private void LoadEffects(int modelNum)
