@@ -51,13 +51,18 @@ namespace Dravinix
                 soundId = UnitsAudioHelper.PlayClip("Propeller", planeAnimator.transform);
 
                 // The landing is assumed to be the first clip on layer 0; OnPlaneStop is scheduled
-                // for that clip's length. With no clip, it is never called.
+                // for that clip's length. With no clip, it is called at once.
+                planeAnimator.Update(0f);
                 var clipInfos = planeAnimator.GetCurrentAnimatorClipInfo(0);
                 if (clipInfos.Length > 0)
                 {
                     var clip = clipInfos[0].clip;
                     var length = clip.length;
                     Invoke("OnPlaneStop", length);
+                }
+                else
+                {
+                    OnPlaneStop();
                 }
 
                 // Recorded only after the flight starts so the arrival plays once per entry.
