@@ -148,8 +148,8 @@ namespace Dravinix
                 { ((byte)MessageAutoPlaceholder.Placeholder2).ToString(), groupId },
             };
             var result = await Client.BlockedRequest("AirbaseLogic:Challenge", targetPlayerId, planeList, ext, clientData);
-            // Input stays disabled after a success without AttackInfo, because only the join
-            // callback or the failure branch turns it back on.
+            // Input stays disabled until the join callback runs, or is turned back on at once
+            // when there is no room to join.
             PageHepler.SetInputEnabled(false);
             GA.GameAnalysis.GA_AirbaseChallenge(AirbaseUtils.AttackFromLeft);
             AirbaseUtils.AttackFromLeft = false;
@@ -164,6 +164,10 @@ namespace Dravinix
                         PageHepler.SetInputEnabled(true);
                         if (!t) PageHepler.ShowPhotonDisconnectPage();
                     });
+                }
+                else
+                {
+                    PageHepler.SetInputEnabled(true);
                 }
             }
             else
