@@ -28,16 +28,20 @@ namespace Dravinix
                     {
                         // Turret and Barrel are set by the base class after a model change, so
                         // this must run after base.OnAfterModelChange.
-                        item.gameObject.GetOrAddComponent<FollowRotation>().SetTurretFollow(Turret);
+                        var turretFollow = item.gameObject.GetOrAddComponent<FollowRotation>();
+                        turretFollow.enabled = true;
+                        turretFollow.SetTurretFollow(Turret);
                         var childTrans = item.GetChild(0);
-                        // AddComponent rather than GetOrAdd, so each model change adds another
-                        // FollowRotation to the first child.
-                        childTrans.gameObject.AddComponent<FollowRotation>().SetBarrelFollow(Barrel);
+                        // Reuses the component on this child across model changes.
+                        var barrelFollow = childTrans.gameObject.GetOrAddComponent<FollowRotation>();
+                        barrelFollow.enabled = true;
+                        barrelFollow.SetBarrelFollow(Barrel);
                     }
                     else
                     {
-                        // Effects of other models have their followers disabled but not removed.
-                        var rotaList = item.GetComponents<FollowRotation>();
+                        // Effects of other models have their followers, the child's included,
+                        // disabled but not removed.
+                        var rotaList = item.GetComponentsInChildren<FollowRotation>(true);
                         foreach (var fr in rotaList)
                             fr.enabled = false;
                     }

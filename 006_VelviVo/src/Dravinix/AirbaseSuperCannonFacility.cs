@@ -27,15 +27,18 @@ namespace Dravinix
                     // Throws when a child name does not end in a digit.
                     if (int.Parse(name.Substring(name.Length - 1)) == ModelNumber)
                     {
-                        item.gameObject.GetOrAddComponent<FollowRotation>().SetTurretFollow(Turret);
+                        var turretFollow = item.gameObject.GetOrAddComponent<FollowRotation>();
+                        turretFollow.enabled = true;
+                        turretFollow.SetTurretFollow(Turret);
                         var childTrans = item.GetChild(0);
-                        // Adds a new component on every model change; earlier ones on this child
-                        // stay.
-                        childTrans.gameObject.AddComponent<FollowRotation>().SetBarrelFollow(Barrel);
+                        // Reuses the component on this child across model changes.
+                        var barrelFollow = childTrans.gameObject.GetOrAddComponent<FollowRotation>();
+                        barrelFollow.enabled = true;
+                        barrelFollow.SetBarrelFollow(Barrel);
                     }
                     else
                     {
-                        var rotaList = item.GetComponents<FollowRotation>();
+                        var rotaList = item.GetComponentsInChildren<FollowRotation>(true);
                         foreach (var fr in rotaList)
                             fr.enabled = false;
                     }
