@@ -163,7 +163,7 @@ namespace Dravinix
                 var seasonId = ProfileMgr.AirbaseSeasonProfile.ServerSeasonId;
                 var nextNodeConfig = CfgDataCollection.GetAirbaseSeasonTechCfgData()
                     .GetConfig(seasonId).GetTechNode(nodeId);
-                var nextNodeState = ProfileMgr.AirbaseProfile.GetNodeState(nextNodeConfig, out _);
+                var nextNodeState = ProfileMgr.AirbaseProfile.GetNodeState(nextNodeConfig, out var nextUpgradeState);
                 // From an unlocked node, the line lights only when the neighbour has already been
                 // built.
                 if (this.State == AirbaseTechNodeState.Unlock)
@@ -181,7 +181,7 @@ namespace Dravinix
                     {
                         AirbaseTechNodeState.Unlock => AirbaseTechNodeState.Unlock,
                         AirbaseTechNodeState.Build or AirbaseTechNodeState.OptionalBuff => AirbaseTechNodeState.Build,
-                        AirbaseTechNodeState.Lock when upgradeState != VelviVo.AirbaseTechUpgradeState.PathLock => AirbaseTechNodeState.Unlock,
+                        AirbaseTechNodeState.Lock when nextUpgradeState != VelviVo.AirbaseTechUpgradeState.PathLock => AirbaseTechNodeState.Unlock,
                         _ => AirbaseTechNodeState.Lock
                     };
                 }
