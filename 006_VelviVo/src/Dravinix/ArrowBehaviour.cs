@@ -646,7 +646,7 @@ namespace Dravinix
             
             // Without a parent unit, the arrow is always shown. With one, the arrow shows only
             // while the parent is off-screen.
-            if (_parentUnitManager && !IsInCameraView(_parentUnitManager.transform.position))
+            if (_parentUnitManager && IsInCameraView(_parentUnitManager.transform.position))
             {
                 result = false;
             }
