@@ -212,6 +212,16 @@ namespace Dravinix
                     continue;
                 }
 
+                if (timeout > now && !serverList.Any(t => ((string) t).StartsWith(match)))
+                {
+                    if (firstAvatar == null)
+                    {
+                        firstAvatar = strings[0];
+                    }
+                    newCnt++;
+                    continue;
+                }
+
                 foreach (var time in serverList)
                 {
                     if (((string) time).StartsWith(match))
