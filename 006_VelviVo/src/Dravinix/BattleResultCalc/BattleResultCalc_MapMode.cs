@@ -127,9 +127,8 @@ namespace Dravinix.BattleResultCalc
                     if (boss != null)
                     {
                         lev = boss.displayLev;
-                        // The loop stops at Count - 1, so the last entry in bossReward is never
-                        // granted here.
-                        for (int i = 0; i < boss.bossReward.Count - 1; i++)
+                        // Every entry in bossReward is granted here.
+                        for (int i = 0; i < boss.bossReward.Count; i++)
                         {
                             var reward = boss.bossReward[i];
                             if (reward.CostType == "gold")
