@@ -144,7 +144,10 @@ namespace Dravinix
 
             // Upper bound on the chase: after 20 seconds the view always returns, even if the
             // missile never hits.
-            Invoke(nameof(CancelTrace), 20);
+            if (running)
+            {
+                Invoke(nameof(CancelTrace), 20);
+            }
         }
 
         /// <summary>
