@@ -77,7 +77,8 @@ namespace Dravinix
             // back toward an old target.
             TargetPos = pos;
             // The lock clears itself after 20 seconds unless SetUnLock runs first. A later lock
-            // before then will still be cleared by this earlier timer.
+            // before then replaces the earlier timer.
+            CancelInvoke(nameof(SetUnLockDelay));
             Invoke(nameof(SetUnLockDelay), 20);
         }
 
