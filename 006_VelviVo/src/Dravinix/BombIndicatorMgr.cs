@@ -154,7 +154,7 @@ namespace Dravinix
 
         private void PlacementScale()
         {
-            if (CalcPosList.Count < 0)
+            if (CalcPosList.Count < 0 || _player == null)
             {
                 return; 
             }  
