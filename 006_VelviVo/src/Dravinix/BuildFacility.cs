@@ -233,7 +233,7 @@ namespace Dravinix
 
         private void ShowAvailableTargetSites()
         {
-            if (!isDefenseFacility)
+            if (!isDefenseFacility || targetSite == null)
                 return;
             // Only non-empty defense sites are offered as drag targets. Empty ones are reached by
             // tapping.
