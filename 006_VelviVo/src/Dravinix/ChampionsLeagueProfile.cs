@@ -279,7 +279,7 @@ namespace Dravinix
                 {
                     addScore = 0;
                 }
-                else if (TodayWinCnt <= 8)
+                else if (TodayWinCnt < 8)
                 {
                     addScore = 5;
                 }
