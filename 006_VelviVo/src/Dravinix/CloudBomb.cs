@@ -38,10 +38,9 @@ namespace Dravinix
 
         private void Update()
         {
-            // Only the master client moves the bomb, checks its lifetime and applies damage. On
-            // other clients Update does nothing.
-            if (!PhotonNetwork.IsMasterClient)
-                return;
+            // Every client moves the bomb and checks its lifetime. Only the master client applies
+            // damage.
+            var isMaster = PhotonNetwork.IsMasterClient;
             
             var nowTime = Time.realtimeSinceStartup;
             // End time is flight time plus StayTime, both counted from InitBullet. An early
@@ -54,7 +53,8 @@ namespace Dravinix
             if (_isReleasingSmoke)
             {
                 //机场烟雾存在阶段检测伤害
-                CheckDamageInFrame(nowTime);
+                if (isMaster)
+                    CheckDamageInFrame(nowTime);
             }
             else
             {
