@@ -178,12 +178,16 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// The reward popup and analytics run without checking result.Success. The reward comes
+        /// The reward popup and analytics run only when result.Success is true. The reward comes
         /// from the anniversary rank config, not the event config.
         /// </summary>
         public async void ReceiveTask(int actIndex, int taskIndex)
         {
             var result = await Client.BlockedRequest("EggPlaneLogic:ReceiveTask", actIndex, taskIndex);
+            if (!result.Success)
+            {
+                return;
+            }
             var cfg = CfgDataCollection.GetAnniversaryRankCfgData().GetTaskConfig(actIndex, taskIndex);
             VelviVo.PageHepler.Workflow_ShowRewardBalance(new List<RewardContentItem>{cfg.RewardItem});
             GA.GameAnalysis.GA_AnniversaryTask(actIndex, taskIndex);
