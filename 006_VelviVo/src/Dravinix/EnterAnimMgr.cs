@@ -55,8 +55,13 @@ namespace Dravinix
                     IsPlaying = false;
                     WasPlayedOnce = true;
 
-                    // Nothing was reparented on this path, so the restore reassigns the parents
-                    // saved by an earlier run, and the near clip plane saved by an earlier run.
+                    // Nothing was reparented on this path, so the current parents and near clip
+                    // plane are captured first and the restore leaves them as they are.
+                    var skipPlayer = MonoSingleton<BattlefieldUnitsMgr>.Inst.Player;
+                    if (skipPlayer != null) _playerParent = skipPlayer.transform.parent;
+                    var skipCamera = MonoSingleton<CameraManager>.Inst.MovieCamera;
+                    _cameraParent = skipCamera.transform.parent;
+                    _nearClipPlaneBackup = skipCamera.nearClipPlane;
                     FinishPlayerBeginAnim();
                     if (!BattleManager.IsGameOver) Messenger<bool>.Broadcast("ToggleHUD", true);
 
