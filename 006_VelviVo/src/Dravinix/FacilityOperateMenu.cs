@@ -231,7 +231,7 @@ namespace Dravinix
         {
             // The storage check compares the current amount against the storage limit, so the
             // limit counts as already full.
-            CantStorage = ProfileMgr.AirbaseProfile.GetResAmount(data.FacilityType) >= ProfileMgr.AirbaseProfile.GetStorageLimit(data.ProduceResId);
+            CantStorage = ResHelper.GetResAmount(data.ProduceResId) >= ProfileMgr.AirbaseProfile.GetStorageLimit(data.ProduceResId);
             bool isEmpty = data.IsEmpty;
             if (CantStorage)
             {
