@@ -55,6 +55,7 @@ namespace Dravinix
             {
                 // State from a different festival is reset in memory so that progress starts again
                 // at day 1.
+                _id = festival.id;
                 _lastReceiveTime = 0;
                 _receivedDayIdx = 0;
             }
