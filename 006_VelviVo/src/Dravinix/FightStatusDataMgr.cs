@@ -13,7 +13,7 @@ namespace Dravinix
 {
     /// <summary>
     /// Static holder of the last finished battle's results. AnalyseGameResult fills it once per
-    /// match and StartBattle resets it, except while a result is still pending.
+    /// match and StartBattle resets it.
     /// </summary>
     public class FightStatusDataMgr
     {
@@ -88,15 +88,14 @@ namespace Dravinix
         public static int Seed { get; private set; }
 
         /// <summary>
-        /// Resets the per-battle rewards. This is skipped once a result has been analysed, because
-        /// _gameClosed is set there and never cleared in this file, so later calls keep the
-        /// previous results. KillGold, RewardChip, MedalAddition, Cause and the score and rank
+        /// Resets the per-battle rewards and clears the _gameClosed flag that is set when a result
+        /// is analysed. KillGold, RewardChip, MedalAddition, Cause and the score and rank
         /// fields are not reset here.
         /// </summary>
         public static void StartBattle()
         {
             if (_gameClosed) {
-                return;
+                _gameClosed = false;
             }
 
             RewardGold = 0;
@@ -148,8 +147,7 @@ namespace Dravinix
 
             Seed = gameResultInfo.Seed;
             GameMode = gameResultInfo.GameMode;
-            // Set before any reward is read, so a StartBattle call after this point leaves these
-            // results untouched.
+            // Set before any reward is read. The next StartBattle call clears it.
             _gameClosed = true;
             RewardGold = gameResultInfo.GetRewardCnt("gold");
             RewardDiamond = gameResultInfo.GetRewardCnt("diamond");
@@ -335,10 +333,10 @@ namespace Dravinix
                 else if (GameMode == GameMode.LtGenVictor)
                 {
                     int iActivityBoxId = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetActivityBoxId(gameMode);
-                    // The arguments are passed as (0, Stage-1, MaxStage-1), which Mathf.Clamp
-                    // reads as value, min, max. For example, Stage 3 and MaxStage 5 give Clamp(0,
-                    // 2, 4) = 2.
-                    int tmpAdd = Mathf.Clamp(0, ProfileMgr.GM_LtGenVictorProfile.Stage - 1, CfgDataCollection.GetLtGenVictorCfgData().MaxStage - 1);
+                    // The arguments are passed as (Stage-1, 0, MaxStage-1), which Mathf.Clamp
+                    // reads as value, min, max. For example, Stage 3 and MaxStage 5 give Clamp(2,
+                    // 0, 4) = 2.
+                    int tmpAdd = Mathf.Clamp(ProfileMgr.GM_LtGenVictorProfile.Stage - 1, 0, CfgDataCollection.GetLtGenVictorCfgData().MaxStage - 1);
                     chestCfgContent = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(iActivityBoxId, tmpAdd);
                 }
                 else if (GameMode == GameMode.CLG_SC)
