@@ -128,8 +128,10 @@ namespace Dravinix
             
             if (needRestartTiming)
             {
-                // Each call starts another PvpTiming coroutine without stopping the previous one.
-                StartCoroutine(PvpTiming(gameTime));
+                // The previous PvpTiming coroutine is stopped first, so only one counts the display
+                // down.
+                StopCoroutine("PvpTiming");
+                StartCoroutine("PvpTiming", gameTime);
             }
             else
             {
@@ -150,6 +152,8 @@ namespace Dravinix
         public void ResumeTiming()
         {
             _timing = true;
+            StopCoroutine("Timing_Ienum");
+            StartCoroutine("Timing_Ienum");
         }
 
         /// <summary>
@@ -197,8 +201,8 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// Sets the round length and display. The loop exits only after _displayTime reaches 0
-        /// elsewhere, and this method never decrements it.
+        /// Sets the round length and display, then counts the display down once a second. The loop
+        /// exits after _displayTime reaches 0.
         /// </summary>
         private IEnumerator PvpTiming(int gameTime)
         {
@@ -214,6 +218,7 @@ namespace Dravinix
                 }
 
                 time = Time.realtimeSinceStartup;
+                _displayTime--;
                 if (_displayTime <= 0)
                 {
                     break;
