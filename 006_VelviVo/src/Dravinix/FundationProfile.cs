@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Dravinix
@@ -28,7 +29,7 @@ namespace Dravinix
                     {
                         if (IsRegisterAfter270())
                         {
-                            _targetAmtList = DataUtil.TryGetString(content, "tg", "").Split('/').ToList().ConvertAll(x => float.Parse(x));
+                            _targetAmtList = DataUtil.TryGetString(content, "tg", "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).ToList().ConvertAll(x => float.Parse(x, CultureInfo.InvariantCulture));
                         }
                         else
                         {
@@ -78,7 +79,7 @@ namespace Dravinix
             if (!IsRegisterAfter270())
                 return _targetAmt;
             else
-                return _targetAmtList.Last();
+                return _targetAmtList.LastOrDefault();
         }
 
         public bool IsOpen()
