@@ -107,7 +107,7 @@ namespace Dravinix
                 // CoolingInterval of 0 would divide by zero.
                 int addTime = Mathf.FloorToInt((float)(MonoSingleton<TimeManager>.Inst.ServerTime - _coolingStartTime) / cooling);
                 currentTime = _attackTimes - addTime;
-                if(currentTime < 0)
+                if(currentTime <= 0)
                 {
                     currentTime = 0;
                     _attackTimes = 0;
