@@ -311,8 +311,12 @@ namespace Dravinix
                         return unlockList;
                     }
                 }
-                // Reached when a candidate is not due yet or is already unlocked. Both cases are
-                // recorded locally and on the server, so neither is offered again.
+                else
+                {
+                    continue; // 解锁日期未到，暂不记录
+                }
+                // Reached when a candidate is already unlocked. It is recorded locally and on the
+                // server, so it is not offered again.
                 ProfileMgr.GameEtcProfile.FunctionUnLockRecord2Server(i);// 将已经完成的解锁更新至服务器
             }
             return unlockList;
