@@ -1149,6 +1149,7 @@ namespace Dravinix
             else if (step == TutorialStep.SuggestOpenBPPage)
             {
                 EnterStep(TutorialStep.JustUsedBP);
+                return;
             }
             else if (step == TutorialStep.SuggestOpenPartsPopPage)
             {
@@ -1201,6 +1202,7 @@ namespace Dravinix
             else if (step == TutorialStep.ClickTheSecondPlane)
             {
                 EnterStep(TutorialStep.ClickSkillLibrary);
+                return;
             }
             else if (step == TutorialStep.ClickSkillLibrary)
             {
