@@ -17,6 +17,7 @@ namespace DG.Tweening
         internal bool isBackwards;
         internal object id;
         internal object target;
+        internal GameObject link;
 
         public TweenCallback onComplete;
         public bool active { get; internal set; } = true;

@@ -61,6 +61,13 @@ namespace DG.Tweening
             return t;
         }
 
+        // The tween is killed once the linked GameObject is destroyed.
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
+        {
+            if (Ok(t)) t.link = gameObject;
+            return t;
+        }
+
         internal static T SetId<T>(this T t, object id) where T : Tween
         {
             if (Ok(t)) t.id = id;

@@ -45,6 +45,7 @@ namespace DG.Tweening.Core
                     Tween t = tweens[i];
                     if (!t.active || t.sequenceParent != null || !t.isPlaying) continue;
                     if (t.target is UnityEngine.Object o && o == null) { t.DoKill(); continue; }
+                    if (t.link is not null && t.link == null) { t.DoKill(); continue; }
                     t.Update((t.isIndependentUpdate ? udt : dt) * t.timeScale);
                 }
             }

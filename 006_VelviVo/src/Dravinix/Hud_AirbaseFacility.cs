@@ -42,6 +42,8 @@ namespace Dravinix
         /// </summary>
         private bool _isPlayingRecoverTween;
 
+        private Tween _recoverTween;
+
         public AirbaseFacility Facility { get; private set; }
 
         public float Progress
@@ -200,6 +202,8 @@ namespace Dravinix
         /// </summary>
         public void Setup(AirbaseFacility facility, bool checkRecover)
         {
+            this._recoverTween?.Kill();
+            this._recoverTween = null;
             this.Facility = facility;
             if (checkRecover)
             {
@@ -261,8 +265,9 @@ namespace Dravinix
             this.ProgressText = string.Empty;
             // OnKill runs when the tween completes or is killed early, so StopRecoverTween always
             // clears the flags.
-            DOTween.To(() => 0f, x => this.Progress = x, 1f, AirbaseFacilityUtils.FacilityRecoverTime)
+            this._recoverTween = DOTween.To(() => 0f, x => this.Progress = x, 1f, AirbaseFacilityUtils.FacilityRecoverTime)
                 .OnKill(this.StopRecoverTween)
+                .SetLink(this.gameObject)
                 .SetAutoKill();
         }
 
@@ -338,9 +343,8 @@ namespace Dravinix
             }
             if (this.ShowConfig)
             {
-                // The second argument is isDefense, but the parameter is named isAircraft. The
-                // true branch below therefore runs for defense-gun facilities.
-                this.CheckConfig(data, isDefense);
+                // The true branch below runs for attack-aircraft facilities.
+                this.CheckConfig(data, isAircraft);
             }
         }
 
@@ -349,7 +353,7 @@ namespace Dravinix
             this.ShowOutput = data.ShowOutput;
             // Full when the stored amount has reached its cap; OnTapOutput then refuses
             // collection.
-            this.IsOutputFull = ProfileMgr.AirbaseProfile.GetResAmount(data.FacilityType) >= ProfileMgr.AirbaseProfile.GetStorageLimit(data.ProduceResId);
+            this.IsOutputFull = ResHelper.GetResAmount(data.ProduceResId) >= ProfileMgr.AirbaseProfile.GetStorageLimit(data.ProduceResId);
             this.OutputIcon = UIDataUtils.GetAirbaseOutputBubbleIcon(data.FacilityType, data.IsEmpty);
         }
 
