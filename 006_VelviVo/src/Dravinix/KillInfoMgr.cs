@@ -264,13 +264,15 @@ namespace Dravinix
 
 
         /// <summary>
-        /// Only a drone colliding with a player plane is announced here; both units are
-        /// dereferenced without null checks, so both must still be registered.
+        /// Only a drone colliding with a player plane is announced here; the victim is
+        /// dereferenced without a null check, and an attacker no longer registered is ignored.
         /// </summary>
         private void HandleCollisionDamage(BroadcastDamageData content)
         {
             bool deadly = content.Deadly.IsTrue();
             var attacker = BattlefieldMgr.Inst.GetUnit(content.AttackHashCode);
+            if (attacker == null)
+                return;
             var unit = BattlefieldMgr.Inst.GetUnit(content.HashCode);
             if (attacker.UnitType == PhotonUnitType.AirbaseDrone)
             {
