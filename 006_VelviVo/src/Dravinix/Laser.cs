@@ -45,9 +45,10 @@ namespace Dravinix
             transform.SetPositionAndRotation(muzzle.position, muzzle.rotation);
             var thisPosition = transform.position;
             var dir = targetPos - thisPosition;
-            // RaycastAll does not return hits in distance order. The first match below is the
-            // first in the array, which is not always the nearest.
+            // RaycastAll does not return hits in distance order, so they are sorted nearest first
+            // before the first match is taken.
             var hits = Physics.RaycastAll(muzzle.position, dir, distance, LayerMask);
+            System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
             for (int i = 0; i < hits.Length; i++)
             {
                 var hit = hits[i];
@@ -86,6 +87,7 @@ namespace Dravinix
                 // A beam still showing is finished first, so its completion returns it to the pool
                 // before the new sequence starts.
                 _seq.Complete();
+                _seq.Kill();
             }
             _seq = DOTween.Sequence();
             // AutoKill is off, so the sequence stays valid for IsActive checks and StopShot after
