@@ -22,6 +22,7 @@ namespace Dravinix
         public static void BackToLevel2()
         {
             //兼容外部调用示范回营地
+            IsStartFromBegin = false;
             ClientData.LastScene = "Level4";
             ClientData.NextScene2LoadName = "Level2_3D";
             Loader.LoadSceneAsync("Level3");
@@ -34,6 +35,7 @@ namespace Dravinix
 
         public static void BackToMyAirbase()
         {
+            IsStartFromBegin = false;
             ViewOtherAirbaseUtils.ExitAirbase();
             ClientData.NextScene2LoadName = "Level2_Airbase";
             Loader.LoadSceneAsync("Level3");
