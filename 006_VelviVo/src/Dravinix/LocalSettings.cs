@@ -21,6 +21,7 @@ namespace Dravinix
         void ReloadAirbase()
         {
             customPosition_Airbase = prefs.GetString(K_AirbaseCustomPosition);
+            customPositionDic_Airbase = null;
             DefaultAirbaseCustomPosition();
         }
 
@@ -322,6 +323,7 @@ namespace Dravinix
         public void Reload()
         {
             customPosition = prefs.GetString(K_CustomPosition);
+            customPositionDic = null;
             DefaultCustomPosition();
 
             swipeScreenType = prefs.GetInt(K_SwipeScreen, 1);
