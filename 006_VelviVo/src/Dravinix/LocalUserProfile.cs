@@ -1889,12 +1889,26 @@ namespace Dravinix
                     var rawList = Json.Deserialize(content) as List<object>;
                     foreach (var it in rawList)
                     {
-                        list.Add((T)Convert.ChangeType(it, typeof(T)));
+                        try
+                        {
+                            // Json.Serialize writes an enum as its name, which Convert.ChangeType
+                            // cannot turn back into the enum.
+                            list.Add(typeof(T).IsEnum
+                                ? (T)Enum.Parse(typeof(T), it.ToString())
+                                : (T)Convert.ChangeType(it, typeof(T)));
+                        }
+                        catch (Exception e)
+                        {
+                            Debugger.LogError("读取本地列表条目出错! " + storeKey);
+                            Debugger.LogError(e.StackTrace);
+                        }
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debugger.LogError("读取本地列表出错! " + storeKey);
+                Debugger.LogError(e.StackTrace);
             }
 
             return list;
