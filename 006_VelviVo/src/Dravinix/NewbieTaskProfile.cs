@@ -100,7 +100,7 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetNewbieTaskCfgData();
             var itemCfg = cfg.GetNewbieTaskCfgItem(_taskId);
             // Target 5113 with zero progress reports 1 so the UI shows it as in progress.
-            if(_progress == 0 && itemCfg.TargetId == 5113){  //标题用的进度都是0，保证UI是显示进行中
+            if(_progress == 0 && itemCfg != null && itemCfg.TargetId == 5113){  //标题用的进度都是0，保证UI是显示进行中
                 return 1;
             }
             return _progress;
