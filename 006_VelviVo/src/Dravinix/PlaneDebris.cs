@@ -90,7 +90,7 @@ namespace Dravinix
             currentSpeed.x = horizSpeed.x;
             currentSpeed.z = horizSpeed.y;
             currentSpeed.y = startVertSpeed - vertAcc * progress;
-            transform.Translate(currentSpeed * Time.deltaTime);
+            transform.Translate(currentSpeed * Time.deltaTime, Space.World);
             // A zero speed gives a zero look direction here; that only happens when both parts
             // pass zero at once.
             transform.rotation = Quaternion.LookRotation(currentSpeed);
