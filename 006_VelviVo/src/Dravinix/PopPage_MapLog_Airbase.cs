@@ -274,7 +274,7 @@ namespace Dravinix
             CanRevenge = ProfileMgr.AirbaseSeasonProfile.CheckInSeasonTime(airbaseLog.AttackTime);
 
             // Losses are listed only for defeats. After a successful defence, rows from an earlier
-            // Init are not removed here, so IsResEmpty reads whatever ResList already held.
+            // Init are removed here, so IsResEmpty reads true.
             if (Result != AirbaseBattleResult.DefendSuccess)
             {
                 var lost = airbaseLog.DefendeLost;
@@ -285,6 +285,10 @@ namespace Dravinix
                 }
 
                 PageHepler.RemoveMoreoutItem(count, ResList);
+            }
+            else
+            {
+                PageHepler.RemoveMoreoutItem(0, ResList);
             }
             IsResEmpty = ResList.Count <= 0;
             
