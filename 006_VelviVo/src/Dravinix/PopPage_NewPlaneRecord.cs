@@ -111,11 +111,15 @@ namespace Dravinix
                 //每日开标题和Item
                 if (!TimeUtil.IsSameDay(tuple.Item2, lastDate))
                 {
+                    if (item != null)
+                    {
+                        PageHepler.RemoveMoreoutItem(contentIndex, item.RuleList);
+                    }
                     lastDate = tuple.Item2;
                     item = UIBindingHelper.GetItem<RuleItem>(titleIndex++, RuleItemList);
                     item.Title = lastDate.ToString("yyyy.MM.dd");
                     // Each day's lines restart at 0 in that day's RuleList. Rows left over from an
-                    // earlier open are not trimmed.
+                    // earlier open are trimmed once the day is done.
                     contentIndex = 0;
                 }
                 //写文案
@@ -125,6 +129,10 @@ namespace Dravinix
                 rule.Tips = $"{tuple.Item2:HH:mm:ss}\u00A0\u00A0\u00A0{LanguageManager.GetValue("ObtainedRewards")}{GetRewardDes(tuple.Item1)}";
             }
             
+            if (item != null)
+            {
+                PageHepler.RemoveMoreoutItem(contentIndex, item.RuleList);
+            }
             PageHepler.RemoveMoreoutItem(titleIndex, RuleItemList);
 
             HasRecord = titleIndex > 0;
