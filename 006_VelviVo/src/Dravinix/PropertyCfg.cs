@@ -406,8 +406,11 @@ namespace Dravinix
             result.MaxRotateAngle = planeAttrCalc.GetAttr(PlaneAttrType.MissileMaxRotateAngle, planeBasicAttrCfgData, premiumCfgData, planeUpgradeAttrCfgData);
             
             // 导弹参数
-            result.ParamY = planeAttrCalc.WeaponProp.GetAttrValue(WeaponPropertyType.MissileParamY);
-            result.TraceAbilityAdd = planeAttrCalc.WeaponProp.GetAttrValue(WeaponPropertyType.MissileTraceAbilityAdd);
+            if (planeAttrCalc.WeaponProp != null)
+            {
+                result.ParamY = planeAttrCalc.WeaponProp.GetAttrValue(WeaponPropertyType.MissileParamY);
+                result.TraceAbilityAdd = planeAttrCalc.WeaponProp.GetAttrValue(WeaponPropertyType.MissileTraceAbilityAdd);
+            }
 
             return result;
         }
