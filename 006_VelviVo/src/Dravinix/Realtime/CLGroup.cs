@@ -577,22 +577,21 @@ namespace Dravinix.Realtime
                 if (data01.GroupState == ChampionsLeague_GroupState.BattleFinish || data01.GroupState == ChampionsLeague_GroupState.QuickFinish)
                 {
                     //过滤掉未开启的群战
-                    if (data01.Defender == 0 || data01.Attacker == 0)
+                    //跳出该局的统计
+                    if (data01.Defender != 0 && data01.Attacker != 0)
                     {
-                        //跳出该局的统计
-                        return;
-                    }
-                    // A win counts only if the winner also has a plane code; a winning id with an
-                    // empty plane code scores nothing for either side. Invalid battles
-                    // (BattleInvalid) are not scored here, even though IsBattleFinished treats
-                    // them as finished.
-                    if (data01.Winner == data01.Defender && data01.Defender > 0 && !String.IsNullOrEmpty(data01.DefenderPlaneCode))//处理脏数据
-                    {
-                        defenderScore += 1;
-                    }
-                    if (data01.Winner == data01.Attacker && data01.Attacker > 0 && !String.IsNullOrEmpty(data01.AttackerPlaneCode))//处理脏数据
-                    {
-                        attackerScore += 1;
+                        // A win counts only if the winner also has a plane code; a winning id with an
+                        // empty plane code scores nothing for either side. Invalid battles
+                        // (BattleInvalid) are not scored here, even though IsBattleFinished treats
+                        // them as finished.
+                        if (data01.Winner == data01.Defender && data01.Defender > 0 && !String.IsNullOrEmpty(data01.DefenderPlaneCode))//处理脏数据
+                        {
+                            defenderScore += 1;
+                        }
+                        if (data01.Winner == data01.Attacker && data01.Attacker > 0 && !String.IsNullOrEmpty(data01.AttackerPlaneCode))//处理脏数据
+                        {
+                            attackerScore += 1;
+                        }
                     }
                 }
 
