@@ -842,11 +842,17 @@ namespace Dravinix.Realtime
             var extraProps = new Dictionary<string, object>();
             extraProps["region"] = GameFramework.GameConfig.Region.ToString();
             // Input stays blocked for the whole login, create and start sequence. If that sequence
-            // throws, input is not turned back on.
+            // throws, input is still turned back on.
             PageHepler.InputEnabled = false;
-            var commandResult = await Inst.LoginAndCreateGroupAndStart(groupId, gameMode, Base.EF5.ActMode.Play,actorProperties, extraProps);
-            PageHepler.InputEnabled = true;
-            return commandResult;
+            try
+            {
+                var commandResult = await Inst.LoginAndCreateGroupAndStart(groupId, gameMode, Base.EF5.ActMode.Play,actorProperties, extraProps);
+                return commandResult;
+            }
+            finally
+            {
+                PageHepler.InputEnabled = true;
+            }
         }
 
         public CLGroup GetCurrentPrepareGroup()
