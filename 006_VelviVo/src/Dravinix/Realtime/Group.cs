@@ -420,7 +420,7 @@ namespace Dravinix.Realtime
                 MasterAlias = null;
 
                 // 房主信息
-                if (ActorProperties.ContainsKey(MasterCid))
+                if (MasterCid != null && ActorProperties.ContainsKey(MasterCid))
                 {
                     MasterAlias = ActorProperties[MasterCid].Get(DeclarationField.PlayerName, (string)null);
                 }
