@@ -150,13 +150,13 @@ namespace Dravinix.Realtime
                     CurrentGroup.Cancelable = false;
                     string gid = (string)dict["gid"];
                     ReayToStart(gid);
-                    // The timer is created once and reused; AutoReset is left at its default, so
-                    // Elapsed keeps firing every 2000 ms until StartGame stops it or
-                    // UnfreezeCancelable drops the reference.
+                    // The timer is created when missing; AutoReset is off, so Elapsed fires once,
+                    // 2000 ms after Start, unless StartGame stops it first.
                     if (_timer==null)
                     {
                         _timer=new Timer();
                         _timer.Interval=2000;
+                        _timer.AutoReset=false;
                         _timer.Elapsed+=new ElapsedEventHandler(UnfreezeCancelable);
                     }
                     _timer.Start();
@@ -814,20 +814,17 @@ namespace Dravinix.Realtime
 
             PageHepler.InputEnabled = false;
             
-            if (autoStart)
+            try
             {
-                var commandResult =
-                    await GroupMgr.Inst.LoginAndCreateGroupAndStart(groupId, gameMode, actMode, playerProperty, extra);
-                PageHepler.InputEnabled = true;
-                return commandResult;
+                if (autoStart)
+                {
+                    return await GroupMgr.Inst.LoginAndCreateGroupAndStart(groupId, gameMode, actMode, playerProperty, extra);
+                }
+                return await GroupMgr.Inst.LoginAndCreateGroup(groupId, gameMode, actMode, playerProperty, extra);
             }
-            else
+            finally
             {
-
-                var commandResult =
-                    await GroupMgr.Inst.LoginAndCreateGroup(groupId, gameMode, actMode, playerProperty, extra);
                 PageHepler.InputEnabled = true;
-                return commandResult;
             }
         }
 
@@ -850,11 +847,19 @@ namespace Dravinix.Realtime
             // playerType 1 marks a spectator join; it only changes which tip text is shown.
             var isSpectator = playerType == 1;
             
-            var commandResult = await GroupMgr.Inst.LoginAndJoinGroup(groupId, playerProperty, camp, invite);
+            CommandResult commandResult;
+            try
+            {
+                commandResult = await GroupMgr.Inst.LoginAndJoinGroup(groupId, playerProperty, camp, invite);
+            }
+            finally
+            {
+                if (Level2.Exist())
+                    PageHepler.InputEnabled = true;
+            }
             
             if (Level2.Exist())
             {
-                PageHepler.InputEnabled = true;
                 // Failure codes 2, 3, 7, 4 and 22 each map to a tip, and any other code shows
                 // nothing. Tips and input re-enabling happen only when Level2 exists.
                 if (!commandResult.Success)
