@@ -181,6 +181,12 @@ namespace Dravinix.Realtime
         private void UnfreezeCancelable(object sender, System.Timers.ElapsedEventArgs e)
         {
             var tmpGid = CurrentGroup;
+            var elapsedTimer = sender as System.Timers.Timer;
+            if (elapsedTimer != null)
+            {
+                elapsedTimer.Stop();
+                elapsedTimer.Dispose();
+            }
             // Clearing the field means the next prepare push builds a fresh timer.
             _timer = null;
         }
@@ -238,12 +244,17 @@ namespace Dravinix.Realtime
                 ["battlePlaneCat"] = planeCategory.ToString()
             };
             extra.Add("184", CfgUpdateMgr.BasicCfgVersionCode);
-            // Input is blocked while the group is being created. An exception thrown in the await
-            // would leave input disabled.
+            // Input is blocked while the group is being created, and turned back on even if the
+            // await throws.
             PageHepler.InputEnabled = false;
-            var r = await InfiniteBattleGroupMgr.Inst.LoginAndCreateGroup(id, gameMode, actorProperty, extra);
-            PageHepler.InputEnabled = true;
-            return r;
+            try
+            {
+                return await InfiniteBattleGroupMgr.Inst.LoginAndCreateGroup(id, gameMode, actorProperty, extra);
+            }
+            finally
+            {
+                PageHepler.InputEnabled = true;
+            }
         }
 
         public async Task<CommandResult> LoginAndCreateGroup(string groupId, GameMode gameMode, Dictionary<string, object> actorProperty, Dictionary<string, object> extra)
@@ -279,8 +290,9 @@ namespace Dravinix.Realtime
             extra["region"] = GameConfig.Region.ToString();
             extra["gameVersion"] = GameConfig.Version;
             extra["actorProperty"] = actorProperty;
-            // This overwrites any "battlePlaneCat" the caller put in extra with BasePlane1.
-            extra["battlePlaneCat"] = PlaneCategory.BasePlane1.ToString();;
+            // When the caller put no "battlePlaneCat" in extra, BasePlane1 is used.
+            if (!extra.ContainsKey("battlePlaneCat"))
+                extra["battlePlaneCat"] = PlaneCategory.BasePlane1.ToString();;
             var r = await RealtimeMgr.Inst.Realtime.RunCommandAsync("CreateGroup_IB", extra);
             if (r.Success)
             {
