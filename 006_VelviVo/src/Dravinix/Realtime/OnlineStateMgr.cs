@@ -36,7 +36,7 @@ namespace Dravinix.Realtime
         public void Subs()
         {
             _listenerIds = GetListenerIds();
-            FollowOnlineState(_listenerIds,false);
+            FollowOnlineState(new List<int>(_listenerIds),false);
         }
 
         public static int GetOnlineIntState(int playerId)
