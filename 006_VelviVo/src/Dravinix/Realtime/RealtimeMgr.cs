@@ -128,13 +128,17 @@ namespace Dravinix.Realtime
                 {
                     Realtime.SignatureFactory.SetSign(null);
                 }
-                // Signature failure, expiry or state -1 retries immediately with no delay or
-                // limit.
+                // Signature failure, expiry or state -1 retries after LoginTimeoutTime seconds.
                 if (Realtime.State == Status.QUERY_SIGNATURE_FAILED 
                     || Realtime.State == Status.SIGNATURE_IS_EXPIRED
                     || (int)Realtime.State== -1
                     )
                 {
+                    await Task.Delay(LoginTimeoutTime * 1000);
+                    if (Realtime.LoggedOut)
+                    {
+                        return;
+                    }
                     Login(clientId);
                 }
             }
