@@ -43,8 +43,8 @@ namespace Dravinix
             {
                 return RewardTaskState.Undone;
             }
-            // Index is not range-checked here, unlike GetTaskAmount.
-            if(_taskRecord[data.Index] < data.Amount)
+            // Index is range-checked here, like GetTaskAmount.
+            if(data.Index < 0 || data.Index >= _taskRecord.Count || _taskRecord[data.Index] < data.Amount)
             {
                 return RewardTaskState.Undone;
             }
