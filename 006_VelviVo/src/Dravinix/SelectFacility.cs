@@ -69,12 +69,13 @@ namespace Dravinix
         public override void Exit()
         {
             // A drag that did not end in an occupy puts the model back on its bound site.
-            if (_facilityMoved)
+            if (_facilityMoved && !_isAutoOccupied && _facility != null)
             {
                 AutoSnap(_facility.BoundSite);
             }
             // _facility is used by the lines above, so it must be nulled only after them.
-            _facility.SetSelect(false);
+            if (_facility != null)
+                _facility.SetSelect(false);
             HideAllTargetSits();
             IsDraggingFacility = false;
             _facilityMoved = false;
@@ -110,7 +111,7 @@ namespace Dravinix
                 if (!_isAutoOccupied)
                 {
                     AirbaseFacilitySite targetSite = RaycastSite(gesture.Position);
-                    if (targetSite != null)
+                    if (targetSite != null && _targetSites != null && _targetSites.Contains(targetSite))
                     {
                         AutoOccupy(targetSite);
                         // The occupy exits this state in the same frame, so the tap is blocked
@@ -312,9 +313,8 @@ namespace Dravinix
                     RequireChangeSlot(targetSite);
                     IsDraggingFacility = false;
                     _isAutoOccupied = true;
-                    // Exiting runs Exit with _isAutoOccupied set and _facilityMoved still true, so
-                    // AutoSnap puts the model on BoundSite. This may be the old site until the
-                    // profile change arrives.
+                    // Exiting runs Exit with _isAutoOccupied set, so the model stays on the target
+                    // site and is not put back on BoundSite.
                     _machine.ExitCurrentState();
                 }
             }
