@@ -115,9 +115,9 @@ namespace Dravinix
                 _parentUnitManager = null;
             }
             this.transform.localScale = Vector3.one;
-            // This reads Keeper.Model before the null check below, so a null Keeper throws here
-            // and never reaches the zero-offset branch.
-            _targetTransform = unitManager.Keeper.Model;
+            // A null Keeper leaves the target transform null, and the zero-offset branch below
+            // handles the offset.
+            _targetTransform = unitManager.Keeper?.Model;
             if (unitManager.Keeper != null)
             {
                 if (unitManager.Keeper is AirBaseFacilityHierarchyKeeper airBaseFacilityHierarchyKeeper)
