@@ -50,6 +50,7 @@ namespace Dravinix
             BoxLevel = 0;
             teamMemberKills.Clear();
             teamDateFlag = string.Empty;
+            TeamDateFlag = teamDateFlag;
             teamStatusTag = TEAM_PVP_BONUS_TAG_INIT;
             teamBonusId = 0;
 
@@ -62,6 +63,7 @@ namespace Dravinix
                 }
 
                 teamDateFlag = data.TryGetString("dateFlag");
+                TeamDateFlag = teamDateFlag;
                 teamStatusTag = data.TryGetInt("tag2");
                 teamBonusId = data.TryGetInt("bId2");
 
@@ -298,6 +300,11 @@ namespace Dravinix
 
             foreach (System.Collections.Generic.KeyValuePair<int, int> i in teamMemberKills)
             {
+                if (!IsMemberCanParticipateById(i.Key))
+                {
+                    continue;
+                }
+
                 int kills = i.Value;
 
                 totalKills += kills;
