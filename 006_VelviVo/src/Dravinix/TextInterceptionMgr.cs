@@ -88,9 +88,9 @@ namespace Dravinix
         /// </summary>
         public void InterceptionText(Text label)
         {
-            // The string is measured against the label's own preferred width and the default
-            // Normal font, not against the label's actual rect.
-            label.text = InterceptionText(label.text, label.preferredWidth, label.fontSize);
+            // The string is measured against the label's actual rect width and the default
+            // Normal font.
+            label.text = InterceptionText(label.text, label.rectTransform.rect.size.x, label.fontSize);
         }
 
         /// <summary>
@@ -234,7 +234,10 @@ namespace Dravinix
             var setttings = Label[f].GetGenerationSettings(Vector2.zero);
             //特殊处理(动态UI)
             if (Label[f] is LinkImageText)
+            {
+                Label[f].text = str;
                 return (Label[f] as LinkImageText).GetPreferredWidthWithoutCanvas(pixelsPerUnit);
+            }
             setttings.scaleFactor = pixelsPerUnit;
             return Label[f].cachedTextGeneratorForLayout.GetPreferredWidth(str, setttings) / pixelsPerUnit;
         }
