@@ -45,7 +45,7 @@ namespace Dravinix
             float barrelAngle = UnityEngine.Random.Range(-barrelAngleRange.y, -barrelAngleRange.x);
             // Tweens are joined so turret and barrel move together, then an idle pause follows
             // before the next play.
-            _sequence = DOTween.Sequence().SetAutoKill(true);
+            Sequence sequence = _sequence = DOTween.Sequence().SetAutoKill(true);
             if (_turret)
             {
                 _sequence.Join(_turret.DOLocalRotate(new Vector3(0, turretAngle, 0), UnityEngine.Random.Range(turretRotateTimeRange.x, turretRotateTimeRange.y)));
@@ -60,7 +60,7 @@ namespace Dravinix
                 {
                     PlayAnim();
                 }
-            }).OnKill(() => { _sequence = null;}).Play();
+            }).OnKill(() => { if (_sequence == sequence) _sequence = null;}).Play();
         }
 
         private void ClearTweeningThings()
