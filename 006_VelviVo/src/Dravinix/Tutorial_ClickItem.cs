@@ -113,7 +113,8 @@ namespace Dravinix
         {
             if (path.StartsWith("Canvas"))
             {
-                return (RectTransform)GameObject.Find(path).transform;
+                var found = GameObject.Find(path);
+                return found != null ? (RectTransform)found.transform : null;
             }
             if (!path.StartsWith("MapUI/"))
             {
@@ -150,7 +151,8 @@ namespace Dravinix
             {
                 // A listener is added on every call; HideClickItem removes it, so each refresh
                 // needs a hide before the next one.
-                _targetButton = GetUiRectTransform(path).GetComponent<Button>();
+                var clickTf = GetUiRectTransform(path);
+                _targetButton = clickTf != null ? clickTf.GetComponent<Button>() : null;
                 if (_targetButton != null)
                 {
                     _state = state;

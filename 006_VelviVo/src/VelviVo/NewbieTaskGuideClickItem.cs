@@ -105,9 +105,9 @@ public class NewbieTaskGuideClickItem : MonoBehaviour
         // strips.
         if (path.StartsWith("Canvas"))
         {
-            // Throws when GameObject.Find finds nothing, since .transform is read without a null
-            // check.
-            return GameObject.Find(path).transform as RectTransform;
+            // Returns null when GameObject.Find finds nothing.
+            var found = GameObject.Find(path);
+            return found != null ? found.transform as RectTransform : null;
         }
         else if (path.StartsWith("MapUI/"))
         {
@@ -140,7 +140,8 @@ public class NewbieTaskGuideClickItem : MonoBehaviour
         if (path != null)
         {
             // Each call adds a listener; it is removed only in OnClick or HideClickItem.
-            _targetButton = GetUiRectTransform(path).GetComponent<Button>();
+            var clickTf = GetUiRectTransform(path);
+            _targetButton = clickTf != null ? clickTf.GetComponent<Button>() : null;
             if (_targetButton != null)
             {
                 _targetButton.onClick.AddListener(OnClick);
