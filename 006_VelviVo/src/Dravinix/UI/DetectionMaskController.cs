@@ -82,8 +82,8 @@ namespace Dravinix.UI
             }
 
 
-            Vector4[] targetCenters = new Vector4[count];
-            Vector4[] targetSizes = new Vector4[count];
+            Vector4[] targetCenters = new Vector4[20];
+            Vector4[] targetSizes = new Vector4[20];
 
             for (int i = 0; i < count; i++)
             {
