@@ -186,7 +186,7 @@ namespace Dravinix
                 attrList.Add(FacilityDisplayAttr.AttackPower);
             }
 
-            if (facilityType == AirbaseFacilityType.指挥中心)
+            if (facilityType == AirbaseFacilityType.战术指挥中心)
             {
                 attrList.Add(FacilityDisplayAttr.ReinforceBuff);
             }
