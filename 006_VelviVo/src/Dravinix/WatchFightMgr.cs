@@ -334,8 +334,8 @@ namespace Dravinix
 
             RefreshWatchQueue();
 
-            // This check is only true for spectators watching the dead unit. Spectators return
-            // earlier, so from this path it always exits here.
+            // This check is only true when the local player or the currently watched unit died.
+            // Otherwise it exits here.
             if (!NeedInitWatchAni(unit))
             {
                 if (!InShortWatching)
@@ -403,7 +403,7 @@ namespace Dravinix
         {
             var needInitWatchAni = false;
 
-            if (BattleContext.IsSpectator && IsCurrentWatchTarget(entity))
+            if (!BattleContext.IsSpectator && entity != null && (entity.IsMyself || IsCurrentWatchTarget(entity)))
             {
                 needInitWatchAni = true;
             }
