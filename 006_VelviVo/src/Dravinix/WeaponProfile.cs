@@ -706,10 +706,18 @@ namespace Dravinix
             {
                 amount = 0;
             }
-            // This call also creates the entry that the next line writes to. For free weapons it
-            // returns int.MaxValue, and adding a negative amount stores a large value.
-            int count = GetAmountLeft(type, name);
-            _weaponAmountLeft[type][name] = count + amount;
+            // Reads the stored count, floored at 0, and creates the entry if needed. Free weapon
+            // counts are not stored.
+            if (!WeaponPropertyCfgData.IsFreeWeapon(name))
+            {
+                if (!_weaponAmountLeft.ContainsKey(type))
+                {
+                    _weaponAmountLeft.Add(type, new Dictionary<string, int>());
+                }
+                int count;
+                _weaponAmountLeft[type].TryGetValue(name, out count);
+                _weaponAmountLeft[type][name] = Math.Max(count, 0) + amount;
+            }
             
             switch (type)
             {
