@@ -47,10 +47,16 @@ public class DynamicInstance : IDynamicInstance
                             _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD0, ref _countLOD0);
                             break;
                         case 1:
-                            _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD1, ref _countLOD1);
+                            if (_matrix4X4sLOD1 != null)
+                                _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD1, ref _countLOD1);
+                            else
+                                _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD0, ref _countLOD0);
                             break;
                         case 2:
-                            _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD2, ref _countLOD2);
+                            if (_matrix4X4sLOD2 != null)
+                                _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD2, ref _countLOD2);
+                            else
+                                _instanceObjs.ObjDatas[i].CopyMatrix4x4(_matrix4X4sLOD0, ref _countLOD0);
                             break;
                     }
                 }
@@ -107,7 +113,7 @@ public class DynamicInstance : IDynamicInstance
         _mat_LOD0 = instanceObjs.Material_LOD0;
 
         // The LOD1 buffer exists only when an LOD1 mesh and an LOD0 band limit are both set;
-        // LevelOfDetail can still return 1 otherwise, which would write to a null buffer.
+        // LevelOfDetail can still return 1 otherwise, and such entries are drawn with LOD0.
         if (instanceObjs.LOD1 != null && instanceObjs.LOD0BandIndex >= 0)
         {
             _matrix4X4sLOD1 = new Matrix4x4[count];

@@ -74,10 +74,16 @@ public class LightmapDynamicInstance : IDynamicInstance
                         _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD0, _lightmapOffsetsLOD0, ref _countLOD0);
                         break;
                     case 1:
-                        _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD1, _lightmapOffsetsLOD1, ref _countLOD1);
+                        if (_matrix4X4sLOD1 != null)
+                            _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD1, _lightmapOffsetsLOD1, ref _countLOD1);
+                        else
+                            _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD0, _lightmapOffsetsLOD0, ref _countLOD0);
                         break;
                     case 2:
-                        _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD2, _lightmapOffsetsLOD2, ref _countLOD2);
+                        if (_matrix4X4sLOD2 != null)
+                            _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD2, _lightmapOffsetsLOD2, ref _countLOD2);
+                        else
+                            _instanceObjs.ObjDatas[j].CopyMatrix4x4(_matrix4X4sLOD0, _lightmapOffsetsLOD0, ref _countLOD0);
                         break;
                 }
             }
@@ -147,7 +153,7 @@ public class LightmapDynamicInstance : IDynamicInstance
         _mat_LOD0 = instanceObjs.Material_LOD0;
 
         // LOD1 buffers exist only when a LOD1 mesh and a valid band index exist. Otherwise a LOD1
-        // result has no array to copy into.
+        // result is drawn with LOD0.
         if (instanceObjs.LOD1 != null && instanceObjs.LOD0BandIndex >= 0)
         {
             _blockLOD1 = new MaterialPropertyBlock();
