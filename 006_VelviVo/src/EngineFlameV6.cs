@@ -120,13 +120,15 @@ public class EngineFlameV6 : IEngineFlame
 
     void ResetToNormalState()
     {
-        // Snaps length to normal without easing so a re-enabled flame never resumes
-        // mid-transition.
-        majorScaleZ = targetScaleZ = fix_NormalScaleZ;
-        SetScaleZ();
+        // Snaps length to the tracked status's target without easing so a re-enabled flame
+        // never resumes mid-transition.
+        SpeedStatus status = curSpeedStatus == SpeedStatus.None ? SpeedStatus.Normal : curSpeedStatus;
+        curSpeedStatus = SpeedStatus.None;
         // On the first enable the updaters may not exist yet (Start runs later), so only the
         // length target is set here; InitData then applies the normal particle values.
-        ChangeSpeedStatus(SpeedStatus.Normal);
+        ChangeSpeedStatus(status);
+        majorScaleZ = targetScaleZ;
+        SetScaleZ();
     }
 
     void AddListener()
