@@ -46,10 +46,8 @@ public class ExplosionParticlesControl : MonoBehaviour
         this.poolName = poolName;
         foreach (ParticleSystem particleSystem in particleSystems)
         {
-            // Systems that are inactive or off-screen are skipped, so an explosion spawned out of
-            // view shows no particles even if the camera turns to it later.
-            if (particleSystem != null && particleSystem.gameObject.activeInHierarchy &&
-                particleSystem.GetComponent<Renderer>().isVisible)
+            // Systems that are inactive are skipped.
+            if (particleSystem != null && particleSystem.gameObject.activeInHierarchy)
             {
                 // Stop and Clear first so a reused pooled instance does not keep particles from
                 // its last use.
