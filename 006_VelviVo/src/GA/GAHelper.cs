@@ -59,10 +59,9 @@ namespace GA
             // hit.
             if (festivalName != tag) return festivalName;
             name = tag;
-            // Takes the first matching suffix in dictionary order; a tag ending in
-            // "NewVersionSumFight" also ends in "SumFight", so which one matches depends on entry
-            // order.
-            foreach (var itor in EventName)
+            // Tries longer suffixes first; a tag ending in "NewVersionSumFight" also ends in
+            // "SumFight", so the longest matching suffix wins.
+            foreach (var itor in EventName.OrderByDescending(e => e.Key.Length))
             {
                 if (tag.EndsWith(itor.Key))
                 {
