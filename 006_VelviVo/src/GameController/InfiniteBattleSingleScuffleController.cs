@@ -196,13 +196,16 @@ namespace GameController
                 byte hashCode = (byte) first.Owner;
 
                 Unit unit = MonoSingleton<BattlefieldMgr>.Inst.GetUnit(hashCode);
-                No1PlayerNick = unit.ActorProperties[(byte) SimpleAsset.PlayerNick].ToString();
+                if (unit != null)
+                {
+                    No1PlayerNick = unit.ActorProperties[(byte) SimpleAsset.PlayerNick].ToString();
+                }
             }
         }
 
         /// <summary>
         /// Sort order: higher score first, then earlier UpdateTime, then lower Owner; when everyone
-        /// is still at zero, non-virtual units come before virtual ones.
+        /// is still at zero, virtual units come before non-virtual ones.
         /// </summary>
         private int CampScoreSort(InfiniteBattleScore a, InfiniteBattleScore b)
         {
@@ -217,9 +220,7 @@ namespace GameController
 
                         int aValue = aUnit != null && aUnit.IsVirtual ? 1 : 0;
                         int bValue = bUnit != null && bUnit.IsVirtual ? 1 : 0;
-                        // Example: if a is virtual and b is not, 0 - 1 = -1 when b is... the
-                        // result is 0 - 1 only if b is virtual; a virtual a gives 0 - 1 = -1
-                        // reversed, so a sorts after b.
+                        // Example: if a is virtual and b is not, 0 - 1 = -1, so a sorts before b.
                         return bValue - aValue;
                     }
                     else
