@@ -553,8 +553,8 @@ public class Han : MonoSingleton<Han> { //Hangar
             GameObject planeInstance = Instantiate(
                 Loader.PlayerPlanePrefabLoader(CfgDataCollection.GetPlaneCodeMgr().GetPlanePrefabName(planeName, eggPlaneCode)), PlanePivotTrans);
             
-            // The keeper is looked up from this hangar's children, not from the new instance.
-            PlayerPlanePrefabHierarchyKeeper keeper = GetComponentInChildren<PlayerPlanePrefabHierarchyKeeper>();
+            // The keeper is looked up from the new instance, including inactive children.
+            PlayerPlanePrefabHierarchyKeeper keeper = planeInstance.GetComponentInChildren<PlayerPlanePrefabHierarchyKeeper>(true);
             keeper.PlaneMaterialLoader.Load(planeName); 
             keeper.PlaneCode = planeCode; // 缓存使用原始的planeCode，没有使用planeCode+eggCode的组合
             keeper.EggPlaneCode = eggPlaneCode;
