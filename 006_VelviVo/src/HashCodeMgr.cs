@@ -24,6 +24,12 @@ public static class HashCodeMgr
 
 		// Range(1,255) returns 1 to 254. On a clash the step wraps around the byte and can land on
 		// 0, so the loop also skips 0.
+		int usedCodes = _hashCodeUserId.Count - (_hashCodeUserId.ContainsKey(0) ? 1 : 0);
+		if (usedCodes >= 255)
+		{
+			throw new InvalidOperationException("No free hash code is left.");
+		}
+
 		byte hashCode = (byte) UnityEngine.Random.Range(1, 255);
 		// 先确保生成的不重复
 		while (hashCode == 0 || _hashCodeUserId.ContainsKey(hashCode))
