@@ -23,6 +23,7 @@ public class InGameAutoRepairItem : MonoBehaviour
     int preserveEndTimeMs;
     bool needCountdown = false;   // 是否需要倒计时，对应的状态：秘舱修复中
     bool shown = false;
+    bool hasState = false;
     int repairSec;
     /// <summary>
     /// Starts at repairSec so the text only changes when the shown second drops.
@@ -61,8 +62,10 @@ public class InGameAutoRepairItem : MonoBehaviour
     public void Show(AutoRepairState state)
     {
         // Repeating the current state is ignored, so the countdown is not restarted.
-        if (curState == state)
+        if (hasState && curState == state)
             return;
+        curState = state;
+        hasState = true;
         
         int curTime = BattlefieldMgr.Inst.GameTime;
         if (state == AutoRepairState.SelfRepairing)
@@ -105,5 +108,7 @@ public class InGameAutoRepairItem : MonoBehaviour
         if (shown)
             rootCg.DOFade(0, 0.25f).SetDelay(0.5f);
         shown = false;
+        // A state shown after a hide is shown again, even if it repeats the last one.
+        hasState = false;
     }
 }
