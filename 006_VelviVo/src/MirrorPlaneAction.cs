@@ -107,9 +107,11 @@ public class MirrorPlaneAction : PlaneActionBase, IMissileMirrorAction, ICannonM
 
               
                 CannonFire_Base(UnitManager,CannonProperty, transform.position, transform.rotation, LastCannonFireId,false, true);
-                _cannonContinueTime += Time.deltaTime;
                 
             }
+
+            // Every frame adds deltaTime, so replay lasts CannonLeftTime in real time.
+            _cannonContinueTime += Time.deltaTime;
         }
         
     }
@@ -117,8 +119,8 @@ public class MirrorPlaneAction : PlaneActionBase, IMissileMirrorAction, ICannonM
     public void CannonFire(CannonFireData fireData)
     {
         //判断遥控炮是否发射
-        _isRemoteCannonPressed = fireData.IsCannonPressed.IsTrue();
-        if (_isRemoteCannonPressed)
+        var isCannonPressed = fireData.IsCannonPressed.IsTrue();
+        if (isCannonPressed)
         {
             var fireId = fireData.FireId;
             // Older fire ids arrive out of order and are ignored so a stale press does not restart
@@ -129,6 +131,7 @@ public class MirrorPlaneAction : PlaneActionBase, IMissileMirrorAction, ICannonM
             }
             LastCannonFireId = fireId;
         }
+        _isRemoteCannonPressed = isCannonPressed;
 
         _cannonLeftTime = fireData.CannonLeftTime;
 
