@@ -20,6 +20,7 @@ namespace ExitGames.Client.Photon
     public struct SendOptions
     {
         public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
+        public static readonly SendOptions SendUnreliable = new SendOptions { Reliability = false };
         public DeliveryMode DeliveryMode;
         public bool Encrypt;
         public byte Channel;

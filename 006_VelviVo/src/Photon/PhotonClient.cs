@@ -433,7 +433,7 @@ namespace Photon
 			}
 			else
 			{
-				PhotonNetwork.NetworkingClient.OpRaiseEvent(eventCode, eventContent, RaiseEventOptions.Default, SendOptions.SendReliable);
+				PhotonNetwork.NetworkingClient.OpRaiseEvent(eventCode, eventContent, options ?? RaiseEventOptions.Default, sendReliable ? SendOptions.SendReliable : SendOptions.SendUnreliable);
 				// Dispatching right away pushes the queued operation out now and not on the next
 				// service tick.
 				if (PhotonClientHandler.Inst != null)
