@@ -202,7 +202,7 @@ namespace Photon
                 // not.
                 if (Coord.Position.x > 50000 || Coord.Position.y > 50000 || Coord.Position.z > 50000)
                 {
-                    GA.GameAnalysis.GA_BattlePosError(Coord.Position, ActorProperties[7].ToString());
+                    GA.GameAnalysis.GA_BattlePosError(Coord.Position, ActorProperties.ContainsKey(7) ? ActorProperties[7].ToString() : string.Empty);
                     if(PhotonNetwork.IsMasterClient)
                     {
                         // Only the master moves the unit, to a random point within ±2500 on x and
