@@ -157,7 +157,7 @@ namespace PlaneChar
                     }
                     else
                     {
-                        return CalcuActiveTime();
+                        return CalcuActiveTime() || result;
                     }
 
                     return true;
@@ -442,7 +442,7 @@ namespace PlaneChar
         {
             if (GetCurConId() != "T_51")
             {
-                return 0;
+                return Component != null ? Component.GetDamageAddOnHit(attrType) : 0;
             }
 
             if (Active == false)
