@@ -297,7 +297,7 @@ namespace PlaneChar
                                 //意味着已经存在了
                                 charsInTeam.Add(charInTeam.PlaneCharacter.CharTypeId + "_self", charInTeam);
                             }
-                        }else if (charItem.PlayerPlane == Player) {
+                        }else if (includeSelf && charItem.PlayerPlane == Player) {
                             charsInTeam.Add(charItem.PlaneCharacter.CharTypeId + "_self", charItem);
                         }
                     }
