@@ -117,7 +117,10 @@ public class PlaneMaterialLoader : MonoBehaviour
 
 			foreach (MeshRenderer renderer in renderers)
 			{
-				renderer.material = material;
+				if (renderer != null)
+				{
+					renderer.material = material;
+				}
 			}
 		}
 	}
