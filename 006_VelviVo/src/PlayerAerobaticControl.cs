@@ -321,6 +321,7 @@ public class PlayerAerobaticControl : MonoBehaviour
         aeroRotateResetNeedTime = needtime;
         // Euler angles read here lie in 0..360; CorrectRot maps them to signed angles.
         initAeroRot = aeroRotate.localEulerAngles;
+        initAeroRoted = Vector3.zero;
         isNeedResetAeroRotate = true;
     }
 
@@ -380,9 +381,9 @@ public class PlayerAerobaticControl : MonoBehaviour
     {
         flyControlResetUsedTime = 0;
         flyControlResetNeedTime = needtime;
-        // initFighterRoted is not cleared here; it keeps any value left by an interrupted reset,
-        // as the summary notes.
+        // initFighterRoted starts from zero, since the start angle is read from the current pose.
         initFighterRot = fightRotate.localEulerAngles;
+        initFighterRoted = Vector3.zero;
         initCurrentZoomRight = zoomCameraCombine.CurrentZoomRight;
         isNeedResetFlyControl = true;
     }
