@@ -223,18 +223,22 @@ public class PlayerPlaneAction : PlaneActionBase {
 
     public override void UpdateCannonProperty(CannonProperty cannonProperty) {
         int count = CannonProperty.Count;
+        bool wasHeld = _isCannonButtonHoldOn;
 
-        if (_isCannonButtonHoldOn) {
+        if (wasHeld) {
             // While the trigger is held, the new property's count is reduced by the rounds already
             // spent since the press. For example, a press at 50 rounds with 42 left spends 8, so a
             // new count of 100 becomes 92. The release and re-press then close the old fire
             // message and open a new one that uses the new weapon data.
             cannonProperty.Count = Mathf.Max(cannonProperty.Count - (_lastCannonAmount - count), 0);
             CannonPress(false);
-            CannonPress(true);
         }
 
         base.UpdateCannonProperty(cannonProperty);
+
+        if (wasHeld) {
+            CannonPress(true);
+        }
 
         // The spend counter now starts from the new count, so a later ConsumeCount is measured
         // against the swapped weapon.
@@ -260,7 +264,7 @@ public class PlayerPlaneAction : PlaneActionBase {
 
     public void SwitchToFreeBomb() {
         BombProperty = _freeBombProperty;
-        Bomb = BombProperty.WeaponName;
+        Bomb = BombProperty?.WeaponName;
         _keeper.AssemblyBomb(BombProperty?.WeaponName, _keeper.UnitManager.IsMyself);
     }
 
