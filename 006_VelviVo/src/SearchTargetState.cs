@@ -256,7 +256,7 @@ public class SearchTargetState : State
                     }
                 }
 
-                // With more than one real player ratio stays 0, which gives a search time of 0.
+                // With more than one real player ratio stays 0, which keeps the base search time.
                 if (playerCount == 1)
                 {
                     int leftTime = BattlefieldMgr.Inst.LeftTime;
@@ -310,7 +310,7 @@ public class SearchTargetState : State
             ratio = Mathf.Clamp(ratio, 0.5f, 2f);
         }
 
-        searchTime *= ratio;
+        if (ratio > 0f) searchTime *= ratio;
 
         return searchTime;
     }
