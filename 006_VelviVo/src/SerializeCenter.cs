@@ -345,6 +345,11 @@ public abstract class SerializeCenter<T, V> : MonoBehaviour
                     continue;
                 }
 
+                if (statesLength >= _transformSyncData.States.Length)
+                {
+                    break;
+                }
+
                 var syncState = serializeModel.GetSyncState();
                 var hashCode = serializeModel.HashCode;
                 _lastSerializeModelData[hashCode] = syncState;
