@@ -412,7 +412,7 @@ public class SpeedControl : MonoBehaviour
             adjustSpeedStartTime = Time.time;
             adjustSpeedStartSpeed = playerSpeed;
             adjustStartZoomForward = zoomCameraCombine.CurrentZoomForward;
-            adjustSpeedNeedTime = Mathf.Abs(adjustSpeed - originSpeed) / adjustSpeedAcc;
+            adjustSpeedNeedTime = Mathf.Abs(adjustSpeed - playerSpeed) / adjustSpeedAcc;
             adjustSpeedNeedTime = adjustSpeedNeedTime <= Time.smoothDeltaTime ? Time.smoothDeltaTime : adjustSpeedNeedTime;
             return;
         }
@@ -558,6 +558,7 @@ public class SpeedControl : MonoBehaviour
             if (isUpReleased)
             {
                 zoomCameraCombine.CameraZoomVelocity.z = 0f;
+                isSpeedDown = false;
                 if (!_isUnderTakeOffAndLandControl)
                 {
                     adjustSpeed = originSpeed;
