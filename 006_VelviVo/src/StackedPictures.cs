@@ -77,7 +77,7 @@ public class StackedPictures : BaseMeshEffect
             v.y += y;
             vt.position = v;
             // For example, alpha 255 with ahpla 40 on layer 3 gives 255 - 120 = 135.
-            c.a = (byte)(c.a - alphaValue % 255);
+            c.a = (byte)Mathf.Max(0, c.a - alphaValue % 255);
             vt.color = c;
             verts[i] = vt;
         }
