@@ -231,7 +231,10 @@ public class TipMsgMgr : Dravinix.MonoSingleton<TipMsgMgr>
                 {
                     _txtAlpha[i] = 0;
                     this.SetMsgActive(i, false);
-                    _activeCnt--;
+                    if (i == _activeCnt - 1)
+                    {
+                        _activeCnt--;
+                    }
                 }
             }
 
