@@ -178,7 +178,7 @@ public class TraceAlgoWarship : TraceAlgo
         if (flyState != 0)
         {
             nowSpeed = flyStateSustain < 4 ? step1Speed + (flyStateSustain / 4) * (maxSpeed - step1Speed) : maxSpeed;
-            _traceAbility = flyStateSustain < 15 ? this._maxTraceAbility / 8 + (flyStateSustain / 10) * (flyStateSustain / 10) * this._maxTraceAbility * 7 / 8 : this._maxTraceAbility;
+            _traceAbility = flyStateSustain < 15 ? Mathf.Min(this._maxTraceAbility / 8 + (flyStateSustain / 10) * (flyStateSustain / 10) * this._maxTraceAbility * 7 / 8, this._maxTraceAbility) : this._maxTraceAbility;
         }
 
 
