@@ -229,7 +229,10 @@ public class TrailRender : MonoBehaviour
             }
             else if (aeroHorizRollStauts == TrailStatus.AerobaticsEnding)
             {
-                aerobaticEndingUsedTime += Time.smoothDeltaTime;
+                if (index == 0)
+                {
+                    aerobaticEndingUsedTime += Time.smoothDeltaTime;
+                }
                 if (aerobaticEndingUsedTime >= aerobaticEndingTime)
                 {
                     aeroHorizRollStauts = TrailStatus.AerobaticsEnd;
