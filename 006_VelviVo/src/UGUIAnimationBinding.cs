@@ -51,8 +51,8 @@ public class UGUIAnimationBinding : BooleanBinding
             }
             else
             {
-                // Samples time 1, so this is the clip's end only if the clip is one second long.
-                anim.clip.SampleAnimation(gameObject, 1);
+                // Samples the clip's last time, so the object holds the clip's end pose.
+                anim.clip.SampleAnimation(gameObject, anim.clip.length);
                 anim.enabled = false;
             }
         }
