@@ -84,8 +84,8 @@ public class UGUIDOTweenFrameAnimationBinding : TextBinding
             tweener = DOTween.To(() => { return 0f; }, val =>
               {
                   // The tween moves val from 0 to 1. For example, Count=4 gives indices 0 to 3,
-                  // and val=1 gives 4, which loads one frame past the end.
-                  int index = (int)(val * Count);
+                  // and val=1 is held at the last index, 3.
+                  int index = Mathf.Min((int)(val * Count), Mathf.Max(Count - 1, 0));
                   image.sprite = GetSprite(index);
               }, 1f, Speed)
             .SetUpdate(true)
