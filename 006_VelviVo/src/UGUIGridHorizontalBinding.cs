@@ -39,9 +39,8 @@ public class UGUIGridHorizontalBinding : SingleBinding
 
             float leftx = rectW_1 - GridLayoutGroup.cellSize.x / 2;
             float spacingx = rectW_1 - GridLayoutGroup.cellSize.x;
-            // Adds copies on every change and never removes them. This assumes one copy already
-            // exists as a child.
-            for (int i = 0; i < count - 1; i++)
+            // Adds copies until there are count children; extra children are never removed.
+            for (int i = this.transform.childCount; i < count; i++)
             {
                 var go = GameObject.Instantiate(template);
                 go.transform.SetParent(this.transform);
