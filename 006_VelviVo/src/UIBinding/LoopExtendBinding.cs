@@ -42,6 +42,8 @@ namespace UIBinding
         
         public override void OnItemInsert(int position, ItemContext item)
         {
+            // Items are only appended, so nothing is shifted; a refill after a clear overwrites
+            // the entries OnItemsClear kept.
             _itemsMap[position] = item;
             // The cached view at this position is cleared so a reused cell shows the new item.
             if (ItemWrapper != null && ItemWrapper.gameObject.activeInHierarchy)
@@ -51,13 +53,28 @@ namespace UIBinding
 
         public override void OnItemRemove(int position)
         {
-            // Removal drops only this key. Keys above it are not shifted down to follow the
+            // Removal drops this key. Keys above it are shifted down to follow the
             // collection's new order.
             if (_itemsMap.ContainsKey(position))
             {
                 _itemsMap.Remove(position);
             }
+            ShiftKeys(position + 1, -1);
             UpdateLoopContainer();
+        }
+
+        private void ShiftKeys(int from, int delta)
+        {
+            var keys = new System.Collections.Generic.List<int>(_itemsMap.Keys);
+            keys.Sort();
+            if (delta > 0) keys.Reverse();
+            foreach (var key in keys)
+            {
+                if (key < from) continue;
+                var value = _itemsMap[key];
+                _itemsMap.Remove(key);
+                _itemsMap[key + delta] = value;
+            }
         }
 
         /// <summary>
