@@ -119,9 +119,10 @@ namespace UIBindingExtend
         {
             if (Go)
             {
-                // Uses DestroyImmediate so Go becomes null right away and the next LoadPrefab can
-                // instantiate a new one.
-                GameObject.DestroyImmediate(Go);
+                // Clears Go right away so the next LoadPrefab can instantiate a new one.
+                GameObject.Destroy(Go);
+                Go = null;
+                PTUController = null;
             }
         }
     }
