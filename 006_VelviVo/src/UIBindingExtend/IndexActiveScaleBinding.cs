@@ -12,10 +12,10 @@ namespace UIBindingExtend
         public Vector2[] Scales;
         protected override void ApplyNewValue(int index)
         {
-            // Vector2 is assigned to Vector3, which sets z to 0 and so flattens the z scale.
+            // Only x and y are taken from the Vector2; the z scale keeps its current value.
             if (Scales.Length>index)
             {
-                transform.localScale = Scales[index];
+                transform.localScale = new Vector3(Scales[index].x, Scales[index].y, transform.localScale.z);
             }
         }
     }
