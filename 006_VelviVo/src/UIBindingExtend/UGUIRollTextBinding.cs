@@ -193,9 +193,9 @@ namespace UIBindingExtend
                             }
                         }
 
-                        // A digit at index 0 is excluded, so a one-digit number with a suffix
-                        // fails to parse.
-                        if (firstIndexOfDigit > 0 && float.TryParse(str.Substring(0, firstIndexOfDigit + 1), out valFloat))
+                        // A digit at index 0 is included, so a one-digit number with a suffix
+                        // parses too.
+                        if (firstIndexOfDigit >= 0 && float.TryParse(str.Substring(0, firstIndexOfDigit + 1), out valFloat))
                         {
                             parseSucceed = true;
                             _digit = GetDigit(valFloat, out intVal);
@@ -307,9 +307,10 @@ namespace UIBindingExtend
                 _curValue = newValue;
                 var curValStr = _curValue.ToString();
                 // Restores the decimal point. Example: 325 with _digit 2 shows "3.25". Values with
-                // no more characters than _digit are shown without a point.
-                if (_digit > 0 && curValStr.Length > _digit)
+                // no more characters than _digit are padded with leading zeros first.
+                if (_digit > 0)
                 {
+                    curValStr = curValStr.PadLeft(_digit + 1, '0');
                     curValStr = curValStr.Insert(curValStr.Length - _digit, ".");
                 }
                 SetLabel(curValStr + _suffix);
