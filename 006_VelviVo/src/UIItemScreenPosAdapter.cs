@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Adds adaptOffset each time the aspect condition holds. A repeated screen-size change that still
-/// matches adds it again.
+/// Adds adaptOffset once while the aspect condition holds, and removes it when the condition
+/// stops holding.
 /// </summary>
 public class UIItemScreenPosAdapter : MonoBehaviour {
     public enum CHECK_TYPE {
@@ -21,6 +21,8 @@ public class UIItemScreenPosAdapter : MonoBehaviour {
     [Header("只有 BETWEEN 条件的时候有效")]
     public float condB;
 
+    private bool adapted = false;
+
     void OnEnable() {
         AppSettings.OnScreenSizeChanged += OnScreenSizeChanged;
     }
@@ -31,20 +33,25 @@ public class UIItemScreenPosAdapter : MonoBehaviour {
 
     void OnScreenSizeChanged() {
         var curAspect = (float) Screen.width / Screen.height;
-        if (IsInCondition(curAspect)) {
+        bool inCond = IsInCondition(curAspect);
+        if (inCond && !adapted) {
             AdaptPosition();
+        } else if (!inCond && adapted) {
+            transform.localPosition -= adaptOffset;
+            adapted = false;
         }
     }
 
     void Start() {
         var curAspect = (float) Screen.width / Screen.height;
-        if (IsInCondition(curAspect)) {
+        if (IsInCondition(curAspect) && !adapted) {
             AdaptPosition();
         }
     }
 
     void AdaptPosition() {
         transform.localPosition += adaptOffset;
+        adapted = true;
     }
 
     bool IsInCondition(float val) {
