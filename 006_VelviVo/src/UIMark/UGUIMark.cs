@@ -83,7 +83,18 @@ namespace UIMark
             // may be the wrong prefab for this one.
             if (_lastValType != null && _lastValType != typeof(T) && entity != null)
             {
-                DestroyImmediate(entity);
+                if (entity == gameObject)
+                {
+                    // The component's own object is only hidden and released, never destroyed.
+                    Active(false);
+                    _graphic.Clear();
+                    _markText = null;
+                    entity = null;
+                }
+                else
+                {
+                    DestroyImmediate(entity);
+                }
             }
             if (TutorialUtils.NeedHideFunc())
             {
