@@ -84,6 +84,7 @@ namespace VelviVo
                         {
                             GetExchangeItem(collections[j], UIBindingHelper.GetItem<ActivityRewardModel>(j, model.CollectList));
                         }
+                        PageHepler.RemoveMoreoutItem(collectionCount, model.CollectList);
 
                         ActivityManager.Inst.GetActivityRewardModel(voucher.toRes, model.RewardList);
                         GetState(model, voucher);
