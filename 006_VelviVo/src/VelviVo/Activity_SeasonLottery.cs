@@ -527,11 +527,11 @@ namespace VelviVo
 
         /// <summary>
         /// With skip on, rewards show at once and the queued targets stay until the next draw
-        /// clears them. Without skip, an empty queue would throw on Dequeue.
+        /// clears them. Without skip, an empty queue also shows the rewards at once.
         /// </summary>
         private void TurnTableOnce()
         {
-            if (AnimSkip)
+            if (AnimSkip || _targetCellIndexList.Count == 0)
             {
                 ShowGotRewards();
             }
