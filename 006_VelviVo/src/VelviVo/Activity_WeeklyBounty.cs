@@ -43,7 +43,8 @@ namespace VelviVo {
         private void RefreshTask(bool resort) {
 			if (resort) {
 				var cfg = Dravinix.CfgDataCollection.GetWeeklyBountyCfgData();
-				var taskList = cfg.GetTasks(cfg.GetActivePeriod().id);
+				var activePeriod = cfg.GetActivePeriod();
+				var taskList = activePeriod != null ? cfg.GetTasks(activePeriod.id) : null;
 				if (taskList != null) {
                     // OrderBy is stable and false sorts before true. Unclaimed tasks keep their
                     // config order and claimed ones go last.
