@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Photon.Pun;
 using UnityEngine;
 using Dravinix;
@@ -104,7 +105,12 @@ namespace VelviVo
 
                 // Reads back the text written by ResetState in "MM/dd/yyyy hh:mm:ss" form; that
                 // form has no AM/PM marker, so the parsed hour can be twelve hours off.
-                return !TimeUtil.IsSameDay(TimeManager.Inst.ClientTrustyNowTime, System.DateTime.Parse(LastShowTime));
+                if (!System.DateTime.TryParseExact(LastShowTime, "MM/dd/yyyy hh:mm:ss", CultureInfo.CurrentCulture, DateTimeStyles.None, out var lastShowTime))
+                {
+                    return true;
+                }
+
+                return !TimeUtil.IsSameDay(TimeManager.Inst.ClientTrustyNowTime, lastShowTime);
             }
         }
 
@@ -784,7 +790,7 @@ namespace VelviVo
             // Listed separately because PopPage_FirstChargeGift is not in _pages.
             RecordPage(nameof(PopPage_FirstChargeGift), false);
             StartAutoPop();
-            // The format must stay readable by DateTime.Parse in IsNewDay.
+            // The format must stay readable by the parse in IsNewDay.
             LastShowTime = TimeManager.Inst.ClientTrustyNowTime.ToString("MM/dd/yyyy hh:mm:ss");
         }
 
