@@ -601,7 +601,7 @@ namespace VelviVo
          var usedPlane = ProfileMgr.GameEtcProfile.GetTerritoryUsedPlanes(bidSeq);
          planes.Sort((x, y) =>
          {
-            var realPlaneCodeX = PlaneCodeMgr.GetRealPlaneCode(x, out var _);
+            var realPlaneCodeX = PlaneCodeMgr.GetRealPlaneCode(x, out var eggPlaneCodeX);
             var realPlaneCodeY = PlaneCodeMgr.GetRealPlaneCode(y, out var eggPlaneCodeY);
             var xUsed          = usedPlane.Contains(x);
             var yUsed          = usedPlane.Contains(y);
@@ -612,16 +612,14 @@ namespace VelviVo
 
             var x1 = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
             var x2 = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
-            // A real plane and its egg variant share a code. The result depends only on whether y
-            // is an egg, so the egg variant is meant to sort first.
+            // A real plane and its egg variant share a code, and the real plane sorts first.
             if (realPlaneCodeX == realPlaneCodeY)
             {
-               return string.IsNullOrEmpty(eggPlaneCodeY) ? 1 : -1;
+               return string.IsNullOrEmpty(eggPlaneCodeY).CompareTo(string.IsNullOrEmpty(eggPlaneCodeX));
             }
 
-            // Equal scores return -1, so the comparer is not symmetric, and List.Sort may order
-            // ties in either way.
-            return x1 >= x2 ? -1 : 1;
+            // Equal scores compare as equal, so List.Sort may order ties in either way.
+            return x2.CompareTo(x1);
          });
 
          return usedPlane;
@@ -629,16 +627,16 @@ namespace VelviVo
 
       planes.Sort((x, y) =>
       {
-         var realPlaneCodeX = PlaneCodeMgr.GetRealPlaneCode(x, out var _);
+         var realPlaneCodeX = PlaneCodeMgr.GetRealPlaneCode(x, out var eggPlaneCodeX);
          var realPlaneCodeY = PlaneCodeMgr.GetRealPlaneCode(y, out var eggPlaneCodeY);
          var x1             = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
          var x2             = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
          if (realPlaneCodeX == realPlaneCodeY)
          {
-            return string.IsNullOrEmpty(eggPlaneCodeY) ? 1 : -1;
+            return string.IsNullOrEmpty(eggPlaneCodeY).CompareTo(string.IsNullOrEmpty(eggPlaneCodeX));
          }
 
-         return x1 >= x2 ? -1 : 1;
+         return x2.CompareTo(x1);
       });
       return new List<string>();
    }
