@@ -164,13 +164,10 @@ namespace VelviVo
 
         private void OnGroupUpdate()
         {
-            if (GroupMgr.Inst.CurrentGroup?.IsFriendlyBattle == true)
+            for (int i = 0; i < WeaponList.Count; i++)
             {
-                for (int i = 0; i < WeaponList.Count; i++)
-                {
-                    var item = WeaponList.GetItem(i);
-                    RefreshForbid(item);
-                }
+                var item = WeaponList.GetItem(i);
+                RefreshForbid(item);
             }
         }
 
