@@ -77,6 +77,9 @@ namespace Game.Tests
             Assert.Equal(new[] { "a", "b", "c" }, picked.OrderBy(x => x));
             Assert.All(RandomUtils.RandomChoose(new[] { "a", "b" }, new[] { 0f, 1f }, 10), x => Assert.Equal("b", x));
             Assert.Empty(RandomUtils.RandomChoose(new[] { "a" }, new[] { 1f, 1f }, 1));
+            // Without repeat, a pick leaves only the others' weights: a weightless item never comes out.
+            for (int i = 0; i < 20; i++)
+                Assert.DoesNotContain("b", RandomUtils.RandomChoose(new[] { "a", "b", "c" }, new[] { 1f, 0f, 1f }, 2, false));
             Assert.Equal(2, RandomUtils.Choose(new[] { 0f, 0f, 2f }));
             Assert.True(RandomUtils.Choose(1.5f));
             Assert.False(RandomUtils.Choose(-1f));
