@@ -57,5 +57,18 @@ namespace Game.Tests
             Assert.Equal(UnitType.AIPlane, plane.UnitType);
             Assert.True(((AIPlaneAction)plane.Action).PlaneProperty.TotalHP > 0);
         }
+
+        // BattleResultCalc_MapMode: a won boss mission pays the level's reward and every entry of its boss reward, and
+        // the victory gold adds up the gold of both.
+        [Fact]
+        public void AWonBossMissionPaysEveryBossRewardEntry()
+        {
+            Setup();
+            var json = "{\"GameMode\":\"Map_Boss\",\"MissionID\":1,\"PosID\":\"p9\",\"Events\":[{\"e\":50,\"t\":30,\"m\":1}],\"Players\":{\"1\":{}}}";
+            var won = Dravinix.BattleResultCalc.BattleResultCalc_MapMode.CalcResult(Dravinix.MiniJSON.Json.Deserialize(json) as System.Collections.Generic.Dictionary<string, object>, 1);
+            var boss = CfgDataCollection.GetMapBossDataMgr().GetBossData(1);
+            Assert.Equal(Dravinix.Base.GameResult.WIN, won.GameResult);
+            Assert.Equal(boss.reward.Concat(boss.bossReward).Where(r => r.CostType == "gold").Sum(r => r.CostValue), won.VicGold);
+        }
     }
 }
