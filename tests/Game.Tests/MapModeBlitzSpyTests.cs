@@ -52,6 +52,9 @@ namespace Game.Tests
             Assert.False(Fighting(ctl));
             Assert.Equal(GameResult.Win, FightStatusDataMgr.GameResult);
             Assert.Equal(level.reward.Find(r => r.CostType == "gold").CostValue, FightStatusDataMgr.RewardGold);
+            // The next battle starts from no reward.
+            FightStatusDataMgr.StartBattle();
+            Assert.Equal(0, FightStatusDataMgr.RewardGold);
         }
 
         [Fact]
