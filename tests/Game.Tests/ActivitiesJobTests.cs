@@ -227,6 +227,18 @@ namespace Game.Tests
             Assert.Equal(gold + 300, Gold);
         }
 
+        // A function the unlock popup has shown is recorded on the device, and the next start (Level1's import) still knows
+        // it, so the popup is not offered again.
+        [Fact]
+        public void AnUnlockedFunctionIsStillRecordedAtTheNextStart()
+        {
+            using var server = NewPlayer();
+            ProfileMgr.LocalUserProfile.ImportLocalUserData();
+            ProfileMgr.GameEtcProfile.FunctionUnLockRecord2Server(FunctionUnlockType.DailyTask);
+            ProfileMgr.LocalUserProfile.ImportLocalUserData();
+            Assert.Contains(FunctionUnlockType.DailyTask, ProfileMgr.LocalUserProfile.FunctionRecord);
+        }
+
         [Fact]
         public void RecruitsRankAndTasksFollowThePlayersFirstDaysAndANewPlayerHasNoReturn()
         {
