@@ -296,5 +296,20 @@ namespace Game.Tests
             Assert.True(JobWait.Wait(GroupMgr.Inst.LeaveGroup(false)).Success);
             Assert.Null(GroupMgr.Inst.CurrentGroup);
         }
+
+        // The infinite battle's page matches for the open round's plane category: the group the player joins carries it.
+        [Fact]
+        public void AnInfiniteBattleGroupIsJoinedForTheRoundsPlaneCategory()
+        {
+            using var server = JobWait.StartServer(Port);
+            using var realtime = RealtimeServerStandIn.RealtimeServer.Start(Port);
+            SignIn("infinite-device");
+            RealtimeLogin();
+            var round = CfgDataCollection.GetInfiniteBattleCfgData().CheckActiveSeason().CheckActiveItem();
+            Assert.True(JobWait.Wait(InfiniteBattleGroupMgr.GroupAutoMatch(null, 0, round.BattlePlaneCategory, round.GetGameMode())).Success);
+            var me = InfiniteBattleGroupMgr.Inst.CurrentGroup.ActorProperties[RealtimeMgr.Inst.ClientId];
+            Assert.Equal(round.BattlePlaneCategory.ToString(), me.Get("82", ""));
+            Assert.True(JobWait.Wait(InfiniteBattleGroupMgr.Inst.LeaveGroup()).Success);
+        }
     }
 }
