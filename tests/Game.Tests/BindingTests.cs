@@ -26,5 +26,19 @@ namespace Game.Tests
             page.LoadingText = "Ready";
             Assert.Equal("[Ready]", label.GetComponent<Text>().text);
         }
+
+        [Fact]
+        public void RollTextShowsTheDecimalPointOfAValueBelowOne()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("BuiltinLoadingPage").AddComponent<BuiltinLoadingPage>();
+            var label = new GameObject("LoadingText", typeof(RectTransform), typeof(Text));
+            label.transform.SetParent(page.transform, false);
+            label.AddComponent<UIBindingExtend.UGUIRollTextBinding>().Path = "LoadingText";
+            EngineLoop.Step();
+
+            page.LoadingText = "0.05";
+            Assert.Equal("0.05", label.GetComponent<Text>().text);
+        }
     }
 }
