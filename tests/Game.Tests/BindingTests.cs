@@ -40,5 +40,24 @@ namespace Game.Tests
             page.LoadingText = "0.05";
             Assert.Equal("0.05", label.GetComponent<Text>().text);
         }
+
+        [Fact]
+        public void GridHorizontalKeepsOneCopyPerCountAcrossChanges()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("BuiltinLoadingPage").AddComponent<BuiltinLoadingPage>();
+            var grid = new GameObject("Grid", typeof(RectTransform), typeof(GridLayoutGroup));
+            grid.transform.SetParent(page.transform, false);
+            var template = new GameObject("Cell", typeof(RectTransform));
+            template.transform.SetParent(grid.transform, false);
+            var binding = grid.AddComponent<UGUIGridHorizontalBinding>();
+            binding.Path = "LoadingProgress";
+            binding.template = template;
+            EngineLoop.Step();
+
+            page.LoadingProgress = 3;
+            page.LoadingProgress = 4;
+            Assert.Equal(4, grid.transform.childCount);
+        }
     }
 }
