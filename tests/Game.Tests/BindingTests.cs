@@ -59,5 +59,21 @@ namespace Game.Tests
             page.LoadingProgress = 4;
             Assert.Equal(4, grid.transform.childCount);
         }
+
+        [Fact]
+        public void IndexScaleKeepsTheZScale()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("BuiltinLoadingPage").AddComponent<BuiltinLoadingPage>();
+            var icon = new GameObject("Icon", typeof(RectTransform));
+            icon.transform.SetParent(page.transform, false);
+            var binding = icon.AddComponent<UIBindingExtend.IndexActiveScaleBinding>();
+            binding.Path = "LoadingProgress";
+            binding.Scales = new[] { Vector2.one, new Vector2(2, 2) };
+            EngineLoop.Step();
+
+            page.LoadingProgress = 1;
+            Assert.Equal(new Vector3(2, 2, 1), icon.transform.localScale);
+        }
     }
 }
