@@ -351,5 +351,19 @@ namespace Game.Tests
             }
             finally { leave(); }
         }
+
+        // Another airbase's facility panel (OtherFacilityMenu): the reinforce row belongs to the tactical command centre,
+        // which gives the reinforce buff, and not to the centre, whose buff is the shield.
+        [Fact]
+        public void AnotherAirbasesReinforceRowIsTheTacticalCentresNotTheCentres()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            var centre = ViewOtherAirbaseUtils.GetFacilityDisplayData(AirbaseFacilityTypeUtils.GetFacilityId(AirbaseFacilityType.Center), 1, null, null);
+            var tactical = ViewOtherAirbaseUtils.GetFacilityDisplayData(AirbaseFacilityTypeUtils.GetFacilityId(AirbaseFacilityType.战术指挥中心), 1, null, null);
+            Assert.Equal(new[] { FacilityDisplayAttr.Hp }, centre.Select(d => d.displayAttr));
+            Assert.Equal(new[] { FacilityDisplayAttr.Hp, FacilityDisplayAttr.ReinforceBuff }, tactical.Select(d => d.displayAttr));
+        }
     }
 }
