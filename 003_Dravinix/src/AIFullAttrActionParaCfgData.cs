@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Dravinix.MiniJSON;
 using System.Linq;
 
@@ -32,19 +33,19 @@ namespace Dravinix
 				AIActionPara param = new AIActionPara ();
 				param.aiID = int.Parse (prop [0]);
 				param.actionLev = int.Parse (prop [1]);
-				param.searchDuration = float.Parse (prop [2]);
+				param.searchDuration = float.Parse (prop [2], CultureInfo.InvariantCulture);
 
 				// The search intervals are '|'-separated inside one comma field.
 				string[] searchInterval = prop [3].Split ('|');
 				param.searchInterval = new float[searchInterval.Length];
 				for (int j = 0; j < searchInterval.Length; j++) {
-					param.searchInterval [j] = float.Parse (searchInterval [j]);
+					param.searchInterval [j] = float.Parse (searchInterval [j], CultureInfo.InvariantCulture);
 				}
 
-				param.fireProb = float.Parse (prop [4]);
-				param.reactDelay = float.Parse (prop [5]);
-				param.enterSpecialProb = float.Parse (prop [6]);
-				param.doubleMissileProb = float.Parse(prop [7]);
+				param.fireProb = float.Parse (prop [4], CultureInfo.InvariantCulture);
+				param.reactDelay = float.Parse (prop [5], CultureInfo.InvariantCulture);
+				param.enterSpecialProb = float.Parse (prop [6], CultureInfo.InvariantCulture);
+				param.doubleMissileProb = float.Parse(prop [7], CultureInfo.InvariantCulture);
 				// Only the exact text "1" turns dynamic agility on.
 				param.dynamicAgility = (prop [8] == "1");
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Dravinix.MiniJSON;
@@ -63,7 +64,7 @@ namespace Dravinix
                 List<float> valueList = new List<float>();
                 foreach (var value in valuestr.Split('_'))
                 {
-                    valueList.Add(float.Parse(value));
+                    valueList.Add(float.Parse(value, CultureInfo.InvariantCulture));
                 }
                 _stateWeightDic[stateType] = valueList;
             }
@@ -142,7 +143,7 @@ namespace Dravinix
                             moveParam.sustains = new float[childValueStrArray.Length];
                             for (int j = 0; j < childValueStrArray.Length; j++)
                             {
-                                moveParam.sustains[j] = float.Parse(childValueStrArray[j]);
+                                moveParam.sustains[j] = float.Parse(childValueStrArray[j], CultureInfo.InvariantCulture);
                             }
                             break;
                         case "disFlag":
@@ -414,7 +415,7 @@ namespace Dravinix
         private float ParseFloat(string valueStr, float defaultVal)
         {
             float res = 0;
-            if (!float.TryParse(valueStr, out res))
+            if (!float.TryParse(valueStr, NumberStyles.Float, CultureInfo.InvariantCulture, out res))
             {
                 if (String.Compare(valueStr, "max", true) == 0)
                 {

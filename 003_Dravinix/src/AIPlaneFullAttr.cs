@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Dravinix.MiniJSON;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace Dravinix
 {
@@ -53,7 +54,7 @@ namespace Dravinix
 
             if (!string.IsNullOrEmpty(arr[indexDict["MatchFactor1V1"]]))
             {
-                this.MatchFactor1V1 = Convert.ToSingle(arr[indexDict["MatchFactor1V1"]]);
+                this.MatchFactor1V1 = Convert.ToSingle(arr[indexDict["MatchFactor1V1"]], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -62,7 +63,7 @@ namespace Dravinix
 
             if (!string.IsNullOrEmpty(arr[indexDict["MatchFactor2V2"]]))
             {
-                this.MatchFactor2V2 = Convert.ToSingle(arr[indexDict["MatchFactor2V2"]]);
+                this.MatchFactor2V2 = Convert.ToSingle(arr[indexDict["MatchFactor2V2"]], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -73,7 +74,7 @@ namespace Dravinix
             // appears at most once.
             foreach (var kv in planeAttrTypeDict)
             {
-                _attrVal.Add(kv.Key, Convert.ToSingle(arr[kv.Value]));
+                _attrVal.Add(kv.Key, Convert.ToSingle(arr[kv.Value], CultureInfo.InvariantCulture));
             }
 
         }

@@ -111,7 +111,7 @@ namespace Dravinix
             {
                 var splitDatas = data.Split('_');
                 int.TryParse(splitDatas[0],out var _k);
-                float.TryParse(splitDatas[1],out var _v);
+                float.TryParse(splitDatas[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var _v);
                 return (_k,_v);
             }).ToList();
             WinExp = DataUtil.TryGetInt(dataDic, "winExp");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -85,7 +86,7 @@ namespace Dravinix
             float[] floatArray = new float[floatStr.Length];
             for (int i = 0; i < floatStr.Length; i++)
             {
-                if (!float.TryParse(floatStr[i], out floatArray[i]))
+                if (!float.TryParse(floatStr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out floatArray[i]))
                 {
                     fieldInfo.SetValue(instance, dataValue);
                     return;
@@ -106,7 +107,7 @@ namespace Dravinix
         public static float TryParseFloat(this string source, float defaultValue = 0f)
         {
             float result;
-            if (float.TryParse(source, out result))
+            if (float.TryParse(source, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                 return result;
             return defaultValue;
         }

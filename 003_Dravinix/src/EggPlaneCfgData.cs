@@ -166,7 +166,7 @@ namespace Dravinix
                 for (int i = 0; i < rewardStrings.Length; i++)
                 {
                     var rewardItem = new RewardContentItem(rewardStrings[i]);
-                    var prob = float.Parse(probStrings[i]);
+                    var prob = float.Parse(probStrings[i], System.Globalization.CultureInfo.InvariantCulture);
                     BoxRewards.Add((rewardItem, prob));
                 }
                 

@@ -54,7 +54,7 @@ namespace Dravinix
             {
                 string[] strings = rewards[i].Split('|');
                 DrawRewards.Add(new RewardContentItem(strings[0]));
-                float weight = float.Parse(strings[1]);
+                float weight = float.Parse(strings[1], System.Globalization.CultureInfo.InvariantCulture);
                 DrawProb.Add(weight);
                 totalWeight += weight;
             }

@@ -280,7 +280,7 @@ namespace Dravinix
             string str;
             if (this.planeDisplayScaleDic.TryGetValue(planeCode, out str))
             {
-                result = float.Parse(str);
+                result = float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
             }
             return result + colourOffset;
         }

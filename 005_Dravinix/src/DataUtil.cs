@@ -54,7 +54,7 @@ namespace Dravinix
             {
                 // Unparsable entries become 0 and keep their slot, so positions still match the
                 // source text.
-                float.TryParse(parts[i], out var result);
+                float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var result);
                 list[i] = result;
             }
 

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Serilog;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -268,18 +269,18 @@ namespace Dravinix.OneSDK
 
                 case TypeCode.Single:
                     {
-                        returnValue = float.Parse(value);
+                        returnValue = float.Parse(value, CultureInfo.InvariantCulture);
                         return true;
                     }
 
                 case TypeCode.Double:
                     {
-                        returnValue = double.Parse(value);
+                        returnValue = double.Parse(value, CultureInfo.InvariantCulture);
                         return true;
                     }
                 case TypeCode.Decimal:
                     {
-                        returnValue = decimal.Parse(value);
+                        returnValue = decimal.Parse(value, CultureInfo.InvariantCulture);
                         return true;
                     }
                 case TypeCode.DateTime:

@@ -46,7 +46,7 @@ namespace Dravinix
             for (var i = 0; i < recordList.Count; i++)
             {
                 var pair = recordList[i].Split(':');
-                ret.Add((pair[0], TimeUtil.TimestampToLocalTime(double.Parse(pair[1]))));
+                ret.Add((pair[0], TimeUtil.TimestampToLocalTime(double.Parse(pair[1], System.Globalization.CultureInfo.InvariantCulture))));
             }
             return ret;
         }

@@ -73,7 +73,7 @@ namespace Dravinix
             for (var i = 0; i < records.Count; i++)
             {
                 var fields = records[i].ToString().Split('|');
-                list.Add((fields[0], TimeUtil.TimestampToLocalTime(double.Parse(fields[1]))));
+                list.Add((fields[0], TimeUtil.TimestampToLocalTime(double.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture))));
             }
             
             // Sorted newest first by negating the comparison.

@@ -26,7 +26,7 @@ namespace Dravinix
                 {
                     string[] fields = viewStr.Split('_');
                     if (fields.Length > 0) int.TryParse(fields[0], out _empireStartViewId);
-                    if (fields.Length > 1) double.TryParse(fields[1], out _empireStartViewTime);
+                    if (fields.Length > 1) double.TryParse(fields[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _empireStartViewTime);
                 }
 
                 _seasonManualId = DataUtil.TryGetInt(dict, pageKeyList[4]);

@@ -1,6 +1,7 @@
 using Cysharp.Threading.Tasks;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Dravinix
 {
@@ -39,10 +40,10 @@ namespace Dravinix
                     int premiumID = int.Parse(kvp.Key);
                     var dataStrings = kvp.Value.ToString().Split('@');
                     var premiumType = CfgDataCollection.GetPremiumCfgData().GetPremiumType(premiumID);
-                    _timeLeft[premiumType] = double.Parse(dataStrings[0]);
+                    _timeLeft[premiumType] = double.Parse(dataStrings[0], CultureInfo.InvariantCulture);
                     if (dataStrings.Length == 2)
                     {
-                        _startedTime[premiumType] = double.Parse(dataStrings[1]);
+                        _startedTime[premiumType] = double.Parse(dataStrings[1], CultureInfo.InvariantCulture);
                     }
                     else
                     {

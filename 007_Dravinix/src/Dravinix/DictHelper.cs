@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace Dravinix
@@ -23,11 +24,11 @@ namespace Dravinix
             // convert throws instead of returning null.
             if (t == typeof(float))
             {
-                return Convert.ToSingle(value);
+                return Convert.ToSingle(value, CultureInfo.InvariantCulture);
             }
             else if (t == typeof(double))
             {
-                return Convert.ToDouble(value);
+                return Convert.ToDouble(value, CultureInfo.InvariantCulture);
             }
             else if (t == typeof(int))
             {
@@ -115,7 +116,7 @@ namespace Dravinix
                 List<float> tmp = new List<float>();
                 foreach (var item in obj)
                 {
-                    tmp.Add(Convert.ToSingle(item));
+                    tmp.Add(Convert.ToSingle(item, CultureInfo.InvariantCulture));
                 }
                 return tmp;
             }
@@ -167,7 +168,7 @@ namespace Dravinix
                 Dictionary<string, float> tmp = new Dictionary<string, float>();
                 foreach (var item in obj)
                 {
-                    tmp.Add(item.Key, Convert.ToSingle(item.Value));
+                    tmp.Add(item.Key, Convert.ToSingle(item.Value, CultureInfo.InvariantCulture));
                 }
                 return tmp;
             }
@@ -303,7 +304,7 @@ namespace Dravinix
                 float[] tmp = new float[obj.Length];
                 for (int i = 0; i < obj.Length; i++)
                 {
-                    tmp[i] = Convert.ToSingle(obj[i]);
+                    tmp[i] = Convert.ToSingle(obj[i], CultureInfo.InvariantCulture);
                 }
                 return tmp;
             }
