@@ -65,9 +65,14 @@ namespace VelviVo
         {
             Messenger.AddListener("UserProfileUpdate", this.RefreshEconomy);
 
-            // A null Config makes the title line throw. RefreshPerSec only handles an ended event
-            // after the page is already open.
+            // With no active config, only the per-second check starts, and it closes the page
+            // with a notice.
             Config = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
+            if (Config == null)
+            {
+                InvokeRepeating("RefreshPerSec", 0, 1f);
+                return;
+            }
             Title = LocalizeUtils.ToTitleUpper(LanguageManager.GetValue($"EggPlaneTitle_{Config.Id}"));
             RefreshEconomy();
 
