@@ -211,6 +211,11 @@ namespace VelviVo
         {
             Messenger.RemoveListener("UserProfileUpdate", Refresh);
             CancelInvoke();
+            if (IsInAnim)
+            {
+                ResetAnim();
+                _onAnimFinish?.Invoke();
+            }
             StopAllCoroutines();
             _tween?.Kill();
         }
