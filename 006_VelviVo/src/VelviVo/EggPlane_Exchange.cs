@@ -61,6 +61,10 @@ namespace VelviVo
         {
             var cfg = CfgDataCollection.GetEggPlaneCfgData();
             var activeConfig = cfg.GetActiveConfig();
+            if (activeConfig == null)
+            {
+                return;
+            }
             var exchangeList = activeConfig.ExchangeList;
             for (int i = 0; i < exchangeList.Count; i++)
             {
