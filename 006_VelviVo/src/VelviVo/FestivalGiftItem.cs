@@ -176,13 +176,13 @@ namespace VelviVo {
 
         /// <summary>
         /// Builds the confirm message from the pack contents as name/amount pairs: entry i goes to
-        /// slots 2i and 2i+1, so only three entries fit before slot 6 is overwritten, and a fourth
-        /// would overflow the array.
+        /// slots 2i and 2i+1, so only three entries fit before slot 6 is overwritten, and any
+        /// further entries are left out.
         /// </summary>
         private string GetTipMsg(bool isEquipment, ref string subStr) {
             object[] param = new object[7];
             var items = this.iap.Res;
-            for (int i = 0; i < items.Count; ++i) {
+            for (int i = 0; i < items.Count && i < 3; ++i) {
                 RewardContentItem content = items[i];
                 param[i * 2] = LocalizeUtils.GetRewardResName(content);
                 param[i * 2 + 1] = content.amount;
