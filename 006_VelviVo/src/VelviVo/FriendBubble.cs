@@ -70,12 +70,13 @@ namespace VelviVo
         }
         private void OnTapRemove()
         {
-            // The alias is captured now because the bubble can be reused for another player before
-            // the callback runs.
+            // The alias and player id are captured now because the bubble can be reused for another
+            // player before the callback runs.
             var deleteAlias = this.Alias;
+            var deletePlayerId = this.playerId;
             DialogPage.Show("Tip", LanguageManager.GetValue("RemoveFriendMsg", this.Alias), string.Empty, "Cancel", null, "Okay", () =>
             {
-                ProfileMgr.FriendSysProfile.DissolveFriend(playerId, () =>
+                ProfileMgr.FriendSysProfile.DissolveFriend(deletePlayerId, () =>
                 {
                     MonoSingletonAC<TipsMgr>.Inst.Create(LanguageManager.GetValue("RemoveFriendTip1", deleteAlias));
                 });
