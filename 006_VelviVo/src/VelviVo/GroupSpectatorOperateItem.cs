@@ -59,12 +59,15 @@ namespace VelviVo
         {
             _group = group;
 
-            // An empty slot clears only the id, avatar and self flag. Alias, Level and CanOperate
-            // keep whatever the reused row held before.
+            // An empty slot clears the id, avatar, alias, level, self flag and operate flag left
+            // by whatever the reused row held before.
             if (data == null)
             {
                 ClientId = string.Empty;
                 Avatar = string.Empty;
+                Alias = string.Empty;
+                Level = 0;
+                CanOperate = false;
                 IsMe = false;
                 return;
             }
