@@ -75,6 +75,8 @@ namespace VelviVo
 
             // Drops list items left over from an earlier, longer reward list.
             PageHepler.RemoveMoreoutItem(idx, RewardList);
+
+            InvokeRepeating(nameof(KeyBonusTime), 0f, 1f);
         }
         
         public override void OnDismiss(bool destroyed)
