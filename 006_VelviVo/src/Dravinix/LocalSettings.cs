@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 using Dravinix.MiniJSON;
 
 namespace Dravinix
@@ -209,8 +210,8 @@ namespace Dravinix
                 // Entries are "x, y, size". For example, "240, -168, 1" gives position (240, -168)
                 // and size 1. float.Parse accepts the space after each comma.
                 var infos = info.Split(',');
-                position = new Vector3(float.Parse(infos[0]), float.Parse(infos[1]), 0);
-                size = float.Parse(infos[2]);
+                position = new Vector3(float.Parse(infos[0], CultureInfo.InvariantCulture), float.Parse(infos[1], CultureInfo.InvariantCulture), 0);
+                size = float.Parse(infos[2], CultureInfo.InvariantCulture);
             }
         }
 
@@ -510,8 +511,8 @@ namespace Dravinix
             if (!string.IsNullOrEmpty(info))
             {
                 var infos = info.Split(',');
-                position = new Vector3(float.Parse(infos[0]), float.Parse(infos[1]), 0);
-                size = float.Parse(infos[2]);
+                position = new Vector3(float.Parse(infos[0], CultureInfo.InvariantCulture), float.Parse(infos[1], CultureInfo.InvariantCulture), 0);
+                size = float.Parse(infos[2], CultureInfo.InvariantCulture);
             }
         }
         string GetCustomPosition(string customName)

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -387,7 +388,7 @@ namespace VelviVo
                 // Stored format: "x,y,scale". Position uses 4 decimals and scale uses 2, with the
                 // screen factor removed. For example, on a 1.15-scale screen, localScale 1.15 is
                 // stored as "1.00".
-                var record = position.x.ToString("F4")+","+position.y.ToString("F4")+","+(rectTrans.localScale.x/real_size).ToString("F2");
+                var record = position.x.ToString("F4", CultureInfo.InvariantCulture)+","+position.y.ToString("F4", CultureInfo.InvariantCulture)+","+(rectTrans.localScale.x/real_size).ToString("F2", CultureInfo.InvariantCulture);
                 Dravinix.ProfileMgr.LocalSettings.SetAirbaseKeyPositionInfo(this.items[i].name,record);
             }
             this.CancelSelect();

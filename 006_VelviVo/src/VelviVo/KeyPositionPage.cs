@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Photon;
 using UIBinding;
 using UnityEngine;
@@ -486,8 +487,8 @@ namespace VelviVo
 					(rt.anchoredPosition - GetItemRealOffset(items[i].name) * GetJoystickRealSize()) / GetItemRealSize(items[i].name)
 					: (rt.anchoredPosition / realSize - GetItemRealOffset(items[i].name));
 				// Saved as "x,y,scale" with four decimals for position and two for scale.
-				string info = pos.x.ToString("F4") + ","
-				              + pos.y.ToString("F4") + "," + (rt.localScale.x / realSize).ToString("F2");
+				string info = pos.x.ToString("F4", CultureInfo.InvariantCulture) + ","
+				              + pos.y.ToString("F4", CultureInfo.InvariantCulture) + "," + (rt.localScale.x / realSize).ToString("F2", CultureInfo.InvariantCulture);
 				ProfileMgr.LocalSettings.SetKeyPositionInfo(items[i].name, info);
 			}
 
