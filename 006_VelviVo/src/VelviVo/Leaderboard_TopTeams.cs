@@ -261,9 +261,9 @@ namespace VelviVo
                 var teamLastSeasonData = DataUtil.TryGetList(t, "LastTopTeams") ?? new List<object>();
 
                 if (BtnIndex == 0)
-                    _lastFetchTime1 = MonoSingleton<TimeManager>.Inst.ServerTimestamp;
+                    _lastFetchTime1 = Time.realtimeSinceStartup;
                 else
-                    _lastFetchTime2 = MonoSingleton<TimeManager>.Inst.ServerTimestamp;
+                    _lastFetchTime2 = Time.realtimeSinceStartup;
                 // The cached list is refilled in place; the same list object stays selected by
                 // BtnIndex.
                 topTeams.Clear();
