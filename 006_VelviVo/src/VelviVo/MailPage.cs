@@ -220,11 +220,11 @@ namespace VelviVo
         public void OnTapReadAll()
         {
 	        bool hasItem = false;
-	        // The loop ends at the first mail marked read, not the first unread one, so ReadAll is
-	        // triggered whenever the list holds at least one read mail.
+	        // The loop ends at the first unread mail, so ReadAll is triggered whenever the list
+	        // holds at least one unread mail.
 	        for (int i = 0; i < MailItemList.Count; i++)
 	        {
-		        if (MailItemList.GetItem(i).IsRead)
+		        if (!MailItemList.GetItem(i).IsRead)
 		        {
 			        hasItem = true;
 			        break;
@@ -1252,21 +1252,27 @@ namespace VelviVo
 			if (!string.IsNullOrEmpty(MailContent) && CustomUI.LinkImageText.CanTranslate(MailContent))
 			{
 				// The response is handled only if it contains "#title", and then "#context" is
-				// read without a check. The result is cached under the mail selected when the
-				// response arrives, not necessarily the one that was translated.
-				AsyncJsonRPC.Request("TranslateMail", lastSelectMailItem.mail.GetTitle(), MailContent, Application.systemLanguage.ToString()).OnRequestSuccess(result =>
+				// read without a check. The result is cached under the mail that was translated,
+				// and shown only if that mail is still selected.
+				IMail requestMail = lastSelectMailItem.mail;
+				string requestSuffix = GetKeySuffix();
+				string requestKey = requestSuffix + requestMail.GetId().ToString();
+				AsyncJsonRPC.Request("TranslateMail", requestMail.GetTitle(), MailContent, Application.systemLanguage.ToString()).OnRequestSuccess(result =>
 				{
 					if (result.ContainsKey("#title"))
 					{
 						string title = result["#title"].ToString();
-						MailTitle = title;
+						string content = result["#context"].ToString();
 
-						MailContent = result["#context"].ToString();
-
-						translateMailsTitle[GetKeySuffix() + lastSelectMailItem.mail.GetId().ToString()] = title;
-						translateMails[GetKeySuffix() + lastSelectMailItem.mail.GetId().ToString()] = MailContent;
+						translateMailsTitle[requestKey] = title;
+						translateMails[requestKey] = content;
 						
-						RefreshMailInfo();
+						if (lastSelectMailItem != null && lastSelectMailItem.mail == requestMail && GetKeySuffix() == requestSuffix)
+						{
+							MailTitle = title;
+							MailContent = content;
+							RefreshMailInfo();
+						}
 					}
 				});
 			}
