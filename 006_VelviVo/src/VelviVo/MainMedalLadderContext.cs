@@ -146,6 +146,7 @@ namespace VelviVo
         void OnDisable()
         {
             StopAllCoroutines();
+            isChecking = false;
         }
         
 
@@ -338,14 +339,14 @@ namespace VelviVo
             ShowBubble = true;
             
             //淡入动画
-            sq.Join(DOTween.To(() => 0, x => BubbleAlpha = x, 1, fadeInTime));
+            sq.Join(DOTween.To(() => 0f, x => BubbleAlpha = x, 1f, fadeInTime));
             sq.Join(DOTween.To(() => startScale, x => BubbleScale = Vector3.one * x, 1, fadeInTime).SetEase(scaleEase));
             
             //保持时间
             sq.AppendInterval(keepTime);
             
             //淡出动画
-            sq.Append(DOTween.To(() => 1, x => BubbleAlpha = x, 0, fadeOutTime));
+            sq.Append(DOTween.To(() => 1f, x => BubbleAlpha = x, 0f, fadeOutTime));
             sq.Join(DOTween.To(() => 1, x => BubbleScale = Vector3.one * x, startScale, fadeOutTime).SetEase(scaleEase));
         }
 
@@ -384,8 +385,9 @@ namespace VelviVo
 
                 if (unObtainNode == null)
                 {
-                    // isChecking remains true on this path, so later refreshes will not restart
-                    // the check.
+                    // isChecking is cleared on this path, so later refreshes can restart the
+                    // check.
+                    isChecking = false;
                     return;
                 }
 
@@ -400,12 +402,16 @@ namespace VelviVo
 
                 RefreshReward(new RewardContentItem(unObtainNode.reward));
                 
-                // isChecking is cleared only when this tween completes, so a hidden bubble path
-                // leaves the check locked.
+                // isChecking is cleared when this tween completes; a hidden bubble path clears it
+                // directly.
                 var sq = DOTween.Sequence().SetDelay(0.3f).OnComplete(() => { isChecking = false; });
 
-                sq.Join(DOTween.To(() => 0, x => BubbleAlpha = x, 1, remindTime));
+                sq.Join(DOTween.To(() => 0f, x => BubbleAlpha = x, 1f, remindTime));
                 sq.Join(DOTween.To(() => remindStartScale, x => BubbleScale = Vector3.one * x, 1, remindTime).SetEase(remindEase));
+            }
+            else
+            {
+                isChecking = false;
             }
         }
 
