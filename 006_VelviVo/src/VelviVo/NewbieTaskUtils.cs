@@ -263,7 +263,7 @@ namespace VelviVo
                         }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus, DelayInvokeGroup);
                     }, () =>
                     {
-                        return PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus && mapUiPath.AfterDialogCheck;
+                        return PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus && (mapUiPath = PageMgr.GetExistedPage<MapUIPage>()) != null && mapUiPath.AfterDialogCheck;
                     }, DelayInvokeGroup);
                     break;
                 }
@@ -282,7 +282,7 @@ namespace VelviVo
                         {
                             ShowClickGuidePageByUIPath("BaseParent/MapUIPage/KeyBonus/Box/BoxIcon/Icon", UIPage.MapUIPage, -135, ShowFingerDelay);
                         }
-                    }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && mapUiPath.AfterDialogCheck, DelayInvokeGroup);
+                    }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && (mapUiPath = PageMgr.GetExistedPage<MapUIPage>()) != null && mapUiPath.AfterDialogCheck, DelayInvokeGroup);
                     break;
                 }
                 case NewbieTaskID.ApplyFightBase:
@@ -684,7 +684,7 @@ namespace VelviVo
                         ShowClickGuidePageByUIPath($"MapUI/MapCloudMgr/ItemList/MapCloudItem_{idx}/CloudInfo/Price", UIPage.MapUIPage, 135, ShowFingerDelay, false);
                     }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus, DelayInvokeGroup);
                 }
-            }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus && page.AfterDialogCheck, DelayInvokeGroup);
+            }, () => PageMgr.IsPageActive(UIPage.MapUIPage) && UGUIMapBuildingMgr.LoadMapRecord && !MonoSingleton<UGUIMapController>.Inst.IsMovingToFocus && (page = PageMgr.GetExistedPage<MapUIPage>()) != null && page.AfterDialogCheck, DelayInvokeGroup);
         }
         static void Guide_PVP(int num)
         {
