@@ -281,7 +281,7 @@ namespace VelviVo
             // shows 1.
             totalCnt = receiveCnt > 0 ? receiveCnt : (hasNew ? 1 : 0);
 
-            if (totalCnt == 0 && model.actType == ActivityType.RankCompetition)
+            if (model.actType == ActivityType.RankCompetition)
             {
                 RankCompetitionActCfgItem _cfg = CfgDataCollection.GetRankCompetitionActCfgData().GetActiveActivity();
                 if (_cfg != null)
@@ -289,7 +289,7 @@ namespace VelviVo
                     int stageIndex;
                     // Adds one mark for a battle stage the player has not seen yet; the call also
                     // records which daily battle is active.
-                    if (_cfg.GetInBattleStageCfgItem(out stageIndex, out RankCompetitionActDailyBattleIndex) != null && !ProfileMgr.LocalUserProfile.GetRankCompetitionActInBattleMark(RankCompetitionActDailyBattleIndex))
+                    if (_cfg.GetInBattleStageCfgItem(out stageIndex, out RankCompetitionActDailyBattleIndex) != null && totalCnt == 0 && !ProfileMgr.LocalUserProfile.GetRankCompetitionActInBattleMark(RankCompetitionActDailyBattleIndex))
                     {
                         totalCnt += 1;
                     }
