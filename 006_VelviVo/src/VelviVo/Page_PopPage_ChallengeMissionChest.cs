@@ -170,12 +170,12 @@ namespace VelviVo
 			// in the list, in order.
 			var chunks = ChallengeMissionCfgItem._chestStr.Split(",");
 			var index = 0;
+			LeastList.Clear();
 			foreach(var chunk in chunks)
 			{
 				var rewardInfo = new RewardContentItem(chunk);
 				
-				// Rows are fetched by index and reused. Earlier rows beyond the current count are
-				// not removed here.
+				// Rows are fetched by index. Rows from an earlier chest are cleared before the loop.
 				var leastItem = UIBindingHelper.GetItem<LeastItem>(index++, LeastList);
 				leastItem.Icon = UIDataUtils.GetRewardIcon(rewardInfo, false);
                 leastItem.Name = LocalizeUtils.GetRewardResName(rewardInfo);
