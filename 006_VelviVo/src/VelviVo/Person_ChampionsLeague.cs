@@ -137,9 +137,9 @@ namespace VelviVo
 					}
 
 					List<string> seasons = reward.Keys.ToList();
-					// Sorts by the single character after "S" only, so "S12" sorts as 1; this
-					// order holds only for seasons 1 to 9.
-					seasons.Sort((a, b) => int.Parse(a.Substring(1, 1)) - int.Parse(b.Substring(1, 1)));
+					// Sorts by the whole number after "S", so "S12" sorts as 12 and follows
+					// "S9".
+					seasons.Sort((a, b) => int.Parse(a.Substring(1)).CompareTo(int.Parse(b.Substring(1))));
 					for (int i = 0; i < seasons.Count; i++)
 					{
 						string season = seasons[i];
