@@ -319,12 +319,11 @@ namespace VelviVo
                         List<string> seasonList = rwd.Keys.ToList();
                         seasonList.Sort((a, b) =>
                         {
-                            // Sorting uses only the single character at index 1 of each key,
+                            // Sorting uses everything after the first character of each key,
                             // parsed as an int. Keys shorter than two characters or with a
-                            // non-digit there throw. Seasons 10 and up compare by their first
-                            // digit only, so "S12" sorts like "S1".
-                            string seasonA = a.Substring(1, 1);
-                            string seasonB = b.Substring(1, 1);
+                            // non-digit there throw.
+                            string seasonA = a.Substring(1);
+                            string seasonB = b.Substring(1);
                             return int.Parse(seasonA) - int.Parse(seasonB);
                         });
                         // Start index example: 5 seasons gives i = 2, shown seasons 2, 3 and 4;
