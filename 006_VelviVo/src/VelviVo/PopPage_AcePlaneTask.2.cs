@@ -155,9 +155,9 @@ namespace VelviVo
                     item.Phase = phase;
                     item.PhaseCfg = taskData.PhaseList[phase];
 
-                    // Reaching Target1 overrides Received, so a fully claimed task with amount
-                    // over the last target reports CanReceive.
-                    bool canReceice = amount >= item.PhaseCfg.Target1;
+                    // Reaching Target1 makes the phase receivable unless every phase is already
+                    // claimed.
+                    bool canReceice = !hasReceiveAll && amount >= item.PhaseCfg.Target1;
                     if (canReceice)
                     {
                         rtState = TaskState.CanReceive;
