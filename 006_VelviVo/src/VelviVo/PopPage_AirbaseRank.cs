@@ -88,7 +88,7 @@ namespace VelviVo
         {
             // Fetches again when the cache is older than the interval or the season id changed
             // since the last fetch.
-            if(_lastGetTime + _syncInterval < Time.realtimeSinceStartup || _lastSeasonId != ProfileMgr.AirbaseSeasonProfile.ServerSeasonId)
+            if(_lastGetTime + _syncInterval < Time.realtimeSinceStartup || _lastSeasonId != ProfileMgr.AirbaseSeasonProfile.ServerSeasonId || cacheData == null)
             {
                 _lastSeasonId = ProfileMgr.AirbaseSeasonProfile.ServerSeasonId;
                 _lastGetTime = Time.realtimeSinceStartup;
@@ -96,8 +96,8 @@ namespace VelviVo
             }
             else
             {
-                // cacheData is null until the first request completes, so this branch relies on
-                // the first open having fetched.
+                // cacheData is null until a request completes with data, and then the branch above
+                // fetches instead.
                 UpdateLeaderboard(cacheData);
             }
         }
