@@ -131,8 +131,8 @@ namespace VelviVo
             MaxProgress = 30 - _curLevel;
             SetProgress(1);
             AdvancedVisible = !advanced;
-            // The slider is enabled only when exactly one level can be bought.
-            SliderInteractable = MaxProgress == 1;
+            // The slider is enabled only when more than one level can be bought.
+            SliderInteractable = MaxProgress > 1;
         }
 
         private void OnTapMinus()
