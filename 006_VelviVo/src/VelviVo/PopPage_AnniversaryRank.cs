@@ -282,7 +282,7 @@ namespace VelviVo
             "ClassCKillsRanking",
             "ClassBVictoryRanking",
             "ClassADamageRanking",
-            "ClassCKillsRanking"
+            "ClassSKillsRanking"
         };
 
         private ScrollRect _scrollRect;
