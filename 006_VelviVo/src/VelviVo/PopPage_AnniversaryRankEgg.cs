@@ -164,8 +164,8 @@ namespace VelviVo
                         Price = config.EggPrice;
                         Score = config.EggScore;
 
-                        // This branch never trims ItemList, so cells past the egg count stay in
-                        // place.
+                        // Cells are reused by position; the trim below drops cells past the egg
+                        // count.
                         var rewards = config.Eggs;
 
                         int i = 0;
@@ -177,6 +177,7 @@ namespace VelviVo
                             cell.ResName = eggData.Reward.GetRewardResName();
                             cell.IconRes = UIDataUtils.GetRewardIcon(eggData.Reward);
                         }
+                        ItemList.RemoveMoreoutItem(i);
 
                         break;
                     }
