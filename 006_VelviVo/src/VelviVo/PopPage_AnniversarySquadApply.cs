@@ -54,8 +54,7 @@ namespace VelviVo
         {
             var list = ProfileMgr.AnniversarySquadProfile.ApplyList;
             HasData = list.Count > 0;
-            // Rows are fetched by index and surplus rows are never removed, so a shorter list
-            // leaves older rows visible beyond it.
+            // Rows are fetched by index; rows past a shorter list are removed after the loop.
             for (int i = 0; i < list.Count; i++)
             {
                 var item = ApplyList.GetItem(i);
@@ -67,6 +66,7 @@ namespace VelviVo
                 item.Level = data.exp / CfgDataCollection.GetAnniversaryManualCfgData().ExpPerLv;
                 item.JoinPlayerId = data.userId;
             }
+            ApplyList.RemoveMoreoutItem(list.Count);
         }
 
         protected override void OnTapClose()
