@@ -84,12 +84,13 @@ public class PopPage_BattleDetail : AbstractPage
         List<object> rayList = battleDetail.TryGetList("ps");
         // In territory mode with nobody on one side, "ps" is empty and the caller passes "win". In
         // that case a fixed placeholder page is shown. If "ps" is empty and there is no "win", the
-        // code falls through with an empty or null list.
+        // code falls through with an empty list.
         if(rayList == null || rayList?.Count == 0){
             if(Param.ContainsKey("win")){//领地模式，无人
                 TerritoryNoBody();
                 return;
             }
+            rayList = rayList ?? new List<object>();
         }
         _createVersion = battleDetail.TryGetString("ver");
         int victory = battleDetail.TryGetInt("w");
