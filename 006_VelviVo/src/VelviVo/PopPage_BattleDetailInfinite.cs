@@ -215,6 +215,7 @@ namespace VelviVo
             // The sort is ascending by rank, so the row for rank 1 comes first; players with equal
             // rank may end up in any order.
             tempRankList.Sort((a, b) => a.Rank - b.Rank);
+            Scores.Clear();
 
             // VictoryVisible and Score are reset here because modes other than
             // Fleet_Strike_RadarConvoy never write them, and stale values would stay from a
@@ -242,6 +243,7 @@ namespace VelviVo
                 Result = num == 0 ? LanguageManager.GetValue("Result_Planish") : isVictory ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
                 ResultColor = isVictory ? new UnityEngine.Color32(193, 239, 114, 255) : new UnityEngine.Color32(255, 136, 105, 255);
                 SubTitle = LanguageManager.GetValue("AirSupremacy_FleetRaid");
+                VictoryVisible = isVictory;
             }
 
             // The player's own camp comes from their entry; Find returns null if the local id is
@@ -251,8 +253,8 @@ namespace VelviVo
                 int self = tempRankList.Find((BattleDetailInfiniteData p) => p.PlayerId == _playerId).Camp;
                 for (int i = 0; i < tempRankList.Count; i++)
                 {
-                    // Rows are reused by index, so the row count only grows here and rows from a
-                    // longer earlier list are not removed.
+                    // Rows are added by index after the collection is cleared above, so no rows
+                    // from a longer earlier list remain.
                     var item = Scores.GetOrAddItem(i);
                     item.Init(tempRankList[i], this._playerId, this.GameMode, self);
                 }
