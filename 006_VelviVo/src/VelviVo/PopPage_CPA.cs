@@ -601,6 +601,7 @@ namespace VelviVo
             var cfg = CfgDataCollection.GetCommonPayActivityCfgData();
             var nowTime = MonoSingleton<TimeManager>.Inst.ClientTrustyNowTime;
             int hour;
+            bool wasActive = activeActMode == displayActMode;
             activeActMode = cfg.GetActiveActMode(nowTime, out hour);
 
             if (activeActMode == displayActMode)
@@ -609,11 +610,14 @@ namespace VelviVo
             }
             else
             {
-                // Once the mode is no longer active, the page closes itself and stops the
+                // Once the shown mode stops being active, the page closes itself and stops the
                 // per-second timer.
                 LeftTime = "-";
-                Hide(true);
-                this.CancelInvoke("UpdatePerSec");
+                if (wasActive)
+                {
+                    Hide(true);
+                    this.CancelInvoke("UpdatePerSec");
+                }
             }
         }
 
