@@ -188,6 +188,7 @@ namespace VelviVo
             // Recorded before the request returns, so a second opening during the request already
             // counts as the same battle.
             syncBattleId = Group.BattleId;
+            AreadySyncAfterBattle3End = false;
             // 点击查看战斗详情
             ProfileMgr.ChampionsLeagueProfile.GetBattleRecord(battleIds, 
                 (t) => {
