@@ -233,7 +233,7 @@ namespace VelviVo {
             get {
                 // Blocked only in the season right after the recorded give-up season, and never in
                 // season 1: giving up in season 4 blocks season 5.
-                return cfgItem.SeasonId - ProfileMgr.GameEtcProfile.ChampionsLeagueGiveUpSeasonId == 1 && cfgItem.SeasonId > 1;
+                return cfgItem != null && cfgItem.SeasonId - ProfileMgr.GameEtcProfile.ChampionsLeagueGiveUpSeasonId == 1 && cfgItem.SeasonId > 1;
             }
         }
 
