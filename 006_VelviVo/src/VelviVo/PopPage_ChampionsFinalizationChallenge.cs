@@ -242,7 +242,7 @@ namespace VelviVo
                 // In knockout rounds this page only swaps the plane: it closes first, then asks
                 // the group manager to change to the chosen code and egg code.
                 OnTapClose();
-                MonoSingleton<CLGroupMgr>.Inst.ChangePlane(curChoosedPlane, curChosedEggPlaneCode);
+                MonoSingleton<CLGroupMgr>.Inst.ChangePlane(curChoosedRealPlaneCode, curChosedEggPlaneCode);
             }
         }
 
