@@ -887,10 +887,9 @@ namespace VelviVo
                     //找[D,C]的回看按钮
                     int arrangeAvatarIndex = i + 8;
                     CLGroup roundGroup = finalsRankIn8.GetGroupBattleRound01Gid();
-                    // roundGroup is dereferenced here before the null check on the next block.
-                    // This line therefore relies on GetGroupBattleRound01Gid returning a group for
-                    // every quarter-final.
-                    if (roundGroup.IsBattleFinished)
+                    // The review button is set only when the first-round group exists and is
+                    // finished.
+                    if (roundGroup != null && roundGroup.IsBattleFinished)
                     {
                         ChampionsLeagueAvatarItem arrange_avatar = ArrangeAvatars.GetItem(arrangeAvatarIndex);
                         arrange_avatar.CanReview = finalsRankIn8.IsAnyGroupBattleJoined();
@@ -967,6 +966,11 @@ namespace VelviVo
                 {
                     var finalsRankIn4 = finalsRankIn4Groups[i];
                     var finalsRankIn4Battle_round_1 = finalsRankIn4.GetGroupBattleRound01Gid();
+                    // A semi-final whose first-round group is not yet present is skipped.
+                    if (finalsRankIn4Battle_round_1 == null)
+                    {
+                        continue;
+                    }
                     // 不是有效的冠军赛群组则跳过
                     if ((finalsRankIn4.Stage % 100) / 10 == 1)
                     {
@@ -1105,12 +1109,12 @@ namespace VelviVo
                     }
                 }
 
-                // roundGroup is used without a null check here and in the third-place block below.
-                // This assumes the final always has a first-round group.
+                // The score is set only when the final's first-round group exists and is finished,
+                // as in the third-place block below.
                 if (finalsRankIn2Group != null)
                 {
                     var roundGroup = finalsRankIn2Group.GetGroupBattleRound01Gid();
-                    if (roundGroup.IsBattleFinished)
+                    if (roundGroup != null && roundGroup.IsBattleFinished)
                     {
                         finalsRankIn2Group.GetDefenderScore2AttackerScoreIn3Group(out int defenderScore, out int attackerScore, out bool battleModeTag);
                         if (defenderScore != 0 || attackerScore != 0)
@@ -1125,7 +1129,7 @@ namespace VelviVo
                     }
                     else
                     {
-                        Group22101InBattle = roundGroup.GroupState == ChampionsLeague_GroupState.InBattle;
+                        Group22101InBattle = roundGroup != null && roundGroup.GroupState == ChampionsLeague_GroupState.InBattle;
                     }
 
                     CanReviewRankOne = finalsRankIn2Group.IsAnyGroupBattleJoined();
@@ -1155,7 +1159,7 @@ namespace VelviVo
                         winnerAvatarAttach.RankAvatar = UIDataUtils.GetRankIcon(3);
                         winnerAvatarAttach.PlayerId = finalsRankIn2ThirdWinnerGroup.Winner;
                     }
-                    if (roundGroup.IsBattleFinished)
+                    if (roundGroup != null && roundGroup.IsBattleFinished)
                     {
                         finalsRankIn2ThirdWinnerGroup.GetDefenderScore2AttackerScoreIn3Group(out int defenderScore, out int attackerScore, out bool battleModeTag);
                         if (defenderScore != 0 || attackerScore != 0)
@@ -1171,7 +1175,7 @@ namespace VelviVo
                     }
                     else
                     {
-                        Group22102InBattle = roundGroup.GroupState == ChampionsLeague_GroupState.InBattle;
+                        Group22102InBattle = roundGroup != null && roundGroup.GroupState == ChampionsLeague_GroupState.InBattle;
                     }
                     CanReviewRankThird = finalsRankIn2ThirdWinnerGroup.IsAnyGroupBattleJoined();
                     if (CanReviewRankThird)
