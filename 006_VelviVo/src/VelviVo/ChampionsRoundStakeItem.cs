@@ -289,14 +289,14 @@ namespace VelviVo
         /// <summary>
         /// Works out the result flags and whether betting is allowed. There are three states: the
         /// match is finished; this match or either of the two given groups is in battle; or
-        /// neither, which is the pre-battle state. firstBattleGroup and secondGroup must not be
-        /// null.
+        /// neither, which is the pre-battle state. firstBattleGroup or secondGroup is null while
+        /// its record is not yet available: it counts as not in battle, and opens no stake.
         /// </summary>
         public void SetWinInfoAndCanStake(ChampionsLeagueStake championsLeagueStake, CLGroup firstBattleGroup, CLGroup secondGroup)
         {
             bool isNotStake = championsLeagueStake == null;
-            bool inBattle =firstBattleGroup.GroupState == ChampionsLeague_GroupState.InBattle
-                                                              ||secondGroup.GroupState == ChampionsLeague_GroupState.InBattle
+            bool inBattle =firstBattleGroup?.GroupState == ChampionsLeague_GroupState.InBattle
+                                                              ||secondGroup?.GroupState == ChampionsLeague_GroupState.InBattle
                                                               ||Group.GroupState == ChampionsLeague_GroupState.InBattle;
             bool isFinishBattle = Group.IsBattleFinished;
             // A slot counts as empty only while the match is waiting or after it has finished, and
@@ -339,7 +339,7 @@ namespace VelviVo
                 CanStake = Group.Attacker > 0
                            && Group.Defender > 0
                            && Group.GroupState == ChampionsLeague_GroupState.Indeterminacy
-                           && firstBattleGroup.GroupState == ChampionsLeague_GroupState.Waiting
+                           && firstBattleGroup?.GroupState == ChampionsLeague_GroupState.Waiting
                            && isNotStake;
                 AttackerWin = false;
                 DefenderWin = false;

@@ -599,9 +599,13 @@ namespace VelviVo
             for (int i = 0; i < group4Ranki.Count; i++)
             {
                 Dravinix.Realtime.CLGroup cur824 = group4Ranki[i];
-                // This branch dereferences round01Gid without a null check, unlike the first-round
-                // loop.
+                // A match whose first battle record is not yet available is skipped, matching the
+                // null checks in the first-round loop.
                 var round01Gid = cur824.GetGroupBattleRound01Gid();
+                if (round01Gid == null)
+                {
+                    continue;
+                }
                 // The tens digit of Stage tells the two second-round matches apart. For example, a
                 // Stage of ...x1x with digit 1 is the left semifinal, which fills slots 8, 9 and
                 // the first-place slot 12. Digit 2 is the right semifinal, which fills 10, 11 and

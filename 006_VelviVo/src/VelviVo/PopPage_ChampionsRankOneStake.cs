@@ -331,7 +331,7 @@ namespace VelviVo
                 var g02 = cs.GetGroupBattleRound02Gid();
                 // Betting closes while the championship group or either of its round battles is in
                 // progress.
-                isInBattle = cs.GroupState == ChampionsLeague_GroupState.InBattle || g01.GroupState == ChampionsLeague_GroupState.InBattle || g02.GroupState == ChampionsLeague_GroupState.InBattle;
+                isInBattle = cs.GroupState == ChampionsLeague_GroupState.InBattle || g01?.GroupState == ChampionsLeague_GroupState.InBattle || g02?.GroupState == ChampionsLeague_GroupState.InBattle;
                 isFinished = cs.IsBattleFinished;
             }
 

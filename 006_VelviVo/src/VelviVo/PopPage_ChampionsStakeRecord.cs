@@ -107,8 +107,8 @@ namespace VelviVo
                 {
                     var round01 = btGroup.GetGroupBattleRound01Gid();
                     var round02 = btGroup.GetGroupBattleRound02Gid();
-                    isInTime = round01.GroupState == ChampionsLeague_GroupState.InBattle
-                            || round02.GroupState == ChampionsLeague_GroupState.InBattle
+                    isInTime = round01?.GroupState == ChampionsLeague_GroupState.InBattle
+                            || round02?.GroupState == ChampionsLeague_GroupState.InBattle
                             || btGroup.GroupState == ChampionsLeague_GroupState.InBattle;
                 }
 
