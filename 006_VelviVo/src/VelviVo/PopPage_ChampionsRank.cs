@@ -192,7 +192,7 @@ namespace VelviVo
             {
                 var detail = tmpDetail as Dictionary<string, object>;
                 if (detail == null) continue;
-                // Rows are reused by index; items beyond the new count are not removed here.
+                // Rows are reused by index; items beyond the new count are removed after the loop.
                 var rankItem = UIBindingHelper.GetItem<ChampionsRankItem>(index, RankList);
                 rankItem.Rank = detail.GetInt("mRank");
                 rankItem.RankSprite = UIDataUtils.GetRankIcon(rankItem.Rank);
@@ -210,6 +210,8 @@ namespace VelviVo
                 rankItem.BKGColor = Color.white;
                 index++;
             }
+
+            UIBindingHelper.RemoveMoreoutItem(RankList, index);
             
             NoItem = index == 0;
         }
