@@ -117,6 +117,7 @@ namespace VelviVo
             // PlayerId is copied so the bet targets the player shown when the tap happened, even
             // if the row is reused before the callbacks run.
             var stakePlayerId = PlayerId;
+            var stakePlayerName = Name;
             var kwargs = new PageParam();
             kwargs["callBack"] = new Action<int>(goldNum =>
             {
@@ -125,7 +126,7 @@ namespace VelviVo
                     {
                         // The displayed reward is goldNum times the multiplier; for example, 100
                         // gold at scale 1.5 reads "150".
-                        var msg = LanguageManager.GetValue("VictoryGuessConfirmMsg", goldNum.ToString(), Name, (goldNum * stakeMultiple).ToString());
+                        var msg = LanguageManager.GetValue("VictoryGuessConfirmMsg", goldNum.ToString(), stakePlayerName, (goldNum * stakeMultiple).ToString());
                         DialogPage.Show(LanguageManager.GetValue("GuessByGold"), msg, LanguageManager.GetValue("GuessCorrectRewardTip"), LanguageManager.GetValue("Ok"),
                             () =>
                             {
