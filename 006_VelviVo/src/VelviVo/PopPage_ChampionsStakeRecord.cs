@@ -120,9 +120,9 @@ namespace VelviVo
                     : LanguageManager.GetValue("ChampionGuessList", cfgItem.SeasonId);
                 item.Type = GetStakeType(stake);
                 item.IsRankOneStake = stake.StakeType == ChampionsLeagueStakeType.byChanmpions;
-                // Only champion bets skip the match data; every other bet reads btGroup, which is
-                // null when no group was found.
-                if(!item.IsRankOneStake)
+                // Champion bets, and bets whose group was not found, skip the match data and show
+                // only the chosen player.
+                if(!item.IsRankOneStake && btGroup != null)
                 {
                     item.AttackerAvatar = UIDataUtils.GetAvatarSprite(btGroup.AttackerAvatar);
                     item.AttackerName = btGroup.AttackerName;
