@@ -54,7 +54,7 @@ namespace VelviVo
                 // the season does not come back while the page is open.
                 if(StandardModel.Index == 1)
                 {
-                    StandardModel.ClickButton(1);
+                    StandardModel.ClickButton(2);
                 }
                 CancelInvoke("RefreshLeftTime");
             }
