@@ -642,6 +642,7 @@ namespace VelviVo
         /// </summary>
         private void DisplayEquipment(Dravinix.RewardContentItem item)
         {
+            IsBpProp = false;
             IsBlueprint = false;
             IsFJ = false;
             NameColor = Color.white;
@@ -739,8 +740,9 @@ namespace VelviVo
                 allRewardItems = (List<Dravinix.RewardContentItem>)Param["rewardContent"];
                 extraRewards = Param.TryGet<List<Dravinix.RewardContentItem>>("extraRewards");
                 
-                // Filtering runs before isChest and the callback are read from Param, so it sees
-                // the isChest value left from the previous opening.
+                // isChest is read from Param before filtering, so the filter sees this opening's
+                // value.
+                isChest = Param.ContainsKey("isChest") && (bool)Param["isChest"];
                 ProcessRewards();
 
                 // The summary page is used only when there is more than one reward, counting
@@ -748,7 +750,6 @@ namespace VelviVo
                 // the callback.
                 displayBalance = allRewardItems.Count > 1; 
                 lastHandle = Param.ContainsKey("handle") ? (System.Action)Param["handle"] : null;
-                isChest = Param.ContainsKey("isChest") && (bool)Param["isChest"];
                 curDisplayItemIdx = 0;
             }
             OpenChest();
