@@ -139,6 +139,10 @@ namespace VelviVo
                 }
             }
             // Runs on every path, so skip closes the page even before a reply arrives.
+            if (!gotResponse && Time.time - requestTime <= MaxWaitRequestSec)
+            {
+                ExitOnError();
+            }
             ExitPage();
 
         }
