@@ -61,13 +61,14 @@ namespace VelviVo
         {
             // Config task groups are keyed from 1, so tab 0 maps to key 1.
             List<ChristmasActTreeTaskItemData> items = _cfgData.TreeTasks[ActiveIndex + 1];
-            // Rows are reused by index. Extra rows from a longer tab are not removed here.
+            // Rows are reused by index. Extra rows from a longer tab are removed after the loop.
             for (int i = 0; i < items.Count; ++i)
             {
                 var data = items[i];
                 var item = RewardList.GetOrAddItem(i);
                 item.SetUp(data);
             }
+            PageHepler.RemoveMoreoutItem(items.Count, RewardList);
         }
 
         readonly Property<bool> _privateBackVisibleProperty = new Property<bool>();
