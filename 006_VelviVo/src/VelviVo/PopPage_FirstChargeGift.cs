@@ -102,6 +102,7 @@ namespace VelviVo
                 var item = UIBindingHelper.GetItem(i, ResList);
                 item.Setup(Res);
             }
+            UIBindingHelper.RemoveMoreoutItem(ResList, product.Res.Count);
             // The first call runs at once, then every second until OnDismiss cancels it by the
             // same name.
             InvokeRepeating("InvokePerSec", 0, 1);
