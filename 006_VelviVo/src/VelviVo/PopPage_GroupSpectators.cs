@@ -191,7 +191,7 @@ namespace VelviVo
 
         private void OnTapBtn()
         {
-            if (_group is TBGroup { IsBattleStarted: true})
+            if (!IsSpectator && _group is TBGroup { IsBattleStarted: true})
             {
                 MonoSingletonAC<TipsMgr>.Inst.Create("BattleStartInProgress");
                 return;
