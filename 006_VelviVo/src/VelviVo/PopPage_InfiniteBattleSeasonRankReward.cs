@@ -54,6 +54,10 @@ namespace VelviVo
                 else item.RankText = v.StartRank.ToString() + "~" + v.EndRank.ToString();
 
                 item.RYBNum = 0;
+                item.DiamondNum = 0;
+                item.GoldNum = 0;
+                item.BlueprintNum = 0;
+                item.XPIcon = null;
 
                 // Diamond and gold are mutually exclusive on a row, and the later entry wins. A
                 // blueprint entry is matched by "LT" in k1, and the icon key is the part after the
