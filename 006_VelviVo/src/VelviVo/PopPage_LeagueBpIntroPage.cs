@@ -115,9 +115,9 @@ namespace VelviVo
                 item.BKGColor = i % 2 == 0 ? unusedColor : darkColor;
                 item.Icon1 = UIDataUtils.GetRankSprite(rank1);
                 int rank2 = rank1 + 1;
-                // Here rank2 must be strictly below maxRank. With an even maxRank such as 10, the
+                // Here rank2 must not exceed maxRank. With an odd maxRank such as 9, the
                 // last row (9, 10) hides its second icon.
-                if (rank2 < maxRank)
+                if (rank2 <= maxRank)
                 {
                     item.Active = true;
                     item.Icon2 = UIDataUtils.GetRankSprite(rank2);
