@@ -374,7 +374,7 @@ namespace VelviVo
                     IsAttrType = false;
                     str = marketRecItem.objectID;
                     TabIcon = "Bg_equipment4";
-                    Title = ((Cost.CostValue > 0) ? LocalizeUtils.GetCostTypeName("MarketBuyParts") : LanguageManager.GetValue("FreeGift"));
+                    Title = ((Cost.CostValue > 0) ? LanguageManager.GetValue("MarketBuyParts") : LanguageManager.GetValue("FreeGift"));
                     Time = marketRecItem.amout;
                     CurrentAmount = ResHelper.GetResAmount(str);
                     CurrentAmountHint = LanguageManager.GetValue("CurrentAmount2");

@@ -1531,7 +1531,7 @@ public static class LocalizeUtils {
                 }
                 return LanguageManager.GetValue(actId);
             case "MK": // 功勋
-                return GetCostTypeName("MarketBuyParts");
+                return LanguageManager.GetValue("MarketBuyParts");
             case "LT": // 蓝图
                 return LanguageManager.GetValue("MarketBuyCAD");
             case "LJ": // 配件
