@@ -110,7 +110,7 @@ namespace VelviVo
             // instance.
             if (missingList.Count > 0)
             {
-                missingList.Clear();
+                missingList = new List<Dravinix.ResCost>();
             }
 
             if (callBack != null)
@@ -128,6 +128,7 @@ namespace VelviVo
                 callBack = (System.Action) Param["handle"];
             }
 
+            _onTapClose = null;
             if (Param.ContainsKey("onTapClose"))
             {
                 _onTapClose = (System.Action) Param["onTapClose"];
