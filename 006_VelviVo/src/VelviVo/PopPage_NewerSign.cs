@@ -131,6 +131,10 @@ namespace VelviVo
                 if (delta <= 0)
                 {
                     SignInItem item = GetSignDayItem(activeDay);
+                    if (item == null)
+                    {
+                        return;
+                    }
                     // The reward is claimed only after the resource-cap check passes, by way of
                     // its callback.
                     PageHepler.CheckExceedBeforeAdd(item.data.reward.resId, item.data.reward.amount, delegate ()
