@@ -710,12 +710,12 @@ namespace VelviVo
             }
 
             CurCharItem.Locked = CurCharItem.LockBtnState == 2;
-            // Shared views render from the page parameter instead of the profile. Otherwise
-            // CharacterInfo is dereferenced here and must be non-null.
+            // Shared views render from the page parameter instead of the profile. Otherwise a
+            // missing CharacterInfo is shown like an activated slot.
             if (IsShare)
             {
                 RefershCurCharModel(CurCharItem);
-            }else if (CharacterInfo.SlotState == CharacterSlotState.Activated)
+            }else if (CharacterInfo == null || CharacterInfo.SlotState == CharacterSlotState.Activated)
             {
                 CurCharItem.DevelopmentedState = 0;
             }
