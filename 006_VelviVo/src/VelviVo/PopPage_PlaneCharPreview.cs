@@ -481,16 +481,15 @@ namespace VelviVo
 
 
                     int num = CurPlaneCanGetPlaneCharQualitys.Count;
-                    // Runs over quality int values from the lowest to the highest allowed, while j
-                    // also indexes the list; both match only when the allowed qualities start at 0
-                    // and are consecutive.
-                    for (int j = (int)CurPlaneCanGetPlaneCharQualitys[0]; j <= (int)CurPlaneCanGetPlaneCharQualitys[num - 1]; j++)
+                    // Runs over the allowed qualities by list index, from the lowest to the highest
+                    // allowed.
+                    for (int j = 0; j < num; j++)
                     {
                         PlaneCharPreviewValueItem item2 = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewValueItem>(j, item.ItemList);
                         item2.QialityInt = (int)CurPlaneCanGetPlaneCharQualitys[j];
 
                         // A quality this trait has no entry for gets a row with empty values.
-                        PlaneCharacter rPlaneCharacter = characters.Find((__char) => { return (int)__char.CharQuality == j; });
+                        PlaneCharacter rPlaneCharacter = characters.Find((__char) => { return (int)__char.CharQuality == (int)CurPlaneCanGetPlaneCharQualitys[j]; });
 
 
                         // Only the row whose j equals the last list index gets the incomplete
