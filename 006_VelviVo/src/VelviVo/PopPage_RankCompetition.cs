@@ -924,6 +924,10 @@ namespace VelviVo
 							cachedTopPlayers[i].UpdateFrom(item);
 						}
 					}
+					for (int i = topPlayers.Count; i < cachedTopPlayers.Length; i++)
+					{
+						cachedTopPlayers[i] = null;
+					}
 				}
 				if (dict.TryGetValue("PlayerScore", out var obj4))
 				{
