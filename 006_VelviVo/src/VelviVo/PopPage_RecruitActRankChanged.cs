@@ -89,10 +89,11 @@ namespace VelviVo
 		private void PlayRankTextAnim(int fromRank, int toRank)
 		{
 			SetRankText(fromRank);
-			// An unranked start rolls from 501 downward. If both ranks are -1, the tween runs from
-			// 501 down to -1 and passes through real numbers before it ends on "500+".
+			// An unranked start rolls from 501 downward and an unranked end rolls up to 501, which
+			// is shown as "500+". If both ranks are -1, the text stays on "500+".
 			var realFromRank = fromRank <= 0 ? 501 : fromRank;
-			DOTween.To(() => realFromRank, SetRankText, toRank, rollTime)
+			var realToRank = toRank <= 0 ? 501 : toRank;
+			DOTween.To(() => realFromRank, v => SetRankText(toRank <= 0 && v >= 501 ? toRank : v), realToRank, rollTime)
 				.OnComplete(() =>
 				{
 					ShowTip = true;
