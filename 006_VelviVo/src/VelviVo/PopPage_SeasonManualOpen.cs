@@ -92,11 +92,20 @@ namespace VelviVo
                 curSeason = CfgDataCollection.GetSeasonManualCfgData().GetSeasonById(ProfileMgr.SeasonManualProfile.GetSeasonId());
             }
 
-            // Falls back to id 1 when neither lookup finds a season, yet the lines below still
-            // read curSeason directly, so a null here does not reach them safely.
+            if (curSeason == null)
+            {
+                curSeason = CfgDataCollection.GetSeasonManualCfgData().GetSeasonById(1);
+            }
+
+            // Falls back to id 1 when neither lookup finds a season; the lines below read
+            // curSeason directly, so they are skipped when even that lookup finds nothing.
             SeasonId = curSeason != null ? curSeason.id : 1;
             // Season id 5 alone switches the page to its special layout.
             IsSpecialSeason = SeasonId == 5;
+            if (curSeason == null)
+            {
+                return;
+            }
             var beginTime = TimeUtil.GetDateTimeAtUserZone(curSeason.startTimestamp);
             var endTime = TimeUtil.GetDateTimeAtUserZone(curSeason.closeTimestamp);
             // Title art key is built as "S" + id + "_Title_" + language suffix; for season 3 in
