@@ -128,7 +128,9 @@ namespace VelviVo
         public void OnMailTitleChange(bool forceChange)
         {
             int nameMaxLength = CfgDataCollection.GetMiscCfgData().MailTitleMaxLength;
-            // This uses the raw config value with no fallback. The SetValue(..., true) call
+            if (nameMaxLength <= 0)
+                nameMaxLength = 16;
+            // This uses the same fallback as OnTapSend. The SetValue(..., true) call
             // re-enters this handler, but the second pass is already within the limit.
             if (MailTitle != null && MailTitle.Length > nameMaxLength)
             {
@@ -139,6 +141,8 @@ namespace VelviVo
         public void OnMailContentChange(bool forceChange)
         {
             int nameMaxLength = CfgDataCollection.GetMiscCfgData().MailContentMaxLength;
+            if (nameMaxLength <= 0)
+                nameMaxLength = 300;
             if (MailContent != null && MailContent.Length > nameMaxLength)
             {
                 _privateMailContentProperty.SetValue(MailContent.Substring(0, nameMaxLength), true);
