@@ -121,6 +121,8 @@ namespace VelviVo
                 {
 
                     var item = GetSignDayItem(activeDay);
+                    if (item == null)
+                        return;
                     // The capacity check runs first, and the claim is sent only from its callback.
                     PageHepler.CheckExceedBeforeAdd(item.data.reward.resId,item.data.reward.amount,
                         () =>
