@@ -66,15 +66,19 @@ namespace VelviVo
                 var n = 0;
                 // Returns before the do-while, which would otherwise read Logs[0] on an empty
                 // list.
-                if (count <= 0) return;
+                if (count <= 0)
+                {
+                    PageHepler.RemoveMoreoutItem(0, ItemList);
+                    return;
+                }
                 do
                 {
                     var idx = 0;
                     // CreateAt is in seconds and Zoom is added as a seconds offset before taking
                     // the date. So with Zoom = 28800, an entry at 20:00 UTC lands on the next day.
                     var date = TimeUtil.UNIX_START.AddSeconds(TeamLogHandler.Inst.Logs[i].CreateAt+UserProfile.Inst.Zoom);
-                    // n counts day cards. Cards beyond n from an earlier, longer refresh are not
-                    // removed here.
+                    // n counts day cards. Cards beyond n from an earlier, longer refresh are
+                    // removed after the loop.
                     var itemUI = UIBindingHelper.GetItem<WarLogItem>(n++, ItemList);
                     for (; i < count; i++)
                     {
@@ -92,6 +96,7 @@ namespace VelviVo
                     PageHepler.RemoveMoreoutItem(idx, itemUI.SubList);
                     itemUI.Date = $"{date.Year}.{date.Month}.{date.Day}";
                 } while (i < count);
+                PageHepler.RemoveMoreoutItem(n, ItemList);
             }
         }
 
