@@ -907,7 +907,8 @@ namespace VelviVo
                 if (ProfileMgr.EggPlaneProfile.IsRentingEggPlane(eggPlane))
                 {
                     // 租赁期到期界面错误显示租赁中 
-                    if (TimeManager.Inst.GetServerTime(int.Parse(ProfileMgr.EggPlaneProfile.RentDic[eggPlane].ToString())) >= CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig().EndTime)
+                    var activeCfg = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
+                    if (activeCfg == null || TimeManager.Inst.GetServerTime(int.Parse(ProfileMgr.EggPlaneProfile.RentDic[eggPlane].ToString())) >= activeCfg.EndTime)
                     {
                         return PlaneState.Owner;
                     }

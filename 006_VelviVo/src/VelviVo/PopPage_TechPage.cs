@@ -462,7 +462,8 @@ namespace VelviVo
                 MonoSingleton<Han>.Inst.CurrentPlaneCode,
                 false);
             // EggPlaneState is 2 when the shown egg plane is owned or rented past the event's end
-            // time, and 1 for a rental that ends before the event does. It is 0 otherwise.
+            // time (or with no event active), and 1 for a rental that ends before the event does.
+            // It is 0 otherwise.
             if (Dravinix.ProfileMgr.EggPlaneProfile.OwnEggPlane(curShowingEggPlane))
             {
                 StandardModel.EggPlaneState = 2;
@@ -472,7 +473,7 @@ namespace VelviVo
                 var expired = MonoSingleton<TimeManager>.Inst.GetServerTime(
                     int.Parse(Dravinix.ProfileMgr.EggPlaneProfile.RentDic[curShowingEggPlane].ToString()));
                 var actTime = Dravinix.CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
-                StandardModel.EggPlaneState = expired >= actTime.EndTime ? 2 : 1;
+                StandardModel.EggPlaneState = actTime == null || expired >= actTime.EndTime ? 2 : 1;
             }
             else
             {
