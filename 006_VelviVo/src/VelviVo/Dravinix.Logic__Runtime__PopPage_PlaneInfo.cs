@@ -1139,6 +1139,10 @@ namespace VelviVo
                     return;
                 }
                 var cfg = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
+                if (cfg == null)
+                {
+                    return;
+                }
                 var eggPlaneCode = cfg.EggPlaneCode;
                 string title = "RentEggPlane";
                 string msg = LanguageManager.GetValue("RentEggPlaneConfirmMsg", LocalizeUtils.GetPlaneShortName(eggPlaneCode));

@@ -372,6 +372,10 @@ namespace VelviVo
                 // The rental always targets the plane of the currently active event config, not
                 // the plane shown on screen.
                 var config = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
+                if (config == null)
+                {
+                    return;
+                }
                 var eggPlaneCode = config.EggPlaneCode;
                 string title = "RentEggPlane";
                 string dialogMsg =
@@ -522,9 +526,8 @@ namespace VelviVo
                     // otherwise renewal is offered no further (state 2).
                     var endTime = TimeManager.Inst.GetServerTime(int.Parse(
                         ProfileMgr.EggPlaneProfile.RentDic[showEggPlaneCode].ToString()));
-                    // config is used here without a null check, so this branch assumes an active
-                    // event exists while a rental runs.
-                    if (endTime < config.EndTime)
+                    // Without an active event the rental cannot be renewed.
+                    if (config != null && endTime < config.EndTime)
                     {
                         EggPlaneState = 1; 
                     }
