@@ -215,9 +215,8 @@ namespace VelviVo
                         var item = itemCount.GetItem<TerritoryRewardItem>(ItemList);
                         item.BindTerritory(regionId);
                         int rewardCount = 0;
-                        // rewardCount only grows here and the item's extra old reward entries are
-                        // not trimmed, so a row that shows fewer rewards than it did before keeps
-                        // the stale tail.
+                        // rewardCount only grows here; the item's extra old reward entries are
+                        // trimmed after the loop, so a reused row drops any stale tail.
                         foreach (var output in Dravinix.CfgDataUtils.ParseRewardList(cfg.rwd))
                         {
                             var rewardItem = rewardCount.GetItem<OutputItem>(item.ItemList);
@@ -226,6 +225,10 @@ namespace VelviVo
                             rewardItem.Amount = output.amount;
                             rewardItem.direction = BubbleDirection.Left;
                             rewardCount++;
+                        }
+                        while (rewardCount < item.ItemList.Count)
+                        {
+                            item.ItemList.Remove(rewardCount);
                         }
 
                         var receiveSequence = Dravinix.ProfileMgr.GameEtcProfile.GetReceivedTerritoryRewardSeq(regionId);
