@@ -62,11 +62,11 @@ namespace VelviVo
                     var rankStr = $"{kv.Key.Item1}-{kv.Key.Item2}";
                     item.RankText = rankStr;
                 }
-                // Switching between elite and newcomer reuses items without trimming, so rows from
-                // a longer table can stay on screen.
+                // Switching between elite and newcomer reuses items; surplus rows are trimmed below.
                 item.DiamondNum = kv.Value;
                 index++;
             }
+            UIBindingHelper.RemoveMoreoutItem(ItemList, index);
         }
     }
 }
