@@ -175,7 +175,7 @@ namespace VelviVo
                 var leftDays = CfgDataCollection.GetMiscCfgData().ReturnInvestmentRecCnt - rcvedDays;
                 if (ProfileMgr.ReturnProfile.CanReceivegoodFortune)
                 {
-                    return rcvedDays + 1;
+                    return rcvedDays;
                 }
 
                 if (leftDays == 0)
