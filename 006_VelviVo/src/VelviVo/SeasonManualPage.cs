@@ -1393,7 +1393,7 @@ namespace VelviVo
                 var item = RewardList.GetItem(i);
                 if (item.CommonState == 1)
                     return i;
-                if (item.RareState == 2)
+                if (item.RareState == 1)
                 {
                     isAdv = true;
                     return i;
