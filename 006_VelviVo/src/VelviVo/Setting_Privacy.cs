@@ -95,8 +95,8 @@ namespace VelviVo
 
         void OnApplicationPause(bool pauseStatus)
         {
-            // Refreshes when the app is paused, e.g. on leaving for the system settings screen.
-            if (pauseStatus)
+            // Refreshes when the app resumes, e.g. on returning from the system settings screen.
+            if (!pauseStatus)
             {
                 UpdatePermissionState();
             }
