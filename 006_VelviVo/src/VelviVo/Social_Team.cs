@@ -573,10 +573,10 @@ namespace VelviVo
             for (var i = 0; i < FakeChatItemMgr.Length; i++)
             {
                 var item = FakeChatItemMgr.FakeChatItems[i];
-                // Unlike the bottom version, this has no IsDonationMsg filter, so any item above
-                // the viewport can be a target. Sorted descending, the first one above the current
+                // Like the bottom version, only donation requests above the viewport can be
+                // targets. Sorted descending, the first one above the current
                 // position is the nearest.
-                if (item.VisibleIndex != 0 && item.VisibleIndex > 0)
+                if (item.IsDonationMsg && item.VisibleIndex != 0 && item.VisibleIndex > 0)
                 {
                     height.Add(item.TopVerticalNormalizedPos);    
                 }
