@@ -18,6 +18,8 @@ namespace VelviVo
 
         public float offsetY = 20;
 
+        private Coroutine secRefreshCoroutine;
+
         public override void OnCreate()
         {
         }
@@ -25,7 +27,7 @@ namespace VelviVo
         public override void OnBringIn()
         {
             Messenger.AddListener("UserProfileUpdate", Refresh);
-            StartCoroutine(SecRefresh());
+            secRefreshCoroutine = StartCoroutine(SecRefresh());
             // MarketReFresh also runs inside Refresh, so the market is filled twice on bring-in.
             MarketReFresh();
             Refresh();
@@ -41,7 +43,11 @@ namespace VelviVo
         public override void OnDismiss(bool destroyed)
         {
             Messenger.RemoveListener("UserProfileUpdate", Refresh);
-            StopCoroutine(SecRefresh());
+            if (secRefreshCoroutine != null)
+            {
+                StopCoroutine(secRefreshCoroutine);
+                secRefreshCoroutine = null;
+            }
         }
 
         public override void OnFinishBringIn()
