@@ -337,7 +337,7 @@ namespace VelviVo
                             BattleTm = "...";
                         }
                     }
-                    else if (territoryRecord.btState == TerritoryBtState.Arranged)
+                    else if (territoryRecord.btState == TerritoryBtState.Arranged || territoryRecord.btState == TerritoryBtState.Fighting)
                     {
                         if (time < territoryRecord.bTime)
                         {
