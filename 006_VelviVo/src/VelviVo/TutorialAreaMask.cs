@@ -23,6 +23,7 @@ namespace VelviVo
 
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
+            if (targetRect == null) return true;
             // Returning false inside the target lets the event reach what lies beneath.
             return !RectTransformUtility.RectangleContainsScreenPoint(targetRect, sp, eventCamera);
         }
