@@ -72,6 +72,7 @@ public class UGUIMapBuilding_AirbaseEnemy : UGUIMapBuilding
                 Icon = UIDataUtils.GetAirBaseSeasonLevelIcon(cfg.SeasonLevelId);
             }
 
+            IsChallenger = false;
             if(_buildingData.IsAI)
             {
                 UserAlias = CfgDataCollection.GetAirbaseAICfgData().GetAirbaseAIConfig(_buildingData.PlayerId).AIName;
@@ -80,8 +81,8 @@ public class UGUIMapBuilding_AirbaseEnemy : UGUIMapBuilding
             {
                 
                 // The name arrives through a callback and may land after later data is set.
-                // IsChallenger is only set for real players, so AI bases and id 0 keep any earlier
-                // value.
+                // IsChallenger is only taken from the data for real players; AI bases and id 0
+                // are reset to false.
                 UserNameCacheUtils.GetUserName(_buildingData.PlayerId, userAlias => { UserAlias = userAlias; });
                 IsChallenger = _buildingData.IsChallenger;
             }
