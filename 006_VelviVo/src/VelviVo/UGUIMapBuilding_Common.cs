@@ -627,6 +627,7 @@ namespace VelviVo
 
 		private void OnDisable()
 		{
+			CancelInvoke();
 		}
 		
 		public override void SetBuildingData(MapBuilding buildingData)
