@@ -99,8 +99,8 @@ namespace VelviVo
                 return;
             }
 
-            // Insertion order sets priority: the first mode found starting or running wins and the
-            // loop stops there.
+            // Insertion order sets priority: the first mode found starting, running or holding an
+            // unclaimed reward wins and the loop stops there.
             var dic = new Dictionary<GameMode, string>();
             dic.Add(GameMode.CLG_SC, LanguageManager.GetValue("CLG_SC"));
             dic.Add(GameMode.BalloonBomb, LanguageManager.GetValue("BalloonBomb"));
@@ -133,6 +133,7 @@ namespace VelviVo
                 }
                 else if (rec.GetDeferringPeriod() > 0)
                 {
+                    isVisible = true;
                     LevelStatus = LanguageManager.GetValue("ReceiveRewardFirst");
                 }
                 
@@ -143,8 +144,8 @@ namespace VelviVo
                 }
             }
 
-            // If no mode is starting or running, curGameMode keeps its last value and the building
-            // is hidden.
+            // If no mode is starting, running or holding an unclaimed reward, curGameMode keeps its
+            // last value and the building is hidden.
             IsVisible = isVisible;
         }
 
