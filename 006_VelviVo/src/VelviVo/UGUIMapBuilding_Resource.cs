@@ -309,23 +309,24 @@ namespace VelviVo
 
         #region CollectResource
         /// <summary>
-        /// Each base of any type goes through CollectResource, which moves its clock and rerolls
-        /// its type, but only bases whose type before the reroll matches this base's type are sent.
+        /// Only bases whose type before the reroll matches this base's type go through
+        /// CollectResource, which moves their clock and rerolls their type, and are sent.
         /// That includes this base itself.
         /// </summary>
         public void CollectAll()
         {
             var buildings = MonoSingleton<UGUIMapBuildingMgr>.Inst.Buildings;
             var requestIds = new Dictionary<string, CollectResourceRequestData>();
+            var collectType = buildingData.ResourceType;
             foreach (var building in buildings)
             {
                 var resBuilding = building as UGUIMapBuilding_Resource;
-                if (resBuilding != null)
+                // The type is checked before CollectResource rerolls it, so only bases of the
+                // collected type are reset and sent.
+                if (resBuilding != null && resBuilding.buildingData.ResourceType == collectType)
                 {
                     var requestData = resBuilding.CollectResource();
-                    // The condition reads the new type, after CollectResource has changed it, so a
-                    // base whose roll changes its type is left out of the request.
-                    if (requestData != null && resBuilding.buildingData.ResourceType == buildingData.ResourceType)
+                    if (requestData != null)
                     {
                         // Keyed by PosId. A repeated PosId would make Add throw.
                         requestIds.Add(requestData.PosId, requestData);
