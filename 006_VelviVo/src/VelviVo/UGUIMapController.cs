@@ -214,8 +214,10 @@ namespace VelviVo
         private void OnDisable()
         {
             FingerGestures.OnGestureEvent -= FingerGestures_OnGestureEvent;
-            // Stops any focus tweens; if one was stopped midway, its tweening flag stays set.
+            // Stops any focus tweens and clears their tweening flags.
             StopAllCoroutines();
+            isTweeningOrthographicSize = false;
+            isTweeningPosition = false;
         }
 
         IEnumerator Start()
@@ -449,6 +451,7 @@ namespace VelviVo
                 if (pinch.Phase == ContinuousGesturePhase.Started)
                 {
                     _velocity = Vector2.zero;
+                    lastPinchPosition = pinch.Position;
                 }
                 else if (pinch.Phase == ContinuousGesturePhase.Updated)
                 {
