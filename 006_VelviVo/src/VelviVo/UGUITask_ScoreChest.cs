@@ -63,7 +63,8 @@ namespace VelviVo
                 // Over one second the tween walks the integer score from the old value to the new
                 // one, rewriting text and fill each step. With 40 going to 70 of 100, the text
                 // moves from "40/100" toward "70/100" and the fill from 0.4 toward 0.7.
-                DOTween.To(() => _lastScore, x =>
+                int fromScore = _lastScore;
+                DOTween.To(() => fromScore, x =>
                 {
                     ProgressTxt = string.Format("{0}/{1}", x, tarScore);
                     Progress = (float)x / tarScore;
