@@ -343,6 +343,23 @@ namespace Waiting.UGUI.Effects
                 rangeTween.Pause();
             }
         }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            //销毁动画
+            if (rangeTween != null)
+            {
+                rangeTween.Kill();
+            }
+            if (fadeTween != null)
+            {
+                fadeTween.Kill();
+            }
+            if (sizeTween != null)
+            {
+                sizeTween.Kill();
+            }
+        }
         #endregion
     }
 }
