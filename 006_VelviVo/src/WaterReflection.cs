@@ -241,6 +241,15 @@ public class WaterReflection : MonoBehaviour
             // otherwise.
             mat.SetTexture(shaderPropertyID, null);
             Destroy(m_ReflectionCamera.gameObject);
+            m_ReflectionCamera = null;
+        }
+    }
+
+    void OnEnable()
+    {
+        if (currentCamera != null && mat != null)
+        {
+            CreateReflectionCameraFor(currentCamera);
         }
     }
 
