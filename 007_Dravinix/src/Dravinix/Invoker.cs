@@ -65,7 +65,10 @@ namespace Dravinix
                                 evt.callback();
                             }
                             evt.id = -1;
-                            eventList.RemoveAt(index);
+                            if (index < eventList.Count && eventList[index] == evt)
+                            {
+                                eventList.RemoveAt(index);
+                            }
                             continue;
                         }
                     }
