@@ -78,8 +78,7 @@ namespace Dravinix
         }
 
         /// <summary>
-        /// Only the first T to wake claims the field; later copies still call Construct, but on the
-        /// first instance.
+        /// Only the first T to wake claims the field; later copies do not call Construct.
         /// </summary>
         void Awake() 
         {
@@ -90,7 +89,7 @@ namespace Dravinix
             // Records the scene that was active when this object woke.
             BirthSceneName = SceneManager.GetActiveScene().name;
 
-            if (_instance != null)
+            if (_instance == this)
             {
                 _instance.Construct();//流程要求，将原有OnDestroy函数和Awake函数改成拥有
             }
@@ -121,8 +120,8 @@ namespace Dravinix
         protected abstract void Construct();
 
         /// <summary>
-        /// A destroyed non-primary copy runs Release on the primary and clears the field, which
-        /// makes the next lookup search again.
+        /// Only the primary runs Release and clears the field, which makes the next lookup
+        /// search again.
         /// </summary>
         void OnDestroy() 
         {
@@ -130,11 +129,11 @@ namespace Dravinix
             {
                 _instance = this as T;
             }
-            if (_instance != null)
+            if (_instance == this)
             {
                 _instance.Release();//流程要求，将原有OnDestroy函数和Awake函数改成拥有
+                _instance = null;
             }
-            _instance = null;
         }
 
         protected abstract void Release();
@@ -249,7 +248,7 @@ namespace Dravinix
             }
             BirthSceneName = SceneManager.GetActiveScene().name;
 
-            if (_instance != null)
+            if (_instance == this)
             {
                 _instance.Construct();//流程要求，将原有OnDestroy函数和Awake函数改成拥有
             }
@@ -283,11 +282,11 @@ namespace Dravinix
             {
                 _instance = this as T;
             }
-            if (_instance != null)
+            if (_instance == this)
             {
                 _instance.Release();//流程要求，将原有OnDestroy函数和Awake函数改成拥有
+                _instance = null;
             }
-            _instance = null;
         }
 
         protected abstract void Release();
