@@ -18,15 +18,20 @@ public static class Client
     }
 
     /// <summary>
-    /// Calls BlockRequestCbk with false before and true after; the unblock is skipped if the
+    /// Calls BlockRequestCbk with false before and true after; the unblock also runs if the
     /// request throws.
     /// </summary>
     public static async UniTask<JsonRPCResult> BlockedRequest(string method, params object[] values)
     {
         BlockRequestCbk?.Invoke(false);
-        var result = await Request(method, values);
-        BlockRequestCbk?.Invoke(true);
-        return result;
+        try
+        {
+            return await Request(method, values);
+        }
+        finally
+        {
+            BlockRequestCbk?.Invoke(true);
+        }
     }
 
     /// <summary>
