@@ -113,6 +113,9 @@ namespace Cysharp.Threading.Tasks
 
         public void Reset() => timer?.Dispose();
 
+        // True once the token from Timeout was cancelled by the time running out.
+        public bool IsTimeout() => timeoutSource != null && timeoutSource.IsCancellationRequested;
+
         public void Dispose()
         {
             timer?.Dispose();

@@ -42,9 +42,18 @@ namespace Dravinix
                     _request.SetRequestHeader(kv.Key, kv.Value);
                 }
             }
-            // On timeout the await is cancelled with an OperationCanceledException, which the
-            // caller's UnityWebRequestException catch does not handle.
-            await _request.SendWebRequest().WithCancellation(_timeoutController.Timeout(TimeSpan.FromSeconds(Timeout)));
+            // On timeout the await is cancelled with an OperationCanceledException and the request
+            // aborted; once the abort is done it is rethrown as a UnityWebRequestException, carrying
+            // the aborted request's connection error, so the caller's catch handles it.
+            try
+            {
+                await _request.SendWebRequest().WithCancellation(_timeoutController.Timeout(TimeSpan.FromSeconds(Timeout)));
+            }
+            catch (OperationCanceledException) when (_timeoutController.IsTimeout())
+            {
+                await UniTask.WaitUntil(() => _request.isDone);
+                throw new UnityWebRequestException(_request);
+            }
             // Reset only after success, so the controller is not reused after a timeout.
             _timeoutController.Reset();
             return _request.downloadHandler.data;
