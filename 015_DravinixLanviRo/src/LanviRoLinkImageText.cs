@@ -41,9 +41,10 @@ namespace Dravinix.LanviRo
 
         /// <summary>
         /// Matches one rich-text tag pair such as &lt;color=x&gt;...&lt;/color&gt; and captures the
-        /// inner text; used both to find tags and to strip them.
+        /// inner text; used both to find tags and to strip them. The closing tag must name the
+        /// opening one, so a pair nested inside stays within the match.
         /// </summary>
-        private readonly Regex m_LabelRegex = new Regex(@"<[^/]+?>(.*?)<\s?/.+?>", RegexOptions.Singleline);
+        private readonly Regex m_LabelRegex = new Regex(@"<(?<tag>[^/=>\s]+)[^>]*>(.*?)<\s?/\k<tag>\s?>", RegexOptions.Singleline);
 
         public enum MatchMode
         {
@@ -96,7 +97,7 @@ namespace Dravinix.LanviRo
             {
                 MatchMode = matchMode,
                 Match = match,
-                Text = m_LabelRegex.Replace(match.Groups[0].Value, _match => _match.Groups[1].Value),
+                Text = StripLabels(match.Groups[0].Value),
             };
             // Length counts visible characters without spaces, because the glyph index walk below
             // skips spaces and tags when counting quads.
@@ -105,6 +106,17 @@ namespace Dravinix.LanviRo
             // EndIndex is inclusive: a 10-character match starting at 5 ends at 14.
             item.EndIndex = item.StartIndex + item.Match.Length - 1;
             return item;
+        }
+
+        private string StripLabels(string value)
+        {
+            string stripped;
+            while ((stripped = m_LabelRegex.Replace(value, _match => _match.Groups[1].Value)) != value)
+            {
+                value = stripped;
+            }
+
+            return value;
         }
 
         private readonly List<MatchItem> matchItemList = new List<MatchItem>();
@@ -171,7 +183,7 @@ namespace Dravinix.LanviRo
 
                                 var color = $"<color={info.color}>";
                                 info.text = matchItem.Match.Groups[4].Value;
-                                var len = info.text.Count(ch => ch != ' ');
+                                var len = StripLabels(info.text).Count(ch => ch != ' ');
                                 var startIndex = strCount;
                                 info.startIndex = startIndex;
                                 // endIndex is exclusive: a link at glyph 3 with text "ab c" covers
