@@ -20,7 +20,7 @@ namespace Dravinix.LanviRo
         {
             if (string.IsNullOrWhiteSpace(content))
             {
-                return;
+                content = string.Empty;
             }
 
             //Instantiate
