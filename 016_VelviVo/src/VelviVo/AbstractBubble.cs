@@ -25,6 +25,8 @@ namespace VelviVo
 
         private RectTransform _rectTransform;
 
+        private Vector2 _extraOffset = Vector2.zero;
+
         public RectTransform rectTransform
         {
             get
@@ -83,6 +85,7 @@ namespace VelviVo
                 rectSizeListener.rectSizeChanged -= OnBodySizeChanged;
             }
             
+            _extraOffset = Vector2.zero;
             base.OnDismiss(destroyed);
         }
 
@@ -159,9 +162,10 @@ namespace VelviVo
                         bubbleBodyOffseth.x = arrowSizeDelime2.x;
                         break;
                 }
-                // "extraOffset" is popped, so it only applies to the first placement; later resize
-                // re-placements use zero.
-                var extraOffset = Param.TryPopGet("extraOffset", Vector2.zero);
+                // "extraOffset" is popped and kept, so later resize re-placements reuse it until
+                // the bubble is dismissed.
+                _extraOffset = Param.TryPopGet("extraOffset", _extraOffset);
+                var extraOffset = _extraOffset;
                 var bodyAnchorPos = bubbleBodyOffseth + extraOffset;
                 // The caller's anchored position is added so the screen-edge check works in the
                 // bubble parent's space.
