@@ -111,7 +111,7 @@ namespace VelviVo
             // history.
             foreach (var item in _caches.Values)
             {
-                DestroyImmediate(item.gameObject);
+                if (item) DestroyImmediate(item.gameObject);
             }
 
             _caches.Clear();
