@@ -168,9 +168,9 @@ namespace VelviVo
             //返回弹出界面
             if (point.ReturnablePageNameRecord != null)
             {
-                // The stack is walked newest first, each page set last, so the oldest returnable
+                // The stack is walked oldest first, each page set last, so the newest returnable
                 // pop ends on top.
-                foreach (var popPageName in point.ReturnablePageNameRecord)
+                foreach (var popPageName in Enumerable.Reverse(point.ReturnablePageNameRecord))
                 {
                     var popPage = GetExistedPage(popPageName);
                     if (popPage != null)
