@@ -89,10 +89,10 @@ namespace VelviVo
                 //当val进入前栈已经满了，那么最后一个元素已经被替换掉，在将其重新入栈即是对其的刷新
                 //如，A,B,C,当C进入时栈满，出栈时已经丢失了A,B,中间的栈C可以不用遍历，直接入栈即可
                 var stackAlreadyFull = container.Count >= StackCapacity;
-                var index = 0;
+                var index = 1;
 
                 // Popping yields newest first, so temArray is filled newest to oldest and the new
-                // name goes after them.
+                // name goes before them.
                 while (container.Count > 0)
                 {
                     // A name already in the stack is skipped here, so recording it again moves it
@@ -106,8 +106,8 @@ namespace VelviVo
                     temArray[index++] = pop;
                 }
 
-                // index never exceeds the buffer length minus one, so the new name always fits.
-                temArray[index] = pageName;
+                // Slot 0 is reserved for the new name, so it always fits.
+                temArray[0] = pageName;
 
                 // Pushing back from the end of the buffer restores the original order with the new
                 // name on top; null slots left by skipped duplicates are ignored.
