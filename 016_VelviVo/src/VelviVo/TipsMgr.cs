@@ -55,9 +55,9 @@ public class TipsMgr : MonoSingletonAC<TipsMgr>
                 var go = GameObject.Find("TipsParent");
                 if (go == null)
                 {
-                    go = GameObject.Find("TipsMgr");
+                    go = gameObject;
                 }
-                // Throws when neither "TipsParent" nor "TipsMgr" is in the scene.
+                // Falls back to this manager's own object when "TipsParent" is not in the scene.
                 _tipParent = go.transform;
             }
 
