@@ -28,9 +28,8 @@ public class CustomScrollRect : ScrollRect
             if (handle != null)
             {
                 verticalHandleImg = handle.GetComponent<Image>();
-                // Later drag handlers use verticalHandleImg without a null check, so a vertical
-                // scrollbar with an Image on its handle is needed before any drag.
-                verticalHandleImg.color = m_Color.StartValue;
+                // Without an Image on the handle there is nothing to fade, and drags skip the fade.
+                if (verticalHandleImg != null) verticalHandleImg.color = m_Color.StartValue;
             }
         }
     }
@@ -40,14 +39,17 @@ public class CustomScrollRect : ScrollRect
         // Stops a pending fade-back from an earlier release, so it cannot restart the fade to
         // StartValue during this drag.
         StopAllCoroutines();
-        verticalHandleImg.DOPause();
-        verticalHandleImg.DOColor(m_Color.EndValue, m_Color.Duration).SetEase(m_Color.AnimationCurve).Restart();
+        if (verticalHandleImg != null)
+        {
+            verticalHandleImg.DOPause();
+            verticalHandleImg.DOColor(m_Color.EndValue, m_Color.Duration).SetEase(m_Color.AnimationCurve).Restart();
+        }
         base.OnBeginDrag(eventData);
     }
 
     public override void OnEndDrag(PointerEventData eventData)
     {
-        StartCoroutine(OnStopMove());
+        if (verticalHandleImg != null) StartCoroutine(OnStopMove());
         base.OnEndDrag(eventData);
     }
 
