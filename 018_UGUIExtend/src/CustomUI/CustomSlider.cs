@@ -42,9 +42,9 @@ namespace CustomUI
                 {
                     var left = newValue % m_WholeNumberStep;
 
-                    // The cut-off is a fixed 5, not half the step: with step 10, 47 becomes 50 and
+                    // The cut-off is half the step: with step 10, 47 becomes 50 and
                     // 43 becomes 40. Negative values keep a negative remainder and stay unsnapped.
-                    if (left >= 5)
+                    if (left >= m_WholeNumberStep / 2f)
                     {
                         newValue = ((int)newValue / m_WholeNumberStep + 1) * m_WholeNumberStep;
                     }
