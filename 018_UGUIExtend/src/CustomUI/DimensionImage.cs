@@ -99,8 +99,8 @@ namespace CustomUI
         public void SetPercents(float[] arr)
         {
             if (arr == null) return;
-            // arr must hold at least dimension values, since the animated path reads arr[i] for
-            // each. Without animation, percents becomes arr itself.
+            // Values missing from a short arr count as zero. Without animation, percents becomes
+            // arr itself when it holds at least dimension values.
             if (arr.Length != dimension)
                 Array.Resize(ref percents, dimension);
             if (useAnim)
@@ -119,7 +119,7 @@ namespace CustomUI
                 {
                     percent = p;
                     for (int i = 0; i < dimension; i++)
-                        percents[i] = percent * arr[i];
+                        percents[i] = percent * (i < arr.Length ? arr[i] : 0);
                     SetVerticesDirty();
                 }, 1, animTime).SetEase(percentEase));
                 color = new Color(color.r,color.g,color.b, 0);
@@ -128,7 +128,13 @@ namespace CustomUI
             }
             else
             {
-                percents = arr;
+                if (arr.Length < dimension)
+                {
+                    percents = new float[dimension];
+                    Array.Copy(arr, percents, arr.Length);
+                }
+                else
+                    percents = arr;
                 color = new Color(color.r,color.g,color.b, 1);
                 SetVerticesDirty();
             }
