@@ -92,9 +92,11 @@ namespace CustomUI
 
             newText = m_SpaceRegex.Replace(newText, "");
 
+            int removedLength = 0;
             foreach (Match match in m_ImageRegex.Matches(newText))
             {
-                int startIndex = match.Index;
+                int startIndex = match.Index - removedLength;
+                removedLength += match.Length - 1;
                 ImageData newData = new ImageData
                 {
                     startIndex = startIndex,
@@ -109,7 +111,7 @@ namespace CustomUI
                 image.sprite = sprite;
 
                 //设置数据
-                newData.ratio = image.sprite.rect.height / image.sprite.rect.width;
+                newData.ratio = sprite ? image.sprite.rect.height / image.sprite.rect.width : 0f;
 
                 var imageRectTransform = image.rectTransform;
                 imageRectTransform.pivot = Vector2.one * 0.5f;
