@@ -38,9 +38,9 @@ public class ScrollRectRef : ScrollRect {
     {
         base.OnEndDrag(eventData);
         _isDrag = false;
-        // A normalized y above 1 means the content is pulled past the top; with height 1000, 1.15
-        // gives 150, which is over 100.
-        if (content.rect.height*(_lastOffsetY - 1f) > this.LimitOffset)
+        // A normalized y above 1 means the content is pulled past the top; with content height minus
+        // viewport height of 1000, 1.15 gives 150, which is over 100.
+        if ((content.rect.height - viewRect.rect.height)*(_lastOffsetY - 1f) > this.LimitOffset)
         {
             _needRefresh = true;
         }
