@@ -181,7 +181,7 @@ namespace UGUIExtend
 			float rectX = 0;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -196,7 +196,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputHorizontal();
 					}
 
-					rectX += element.preferredWidth;
+					rectX += LayoutUtility.GetPreferredWidth(child);
 				}
 				else
 				{
@@ -212,7 +212,7 @@ namespace UGUIExtend
 			float rectX = 0;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -225,7 +225,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputHorizontal();
 					}
 
-					rectX = Mathf.Max(element.preferredWidth, rectX);
+					rectX = Mathf.Max(LayoutUtility.GetPreferredWidth(child), rectX);
 				}
 				else
 				{
@@ -243,7 +243,7 @@ namespace UGUIExtend
 			float rectX = float.MaxValue;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -256,7 +256,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputHorizontal();
 					}
 
-					rectX = Mathf.Min(element.preferredWidth, rectX);
+					rectX = Mathf.Min(LayoutUtility.GetPreferredWidth(child), rectX);
 				}
 				else
 				{
@@ -321,7 +321,7 @@ namespace UGUIExtend
 			float recY = 0;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -334,7 +334,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputVertical();
 					}
 
-					recY += element.preferredHeight;
+					recY += LayoutUtility.GetPreferredHeight(child);
 				}
 				else
 				{
@@ -350,7 +350,7 @@ namespace UGUIExtend
 			float recY = 0;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -363,7 +363,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputVertical();
 					}
 
-					recY = Mathf.Max(element.preferredHeight, recY);
+					recY = Mathf.Max(LayoutUtility.GetPreferredHeight(child), recY);
 				}
 				else
 				{
@@ -379,7 +379,7 @@ namespace UGUIExtend
 			float recY = float.MaxValue;
 			foreach (RectTransform child in rectTransform)
 			{
-				if (!child.gameObject.activeInHierarchy)
+				if (!child.gameObject.activeInHierarchy || (child.TryGetComponent(out ILayoutIgnorer ignorer) && ignorer.ignoreLayout))
 				{
 					continue;
 				}
@@ -392,7 +392,7 @@ namespace UGUIExtend
 						element.CalculateLayoutInputVertical();
 					}
 
-					recY = Mathf.Min(element.preferredHeight, recY);
+					recY = Mathf.Min(LayoutUtility.GetPreferredHeight(child), recY);
 				}
 				else
 				{
