@@ -108,9 +108,8 @@ namespace UGUIExtend
         }
 
         /// <summary>
-        /// Returns false when no ParticleSystem or ParticleSystemRenderer can be found. Nothing in
-        /// the shown class calls it, so the particle buffer and sheet data stay unset unless
-        /// something outside does.
+        /// Returns false when no ParticleSystem or ParticleSystemRenderer can be found. Awake calls
+        /// it, so the particle buffer and sheet data are set before the first rebuild.
         /// </summary>
         protected bool Initialize()
         {
@@ -176,6 +175,7 @@ namespace UGUIExtend
         protected override void Awake()
         {
             base.Awake();
+            Initialize();
         }
 
         /// <summary>
@@ -361,7 +361,8 @@ namespace UGUIExtend
 
         public void StopSmoothly(bool withChidren = true)
         {
-            state = ControlState.Stop;
+            // Stays in Play so the mesh keeps refreshing; Update marks Stop once the system has stopped.
+            state = ControlState.Play;
             // Only stops emitting, so the existing particles finish their lifetime before the
             // system stops.
             m_pSystem.Stop(withChidren, ParticleSystemStopBehavior.StopEmitting);
