@@ -34,7 +34,7 @@ namespace UIComponent
             get
             {
                 for (int i = 0; i < wouldCorners.Length; i++) 
-                { wouldCorners[i] = Position + new Vector2(CornersOffset[i][0] * Width / 2, CornersOffset[i][1] * Height / 2); }
+                { wouldCorners[i] = RectTransform.TransformPoint(RectCenter + new Vector2(CornersOffset[i][0] * Width / 2, CornersOffset[i][1] * Height / 2)); }
                 return wouldCorners;
             }
         }
@@ -44,7 +44,7 @@ namespace UIComponent
             {
                 for (int i = 0; i < rectCorners.Length; i++)
                 {
-                    rectCorners[i] = RectCenter + new Vector2(CornersOffset[i][0] * Width / 2, CornersOffset[i][1] * Height / 2);
+                    rectCorners[i] = new Vector2(CornersOffset[i][0] * Width / 2, CornersOffset[i][1] * Height / 2);
                     // Shifts each corner by the pivot's distance from the middle; pivot 0.5 adds
                     // nothing, pivot (0,0) with width 100 adds 50 to x.
                     for (int j = 0; j < 2; j++) { rectCorners[i][j] += (0.5f - Poivt[j]) * RectSize[j]; }

@@ -34,9 +34,8 @@ namespace Waiting.UGUI.Effects
         public Vector2 Poivt => RectTransform.pivot;
 
         /// <summary>
-        /// Corners around the world-space Position, in CornersOffset order. Each read rewrites and
-        /// returns the same shared array. With Width 100, Height 50 and Position (10, 0), the first
-        /// corner is (-40, -25).
+        /// World-space corners of the rect, in CornersOffset order, following the transform's scale
+        /// and rotation. Each read rewrites and returns the same shared array.
         /// </summary>
         public virtual Vector3[] WouldCorners
         {
@@ -44,8 +43,8 @@ namespace Waiting.UGUI.Effects
             {
                 for (int i = 0; i < wouldCorners.Length; i++)
                 {
-                    wouldCorners[i] = Position + new Vector2(CornersOffset[i][0] * Width / 2f,
-                        CornersOffset[i][1] * Height / 2f);
+                    wouldCorners[i] = RectTransform.TransformPoint(RectCenter + new Vector2(CornersOffset[i][0] * Width / 2f,
+                        CornersOffset[i][1] * Height / 2f));
                 }
 
                 return wouldCorners;
@@ -58,7 +57,7 @@ namespace Waiting.UGUI.Effects
             {
                 for (int i = 0; i < rectCorners.Length; i++)
                 {
-                    rectCorners[i] = RectCenter + new Vector2(CornersOffset[i][0] * Width / 2f,
+                    rectCorners[i] = new Vector2(CornersOffset[i][0] * Width / 2f,
                         CornersOffset[i][1] * Height / 2f);
                     for (int j = 0; j < 2; j++)
                     {
