@@ -239,9 +239,9 @@ namespace UGUIExtend
                     {
                         ratio = m_TextureSheetAnimation.frameOverTime.curve.Evaluate(1.0f - currentParticle.remainingLifetime / currentParticle.startLifetime);
                     }
-                    else if (m_TextureSheetAnimation.frameOverTime.constant > 0)
+                    else
                     {
-                        ratio = m_TextureSheetAnimation.frameOverTime.constant - currentParticle.remainingLifetime / currentParticle.startLifetime;
+                        ratio = m_TextureSheetAnimation.frameOverTime.constant;
                     }
                     // Repeat wraps the progress into the range 0 to 1 after applying cycleCount.
                     // For example, a ratio of 0.6 with 2 cycles gives 0.2.
@@ -266,8 +266,9 @@ namespace UGUIExtend
 
                     currentUV.x = (index % m_TextureSheetAnimation.numTilesX) * m_TextureSheetAnimationFrameSize.x;
                     // The tile row comes from integer division of the index by the column count.
-                    // For example, index 5 on a 4-wide sheet gives column 1 and row 1.
-                    currentUV.y = Mathf.FloorToInt(index / m_TextureSheetAnimation.numTilesX) * m_TextureSheetAnimationFrameSize.y;
+                    // For example, index 5 on a 4-wide sheet gives column 1 and row 1. Row 0 is the
+                    // top of the texture, where v = 1.
+                    currentUV.y = 1f - (Mathf.FloorToInt(index / m_TextureSheetAnimation.numTilesX) + 1) * m_TextureSheetAnimationFrameSize.y;
                     currentUV.z = currentUV.x + m_TextureSheetAnimationFrameSize.x;
                     currentUV.w = currentUV.y + m_TextureSheetAnimationFrameSize.y;
                 }

@@ -210,11 +210,10 @@ namespace VelviVo
                     {
                         frameTime = m_TextureSheetAnimation.frameOverTime.curve.Evaluate(1 - particle.remainingLifetime / particle.startLifetime);
                     }
-                    else if (m_TextureSheetAnimation.frameOverTime.constant > 0)
+                    else
                     {
-                        // With a constant of 0.5 and half the lifetime left, this gives 0.5 - 0.5
-                        // = 0.
-                        frameTime = m_TextureSheetAnimation.frameOverTime.constant - particle.remainingLifetime / particle.startLifetime;
+                        // With a constant of 0.5, this gives 0.5 for the whole lifetime.
+                        frameTime = m_TextureSheetAnimation.frameOverTime.constant;
                     }
 
                     // With cycleCount 2 and frameTime 0.75, the product 1.5 wraps to 0.5.
@@ -241,9 +240,9 @@ namespace VelviVo
                     expendFrame %= m_TextureSheetAnimationFrames;
 
                     imageUV.x = (expendFrame % m_TextureSheetAnimation.numTilesX) * m_TextureSheetAnimationFrameSize.x;
-                    // Row 0 maps to v = 0, which is the bottom of the texture in Unity UV space,
-                    // so the tile order assumed here runs from the bottom row up.
-                    imageUV.y = Mathf.FloorToInt(expendFrame / m_TextureSheetAnimation.numTilesX) * m_TextureSheetAnimationFrameSize.y;
+                    // Row 0 maps to the top of the texture, since v = 1 is the top in Unity UV
+                    // space, so the tile order runs from the top row down.
+                    imageUV.y = 1f - (Mathf.FloorToInt(expendFrame / m_TextureSheetAnimation.numTilesX) + 1) * m_TextureSheetAnimationFrameSize.y;
                     imageUV.z = imageUV.x + m_TextureSheetAnimationFrameSize.x;
                     imageUV.w = imageUV.y + m_TextureSheetAnimationFrameSize.y;
                 }
