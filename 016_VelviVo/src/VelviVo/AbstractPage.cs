@@ -405,7 +405,7 @@ namespace VelviVo
 
         private static void SetActive(GameObject go, bool state)
         {
-            if (go.activeInHierarchy != state)
+            if (go.activeSelf != state)
             {
                 go.SetActive(state);
             }

@@ -384,12 +384,12 @@ namespace Builtin.UI
         }
 
         /// <summary>
-        /// Compares activeInHierarchy, not activeSelf. Under an inactive parent, SetActive(true) is
-        /// still called, while SetActive(false) is skipped.
+        /// Compares activeSelf, so the page's own flag follows the requested state even under an
+        /// inactive parent.
         /// </summary>
         static void SetActive(GameObject go, bool state)
         {
-            if (go.activeInHierarchy != state)
+            if (go.activeSelf != state)
             {
                 go.SetActive(state);
             }
