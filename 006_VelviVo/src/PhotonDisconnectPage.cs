@@ -102,9 +102,11 @@ public class PhotonDisconnectPage : VelviVo.AbstractPage
         }
         if (_btnEvtHandle != null)
         {
-            _btnEvtHandle();
-            // Cleared after the call so a later dismiss without a new handler does nothing.
+            // Cleared before the call so a later dismiss without a new handler does nothing, and a
+            // handler that shows this page again keeps the new one.
+            var handle = _btnEvtHandle;
             _btnEvtHandle = null;
+            handle();
         }
     }
     

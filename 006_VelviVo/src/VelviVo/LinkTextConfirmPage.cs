@@ -253,22 +253,25 @@ namespace VelviVo
             if(destroyed)
                 return;
             
-            // At most one action runs, checked center, right, then left, and each is cleared after
-            // it runs.
+            // At most one action runs, checked center, right, then left, and each is cleared before
+            // it runs, so an action may show this page again with a new one.
             if (_centerBtnEvtHandle != null)
             {
-                _centerBtnEvtHandle();
+                var handle = _centerBtnEvtHandle;
                 _centerBtnEvtHandle = null;
+                handle();
             }
             else  if (_rightBtnEvtHandle != null)
             {
-                _rightBtnEvtHandle();
+                var handle = _rightBtnEvtHandle;
                 _rightBtnEvtHandle = null;
+                handle();
             }
             else if (_leftBtnEvtHandle != null)
             {
-                _leftBtnEvtHandle();
+                var handle = _leftBtnEvtHandle;
                 _leftBtnEvtHandle = null;
+                handle();
             }
         }
     }

@@ -347,7 +347,7 @@ namespace Builtin.UI
         
         /// <summary>
         /// Actions run after the page is inactive and Shown is false, so an action can open another
-        /// dialog on this same cached page. Each handler is cleared after it runs, and only one of
+        /// dialog on this same cached page. Each handler is cleared before it runs, and only one of
         /// them fires.
         /// </summary>
         public override void OnFinishDismiss(bool destroyed)
@@ -357,18 +357,21 @@ namespace Builtin.UI
             //按钮点击绑定方法
             if (_centerBtnEvtHandle != null)
             {
-                _centerBtnEvtHandle();
+                var handle = _centerBtnEvtHandle;
                 _centerBtnEvtHandle = null;
+                handle();
             }
             else if (_rightBtnEvtHandle != null)
             {
-                _rightBtnEvtHandle();
+                var handle = _rightBtnEvtHandle;
                 _rightBtnEvtHandle = null;
+                handle();
             }
             else if (_leftBtnEvtHandle != null)
             {
-                _leftBtnEvtHandle();
+                var handle = _leftBtnEvtHandle;
                 _leftBtnEvtHandle = null;
+                handle();
             }
         } 
         #endregion
