@@ -181,7 +181,6 @@ namespace CustomUI
         /// <param name="eventData"></param>
         public override void OnPointerUp(PointerEventData eventData)
         {
-            if (!interactable) return;
             // A release only counts after an accepted press, and only once per press.
             if (!isPointerDown || isPointerUp) return;
 

@@ -139,7 +139,7 @@ namespace Builtin.UI
         {
             // A release counts only after a recorded press, so a release without a press never
             // reaches the base handler.
-            if (!interactable || !isPointerDown || isPointerUp)
+            if (!isPointerDown || isPointerUp)
             {
                 return;
             }
