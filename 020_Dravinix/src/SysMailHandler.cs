@@ -194,13 +194,14 @@ namespace Dravinix
                     foreach (string deleteIdStr in sysMailDelete)
                     {
                         var id = int.Parse(deleteIdStr);
+                        MailHandler.Delete(_tableName, id);
                         if (Mails == null)
                         {
                             continue;
                         }
 
-                        // ToList makes a copy, so Mails can be changed inside the loop. Only mails
-                        // already loaded in memory are deleted from the database here.
+                        // ToList makes a copy, so Mails can be changed inside the loop. The database
+                        // row was already deleted above, whether or not the mail is loaded.
                         foreach (var mail in Mails.Where(mail => mail.id == id).ToList())
                         {
                             SqliteHelperMgr.Helper.Delete(mail, false);
