@@ -10,11 +10,11 @@ namespace UnityObjectPool
     {
         /// <summary>
         /// Counts read through Inst rather than this, so any instance reports the singleton's pool;
-        /// they throw if Init has not created the pool.
+        /// they are 0 while there is no pool, before Init or after Release.
         /// </summary>
-        public int ActiveCount => Inst._pool.ActiveCount;
+        public int ActiveCount => Inst._pool?.ActiveCount ?? 0;
         public int TotalCount => ActiveCount + AvailableCount;
-        public int AvailableCount => Inst._pool.Count;
+        public int AvailableCount => Inst._pool?.Count ?? 0;
 
         private GameObject _attachedGo;
         private bool _inited;
@@ -23,6 +23,7 @@ namespace UnityObjectPool
         public void Release()
         {
             _pool?.Release();
+            _pool = null;
         }
 
         /// <summary>
