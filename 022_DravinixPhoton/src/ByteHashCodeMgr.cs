@@ -21,6 +21,9 @@ namespace Dravinix.Photon
 			// Random.Range with int arguments excludes the upper bound, so the first try is 1 to
 			// 99; on a clash it steps forward 1 to 9 and wraps past 255 to 0, which the loop
 			// rejects.
+			if (_hashCodeUserId.Count >= 255) {
+				throw new InvalidOperationException("All 255 one-byte codes are in use.");
+			}
 			byte hashCode = (byte)UnityEngine.Random.Range (1, 100);
 			while (hashCode == 0 || _hashCodeUserId.ContainsKey (hashCode)) {
 				hashCode += (byte)UnityEngine.Random.Range (1, 10);
