@@ -149,8 +149,11 @@ namespace Dravinix
         {
             if (path != null)
             {
-                // A listener is added on every call; HideClickItem removes it, so each refresh
-                // needs a hide before the next one.
+                // Each call moves the listener to the new button; HideClickItem also removes it.
+                if (_targetButton)
+                {
+                    _targetButton.onClick.RemoveListener(OnClick);
+                }
                 var clickTf = GetUiRectTransform(path);
                 _targetButton = clickTf != null ? clickTf.GetComponent<Button>() : null;
                 if (_targetButton != null)

@@ -139,7 +139,11 @@ public class NewbieTaskGuideClickItem : MonoBehaviour
     {
         if (path != null)
         {
-            // Each call adds a listener; it is removed only in OnClick or HideClickItem.
+            // Each call moves the listener to the new button; it is also removed in OnClick or HideClickItem.
+            if (_targetButton)
+            {
+                _targetButton.onClick.RemoveListener(OnClick);
+            }
             var clickTf = GetUiRectTransform(path);
             _targetButton = clickTf != null ? clickTf.GetComponent<Button>() : null;
             if (_targetButton != null)
