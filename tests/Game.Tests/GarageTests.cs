@@ -125,6 +125,30 @@ namespace Game.Tests
             finally { PageMgr.ShowBasePage("MainPage"); }
             Assert.True(PageMgr.IsPageActive("MainPage"));
         }
+
+        // The controls' layout page saves a moved button on a device whose language writes decimals with a comma; the
+        // page reads the saved layout back where the player left it.
+        [Fact]
+        public void KeyLayoutSavedUnderACommaDecimalLanguageReadsBackAsSaved()
+        {
+            var page = new GameObject("KeyPositionPage", typeof(RectTransform)).AddComponent<KeyPositionPage>();
+            foreach (var field in typeof(KeyPositionPage).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+                field.SetValue(page, new GameObject(field.Name, typeof(RectTransform)));
+            page.OnCreate();
+            var cannon = page.CannonBtn.GetComponent<RectTransform>();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                cannon.anchoredPosition = new Vector2(200.5f, -100.25f);
+                page.OnTapSeve();
+                cannon.anchoredPosition = Vector2.zero;
+                typeof(KeyPositionPage).GetMethod("InitKeyPosition", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { false });
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(200.5f, cannon.anchoredPosition.x, 2);
+            Assert.Equal(-100.25f, cannon.anchoredPosition.y, 2);
+        }
     }
 
     // Part 020's system mail sync: the ids the client still holds as not received go to the server, whose answer
