@@ -72,6 +72,22 @@ namespace Game.Tests
             Assert.Equal("8", Player("UserAvatar"));
         }
 
+        // The profile's champions tab: the league's rewards come with the player's data, one a season ("S" and its
+        // number); the wall lists them by season, and with no wall chosen the latest three are the ones shown.
+        [Fact]
+        public void ChampionsHonoursAreListedBySeasonAndTheLatestThreeAreShown()
+        {
+            using var server = NewPlayer();
+            const string rewards = "{\"rwd\":{\"S10\":\"JB-1\",\"S2\":\"JB-2\",\"S12\":\"JB-3\",\"S9\":\"JB-1\"}}";
+            ProfileMgr.ImportGameData(new JsonRPCResult(new Dictionary<string, object> { { "ChampionsLeaguehRwd", rewards } }));
+            var tab = new GameObject("Person_ChampionsLeague").AddComponent<Person_ChampionsLeague>();
+            tab.OnBringIn();
+            var honours = tab.ChampionsHonourList.Items.Where(h => !h.Empty).ToList();
+            Assert.Equal(new[] { "S2", "S9", "S10", "S12" }, honours.Select(h => h.SeasonTitle));
+            Assert.Equal(new[] { "S9", "S10", "S12" }, honours.Where(h => h.Selected).Select(h => h.SeasonTitle));
+            tab.OnDismiss(false);
+        }
+
         [Fact]
         public void AcademyTaskIsReceivedOnceAndItsMedalOpensTheFirstSumBox()
         {
