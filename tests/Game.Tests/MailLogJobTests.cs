@@ -97,5 +97,17 @@ namespace Game.Tests
             Assert.Equal(new long[] { 1 }, mail.BattleReportHandler.BattleReports.Select(r => r.id));
             Assert.Equal(1, mail.BattleReportHandler.BattleReports[0].Collect);
         }
+
+        // A battle report's detail as the mail page opens it (the report's result "w" and the viewer's "id" put in): a
+        // report that lists no players ("ps") shows its result, the score and two empty rows.
+        [Fact]
+        public void ABattleReportListingNoPlayersShowsItsDetailWithEmptyRows()
+        {
+            using var server = GameSignIn.NewPlayer(Port, "mail", tip => { });
+            var page = new GameObject("PopPage_BattleDetail").AddComponent<VelviVo.PopPage_BattleDetail>();
+            page.Param = PageParam.Hash("data", "{\"w\":1,\"id\":7,\"_s1\":0,\"_s2\":3}", "gameModeId", (int)Dravinix.Base.EF5.GameMode.PHOTON_VER_1V1, "shareVisible", true);
+            page.OnBringIn();
+            Assert.Equal((true, "3:0", 2), (page.VictoryVisible, page.Score, page.PVPItems.Count));
+        }
     }
 }
