@@ -280,6 +280,26 @@ namespace Game.Tests
             Assert.Equal(gold - 100, ProfileMgr.GetResAmount("gold"));
         }
 
+        // The stake page's record tab, for a stake on a round whose match the client has not loaded (no league group of
+        // its battle id is known): the stake is listed with the player staked on and no opponent.
+        [Fact]
+        public void TheStakeRecordListsAStakeWhoseMatchIsNotLoaded()
+        {
+            using var server = SignIn();
+            const int battle = 824030;
+            ProfileMgr.ChampionsLeagueProfile.StakeGroup(battle, 1, ChampionsLeagueStakeType.Gold, 100);
+            for (int i = 0; i < 200 && ProfileMgr.ChampionsLeagueProfile.GetChampionsLeagueStake(battle, ChampionsLeagueStakeType.Gold, 1) == null; i++) { EngineLoop.Step(); System.Threading.Thread.Sleep(5); }
+            new GameObject("RealtimeMgr", typeof(Dravinix.Realtime.CLGroupMgr));   // the league's groups, none loaded
+            var uiParent = new GameObject("UIParent", typeof(RectTransform), typeof(Canvas)).transform;
+            new GameObject("PopParent", typeof(RectTransform)).transform.SetParent(uiParent, false);
+            var page = (VelviVo.PopPage_ChampionsStake)VelviVo.PageMgr.ShowPopPage("PopPage_ChampionsStake", PageParam.Hash("cfgItem", CfgDataCollection.GetChampionsLeagueCfgData().CheckActiveSeason()));
+            page.OnTapBtn(new object[] { 2 });
+            EngineLoop.Step();
+            var record = (VelviVo.PopPage_ChampionsStakeRecord)VelviVo.PageMgr.GetExistedPage("PopPage_ChampionsStakeRecord");
+            var row = Assert.Single(record.StakeList.Items);
+            Assert.Equal((1, 0, 100), (row.AttackerId, row.DefenderId, row.StakeGold));
+        }
+
         // The map's airbase (v9): once the stand-in answers the building's refresh (AirbaseLogic:RefreshAllFacilities), the
         // airbase scene as the host builds it sets the season cup on its site (the slot table's) and shows the player's
         // AirbasePage with the player's alias and season score.
