@@ -206,6 +206,21 @@ namespace Game.Tests
             tab.OnDismiss(false);
         }
 
+        // A player who drops off the recruits' board (rank 3, then none), as the recruits page opens its popup: the rank
+        // rolls from 3 to "500+" and never shows a better rank on the way.
+        [Fact]
+        public void ARankLostOffTheRecruitsBoardRollsToUnrankedWithoutBetterRanks()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("PopPage_RecruitActRankChanged").AddComponent<VelviVo.PopPage_RecruitActRankChanged>();
+            page.Param = PageParam.Hash("oldRank", 3, "newRank", -1);
+            page.OnBringIn();
+            var shown = new List<string> { page.RankChangedTxt };
+            for (int i = 0; i < 90; i++) { EngineLoop.Step(); shown.Add(page.RankChangedTxt); }
+            Assert.Equal("500+", shown.Last());
+            Assert.DoesNotContain(shown, t => t != "500+" && int.Parse(t) < 3);
+        }
+
         [Fact]
         public void NewbieTaskCountsOnlyItsTargetAndIsReceivedOnceDone()
         {
