@@ -11,6 +11,7 @@ namespace Game.Tests
     public class JobBasePageA : AbstractPage { public override void OnCreate() { } public override void OnBringIn() { } }
     public class JobBasePageB : AbstractPage { public override void OnCreate() { } public override void OnBringIn() { } }
     public class JobPopPage : AbstractPage { public override void OnCreate() { } public override void OnBringIn() { } }
+    public class JobPopPageB : AbstractPage { public override void OnCreate() { } public override void OnBringIn() { } }
 
     // Part 016: the page manager with its loader set by Loader.Init, in the scene where the path is kept (Level2_3D),
     // the tips manager and the bubble manager.
@@ -65,6 +66,23 @@ namespace Game.Tests
             Frames(30);
             Assert.False(PageMgr.IsPageActive("JobPopPage"));
             Assert.Null(PageMgr.GetExistedPage("NoSuchPage"));
+        }
+
+        [Fact]
+        public void ReturningBringsBackPopPagesInTheOrderTheyWereOpened()
+        {
+            Level2();
+            PageMgr.ShowBasePage("JobBasePageA");
+            var first = PageMgr.ShowPopPage("JobPopPage");
+            var second = PageMgr.ShowPopPage("JobPopPageB");
+            Frames(30);
+            PageMgr.ShowBasePage("JobBasePageB");
+            Frames(30);
+
+            PageMgr.ReturnPage();
+            Frames(30);
+            Assert.True(PageMgr.IsPageActive("JobPopPage") && PageMgr.IsPageActive("JobPopPageB"));
+            Assert.True(second.transform.GetSiblingIndex() > first.transform.GetSiblingIndex());   // the newer one on top
         }
 
         [Fact]
