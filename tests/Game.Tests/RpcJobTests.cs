@@ -105,5 +105,28 @@ namespace Game.Tests
             Assert.Equal(new[] { 404, 400 }, networkErrors);
             Assert.Empty(tips);
         }
+
+        [Fact]
+        public void AServerThatDoesNotAnswerInTimeGivesAnErrorAndUnblocks()
+        {
+            // A server that takes the connection and never answers: after the timeout the caller gets an error result.
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 27185);
+            listener.Start();
+            int timeout = UnityWebRequestClient.Timeout;
+            try
+            {
+                InitAsLevel1("http://127.0.0.1:27185/index");
+                UnityWebRequestClient.Timeout = 1;
+                // The connection error of the aborted request: the network error handler, and input unblocked.
+                Assert.Equal(400, JobWait.Wait(Client.BlockedRequest("Login")).Code);
+                Assert.Equal(new[] { 400 }, networkErrors);
+                Assert.Equal(new[] { false, true }, blocks);
+            }
+            finally
+            {
+                UnityWebRequestClient.Timeout = timeout;
+                listener.Stop();
+            }
+        }
     }
 }
