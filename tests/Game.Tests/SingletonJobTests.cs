@@ -41,5 +41,21 @@ namespace Game.Tests
             Assert.Equal(1, made.Constructed);
             Assert.Same(made, MonoSingleton<Placed>.Inst);
         }
+
+        [Fact]
+        public void ASecondCopyNeitherConstructsNorReleasesThePlacedInstance()
+        {
+            EngineLoop.Reset();
+            if (MonoSingleton<Placed>.Exist()) MonoSingleton<Placed>.Destroy();
+            EngineLoop.Step();
+            var placed = new GameObject("Placed").AddComponent<Placed>();
+            var copy = new GameObject("Placed copy").AddComponent<Placed>();
+            Assert.Equal(1, placed.Constructed);
+
+            Object.Destroy(copy.gameObject);
+            EngineLoop.Step();
+            Assert.Equal(0, placed.Released);
+            Assert.Same(placed, MonoSingleton<Placed>.Inst);
+        }
     }
 }
