@@ -110,6 +110,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InvokerKeepsACallScheduledAfterACallbackClearedIt()
+        {
+            // As a logout run from a delayed call does: it clears the pending calls, then the next step schedules one.
+            EngineLoop.Reset();
+            var calls = new List<string>();
+            var invoker = MonoSingletonAC<Invoker>.Inst;
+            invoker.InvokeDelay(() =>
+            {
+                Invoker.Clear();
+                invoker.InvokeDelay(() => calls.Add("after"), 0.1f);
+            }, 0.1f);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(new[] { "after" }, calls);
+        }
+
+        [Fact]
         public void EquipmentCodesAndNaturesMatchBothWays()
         {
             foreach (EquipmentType t in new[] { EquipmentType.armor, EquipmentType.engine, EquipmentType.crane, EquipmentType.radar })
