@@ -62,6 +62,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnActionThatOpensTheConfirmPageAgainKeepsTheNewDialogsAction()
+        {
+            Level0();
+            var calls = new List<string>();
+            BuiltinConfirmPage.Show("Tip", "Retry", null, "Cancel", null, "Ok",
+                () => BuiltinConfirmPage.Show("Tip", "Failed again", null, "Cancel", null, "Ok", () => calls.Add("second")));
+            var page = GameObject.Find("BuiltinConfirmPage").GetComponent<BuiltinConfirmPage>();
+            Frames(30);
+            Tap(page, "OnTapRightBtn");
+            Frames(30);
+            Assert.True(page.Shown);
+            Assert.Equal("Failed again", page.Message);
+            Tap(page, "OnTapRightBtn");
+            Frames(30);
+            Assert.Equal(new[] { "second" }, calls);
+        }
+
+        [Fact]
         public void AScreenSizeChangeRefitsTheCanvasScalerAndTheBackground()
         {
             EngineLoop.Reset();
