@@ -45,5 +45,22 @@ namespace Game.Tests
             handler.Init();
             Assert.Empty(handler.Mails);
         }
+
+        [Fact]
+        public void MailDeletedByTheServerOutsideTheLoadedPageLeavesTheStore()
+        {
+            EngineLoop.Reset();
+            MailHandler.HostNameMd5 = Guid.NewGuid().ToString("N");
+            var handler = new GameObject("SysMailHandler").AddComponent<SysMailHandler>();
+            handler.Init();
+            handler.GetLocalUnStatus();
+            var mails = string.Join(",", Enumerable.Range(1, 51).Select(id => MailJson(id, id * 100, "m" + id)));
+            handler.UpdateSyncMailResult(new JsonRPCResult($"{{\"SysMails\":[{mails}]}}"));
+            handler.Init();   // one page: the 50 newest, without mail 1
+            handler.UpdateSyncMailResult(new JsonRPCResult("{\"SysMailStatus\":[],\"SysMailDelete\":[\"1\",\"51\"],\"SysMails\":[]}"));
+            handler.Init();
+            Assert.Equal(49, handler.Mails.Count);
+            Assert.DoesNotContain(handler.Mails, m => m.id == 1);
+        }
     }
 }
