@@ -154,6 +154,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ImageTextWithASpriteTheLoaderLacksStillTurnsItsTagIntoAnImage()
+        {
+            Game();
+            ImageText.SpriteLoader = name => null;   // as a package without the sprite answers
+            try
+            {
+                var imageText = new GameObject("Price", typeof(RectTransform)).AddComponent<ImageText>();
+                imageText.text = "Cost <sprite name=no_such_icon /> 5";
+                Assert.Null(imageText.GetComponentInChildren<Image>().sprite);
+                Assert.DoesNotContain("<sprite", imageText.m_OutputText);
+            }
+            finally { ImageText.SpriteLoader = Loader.SpriteLoader; }
+        }
+
+        [Fact]
         public void ParticleToUIDrawsTheSystemOnTheCanvasAndPlaysAndStopsIt()
         {
             EngineLoop.Reset();
