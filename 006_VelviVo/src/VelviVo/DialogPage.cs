@@ -215,9 +215,8 @@ namespace VelviVo
         /// <summary>
         /// The button count is worked out in order. It starts as the stored value (0 becomes 1),
         /// then the "btnNum" parameter, then the presence of center keys forces 1, and left or
-        /// right keys force 2. Both Show overloads write every key, even as null, so ContainsKey is
-        /// true for all of them and both checks pass. Anything passed through Show therefore ends
-        /// with BtnNum 2.
+        /// right keys force 2. Both Show overloads write every key, even as null; PageParam.ContainsKey
+        /// counts a null value as absent, so only keys holding a value decide the count.
         /// </summary>
         public override void OnBringIn()
         {
