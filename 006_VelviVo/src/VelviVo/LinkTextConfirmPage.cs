@@ -96,8 +96,8 @@ namespace VelviVo
             pageParam["submessage"] = submessage;
             pageParam["centerBtnTxt"] = centerBtnTxt;
             pageParam["centerbtnEvtHandle"] = btnEvtHandle;
-            // Keys are set to null, not left out, so OnBringIn's ContainsKey checks see them and
-            // pick two buttons.
+            // Keys are set to null, not left out; PageParam.ContainsKey counts null values as absent,
+            // so OnBringIn picks one button.
             pageParam["leftBtnTxt"] = null;
             pageParam["leftBtnEvtHandle"] = null;
             pageParam["rightBtnTxt"] = null;
@@ -127,8 +127,8 @@ namespace VelviVo
                 BtnNum = (int) Param["btnNum"];
             }
 
-            // Order matters: the two-button check below runs last and wins, so Show always ends
-            // with BtnNum 2.
+            // Order matters: the two-button check below runs last and wins when any of its keys
+            // holds a value.
             if (Param.ContainsKey("centerBtnTxt") || Param.ContainsKey("centerbtnEvtHandle"))
             {
                 BtnNum = 1;
