@@ -239,64 +239,63 @@ namespace VelviVo
             _groupId = groupId;
             CanSetGroup = ProfileMgr.TeamProfile.CanEditTeam(Dravinix.UserProfile.Inst.id);
 
-            var prelim = TBGroupMgr.Inst.GetGroup(groupId);
-            if (prelim != null)
+            var group = TBGroupMgr.Inst.GetGroup(groupId);
+            if (group != null)
             {
                 // 领地数据
-                _regionId = prelim.TerritoryId;
+                _regionId = group.TerritoryId;
 
-                var place = CfgDataCollection.GetTerritoryCfgData().GetTerritoryCfgItem(prelim.TerritoryId);
+                var place = CfgDataCollection.GetTerritoryCfgData().GetTerritoryCfgItem(group.TerritoryId);
                 TerritoryTips = UIDataUtils.FormatRegionDeepClr(place.level,
                     LocalizeUtils.GetTerritoryRegionLev(place.level));
-                string TerritoryTips1 = UIDataUtils.FormatRegionDeepClr(place.level,
+                string planeLevelTips = UIDataUtils.FormatRegionDeepClr(place.level,
                     LocalizeUtils.GetTerritory2PlaneLev(place.level));
 
-                var territoryName = LocalizeUtils.GetTerritoryRegionName(place.id);
-                Territory = territoryName;
+                Territory = LocalizeUtils.GetTerritoryRegionName(place.id);
 
-                SpectateOpen = prelim.AllowSpectator && !prelim.IsFinish();
-                IsSpectator = prelim.IsSpectator(RealtimeMgr.Inst.ClientId);
+                SpectateOpen = group.AllowSpectator && !group.IsFinish();
+                IsSpectator = group.IsSpectator(RealtimeMgr.Inst.ClientId);
 
                 {
                     // The opposing team is shown: the defender when we attack, otherwise the
                     // attacker. An id of 0 means an NPC team, whose name and avatar come from the
                     // territory config.
-                    if (prelim.Attacker == ProfileMgr.TeamProfile.TeamId)
+                    if (group.Attacker == ProfileMgr.TeamProfile.TeamId)
                     {
-                        if (prelim.Defender == 0)
+                        if (group.Defender == 0)
                         {
-                            LegionName = TerritoryUtils.GetNpcTeamName(Dravinix.GameFramework.GameConfig.Region, prelim.TerritoryId);
-                            LegionAvatar = TerritoryUtils.GetNpcTeamAvatar(prelim.TerritoryId).ToString();
+                            LegionName = TerritoryUtils.GetNpcTeamName(Dravinix.GameFramework.GameConfig.Region, group.TerritoryId);
+                            LegionAvatar = TerritoryUtils.GetNpcTeamAvatar(group.TerritoryId).ToString();
                         }
                         else
                         {
-                            LegionName = prelim.DefenderTeamName;
-                            LegionAvatar = prelim.DefenderTeamAvatar;
+                            LegionName = group.DefenderTeamName;
+                            LegionAvatar = group.DefenderTeamAvatar;
                         }
                     }
-                    else if (prelim.Attacker == 0)
+                    else if (group.Attacker == 0)
                     {
-                        LegionName = TerritoryUtils.GetNpcTeamName(Dravinix.GameFramework.GameConfig.Region, prelim.TerritoryId);
-                        LegionAvatar = TerritoryUtils.GetNpcTeamAvatar(prelim.TerritoryId).ToString();
+                        LegionName = TerritoryUtils.GetNpcTeamName(Dravinix.GameFramework.GameConfig.Region, group.TerritoryId);
+                        LegionAvatar = TerritoryUtils.GetNpcTeamAvatar(group.TerritoryId).ToString();
                     }
                     else
                     {
-                        LegionName = prelim.AttackerTeamName;
-                        LegionAvatar = prelim.AttackerTeamAvatar;
+                        LegionName = group.AttackerTeamName;
+                        LegionAvatar = group.AttackerTeamAvatar;
                     }
                 }
 
                 // 填充联盟最大单次可上场人数
-                FillIcon(prelim, IconList, out var joinCount);
+                FillIcon(group, IconList, out var joinCount);
 
                 // 状态判断
-                JoinWar = WarStatus(prelim);
+                JoinWar = WarStatus(group);
 
                 var teamId = ProfileMgr.TeamProfile.TeamId;
                 //已经结束
                 if (JoinWar == 3)
                 {
-                    var resultStatus = prelim.CheckBattleResult(teamId);
+                    var resultStatus = group.CheckBattleResult(teamId);
                     ResultIcon = (resultStatus > 0
                         ? "GlobalWar_Result_Win"
                         : "GlobalWar_Result_Fail") + (LanguageManager.IsChineseSimplified() ? "_CH" : "_EN");
@@ -307,22 +306,22 @@ namespace VelviVo
                 else
                 {
                     // 文本通知
-                    TerritoryTips += $"({LanguageManager.GetValue("PlaneRequirement", TerritoryTips1)})";
+                    TerritoryTips += $"({LanguageManager.GetValue("PlaneRequirement", planeLevelTips)})";
                     // Allowed before the start when there is a free seat, or when the player is
                     // already a spectator, so they can still open the list and leave.
-                    CanSpectate = prelim.BattleTime > TimeManager.Inst.ServerTimestamp &&
-                                  (IsSpectator || !prelim.IsSpectatorFull(teamId));
+                    CanSpectate = group.BattleTime > TimeManager.Inst.ServerTimestamp &&
+                                  (IsSpectator || !group.IsSpectatorFull(teamId));
                 }
 
-                MemberCnt = $"{joinCount}/{prelim.SingleCampMaxCount}";
+                MemberCnt = $"{joinCount}/{group.SingleCampMaxCount}";
                 if (SpectateOpen)
                 {
-                    SpectatorMemberCnt = $"{prelim.SpectatorCount}/{GroupUtils.GetGroupSpectatorCountLimit(GameMode.TerritoryBattle)}";
+                    SpectatorMemberCnt = $"{group.SpectatorCount}/{GroupUtils.GetGroupSpectatorCountLimit(GameMode.TerritoryBattle)}";
                 }
 
-                _battleTime = prelim.BattleTime;
-                IsOffense = prelim.Attacker == ProfileMgr.TeamProfile.TeamId;
-                var localTime = TimeUtil.TimestampToLocalTime(prelim.BattleTime);
+                _battleTime = group.BattleTime;
+                IsOffense = group.Attacker == ProfileMgr.TeamProfile.TeamId;
+                var localTime = TimeUtil.TimestampToLocalTime(group.BattleTime);
                 LocalWarTime = LanguageManager.GetValue(localTime.DayOfWeek.ToString()) +
                                localTime.ToString("HH:mm");
             }
