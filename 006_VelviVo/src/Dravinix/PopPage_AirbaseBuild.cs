@@ -180,9 +180,9 @@ namespace Dravinix
                 scroll.Move2TargetPosition(targetItem.PositionIndex, 0.5f, default, Ease.Linear, () =>
                 {
 
-                    DOTween.To(() => 1.0f, (x) =>
+                    DOTween.To(() => 1.0f, (alpha) =>
                     {
-                        targetItem.Alpha = x;
+                        targetItem.Alpha = alpha;
                     }, 0.5f, 0.2f).SetLoops(4, LoopType.Yoyo).OnComplete(() =>
                     {
                         targetItem.Alpha = 1;
@@ -286,9 +286,9 @@ namespace Dravinix
         {
             if (_powerAlphaTween == null)
             {
-                _powerAlphaTween = DOTween.To(() => 1.0f, (x) =>
+                _powerAlphaTween = DOTween.To(() => 1.0f, (alpha) =>
                 {
-                    PowerAlpha = x;
+                    PowerAlpha = alpha;
                 }, 0.5f, 0.2f).SetLoops(4, LoopType.Yoyo).OnComplete(() =>
                 {
                     PowerAlpha = 1;
@@ -372,8 +372,7 @@ namespace Dravinix
 
         bool IsPowerStationLevelFull()
         {
-            var type = AirbaseFacilityType.PowerStationBasic;
-            var data = ProfileMgr.AirbaseProfile.GetFacility(type);
+            var data = ProfileMgr.AirbaseProfile.GetFacility(AirbaseFacilityType.PowerStationBasic);
             return data.IsMaxLevel;
         }
 
