@@ -86,10 +86,10 @@ namespace Dravinix
             {
                 var item = reward[i];
 
-                var v = UIBinding.UIBindingHelper.GetItem<VelviVo.AirBaseSeasonRankReward>(i, RewardList);
-                v.Icon = UIDataUtils.GetRewardIcon(item.resId);
-                v.Num = item.amount.ToString();
-                v.ResId = item.resId;
+                var rewardCell = UIBinding.UIBindingHelper.GetItem<VelviVo.AirBaseSeasonRankReward>(i, RewardList);
+                rewardCell.Icon = UIDataUtils.GetRewardIcon(item.resId);
+                rewardCell.Num = item.amount.ToString();
+                rewardCell.ResId = item.resId;
             }
 
             // Reward slots are reused by index, and any beyond the parsed count are removed.
