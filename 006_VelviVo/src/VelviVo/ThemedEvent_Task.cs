@@ -137,9 +137,9 @@ namespace VelviVo
             InvokeRepeating("RefreshTime", 0, 1);
             if (!IsReturning)
             {
-                _scrollRects.ForEach(scoreRect =>
+                _scrollRects.ForEach(scrollRect =>
                 {
-                    scoreRect.verticalNormalizedPosition = 1;
+                    scrollRect.verticalNormalizedPosition = 1;
                 });
                 TaskMarkKey = "176";
                 TopTabIndex = 0; //0:积分排行榜 1:任务
@@ -278,13 +278,13 @@ namespace VelviVo
                 IsOpen = now >= Config.startTime;
                 if (IsOpen)
                 {
-                    var remaing = (Config.endTime - now).TotalSeconds;
-                    RemainTime = remaing <= 0 ? LanguageManager.GetValue("EventEnd") : Dravinix.TimeFormatter.FormatTime(remaing);
+                    var remainSeconds = (Config.endTime - now).TotalSeconds;
+                    RemainTime = remainSeconds <= 0 ? LanguageManager.GetValue("EventEnd") : Dravinix.TimeFormatter.FormatTime(remainSeconds);
                 }
                 else
                 {
-                    var remaing = (Config.startTime - now).TotalSeconds;
-                    RemainTime = Dravinix.TimeFormatter.FormatTime(remaing);
+                    var remainSeconds = (Config.startTime - now).TotalSeconds;
+                    RemainTime = Dravinix.TimeFormatter.FormatTime(remainSeconds);
                 }
             }
             
