@@ -503,7 +503,7 @@ namespace VelviVo
             // Built once per page instance; RefreshAttr passes this array to Get6DScoreArr, so the
             // score axes follow the dictionary order.
             _scoreTypes = _scoreTypeDic.Keys.ToArray();
-            ScoreNameArr = _scoreTypeDic.Values.Select(o => (object)LanguageManager.GetValue(o)).ToArray();
+            ScoreNameArr = _scoreTypeDic.Values.Select(nameKey => (object)LanguageManager.GetValue(nameKey)).ToArray();
         }
 
         public override void OnBringIn()
@@ -752,31 +752,31 @@ namespace VelviVo
             int planeLevel = ProfileMgr.PlaneLevelProfile.GetDisplayPlaneLevel(_planeCode);
             PlaneEtcInfo info = CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneEtcInfo(_planeCode);
 
-            var model = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
-            model.Value = info.Category.ToString();
-            model.ValueColorIndex = 0;
-            model.Icon = "Icon_Class";
-            model.Label = LanguageManager.GetValue("Class");
+            var classModel = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
+            classModel.Value = info.Category.ToString();
+            classModel.ValueColorIndex = 0;
+            classModel.Icon = "Icon_Class";
+            classModel.Label = LanguageManager.GetValue("Class");
 
-            var model2 = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
-            model2.Value = LocalizeUtils.GetPlaneNature(info.Nature);
-            model2.ValueColorIndex = 0;
-            model2.Icon = UIDataUtils.GetPlaneNatureIcon(info.Nature);
-            model2.Label   = LanguageManager.GetValue("Type");
+            var natureModel = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
+            natureModel.Value = LocalizeUtils.GetPlaneNature(info.Nature);
+            natureModel.ValueColorIndex = 0;
+            natureModel.Icon = UIDataUtils.GetPlaneNatureIcon(info.Nature);
+            natureModel.Label   = LanguageManager.GetValue("Type");
 
-            var model3 = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
-            model3.Value = planeLevel.ToString();
-            model3.ValueColorIndex = IsThemePlane ? 1 : 0;
-            model3.Icon = "Icon_PlaneLevel";
-            model3.Label = LanguageManager.GetValue("PlaneLevel2");
+            var levelModel = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
+            levelModel.Value = planeLevel.ToString();
+            levelModel.ValueColorIndex = IsThemePlane ? 1 : 0;
+            levelModel.Icon = "Icon_PlaneLevel";
+            levelModel.Label = LanguageManager.GetValue("PlaneLevel2");
 
-            var model4 = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
+            var techModel = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count++, AttrList);
             // The tech progress is formatted as a percent with at most one decimal, for example
             // 0.456 shows as "45.6%" and 0.5 shows as "50%".
-            model4.Value = $"{ProfileMgr.TechProfile.CaclTechProgress(_planeCode):0.#%}";
-            model4.ValueColorIndex = 0;
-            model4.Icon = "Bottom_Icon_Armory2";
-            model4.Label = LanguageManager.GetValue("TechUpgrade2");
+            techModel.Value = $"{ProfileMgr.TechProfile.CaclTechProgress(_planeCode):0.#%}";
+            techModel.ValueColorIndex = 0;
+            techModel.Icon = "Bottom_Icon_Armory2";
+            techModel.Label = LanguageManager.GetValue("TechUpgrade2");
 
             //经过科技加成计算后，特殊属性需要更新数值，不可以直接读表
             IDictionary<PlaneAttrType, float> specAttrDic = CfgDataCollection.GetPlaneSpecAttrCfgData().GetSpecAttr(_planeCode);
@@ -799,21 +799,21 @@ namespace VelviVo
                     //速度属性特殊处理
                     if (!isSpeedAttr || !(UnityEngine.Mathf.Abs(basicValue - newValue) < 0.0001f))
                     {
-                        var _model = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count, AttrList);
-                        _model.Icon = UIDataUtils.GetPlaneAttrIcon(specAttrType);
-                        _model.ValueColorIndex = 0;
-                        _model.Label = LocalizeUtils.GetPlaneAttrName(specAttrType);
+                        var specAttrModel = UIBinding.UIBindingHelper.GetItem<PlaneAttrModel>(count, AttrList);
+                        specAttrModel.Icon = UIDataUtils.GetPlaneAttrIcon(specAttrType);
+                        specAttrModel.ValueColorIndex = 0;
+                        specAttrModel.Label = LocalizeUtils.GetPlaneAttrName(specAttrType);
                         if (isSpeedAttr)
                         {
                             // This is a relative increase: basic 100 and new 110 show as "+10%".
-                            _model.Value = "+" + UIDataUtils.FormatFloat((newValue - basicValue) / basicValue * 100) + "%";
+                            specAttrModel.Value = "+" + UIDataUtils.FormatFloat((newValue - basicValue) / basicValue * 100) + "%";
                         }
                         else
                         {
                             // Attributes in percentAttrs are stored as fractions, so the
                             // difference itself is scaled: basic 0.20 and new 0.25 show as "+5%".
                             // All other attributes use the relative form.
-                            _model.Value = percentAttrs.Contains(specAttrType) ? "+" + UIDataUtils.FormatFloat((newValue - basicValue) * 100) + "%" :
+                            specAttrModel.Value = percentAttrs.Contains(specAttrType) ? "+" + UIDataUtils.FormatFloat((newValue - basicValue) * 100) + "%" :
                                 "+" + UIDataUtils.FormatFloat((newValue - basicValue) / basicValue * 100) + "%";
                         }
                         count++;
@@ -827,57 +827,57 @@ namespace VelviVo
 
         void RefreshPlaneChar()
         {
-            List<CharacterInfo> cs = ProfileMgr.PlaneCharacterProfile.GetPlaneChar(_planeCode);
+            List<CharacterInfo> charInfos = ProfileMgr.PlaneCharacterProfile.GetPlaneChar(_planeCode);
             PlaneCharacterCfgData planeCharacterCfgData = CfgDataCollection.GetPlaneCharacterCfgData();
 
             // With no character list, only the plane's exclusive character is shown, as a locked
             // slot.
-            if (cs == null)
+            if (charInfos == null)
             {
-                cs = new List<CharacterInfo>();
-                PlaneCharacter pc = planeCharacterCfgData.GetPlaneExclusiveChar(_planeCode);
-                CharacterInfo cinfo = ProfileMgr.PlaneCharacterProfile.GetDefaultCharInfo(pc);
-                cinfo.SlotState = CharacterSlotState.Locked;
-                cs.Add(cinfo);
+                charInfos = new List<CharacterInfo>();
+                PlaneCharacter planeChar = planeCharacterCfgData.GetPlaneExclusiveChar(_planeCode);
+                CharacterInfo exclusiveCharInfo = ProfileMgr.PlaneCharacterProfile.GetDefaultCharInfo(planeChar);
+                exclusiveCharInfo.SlotState = CharacterSlotState.Locked;
+                charInfos.Add(exclusiveCharInfo);
 
             }
             int count = 0;
             PlaneCharActived = true;
-            for (int i = 0; i < cs.Count; i++)
+            for (int i = 0; i < charInfos.Count; i++)
             {
-                CharacterInfo item = cs[i];
+                CharacterInfo charInfo = charInfos[i];
 
                 // Activated slots are not listed; only developed or locked characters get a row in
                 // AttrList6.
-                if (item.SlotState == CharacterSlotState.Activated)
+                if (charInfo.SlotState == CharacterSlotState.Activated)
                 {
                     continue;
                 }
-                else if (item.SlotState == CharacterSlotState.Developmented || item.SlotState == CharacterSlotState.Locked)
+                else if (charInfo.SlotState == CharacterSlotState.Developmented || charInfo.SlotState == CharacterSlotState.Locked)
                 {
-                    PlaneCharacter pc = planeCharacterCfgData.GetPlaneCharacterByFullTypeId(item.CharFullTypeId);
+                    PlaneCharacter planeChar = planeCharacterCfgData.GetPlaneCharacterByFullTypeId(charInfo.CharFullTypeId);
                     var model = UIBinding.UIBindingHelper.GetItem<PlaneInfoCharItem>(count, AttrList6);
 
-                    string planeCharName = UIDataUtils.GetPlaneCharName(item.CharFullTypeId);
-                    string planeCharAttrDes = UIDataUtils.GetPlaneCharAttrDes(item.CharFullTypeId);
+                    string planeCharName = UIDataUtils.GetPlaneCharName(charInfo.CharFullTypeId);
+                    string planeCharAttrDes = UIDataUtils.GetPlaneCharAttrDes(charInfo.CharFullTypeId);
 
-                    model.CharQualityBg = UIDataUtils.GetPlaneCharQualityBg(pc.CharQuality);
-                    model.CharIcon = UIDataUtils.GetPlaneCharIcon(pc.CharTypeId);
-                    model.CharQualityIcon = UIDataUtils.GetPlaneCharQualityIcon(pc.CharQuality);
-                    model.CharName = UIDataUtils.GetPlaneCharName(pc.CharFullTypeId);
-                    model.Locked = item.SlotState == CharacterSlotState.Locked;
+                    model.CharQualityBg = UIDataUtils.GetPlaneCharQualityBg(planeChar.CharQuality);
+                    model.CharIcon = UIDataUtils.GetPlaneCharIcon(planeChar.CharTypeId);
+                    model.CharQualityIcon = UIDataUtils.GetPlaneCharQualityIcon(planeChar.CharQuality);
+                    model.CharName = UIDataUtils.GetPlaneCharName(planeChar.CharFullTypeId);
+                    model.Locked = charInfo.SlotState == CharacterSlotState.Locked;
                     // Some characters fill two values into the description format and others fill
                     // one, so the text template must match the number of arguments.
-                    if (item.PlaneCharacter.NeedDispTwoAttr2UI())
+                    if (charInfo.PlaneCharacter.NeedDispTwoAttr2UI())
                     {
                         model.CharDes = string.Format(planeCharAttrDes,
-                            UIDataUtils.GetPlaneCharValue(pc.CharQuality, item.GetValue01Value2UI()),
-                            UIDataUtils.GetPlaneCharValue(pc.CharQuality, item.GetValue02Value2UI()));
+                            UIDataUtils.GetPlaneCharValue(planeChar.CharQuality, charInfo.GetValue01Value2UI()),
+                            UIDataUtils.GetPlaneCharValue(planeChar.CharQuality, charInfo.GetValue02Value2UI()));
                     }
                     else
                     {
                         model.CharDes = string.Format(planeCharAttrDes,
-                            UIDataUtils.GetPlaneCharValue(pc.CharQuality, item.GetValue01Value2UI()));
+                            UIDataUtils.GetPlaneCharValue(planeChar.CharQuality, charInfo.GetValue01Value2UI()));
                     }
                     count++;
                 }
@@ -1225,8 +1225,8 @@ namespace VelviVo
             var item = info.CheckActiveItem(ProfileMgr.InfiniteBattleProfile.TodayJoinedGroupIndex);
             if (item == null)
                 return false;
-            var pList = ProfileMgr.LocalUserProfile.GetChoosePlanes_InfiniteBattle(item.GetLocalProfileSavePlaneKey());
-            if (pList != null && pList.Contains(_planeCode))
+            var chosenPlanes = ProfileMgr.LocalUserProfile.GetChoosePlanes_InfiniteBattle(item.GetLocalProfileSavePlaneKey());
+            if (chosenPlanes != null && chosenPlanes.Contains(_planeCode))
             {
                 return true;
             }
