@@ -115,11 +115,11 @@ namespace VelviVo
 					var anim = starAnims[i];
 					anim.transform.SetAsLastSibling();
 					anim.GetComponent<Image>().enabled = true;
-					var index = i;
+					var starIndex = i;
 					StartCoroutine(anim.Play(anim.clip.name,false,()=> {
 						// Only the last star's callback ends the wait, so a shorter last clip can
 						// finish before earlier ones.
-						if (index >= starCount - 1)
+						if (starIndex >= starCount - 1)
 						{
 							isPlayingStarTween = false;
 						}
