@@ -35,10 +35,10 @@ public class AICaptureFlagState : AIGlobalState
         entity.targetTransform = curFlagHierarchyKeeper.transform;
         float disSqr = AIUtilities.GetSqrDisToTarget(entity);
 
-        int num = AIMoveStateBeta.DetectTargetArea(entity);
+        int targetArea = AIMoveStateBeta.DetectTargetArea(entity);
         float height = AIUtilities.GetHeight(entity);
 
-        AIMoveStateType stateType = CfgDataCollection.GetAIMoveStateParamCfgData().GetParamWithout(null, entity.intelligent, disSqr, num, height).msType;
+        AIMoveStateType stateType = CfgDataCollection.GetAIMoveStateParamCfgData().GetParamWithout(null, entity.intelligent, disSqr, targetArea, height).msType;
 
         AIMoveStateParam ms = CfgDataCollection.GetAIMoveStateParamCfgData().GetParam(stateType);
 
@@ -93,11 +93,11 @@ public class AICaptureFlagState : AIGlobalState
             {
                 if (acc.BattleFlag.flagStatus == BattleFlagStatus.Free)
                 {
-                    float dis2 = Vector3.Distance(acc.transform.position, entity.aiPlaneAction.transform.position);
-                    if (dis2 <= dis)
+                    float flagDis = Vector3.Distance(acc.transform.position, entity.aiPlaneAction.transform.position);
+                    if (flagDis <= dis)
                     {
                         toCaptureFlag = acc;
-                        dis = dis2;
+                        dis = flagDis;
                     }
                 }
             }
