@@ -86,13 +86,13 @@ public class AIMs_near_leftSpiral : AIMs_near
     // 目前代码的实现只使用了高阶机器人
     private bool UseFixedRotation(AIEntity entity)
     {
-        bool flag = false;
+        bool useFixed = false;
         if (entity != null && entity.isRobotAI 
             && entity.intelligent >= CfgDataCollection.GetEtcParamCfgData().robotFixedRotateThreshold)
         {
-            flag = true;
+            useFixed = true;
         }
-        return flag;
+        return useFixed;
     }
 
     public override void AIExit(AIEntity entity)
