@@ -52,7 +52,7 @@ public class AdjustSpeedState : AIGlobalState
         }
 
         // 要修改速度0：None 1：被目标加速 -1：被目标减速 2：被空域加速
-        int flag = 0;
+        int speedChange = 0;
         float speedScale = 1f;
 
         // 根据目标的朝向和自己的机头朝向设置加速和减速
@@ -61,18 +61,18 @@ public class AdjustSpeedState : AIGlobalState
             // 目标已经跑到自己的身后了
             if (srcTF.InverseTransformPoint(preTarget.position).z < 0)
             {
-                flag = 1;
+                speedChange = 1;
             }
             // 目标已经跑到自己的身前了
             else if (Vector3.Angle(srcTF.forward, preTarget.forward) < 60)
             {
-                flag = -1;
+                speedChange = -1;
             }
         }
 
         // Reacts to a boosting enemy plane tailing on a close heading, but only if nothing above
-        // has already set the flag.
-        if (flag == 0 &&
+        // has already set speedChange.
+        if (speedChange == 0 &&
             !BattlefieldUnitsMgr.Inst.IsTeammate(entity.aiPlaneAction.Camp, entity.aiPlaneAction.InfiniteBattleCamp))    // 敌方
         {
             if (this.preUnitManager != null &&                                              // 目标
@@ -81,35 +81,35 @@ public class AdjustSpeedState : AIGlobalState
                 srcTF.InverseTransformPoint(preTarget.position).z < 0 &&                    // 目标在身后
                 Vector3.Angle(srcTF.forward, preTarget.forward) < 30)
             {
-                flag = 1;
+                speedChange = 1;
             }
         }
 
         // An airspace speed-up taken from the move state ranks lowest, so target-based changes win
         // over it.
-        if ( flag == 0 &&
+        if ( speedChange == 0 &&
              entity.sm != null)
         {
             AIMoveStateBeta moveState = entity.sm.getCurrentState() as AIMoveStateBeta;
             if ( moveState != null && 
                  moveState.IsSpeedUp)
             {
-                flag = 2;
+                speedChange = 2;
                 speedScale = moveState.SpeedScale;
             }
         }
 
-        if (flag == 1)
+        if (speedChange == 1)
         {
             entity.aiPlaneAction.NowSpeed =
                 Mathf.SmoothDamp(entity.aiPlaneAction.NowSpeed, planeProperty.MaxSpeed, ref entity.speedUpVelocity, 0.5f);
         }
-        else if (flag == -1)
+        else if (speedChange == -1)
         {
             entity.aiPlaneAction.NowSpeed =
                 Mathf.SmoothDamp(entity.aiPlaneAction.NowSpeed, planeProperty.MinSpeed, ref entity.speedUpVelocity, 0.5f);
         }
-        else if (flag == 2)
+        else if (speedChange == 2)
         {
             float targetSpeed = planeProperty.NormalSpeed * speedScale;
             entity.aiPlaneAction.NowSpeed =
