@@ -63,12 +63,12 @@ namespace Dravinix {
 
         public bool CheckSeasonEnd(bool showTip = false)
         {
-            bool flag = TimeManager.Inst.ServerTimestamp >= SeasonEndTime;
-            if (showTip && flag)
+            bool isEnded = TimeManager.Inst.ServerTimestamp >= SeasonEndTime;
+            if (showTip && isEnded)
             {
                 TipsMgr.Inst.Create("BattlePassEnd_Tip");
             }
-            return flag;
+            return isEnded;
         }
 
         public bool CanAttackOther()
