@@ -101,18 +101,18 @@ namespace Dravinix
                         if (value is Dictionary<string, object> kvs)
                         {
                             var newKv = new Dictionary<int, int>();
-                            foreach (var (key2, value2) in kvs)
+                            foreach (var (taskKey, amount) in kvs)
                             {
                                 try
                                 {
-                                    newKv[int.Parse(key2)] = int.Parse(value2.ToString());
+                                    newKv[int.Parse(taskKey)] = int.Parse(amount.ToString());
                                 }
                                 catch (OverflowException e)
                                 {
                                     // An amount too large for int is clamped to int.MaxValue, so
                                     // it still meets any task threshold instead of aborting the
                                     // load.
-                                    newKv[int.Parse(key2)] = int.MaxValue;
+                                    newKv[int.Parse(taskKey)] = int.MaxValue;
                                 }
                             }
 
@@ -229,8 +229,8 @@ namespace Dravinix
         /// </summary>
         public RewardTaskState GetTaskState(int actIndex, int taskIndex)
         {
-            // Example: val 5 (binary 101) means tasks 0 and 2 are received.
-            if (_taskRcv.TryGetValue(actIndex + 1, out var val) && (val & (1 << taskIndex)) > 0)
+            // Example: rcvMask 5 (binary 101) means tasks 0 and 2 are received.
+            if (_taskRcv.TryGetValue(actIndex + 1, out var rcvMask) && (rcvMask & (1 << taskIndex)) > 0)
             {
                 return RewardTaskState.Received;
             }
@@ -285,8 +285,8 @@ namespace Dravinix
             int rank = data.TryGetInt("Rank");
             // Stored highest-first; null when the response has no "Score" list.
             var scores = data.TryGetList("Score")
-                ?.Select(obj => int.Parse(obj.ToString()))
-                .OrderByDescending(val1 => val1).ToList();
+                ?.Select(entry => int.Parse(entry.ToString()))
+                .OrderByDescending(score => score).ToList();
             _rankRefreshTimeDic[tabIndex] = now;
             _rankDic[tabIndex] = rank;
             _rankScoreDic[tabIndex] = scores;
@@ -329,14 +329,14 @@ namespace Dravinix
                 label = CfgDataCollection.GetAnniversaryRankCfgData().IAP[index].ToString();
             }
 
-            kvs.TryGetValue(label, out var num);
-            return num;
+            kvs.TryGetValue(label, out var buyCount);
+            return buyCount;
         }
 
         public int GetBoxOpenCount(int actIndex)
         {
-            _boxOpenDic.TryGetValue(actIndex + 1, out var num);
-            return num;
+            _boxOpenDic.TryGetValue(actIndex + 1, out var openCount);
+            return openCount;
         }
 
         public int GetRewardNum(int actIndex)
@@ -361,17 +361,17 @@ namespace Dravinix
                 return 0;
             }
 
-            int num = 0;
+            int pickCount = 0;
             var taskList = CfgDataCollection.GetAnniversaryRankCfgData().GetTaskList(activeActIndex);
             for (int i = 0; i < taskList.Count; i++)
             {
                 if (ProfileMgr.AnniversaryRankProfile.GetTaskState(activeActIndex, i) == RewardTaskState.Pick)
                 {
-                    num++;
+                    pickCount++;
                 }
             }
 
-            return num;
+            return pickCount;
         }
 
         public bool HasFreeGift(int actIndex)
@@ -397,7 +397,7 @@ namespace Dravinix
         /// </summary>
         public int GetCanExchangeCount()
         {
-            int num = 0;
+            int exchangeCount = 0;
             var exchangeItems = CfgDataCollection.GetAnniversaryRankCfgData().ExchangeItems;
             for (int i = 0; i < exchangeItems.Count; i++)
             {
@@ -405,11 +405,11 @@ namespace Dravinix
                 int cost = exchangeConfig.Medal;
                 if (Medal >= cost && this.GetExchangeNum(i) < exchangeConfig.Limit)
                 {
-                    num++;
+                    exchangeCount++;
                 }
             }
 
-            return num;
+            return exchangeCount;
         }
     }
 }
