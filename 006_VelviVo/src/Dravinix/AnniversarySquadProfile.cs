@@ -100,16 +100,16 @@ namespace Dravinix
 
         public int GetSquadLevel()
         {
-            int num = 0;
+            int squadLevel = 0;
             var expPerLv = CfgDataCollection.GetAnniversaryManualCfgData().ExpPerLv;
             for (int i = 0; i < MemberList.Count; i++)
             {
                 // Each member adds exp/ExpPerLv + 1. Example: ExpPerLv 100 with members at 250 and
                 // 0 exp gives 3 + 1 = 4.
-                num += MemberList[i].exp / expPerLv + 1;
+                squadLevel += MemberList[i].exp / expPerLv + 1;
             }
 
-            return num;
+            return squadLevel;
         }
 
         public bool IsSquadLock()
