@@ -385,17 +385,17 @@ namespace Dravinix
                 GameObject lightPrefab = Loader.LightLoader(lightPrefabName);
                 if (lightPrefab)
                 {
-                    int num = 1;
+                    int lightCount = 1;
                     string goName = parentTrans.name;
                     if (goName.Length > 2)
                     {
                         // The text after the two-letter prefix is the light count, e.g. "DL3"
-                        // creates three lights. Unparsable text leaves num as 0, so no light is
+                        // creates three lights. Unparsable text leaves lightCount as 0, so no light is
                         // created; a name of exactly two letters keeps one.
-                        int.TryParse(goName.Substring(2), out num);
+                        int.TryParse(goName.Substring(2), out lightCount);
                     }
 
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < lightCount; i++)
                     {
                         GameObject light = Object.Instantiate(lightPrefab, parentTrans);
                         light.transform.localPosition = Vector3.zero;
