@@ -274,15 +274,15 @@ namespace Dravinix
                 CalcPosList.Add(startPos);
                 t = Mathf.Min(t + delta, CalcTime);
                 var endPos = basePos + planeSpeed * t + Vector3.down * CalcGravitySpeedUp * t * t / 2;
-                var obj = GetGameObjectBetweenPoints(startPos, endPos, out var hitPos);
+                var hitObject = GetGameObjectBetweenPoints(startPos, endPos, out var hitPos);
                 // The previous segment is cast again as a second chance at catching a collider
                 // that the current cast missed.
-                if (obj == null && CalcPosList.Count >= 2)
+                if (hitObject == null && CalcPosList.Count >= 2)
                 {
-                    obj = GetGameObjectBetweenPoints(CalcPosList[CalcPosList.Count - 2], startPos, out hitPos);
+                    hitObject = GetGameObjectBetweenPoints(CalcPosList[CalcPosList.Count - 2], startPos, out hitPos);
                 }
                 
-                if (obj != null)
+                if (hitObject != null)
                 {
                     CalcPosList.Add(hitPos);
                     break;
