@@ -88,10 +88,10 @@ namespace Dravinix
                     {
                         // When "tsk" is not a dictionary, a one-element list is accepted and
                         // stored as task index 0. Lists of any other length are ignored.
-                        var list = DataUtil.TryGetList(dicContribution, "tsk");
-                        if (list?.Count == 1)
+                        var taskList = DataUtil.TryGetList(dicContribution, "tsk");
+                        if (taskList?.Count == 1)
                         {
-                            var recordDic = (Dictionary<string, object>)list[0];
+                            var recordDic = (Dictionary<string, object>)taskList[0];
                             var amt = DataUtil.TryGetInt(recordDic, "amt", 0);
                             var rcv = DataUtil.TryGetInt(recordDic, "ct", 0);
                             _contributionTaskRecord.Add(0, (amt, rcv));
@@ -154,14 +154,14 @@ namespace Dravinix
             if (CfgDataCollection.GetChristmasActCfgData().GetActivePeriod() == null)
                 return 0;
             var cfg = CfgDataCollection.GetChristmasActCfgData().LoginRwds;
-            int num = 0;
+            int rewardCount = 0;
             for (int i = 0; i < cfg.Count; i++)
             {
                 if (GetLoginTaskState(i) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num;
+            return rewardCount;
         }
 
         public RewardTaskState GetLoginTaskState(int index)
@@ -243,7 +243,7 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             foreach (var data in cfg.ContributionTasks)
             {
                 // Type 1 tasks are battle tasks and type 2 are special tasks; the two counters
@@ -251,10 +251,10 @@ namespace Dravinix
                 if(data.Type != 1)
                     continue;
                 if(GetContributionTaskState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num;
+            return rewardCount;
         }
         
         public int GetContributionSpecialTaskRewardNum()
@@ -262,16 +262,16 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             foreach (var data in cfg.ContributionTasks)
             {
                 if(data.Type != 2)
                     continue;
                 if(GetContributionTaskState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num;
+            return rewardCount;
         }
         
         public int GetContributionTeamRewardNum()
@@ -279,14 +279,14 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             foreach (var data in cfg.ContributionTeamRewards)
             {
                 if(GetContributionTeamRewardState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num;
+            return rewardCount;
         }
 
         /// <summary>
@@ -334,15 +334,15 @@ namespace Dravinix
         {
             if (!CfgDataCollection.GetChristmasActCfgData().IsActive())
                 return 0;
-            int num = 0;
+            int rewardCount = 0;
             // Counts each layer at most once, even if several of its rewards could be claimed.
             for (int i = 1; i <= 4; i++)
             {
                 if(GetTreeLayerRewardState(i) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num + GetTreeTaskRewardNum(); 
+            return rewardCount + GetTreeTaskRewardNum(); 
         }
         public int GetTreeTaskRewardNum()
         {
@@ -355,14 +355,14 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             // Keys 1 and 2 of TreeTasks hold the daily and the accumulating tree tasks.
             foreach (var data in cfg.TreeTasks[1])
             {
                 if(GetTreeTaskState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
-            return num;
+            return rewardCount;
         }
         
         public int GetTreeAccumulateTaskRewardNum()
@@ -370,13 +370,13 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             foreach (var data in cfg.TreeTasks[2])
             {
                 if(GetTreeTaskState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
-            return num;
+            return rewardCount;
         }
         public int GetExchangeTimes(int idx)
         {
@@ -411,14 +411,14 @@ namespace Dravinix
             var cfg = CfgDataCollection.GetChristmasActCfgData();
             if (!cfg.IsActive())
                 return 0;
-            var num = 0;
+            var rewardCount = 0;
             foreach (var data in cfg.Exchanges)
             {
                 if(GetExchangeState(data) == RewardTaskState.CanReceive)
-                    num++;
+                    rewardCount++;
             }
 
-            return num;
+            return rewardCount;
         }
     }
 }
