@@ -147,7 +147,7 @@ namespace Dravinix
             
             string key = userId.ToString();
             string timeStampKey = requestTime.ToString();
-            int num = 1;
+            int donateCount = 1;
 
             if (_rawData != null)
             {
@@ -174,8 +174,8 @@ namespace Dravinix
                             if (ProfileMgr.BlueprintProfile.SubBlueprint(planeCode, 1))
                             {
                                 stepTwo[planeCode] = int.Parse(stepTwo[planeCode].ToString()) + 1;
-                                DonationNum += num;
-                                TotalDonationNum += num;
+                                DonationNum += donateCount;
+                                TotalDonationNum += donateCount;
                                 return true;
                             }
                         }
@@ -189,8 +189,8 @@ namespace Dravinix
                 _rawData = new Dictionary<string, object>()
                 {
                     {key,new Dictionary<string, object>(){{timeStampKey , new Dictionary<string , object>(){{planeCode,1}}}}},
-                    {"dn", num},
-                    {"tdn", num},
+                    {"dn", donateCount},
+                    {"tdn", donateCount},
                 };
                 return true;
             }
