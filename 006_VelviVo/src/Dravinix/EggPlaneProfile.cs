@@ -199,7 +199,7 @@ namespace Dravinix
             var rank = DataUtil.TryGetInt(result, "Rank");
             // The score list is sorted highest first and is left null when the response has no
             // "Score" list.
-            var ranks = DataUtil.TryGetList(result, "Score")?.Select(obj => int.Parse(obj.ToString())).OrderByDescending(val1 => val1).ToList();
+            var ranks = DataUtil.TryGetList(result, "Score")?.Select(entry => int.Parse(entry.ToString())).OrderByDescending(score => score).ToList();
             _rank = rank;
             _rankScore = ranks;
             return rank;
@@ -260,15 +260,15 @@ namespace Dravinix
         {
             var cfg = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
             if (cfg == null) return 0;
-            var num = 0;
+            var rewardCount = 0;
             for (var i = 0; i < DailyTaskIndexList.Count; i++)
             {
                 if (GetBattleTaskState(i) == RewardTaskState.CanReceive)
                 {
-                    num++;
+                    rewardCount++;
                 }
             }
-            return num;
+            return rewardCount;
         }
 
         public bool HasFreeGift()
@@ -359,13 +359,13 @@ namespace Dravinix
         /// </summary>
         public int GetRewardNum()
         {
-            var num = 0;
+            var rewardCount = 0;
             for (var i = 0; i < 4; i++)
             {
-                num += GetRewardNum(i);
+                rewardCount += GetRewardNum(i);
             }
 
-            return num;
+            return rewardCount;
         }
 
         /// <summary>
@@ -397,16 +397,16 @@ namespace Dravinix
                 return 0;
             }
             var rewardList = cfg.LoginRewards;
-            var num = 0;
+            var rewardCount = 0;
             for (var i = 0; i < rewardList.Count; i++)
             {
                 if (GetLoginRewardState(i) == RewardTaskState.CanReceive)
                 {
-                    num++;
+                    rewardCount++;
                 }
             }
 
-            return num;
+            return rewardCount;
         }
         
         /// <summary>
@@ -461,8 +461,8 @@ namespace Dravinix
         public void LoadEggPlanes(string json)
         {
             EggPlaneList.Clear();
-            if (Dravinix.MiniJSON.Json.Deserialize(json) is List<object> list)
-                foreach (var item in list)
+            if (Dravinix.MiniJSON.Json.Deserialize(json) is List<object> planeCodes)
+                foreach (var item in planeCodes)
                 {
                     EggPlaneList.Add(item.ToString());
                 }
@@ -516,13 +516,13 @@ namespace Dravinix
         
         public bool HasDisplayableEggPlane(string planeCode)
         {
-            var list = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
-            if (list == null)
+            var eggPlaneCfgs = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
+            if (eggPlaneCfgs == null)
                 return false;
             
             var activeEggPlaneConfig = CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig();
             
-            foreach (var cfg in list)
+            foreach (var cfg in eggPlaneCfgs)
             {
                 if (OwnEggPlane(cfg.EggPlaneCode))
                 {
@@ -539,10 +539,10 @@ namespace Dravinix
 
         public bool HasUsableEggPlane(string planeCode)
         {
-            var list = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
-            if (list == null)
+            var eggPlaneCfgs = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
+            if (eggPlaneCfgs == null)
                 return false;
-            foreach (var cfg in list)
+            foreach (var cfg in eggPlaneCfgs)
             {
                 if(CanUseEggPlane(cfg.EggPlaneCode))
                     return true;
@@ -553,10 +553,10 @@ namespace Dravinix
 
         public string GetUsableEggPlane(string planeCode)
         {
-            var list = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
-            if (list == null)
+            var eggPlaneCfgs = CfgDataCollection.GetEggPlaneAttrAddCfgData().GetEggPlaneCodeList(planeCode);
+            if (eggPlaneCfgs == null)
                 return string.Empty;
-            foreach (var cfg in list)
+            foreach (var cfg in eggPlaneCfgs)
             {
                 if(CanUseEggPlane(cfg.EggPlaneCode))
                     return cfg.EggPlaneCode;
