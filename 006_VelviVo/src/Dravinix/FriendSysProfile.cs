@@ -406,9 +406,9 @@ namespace Dravinix
         }
 
 
-        PlayerFriendInfo ExtractInfo(object obj)
+        PlayerFriendInfo ExtractInfo(object entry)
         {
-            var dict = (obj as Dictionary<string, object>);
+            var dict = (entry as Dictionary<string, object>);
             PlayerFriendInfo info = null;
             if (dict != null)
             {
@@ -566,15 +566,15 @@ namespace Dravinix
         /// <returns></returns>
         public int GetAcceptGoldNum()
         {
-            int num = 0;
+            int acceptedCount = 0;
             foreach (var item in acceptGoldDic)
             {
                 if (item.Value == 2)
                 {
-                    num++;
+                    acceptedCount++;
                 }
             }
-            return num;
+            return acceptedCount;
         }
 
         /// <summary>
@@ -594,15 +594,15 @@ namespace Dravinix
         /// </summary>
         public int GetCanReceiveReward()
         {
-            int num = 0;
+            int canReceiveCount = 0;
             foreach (var item in friendList)
             {
                 if (GetAcceptGoldInfo(item.id) == 1)
                 {
-                    num++;
+                    canReceiveCount++;
                 }
             }
-            return num;
+            return canReceiveCount;
         }
 
         /// <summary>
