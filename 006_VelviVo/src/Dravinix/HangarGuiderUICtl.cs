@@ -232,10 +232,10 @@ namespace Dravinix
                 case TutorialStep.TapInfoButton:
 
                     targetUiPath = "PopParent/PopPage_AirbaseRank/ShowTitle/FirstSeason/BtnInfo";
-                    var signPage2 = PageMgr.GetExistedPage<PopPage_AirbaseRank>();
+                    var rankPage = PageMgr.GetExistedPage<PopPage_AirbaseRank>();
                     // The info button moves to a different header when the rank page shows a
                     // previous season's rank.
-                    if (signPage2.ShowRight)
+                    if (rankPage.ShowRight)
                     {
                         targetUiPath = "PopParent/PopPage_AirbaseRank/ShowTitle/HasForwardSeasonRank/BtnInfo";
                     }
@@ -444,8 +444,8 @@ namespace Dravinix
             {
                 if (guiderPage == null)
                 {
-                    var obj = Loader.UIPrefabLoader("Tutorial_ClickItem");
-                    guiderPage = GameObject.Instantiate(obj).GetComponent<Tutorial_ClickItem>();
+                    var clickItemPrefab = Loader.UIPrefabLoader("Tutorial_ClickItem");
+                    guiderPage = GameObject.Instantiate(clickItemPrefab).GetComponent<Tutorial_ClickItem>();
                 }
                 return guiderPage;
             }
