@@ -52,8 +52,8 @@ namespace Dravinix
             for (int i = 0; i < hits.Length; i++)
             {
                 var hit = hits[i];
-                var obj = hit.collider.gameObject.transform;
-                var unitManager = obj.transform.GetComponentInParent<UnitManager>();
+                var hitTransform = hit.collider.gameObject.transform;
+                var unitManager = hitTransform.transform.GetComponentInParent<UnitManager>();
                 // The attacker and same-camp units are skipped. Only one enemy is damaged per
                 // shot.
                 if (unitManager != null && unitManager != attacker && unitManager.Camp != attacker.Camp)
