@@ -532,8 +532,8 @@ namespace Dravinix {
                 // Without animation the loop just stops. With animation it pulses the territory
                 // object, which must exist in regionObjDic.
                 if (!withAni) break;
-                var obj = GetMapCountryObj(ctryData.regionId);
-                obj.PlayTwinkleAni(2, 30);
+                var countryObj = GetMapCountryObj(ctryData.regionId);
+                countryObj.PlayTwinkleAni(2, 30);
                 return;
             }
         }
