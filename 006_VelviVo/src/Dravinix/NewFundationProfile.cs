@@ -44,8 +44,8 @@ namespace Dravinix
             var total = cfg.TaskCnt;
             // A full mask has the low TaskCnt bits set; for 5 rewards, (1 << 5) - 1 = 31 =
             // 0b11111.
-            var flag = (1 << total) -1;
-            return _rcv == flag && _advRcv == flag;
+            var fullMask = (1 << total) -1;
+            return _rcv == fullMask && _advRcv == fullMask;
         }
         
         public int GetRewardCnt()
@@ -64,9 +64,9 @@ namespace Dravinix
 
         public RewardTaskState GetTaskState(int idx,bool isAdv)
         {
-            var flag = 1 << idx;
+            var taskBit = 1 << idx;
             // A set bit means received, whatever the player's level is.
-            if (isAdv && (_advRcv & flag) != 0 || !isAdv && (_rcv & flag) != 0) return RewardTaskState.RewardStateReceived;
+            if (isAdv && (_advRcv & taskBit) != 0 || !isAdv && (_rcv & taskBit) != 0) return RewardTaskState.RewardStateReceived;
             var cfg =  CfgDataCollection.GetNewFundationCfgData();
             var level = cfg.GetTaskTarget(idx);
             var userLevel = Singleton<UserProfile>.Inst.Level;
