@@ -50,10 +50,10 @@ namespace Dravinix
 
         public int GetPartNum(string costType)
         {
-            int num;
-            if (!_partsDic.TryGetValue(costType, out num))
+            int partNum;
+            if (!_partsDic.TryGetValue(costType, out partNum))
                 return 0;
-            return num;
+            return partNum;
         }
 
         private Dictionary<string, int> _partsDic = new Dictionary<string, int>();
