@@ -432,13 +432,13 @@ namespace Dravinix
 					if (taskList is null) continue;
 					foreach (var info in taskList)
 					{
-						var num = this.GetTaskProgress(min, info.CombineId);
+						var progress = this.GetTaskProgress(min, info.CombineId);
 						// For Benefits the unlock day comes from the config's dayIdx. For the
 						// other types it comes from CombineId / 1000, so 2005 unlocks on day 2.
 						var binDay = (PilotAcademyType)min == PilotAcademyType.Benefits ? info.dayIdx : info.CombineId / 1000;
 						// nowDay is 1-based (days after register + 1), which matches the day
 						// numbering used here.
-						if (num >= info.targetAmount && binDay <= nowDay)
+						if (progress >= info.targetAmount && binDay <= nowDay)
 						{
 							count += 1;
 						}
@@ -495,14 +495,14 @@ namespace Dravinix
 			{
 				for (int j = 0; j < 4; j++)
 				{
-					var list = CfgDataCollection.GetPilotAcademyCfgData().GetPilotAcademyInfos(j, i + 1);
-					if (list != null)
+					var dayInfos = CfgDataCollection.GetPilotAcademyCfgData().GetPilotAcademyInfos(j, i + 1);
+					if (dayInfos != null)
 					{
-						foreach (var taskInfo in list)
+						foreach (var taskInfo in dayInfos)
 						{
-							var num = this.GetTaskProgress(j, taskInfo.CombineId);
+							var progress = this.GetTaskProgress(j, taskInfo.CombineId);
 							var binDay = j == 0 ? taskInfo.dayIdx : taskInfo.CombineId / 1000;
-							if (num >= taskInfo.targetAmount && binDay <= nowDay)
+							if (progress >= taskInfo.targetAmount && binDay <= nowDay)
 							{
 								result[0] = i;
 								result[1] = j;
