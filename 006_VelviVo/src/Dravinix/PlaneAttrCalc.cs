@@ -230,7 +230,7 @@ namespace Dravinix
             else if (attrType == PlaneAttrType.SubMoveSpeed)
                 charAffected +=  GetCharAffected(PlaneAttrType.SpBossMove);
 
-            float val = 0;
+            float combinedVal = 0;
             
             // A non-additive egg bonus is a ratio of basic, e.g. basic 200 and 0.1 give +20.
             // Values of 0 or below are added as they are.
@@ -247,133 +247,133 @@ namespace Dravinix
                 case PlaneAttrType.Structure:
                     // The StructureAdd buff scales the whole result by (1 - buff), e.g. 1000 with
                     // 0.2 gives 800.
-                    val = (basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected)) * (1 - (AirBaseBuff?.GetBuffTypeValue(AirBaseBuffType.StructureAdd) ?? 0));
+                    combinedVal = (basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected)) * (1 - (AirBaseBuff?.GetBuffTypeValue(AirBaseBuffType.StructureAdd) ?? 0));
                     break;
                 case PlaneAttrType.Armor:
                     // Level and battle-buff armor are flat additions not scaled by basic.
-                    val = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + planeLevelAddAttr + BattleBufArmorAdd; 
+                    combinedVal = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + planeLevelAddAttr + BattleBufArmorAdd; 
                     break;
                 case PlaneAttrType.BombAttack:
                     // Premium is scaled by basic, while weapon and level bonuses are flat.
-                    val = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + weaponVal + basic*premiumVal + planeLevelAddAttr;
+                    combinedVal = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + weaponVal + basic*premiumVal + planeLevelAddAttr;
                     break;
                 case PlaneAttrType.MissileReload:
-                    val = basic + spec + basic*(techVal + premiumVal + charAffected) + weaponVal;
+                    combinedVal = basic + spec + basic*(techVal + premiumVal + charAffected) + weaponVal;
                     break;
                 case PlaneAttrType.LongReachSpeed:
-                    val = basic + spec + basic*(techVal + charAffected + airBaseBuffAffected) + weaponVal;
+                    combinedVal = basic + spec + basic*(techVal + charAffected + airBaseBuffAffected) + weaponVal;
                     break;
                 case PlaneAttrType.Speed:
-                    val = basic + spec + basic*(techVal + charAffected);
+                    combinedVal = basic + spec + basic*(techVal + charAffected);
                     break;
                 case PlaneAttrType.Energy:
                     // Energy takes every bonus as a flat amount, not as a ratio of basic.
-                    val = basic + spec + techVal + equipVal + charAffected;
+                    combinedVal = basic + spec + techVal + equipVal + charAffected;
                     break;
                 case PlaneAttrType.MoveSpeed:
-                    val = basic + spec + basic*(techVal + charAffected) + weaponVal;
+                    combinedVal = basic + spec + basic*(techVal + charAffected) + weaponVal;
                     break;
                 case PlaneAttrType.BulletSpeed:
-                    val = basic + spec + weaponVal + basic*charAffected;
+                    combinedVal = basic + spec + weaponVal + basic*charAffected;
                     break;
                 case PlaneAttrType.MissileKill:
                     // Weapon-only attributes ignore spec, tech and character values.
-                    val = basic + weaponVal; 
+                    combinedVal = basic + weaponVal; 
                     break;
                 case PlaneAttrType.AuxiliaryFightKill:
-                    val = basic + weaponVal; 
+                    combinedVal = basic + weaponVal; 
                     break;
                 case PlaneAttrType.BigNodeExtraBonus:
-                    val = basic + weaponVal; 
+                    combinedVal = basic + weaponVal; 
                     break; 
                 case PlaneAttrType.BombKillRadius:
-                    val = basic; 
+                    combinedVal = basic; 
                     break;
                 case PlaneAttrType.SubBombAttack:
-                    val = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + weaponVal + basic*premiumVal + planeLevelAddAttr;
+                    combinedVal = basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected) + weaponVal + basic*premiumVal + planeLevelAddAttr;
                     break;
                 case PlaneAttrType.SubBulletKill:
-                    val = basic + spec + basic*(techVal + charAffected) + weaponVal;
+                    combinedVal = basic + spec + basic*(techVal + charAffected) + weaponVal;
                     break;
                 case PlaneAttrType.SubMissileKill:
-                    val = basic + spec + basic*(techVal + charAffected) + weaponVal;
+                    combinedVal = basic + spec + basic*(techVal + charAffected) + weaponVal;
                     break;
                 case PlaneAttrType.SubBulletSpeed:
-                    val = basic + spec + weaponVal + basic*charAffected;
+                    combinedVal = basic + spec + weaponVal + basic*charAffected;
                     break;
                 case PlaneAttrType.SubMoveSpeed:
-                    val = basic + spec + weaponVal + basic*charAffected + basic*techVal;
+                    combinedVal = basic + spec + weaponVal + basic*charAffected + basic*techVal;
                     break;
                 case PlaneAttrType.SubSpeed:
-                    val = basic + spec + basic*charAffected;
+                    combinedVal = basic + spec + basic*charAffected;
                     break;
                 case PlaneAttrType.SmallNodeExtraBonus:
-                    val = basic + weaponVal;
+                    combinedVal = basic + weaponVal;
                     break;
                 case PlaneAttrType.SpStructure:
-                    val = (basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected)) * (1 - (AirBaseBuff?.GetBuffTypeValue(AirBaseBuffType.StructureSpAdd) ?? 0));
+                    combinedVal = (basic + spec + basic*(techVal + equipVal + charAffected + airBaseBuffAffected)) * (1 - (AirBaseBuff?.GetBuffTypeValue(AirBaseBuffType.StructureSpAdd) ?? 0));
                     break;
                 case PlaneAttrType.SpSpeed:
-                    val = basic + spec + basic*(techVal + charAffected);
+                    combinedVal = basic + spec + basic*(techVal + charAffected);
                     break;
                 case PlaneAttrType.SpBulletKill:
-                    val = basic + spec + basic*(techVal + equipVal + charAffected) + BattleBufEnergyAdd;
+                    combinedVal = basic + spec + basic*(techVal + equipVal + charAffected) + BattleBufEnergyAdd;
                     break;
                 case PlaneAttrType.SpBombAttack:
-                    val = basic + spec + basic*(techVal + premiumVal + charAffected + airBaseBuffAffected);
+                    combinedVal = basic + spec + basic*(techVal + premiumVal + charAffected + airBaseBuffAffected);
                     break;
                 case PlaneAttrType.SpCorrectionScore:
                     // Stacks reductions multiplicatively, e.g. 0.1 and 0.2 give 1 - 0.9*0.8 =
                     // 0.28, so separate 0.1+0.2 would not equal the result.
-                    val = 1-(1-basic)*(1-spec)*(1-techVal)*(1-equipVal)*(1-charAffected)*(1-airBaseBuffAffected);
+                    combinedVal = 1-(1-basic)*(1-spec)*(1-techVal)*(1-equipVal)*(1-charAffected)*(1-airBaseBuffAffected);
                     break;
                 case PlaneAttrType.SpDurationAdd:
-                    val = basic + spec + basic*(techVal + equipVal + charAffected);
+                    combinedVal = basic + spec + basic*(techVal + equipVal + charAffected);
                     break;
                 case PlaneAttrType.SpMax:
                     var v = (1 - basic) * (1 - spec) * (1 - techVal) * (1 - equipVal) * (1 - charAffected) * (1 - airBaseBuffAffected);
                     // Clamping the product to 1 keeps the result at or above 0 when negative
                     // inputs push the product above 1.
-                    val = 1 - Mathf.Min(v, 1);
+                    combinedVal = 1 - Mathf.Min(v, 1);
                     break;
                 case PlaneAttrType.SpMax2:
                     var v2 = (1 - basic) * (1 - spec) * (1 - techVal) * (1 - equipVal) * (1 - premiumVal) * (1 - charAffected) * (1 - airBaseBuffAffected);
-                    val = 1 - Mathf.Min(v2, 1);
+                    combinedVal = 1 - Mathf.Min(v2, 1);
                     break;
                 case PlaneAttrType.Sp16Loss:
-                    val = 1-(1-basic)*(1-spec)*(1-techVal)*(1-equipVal)*(1-charAffected);
+                    combinedVal = 1-(1-basic)*(1-spec)*(1-techVal)*(1-equipVal)*(1-charAffected);
                     break;
                 case PlaneAttrType.Sp16Loss2:
-                    val = 1-(1-basic)*(1-spec)*(1-techVal)*(1-charAffected);
+                    combinedVal = 1-(1-basic)*(1-spec)*(1-techVal)*(1-charAffected);
                     break;
                 case PlaneAttrType.SpRecovery:
                     // Only the premium contributes; basic and every other source are ignored.
-                    val = premiumVal;
+                    combinedVal = premiumVal;
                     break;
                 
                 //big节点***********
                 case PlaneAttrType.BigNodeRateW:
                     // The white rate is scaled by character bonus; the other colours take a flat
                     // tech addition.
-                    val = basic + charAffected*basic;
+                    combinedVal = basic + charAffected*basic;
                     break;
                 case PlaneAttrType.BigNodeRateB:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 case PlaneAttrType.BigNodeRateR:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 case PlaneAttrType.BigNodeRateG:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 case PlaneAttrType.BigNodeRateP:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 case PlaneAttrType.BigNodeRateY:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 case PlaneAttrType.BigNodeRateO:
-                    val = basic + techVal;
+                    combinedVal = basic + techVal;
                     break;
                 
                 case PlaneAttrType.Sp20Increase:
@@ -391,32 +391,32 @@ namespace Dravinix
                 case PlaneAttrType.Sp23Increase:
                 case PlaneAttrType.Sp24Increase:
                 case PlaneAttrType.Sp24Decrease:
-                    val = basic + charAffected;
+                    combinedVal = basic + charAffected;
                     break;
                 case PlaneAttrType.Armor18Decrease:
                 case PlaneAttrType.SpBossMove:
                     // These exist only as character bonuses, and they are also folded into the
                     // move speeds above.
-                    val = charAffected;
+                    combinedVal = charAffected;
                     break;
                 
                 case PlaneAttrType.BulletSpeed57:
-                    val = basic + weaponVal + basic*(airBaseBuffAffected + charAffected);
+                    combinedVal = basic + weaponVal + basic*(airBaseBuffAffected + charAffected);
                     break;
                 case PlaneAttrType.BulletSpeed60:
-                    val = basic + weaponVal + airBaseBuffAffected + basic*charAffected;
+                    combinedVal = basic + weaponVal + airBaseBuffAffected + basic*charAffected;
                     break;
                 case PlaneAttrType.BulletSpeed58:
                 case PlaneAttrType.BulletSpeed59:
                 case PlaneAttrType.BulletSpeed61:
-                    val = basic + weaponVal + airBaseBuffAffected;
+                    combinedVal = basic + weaponVal + airBaseBuffAffected;
                     break;
                 default:
-                    val = basic;
+                    combinedVal = basic;
                     break;
             }
 
-            return val + eggPlaneAffected;
+            return combinedVal + eggPlaneAffected;
         }
 
         /// <summary>
@@ -435,10 +435,10 @@ namespace Dravinix
                     if (pt != PlaneScoreType.None)
                     {
                         float fix = PlaneScoreCfgData.GetScoreItem(pt).ScoreFix;
-                        float tmp = Mathf.Pow(GetPlaneScore(pt), fix);
+                        float categoryPower = Mathf.Pow(GetPlaneScore(pt), fix);
                         // A category power of 0 or below restarts the product from the next term
                         // instead of zeroing it.
-                        score = (score > 0 ? (score*tmp) : tmp);
+                        score = (score > 0 ? (score*categoryPower) : categoryPower);
                     }
                 }
                 float planeScoreFix = PlaneEtcInfoCfgData.GetPlaneEtcInfo(_planeCode).ScoreFix;
@@ -466,8 +466,8 @@ namespace Dravinix
                 {
                     // Each extra attribute adds its normalised excess times its weight, e.g.
                     // (150-50)/200*0.4 = 0.2.
-                    float tmp = (cur - item.LowerLimit)/item.UpperLimit * item.Factor;
-                    up += tmp;
+                    float extraTerm = (cur - item.LowerLimit)/item.UpperLimit * item.Factor;
+                    up += extraTerm;
                 }
             }
             // With no core item the base stays 1, so only the extra terms count.
@@ -624,12 +624,12 @@ namespace Dravinix
             if (_charAffecteds == null)
                 return 0;
             
-            float val;
-            if (!_charAffecteds.TryGetValue(attrType, out val))
+            float charAffected;
+            if (!_charAffecteds.TryGetValue(attrType, out charAffected))
             {
                 return 0;
             }
-            return val;
+            return charAffected;
         }
 
         private float GetEggPlaneAffected(PlaneAttrType attrType, out bool isAdd)
@@ -645,10 +645,10 @@ namespace Dravinix
                 return 0;
             }
 
-            var temp = _eggPlaneAttrAdd.AttrAdds[attrType];
+            var attrAdd = _eggPlaneAttrAdd.AttrAdds[attrType];
             // AddType 1 means a flat addition; any other value is a ratio of basic.
-            isAdd = temp.AddType == 1;
-            return temp.AttrVal;
+            isAdd = attrAdd.AddType == 1;
+            return attrAdd.AttrVal;
         }
 
         public float GetEquipVal(PlaneAttrType attrType)
@@ -789,23 +789,23 @@ namespace Dravinix
         /// </summary>
         float GetLevelAddAttr(PlaneAttrType attrType, PlaneUpgradeAttrCfgData planeUpgradeAttrCfgData)
         {
-            float val = 0;
+            float levelAddAttr = 0;
             switch (attrType)
             {
                 case PlaneAttrType.Armor:
-                    val = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
+                    levelAddAttr = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
                     break;
                 case PlaneAttrType.SubBombAttack:
-                    val = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
+                    levelAddAttr = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
                     break;
                 case PlaneAttrType.BombAttack:
-                    val = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
+                    levelAddAttr = planeUpgradeAttrCfgData.GetTotalAddAttr(_planeCategory, attrType, _planeLevel);
                     break;
                 default:
-                    val = 0;
+                    levelAddAttr = 0;
                     break;
             }
-            return val;
+            return levelAddAttr;
         }
     }
 
@@ -851,8 +851,8 @@ namespace Dravinix
                     {
                         curVal = 0;
                     }
-                    float val = proper.GetPropertyValue(techVal);
-                    _attrDic[proper.TpType] = curVal + val;
+                    float propertyVal = proper.GetPropertyValue(techVal);
+                    _attrDic[proper.TpType] = curVal + propertyVal;
                 }
             }
         }
