@@ -43,37 +43,37 @@ namespace Dravinix
             stCnt.Clear();
             devSubCnt.Clear();
 
-            var obj = Json.Deserialize(json) as Dictionary<string, object>;
-            if (obj == null)
+            var profileDict = Json.Deserialize(json) as Dictionary<string, object>;
+            if (profileDict == null)
                 return;
 
             // Each reserved key is removed after it is read, because the final loop treats every
             // remaining key as a plane code with a list value.
-            if (obj.ContainsKey(TmpValueKey))
+            if (profileDict.ContainsKey(TmpValueKey))
             {
-                LoadTmpValue(obj[TmpValueKey] as Dictionary<string, object>);
-                obj.Remove(TmpValueKey);
+                LoadTmpValue(profileDict[TmpValueKey] as Dictionary<string, object>);
+                profileDict.Remove(TmpValueKey);
             }
-            if (obj.ContainsKey(DevCntKey))
+            if (profileDict.ContainsKey(DevCntKey))
             {
-                LoadDevCnt(obj[DevCntKey] as Dictionary<string, object>, devCnt);
-                obj.Remove(DevCntKey);
+                LoadDevCnt(profileDict[DevCntKey] as Dictionary<string, object>, devCnt);
+                profileDict.Remove(DevCntKey);
             }
-            if (obj.ContainsKey(DevSubCntKey))
+            if (profileDict.ContainsKey(DevSubCntKey))
             {
-                LoadDevCnt(obj[DevSubCntKey] as Dictionary<string, object>, devSubCnt);
-                obj.Remove(DevSubCntKey);
+                LoadDevCnt(profileDict[DevSubCntKey] as Dictionary<string, object>, devSubCnt);
+                profileDict.Remove(DevSubCntKey);
             }
-            if (obj.ContainsKey(StrengthenKey))
+            if (profileDict.ContainsKey(StrengthenKey))
             {
-                LoadDevCnt(obj[StrengthenKey] as Dictionary<string, object>, stCnt);
-                obj.Remove(StrengthenKey);
+                LoadDevCnt(profileDict[StrengthenKey] as Dictionary<string, object>, stCnt);
+                profileDict.Remove(StrengthenKey);
             }
 
             // The "alter" entry holds a dictionary rather than a list, so the final loop skips it
             // when it builds pilot groups.
             Alternatives.Clear();
-            var alters = DataUtil.TryGetDictionary(obj, "alter");
+            var alters = DataUtil.TryGetDictionary(profileDict, "alter");
             if (alters != null)
             {
                 foreach (var kvp in alters)
@@ -91,7 +91,7 @@ namespace Dravinix
                     }).ToList();
                 }
             }
-            foreach (var kvp in obj)
+            foreach (var kvp in profileDict)
             {
                 String planeCode = kvp.Key;
                 List<CharacterInfo> characterGroup = new List<CharacterInfo>();
@@ -209,8 +209,8 @@ namespace Dravinix
                 {
                     int sloat = GetSloatIdInDevCnt(currInfo.Key);
                     // Convert.ToInt32 accepts the long or double values the JSON parser returns.
-                    int val = Convert.ToInt32(currInfo.Value);
-                    devInfo.Add(sloat, val);
+                    int slotCnt = Convert.ToInt32(currInfo.Value);
+                    devInfo.Add(sloat, slotCnt);
                 }
 
                 cntDic.Add(planeCode, devInfo);
@@ -228,9 +228,9 @@ namespace Dravinix
             {
                 return 0;
             }
-            int val;
-            dict.TryGetValue(sloat, out val);
-            return val;
+            int devCount;
+            dict.TryGetValue(sloat, out devCount);
+            return devCount;
         }
 
         public int GetDevSubCnt(string planeCode, int sloat)
@@ -241,9 +241,9 @@ namespace Dravinix
             {
                 return 0;
             }
-            int val;
-            dict.TryGetValue(sloat, out val);
-            return val;
+            int devSubCount;
+            dict.TryGetValue(sloat, out devSubCount);
+            return devSubCount;
         }
 
         public int GetStrengthenCnt(string planeCode, int sloat)
@@ -254,9 +254,9 @@ namespace Dravinix
             {
                 return 0;
             }
-            int val;
-            dict.TryGetValue(sloat, out val);
-            return val;
+            int strengthenCount;
+            dict.TryGetValue(sloat, out strengthenCount);
+            return strengthenCount;
         }
 
         /// <summary>
