@@ -61,10 +61,10 @@ namespace Dravinix
             Client.BlockedRequest("GetPlayerInfo", id)
                 .OnRequestSuccess(
                     (task)=>{
-						object obj = task.ContainsKey("#result") ? task["#result"] : null;
-						if (obj != null)
+						object playerInfo = task.ContainsKey("#result") ? task["#result"] : null;
+						if (playerInfo != null)
 						{
-							UpdatePlayerInfo(obj);
+							UpdatePlayerInfo(playerInfo);
 						}
                     });
         }
