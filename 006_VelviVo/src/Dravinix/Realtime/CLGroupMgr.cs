@@ -152,11 +152,11 @@ namespace Dravinix.Realtime
                     }
                     // Every element is cast to Dictionary<string, object>. An element of any other
                     // non-null type throws here and ends the rebuild partway through.
-                    foreach (Dictionary<string, object> obj in groups)
+                    foreach (Dictionary<string, object> groupDict in groups)
                     {
-                        if (obj != null)
+                        if (groupDict != null)
                         {
-                            var group = CLGroup.FromDictionary(obj);
+                            var group = CLGroup.FromDictionary(groupDict);
                             // Add throws on a duplicate id, so a snapshot that repeats an id stops
                             // the loop and leaves the list partly filled.
                             CLGroups.Add(group.Id, group);
@@ -197,8 +197,8 @@ namespace Dravinix.Realtime
                         foreach (var pair in groups)
                         { 
                             var id = pair.Key;
-                            var obj = pair.Value;
-                            if (obj == null)
+                            var groupData = pair.Value;
+                            if (groupData == null)
                             {
                                 CLGroups.Remove(id);
                                 if (currentGroupId == id)
@@ -213,11 +213,11 @@ namespace Dravinix.Realtime
                                     // The existing instance is updated in place, so anything
                                     // holding a reference to it, CurrentCLGroup included, sees the
                                     // new values.
-                                    CLGroups[id].UpdateFrom((Dictionary<string, object>) obj);
+                                    CLGroups[id].UpdateFrom((Dictionary<string, object>) groupData);
                                 }
                                 else
                                 {
-                                    CLGroups.Add(id, CLGroup.FromDictionary((Dictionary<string, object>) obj));
+                                    CLGroups.Add(id, CLGroup.FromDictionary((Dictionary<string, object>) groupData));
                                 }
                                 AddUserNameAndAvatar2Cache(CLGroups[id]);
                                 if (currentGroupId == CLGroups[id].Id)
