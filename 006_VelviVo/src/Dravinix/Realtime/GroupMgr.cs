@@ -129,13 +129,13 @@ namespace Dravinix.Realtime
             {
                 if (CurrentGroup != null && OnChatEvent != null)
                 {
-                    Dictionary<string, object> dict2 = dict["group"] as Dictionary<string, object>;
-                    if (dict2 != null)
+                    Dictionary<string, object> groupDict = dict["group"] as Dictionary<string, object>;
+                    if (groupDict != null)
                     {
-                        Dictionary<string, object> dictionary = dict2["chat"] as Dictionary<string, object>;
-                        if (dictionary != null)
+                        Dictionary<string, object> chatDict = groupDict["chat"] as Dictionary<string, object>;
+                        if (chatDict != null)
                         {
-                            OnChatEvent(dictionary.ContainsKey("n") ? ((string)dictionary["n"]) : null, (string)dictionary["c"]);
+                            OnChatEvent(chatDict.ContainsKey("n") ? ((string)chatDict["n"]) : null, (string)chatDict["c"]);
                         }
                     }
                 }
@@ -994,7 +994,7 @@ namespace Dravinix.Realtime
 
         /// <summary>
         /// The cooldown is 10 seconds of unscaled time per group, and it is reset when the group Id
-        /// changes. For example, 3.2 s after a tip temp is 3.2, so cd is ceil(6.8) = 7 and the
+        /// changes. For example, 3.2 s after a tip elapsed is 3.2, so cd is ceil(6.8) = 7 and the
         /// method returns false.
         /// </summary>
         public bool CanSendReadyTip(out int cd)
@@ -1005,9 +1005,9 @@ namespace Dravinix.Realtime
                 _readyTipTime = 0;
             }
 
-            var temp = Time.unscaledTime - _readyTipTime;
-            cd = Mathf.CeilToInt(10 - temp);
-            return temp > 10;
+            var elapsed = Time.unscaledTime - _readyTipTime;
+            cd = Mathf.CeilToInt(10 - elapsed);
+            return elapsed > 10;
         }
     }
 }
