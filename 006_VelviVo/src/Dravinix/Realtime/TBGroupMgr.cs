@@ -75,8 +75,8 @@ namespace Dravinix.Realtime
 
                     // A rejoin is tried first; only if it fails is a join-or-create tried for the
                     // same room id with the group's room data.
-                    bool flag = await PhotonClient.ConnectToPhotonAndRejoinRoomAsync(group.PhotonAddress, PhotonHelper.Port, group.RoomId, false);
-                    if (!flag)
+                    bool rejoined = await PhotonClient.ConnectToPhotonAndRejoinRoomAsync(group.PhotonAddress, PhotonHelper.Port, group.RoomId, false);
+                    if (!rejoined)
                     {
                         bool result = await PhotonHelper.JoinOrCreateRoom(group.PhotonAddress, group.RoomId, group.RoomData,
                                           true);
@@ -92,7 +92,7 @@ namespace Dravinix.Realtime
                         return result;
                     }
 
-                    return flag;
+                    return rejoined;
                 }
             }
 
