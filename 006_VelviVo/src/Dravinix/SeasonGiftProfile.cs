@@ -100,16 +100,16 @@ namespace Dravinix
             {
                 return 0;
             }
-            int num = 0;
+            int rewardCount = 0;
             foreach (var tsk in cfgData.GetExchangeItems(Id))
             {
                 if(GetExchangeState(tsk) == RewardTaskState.Done)
                 {
-                    num++;
+                    rewardCount++;
                 }
             }
 
-            return num;
+            return rewardCount;
         }
 
         public int GetRewardNum()
@@ -119,7 +119,7 @@ namespace Dravinix
             {
                 return 0;
             }
-            int num = 0;
+            int rewardCount = 0;
             var tasks = cfgData.GetTasks(Id);
             if(tasks != null)
             {
@@ -127,12 +127,12 @@ namespace Dravinix
                 {
                     if (GetTaskState(tsk) == RewardTaskState.Done)
                     {
-                        num++;
+                        rewardCount++;
                     }
                 }
             }
 
-            return num + GetExchangeRewardNum();
+            return rewardCount + GetExchangeRewardNum();
         }
 
         public bool IsActEnd()
