@@ -92,16 +92,16 @@ namespace Dravinix
 				return 0;
 
 			var rewards = cfg.LoginRwds;
-			var num = 0;
+			var rewardCount = 0;
 			for (int i = 0; i < rewards.Count; ++i)
 			{
 				if (GetLoginTaskState(i) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 			}
 
-			return num;
+			return rewardCount;
 		}
 
 		/// <summary>
@@ -189,16 +189,16 @@ namespace Dravinix
 				return 0;
 
 			var taskData = cfg.TurntableTasks;
-			var num = 0;
+			var rewardCount = 0;
 			foreach (var item in taskData)
 			{
 				if (GetTurntableTaskState(item) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 			}
 
-			return num;
+			return rewardCount;
 		}
 
 		public int GetTurntableRewardNum()
@@ -279,16 +279,16 @@ namespace Dravinix
 				return 0;
 
 			var items = cfg.FireworkTasks;
-			var num = 0;
+			var rewardCount = 0;
 			foreach (var item in items)
 			{
 				if (GetFireworkTaskState(item) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 			}
 
-			return num;
+			return rewardCount;
 		}
 
 		public int GetFireworkRewardNum()
@@ -298,23 +298,23 @@ namespace Dravinix
 				return 0;
 
 			var rewards = cfg.FireworkRewardData;
-			var num = 0;
+			var rewardCount = 0;
 			// Each score tier can add up to two: one for the free track and one for the advanced
 			// track.
 			foreach (var item in rewards)
 			{
 				if (GetFireworkRewardState(item.Index, false) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 
 				if (GetFireworkRewardState(item.Index, true) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 			}
 
-			return num + GetFireworkTaskRewardNum();
+			return rewardCount + GetFireworkTaskRewardNum();
 		}
 
 		/// <summary>
@@ -366,16 +366,16 @@ namespace Dravinix
 				return 0;
 
 			var data = cfg.Exchanges;
-			var num = 0;
+			var rewardCount = 0;
 			foreach (var item in data)
 			{
 				if (GetExchangeState(item) == RewardTaskState.LEFT)
 				{
-					++num;
+					++rewardCount;
 				}
 			}
 
-			return num;
+			return rewardCount;
 		}
 	}
 }
