@@ -143,8 +143,8 @@ namespace Dravinix
             {
                 if (guiderPage == null)
                 {
-                    var obj = Loader.UIPrefabLoader("Tutorial_ClickItem");
-                    guiderPage = Instantiate(obj).GetComponent<Tutorial_ClickItem>();
+                    var clickItemPrefab = Loader.UIPrefabLoader("Tutorial_ClickItem");
+                    guiderPage = Instantiate(clickItemPrefab).GetComponent<Tutorial_ClickItem>();
                 }
                 return guiderPage;
             }
