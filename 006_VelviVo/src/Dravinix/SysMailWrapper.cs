@@ -97,10 +97,10 @@ namespace Dravinix
                         int avaName = originAva - 201;
                         return LanguageManager.GetValue($"MC_{key}", avaName, LocalizeUtils.GetAvatarName(originAvaStr));
                     case "AceAcademy":
-                        string num = DataUtil.TryGetString(wrappedDic, "data");
-                         return LanguageManager.GetValue($"MC_{key}",LocalizeUtils.FormatStringHighlight(num, "#23397E"));
+                        string highlightText = DataUtil.TryGetString(wrappedDic, "data");
+                         return LanguageManager.GetValue($"MC_{key}",LocalizeUtils.FormatStringHighlight(highlightText, "#23397E"));
                     case "ChampionCup":
-                        int seasonId1 = DataUtil.TryGetInt(wrappedDic, "seasonId");
+                        int cupSeasonId = DataUtil.TryGetInt(wrappedDic, "seasonId");
                         int group8to4 = DataUtil.TryGetInt(wrappedDic, "group8to4");
                         int group4to2 = DataUtil.TryGetInt(wrappedDic, "group4to2");
                         int final8to4 = DataUtil.TryGetInt(wrappedDic, "final8to4");
@@ -108,7 +108,7 @@ namespace Dravinix
                         int final2to1 = DataUtil.TryGetInt(wrappedDic, "final2to1");
                         // Each stage field is a timestamp converted to local time; a missing field
                         // reads as the default int and still formats as a date.
-                        return LanguageManager.GetValue($"MC_{key}", seasonId1,
+                        return LanguageManager.GetValue($"MC_{key}", cupSeasonId,
                             TimeUtil.TimestampToLocalTime(group8to4).ToString("yyyy-MM-dd HH:mm:ss"),
                             TimeUtil.TimestampToLocalTime(group4to2).ToString("yyyy-MM-dd HH:mm:ss"),
                             TimeUtil.TimestampToLocalTime(final8to4).ToString("yyyy-MM-dd HH:mm:ss"),
@@ -132,14 +132,14 @@ namespace Dravinix
                         string category = DataUtil.TryGetString(wrappedDic, "cat", "");
                         return LanguageManager.GetValue($"MC_{key}", category, rank);
                     case "AnniversaryChallenge":
-                        int rank1 = DataUtil.TryGetInt(wrappedDic, "rank", 0);
-                        int category1 = DataUtil.TryGetInt(wrappedDic, "act", 0);
+                        int challengeRank = DataUtil.TryGetInt(wrappedDic, "rank", 0);
+                        int actIdx = DataUtil.TryGetInt(wrappedDic, "act", 0);
                         // Same +7 shift as the title, so title and body show the same day number.
                         int days = DataUtil.TryGetInt(wrappedDic, "id", 1) +7;
                         string actKey;
                         // act 0, 1 and 2 name the C, B and A ranking; any other value, including
                         // negatives, falls to the S ranking.
-                        switch (category1)
+                        switch (actIdx)
                         {
                             case 0:
                                 actKey = "ClassCKillsRanking";
@@ -154,12 +154,12 @@ namespace Dravinix
                                 actKey = "ClassSKillsRanking" ;
                                 break;
                         }
-                        return LanguageManager.GetValue("MC_" + key, days, LanguageManager.GetValue(actKey), rank1);
+                        return LanguageManager.GetValue("MC_" + key, days, LanguageManager.GetValue(actKey), challengeRank);
                     case "AirbaseBattleReward":
                     case "EggPlaneRank":
                     case "ContributionReward":
-                        int rank11 = DataUtil.TryGetInt(wrappedDic, "rank", 0);
-                        return LanguageManager.GetValue($"MC_{key}", rank11);
+                        int rewardRank = DataUtil.TryGetInt(wrappedDic, "rank", 0);
+                        return LanguageManager.GetValue($"MC_{key}", rewardRank);
                     case "EmojiExpired":
                         string emojiId = DataUtil.TryGetString(wrappedDic, "data", "");
                         return LanguageManager.GetValue($"MC_{key}", LocalizeUtils.GetEmojiName(emojiId));
@@ -209,13 +209,13 @@ namespace Dravinix
                     GameAnalysis.GA_RankCompetitionMail(DataUtil.TryGetString(wrappedDic, "cat", ""), DataUtil.TryGetInt(wrappedDic, "r"));
                     break;
                 case "AnniversaryChallenge":
-                    var rank1 = DataUtil.TryGetInt(wrappedDic, "rank", 0);
-                    var category1 = DataUtil.TryGetInt(wrappedDic, "act", 0);
+                    var challengeRank = DataUtil.TryGetInt(wrappedDic, "rank", 0);
+                    var actIdx = DataUtil.TryGetInt(wrappedDic, "act", 0);
                     // Keep the +7 shift and the letter mapping below in step with GetMailContent
                     // so analytics match what the player saw.
                     var days = DataUtil.TryGetInt(wrappedDic, "id", 1) + 7;
                     string id;
-                    switch (category1)
+                    switch (actIdx)
                     {
                         case 0:
                             id = "C";
@@ -230,7 +230,7 @@ namespace Dravinix
                             id = "S";
                             break;
                     }
-                    GameAnalysis.GA_AnniversaryMail(days,id, rank1);
+                    GameAnalysis.GA_AnniversaryMail(days,id, challengeRank);
                     break;
                 case "EggPlaneRank":
                     // Rank events for these three keys fire only when the mail carries an
