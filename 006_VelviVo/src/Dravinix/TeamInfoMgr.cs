@@ -23,10 +23,10 @@ namespace Dravinix
                     (task) =>{
                     	// A null result means the guild no longer exists, and a tip is shown
                     	// instead.
-                    	object obj = task.ContainsKey("#result") ? task["#result"] : null;
-                    	if (obj != null)
+                    	object teamInfo = task.ContainsKey("#result") ? task["#result"] : null;
+                    	if (teamInfo != null)
                     	{
-                    		UpdateTeamInfo(obj);
+                    		UpdateTeamInfo(teamInfo);
                     	}
                     	else
                     	{
