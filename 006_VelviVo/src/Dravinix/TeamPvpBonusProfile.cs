@@ -89,14 +89,14 @@ namespace Dravinix
                     UnityEngine.Debug.LogWarning(" 奖励数据格式不对" + e);
                 }
 
-                var obj = data.TryGetDictionary("players");
-                if (obj != null)
+                var players = data.TryGetDictionary("players");
+                if (players != null)
                 {
-                    foreach (System.Collections.Generic.KeyValuePair<string, object> i in obj)
+                    foreach (System.Collections.Generic.KeyValuePair<string, object> playerKills in players)
                     {
                         // Kill counts are keyed by player id; a non-numeric entry throws and stops
                         // the rest of the load.
-                        teamMemberKills[int.Parse(i.Key)] = int.Parse(i.Value.ToString());
+                        teamMemberKills[int.Parse(playerKills.Key)] = int.Parse(playerKills.Value.ToString());
                     }
                 }
             }
