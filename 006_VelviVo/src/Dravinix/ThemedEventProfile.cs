@@ -93,11 +93,11 @@ namespace Dravinix
             if (result.Success)
             {
                 var rank = DataUtil.TryGetInt(result, "Rank");
-                var list = DataUtil.TryGetList(result, "Score");
+                var scoreEntries = DataUtil.TryGetList(result, "Score");
                 _rankScore.Clear();
                 // Each entry is read as a two-element list; a shorter entry or a non-numeric value
                 // throws and stops the loop with the cache partly filled.
-                foreach (List<object> item in list)
+                foreach (List<object> item in scoreEntries)
                 {
                     _rankScore.Add(new [] {
                         int.Parse(item[0].ToString()),
@@ -140,16 +140,16 @@ namespace Dravinix
             }
 
             var cfgs = period.LoginRwds;
-            int num = 0;
+            int rewardCount = 0;
             for (int i = 0; i < cfgs.Count; i++)
             {
                 if (GetLoginTaskState(i) == RewardTaskState.STATE_IN_PROGRESS)
                 {
-                    num++;
+                    rewardCount++;
                 }
             }
 
-            return num;
+            return rewardCount;
         }
         
         public RewardTaskState GetLoginTaskState(int index)
@@ -311,7 +311,7 @@ namespace Dravinix
         public int GetReceivableTaskNum()
         {
             var period = CfgDataCollection.GetThemedEventCfgData().GetActivePeriod();
-            int num = 0;
+            int taskCount = 0;
             for (int i = 0; i < TaskList.Count; i++)
             {
                 // TaskList holds config keys for the period; position i lines up with _taskRecList
@@ -319,11 +319,11 @@ namespace Dravinix
                 var cfg = period.Tasks[TaskList[i]];
                 if (ProfileMgr.ThemedEventProfile.GetTaskState(i, cfg.Amount, cfg.Id) == RewardTaskState.STATE_IN_PROGRESS)
                 {
-                    num++;
+                    taskCount++;
                 }
             }
 
-            return num;
+            return taskCount;
         }
         
         public int GetExchangeTimes(int idx)
@@ -352,7 +352,7 @@ namespace Dravinix
             }
             
             var exchanges = period.Exchanges;
-            int num = 0;
+            int exchangeCount = 0;
             for (int i = 0; i < exchanges.Count; i++)
             {
                 var data = exchanges[i];
@@ -371,11 +371,11 @@ namespace Dravinix
                     }
                     if (ok)
                     {
-                        num ++;
+                        exchangeCount ++;
                     }
                 }
             }
-            return num;
+            return exchangeCount;
         }
 
         /// <summary>
