@@ -79,16 +79,16 @@ namespace Dravinix
                 return 0;
             }
 
-            int num = 0;
+            int rewardCount = 0;
             for (int i = 0; i < period.RewardList.Count; i++)
             {
                 if (GetReceiveState(i) == RewardTaskState.STATE_IN_PROGRESS)
                 {
-                    num++;
+                    rewardCount++;
                 }
             }
 
-            return num;
+            return rewardCount;
         }
 
         public bool IsAllReceived()
