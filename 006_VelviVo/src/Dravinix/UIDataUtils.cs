@@ -626,9 +626,9 @@ namespace Dravinix
 
             string year = time.Substring(0, 4);
             string month = time.Substring(5, 2);
-            int num = Convert.ToInt32(time.Substring(8, 2));
+            int day = Convert.ToInt32(time.Substring(8, 2));
 
-            return num == 16
+            return day == 16
                 ? global::LanguageManager.GetValue("SecondHalfSeasonList", year, month, rankKey)
                 : global::LanguageManager.GetValue("FirstHalfSeasonList", year, month, rankKey);
         }
@@ -655,14 +655,14 @@ namespace Dravinix
                 {
                     if (args[i + 1] is int)
                     {
-                        var temp = (int)args[i + 1];
-                        args[i + 1] = (float)temp;
+                        var intVal = (int)args[i + 1];
+                        args[i + 1] = (float)intVal;
                     }
 
                     if (args[i + 1] is double)
                     {
-                        var temp = (double)args[i + 1];
-                        args[i + 1] = (float)temp;
+                        var doubleVal = (double)args[i + 1];
+                        args[i + 1] = (float)doubleVal;
                     }
                 }
 
@@ -1697,15 +1697,15 @@ namespace Dravinix
         {
             //charFullTypeId + Des || charFullTypeId + Des_self
             var key = charFullTypeId + "_Des";
-            var key2 = charFullTypeId + "_Des_Self";
+            var selfKey = charFullTypeId + "_Des_Self";
 
             if (global::LanguageManager.ContainsKey(key))
             {
                 return global::LanguageManager.GetValue(key);
             }
-            else if (global::LanguageManager.ContainsKey(key2))
+            else if (global::LanguageManager.ContainsKey(selfKey))
             {
-                return global::LanguageManager.GetValue(key2);
+                return global::LanguageManager.GetValue(selfKey);
             }
 
             key = CfgDataCollection.GetPlaneCharacterCfgData().GetTypeIdByFullTypeId(charFullTypeId) + "_Des";
@@ -1769,24 +1769,24 @@ namespace Dravinix
 
         /// <summary>
         /// Shows one coloured quality, or "first~last" when the list has several entries. An empty
-        /// list throws on list[0], and a quality missing from charQualityColorDict throws as well.
+        /// list throws on qualities[0], and a quality missing from charQualityColorDict throws as well.
         /// </summary>
         public static string GetPlaneCharSubSloatItemTips(PlaneCategory planeCategory)
         {
             string ret = "";
-            var list = CfgDataCollection.GetPlaneCharacterMiscCfgData().GetPlaneCharQualities(planeCategory);
-            var cnt = list.Count;
+            var qualities = CfgDataCollection.GetPlaneCharacterMiscCfgData().GetPlaneCharQualities(planeCategory);
+            var cnt = qualities.Count;
             if (cnt == 1)
             {
                 ret = string.Format("<color={0}>{1}</color>",
-                    charQualityColorDict[list[0]], list[0]);
+                    charQualityColorDict[qualities[0]], qualities[0]);
             }
             else
             {
                 var charQ0 = string.Format("<color={0}>{1}</color>",
-                    charQualityColorDict[list[0]], list[0]);
+                    charQualityColorDict[qualities[0]], qualities[0]);
                 var charQe = string.Format("<color={0}>{1}</color>",
-                    charQualityColorDict[list[cnt - 1]], list[cnt - 1]);
+                    charQualityColorDict[qualities[cnt - 1]], qualities[cnt - 1]);
                 ret = charQ0 + "~" + charQe;
             }
 
