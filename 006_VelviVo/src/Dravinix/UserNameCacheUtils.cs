@@ -33,12 +33,12 @@ namespace Dravinix
 				Client.Request("GameLogic:AsyncUserName", new List<int>
 				{
 					playerId
-				}).OnRequestSuccess(t =>
+				}).OnRequestSuccess(reply =>
 				{
-					object obj;
-					if(t.TryGetValue("infos", out obj))
+					object infos;
+					if(reply.TryGetValue("infos", out infos))
 					{
-						LoadNames(obj as List<object>);
+						LoadNames(infos as List<object>);
 					}
 					if (cbk != null)
 						cbk(_dictionary.ContainsKey(playerId) ? _dictionary[playerId] : "");
@@ -56,12 +56,12 @@ namespace Dravinix
 			Client.Request("GameLogic:AsyncUserName", new[]
 			{
 				playerIds
-			}).OnRequestSuccess(t =>
+			}).OnRequestSuccess(reply =>
 			{
-				object obj;
-				if(t.TryGetValue("infos", out obj))
+				object infos;
+				if(reply.TryGetValue("infos", out infos))
 				{
-					LoadNames(obj as List<object>);
+					LoadNames(infos as List<object>);
 				}
 			});
 		}
