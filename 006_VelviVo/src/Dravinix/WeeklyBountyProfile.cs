@@ -53,16 +53,16 @@ namespace Dravinix
             WeeklyBountyCfgData cfg = CfgDataCollection.GetWeeklyBountyCfgData();
             if (!cfg.IsActive())
                 return 0;
-            int num = 0;
+            int rewardCount = 0;
             if (null != cfg.GetTasks(Id))
             {
                 foreach (var item in cfg.GetTasks(Id))
                 {
                     if (GetTaskState(item) == RewardTaskState.UnReceived)
-                        num++;
+                        rewardCount++;
                 }
             }
-            return num;
+            return rewardCount;
         }
     }
 }
