@@ -644,19 +644,19 @@ namespace GA
             var detail = GAHelper.GetGameModeName(gameMode);
             Consume(cost, "限时付费活动报名_" + detail);
 
-            // num is the current period number; _ receives a value this method does not use.
-            int num;
+            // periodNum is the current period number; _ receives a value this method does not use.
+            int periodNum;
             double _;
             var now = TimeManager.Inst.ClientTrustyNowTime;
             // Counts a player once per effective period per mode: the period number is saved in
             // prefs and the participation event is sent only when it changes.
-            if (CfgDataCollection.GetLimitedTimeActivityCfgData().CalcPeriodStatus(now, gameMode, out num, out _) == PeriodStatus.Effective)
+            if (CfgDataCollection.GetLimitedTimeActivityCfgData().CalcPeriodStatus(now, gameMode, out periodNum, out _) == PeriodStatus.Effective)
             {
-                if (num > 0)
+                if (periodNum > 0)
                 {
                     var prefKey = "GA_JoinLTA_" + gameMode.ToString();
                     var savedDate = ProfileMgr.LocalUserProfile.Prefs.GetString(prefKey);
-                    var date = num.ToString();
+                    var date = periodNum.ToString();
                     if (savedDate != date)
                     {
                         ProfileMgr.LocalUserProfile.Prefs.SetString(prefKey, date);
@@ -1361,17 +1361,16 @@ namespace GA
 
                     for (int i = 0; i < iCount; i++)
                     {
-                        var tmp = charList[i];
-                        var charType = (tmp.CharFullTypeId == "0") ? "无" : Dravinix.UIDataUtils.GetPlaneCharName(tmp.CharFullTypeId);
-                        var tmpCharIdx = (i == 0) ? "专属特性" : string.Format("附属特性{0}", i);
-                        var charIdx = tmpCharIdx;
+                        var charInfo = charList[i];
+                        var charType = (charInfo.CharFullTypeId == "0") ? "无" : Dravinix.UIDataUtils.GetPlaneCharName(charInfo.CharFullTypeId);
+                        var charIdx = (i == 0) ? "专属特性" : string.Format("附属特性{0}", i);
 
                         // Only planes of category 3 and above are reported; lower categories loop
                         // without sending anything.
                         if ((int)catogery >= 3)
                         {
                             var eventNmae = "冠军杯总决赛飞机使用情况";
-                            var parameters = new Dictionary<string, object>() { { catoStr, string.Format("{0}-{1}-{2}", charIdx, charType, tmp.CharLevel) } };
+                            var parameters = new Dictionary<string, object>() { { catoStr, string.Format("{0}-{1}-{2}", charIdx, charType, charInfo.CharLevel) } };
                             OnEvent(eventNmae, parameters);
                         }
                     }
@@ -1385,7 +1384,7 @@ namespace GA
                     }
                     var destroyListRaw = DataUtil.TryGetList(miscBattleData, "destroyFacilityIds");
                     // Every id must parse as an int or the Select throws.
-                    var destroyList = destroyListRaw?.Select(obj => int.Parse(obj.ToString())).ToList();
+                    var destroyList = destroyListRaw?.Select(rawId => int.Parse(rawId.ToString())).ToList();
                     GA_AirbaseAttackFacilities(destroyList);
                     break;
                 default:
@@ -1626,10 +1625,10 @@ namespace GA
             var savedDate = ProfileMgr.LocalUserProfile.Prefs.GetString(prefKey);
             var now = TimeManager.Inst.ClientTrustyNowTime;
             var colSatoCfgData = CfgDataCollection.GetColSatoCfgData();
-            int tmp;
+            int restTime;
             // A daily id above zero means the event is open. Saved key is week start plus daily
             // id, so each opening counts once per player.
-            var dailyId = colSatoCfgData.CalcOpenStatus(now, out tmp);
+            var dailyId = colSatoCfgData.CalcOpenStatus(now, out restTime);
             if (dailyId > 0)
             {
                 var date = TimeManager.Inst.ClientWeekFirstDay.ToString("yyyy-MM-dd") + "_" + dailyId.ToString();
@@ -1649,8 +1648,8 @@ namespace GA
             var savedDate = ProfileMgr.LocalUserProfile.Prefs.GetString(prefKey);
             var now = TimeManager.Inst.ClientTrustyNowTime;
             var victorCfgData = CfgDataCollection.GetLtGenVictorCfgData();
-            int tmp;
-            var dailyId = victorCfgData.CalcOpenStatus(now, out tmp);
+            int restTime;
+            var dailyId = victorCfgData.CalcOpenStatus(now, out restTime);
             if (dailyId > 0)
             {
                 var date = TimeManager.Inst.ClientWeekFirstDay.ToString("yyyy-MM-dd") + "_" + dailyId.ToString();
