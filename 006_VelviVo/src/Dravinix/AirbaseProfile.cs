@@ -1656,14 +1656,14 @@ namespace Dravinix
             long finalTime = CanBeFoundTime;
             foreach (var kv in BattleTimeInfoDt)
             {
-                long t = kv.Key;
-                if (now - t < AIAttackInterval)
+                long battleTime = kv.Key;
+                if (now - battleTime < AIAttackInterval)
                 {
                     return;
                 }
-                if (t > finalTime)
+                if (battleTime > finalTime)
                 {
-                    finalTime = t;
+                    finalTime = battleTime;
                 }
             }
             long time = finalTime + AIAttackInterval;
