@@ -24,10 +24,10 @@ namespace Dravinix
                 repositoryDic.Remove("Level");
                 foreach (var kv in repositoryDic)
                 {
-                    int c;
+                    int partNum;
                     // Non-integer values are skipped without any error.
-                    if (int.TryParse(kv.Value.ToString(), out c))
-                        _partsDic[kv.Key] = c;
+                    if (int.TryParse(kv.Value.ToString(), out partNum))
+                        _partsDic[kv.Key] = partNum;
                 }
             }
         }
