@@ -95,9 +95,9 @@ namespace GameController
                 if (curWaveData.bossID > 0)
                 {
                     string modeName = LanguageManager.GetValue("DrGhost");
-                    string value = LanguageManager.GetValue("BossComing", modeName);
+                    string bossComingText = LanguageManager.GetValue("BossComing", modeName);
                     string waveString = string.Format("{0} {1}", LanguageManager.GetValue("Wave"), currentWave);
-                    BattlefieldMsgNotifier.Inst.ShowGameInfoUseGameModeRes(waveString, value);
+                    BattlefieldMsgNotifier.Inst.ShowGameInfoUseGameModeRes(waveString, bossComingText);
                 }
                 else
                 {
@@ -122,7 +122,7 @@ namespace GameController
         /// </summary>
         void CreateAI()
         {
-            int num = 0;
+            int spawnedCount = 0;
             //新波次应该产生的敌机
             AiWave curWave = curWaveData.wave;
             for (int index = 0; index < curWave.unitList.Count; index++)
@@ -134,11 +134,11 @@ namespace GameController
                     unitPos.camp = Camp.Red;
                     unitPos.position = CfgDataCollection.GetBirthPointCfgData().GetAIPoint(
                         MonoSingleton<BattlefieldUnitsMgr>.Inst.PlayerPosition,
-                        GameMode, terrain, num + 1);
+                        GameMode, terrain, spawnedCount + 1);
                     // Each aircraft is turned to face the player's position at spawn time.
                     unitPos.angle = Quaternion.LookRotation(MonoSingleton<BattlefieldUnitsMgr>.Inst.PlayerPosition - unitPos.position).eulerAngles;
                     Game.CloudContainer.CreateUnit(unitPos);
-                    num++;
+                    spawnedCount++;
                 }
             }
 
@@ -161,9 +161,9 @@ namespace GameController
                 Game.CloudContainer.CreateUnit(unitPos);
                 Invoke("ShowBossDialog", 1);
             }
-            // num counts only regular aircraft, so a boss-only wave also takes this path;
+            // spawnedCount counts only regular aircraft, so a boss-only wave also takes this path;
             // WaveCompleteOrMissionFinish advances only when no enemy is left.
-            if (num == 0)
+            if (spawnedCount == 0)
             {
                 Debug.LogWarning("DrGhost " + curWaveData.waveIndex + "  did not config NPC!");
                 WaveCompleteOrMissionFinish();
