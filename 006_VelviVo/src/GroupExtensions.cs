@@ -15,19 +15,18 @@ public static class GroupExtensions
 
         if (!dic.ContainsKey(key)) return defaultValue;
 
-        var obj = dic[key];
+        var storedValue = dic[key];
 
-        if (obj is string)
+        if (storedValue is string)
         {
             // Parsing is only attempted for an exact, case-sensitive member name, so Enum.Parse
             // cannot throw here.
-            if (!((string[])Enum.GetNames(typeof(T))).Contains(obj)) return defaultValue; //如果一个枚举体里不包含这个字符串，证明指定名称并不存在
-            object result = Enum.Parse(typeof(T), obj.ToString());
-            return (T)result;
+            if (!Enum.GetNames(typeof(T)).Contains(storedValue)) return defaultValue; //如果一个枚举体里不包含这个字符串，证明指定名称并不存在
+            return (T)Enum.Parse(typeof(T), storedValue.ToString());
         }
-        else if (obj is int || obj is uint || obj is byte || obj is short || obj is ushort || obj is long || obj is ulong)
+        else if (storedValue is int || storedValue is uint || storedValue is byte || storedValue is short || storedValue is ushort || storedValue is long || storedValue is ulong)
         {
-            return (T)Enum.ToObject(typeof(T), obj);
+            return (T)Enum.ToObject(typeof(T), storedValue);
         }
 
         return defaultValue;
