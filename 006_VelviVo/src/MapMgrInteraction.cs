@@ -82,8 +82,8 @@ public class MapMgrInteraction : MonoBehaviour
             }
             if (mapCamera == null)
             {
-                GameObject o = GameObject.Find("MapCamera");
-                if (o != null) mapCamera = o.GetComponent<Camera>();
+                GameObject mapCameraObject = GameObject.Find("MapCamera");
+                if (mapCameraObject != null) mapCamera = mapCameraObject.GetComponent<Camera>();
             }
             if(MonoSingleton<OutsideCameraManager>.Exist())MonoSingleton<OutsideCameraManager>.Inst.MapCamera = mapCamera;
             return mapCamera;
@@ -325,9 +325,9 @@ public class MapMgrInteraction : MonoBehaviour
         float fieldOfView = mainCamera.fieldOfView;
         float aspect = mainCamera.aspect;
         float f = fieldOfView * Mathf.Deg2Rad;
-        float num1 = MapRect.height * 0.5f / Mathf.Tan(f * 0.5f);
-        float num2 = MapRect.width / aspect * 0.5f / Mathf.Tan(f * 0.5f);
-        return Mathf.Ceil(Mathf.Min(num1, num2)) - 1f;
+        float heightFitDistance = MapRect.height * 0.5f / Mathf.Tan(f * 0.5f);
+        float widthFitDistance = MapRect.width / aspect * 0.5f / Mathf.Tan(f * 0.5f);
+        return Mathf.Ceil(Mathf.Min(heightFitDistance, widthFitDistance)) - 1f;
     }
 
     private void SetDestinationAndDistance(Vector2 point, float distance)
@@ -440,8 +440,7 @@ public class MapMgrInteraction : MonoBehaviour
                 {
                     if (!results[i].collider.name.StartsWith("Territory_")) continue;
                     // The collider name must be "Territory_<int>", otherwise int.Parse throws.
-                    var  tmp = int.Parse(results[i].collider.name.Split('_')[1]);
-                    SelectedTerritory = tmp;
+                    SelectedTerritory = int.Parse(results[i].collider.name.Split('_')[1]);
                     UnitsAudioHelper.PlayUIClip("TapMapRegion");
                     break;
                 }
@@ -560,11 +559,11 @@ public class MapMgrInteraction : MonoBehaviour
     /// </summary>
     public void WheelMove2(Vector2 pinchCenter,float wheelRate)
     {
-        GetLocalHitFromScreenPos(pinchCenter,out var tmp);
+        GetLocalHitFromScreenPos(pinchCenter,out var pinchHitPos);
         
         var loolAt = MainTrans.position;
         //向量是bf之间的连线
-        var middleVec3 = tmp - loolAt;
+        var middleVec3 = pinchHitPos - loolAt;
         var dis = ((1.0f / MaxFitScreenDistance) / _fixedRate) * wheelRate * WheelRate2Dis;
         
         MainTrans.Translate(middleVec3 * dis);
@@ -625,9 +624,9 @@ public class MapMgrInteraction : MonoBehaviour
         wheelAccel = Mathf.Clamp(wheelAccel, -0.1f, 0.1f);
         if ((wheelAccel >= 0.01f) || (wheelAccel <= -0.01f))
         {
-            var tmp = MainTrans.position;
+            var cameraPos = MainTrans.position;
             
-            MainTrans.Translate((dest - tmp) * (wheelAccel * this._mouseWheelSensitivity));
+            MainTrans.Translate((dest - cameraPos) * (wheelAccel * this._mouseWheelSensitivity));
             CheckOutlineLevel();
         }
 
