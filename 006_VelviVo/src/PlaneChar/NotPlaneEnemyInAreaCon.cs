@@ -21,12 +21,12 @@ namespace PlaneChar
         /// most 1.
         /// </summary>
         protected override bool MeetTheConditions() {
-            int num = 0;
-            // For any other band, num stays 0, so the condition reports "no enemy" and is met.
+            int enemyCount = 0;
+            // For any other band, enemyCount stays 0, so the condition reports "no enemy" and is met.
             if (maxDistance == 1600f && minDistance <= 1f) {
-                num = player.EnemyCntDisIn1600;
+                enemyCount = player.EnemyCntDisIn1600;
             }
-            return num == 0;
+            return enemyCount == 0;
         }
     }
 }
