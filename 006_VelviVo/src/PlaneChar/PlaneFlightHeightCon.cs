@@ -20,19 +20,19 @@ namespace PlaneChar
         /// Height is snapped to a multiple of 10 before the inclusive range test.
         /// </summary>
         protected override bool MeetTheConditions() {
-            int num = 0;
+            int snappedHeight = 0;
             float y = player.UnitManager.Keeper.Model.position.y;
-            // C# % keeps the sign of the dividend, so num2 is negative below zero.
-            int num2 = Mathf.RoundToInt(y) % 10;
-            if (num2 >= 0 && num2 <= 9) {
-                // Example: y = 437.6 rounds to 438, num2 = 8, num = 430.
-                num = Mathf.RoundToInt(y) - num2;
+            // C# % keeps the sign of the dividend, so remainder is negative below zero.
+            int remainder = Mathf.RoundToInt(y) % 10;
+            if (remainder >= 0 && remainder <= 9) {
+                // Example: y = 437.6 rounds to 438, remainder = 8, snappedHeight = 430.
+                snappedHeight = Mathf.RoundToInt(y) - remainder;
             }
             else {
-                // Example: y = -437.6 rounds to -438, num2 = -8, num = -438 + 8 + 10 = -420.
-                num = Mathf.RoundToInt(y) - num2 + 10;
+                // Example: y = -437.6 rounds to -438, remainder = -8, snappedHeight = -438 + 8 + 10 = -420.
+                snappedHeight = Mathf.RoundToInt(y) - remainder + 10;
             }
-            return num >= minFlightHeight && num <= maxFlightHeight;
+            return snappedHeight >= minFlightHeight && snappedHeight <= maxFlightHeight;
         }
     }
 
