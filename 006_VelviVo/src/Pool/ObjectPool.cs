@@ -25,39 +25,39 @@ namespace Pool
 
         public T Instantiate(Vector3 position, Quaternion rotation)
         {
-            T obj;
+            T instance;
             if (_pool.Count == 0)
             {
                 // A fresh instance is not parented under _parent, the same as a reused one.
-                obj = GameObject.Instantiate(_prefab, position, rotation);
+                instance = GameObject.Instantiate(_prefab, position, rotation);
             }
             else
             {
-                obj = _pool.Dequeue();
-                obj.transform.parent = null;
-                obj.transform.position = position;
-                obj.transform.rotation = rotation;
-                obj.gameObject.SetActive(true);
+                instance = _pool.Dequeue();
+                instance.transform.parent = null;
+                instance.transform.position = position;
+                instance.transform.rotation = rotation;
+                instance.gameObject.SetActive(true);
             }
             ActiveCount++;
-            return obj;
+            return instance;
         }
         
         public void PreInstantiate(int count)
         {
             for (var i = 0; i < count; i++)
             {
-                var obj = GameObject.Instantiate(_prefab, _parent);
-                obj.gameObject.SetActive(false);
-                _pool.Enqueue(obj);
+                var instance = GameObject.Instantiate(_prefab, _parent);
+                instance.gameObject.SetActive(false);
+                _pool.Enqueue(instance);
             }
         }
 
         public T Instantiate(Vector3 position, Quaternion rotation, Vector3 scale)
         {
-            T obj = Instantiate(position, rotation);
-            obj.transform.localScale = scale;
-            return obj;
+            T instance = Instantiate(position, rotation);
+            instance.transform.localScale = scale;
+            return instance;
         }
 
         public void Recycle(T obj)
@@ -81,10 +81,10 @@ namespace Pool
         {
             while (_pool.Count > 0)
             {
-                var obj = _pool.Dequeue();
-                if (obj != null && obj.gameObject != null)
+                var pooled = _pool.Dequeue();
+                if (pooled != null && pooled.gameObject != null)
                 {
-                    GameObject.Destroy(obj.gameObject);
+                    GameObject.Destroy(pooled.gameObject);
                 }
             }
         }
