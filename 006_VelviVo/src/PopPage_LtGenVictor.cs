@@ -47,14 +47,14 @@ namespace VelviVo
 			for (int i = 0; i < count; i++)
 			{
 				StageRwdModel item = UIBindingHelper.GetItem<StageRwdModel>(i, this.StageRwdList);
-				int num = stageList[i];
-				RewardContentItem stageRewardDetail = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetStageRewardDetail(mode, num);
-				item.Stage = num;
+				int rewardStage = stageList[i];
+				RewardContentItem stageRewardDetail = CfgDataCollection.GetBattleActivityEtcRwdCfgData().GetStageRewardDetail(mode, rewardStage);
+				item.Stage = rewardStage;
 				// Places the marker along the bar; for example, stage 5 of 20 sits at 0.25.
-				item.PosRate = (float)num / (float)MaxWin;
+				item.PosRate = (float)rewardStage / (float)MaxWin;
 				item.Icon = UIDataUtils.GetRewardIcon(stageRewardDetail);
 				item.Amount = stageRewardDetail.amount;
-				StageRewardStatus stageRewardStatus = ProfileMgr.GM_LtGenVictorProfile.GetStageRewardStatus(num);
+				StageRewardStatus stageRewardStatus = ProfileMgr.GM_LtGenVictorProfile.GetStageRewardStatus(rewardStage);
 				if (stageRewardStatus == StageRewardStatus.NotAchieved)
 				{
 					item.State = 0;
