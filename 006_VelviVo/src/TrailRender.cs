@@ -149,8 +149,8 @@ public class TrailRender : MonoBehaviour
 
         if (_realFramesCount == FramesCount)
         {
-            int temp = _nowFramesIndex;
-            if (Vector3.Distance(_framePositions[temp], _pointTargets.position) >= 1f)
+            int newestIndex = _nowFramesIndex;
+            if (Vector3.Distance(_framePositions[newestIndex], _pointTargets.position) >= 1f)
             {
                 if (_nowFramesIndex >= FramesCount - 1)
                 {
@@ -414,10 +414,10 @@ public class TrailRender : MonoBehaviour
             count = (int)_rebotFreshPoints[_rebotFreshPoints.Length - 1];
         }
         float totalDistance = 0;
-        float pro = 0;
-        float pro2 = 0;
+        float ratio = 0;
+        float maxRatio = 0;
         int i = 1;
-        int s = _nowFramesIndex;
+        int prevIndex = _nowFramesIndex;
         while (i <= count)
         {
             int index = _nowFramesIndex - i;
@@ -425,14 +425,14 @@ public class TrailRender : MonoBehaviour
             {
                 index += FramesCount;
             }
-            totalDistance += Vector3.Distance(_framePositions[s], _framePositions[index]);
+            totalDistance += Vector3.Distance(_framePositions[prevIndex], _framePositions[index]);
             i++;
-            s = index;
+            prevIndex = index;
         }
-        pro = TrailLen / totalDistance;
-        pro2 = FramesCount / _rebotFreshPoints[_rebotFreshPoints.Length - 1] - 0.1f;//（与速度线帧数保持一样，不然会出现一个点与后面一个点比较时，间隔了一条速度线，会出现lerp超出的情况）
-        pro = pro > pro2 ? pro2 : pro;
-        return pro;
+        ratio = TrailLen / totalDistance;
+        maxRatio = FramesCount / _rebotFreshPoints[_rebotFreshPoints.Length - 1] - 0.1f;//（与速度线帧数保持一样，不然会出现一个点与后面一个点比较时，间隔了一条速度线，会出现lerp超出的情况）
+        ratio = ratio > maxRatio ? maxRatio : ratio;
+        return ratio;
     }
     private void OnDestroy()
     {
