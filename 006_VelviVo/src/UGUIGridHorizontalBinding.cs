@@ -23,8 +23,7 @@ public class UGUIGridHorizontalBinding : SingleBinding
     {
         if (IgnoreChanges) return;
 
-        int num = (int)GetNumericValue(_property);
-        ApplyNewValue(num);
+        ApplyNewValue((int)GetNumericValue(_property));
     }
 
     private void ApplyNewValue(int count)
