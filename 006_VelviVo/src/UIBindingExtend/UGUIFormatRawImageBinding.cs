@@ -16,10 +16,10 @@ namespace UIBindingExtend
 
         protected override void ApplyNewValue(string newValue)
         {
-            int num;
-            if (CheckZero && int.TryParse(newValue, out num))
+            int numericValue;
+            if (CheckZero && int.TryParse(newValue, out numericValue))
             {
-                if (num == 0)
+                if (numericValue == 0)
                     return;
             }
 
