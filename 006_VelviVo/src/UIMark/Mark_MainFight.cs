@@ -9,8 +9,7 @@ namespace UIMark
         void OnLevelUp(int level)
         {
             // Shows 1 only at the exact levels where either PvP limit is reached.
-            var num = level == GameFuncMgr.Pvp1Limit || level == GameFuncMgr.Pvp2Limit ? 1 : 0;
-            ActiveTip(num);
+            ActiveTip(level == GameFuncMgr.Pvp1Limit || level == GameFuncMgr.Pvp2Limit ? 1 : 0);
         }
 
         /// <summary>
