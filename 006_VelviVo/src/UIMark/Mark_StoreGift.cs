@@ -21,20 +21,19 @@ namespace UIMark
                 return;
             }
 
-            var num = MarkMgr.StoreGiftMark(true);
-            ActiveTip(num, MarkStatus.Green);
+            ActiveTip(MarkMgr.StoreGiftMark(true), MarkStatus.Green);
         }
 
         public override void Record()
         {
             // Called with false here, unlike Refresh, and run before the free-gift check.
-            var num = MarkMgr.StoreGiftMark(false);
+            var unseenGiftCount = MarkMgr.StoreGiftMark(false);
             if (CfgDataCollection.GetIAPFestivalGiftCfgData().FreeAndCanReceive(ProfileMgr.IAPRecordProfile.CanBuyFreeHolidayGift))
             {
                 ActiveTip(1);
                 return;
             }
-            ActiveTip(num, MarkStatus.Green);
+            ActiveTip(unseenGiftCount, MarkStatus.Green);
         }
 
         protected override void AddEventListener()
