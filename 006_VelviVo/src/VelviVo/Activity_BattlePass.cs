@@ -230,30 +230,30 @@ namespace VelviVo
             Refresh();
             // Scroll target is one row above the first claimable row so that row is not pinned at
             // the very top; with row 3 first claimable the scroll goes to row 2.
-            int num = 0;
+            int targetRow = 0;
 
             for (int i = 0; i < TaskList.Count; i++)
             {
                 BattlePassItem item = TaskList.GetItem(i);
                 if (item.NormalCanReceive || item.ExtCanReceive)
                 {
-                    num = i - 1;
+                    targetRow = i - 1;
                     break;
                 }
             }
 
-            // When row 0 is the first claimable, or nothing is claimable, num is -1 or 0 and is
+            // When row 0 is the first claimable, or nothing is claimable, targetRow is -1 or 0 and is
             // held at 0.
-            if (num < 0)
+            if (targetRow < 0)
             {
-                num = 0;
+                targetRow = 0;
             }
 
             // IsMoveEnd stays false until the 0.3 second scroll finishes, so code waiting on it
             // can tell the list is still moving.
             IsMoveEnd = false;
 
-            ScrollRectExtend.Move2TargetPosition(ScrollRect, num, 0.3f, Vector2.zero, Ease.Linear, delegate
+            ScrollRectExtend.Move2TargetPosition(ScrollRect, targetRow, 0.3f, Vector2.zero, Ease.Linear, delegate
             {
                 IsMoveEnd = true;
             });
@@ -269,15 +269,15 @@ namespace VelviVo
         {
             // The icon number is not the track index: track 1 uses icon 3 and track 2 uses icon 2.
             // Any other index throws, since the switch has no default arm.
-            int num = BtnIndex switch
+            int iconNumber = BtnIndex switch
             {
                 0 => 1,
                 1 => 3,
                 2 => 2,
             };
 
-            NormalIcon = string.Format("FalconActionIcon_{0}_1", num);
-            ExtIcon = string.Format("FalconActionIcon_{0}_2", num);
+            NormalIcon = string.Format("FalconActionIcon_{0}_1", iconNumber);
+            ExtIcon = string.Format("FalconActionIcon_{0}_2", iconNumber);
             RefreshTitle();
             RefreshTaskList();
         }
@@ -320,14 +320,14 @@ namespace VelviVo
             int iap = battlePassCfgData.GetIAP(BtnIndex);
             IAPProduct productByPrimaryKey = CfgDataCollection.GetIAPProductCfgData().GetProductByPrimaryKey(iap);
             Price = productByPrimaryKey.Price;
-            int num = 0;
+            int rowCount = 0;
 
             foreach (BattlePassCfgItem item in taskList)
             {
-                UIBindingHelper.GetItem<BattlePassItem>(num++, TaskList).SetUp(item, BtnIndex);
+                UIBindingHelper.GetItem<BattlePassItem>(rowCount++, TaskList).SetUp(item, BtnIndex);
             }
 
-            PageHepler.RemoveMoreoutItem(num, TaskList);
+            PageHepler.RemoveMoreoutItem(rowCount, TaskList);
         }
 
         /// <summary>
