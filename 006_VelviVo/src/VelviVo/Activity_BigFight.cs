@@ -212,14 +212,14 @@ namespace VelviVo
         private void GetState(BigFightModel model, RewardTaskCfgItem item)
         {
             model.State = (int)ProfileMgr.BigFightRwdProfile.GetActivePeriodTaskState(model.PositionIndex);
-            int num = ProfileMgr.BigFightRwdProfile.GetActivePeriodTaskCompletedAmount(item.targetType);
+            int completedAmount = ProfileMgr.BigFightRwdProfile.GetActivePeriodTaskCompletedAmount(item.targetType);
             // Clamped so the text never reads past the goal: 12 done of 10 shows 10/10 and full
             // progress.
-            num = Mathf.Clamp(num, 0, item.targetAmount);
-            model.Tip = MonoSingletonAC<ActivityManager>.Inst.GetActivityTaskTitle(ActivityType.BigFight, item.targetType, num, item.targetAmount);
+            completedAmount = Mathf.Clamp(completedAmount, 0, item.targetAmount);
+            model.Tip = MonoSingletonAC<ActivityManager>.Inst.GetActivityTaskTitle(ActivityType.BigFight, item.targetType, completedAmount, item.targetAmount);
             // A target amount of 0 gives 0/0, which is NaN, and Clamp01 returns 0 for NaN.
-            model.Progress = Mathf.Clamp01((float)num / (float)item.targetAmount);
-            model.ProgressStr = num + "/" + item.targetAmount;
+            model.Progress = Mathf.Clamp01((float)completedAmount / (float)item.targetAmount);
+            model.ProgressStr = completedAmount + "/" + item.targetAmount;
         }
     }
 }
