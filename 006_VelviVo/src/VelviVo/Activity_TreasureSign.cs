@@ -235,20 +235,20 @@ namespace VelviVo
         public void OnTapInfo()
         {
             //rewardList
-            string str = "";
+            string unlockRewardsText = "";
             foreach (var i in ActivePeriod.UnLockRewardList)
             {
                 var item = new Dravinix.RewardContentItem(i);
-                str += Dravinix.LocalizeUtils.GetRewardResName(item);
-                str += "x" + item.amount + ",";
+                unlockRewardsText += Dravinix.LocalizeUtils.GetRewardResName(item);
+                unlockRewardsText += "x" + item.amount + ",";
             }
 
-            str = str.TrimEnd(',');
+            unlockRewardsText = unlockRewardsText.TrimEnd(',');
             PageHepler.ShowInfoPageWithTitle(LanguageManager.GetValue("TreasureEventIntroTitle"),
                 LanguageManager.GetValue("ActivityTime"),
                 ActivePeriod.startTime.ToString("yyyy-M-d") + "~" + ActivePeriod.endTime.ToString("yyyy-M-d"),
                 LanguageManager.GetValue("EventRule"),
-                LanguageManager.GetValue("TreasureEventRuleDes", str, ActivePeriod.GetBoxRewardDes(Dravinix.LocalizeUtils.GetRewardResName))
+                LanguageManager.GetValue("TreasureEventRuleDes", unlockRewardsText, ActivePeriod.GetBoxRewardDes(Dravinix.LocalizeUtils.GetRewardResName))
             );
         }
     }
