@@ -380,7 +380,7 @@ namespace VelviVo
 
    private List<string> FilterPlanes(List<string> planes)
    {
-      var temp = new List<string>();
+      var filteredPlanes = new List<string>();
       // Returns the same list instance, not a copy, when no filter is active.
       if (levelMask == 0 && typeMask == 0)
       {
@@ -397,11 +397,11 @@ namespace VelviVo
          {
             if (typeMask == 0 || (typeMask & (1 << natureList.IndexOf(nature))) > 0)
             {
-               temp.Add(planes[i]);
+               filteredPlanes.Add(planes[i]);
             }
          }
       }
-      return temp;
+      return filteredPlanes;
    }
 
    private void ShowPlaneList()
@@ -610,8 +610,8 @@ namespace VelviVo
                return xUsed ? 1 : -1;
             }
 
-            var x1 = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
-            var x2 = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
+            var scoreX = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
+            var scoreY = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
             // A real plane and its egg variant share a code, and the real plane sorts first.
             if (realPlaneCodeX == realPlaneCodeY)
             {
@@ -619,7 +619,7 @@ namespace VelviVo
             }
 
             // Equal scores compare as equal, so List.Sort may order ties in either way.
-            return x2.CompareTo(x1);
+            return scoreY.CompareTo(scoreX);
          });
 
          return usedPlane;
@@ -629,14 +629,14 @@ namespace VelviVo
       {
          var realPlaneCodeX = PlaneCodeMgr.GetRealPlaneCode(x, out var eggPlaneCodeX);
          var realPlaneCodeY = PlaneCodeMgr.GetRealPlaneCode(y, out var eggPlaneCodeY);
-         var x1             = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
-         var x2             = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
+         var scoreX         = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeX);
+         var scoreY         = ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCodeY);
          if (realPlaneCodeX == realPlaneCodeY)
          {
             return string.IsNullOrEmpty(eggPlaneCodeY).CompareTo(string.IsNullOrEmpty(eggPlaneCodeX));
          }
 
-         return x2.CompareTo(x1);
+         return scoreY.CompareTo(scoreX);
       });
       return new List<string>();
    }
