@@ -110,17 +110,17 @@ namespace VelviVo
             Name = code.GetWeaponName();
             WeaponIcon = UIDataUtils.GetWeaponSprite(property.WeaponType, property.Id);
 
-            var tmp = CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponPropertyShow(code);
-            var str = string.Empty;
-            foreach (var kv in tmp)
+            var shownProperties = CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponPropertyShow(code);
+            var effectText = string.Empty;
+            foreach (var kv in shownProperties)
             {
                 var planeAttrType = PlaneAttrCalc.WeaponPropertyTypeToPlaneAttrType(kv.Key);
                 var planeAttrValue = CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(planeAttrType);
                 // Free weapons show only the plane's basic attribute, without the weapon's bonus.
                 var weaponAttrValue = _lastSelectItem.LeftNum == -1 ? 0 : kv.Value;
-                str = str + LocalizeUtils.GetWeaponPropertyName(kv.Key) + ": " + (planeAttrValue + weaponAttrValue).ToString() + "\n";
+                effectText = effectText + LocalizeUtils.GetWeaponPropertyName(kv.Key) + ": " + (planeAttrValue + weaponAttrValue).ToString() + "\n";
             }
-            Effect = str.Trim('\n');
+            Effect = effectText.Trim('\n');
         }
 
         private void OnItemSelect(ItemContext context)
