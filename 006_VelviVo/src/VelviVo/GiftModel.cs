@@ -53,15 +53,15 @@ namespace VelviVo {
         public void OnTapReceive() {
             Client.BlockedRequest("TeamLogic:ReceiveTeamGift", id).OnRequestSuccess(delegate(JsonRPCResult task) {
                 if (task.ContainsKey("@rwdResponse")) {
-                    var obj = Json.Deserialize((string)task["@rwdResponse"]) as Dictionary<string, object>;
-                    if (obj != null) {
-                        int type = DataUtil.TryGetInt(obj, "@giftType", 0);
+                    var rewardResponse = Json.Deserialize((string)task["@rwdResponse"]) as Dictionary<string, object>;
+                    if (rewardResponse != null) {
+                        int type = DataUtil.TryGetInt(rewardResponse, "@giftType", 0);
                         if (type == 1) {
-                            var items = RewardResponseHandler.ExtractGeneralRewardItems(obj);
+                            var items = RewardResponseHandler.ExtractGeneralRewardItems(rewardResponse);
                             RewardResponseHandler.DisplayGeneralRewardContent(items);
                         }else {
-                            int num = DataUtil.TryGetInt(obj, "diamond", 0);
-                            MonoSingletonAC<TipsMgr>.Inst.Create(LanguageManager.GetValue("ReceiveTeamGiftSuccess", (object)num));
+                            int diamondAmount = DataUtil.TryGetInt(rewardResponse, "diamond", 0);
+                            MonoSingletonAC<TipsMgr>.Inst.Create(LanguageManager.GetValue("ReceiveTeamGiftSuccess", (object)diamondAmount));
                         }
                     }
                 }
@@ -168,9 +168,9 @@ namespace VelviVo {
         public void ShowSMBubble() {
             if (IsSeasonManual)
             {
-                string str1 = LanguageManager.GetValue("AcePassGift");
-                string str2 = LanguageManager.GetValue("TapTipGiftPack");
-                MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.TopCenter, PageParam.Hash("title", str1, "msg", str2));
+                string bubbleTitle = LanguageManager.GetValue("AcePassGift");
+                string bubbleMsg = LanguageManager.GetValue("TapTipGiftPack");
+                MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.TopCenter, PageParam.Hash("title", bubbleTitle, "msg", bubbleMsg));
             }
         }
     }
