@@ -1526,15 +1526,15 @@ namespace VelviVo
 
         public void RefreshNewUnlockPlaneFlag()
         {
-            bool value = false;
+            bool hasNewPlane = false;
             // Popping consumes the flag, so the new-plane badge shows only on the first refresh
             // after it is set.
-            var flag = SGData.Pop("newPlaneFlag", SGData.DataScope.Scene);
-            if (flag != null && flag is bool)
+            var storedFlag = SGData.Pop("newPlaneFlag", SGData.DataScope.Scene);
+            if (storedFlag != null && storedFlag is bool)
             {
-                value = (bool)flag;
+                hasNewPlane = (bool)storedFlag;
             }
-            NewUnlockPlane = value;
+            NewUnlockPlane = hasNewPlane;
         }
 
         public void ShowProfilePage()
