@@ -113,19 +113,19 @@ public class MarqueeTools : MonoBehaviour
     List<string> GetMarquee()
     {
         var oldest = double.MaxValue;
-        var list = new List<string>();
+        var marqueeLines = new List<string>();
         var allTerritoryIds = CfgDataCollection.GetTerritoryCfgData().GetAllTerritoryId();
         double serTime = MonoSingleton<TimeManager>.Inst.ServerTimestamp;
         DateTime localDateTime = DateTime.Now;
         // 按照时间顺序获取最旧的一个争夺战的所有竞拍战榜
         foreach (var regionId in allTerritoryIds)
         {
-            var temp = ProfileMgr.TerritoryProfile.GetTerritoryRegionRecord(regionId);
-            if (temp == null)
+            var regionRecord = ProfileMgr.TerritoryProfile.GetTerritoryRegionRecord(regionId);
+            if (regionRecord == null)
             {
                 continue;
             }
-            var bidTime = temp.bTime;
+            var bidTime = regionRecord.bTime;
             // Skips battles that have already started, and any later than the earliest one found
             // so far.
             if (bidTime > oldest || serTime >= bidTime)
@@ -145,7 +145,7 @@ public class MarqueeTools : MonoBehaviour
             bool isEarlier = bidTime < oldest;
             if (isEarlier)
             {
-                list.Clear();
+                marqueeLines.Clear();
                 oldest = bidTime;
             }
             var level = CfgDataCollection.GetTerritoryCfgData().GetTerritoryCfgItem(regionId).level;
@@ -158,23 +158,23 @@ public class MarqueeTools : MonoBehaviour
             _stringBuilder.Append(" ");
             // An owner of 0 means an NPC team holds the territory, so its name is looked up by
             // server region.
-            if (temp.owner == 0)
+            if (regionRecord.owner == 0)
             {
-                _stringBuilder.Append(TerritoryUtils.GetNpcTeamName(ProfileUtils.GetServerRegion(), temp.id));
+                _stringBuilder.Append(TerritoryUtils.GetNpcTeamName(ProfileUtils.GetServerRegion(), regionRecord.id));
             }
             else
             {
-                _stringBuilder.Append(temp.TeamName);
+                _stringBuilder.Append(regionRecord.TeamName);
             }
             _stringBuilder.Append(_vsCode);
-            _stringBuilder.Append(temp.BidderTeamName);
-            list.Add(_stringBuilder.ToString());
+            _stringBuilder.Append(regionRecord.BidderTeamName);
+            marqueeLines.Add(_stringBuilder.ToString());
         }
         // Records the shown battle time. Show does nothing until server time passes it; 0 means
         // nothing was found, so the next call scans again.
         curMarqueeTm = oldest == double.MaxValue ? 0 : oldest;
 
-        return list;
+        return marqueeLines;
     }
 
     public void Show()
@@ -183,14 +183,14 @@ public class MarqueeTools : MonoBehaviour
         {
             return;
         }
-        var list = GetMarquee();
-        if (list.Count <= 0)
+        var marqueeLines = GetMarquee();
+        if (marqueeLines.Count <= 0)
         {
             Stop();
             return;
         }
         Reset();
-        _scrollQueue = list;
+        _scrollQueue = marqueeLines;
         ReStart();
     }
 }
