@@ -40,9 +40,9 @@ namespace VelviVo
 
         public void OnTapHangar(params object[] @params)
         {
-            int num = (int)@params[0];
+            int hangarIndex = (int)@params[0];
             // Toggles the hangar's bit; tapping hangar 2 twice flips value 4 on, then off again.
-            this.HangarMask ^= 1 << num;
+            this.HangarMask ^= 1 << hangarIndex;
         }
 
         public void OnTapOnlyBestCat()
