@@ -178,14 +178,14 @@ namespace VelviVo
         /// </summary>
         public override void OnRefresh()
         {
-            this._data = (string)this.Param.Get<string>("data", null);
+            this._data = this.Param.Get<string>("data", null);
             Dictionary<string, object> dictionary = Dravinix.MiniJSON.Json.Deserialize<Dictionary<string, object>>(this._data);
 
             this._createVersion = DataUtil.TryGetString(dictionary, "ver", "");
 
             // The "w" field drives the outcome text: 0 gives the draw string, 1 gives victory, and
             // any other value gives the failure string.
-            int num = DataUtil.TryGetInt(dictionary, "w", 0);
+            int outcome = DataUtil.TryGetInt(dictionary, "w", 0);
             GameMode = DataUtil.TryGetInt(dictionary, "md", 0);
             var gameMode = (Dravinix.Base.EF5.GameMode)GameMode;
             List<object> ps = DataUtil.TryGetList(dictionary, "ps");
@@ -200,9 +200,9 @@ namespace VelviVo
             // The list is cleared first because a refresh reuses this page and would otherwise
             // append a second copy of the players.
             _battleDetails.Clear();
-            foreach (object v in ps)
+            foreach (object playerEntry in ps)
             {
-                BattleDetailInfiniteData battleDetailInfiniteData = new BattleDetailInfiniteData(v);
+                BattleDetailInfiniteData battleDetailInfiniteData = new BattleDetailInfiniteData(playerEntry);
                 this._battleDetails.Add(battleDetailInfiniteData);
                 tempRankList.Add(battleDetailInfiniteData);
 
@@ -220,13 +220,13 @@ namespace VelviVo
             // VictoryVisible and Score are reset here because modes other than
             // Fleet_Strike_RadarConvoy never write them, and stale values would stay from a
             // previous battle.
-            bool isVictory = num == 1;
+            bool isVictory = outcome == 1;
             VictoryVisible = false;
             Score = string.Empty;
 
             if (gameMode == Dravinix.Base.EF5.GameMode.AirInfinite)
             {
-                Result = num == 0 ? LanguageManager.GetValue("Result_Planish") : isVictory ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
+                Result = outcome == 0 ? LanguageManager.GetValue("Result_Planish") : isVictory ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
                 ResultColor = isVictory ? new UnityEngine.Color32(193, 239, 114, 255) : new UnityEngine.Color32(255, 136, 105, 255);
                 SubTitle = LanguageManager.GetValue("AirSupremacy_CaptureFlag");
             }
@@ -240,7 +240,7 @@ namespace VelviVo
             }
             else if(gameMode == Dravinix.Base.EF5.GameMode.Fleet_Strike_RadarConvoy)
             {
-                Result = num == 0 ? LanguageManager.GetValue("Result_Planish") : isVictory ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
+                Result = outcome == 0 ? LanguageManager.GetValue("Result_Planish") : isVictory ? LanguageManager.GetValue("Victory") : LanguageManager.GetValue("Result_MapFailed");
                 ResultColor = isVictory ? new UnityEngine.Color32(193, 239, 114, 255) : new UnityEngine.Color32(255, 136, 105, 255);
                 SubTitle = LanguageManager.GetValue("AirSupremacy_FleetRaid");
                 VictoryVisible = isVictory;
@@ -442,14 +442,14 @@ namespace VelviVo
                 return 0;
             }
 
-            int num = buffs.Count;
-            for (int i = 0; i < num; i++)
+            int buffCount = buffs.Count;
+            for (int i = 0; i < buffCount; i++)
             {
                 UIBinding.UIBindingHelper.GetItem<BuffItem>(i, collection).Sprite = UIDataUtils.GetEquipmentBuffIconInBattle(buffs[i], true);
             }
 
-            PageHepler.RemoveMoreoutItem(num, collection);
-            return num;
+            PageHepler.RemoveMoreoutItem(buffCount, collection);
+            return buffCount;
         }
         private int SetPremiumIcons(IList<int> buffs, UIBinding.Collection<BuffItem> collection)
         {
@@ -459,13 +459,13 @@ namespace VelviVo
                 return 0;
             }
 
-            int num = buffs.Count;
-            for (int i = 0; i < num; i++)
+            int buffCount = buffs.Count;
+            for (int i = 0; i < buffCount; i++)
             {
                 UIBinding.UIBindingHelper.GetItem<BuffItem>(i, collection).Sprite = UIDataUtils.GetBuffIconInBattle((PremiumType)buffs[i], true);
             }
-            PageHepler.RemoveMoreoutItem(num, collection);
-            return num;
+            PageHepler.RemoveMoreoutItem(buffCount, collection);
+            return buffCount;
         }
     }
 
