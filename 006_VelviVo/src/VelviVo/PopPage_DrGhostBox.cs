@@ -106,12 +106,12 @@ namespace VelviVo
 			// per-level lookups must share it.
 			int minChestLevel = CfgDataCollection.GetModeChestRewardCfgData().GetMinChestLevel(101);
 			int maxChestLevel = CfgDataCollection.GetModeChestRewardCfgData().GetMaxChestLevel(101);
-			int num = 0;
+			int rowIndex = 0;
 			for (int i = minChestLevel; i <= maxChestLevel; i++)
 			{
-				// num counts rows from 0 while i walks the chest levels, so levels 3 to 7 fill
+				// rowIndex counts rows from 0 while i walks the chest levels, so levels 3 to 7 fill
 				// rows 0 to 4.
-				DrGhostBoxItem item = UIBindingHelper.GetItem(num++, ItemList);
+				DrGhostBoxItem item = UIBindingHelper.GetItem(rowIndex++, ItemList);
 				ModeChestCfgContent modeChestTotalReward = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(101, i);
 				item.Level = LanguageManager.GetValue("Lev", i);
 				ValueTuple<int, int> wave = CfgDataCollection.GetDrGhostMissionCfgData().GetWave(i);
@@ -120,17 +120,17 @@ namespace VelviVo
 				// LT_RY blueprints.
 				for (int j = 0; j < 3; j++)
 				{
-					ActivityRewardModel item2 = UIBindingHelper.GetItem(j, item.RewardList);
+					ActivityRewardModel rewardModel = UIBindingHelper.GetItem(j, item.RewardList);
 					switch (j)
 					{
 					case 0:
-						item2.Init(new RewardContentItem($"gold:{modeChestTotalReward.goldNum}"), false);
+						rewardModel.Init(new RewardContentItem($"gold:{modeChestTotalReward.goldNum}"), false);
 						break;
 					case 1:
-						item2.Init(new RewardContentItem($"T1:{modeChestTotalReward.chipNum}"), false);
+						rewardModel.Init(new RewardContentItem($"T1:{modeChestTotalReward.chipNum}"), false);
 						break;
 					case 2:
-						item2.Init(new RewardContentItem($"LT_RY:{modeChestTotalReward.blueprintNum}"), false);
+						rewardModel.Init(new RewardContentItem($"LT_RY:{modeChestTotalReward.blueprintNum}"), false);
 						break;
 					}
 				}
