@@ -74,15 +74,15 @@ namespace VelviVo
 		public override void Click()
 		{
 			EquipmentRecordIndexDetail equipmentRecordIndexDetail = EquipmentRecordIndexDetail.DissectToDetail(rwd.k2);
-			string value = LanguageManager.GetValue(equipmentRecordIndexDetail.equipType + "_" + equipmentRecordIndexDetail.level);
+			string equipName = LanguageManager.GetValue(equipmentRecordIndexDetail.equipType + "_" + equipmentRecordIndexDetail.level);
 			EquipmentAttrCfgData equipmentAttrCfgData = CfgDataCollection.GetEquipmentAttrCfgData();
 			int valueCategory = 1;
 			// The attribute value is a fraction, shown as a percentage: 0.125 becomes "+12.5%".
 			float equipmentAttrValue = equipmentAttrCfgData.GetEquipmentAttrValue(equipmentRecordIndexDetail.code, equipmentRecordIndexDetail.level, valueCategory, equipmentRecordIndexDetail.effectIdx);
 			EquipmentType equipmentType = EquipmentUtils.GetEquipmentType(equipmentRecordIndexDetail.code);
 			EquipmentEffect equipmentEffect = equipmentAttrCfgData.GetEquipmentEffect(equipmentType, equipmentRecordIndexDetail.effectIdx);
-			string str = "+" + UIDataUtils.FormatFloat(equipmentAttrValue * 100f) + "%";
-			MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.CENTER, PageParam.Hash("title", value + ((cat > 0) ? ("(" + LocalizeUtils.GetEquipmentNature((EquipmentNature)cat) + ")") : string.Empty), "msg", LocalizeUtils.GetEquipmentEffect(equipmentEffect) + str));
+			string attrValueText = "+" + UIDataUtils.FormatFloat(equipmentAttrValue * 100f) + "%";
+			MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.CENTER, PageParam.Hash("title", equipName + ((cat > 0) ? ("(" + LocalizeUtils.GetEquipmentNature((EquipmentNature)cat) + ")") : string.Empty), "msg", LocalizeUtils.GetEquipmentEffect(equipmentEffect) + attrValueText));
 		}
     }
 	/// <summary>
