@@ -180,14 +180,14 @@ namespace VelviVo
                 Bounds.Add(boundInfiniteBattleScore);
             }
 
-            var num = FightStatusDataMgr.RewardMoneyT;
-            if (num > 0)
+            var rewardMoneyT = FightStatusDataMgr.RewardMoneyT;
+            if (rewardMoneyT > 0)
             {
                 var boundCommander = new BoundItem
                 {
                     resId = "moneyT",
                     IconName = "RW_LegionCash",
-                    RewardNum = "+" + num
+                    RewardNum = "+" + rewardMoneyT
                 };
                 Bounds.Add(boundCommander);
             }
