@@ -194,7 +194,7 @@ namespace VelviVo
                 {
                     // Enum.Parse throws if key 82 is missing (null) or holds a name that is not a
                     // PlaneCategory member.
-                    _battleCat = (PlaneCategory)Enum.Parse(typeof(PlaneCategory), otherList[i].Get((byte)82, (string)null));
+                    _battleCat = (PlaneCategory)Enum.Parse(typeof(PlaneCategory), otherList[i].Get(CloudMsgKey.BattlePlaneCat, (string)null));
                 }
             }
 
@@ -208,16 +208,16 @@ namespace VelviVo
         /// </summary>
         private static int Comparison(Dictionary<string, object> dic1, Dictionary<string, object> dic2)
         {
-            long num = dic1.Get((byte)208, 0L);
-            long num2 = dic2.Get((byte)208, 0L);
-            long num3 = dic1.Get((byte)207, 0L);
-            long num4 = dic2.Get((byte)207, 0L);
-            if (num != num2)
+            long roomTime1 = dic1.Get(CloudMsgKey.JoinRoomTime, 0L);
+            long roomTime2 = dic2.Get(CloudMsgKey.JoinRoomTime, 0L);
+            long groupTime1 = dic1.Get(CloudMsgKey.JoinGroupTime, 0L);
+            long groupTime2 = dic2.Get(CloudMsgKey.JoinGroupTime, 0L);
+            if (roomTime1 != roomTime2)
             {
-                return num.CompareTo(num2);
+                return roomTime1.CompareTo(roomTime2);
             }
 
-            return num3.CompareTo(num4);
+            return groupTime1.CompareTo(groupTime2);
         }
 
         [InspectorButton(InspectorDiplayMode.Playing)]
