@@ -310,8 +310,8 @@ namespace VelviVo
             TabIcon = "Bg_equipment4";
             Time = marketRecItem.amout;
             CurrentAmount = -1;
-            string text;
-            string str;
+            string resId;
+            string partsId;
             switch (marketRecItem.k1)
             {
                 // Weapon kinds list one "name:value" line per shown property. Free weapons show
@@ -324,14 +324,14 @@ namespace VelviVo
                         string objectID = marketRecItem.objectID;
                         IsAttrType = true;
                         Dictionary<WeaponPropertyType, float> weaponPropertyShow = CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponPropertyShow(objectID);
-                        string str2 = "";
+                        string attrText = "";
                         if (CfgDataCollection.GetWeaponPriceCfgData().GetWeaponPrice(objectID).IsFree)
                         {
                             foreach (KeyValuePair<WeaponPropertyType, float> keyValuePair in weaponPropertyShow)
                             {
                                 WeaponPropertyType key = keyValuePair.Key;
                                 PlaneAttrType type = PlaneAttrCalc.WeaponPropertyTypeToPlaneAttrType(key);
-                                str2 = str2 + LocalizeUtils.GetWeaponPropertyName(key) + LanguageManager.GetValue(":") + CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type).ToString() + "\n";
+                                attrText = attrText + LocalizeUtils.GetWeaponPropertyName(key) + LanguageManager.GetValue(":") + CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type).ToString() + "\n";
                             }
                         }
                         else
@@ -340,14 +340,14 @@ namespace VelviVo
                             {
                                 WeaponPropertyType key3 = keyValuePair2.Key;
                                 PlaneAttrType type2 = PlaneAttrCalc.WeaponPropertyTypeToPlaneAttrType(key3);
-                                str2 = str2 + LocalizeUtils.GetWeaponPropertyName(key3) + LanguageManager.GetValue(":") + (CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type2) + keyValuePair2.Value).ToString() + "\n";
+                                attrText = attrText + LocalizeUtils.GetWeaponPropertyName(key3) + LanguageManager.GetValue(":") + (CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type2) + keyValuePair2.Value).ToString() + "\n";
                             }
                         }
                         WeaponProperty weaponProperty = CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponProperty(objectID);
                         TabIcon = (weaponProperty.IsRare() ? "Tab_Bg_08" : "Tab_Bg_04");
                         // Drops the trailing newline left by the last line, so no blank row is
                         // shown. If there are no properties, the result is empty.
-                        Attr = str2.TrimEnd(new char[]
+                        Attr = attrText.TrimEnd(new char[]
                         {
                             '\n'
                         });
@@ -361,22 +361,22 @@ namespace VelviVo
                     }
                 case "R":
                     IsAttrType = false;
-                    text = marketRecItem.objectID;
+                    resId = marketRecItem.objectID;
                     TabIcon = "Bg_equipment4";
                     // For resources, objectID picks the buy title: "gold" and "CKey" have their
                     // own keys, and everything else uses the chip title.
-                    Title = ((Cost.CostValue > 0) ? LanguageManager.GetValue((text == "gold") ? "BuyGold" : ((text == "CKey") ? "BuyKey" : "MarketBuyChip")) : LanguageManager.GetValue("FreeGift"));
+                    Title = ((Cost.CostValue > 0) ? LanguageManager.GetValue((resId == "gold") ? "BuyGold" : ((resId == "CKey") ? "BuyKey" : "MarketBuyChip")) : LanguageManager.GetValue("FreeGift"));
                     Time = marketRecItem.amout;
-                    CurrentAmount = ResHelper.GetResAmount(text);
+                    CurrentAmount = ResHelper.GetResAmount(resId);
                     CurrentAmountHint = LanguageManager.GetValue("CurrentAmount2");
                     break;
                 case "MK":
                     IsAttrType = false;
-                    str = marketRecItem.objectID;
+                    partsId = marketRecItem.objectID;
                     TabIcon = "Bg_equipment4";
                     Title = ((Cost.CostValue > 0) ? LanguageManager.GetValue("MarketBuyParts") : LanguageManager.GetValue("FreeGift"));
                     Time = marketRecItem.amout;
-                    CurrentAmount = ResHelper.GetResAmount(str);
+                    CurrentAmount = ResHelper.GetResAmount(partsId);
                     CurrentAmountHint = LanguageManager.GetValue("CurrentAmount2");
                     break;
                 case "LT":
