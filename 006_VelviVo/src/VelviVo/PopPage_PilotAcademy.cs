@@ -190,10 +190,10 @@ namespace VelviVo
             InitLeftBtn();
             if (this._leftBtnIndex >= 0)
             {
-                var temp = LeftBtnList.GetItem(this._leftBtnIndex);
-                if (temp != null)
+                var leftBtn = LeftBtnList.GetItem(this._leftBtnIndex);
+                if (leftBtn != null)
                 {
-                    temp.ClickItem();
+                    leftBtn.ClickItem();
                 }
             }
             else if (IsReturning && this.leftLastBtn != null)
@@ -330,10 +330,10 @@ namespace VelviVo
                 InitTopBtns();
                 if (_topBtnIndex >= 0)
                 {
-                    var temp = TopBtnList.GetItem(this._topBtnIndex);
-                    if (temp != null)
+                    var topBtn = TopBtnList.GetItem(this._topBtnIndex);
+                    if (topBtn != null)
                     {
-                        temp.ClickItem();
+                        topBtn.ClickItem();
                     }
                 }
                 else if (IsReturning && this.topLastBtn != null)
@@ -450,12 +450,12 @@ namespace VelviVo
                         des = "DailyBonus";
                         break;
                     default:
-                        var temp = CfgDataCollection.GetPilotAcademyCfgData()
+                        var firstInfo = CfgDataCollection.GetPilotAcademyCfgData()
                             .GetPilotAcademyInfos(i,
                                 leftLastBtn.PositionIndex +
                                 1).First();
 
-                        des = "NT_" + temp.taskType;
+                        des = "NT_" + firstInfo.taskType;
                         break;
                 }
 
