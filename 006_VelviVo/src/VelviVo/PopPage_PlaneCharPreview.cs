@@ -268,10 +268,10 @@ namespace VelviVo
             CurPlaneCat = CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneCategory(CurPlaneCode);
 
 
-            var com = CfgDataCollection.GetPlaneCharacterCfgData();
+            var charCfgData = CfgDataCollection.GetPlaneCharacterCfgData();
             // Owned trait ids are passed in, so which traits appear depends on the player's
             // profile.
-            data = com.GetPlaneSubCharacters(CurPlaneCode, CurPlaneCat, ProfileMgr.PlaneCharacterProfile.GetExistPlaneCharFullTypeIds(CurPlaneCode));
+            data = charCfgData.GetPlaneSubCharacters(CurPlaneCode, CurPlaneCat, ProfileMgr.PlaneCharacterProfile.GetExistPlaneCharFullTypeIds(CurPlaneCode));
 
 
 
@@ -399,25 +399,25 @@ namespace VelviVo
             // The plane category decides which qualities can drop; the list is read as sorted
             // ascending, first being the lowest.
             CurPlaneCanGetPlaneCharQualitys = CfgDataCollection.GetPlaneCharacterMiscCfgData().GetPlaneCharQualities(CurPlaneCat);
-            int num = CurPlaneCanGetPlaneCharQualitys.Count;
-            for (int i = 0; i < num; i++)
+            int qualityCount = CurPlaneCanGetPlaneCharQualitys.Count;
+            for (int i = 0; i < qualityCount; i++)
             {
                 PlaneCharPreviewQualityItem item = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewQualityItem>(i, QualityList);
 
                 item.QialityInt = (int)CurPlaneCanGetPlaneCharQualitys[i];
                 // Index and count are passed so the first and last tiles can get their own
                 // background.
-                item.QualityBg = UIDataUtils.GetPlaneCharPreviewQualityBg(CurPlaneCanGetPlaneCharQualitys[i], i, num);
+                item.QualityBg = UIDataUtils.GetPlaneCharPreviewQualityBg(CurPlaneCanGetPlaneCharQualitys[i], i, qualityCount);
             }
 
             // Removes tiles left over from a plane that allowed more qualities.
-            PageHepler.RemoveMoreoutItem(num, QualityList);
+            PageHepler.RemoveMoreoutItem(qualityCount, QualityList);
         }
 
         //刷新战机等级解锁条件
         void RefershLevelItemTips()
         {
-            var com = CfgDataCollection.GetPlaneCharacterMiscCfgData();
+            var charMiscCfgData = CfgDataCollection.GetPlaneCharacterMiscCfgData();
             // Level tip slots are indexed by the quality's int value, so slot numbers follow the
             // enum rather than starting at zero.
             for (PlaneCharQuality i = PlaneCharQuality.Rare; i <= PlaneCharQuality.Gold; i++)
@@ -427,7 +427,7 @@ namespace VelviVo
 
                 int minLevel;
                 int maxLevel = 0;
-                com.GetPlaneCharQualityMinMaxLevel(i, out minLevel, out maxLevel);
+                charMiscCfgData.GetPlaneCharQualityMinMaxLevel(i, out minLevel, out maxLevel);
 
                 item.MinLevel = minLevel;
                 item.MaxLevel = maxLevel;
@@ -438,11 +438,11 @@ namespace VelviVo
 
         void RefershPlaneCharItem()
         {
-            var com = CfgDataCollection.GetPlaneCharacterCfgData();
+            var charCfgData = CfgDataCollection.GetPlaneCharacterCfgData();
             int charNum = data.Count;
             // Count of trait rows written so far; it is both the next row slot and the final row
             // count.
-            int str_dynamic_flighter_item = 0;
+            int rowCount = 0;
 
             var planeCharMiscCfgData = CfgDataCollection.GetPlaneCharacterMiscCfgData();
             var charas = data.GetEnumerator();
@@ -454,7 +454,7 @@ namespace VelviVo
                 if ((int)pchar.CharType == Index || Index == 0)
                 {
 
-                    PlaneCharPreviewItem item = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewItem>(str_dynamic_flighter_item, ItemList);
+                    PlaneCharPreviewItem item = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewItem>(rowCount, ItemList);
 
                     //公共特性
                     string charTagid = pchar.CharTypeId;
@@ -480,13 +480,13 @@ namespace VelviVo
                     }
 
 
-                    int num = CurPlaneCanGetPlaneCharQualitys.Count;
+                    int qualityCount = CurPlaneCanGetPlaneCharQualitys.Count;
                     // Runs over the allowed qualities by list index, from the lowest to the highest
                     // allowed.
-                    for (int j = 0; j < num; j++)
+                    for (int j = 0; j < qualityCount; j++)
                     {
-                        PlaneCharPreviewValueItem item2 = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewValueItem>(j, item.ItemList);
-                        item2.QialityInt = (int)CurPlaneCanGetPlaneCharQualitys[j];
+                        PlaneCharPreviewValueItem valueItem = UIBinding.UIBindingHelper.GetItem<PlaneCharPreviewValueItem>(j, item.ItemList);
+                        valueItem.QialityInt = (int)CurPlaneCanGetPlaneCharQualitys[j];
 
                         // A quality this trait has no entry for gets a row with empty values.
                         PlaneCharacter rPlaneCharacter = characters.Find((__char) => { return (int)__char.CharQuality == (int)CurPlaneCanGetPlaneCharQualitys[j]; });
@@ -494,12 +494,12 @@ namespace VelviVo
 
                         // Only the row whose j equals the last list index gets the incomplete
                         // background.
-                        item2.UseIncompleteBg = num - 1 == j;
+                        valueItem.UseIncompleteBg = qualityCount - 1 == j;
 
                         if (rPlaneCharacter == null)
                         {
-                            item2.Value01 = "";
-                            item2.Value02 = "";
+                            valueItem.Value01 = "";
+                            valueItem.Value02 = "";
                         }
                         else
                         {
@@ -512,27 +512,27 @@ namespace VelviVo
                             minAttr2 = Mathf.Abs(minAttr2);
                             maxAttr2 = Mathf.Abs(maxAttr2);
                             // Config values are fractions: 0.05 to 0.12 shows "5%~12%".
-                            item2.Value01 = (minAttr * 100f).ToString() + "%~" + (maxAttr * 100f).ToString() + "%";
+                            valueItem.Value01 = (minAttr * 100f).ToString() + "%~" + (maxAttr * 100f).ToString() + "%";
 
                             if (rPlaneCharacter.NeedDispTwoAttr2UI())
                             {
-                                item2.Value02 = (minAttr2 * 100f).ToString() + "%~" + (maxAttr2 * 100f).ToString() + "%";
+                                valueItem.Value02 = (minAttr2 * 100f).ToString() + "%~" + (maxAttr2 * 100f).ToString() + "%";
                             }
                             else
                             {
-                                item2.Value02 = "";
+                                valueItem.Value02 = "";
                             }
                         }
                     }
 
-                    str_dynamic_flighter_item++;
+                    rowCount++;
 
                     //剔除多余的item
-                    PageHepler.RemoveMoreoutItem(num, item.ItemList);
+                    PageHepler.RemoveMoreoutItem(qualityCount, item.ItemList);
                 }
             }
 
-            if (str_dynamic_flighter_item == 0)
+            if (rowCount == 0)
             {
                 // Empty filter result shows a message naming the selected category.
                 DntHavTips = string.Format(LanguageManager.GetValue("NoAttributeCanResearch"), getCurTitleBtnStr());
@@ -543,7 +543,7 @@ namespace VelviVo
             }
 
             //剔除多余的item
-            PageHepler.RemoveMoreoutItem(str_dynamic_flighter_item, ItemList);
+            PageHepler.RemoveMoreoutItem(rowCount, ItemList);
         }
 
         string getCurTitleBtnStr()
