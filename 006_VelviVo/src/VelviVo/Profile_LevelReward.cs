@@ -223,9 +223,9 @@ namespace VelviVo
         /// </summary>
         private bool SingleReceiveAct(int posIdx)
         {
-            var flag = receiveId < 0;
+            var wasIdle = receiveId < 0;
             receiveId = posIdx;
-            return flag;
+            return wasIdle;
         }
     }
 }
