@@ -81,26 +81,26 @@ namespace VelviVo
         {
             var returnCfgData = CfgDataCollection.GetReturnCfgData();
             List<RewardTaskCfgItem> cfgItems = returnCfgData.GetTaskList(BtnIndex);
-            int tmp = 0;
-            int tmpIndex = -1;
+            int progress = 0;
+            int firstUnfinishedIndex = -1;
             
             for (int i = 0; i < cfgItems.Count; i++)
             {
                 ReturnTaskItem item = ItemList.GetItem<ReturnTaskItem>(i);
                 var cfg = cfgItems[i];
                 MonoSingletonAC<ActivityManager>.Inst.GetActivityRewardModel(cfg.reward, item.RewardList);
-                item.State = (int)ProfileMgr.ReturnProfile.GetTaskState(BtnIndex + 1, i, out tmp);
+                item.State = (int)ProfileMgr.ReturnProfile.GetTaskState(BtnIndex + 1, i, out progress);
 
-                if (tmpIndex == -1 && item.State == (int)ActivityRewardState.UN_FINISH)
+                if (firstUnfinishedIndex == -1 && item.State == (int)ActivityRewardState.UN_FINISH)
                 {
-                    tmpIndex = i;
+                    firstUnfinishedIndex = i;
                 }
                 
-                tmp = Mathf.Clamp(tmp, 0, cfg.targetAmount);
+                progress = Mathf.Clamp(progress, 0, cfg.targetAmount);
                 item.Tip = LanguageManager.GetValue($"R2B_{cfg.targetType}_Des",
                     "<color=#874C11FF>" + cfg.targetAmount + "</color>");
-                item.Progress = Mathf.Clamp01((float)tmp / (float)cfg.targetAmount);
-                item.ProgressStr = tmp + "/" + cfg.targetAmount;
+                item.Progress = Mathf.Clamp01((float)progress / (float)cfg.targetAmount);
+                item.ProgressStr = progress + "/" + cfg.targetAmount;
                 item.btnIdx = BtnIndex;
                 item.type = cfg.targetType;
 
@@ -110,7 +110,7 @@ namespace VelviVo
             }
             //去掉多余的item
             PageHepler.RemoveMoreoutItem(cfgItems.Count, ItemList);
-            StartCoroutine(MoveTo(Mathf.Max(0, tmpIndex)));
+            StartCoroutine(MoveTo(Mathf.Max(0, firstUnfinishedIndex)));
         }
         
         
