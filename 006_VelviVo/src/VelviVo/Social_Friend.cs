@@ -100,9 +100,9 @@ namespace VelviVo
 
         void FreshRedPointPerSec()
         {
-            var num = IMMgr.Inst.GetUnreadMsgCount(ProfileMgr.FriendSysProfile.friendConvIds);
+            var unreadNum = IMMgr.Inst.GetUnreadMsgCount(ProfileMgr.FriendSysProfile.friendConvIds);
             // Badge text: empty for 0, the count for 1 to 9, "9+" above 9.
-            FriendChat = num > 9 ? "9+" : num > 0 ? num.ToString() : string.Empty;
+            FriendChat = unreadNum > 9 ? "9+" : unreadNum > 0 ? unreadNum.ToString() : string.Empty;
             // The My Friends badge is hidden while that tab is shown.
             FriendMy = SelectIndex == 0 ? string.Empty : FriendChat;
 
