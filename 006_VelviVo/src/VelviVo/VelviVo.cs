@@ -279,27 +279,27 @@ namespace VelviVo
 
         private void CalcRewards()
         {
-            ModeChestCfgContent modeChestTotalReward = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, this.minStage);
-            ModeChestCfgContent modeChestTotalReward2 = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, this.maxStage);
+            ModeChestCfgContent minStageChest = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, this.minStage);
+            ModeChestCfgContent maxStageChest = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, this.maxStage);
             // Before joining, the preview spans the chest from minStage to maxStage. After joining
             // it shows the chest for current wins clamped into that range, plus the gain from one
             // more upgrade. With wins 0, min 2 and max 8 this uses level 2.
             if (this.State <= 1)
             {
-                this.CurGold = modeChestTotalReward.goldNum;
-                this.CurBp = modeChestTotalReward.blueprintNum;
-                this.CurChip = modeChestTotalReward.chipNum;
-                this.NextGold = modeChestTotalReward2.goldNum;
-                this.NextBp = modeChestTotalReward2.blueprintNum;
-                this.NextChip = modeChestTotalReward2.chipNum;
+                this.CurGold = minStageChest.goldNum;
+                this.CurBp = minStageChest.blueprintNum;
+                this.CurChip = minStageChest.chipNum;
+                this.NextGold = maxStageChest.goldNum;
+                this.NextBp = maxStageChest.blueprintNum;
+                this.NextChip = maxStageChest.chipNum;
                 return;
             }
-            int num = UnityEngine.Mathf.Clamp(this.CurWin, this.minStage, this.maxStage);
-            ModeChestCfgContent modeChestTotalReward3 = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, num);
-            this.CurGold = modeChestTotalReward3.goldNum;
-            this.CurBp = modeChestTotalReward3.blueprintNum;
-            this.CurChip = modeChestTotalReward3.chipNum;
-            ModeChestCfgContent chestUpgradeRewardDiff = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(this.boxId, num);
+            int chestLevel = UnityEngine.Mathf.Clamp(this.CurWin, this.minStage, this.maxStage);
+            ModeChestCfgContent curChest = CfgDataCollection.GetModeChestRewardCfgData().GetModeChestTotalReward(this.boxId, chestLevel);
+            this.CurGold = curChest.goldNum;
+            this.CurBp = curChest.blueprintNum;
+            this.CurChip = curChest.chipNum;
+            ModeChestCfgContent chestUpgradeRewardDiff = CfgDataCollection.GetModeChestRewardCfgData().GetChestUpgradeRewardDiff(this.boxId, chestLevel);
             this.NextGold = chestUpgradeRewardDiff.goldNum;
             this.NextBp = chestUpgradeRewardDiff.blueprintNum;
             this.NextChip = chestUpgradeRewardDiff.chipNum;
@@ -351,11 +351,11 @@ namespace VelviVo
             {
                 // Same fraction as PosRate, applied to the bar width at a fixed height of
                 // bubbleAnchorY. maxStage of zero gives infinity.
-                float num = (float)stage / (float)this.maxStage;
+                float stageRate = (float)stage / (float)this.maxStage;
                 Vector2 size = this.progressTran.rect.size;
-                Vector2 pos2 = new Vector2(size.x * num, this.bubbleAnchorY);
-                pos2 = PageHepler.CalcNewAnchorPos(size, new Vector2(0.5f, 0.5f), Vector2.up, pos2);
-                pos = this.progressTran.TransformPoint(pos2);
+                Vector2 anchorPos = new Vector2(size.x * stageRate, this.bubbleAnchorY);
+                anchorPos = PageHepler.CalcNewAnchorPos(size, new Vector2(0.5f, 0.5f), Vector2.up, anchorPos);
+                pos = this.progressTran.TransformPoint(anchorPos);
                 this.progressTran.GetWorldCorners(this.progressCorners);
             }
         }
@@ -511,14 +511,14 @@ namespace VelviVo
                 yield return global::Yielders.EndOfFrame;
             }
             yield return global::Yielders.GetWaitForSeconds(0.5f);
-            float nowTime = (float)UnityEngine.Time.time;
+            float nowTime = UnityEngine.Time.time;
             float passTime = 0.0f;
             float duration = 0.3f;
             // The last frame can overshoot the duration a little, so Progress may end slightly
             // above toProgress.
             while (passTime < duration)
             {
-                passTime = (float)UnityEngine.Time.time - nowTime;
+                passTime = UnityEngine.Time.time - nowTime;
                 this.Progress = fromProgres + (toProgress - fromProgres) * passTime / duration;
                 yield return global::Yielders.EndOfFrame;
             }
