@@ -41,42 +41,42 @@ public static class GroupExtensions
         string strKey = key.ToString();
         if (!hashTable.ContainsKey(strKey)) //如果Hashtable里没有这个元素
             return defaultValue;
-        var val = hashTable[strKey];
+        var storedValue = hashTable[strKey];
 
         // A stored null value throws here, since GetType is called on it.
-        Type sourceType = val.GetType();
+        Type sourceType = storedValue.GetType();
         Type targetType = typeof(T);
         if (sourceType != targetType)
         {
             //如果要反序列化的类型长(整型)，转换的目标值是integer
             if (sourceType == typeof(long) && targetType == typeof(int))
             {
-                long v = (long)val;
+                long number = (long)storedValue;
 
-                if (v >= int.MinValue && v <= int.MaxValue) return (T)(object)Convert.ToInt32(val);
+                if (number >= int.MinValue && number <= int.MaxValue) return (T)(object)Convert.ToInt32(storedValue);
 
-                throw new InvalidCastException("Can not Cast from long to int " + val);
+                throw new InvalidCastException("Can not Cast from long to int " + storedValue);
             }
             if (sourceType == typeof(long) && targetType == typeof(byte))
             {
-                long v = (long)val;
+                long number = (long)storedValue;
 
-                if (v >= byte.MinValue && v <= byte.MaxValue) return (T)(object)Convert.ToByte(val);
+                if (number >= byte.MinValue && number <= byte.MaxValue) return (T)(object)Convert.ToByte(storedValue);
 
-                throw new InvalidCastException("Can not Cast from long to byte " + val);
+                throw new InvalidCastException("Can not Cast from long to byte " + storedValue);
             }
             if (sourceType == typeof(int) && targetType == typeof(byte))
             {
-                int v = (int)val;
+                int number = (int)storedValue;
 
-                if (v >= byte.MinValue && v <= byte.MaxValue) return (T)(object)Convert.ToByte(val);
+                if (number >= byte.MinValue && number <= byte.MaxValue) return (T)(object)Convert.ToByte(storedValue);
 
-                throw new InvalidCastException("Can not Cast from int to byte " + val);
+                throw new InvalidCastException("Can not Cast from int to byte " + storedValue);
             }
         }
 
         // Any other type mismatch falls through and returns the default.
-        if (val is T) return (T)val;
+        if (storedValue is T) return (T)storedValue;
         return defaultValue;
     }
     /// <summary>
@@ -85,7 +85,6 @@ public static class GroupExtensions
     /// </summary>
     public static async void OnCommandCompleted(this Task<bool> task, Action<bool> continuation)
     {
-        bool result = await task;
-        continuation(result);
+        continuation(await task);
     }
 }
