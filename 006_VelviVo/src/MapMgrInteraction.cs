@@ -354,10 +354,10 @@ public class MapMgrInteraction : MonoBehaviour
         MainTrans.position = worldPos - (worldPos - MainTrans.position).normalized * targetDis * zoomLevel;
         // Keeps a minimum gap so the camera never reaches the target point, which would make the
         // direction vector zero.
-        var t = 0.01f * transform.localScale.y;
-        if ((worldPos - MainTrans.position).sqrMagnitude < t)
+        var minGap = 0.01f * transform.localScale.y;
+        if ((worldPos - MainTrans.position).sqrMagnitude < minGap)
         {
-            MainTrans.position = worldPos - transform.forward * t;
+            MainTrans.position = worldPos - transform.forward * minGap;
         }
     }
 
@@ -430,8 +430,8 @@ public class MapMgrInteraction : MonoBehaviour
         if (!MapMgr.IsReachDivideBoardSeasonAndMapReady)
         {
             var pos = gesture.Position;
-            var clickPos2 = mainCamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, this.Distance));
-            var results = Physics2D.RaycastAll(clickPos2, Vector2.zero, 1);
+            var clickWorldPos = mainCamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, this.Distance));
+            var results = Physics2D.RaycastAll(clickWorldPos, Vector2.zero, 1);
             // In the older map a tap toggles: with nothing selected it picks the first
             // "Territory_N" collider; with something selected it clears the selection.
             if (this.SelectedTerritory == 0 && results.Length != 0)
