@@ -1391,9 +1391,9 @@ namespace VelviVo
             {
                 yield return null;
                 time = Time.realtimeSinceStartup - initTime;
-                float value = Mathf.Clamp(time / useTime, 0f, 1f);
+                float progress = Mathf.Clamp(time / useTime, 0f, 1f);
                 
-                var curValue = EasingCurvesUtil.easeOutElastic(0, 1, value);
+                var curValue = EasingCurvesUtil.easeOutElastic(0, 1, progress);
                 dot.Scale = IdxDotModel.DotSize + delta * curValue;
             }
             while (time < useTime);
