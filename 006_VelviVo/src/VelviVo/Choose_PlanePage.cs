@@ -462,8 +462,8 @@ namespace VelviVo
          planes = planes
             .OrderByDescending(x =>
             {
-               var val = PlaneCodeMgr.GetRealPlaneCode(x, out var _);
-               return ProfileMgr.PlaneProfile.GetPlaneScore(val);
+               var realPlaneCode = PlaneCodeMgr.GetRealPlaneCode(x, out var _);
+               return ProfileMgr.PlaneProfile.GetPlaneScore(realPlaneCode);
             })
             .ToList();
       }
