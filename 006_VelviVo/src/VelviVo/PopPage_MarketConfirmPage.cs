@@ -336,11 +336,11 @@ namespace VelviVo
                         }
                         else
                         {
-                            foreach (KeyValuePair<WeaponPropertyType, float> keyValuePair2 in weaponPropertyShow)
+                            foreach (KeyValuePair<WeaponPropertyType, float> keyValuePair in weaponPropertyShow)
                             {
-                                WeaponPropertyType key3 = keyValuePair2.Key;
-                                PlaneAttrType type2 = PlaneAttrCalc.WeaponPropertyTypeToPlaneAttrType(key3);
-                                attrText = attrText + LocalizeUtils.GetWeaponPropertyName(key3) + LanguageManager.GetValue(":") + (CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type2) + keyValuePair2.Value).ToString() + "\n";
+                                WeaponPropertyType key = keyValuePair.Key;
+                                PlaneAttrType type = PlaneAttrCalc.WeaponPropertyTypeToPlaneAttrType(key);
+                                attrText = attrText + LocalizeUtils.GetWeaponPropertyName(key) + LanguageManager.GetValue(":") + (CfgDataCollection.GetPlaneBasicAttrCfgData().GetBasicAttr(type) + keyValuePair.Value).ToString() + "\n";
                             }
                         }
                         WeaponProperty weaponProperty = CfgDataCollection.GetWeaponPropertyCfgData().GetWeaponProperty(objectID);
