@@ -1,90 +1,116 @@
 using System.Collections.Generic;
+using System.Linq;
+using Dravinix.MiniJSON;
 
 namespace Dravinix
 {
-    /// <summary>
-    /// One stat bonus. AddType 1 adds a flat amount; any other value is treated as a ratio.
-    /// </summary>
-    public class EggPlaneAttrAdd
+    public class EggPlaneAttrAddCfgData : TextCfgData
     {
-        ///<summary>   
-        ///属性类型 
-        ///<para></para>
-        ///</summary>   
-        public PlaneAttrType PlaneAttrType;
-        ///<summary>   
-        ///具体的加成数值或加成比例   
-        ///<para></para>
-        ///</summary>   
-        public float AttrVal;
-        ///<summary>   
-        ///加成类型  1 基础加成  2 比例加成
-        ///</summary>   
-        public int AddType;
+        public override string ConfigFileName => "eggPlaneAttrAdd";
 
-        public float GetAttrVal(float baseVal)
-        {
-            //加成类型  1 基础加成  2 比例加成
-            if (AddType == 1)
-            {
-                return baseVal + AttrVal;
-            }
+        private Dictionary<string, EggPlaneAttrAddCfgItem> _dataDictionary;
+        private Dictionary<string, List<EggPlaneAttrAddCfgItem>> _planeEggPlaneDict;
 
-            // For example, a base of 100 with AttrVal 0.2 gives 120. With type 1 and AttrVal 20,
-            // it also gives 120.
-            return baseVal * (1f + AttrVal);
-        }
-    }
-
-    public class EggPlaneAttrAddCfgItem
-    {
-        ///<summary>   
-        ///彩蛋飞机code：GD11、GD12  
-        ///</summary>   
-        public string EggPlaneCode;
-        ///<summary>   
-        ///彩蛋飞机对应的套装飞机code
-        ///<para></para>
-        ///</summary>   
-        public string SuitPlaneCode;
-        ///<summary>   
-        ///彩蛋飞机icon  没有相应的icon，则显示成对应普通飞机icon
-        ///<para></para>
-        ///</summary>   
-        public string Icon;
-        ///<summary>   
-        ///图纸
-        ///<para></para>
-        ///</summary>   
-        public string BluePrint;
-        ///<summary>   
-        ///图纸碎片
-        ///<para></para>
-        ///</summary>   
-        public int BluePrintPrice;
-        ///<summary>   
-        ///属性加成
-        ///<para></para>
-        ///</summary>   
-        public Dictionary<PlaneAttrType, EggPlaneAttrAdd> AttrAdds = new Dictionary<PlaneAttrType, EggPlaneAttrAdd>();
-
-        private string _actName;
 
         /// <summary>
-        /// Computed once and cached. The "Icon_Themed_" prefix is removed and "Gift" is appended,
-        /// so "Icon_Themed_X" becomes "XGift".
+        /// The top-level keys are egg plane codes. The attrDict keys must be PlaneAttrType names,
+        /// or Enum.Parse throws. A repeated attribute within one plane throws in Dictionary.Add.
         /// </summary>
-        public string ActName
+        protected override void Load(string cfgDataContent)
         {
-            get
+            _dataDictionary = new Dictionary<string, EggPlaneAttrAddCfgItem>();
+            _planeEggPlaneDict = new Dictionary<string, List<EggPlaneAttrAddCfgItem>>();
+            var cfgObjDic = Json.Deserialize(cfgDataContent) as Dictionary<string, object>;
+
+            foreach (var planeInfoData in cfgObjDic)
             {
-                if (string.IsNullOrWhiteSpace(_actName))
+                var eggPlaneCode = planeInfoData.Key;
+                var dataDic = planeInfoData.Value as Dictionary<string, object>;
+                var attrDictDic = dataDic["attrDict"] as Dictionary<string, object>;
+                var item = new EggPlaneAttrAddCfgItem()
                 {
-                    _actName = Icon.Replace("Icon_Themed_", "") + "Gift";
+                    EggPlaneCode = eggPlaneCode,
+                    SuitPlaneCode = dataDic["suitPlaneCode"].ToString(),
+                    Icon = dataDic["icon"].ToString(),
+                    BluePrint = dataDic["bp"].ToString(),
+                    BluePrintPrice = int.Parse(dataDic["bpPrice"].ToString()),
+                };
+                foreach (var attrData in attrDictDic)
+                {
+                    var attr = attrData.Value as Dictionary<string, object>;
+                    var PlaneAttrType = (PlaneAttrType)System.Enum.Parse(typeof(PlaneAttrType), attrData.Key);
+                    item.AttrAdds.Add(PlaneAttrType, new EggPlaneAttrAdd()
+                    {
+                        PlaneAttrType = PlaneAttrType,
+                        AddType = int.Parse(attr["type"].ToString()),
+                        AttrVal = float.Parse(attr["val"].ToString())
+                    });
                 }
 
-                return _actName;
+                _dataDictionary.Add(eggPlaneCode, item);
+                // Groups egg planes by suit plane, so one suit plane can have several egg planes,
+                // kept in file order.
+                if (!_planeEggPlaneDict.ContainsKey(item.SuitPlaneCode))
+                {
+                    _planeEggPlaneDict[item.SuitPlaneCode] = new List<EggPlaneAttrAddCfgItem>();
+                }
+                _planeEggPlaneDict[item.SuitPlaneCode].Add(item);
             }
+        }
+
+        /// <summary>
+        /// Returns null for a null, empty or unknown code.
+        /// </summary>
+        public EggPlaneAttrAddCfgItem GetEggPlaneAttrAdd(string eggPlaneCode)
+        {
+            if (string.IsNullOrEmpty(eggPlaneCode))
+            {
+                return null;
+            }
+
+            if (!_dataDictionary.TryGetValue(eggPlaneCode, out var addCfgItem))
+            {
+                return null;
+            }
+
+            return addCfgItem;
+        }
+
+        /// <summary>
+        /// 是不是该套装飞机的彩蛋飞船
+        /// </summary>
+        /// <param name="eggPlaneCode"></param>
+        /// <param name="planeCode"></param>
+        /// <returns></returns>
+        public bool EggPlaneCodeIsSuitPlane(string eggPlaneCode, string planeCode)
+        {
+            // Unlike GetEggPlaneAttrAdd, a null code here throws from TryGetValue.
+            if (!_dataDictionary.TryGetValue(eggPlaneCode, out var eggPlaneInfoCfg))
+                return false;
+
+            return eggPlaneInfoCfg.SuitPlaneCode == planeCode;
+        }
+
+        /// <summary>
+        /// Returns the shared list, not a copy, or null when the plane has no egg planes.
+        /// </summary>
+        public List<EggPlaneAttrAddCfgItem> GetEggPlaneCodeList(string planeCode)
+        {
+            if (_planeEggPlaneDict.ContainsKey(planeCode))
+            {
+                return _planeEggPlaneDict[planeCode];
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// 获得所有彩蛋飞机的code
+        /// </summary>
+        /// <returns></returns>
+        public List<string> GetAllEggPlaneCode()
+        {
+            return _dataDictionary.Keys.ToList();
         }
     }
 }
