@@ -1,57 +1,36 @@
-using Dravinix;
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace Dravinix
 {
-    /// <summary>
-    /// Compares Camp values directly so dictionaries keyed by Camp avoid boxing through the default
-    /// comparer.
-    /// </summary>
-    public class CampComparer : IEqualityComparer<Camp>
-    {
-        public bool Equals(Camp x, Camp y)
-        {
-            return x == y;
-        }
-
-        public int GetHashCode(Camp x)
-        {
-            // Hashes by the byte value of the enum, so distinct members stay distinct only while
-            // they fit in a byte.
-            return (byte) x;
-        }
-    }
-
-    public class CampHelper
-    {
-        public static bool IsTeammate(Camp campA, Camp campB)
-        {
-            // A Null camp is never anyone's teammate, not even another Null.
-            if (campA == Camp.Null || campB == Camp.Null)
-            {
-                return false;
-            }
-            else
-            {
-                return campA == campB;
-            }
-        }
-
-        public static Camp GetOppositionCamp(Camp camp)
-        {
-            switch (camp)
-            {
-                case Camp.Null:
-                    // Null maps to itself; any value other than Red or Blue also yields Null.
-                    return camp;
-                case Camp.Red:
-                    return Camp.Blue;
-                case Camp.Blue:
-                    return Camp.Red;
-                default:
-                    return Camp.Null;
-            }
-        }
-    }
+	/// <summary>
+	/// Null is zero, so a default or unset value means no side.
+	/// </summary>
+	public enum Camp : byte
+	{
+		Null = 0,
+		Red,
+		Blue,
+		// Named by the game's files; not listed above.
+		ALLIANCE = 3,
+		Aggrssor = 4,
+		Air = 5,
+		Attacker = 6,
+		Auto = 7,
+		CAMP_BLUE = 8,
+		CAMP_RED = 9,
+		CampA = 10,
+		Defender = 11,
+		Defenser = 12,
+		ENEMY = 13,
+		Enemy = 14,
+		EnemySideByPlayer = 15,
+		Left = 16,
+		Me = 17,
+		Member = 18,
+		Neutrality = 19,
+		None = 20,
+		One = 21,
+		Pirates = 22,
+		RedCamp = 23,
+		Right = 24,
+		Two = 25,
+	}
 }
