@@ -57,7 +57,7 @@ namespace Dravinix
         /// </summary>
         public bool IsInValidArea(int _area)
         {
-            var flag = false;
+            var isInArea = false;
             if (_area == 0 || area == null)
             {
                 return true;
@@ -67,11 +67,11 @@ namespace Dravinix
                 int val = area[i];
                 if (val == 0 || val == _area)
                 {
-                    flag = true;
+                    isInArea = true;
                     break;
                 }
             }
-            return flag;
+            return isInArea;
         }
 
         /// <summary>

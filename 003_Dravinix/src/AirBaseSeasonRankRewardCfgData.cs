@@ -22,8 +22,8 @@ namespace Dravinix
         protected override void Load(string data)
         {
             _dataDic.Clear();
-            var obj = Json.Deserialize<Dictionary<string, object>>(data);
-            foreach (var pair in obj)
+            var rewardByRank = Json.Deserialize<Dictionary<string, object>>(data);
+            foreach (var pair in rewardByRank)
             {
                 // Keys must be integers; a duplicate key throws in Add.
                 var key = int.Parse(pair.Key);

@@ -24,10 +24,10 @@ namespace Dravinix
         {
             dataArr.Clear();
 
-            // If the text is not a JSON object, obj is null and the loop throws.
-            var obj = Json.Deserialize(txt) as Dictionary<string, object>;
+            // If the text is not a JSON object, rewardByRank is null and the loop throws.
+            var rewardByRank = Json.Deserialize(txt) as Dictionary<string, object>;
 
-            foreach (KeyValuePair<string, object> kv in obj)
+            foreach (KeyValuePair<string, object> kv in rewardByRank)
             {
                 dataArr.Add(kv.Key, kv.Value.ToString());
             }

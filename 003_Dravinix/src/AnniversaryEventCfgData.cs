@@ -13,11 +13,11 @@ namespace Dravinix
 
         protected override void Load(string txt)
         {
-            var obj = Json.Deserialize(txt) as Dictionary<string, object>;
-            if (obj != null)
+            var config = Json.Deserialize(txt) as Dictionary<string, object>;
+            if (config != null)
             {
                 // The "single" and "squad" keys must both exist, or the indexer throws.
-                var singleRwdInfoList = obj["single"] as List<object>;
+                var singleRwdInfoList = config["single"] as List<object>;
                 SingleRwdList.Clear();
                 PreviewSingleRwdList.Clear();
                 if (singleRwdInfoList != null)
@@ -25,7 +25,7 @@ namespace Dravinix
                     ParseInfo(singleRwdInfoList, SingleRwdList, PreviewSingleRwdList);
                 }
 
-                var squadRwdInfoList = obj["squad"] as List<object>;
+                var squadRwdInfoList = config["squad"] as List<object>;
                 SquadRwdList.Clear();
                 PreviewSquadRwdList.Clear();
                 if (squadRwdInfoList != null)
@@ -41,45 +41,45 @@ namespace Dravinix
         /// </summary>
         private void ParseInfo(List<object> infoList, List<(int, RewardContentItem, RewardContentItem)> parseList, List<RewardContentItem> previewList)
         {
-            var indexMap = new Dictionary<string, int>();
-            var seqMap = new Dictionary<string, int>();
+            var firstRewardTotals = new Dictionary<string, int>();
+            var secondRewardTotals = new Dictionary<string, int>();
             for (int i = 0; i < infoList.Count; i++)
             {
                 var cur = infoList[i];
-                var t1 = cur.ToString().Split('|');
-                var t2 = t1[1].Split('/');
+                var rankAndRewards = cur.ToString().Split('|');
+                var rewards = rankAndRewards[1].Split('/');
                 // Both reward halves are required, so a row without '|' or '/' throws
                 // IndexOutOfRangeException.
-                parseList.Add((int.Parse(t1[0]), new RewardContentItem(t2[0]), new RewardContentItem(t2[1])));
-                var r1 = t2[0].Split(':');
-                if (indexMap.ContainsKey(r1[0]))
+                parseList.Add((int.Parse(rankAndRewards[0]), new RewardContentItem(rewards[0]), new RewardContentItem(rewards[1])));
+                var keyAndCount = rewards[0].Split(':');
+                if (firstRewardTotals.ContainsKey(keyAndCount[0]))
                 {
-                    indexMap[r1[0]] += int.Parse(r1[1]);
+                    firstRewardTotals[keyAndCount[0]] += int.Parse(keyAndCount[1]);
                 }
                 else
                 {
-                    indexMap[r1[0]] = int.Parse(r1[1]);
+                    firstRewardTotals[keyAndCount[0]] = int.Parse(keyAndCount[1]);
                 }
 
-                r1 = t2[1].Split(':');
-                if (seqMap.ContainsKey(r1[0]))
+                keyAndCount = rewards[1].Split(':');
+                if (secondRewardTotals.ContainsKey(keyAndCount[0]))
                 {
-                    seqMap[r1[0]] += int.Parse(r1[1]);
+                    secondRewardTotals[keyAndCount[0]] += int.Parse(keyAndCount[1]);
                 }
                 else
                 {
-                    seqMap[r1[0]] = int.Parse(r1[1]);
+                    secondRewardTotals[keyAndCount[0]] = int.Parse(keyAndCount[1]);
                 }
             }
 
             // Keys from the first reward come first and the second reward's keys follow. A key
             // present in both shows up twice.
-            foreach (var pair in indexMap)
+            foreach (var pair in firstRewardTotals)
             {
                 previewList.Add(new RewardContentItem(pair.Key + ":" + pair.Value));
             }
 
-            foreach (var pair in seqMap)
+            foreach (var pair in secondRewardTotals)
             {
                 previewList.Add(new RewardContentItem(pair.Key + ":" + pair.Value));
             }
