@@ -119,8 +119,8 @@ namespace Dravinix
             _aiDic.Clear();
             if (jsonObj != null && jsonObj.ContainsKey("ai"))
             {
-                var playerJson = jsonObj["ai"] as Dictionary<string, object>;
-                foreach (KeyValuePair<string, object> pair in playerJson)
+                var aiJson = jsonObj["ai"] as Dictionary<string, object>;
+                foreach (KeyValuePair<string, object> pair in aiJson)
                 {
                     var bp = new AIBirthPoint();
                     _aiDic[pair.Key] = bp;

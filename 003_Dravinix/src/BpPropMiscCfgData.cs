@@ -36,24 +36,24 @@ namespace Dravinix
 
             {
                 exchangeDic.Clear();
-                Dictionary<string, object> dictionary = (Dictionary<string, object>)DataUtil.TryGetDictionary(content, "exc");
-                foreach (KeyValuePair<string, object> current in dictionary)
+                Dictionary<string, object> exchangeJson = DataUtil.TryGetDictionary(content, "exc");
+                foreach (KeyValuePair<string, object> current in exchangeJson)
                 {
                     this.exchangeDic[current.Key] = Convert.ToInt32(current.Value);
                 }
             }
             {
                 limitDic.Clear();
-                var dict = DataUtil.TryGetDictionary(content, "limit");
+                var limitJson = DataUtil.TryGetDictionary(content, "limit");
                 // The "head" row lists prop ids separated by '/'. Each level row gives counts in
                 // the same column order, e.g. head "a/b" with row "3/5" means a=3 and b=5.
-                var heads = dict["head"].ToString().Split('/');
+                var heads = limitJson["head"].ToString().Split('/');
                 var headDic = new Dictionary<int, string>();
                 for (int i = 0; i < heads.Length; i++)
                 {
                     headDic[i] = heads[i];
                 }
-                foreach (var dataPair in dict)
+                foreach (var dataPair in limitJson)
                 {
                     if (dataPair.Key != "head")
                     {
@@ -65,8 +65,8 @@ namespace Dravinix
                             // A level row with more columns than the head throws a
                             // KeyNotFoundException.
                             string resId = headDic[i];
-                            int num = int.Parse(dataArr[i]);
-                            data[resId] = num;
+                            int carryCount = int.Parse(dataArr[i]);
+                            data[resId] = carryCount;
                         }
                         limitDic[level] = data;
                     }
@@ -78,10 +78,10 @@ namespace Dravinix
 
         public int GetExchangeGoldAmount(string resId)
         {
-            int num;
+            int goldAmount;
             // Unknown ids return 0, which IsBpProp reads as "not a bp prop".
-            exchangeDic.TryGetValue(resId, out num);
-            return num;
+            exchangeDic.TryGetValue(resId, out goldAmount);
+            return goldAmount;
         }
 
         /// <summary>
@@ -91,23 +91,23 @@ namespace Dravinix
         /// </summary>
         public int GetLimitAmount(string resId, int playerLevel)
         {
-            int num = 0;
-            Dictionary<string, int> limitTemp = null;
-            int temp = 0;
+            int limitAmount = 0;
+            Dictionary<string, int> levelLimits = null;
+            int bestLevel = 0;
             foreach (var limitPair in limitDic)
             {
                 var key = limitPair.Key;
-                if (temp < key && playerLevel >= key) //这种写法可以显示较小但小于玩家等级的配置信息
+                if (bestLevel < key && playerLevel >= key) //这种写法可以显示较小但小于玩家等级的配置信息
                 {
-                    temp = key;
-                    limitTemp = limitPair.Value;
+                    bestLevel = key;
+                    levelLimits = limitPair.Value;
                 }
             }
-            if (limitTemp != null)
+            if (levelLimits != null)
             {
-                limitTemp.TryGetValue(resId, out num);
+                levelLimits.TryGetValue(resId, out limitAmount);
             }
-            return num;
+            return limitAmount;
         }
 
         public bool IsBpProp(string resId)
