@@ -39,8 +39,8 @@ namespace Dravinix
 
             // Every league must hold "cpl" and "cph", or the indexer throws; "LT", "gold", "XP"
             // and "DJ" may be absent.
-            var dict = Json.Deserialize(txt) as Dictionary<string, object>;
-            foreach (var pair in dict)
+            var leagues = Json.Deserialize(txt) as Dictionary<string, object>;
+            foreach (var pair in leagues)
             {
                 int leagueLevel = int.Parse(pair.Key);    //联赛等级
                 var leagueData = pair.Value as Dictionary<string, object>;
@@ -110,15 +110,15 @@ namespace Dravinix
             foreach (var pair in valueDic)
             {
                 int boxType = System.Convert.ToInt32(pair.Key);
-                int num = System.Convert.ToInt32(pair.Value);
+                int blueprintAmount = System.Convert.ToInt32(pair.Value);
                 var key = leagueLevel + "_" + boxType;
                 if (_blueprintDic.ContainsKey(key))
                 {
-                    _blueprintDic[key] = num;
+                    _blueprintDic[key] = blueprintAmount;
                 }
                 else
                 {
-                    _blueprintDic.Add(key, num);
+                    _blueprintDic.Add(key, blueprintAmount);
                 }
             }
         }

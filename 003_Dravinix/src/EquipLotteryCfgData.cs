@@ -57,34 +57,34 @@ namespace Dravinix {
             var types = cfgData["types"] as List<object>;
             if (types != null) {
                 foreach (var item in types) {
-                    var tmpDic = item as Dictionary<string, object>;
+                    var typeCfg = item as Dictionary<string, object>;
                     // Each entry maps an open count to its price; Add throws on a repeated "cnt".
-                    _openCost.Add(DataUtil.TryGetInt(tmpDic, "cnt"), new ResCost(DataUtil.TryGetString(tmpDic, "price")));
+                    _openCost.Add(DataUtil.TryGetInt(typeCfg, "cnt"), new ResCost(DataUtil.TryGetString(typeCfg, "price")));
                 }
             }
             equipDic.Clear();
             foreach (var item in equips.Keys) {
-                var tmp = item.Split('_');
+                var keyParts = item.Split('_');
                 // Any code other than "A", "E" or "C" maps to 3.
-                int i0 = EquipLotteryCfgData.GetCodeToInt(tmp[0]);
-                if (!equipDic.ContainsKey(i0)) {
-                    equipDic.Add(i0, new Dictionary<int, List<string>>());
+                int typeId = EquipLotteryCfgData.GetCodeToInt(keyParts[0]);
+                if (!equipDic.ContainsKey(typeId)) {
+                    equipDic.Add(typeId, new Dictionary<int, List<string>>());
                 }
-                var tmp0 = equipDic[i0];
-                int i1 = int.Parse(tmp[3]);
-                if (!tmp0.ContainsKey(i1)) {
+                var equipsByAttr = equipDic[typeId];
+                int attrId = int.Parse(keyParts[3]);
+                if (!equipsByAttr.ContainsKey(attrId)) {
                     // The list always holds two keys: index 0 has the smallest part 2 seen and
                     // index 1 the largest. For "A_x_3_5" then "A_x_1_5", the pair becomes
                     // ["A_x_1_5", "A_x_3_5"].
-                    tmp0.Add(i1, new List<string> { item, item }); // 第一区间和第二区间，都从1开始取
+                    equipsByAttr.Add(attrId, new List<string> { item, item }); // 第一区间和第二区间，都从1开始取
                 } else {
-                    int i2 = int.Parse(tmp[2]);
-                    var tmp1 = tmp0[i1];
-                    if (i2 < int.Parse(tmp1[0].Split('_')[2])) {
-                        tmp1[0] = item;
+                    int rangeValue = int.Parse(keyParts[2]);
+                    var rangeKeys = equipsByAttr[attrId];
+                    if (rangeValue < int.Parse(rangeKeys[0].Split('_')[2])) {
+                        rangeKeys[0] = item;
                     }
-                    if (i2 > int.Parse(tmp1[1].Split('_')[2])) {
-                        tmp1[1] = item;
+                    if (rangeValue > int.Parse(rangeKeys[1].Split('_')[2])) {
+                        rangeKeys[1] = item;
                     }
                 }
             }
@@ -129,16 +129,16 @@ namespace Dravinix {
         }
 
         protected override void Load(string txt) {
-            var tmp = Json.Deserialize(txt) as Dictionary<string, object>;
-            if (tmp == null)
+            var config = Json.Deserialize(txt) as Dictionary<string, object>;
+            if (config == null)
                 return;
 
             ActList.Clear();
 
             // 第一层，加载活动配置
-            var actPool = tmp["acts"] as Dictionary<string, object>;
+            var actPool = config["acts"] as Dictionary<string, object>;
             // 第二层，加载装备配置
-            var equipPool = tmp["equips"] as Dictionary<string, object>;
+            var equipPool = config["equips"] as Dictionary<string, object>;
             foreach(var item in actPool) {
                 // Activities with no equipment block of their own share block "0", and that block
                 // must exist.
