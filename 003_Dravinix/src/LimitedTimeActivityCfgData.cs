@@ -30,24 +30,24 @@ namespace Dravinix
         protected override void Load(string txt)
         {
             _periodDataDic.Clear();
-            var obj = Json.Deserialize(txt) as Dictionary<string, object>;
-            foreach (var item in obj)
+            var periodsByMode = Json.Deserialize(txt) as Dictionary<string, object>;
+            foreach (var item in periodsByMode)
             {
                 var mode = (GameMode)Enum.Parse(typeof(GameMode), item.Key);
-                var lst = item.Value as List<object>;
+                var periodJsonList = item.Value as List<object>;
                 var periodDataList = new List<ActModePeriodItem>();
-                foreach (var o in lst)
+                foreach (var o in periodJsonList)
                 {
-                    var itemObj = o as Dictionary<string, object>;
+                    var periodJson = o as Dictionary<string, object>;
                     var periodItem = new ActModePeriodItem();
-                    periodItem.id = Convert.ToInt32(itemObj["id"]);
+                    periodItem.id = Convert.ToInt32(periodJson["id"]);
                     // "s" is parsed with DateTime.Parse, so its meaning follows the current
                     // culture and local time.
-                    periodItem.startTime = DateTime.Parse((string)itemObj["s"]);
-                    var sustainInHour = Convert.ToSingle(itemObj["h"]);
+                    periodItem.startTime = DateTime.Parse((string)periodJson["s"]);
+                    var sustainInHour = Convert.ToSingle(periodJson["h"]);
                     // "h" is fractional hours: start 10:00 with h 1.5 gives end 11:30.
                     periodItem.endTime = periodItem.startTime.AddHours(sustainInHour);
-                    var advanceNoticeHourCnt = Convert.ToSingle(itemObj["p"]);
+                    var advanceNoticeHourCnt = Convert.ToSingle(periodJson["p"]);
                     // "p" hours are subtracted: start 10:00 with p 2 gives notice at 08:00.
                     periodItem.noticeTime = periodItem.startTime.AddHours(-advanceNoticeHourCnt);
                     periodDataList.Add(periodItem);
@@ -160,14 +160,13 @@ namespace Dravinix
             {
                 // Truncates to midnight without touching milliseconds, then probes once per day; a
                 // period overlapping several probes is added once for each.
-                var t = startTime.AddHours(-startTime.Hour).AddMinutes(-startTime.Minute).AddSeconds(-startTime.Second);
-                var ct = t;
-                while (ct <= endTime)
+                var dayStart = startTime.AddHours(-startTime.Hour).AddMinutes(-startTime.Minute).AddSeconds(-startTime.Second);
+                while (dayStart <= endTime)
                 {
                     foreach (var item in periodDataList)
                     {
-                        if ((ct >= item.startTime && ct <= item.endTime) ||
-                            (item.startTime > ct && item.endTime < ct.AddSeconds(ONE_SEC * ONE_DAY_SECONDS) &&
+                        if ((dayStart >= item.startTime && dayStart <= item.endTime) ||
+                            (item.startTime > dayStart && item.endTime < dayStart.AddSeconds(ONE_SEC * ONE_DAY_SECONDS) &&
                              item.endTime >= startTime && item.startTime <= endTime))
                         {
                             retVal.Add(new ActModePeriodItem
@@ -179,7 +178,7 @@ namespace Dravinix
                             });
                         }
                     }
-                    ct = ct.AddSeconds(ONE_SEC * ONE_DAY_SECONDS);
+                    dayStart = dayStart.AddSeconds(ONE_SEC * ONE_DAY_SECONDS);
                 }
             }
             return retVal;

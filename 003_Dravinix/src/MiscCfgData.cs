@@ -681,15 +681,15 @@ namespace Dravinix
 
                         if (dict.ContainsKey(name))
                         {
-                            var obj = dict[name];
+                            var rawValue = dict[name];
                             var type = p.PropertyType;
-                            var newObj = DravinixExtensions.ConvertToBaseType(obj, type);
-                            if (newObj != null)
+                            var typedValue = DravinixExtensions.ConvertToBaseType(rawValue, type);
+                            if (typedValue != null)
                             {
                                 // The converted value is written back into dict, so later readers
                                 // of dict see typed values.
-                                dict[name] = newObj;
-                                p.SetValue(this, newObj, null);
+                                dict[name] = typedValue;
+                                p.SetValue(this, typedValue, null);
                             }
                         }
                         else
