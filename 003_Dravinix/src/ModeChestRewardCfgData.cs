@@ -24,12 +24,12 @@ namespace Dravinix
             foreach (var item in jsonDic)
             {
                 int chestId = int.Parse(item.Key);
-                Dictionary<string, object> ch2Dic = item.Value as Dictionary<string, object>;
+                Dictionary<string, object> levelDic = item.Value as Dictionary<string, object>;
                 List<ModeChestRewardCfgItem> rewardCfgItemList = new List<ModeChestRewardCfgItem>();
-                foreach (var item1 in ch2Dic)
+                foreach (var levelPair in levelDic)
                 {
-                    int chestLevel = int.Parse(item1.Key);
-                    Dictionary<string, object> rewardDic = item1.Value as Dictionary<string, object>;
+                    int chestLevel = int.Parse(levelPair.Key);
+                    Dictionary<string, object> rewardDic = levelPair.Value as Dictionary<string, object>;
                     ModeChestRewardCfgItem cfgItem;
                     cfgItem = new ModeChestRewardCfgItem();
                     cfgItem.chestLevel = chestLevel;
@@ -99,10 +99,10 @@ namespace Dravinix
                 List<ModeChestRewardCfgItem> list = dataDic[chestId];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    int num = list[i].chestLevel;
-                    if (num < level)
+                    int chestLevel = list[i].chestLevel;
+                    if (chestLevel < level)
                     {
-                        level = num;
+                        level = chestLevel;
                     }
                 }
             }
@@ -120,10 +120,10 @@ namespace Dravinix
                 List<ModeChestRewardCfgItem> list = dataDic[chestId];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    int num = list[i].chestLevel;
-                    if (num > level)
+                    int chestLevel = list[i].chestLevel;
+                    if (chestLevel > level)
                     {
-                        level = num;
+                        level = chestLevel;
                     }
                 }
             }

@@ -26,9 +26,9 @@ namespace Dravinix
             {
                 var dramaList = new List<StoryDramaItem>();
                 var rawList = kvp.Value as List<object>;
-                foreach (object obj in rawList)
+                foreach (object entry in rawList)
                 {
-                    var raw = obj as Dictionary<string,object>;
+                    var raw = entry as Dictionary<string,object>;
                     StoryDramaItem dramaItem = new StoryDramaItem();
                     // "key" and "flag" are required. A missing one throws from the indexer, and a
                     // bad flag throws from int.Parse.
