@@ -113,12 +113,12 @@ namespace Dravinix
 
         public string GetBasicPlaneByPlaneCategory(PlaneCategory cat)
         {
-            string p;
-            if (!BasicPlanes.TryGetValue(cat, out p))
+            string planeCode;
+            if (!BasicPlanes.TryGetValue(cat, out planeCode))
             {
-                p = BasicPlanes[PlaneCategory.FIGHTER];
+                planeCode = BasicPlanes[PlaneCategory.FIGHTER];
             }
-            return p;
+            return planeCode;
         }
 
         public PlaneEtcInfo GetPlaneEtcInfo(string planeCode)
@@ -240,19 +240,19 @@ namespace Dravinix
             // Ties on UnlockArg keep no guaranteed order, since List.Sort is unstable.
             sameTypePlanes.Sort((x, y) => { return x.UnlockArg - y.UnlockArg; });
 
-            int cur = -1;
+            int planeIndex = -1;
             for (int i = 0; i < sameTypePlanes.Count; i++)
             {
                 if (sameTypePlanes[i].ID == planeCode)
                 {
-                    cur = i;
+                    planeIndex = i;
                     break;
                 }
             }
 
-            if (cur > 0)
+            if (planeIndex > 0)
             {
-                preTypePlaneID = sameTypePlanes[cur - 1].ID;
+                preTypePlaneID = sameTypePlanes[planeIndex - 1].ID;
             }
 
             return preTypePlaneID;
@@ -652,119 +652,119 @@ namespace Dravinix
             // Goes through the global collection instead of this instance. Unlock types with no
             // case, such as limitedTime, return an empty string.
             var info = CfgDataCollection.GetPlaneEtcInfoCfgData().GetPlaneEtcInfo(planeCode);
-            string str = "";
+            string unlockMsg = "";
 
             switch (info.UnlockType)
             {
                 case PlaneUnlockType.basic:
-                    str = LanguageManager.GetValue("UnlockCond_level", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_level", info.UnlockArg);
                     break;
 
                 case PlaneUnlockType.achievement:
-                    str = LanguageManager.GetValue("UnlockCond_achi", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_achi", info.UnlockArg);
                     break;
 
                 case PlaneUnlockType.boss:
-                    str = LanguageManager.GetValue("UnlockCond_boss", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_boss", info.UnlockArg);
                     break;
 
                 case PlaneUnlockType.medal:
-                    str = LanguageManager.GetValue("UnlockCond_medal", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_medal", info.UnlockArg);
                     break;
                 case PlaneUnlockType.medalA:
-                    str = LanguageManager.GetValue("UnlockCond_medalA", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_medalA", info.UnlockArg);
                     break;
                 case PlaneUnlockType.medalB:
-                    str = LanguageManager.GetValue("UnlockCond_medalB", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_medalB", info.UnlockArg);
                     break;
                 case PlaneUnlockType.medalC:
-                    str = LanguageManager.GetValue("UnlockCond_medalC", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_medalC", info.UnlockArg);
                     break;
                 case PlaneUnlockType.medalS:
-                    str = LanguageManager.GetValue("UnlockCond_medalS", info.UnlockArg);
+                    unlockMsg = LanguageManager.GetValue("UnlockCond_medalS", info.UnlockArg);
                     break;
             }
 
-            return str;
+            return unlockMsg;
         }
 
         public List<string> GetPlaneList(PlaneCategory category)
         {
-            var ver = new List<string>();
+            var planeIds = new List<string>();
             foreach (var item in DataList)
             {
                 if (item.Category == category)
                 {
-                    ver.Add(item.ID);
+                    planeIds.Add(item.ID);
                 }
             }
 
-            return ver;
+            return planeIds;
         }
         public List<string> GetPlaneList(List<PlaneCategory> categoryList)
         {
-            var ver = new List<string>();
+            var planeIds = new List<string>();
             foreach (var item in DataList)
             {
                 if (categoryList.Contains(item.Category))
                 {
-                    ver.Add(item.ID);
+                    planeIds.Add(item.ID);
                 }
             }
 
-            return ver;
+            return planeIds;
         }
         public List<string> GetPlaneList()
         {
-            var ver = new List<string>();
+            var planeIds = new List<string>();
             foreach (var item in DataList)
             {
-                ver.Add(item.ID);
+                planeIds.Add(item.ID);
             }
 
-            return ver;
+            return planeIds;
         }
 
         public List<string> GetOpenPlaneList()
         {
-            var ver = new List<string>();
+            var planeIds = new List<string>();
             foreach (var item in DataList)
             {
                 if (item.IsOpen)
                 {
-                    ver.Add(item.ID);
+                    planeIds.Add(item.ID);
                 }
             }
 
-            return ver;
+            return planeIds;
         }
 
         public List<string> GetOpenPlaneList(PlaneCategory category)
         {
-            var ver = new List<string>();
+            var planeIds = new List<string>();
             foreach (var item in DataList)
             {
                 if (item.IsOpen && item.Category == category)
                 {
-                    ver.Add(item.ID);
+                    planeIds.Add(item.ID);
                 }
             }
 
-            return ver;
+            return planeIds;
         }
 
         public List<PlaneEtcInfo> GetPlaneEtcInfoList(PlaneCategory category)
         {
-            var ver = new List<PlaneEtcInfo>();
+            var planeInfos = new List<PlaneEtcInfo>();
             foreach (var item in DataList)
             {
                 if (item.Category == category)
                 {
-                    ver.Add(item);
+                    planeInfos.Add(item);
                 }
             }
 
-            return ver;
+            return planeInfos;
         }
 
         public PlaneEtcInfo[] GetPlaneEtcInfoList()
@@ -805,13 +805,13 @@ namespace Dravinix
                 planelist[n] = tmp;
             }
 
-            var ver = new List<PlaneEtcInfo>();
+            var pickedPlanes = new List<PlaneEtcInfo>();
             for (var i = 0; i < num; i++)
             {
-                ver.Add(planelist[i]);
+                pickedPlanes.Add(planelist[i]);
             }
 
-            return ver;
+            return pickedPlanes;
         }
 
         public List<PlaneEtcInfo> GetPlaneEtcInfoList(List<string> planeIDList, List<float> probList, int num)
