@@ -68,20 +68,20 @@ namespace Dravinix
             // prices.
             planeTechPriceDic.Clear();
             var content = ConfigDataHelper.ReadFileContent("techPrice", true);
-            var obj = Json.Deserialize(content) as Dictionary<string, object>;
-            foreach(KeyValuePair<string, object> pair in obj) {
+            var pricesByNature = Json.Deserialize(content) as Dictionary<string, object>;
+            foreach(KeyValuePair<string, object> pair in pricesByNature) {
                 PlaneNature planeNature = (PlaneNature)Enum.Parse(typeof(PlaneNature), pair.Key);
-                Dictionary<string, object> dict = pair.Value as Dictionary<string, object>;
+                Dictionary<string, object> priceByPos = pair.Value as Dictionary<string, object>;
                 Dictionary<string, TechPrice> techPriceDic = GetOrNewPriceDic(planeNature);
-                foreach(KeyValuePair<string, object> dictPair in dict) {
+                foreach(KeyValuePair<string, object> dictPair in priceByPos) {
                     string columnPos_techPos = dictPair.Key;
                     string[] strCostList = dictPair.Value.ToString().Split(',');
-                    TechPrice tp = new TechPrice();
+                    TechPrice techPrice = new TechPrice();
                     for (int i = 0; i < strCostList.Length; i++){
                         var resCost = ResCost.FromString(strCostList[i]);
-                        tp.costList.Add (resCost);
+                        techPrice.costList.Add (resCost);
                     }
-                    techPriceDic[columnPos_techPos] = tp;
+                    techPriceDic[columnPos_techPos] = techPrice;
                 }
             }
         }
@@ -103,10 +103,10 @@ namespace Dravinix
         /// null.
         /// </summary>
         private TechPrice GetOriginalTechPrice(PlaneNature nature, int techPos, int techLevel) {
-            var dict = GetOrNewPriceDic(nature);
+            var priceDic = GetOrNewPriceDic(nature);
             var key = string.Format("{0}_{1}", techPos, techLevel);
             TechPrice result = null;
-            if (!dict.TryGetValue(key, out result)) {
+            if (!priceDic.TryGetValue(key, out result)) {
                 Debug.LogError("Data error");
             }
             return result;
@@ -120,13 +120,13 @@ namespace Dravinix
             string key = planeCode + "_" + techPos + "_" + techLevel;
             TechPrice techPrice = null;
             if (!planeTechPriceDic.TryGetValue(key, out techPrice)) {
-                var getPlaneEtcInfoCfgData = CfgDataCollection.GetPlaneEtcInfoCfgData ();
-                var planeEtcInfo = getPlaneEtcInfoCfgData.GetPlaneEtcInfo (planeCode);
+                var planeEtcInfoCfgData = CfgDataCollection.GetPlaneEtcInfoCfgData ();
+                var planeEtcInfo = planeEtcInfoCfgData.GetPlaneEtcInfo (planeCode);
                 var nature = planeEtcInfo.Nature;
-                var tp = GetOriginalTechPrice (nature, techPos, techLevel);
+                var originalPrice = GetOriginalTechPrice (nature, techPos, techLevel);
                 techPrice = new TechPrice ();
-                for (int i = 0; i < tp.costList.Count; i++) {
-                    var resCost = tp.costList[i];
+                for (int i = 0; i < originalPrice.costList.Count; i++) {
+                    var resCost = originalPrice.costList[i];
                     var cost = Mathf.CeilToInt (resCost.CostValue * planeEtcInfo.TechPriceScale);
                     var actResCost = new ResCost (resCost.CostType, cost);
                     techPrice.costList.Add (actResCost);
@@ -143,12 +143,12 @@ namespace Dravinix
             expDataDic.Clear();
             planeTechExpDic.Clear();
             var content = ConfigDataHelper.ReadFileContent("techExp", true);
-            var obj = Json.Deserialize(content) as Dictionary<string, object>;
-            foreach(KeyValuePair<string, object> entry in obj) {
+            var expsByNature = Json.Deserialize(content) as Dictionary<string, object>;
+            foreach(KeyValuePair<string, object> entry in expsByNature) {
                 PlaneNature planeNature = (PlaneNature)Enum.Parse(typeof(PlaneNature), entry.Key);
-                Dictionary<string, object> dict = entry.Value as Dictionary<string, object>;
+                Dictionary<string, object> expByPos = entry.Value as Dictionary<string, object>;
                 Dictionary<string, int> techExpDic = GetOrNewExpDic(planeNature);
-                foreach(KeyValuePair<string, object> dictPair in dict) {
+                foreach(KeyValuePair<string, object> dictPair in expByPos) {
                     string columnPos_techPos = dictPair.Key;
                     int exp = Convert.ToInt32(dictPair.Value);
                     techExpDic[columnPos_techPos] = exp;
@@ -172,10 +172,10 @@ namespace Dravinix
         /// A missing pos/level gives 0 experience, with no error logged.
         /// </summary>
         private int GetOriginalTechExp(PlaneNature nature, int techPos, int techLevel) {
-            var dict = GetOrNewExpDic(nature);
+            var expDic = GetOrNewExpDic(nature);
             var key = string.Format("{0}_{1}", techPos, techLevel);
             int result = 0;
-            dict.TryGetValue(key, out result);
+            expDic.TryGetValue(key, out result);
             return result;
         }
 
@@ -186,8 +186,8 @@ namespace Dravinix
             string key = planeCode + "_" + techPos + "_" + techLevel;
             int techExp = 0;
             if (!planeTechExpDic.TryGetValue (key, out techExp)) {
-                var getPlaneEtcInfoCfgData = CfgDataCollection.GetPlaneEtcInfoCfgData ();
-                var planeEtcInfo = getPlaneEtcInfoCfgData.GetPlaneEtcInfo (planeCode);
+                var planeEtcInfoCfgData = CfgDataCollection.GetPlaneEtcInfoCfgData ();
+                var planeEtcInfo = planeEtcInfoCfgData.GetPlaneEtcInfo (planeCode);
                 var nature = planeEtcInfo.Nature;
                 techExp = GetOriginalTechExp (nature, techPos, techLevel);
                 planeTechExpDic[key] = techExp;
@@ -202,8 +202,8 @@ namespace Dravinix
         private void LoadMaxLev() {
             maxLevelDataDic.Clear();
             var content = ConfigDataHelper.ReadFileContent("techMaxLev", true);
-            var obj = Json.Deserialize(content) as Dictionary<string, object>;
-            foreach(KeyValuePair<string, object> entry in obj) {
+            var maxLevByPos = Json.Deserialize(content) as Dictionary<string, object>;
+            foreach(KeyValuePair<string, object> entry in maxLevByPos) {
                 int techPos = int.Parse(entry.Key);
                 int maxLevel = int.Parse(entry.Value.ToString());
                 maxLevelDataDic.Add(techPos, maxLevel);
@@ -236,9 +236,9 @@ namespace Dravinix
         private void LoadPath() {
             techPosTree.Clear();
             var content = ConfigDataHelper.ReadFileContent("techPath", true);
-            var obj = Json.Deserialize(content) as Dictionary<string, object>;
+            var prePosByPos = Json.Deserialize(content) as Dictionary<string, object>;
             totalTechNum = 0;
-            foreach(KeyValuePair<string, object> entry in obj) {
+            foreach(KeyValuePair<string, object> entry in prePosByPos) {
                 int pos = int.Parse(entry.Key);
                 string[] strPrePosList = ((string)entry.Value).Split(',');
                 List<int> prePosList = new List<int>();
@@ -278,20 +278,20 @@ namespace Dravinix
         private void LoadTechIcon() {
             techEtcDataDic.Clear();
             var content = ConfigDataHelper.ReadFileContent("techEtc", true);
-            var obj = Json.Deserialize(content) as Dictionary<string, object>;
-            foreach(KeyValuePair<string, object> entry in obj) {
+            var etcByNature = Json.Deserialize(content) as Dictionary<string, object>;
+            foreach(KeyValuePair<string, object> entry in etcByNature) {
                 PlaneNature planeNature = (PlaneNature)Enum.Parse(typeof(PlaneNature), entry.Key);
                 List<TechEtc> techEtcList = GetTechOrNewEtcList(planeNature);
                 techEtcDataDic[planeNature] = techEtcList;
-                Dictionary<string, object> dict = entry.Value as Dictionary<string, object>;
-                Dictionary<string, object> iconDict = dict["icon"] as Dictionary<string, object>;
+                Dictionary<string, object> natureEtc = entry.Value as Dictionary<string, object>;
+                Dictionary<string, object> iconDict = natureEtc["icon"] as Dictionary<string, object>;
                 foreach(KeyValuePair<string, object> pair in iconDict) {
                     string icon = pair.Value.ToString();
                     int pos = int.Parse(pair.Key);
                     var techEtc = FindOrNewTechEtc(techEtcList, pos);
                     techEtc.TechIcon = icon;
                 }
-                Dictionary<string, object> nameDict = dict["name"] as Dictionary<string, object>;
+                Dictionary<string, object> nameDict = natureEtc["name"] as Dictionary<string, object>;
                 foreach(KeyValuePair<string, object> pair in nameDict) {
                     int pos = int.Parse(pair.Key);
                     string name = pair.Value.ToString();
@@ -320,9 +320,9 @@ namespace Dravinix
         private TechEtc FindOrNewTechEtc(List<TechEtc> etcList, int techPos) {
             TechEtc result = null;
             for(int i = etcList.Count - 1; i >= 0; i--) {
-                TechEtc tempEtc = etcList[i];
-                if (tempEtc.TechPos == techPos) {
-                    result = tempEtc;
+                TechEtc techEtc = etcList[i];
+                if (techEtc.TechPos == techPos) {
+                    result = techEtc;
                     break;
                 }
             }
@@ -340,8 +340,7 @@ namespace Dravinix
         /// </summary>
         public TechEtc GetTechEtc(PlaneNature planeNature, int techPos) {
             List<TechEtc> techEtcList = GetTechOrNewEtcList(planeNature);
-            TechEtc techEtc = FindOrNewTechEtc(techEtcList, techPos);
-            return techEtc;
+            return FindOrNewTechEtc(techEtcList, techPos);
         }
     }
 }
