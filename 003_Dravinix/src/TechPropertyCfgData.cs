@@ -23,20 +23,20 @@ namespace Dravinix
         /// </summary>
         private void LoadTechProperty(string txt) {
             propertyDataDic.Clear();
-            var obj = Json.Deserialize(txt) as Dictionary<string, object>;
-            foreach(KeyValuePair<string, object> entry in obj) {
+            var propsByNature = Json.Deserialize(txt) as Dictionary<string, object>;
+            foreach(KeyValuePair<string, object> entry in propsByNature) {
                 PlaneNature planeNature = (PlaneNature)Enum.Parse(typeof(PlaneNature), entry.Key);
                 List<TechProperty> techPropertyList = GetTechOrNewPropertyList(planeNature);
                 propertyDataDic[planeNature] = techPropertyList;
-                Dictionary<string, object> dict = entry.Value as Dictionary<string, object>;
-                Dictionary<string, object> propValueDict = dict["propValue"] as Dictionary<string, object>;
+                Dictionary<string, object> natureProps = entry.Value as Dictionary<string, object>;
+                Dictionary<string, object> propValueDict = natureProps["propValue"] as Dictionary<string, object>;
                 foreach(KeyValuePair<string, object> pair in propValueDict) {
                     int pos = int.Parse(pair.Key.Split('_')[0]);
                     float val = Convert.ToSingle(pair.Value);
                     var techProperty = FindOrNewTechProperty(techPropertyList, pos);
                     techProperty.Properties.Add(val);
                 }
-                Dictionary<string, object> propTypeDict = dict["propType"] as Dictionary<string, object>;
+                Dictionary<string, object> propTypeDict = natureProps["propType"] as Dictionary<string, object>;
                 foreach(KeyValuePair<string, object> pair in propTypeDict) {
                     int pos = int.Parse(pair.Key);
                     // Type names must match TechPropertyType exactly or Enum.Parse throws.
@@ -50,9 +50,9 @@ namespace Dravinix
         private TechProperty FindOrNewTechProperty(List<TechProperty> propertyList, int techPos) {
             TechProperty result = null;
             for(int i = propertyList.Count - 1; i >= 0; i--) {
-                var tp =propertyList[i];
-                if (tp.TechPos == techPos) {
-                    result = tp;
+                var techProperty =propertyList[i];
+                if (techProperty.TechPos == techPos) {
+                    result = techProperty;
                     break;
                 }
             }

@@ -15,8 +15,8 @@ namespace Dravinix {
         /// entries. A missing count field becomes 0.
         /// </summary>
         protected override void Load(string txt) {
-            var obj = (Json.Deserialize(txt) as Dictionary<string, object>);
-            foreach(KeyValuePair<string, object> entry in obj) {
+            var chestsByLevel = (Json.Deserialize(txt) as Dictionary<string, object>);
+            foreach(KeyValuePair<string, object> entry in chestsByLevel) {
                 int chestLevel = int.Parse(entry.Key);
                 Dictionary<string, object> data = entry.Value as Dictionary<string, object>;
                 ChestRewardCfgItem item = new ChestRewardCfgItem();

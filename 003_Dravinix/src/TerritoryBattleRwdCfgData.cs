@@ -18,12 +18,12 @@ namespace Dravinix {
         protected override void Load(string txt) {
             keyIdxDic.Clear();
             rawDataDic.Clear();
-            var obj = (Json.Deserialize(txt) as Dictionary<string, object>);
-            var keys = ((string)obj["id"]).Split('|');
+            var rewardTable = (Json.Deserialize(txt) as Dictionary<string, object>);
+            var keys = ((string)rewardTable["id"]).Split('|');
             for (int i = 0; i < keys.Length; i++) {
                 keyIdxDic[keys[i]] = i;
             }
-            foreach (KeyValuePair<string, object> entry in obj) {
+            foreach (KeyValuePair<string, object> entry in rewardTable) {
                 if (entry.Key == "id") {
                     continue;
                 }
