@@ -63,9 +63,8 @@ namespace Dravinix
 			// A parse error is logged and stops the load, keeping only levels read before it.
 			try {
 				dataList.Clear();
-				var json = txt;
-				var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-				foreach (var item in obj) {
+				var levels = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+				foreach (var item in levels) {
 					Map_BlitzData itemData = new Map_BlitzData();
 					var itemDic = item.Value as Dictionary<string, object>;
 					itemData.level = int.Parse(item.Key);

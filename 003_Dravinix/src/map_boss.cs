@@ -38,9 +38,8 @@ namespace Dravinix
 		protected override void Load(string txt)
 		{
 			dataList.Clear();
-			var json = txt;
-			var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-			foreach (var item in obj) {
+			var levels = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+			foreach (var item in levels) {
 				Map_BossData itemData = new Map_BossData();
 				var itemDic = item.Value as Dictionary<string, object>;
 				itemData.level = int.Parse(item.Key);
@@ -52,16 +51,16 @@ namespace Dravinix
 				
 				itemData.waveList.Clear();
 				// "wave" must be a list of strings; each string is one wave.
-				var list = (List<object>)DataUtil.TryGetList(itemDic, "wave");
-				foreach (string table in list) {
+				var waveTables = DataUtil.TryGetList(itemDic, "wave");
+				foreach (string table in waveTables) {
 					
 					AiWave wave = new AiWave();
 					wave.unitList.Clear();
-					foreach (var item1 in table.Split(','))
+					foreach (var unitText in table.Split(','))
 					{
 						// Each unit is "LEVELxAMOUNT"; without 'x' the amount defaults to 1, so
 						// "5,3x2" gives one level-5 unit and two level-3 units.
-						var unitParam = item1.Split('x');
+						var unitParam = unitText.Split('x');
 						int level = int.Parse(unitParam[0]);
 						int amount = unitParam.Length > 1 ? int.Parse(unitParam[1]) : 1;
 						AiWaveUnit unit = new AiWaveUnit();

@@ -33,9 +33,8 @@ namespace Dravinix
 			// Clearing happens before the try, so a failed parse leaves only the levels read
 			// before the error.
 			try {
-				var json = txt;
-				var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-				foreach (var item in obj) {
+				var levels = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+				foreach (var item in levels) {
 					Map_DefenceData itemData = new Map_DefenceData();
 					var itemDic = item.Value as Dictionary<string, object>;
 					itemData.level = int.Parse(item.Key);

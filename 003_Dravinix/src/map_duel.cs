@@ -35,9 +35,8 @@ namespace Dravinix
 		{
 			// No error handling: a missing key throws out of Load.
 			dataList.Clear();
-			var json = txt;
-			var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-			foreach (var item in obj) {
+			var levels = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+			foreach (var item in levels) {
 				Map_DuelData itemData = new Map_DuelData();
 				var itemDic = item.Value as Dictionary<string, object>;
 				itemData.level = int.Parse(item.Key);

@@ -38,13 +38,13 @@ namespace Dravinix {
 		private int maxLevel;
 		
 		protected override void Load(string txt) {
-			var obj = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+			var rows = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
 			// Sized Count - 1 to leave out the "id" entry; if that key is absent the last row
 			// overflows the array.
-			_dataList = CfgDataUtils.NewArrayIfNullOrLengthNotEqual(_dataList, obj.Count - 1);
+			_dataList = CfgDataUtils.NewArrayIfNullOrLengthNotEqual(_dataList, rows.Count - 1);
 			
 			int idx = 0;
-			foreach (var item in obj) {
+			foreach (var item in rows) {
 				if (item.Key == "id") continue;
 				
 				// Needs at least 14 columns: level, AI plane lev/amt/init/max, pilotless

@@ -73,9 +73,8 @@ namespace Dravinix {
 		
 		protected override void Load(string txt) {
 			dataList.Clear();
-			var json = txt;
-			var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-			foreach (var item in obj) {
+			var producers = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+			foreach (var item in producers) {
 				Map_ResourcesProduceData itemData = new Map_ResourcesProduceData();
 				var itemDic = item.Value as Dictionary<string, object>;
 				itemData.id = int.Parse(item.Key);

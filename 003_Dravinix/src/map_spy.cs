@@ -32,9 +32,8 @@ namespace Dravinix
 		protected override void Load(string txt)
 		{
 			dataList.Clear();
-			var json = txt;
-			var obj = Dravinix.MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
-			foreach (var item in obj) {
+			var levels = Dravinix.MiniJSON.Json.Deserialize(txt) as Dictionary<string, object>;
+			foreach (var item in levels) {
 				Map_SpyData itemData = new Map_SpyData();
 				var itemDic = item.Value as Dictionary<string, object>;
 				itemData.level = int.Parse(item.Key);
