@@ -86,20 +86,20 @@ namespace Dravinix
 
             if (dic.ContainsKey(key))
             {
-                var obj = dic[key];
+                var rawValue = dic[key];
                 // A key present with a null value returns the default rather than 0.
-                if (obj == null) return defaultVal;
+                if (rawValue == null) return defaultVal;
 
                 // A boxed int is taken directly; other numeric types, such as the long MiniJSON
                 // yields, go through ToString and parse.
-                if (obj is int)
+                if (rawValue is int)
                 {
-                    val = (int) obj;
+                    val = (int) rawValue;
                     return val;
                 }
 
                 // TryParse sets val to 0 on failure, so the default must be restored explicitly.
-                if (!int.TryParse(obj.ToString(), out val))
+                if (!int.TryParse(rawValue.ToString(), out val))
                 {
                     val = defaultVal;
                 }
@@ -120,17 +120,17 @@ namespace Dravinix
             float val = defaultVal;
             if (dic.ContainsKey(key))
             {
-                var obj = dic[key];
-                if (obj == null) return defaultVal;
+                var rawValue = dic[key];
+                if (rawValue == null) return defaultVal;
                 
                 // Only a boxed float is taken directly; a boxed double goes through text parsing.
-                if (obj is float)
+                if (rawValue is float)
                 {
-                    val = (float) obj;
+                    val = (float) rawValue;
                     return val;
                 }
 
-                if (!float.TryParse(obj.ToString(), out val))
+                if (!float.TryParse(rawValue.ToString(), out val))
                 {
                     val = defaultVal;
                 }
@@ -151,18 +151,18 @@ namespace Dravinix
             double val = defaultVal;
             if (dic.ContainsKey(key))
             {
-                var obj = dic[key];
-                if (obj == null) return defaultVal;
+                var rawValue = dic[key];
+                if (rawValue == null) return defaultVal;
                 
                 // MiniJSON produces boxed doubles for fractional numbers, which this branch
                 // returns without parsing.
-                if (obj is double)
+                if (rawValue is double)
                 {
-                    val = (double) obj;
+                    val = (double) rawValue;
                     return val;
                 }
 
-                if (!double.TryParse(obj.ToString(), out val))
+                if (!double.TryParse(rawValue.ToString(), out val))
                 {
                     val = defaultVal;
                 }
@@ -183,18 +183,18 @@ namespace Dravinix
             long val = defaultVal;
             if (dic.ContainsKey(key))
             {
-                var obj = dic[key];
-                if (obj == null) return defaultVal;
+                var rawValue = dic[key];
+                if (rawValue == null) return defaultVal;
 
                 // Whole JSON numbers arrive boxed as long, which this branch returns without
                 // parsing.
-                if (obj is long)
+                if (rawValue is long)
                 {
-                    val = (long) obj;
+                    val = (long) rawValue;
                     return val;
                 }
 
-                if (!long.TryParse(obj.ToString(), out val))
+                if (!long.TryParse(rawValue.ToString(), out val))
                 {
                     val = defaultVal;
                 }
@@ -215,17 +215,17 @@ namespace Dravinix
             string val = defaultVal;
             if (dic.ContainsKey(key))
             {
-                var obj = dic[key];
-                if (obj == null) return defaultVal;
+                var rawValue = dic[key];
+                if (rawValue == null) return defaultVal;
                 
-                if (obj is string)
+                if (rawValue is string)
                 {
-                    val = (string) obj;
+                    val = (string) rawValue;
                     return val;
                 }
 
                 // Non-string values are turned into their text form rather than rejected.
-                val = obj.ToString();
+                val = rawValue.ToString();
             }
 
             return val;
@@ -266,14 +266,14 @@ namespace Dravinix
             List<int> list = new List<int>();
             try
             {
-                var lis = TryGetList(dic, key);
-                if (lis != null)
+                var rawList = TryGetList(dic, key);
+                if (rawList != null)
                 {
-                    for (int i = 0; i < lis.Count; i++)
+                    for (int i = 0; i < rawList.Count; i++)
                     {
                         // Throws on the first entry that cannot be converted, keeping only the
                         // entries added before it.
-                        var val = Convert.ToInt32(lis[i]);
+                        var val = Convert.ToInt32(rawList[i]);
                         list.Add(val);
                     }
                 }
@@ -299,11 +299,10 @@ namespace Dravinix
             {
                 if (dic.ContainsKey(key))
                 {
-                    var obj = dic[key];
+                    var rawValue = dic[key];
                     // Matches names case-insensitively; numeric text maps to that underlying value
                     // even if no member is defined for it.
-                    var val = (T) Enum.Parse(typeof(T), obj.ToString(), true);
-                    return val;
+                    return (T) Enum.Parse(typeof(T), rawValue.ToString(), true);
                 }
 
                 // A missing key returns default(T), the enum's zero value.
@@ -353,11 +352,11 @@ namespace Dravinix
                 {
                     valStr = valStr.Trim('(', ')');
                 }
-                string[] p = valStr.Split(',');
+                string[] parts = valStr.Split(',');
                 // Fewer than three parts throws and yields zero; extra parts are ignored.
-                return new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture),
-                    float.Parse(p[1], CultureInfo.InvariantCulture),
-                    float.Parse(p[2], CultureInfo.InvariantCulture));
+                return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture),
+                    float.Parse(parts[1], CultureInfo.InvariantCulture),
+                    float.Parse(parts[2], CultureInfo.InvariantCulture));
             }
             catch
             {
@@ -374,10 +373,10 @@ namespace Dravinix
                 {
                     valStr = valStr.Trim('(', ')');
                 }
-                string[] p = valStr.Split(',');
+                string[] parts = valStr.Split(',');
                 // The Vector3 built here is narrowed to Vector2, dropping its z of 0.
-                return new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture),
-                    float.Parse(p[1], CultureInfo.InvariantCulture));
+                return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture),
+                    float.Parse(parts[1], CultureInfo.InvariantCulture));
             }
             catch
             {
