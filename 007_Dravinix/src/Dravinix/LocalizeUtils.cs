@@ -184,11 +184,11 @@ public static class LocalizeUtils {
     }
 
     public static string GetEquipmentName(EquipmentRecordIndexDetail detail, bool needNature = true, bool needBreak = false) {
-        string s = LanguageManager.GetValue(detail.equipType + "_" + detail.level);
+        string equipName = LanguageManager.GetValue(detail.equipType + "_" + detail.level);
         if(needNature && detail.nature != EquipmentNature.None) {
-            s += (needBreak ? "\n" : "") + "(" + GetEquipmentNature(detail.nature) + ")";
+            equipName += (needBreak ? "\n" : "") + "(" + GetEquipmentNature(detail.nature) + ")";
         }
-        return s;
+        return equipName;
     }
 
     public static string GetEquipmentName(EquipmentType equipType, int level) {
@@ -400,8 +400,8 @@ public static class LocalizeUtils {
         if(!string.IsNullOrEmpty(targetType)) {
             // The first character of targetType is a prefix and is dropped before matching; a
             // one-character input leaves an empty code that reaches the default branch.
-            string res = targetType.Substring(1);
-            switch(res) {
+            string costCode = targetType.Substring(1);
+            switch(costCode) {
                 case "LT":
                     return LanguageManager.GetValue("Blueprint");
                 case "MK":
@@ -411,7 +411,7 @@ public static class LocalizeUtils {
                 default:
                     // Unrecognised codes are normalised through ResHelper.UnifyResId before the
                     // cost-name lookup.
-                    return GetCostTypeName(ResHelper.UnifyResId(res));
+                    return GetCostTypeName(ResHelper.UnifyResId(costCode));
             }
         } else
             return string.Empty;
@@ -553,47 +553,47 @@ public static class LocalizeUtils {
     /// 获取资源的名称
     /// </summary>
     public static string GetRewardResName(RewardContentItem item) {
-        string res = string.Empty;
+        string resName = string.Empty;
         string cardType = item.k1;
         switch(cardType) {
             case "R":
                 if(ResourceKeyDic.ContainsKey(item.k2)) {
-                    res = LanguageManager.GetValue(ResourceKeyDic[item.k2]);
+                    resName = LanguageManager.GetValue(ResourceKeyDic[item.k2]);
                 } else if(item.k2.StartsWith("LTZHK_")) {
                     // Split('_')[1] keeps only the segment after the first underscore. An id with
                     // further underscores loses its tail, and a bare "LTZHK_" yields an empty id.
                     string blueprintId = item.k2.Split('_')[1];
-                    res = LanguageManager.GetValue("BlueprintCardTitle", blueprintId);
+                    resName = LanguageManager.GetValue("BlueprintCardTitle", blueprintId);
                 } else if(item.k2.StartsWith("LTJZ_")) {
                     string blueprintId = item.k2.Split('_')[1];
                     if(blueprintId == "RY") {
-                        res = LanguageManager.GetValue("RandomBlueprintScroll");
+                        resName = LanguageManager.GetValue("RandomBlueprintScroll");
                     } else {
-                        res = LanguageManager.GetValue("BlueprintScrollTitle", blueprintId);
+                        resName = LanguageManager.GetValue("BlueprintScrollTitle", blueprintId);
                     }
                 } else if(item.k2.Equals("championsLeagueScore")) {
-                    res = LanguageManager.GetValue("KnockOutScore");
+                    resName = LanguageManager.GetValue("KnockOutScore");
                 } else if(string.Equals(item.resId, "AirbaseSeasonScore") || string.Equals(item.resId, "KeyBonusStar")) {
-                    res = GetCostTypeName(item.resId);
+                    resName = GetCostTypeName(item.resId);
                 } else {
-                    res = LanguageManager.GetValue(item.k2);
+                    resName = LanguageManager.GetValue(item.k2);
                 }
                 break;
             case "FJ":
             case "BZ":
-                res = GetPlaneName(item.k2);
+                resName = GetPlaneName(item.k2);
                 break;
             case "chest":
             case "BX":
                 // int.Parse throws on a non-numeric or empty k2, so "chest" and "BX" entries must
                 // carry a numeric chest id.
-                res = GetChestName(int.Parse(item.k2));
+                resName = GetChestName(int.Parse(item.k2));
                 break;
             case "MK":
                 if(!string.IsNullOrEmpty(item.k2))
-                    res = GetCostTypeName(item.k2);
+                    resName = GetCostTypeName(item.k2);
                 else
-                    res = LanguageManager.GetValue("MK");
+                    resName = LanguageManager.GetValue("MK");
                 break;
             case "LJ":
                 // A single-character k2 selects a random-gear tier from "1" to "3". Any other
@@ -611,63 +611,62 @@ public static class LocalizeUtils {
                             gearKey = "RandomSuperGear";
                             break;
                     }
-                    res = LanguageManager.GetValue(gearKey);
+                    resName = LanguageManager.GetValue(gearKey);
                 } else
-                    res = GetCostTypeName(item.k2);
+                    resName = GetCostTypeName(item.k2);
                 break;
             case "LT":
             case "BP":
                 // A one-character k2 is treated as a plane category letter; longer values are
                 // treated as plane codes.
                 if(item.k2.Length == 1) {
-                    res = GetBpTypeName(item.k2);
+                    resName = GetBpTypeName(item.k2);
                 } else {
-                    string tmpPlaneCode = item.k2;
-                    res = LanguageManager.GetValue("PlaneBlueprint", GetPlaneName(tmpPlaneCode));
+                    resName = LanguageManager.GetValue("PlaneBlueprint", GetPlaneName(item.k2));
                 }
                 break;
             case "JP":
             case "DD":
             case "ZD":
-                res = GetWeaponName(item.k2);
+                resName = GetWeaponName(item.k2);
                 break;
             case "VIP":
-                res = LanguageManager.GetValue("Vip");
+                resName = LanguageManager.GetValue("Vip");
                 break;
             case "E":
                 // k2 must look like "X_level" with a numeric level, or indexing and int.Parse
                 // throw. An unknown type letter returns an empty string.
-                string[] eqSp = item.k2.Split('_');
-                string et = eqSp[0];
-                int el = int.Parse(eqSp[1]);
-                switch(et) {
+                string[] equipParts = item.k2.Split('_');
+                string equipTypeCode = equipParts[0];
+                int equipLevel = int.Parse(equipParts[1]);
+                switch(equipTypeCode) {
                     case "E":
-                        res = GetEquipmentName(EquipmentType.engine, el);
+                        resName = GetEquipmentName(EquipmentType.engine, equipLevel);
                         break;
                     case "A":
-                        res = GetEquipmentName(EquipmentType.armor, el);
+                        resName = GetEquipmentName(EquipmentType.armor, equipLevel);
                         break;
                     case "R":
-                        res = GetEquipmentName(EquipmentType.radar, el);
+                        resName = GetEquipmentName(EquipmentType.radar, equipLevel);
                         break;
                     case "C":
-                        res = GetEquipmentName(EquipmentType.crane, el);
+                        resName = GetEquipmentName(EquipmentType.crane, equipLevel);
                         break;
                     default:
                         break;
                 }
                 break;
             case "CKey":
-                res = LanguageManager.GetValue("key");
+                resName = LanguageManager.GetValue("key");
                 break;
             case "moneyT":
-                res = LanguageManager.GetValue("LegionCash");
+                resName = LanguageManager.GetValue("LegionCash");
                 break;
             case "exp":
-                res = LanguageManager.GetValue("Exp");
+                resName = LanguageManager.GetValue("Exp");
                 break;
             case "infiniteScore":
-                res = LanguageManager.GetValue("AirSupremacySeasonScore");
+                resName = LanguageManager.GetValue("AirSupremacySeasonScore");
                 break;
             // "_R" and "AV" return directly and skip the shared result variable; "_R" uses the
             // same hyphenated key as the default case.
@@ -676,10 +675,10 @@ public static class LocalizeUtils {
             case "AV":
                 return GetAvatarName(item.k2);
             default:
-                res = LanguageManager.GetValue(item.k1 + "-" + item.k2);
+                resName = LanguageManager.GetValue(item.k1 + "-" + item.k2);
                 break;
         }
-        return res;
+        return resName;
     }
 
     /// <summary>
@@ -848,20 +847,20 @@ public static class LocalizeUtils {
     /// white, and other values return the bare name with no color.
     /// </summary>
     public static string FormatPlaneCategoryColor(PlaneCategory category, bool darkBg) {
-        var chr = category.ToString();
+        var categoryName = category.ToString();
         switch(category) {
             case PlaneCategory.C:
-                return FormatStringHighlight(chr, darkBg ? Blueprint_HexColor_C_1 : Blueprint_HexColor_C);
+                return FormatStringHighlight(categoryName, darkBg ? Blueprint_HexColor_C_1 : Blueprint_HexColor_C);
             case PlaneCategory.B:
-                return FormatStringHighlight(chr, darkBg ? Blueprint_HexColor_B_1 : Blueprint_HexColor_B);
+                return FormatStringHighlight(categoryName, darkBg ? Blueprint_HexColor_B_1 : Blueprint_HexColor_B);
             case PlaneCategory.A:
-                return FormatStringHighlight(chr, darkBg ? Blueprint_HexColor_A_1 : Blueprint_HexColor_A);
+                return FormatStringHighlight(categoryName, darkBg ? Blueprint_HexColor_A_1 : Blueprint_HexColor_A);
             case PlaneCategory.S:
-                return FormatStringHighlight(chr, darkBg ? Blueprint_HexColor_S_1 : Blueprint_HexColor_S);
+                return FormatStringHighlight(categoryName, darkBg ? Blueprint_HexColor_S_1 : Blueprint_HexColor_S);
             case PlaneCategory.None:
                 return FormatStringHighlight(LanguageManager.GetValue("RandomClass"), "#ffffff");
             default:
-                return chr;
+                return categoryName;
         }
     }
 
@@ -872,45 +871,45 @@ public static class LocalizeUtils {
         zoneId++;
         // The result is a key name rather than localized text, and only simplified Chinese gets
         // the CN suffix. Every other language, traditional Chinese included, gets EN.
-        var ext = LanguageManager.IsChineseSimplified() ? "CN" : "EN";
+        var langSuffix = LanguageManager.IsChineseSimplified() ? "CN" : "EN";
         if(!useNewName) {
             switch(zoneId) {
                 case 1:
-                    return "BigMap_Western_Zone_" + ext;
+                    return "BigMap_Western_Zone_" + langSuffix;
                 case 2:
-                    return "BigMap_Middle_Zone_" + ext;
+                    return "BigMap_Middle_Zone_" + langSuffix;
                 case 3:
-                    return "BigMap_Eastern_Zone_" + ext;
+                    return "BigMap_Eastern_Zone_" + langSuffix;
                 case 4:
-                    return "BigMap_WesternOuter_" + ext;
+                    return "BigMap_WesternOuter_" + langSuffix;
                 case 5:
-                    return "BigMap_MiddleOuter_" + ext;
+                    return "BigMap_MiddleOuter_" + langSuffix;
                 case 6:
-                    return "BigMap_EasternOuter_" + ext;
+                    return "BigMap_EasternOuter_" + langSuffix;
             }
-            return "BigMap_Western_Zone_" + ext;
+            return "BigMap_Western_Zone_" + langSuffix;
         }
         switch(zoneId) {
             case 1:
-                return "BigMap_Western_Core_" + ext;
+                return "BigMap_Western_Core_" + langSuffix;
             case 2:
-                return "BigMap_Middle_Core_" + ext;
+                return "BigMap_Middle_Core_" + langSuffix;
             case 3:
-                return "BigMap_Eastern_Core_" + ext;
+                return "BigMap_Eastern_Core_" + langSuffix;
             case 4:
-                return "BigMap_Western_Front_" + ext;
+                return "BigMap_Western_Front_" + langSuffix;
             case 5:
-                return "BigMap_Middle_Front_" + ext;
+                return "BigMap_Middle_Front_" + langSuffix;
             case 6:
-                return "BigMap_Eastern_Front_" + ext;
+                return "BigMap_Eastern_Front_" + langSuffix;
             case 7:
-                return "BigMap_Western_New_" + ext;
+                return "BigMap_Western_New_" + langSuffix;
             case 8:
-                return "BigMap_Middle_New_" + ext;
+                return "BigMap_Middle_New_" + langSuffix;
             case 9:
-                return "BigMap_Eastern_New_" + ext;
+                return "BigMap_Eastern_New_" + langSuffix;
         }
-        return "BigMap_Western_Core_" + ext;
+        return "BigMap_Western_Core_" + langSuffix;
     }
 
     /// <summary>
@@ -1472,33 +1471,33 @@ public static class LocalizeUtils {
     }
 
     public static string GetNumberAbbr(float amount, int digit = 4) {
-        string str = string.Empty;
+        string numberAbbr = string.Empty;
         if(LanguageManager.IsChinese()) {
             if(amount >= 100000000) {
                 // Chinese locales scale by 100,000,000 and 10,000 and keep one decimal by
                 // flooring, never rounding: 123,456,789 becomes "1.2" plus the simplified or
                 // traditional unit character, and 19,999 becomes "1.9" plus the ten-thousand unit.
-                str = string.Format("{0:0.0}{1}", System.Math.Floor(amount / 100000000f * 10) / 10, LanguageManager.IsChineseSimplified() ? '亿' : '億');// 亿
+                numberAbbr = string.Format("{0:0.0}{1}", System.Math.Floor(amount / 100000000f * 10) / 10, LanguageManager.IsChineseSimplified() ? '亿' : '億');// 亿
             } else if(amount >= 10000) {
-                str = string.Format("{0:0.0}{1}", System.Math.Floor(amount / 10000f * 10) / 10, LanguageManager.IsChineseSimplified() ? '万' : '萬');// 万
+                numberAbbr = string.Format("{0:0.0}{1}", System.Math.Floor(amount / 10000f * 10) / 10, LanguageManager.IsChineseSimplified() ? '万' : '萬');// 万
             } else {
                 // Below the threshold the value is written with up to digit fractional places and
                 // no trailing zeros; with the default of 4, 12.5f prints as "12.5" and 7f as "7".
-                str = amount.ToString("0." + new string('#', digit));
+                numberAbbr = amount.ToString("0." + new string('#', digit));
             }
         } else {
             // Non-Chinese locales switch to M at one million but to K only at 10,000, so values
             // from 1,000 to 9,999 stay as plain digits. For example, 9,999 stays "9999", 12,345
             // becomes "12.3K" and 2,560,000 becomes "2.5M".
             if(amount >= 1000000) {
-                str = string.Format("{0:0.0}M", System.Math.Floor(amount / 1000000f * 10) / 10);
+                numberAbbr = string.Format("{0:0.0}M", System.Math.Floor(amount / 1000000f * 10) / 10);
             } else if(amount >= 10000) {
-                str = string.Format("{0:0.0}K", System.Math.Floor(amount / 1000f * 10) / 10);
+                numberAbbr = string.Format("{0:0.0}K", System.Math.Floor(amount / 1000f * 10) / 10);
             } else {
-                str = amount.ToString("0." + new string('#', digit));
+                numberAbbr = amount.ToString("0." + new string('#', digit));
             }
         }
-        return str;
+        return numberAbbr;
     }
 
     public static string GetPurchaseTitle(RewardContentItem reward) {
