@@ -11,13 +11,13 @@ namespace Dravinix.LanviRo
         {
             var handle = YooAssets.LoadAssetSync<T>(key);
             AssetHandles[key] = handle;
-            var obj = handle.AssetObject as T;
-            if (obj == null)
+            var asset = handle.AssetObject as T;
+            if (asset == null)
             {
                 Debug.LogError($"Load Asset Failed: {key} err: {handle.LastError}");
             }
 
-            return obj;
+            return asset;
         }
     }
 }

@@ -87,13 +87,13 @@ namespace Dravinix.LanviRo
             where T : Object
         {
             key = "lanviro_res_" + key;
-            var obj = await LoadAssetAsync<T>(key, releaseAfterLoad);
-            if (obj == null)
+            var asset = await LoadAssetAsync<T>(key, releaseAfterLoad);
+            if (asset == null)
             {
                 Debug.LogError("Load LanviRo Asset Failed: " + key);
             }
 
-            return obj;
+            return asset;
         }
 
 
@@ -104,7 +104,7 @@ namespace Dravinix.LanviRo
 
             AssetHandles[key] = handle;
 
-            var obj = handle.AssetObject as T;
+            var asset = handle.AssetObject as T;
 
             if (releaseAfterLoad)
             {
@@ -112,7 +112,7 @@ namespace Dravinix.LanviRo
                 handle.Release();
             }
 
-            if (obj == null)
+            if (asset == null)
             {
                 // Succeed with a null object means the asset exists but is not of type T. Other
                 // non-failed statuses return null without a log.
@@ -128,7 +128,7 @@ namespace Dravinix.LanviRo
                 }
             }
 
-            return obj;
+            return asset;
         }
     }
 }
