@@ -444,9 +444,9 @@ namespace VelviVo
             var page = PageCaches.Inst.GetPage(pageName);
             if (page == null && PageLoader != null)
             {
-                var obj=PageLoader(pageName);
+                var prefab=PageLoader(pageName);
                 // Preloaded pages go under UIParent itself and start inactive.
-                var instance = Object.Instantiate(obj, UIParent);
+                var instance = Object.Instantiate(prefab, UIParent);
                 if (instance != null)
                 {
                     instance.name = pageName;
