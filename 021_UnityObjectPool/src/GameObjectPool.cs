@@ -111,11 +111,11 @@ namespace UnityObjectPool
         {
             while (_pool.Count > 0)
             {
-                var obj = _pool.Dequeue();
-                if (obj != null)
+                var pooled = _pool.Dequeue();
+                if (pooled != null)
                 {
                     // Destroying the GameObject itself also destroys every component on it.
-                    Object.Destroy(obj);
+                    Object.Destroy(pooled);
                 }
             }
 

@@ -113,10 +113,10 @@ namespace UnityObjectPool
             {
                 while (_pool.Count > 0)
                 {
-                    var obj = _pool.Dequeue();
-                    if (obj != null && obj.gameObject != null)
+                    var pooled = _pool.Dequeue();
+                    if (pooled != null && pooled.gameObject != null)
                     {
-                        Object.Destroy(obj.gameObject);
+                        Object.Destroy(pooled.gameObject);
                     }
                 }
             }
