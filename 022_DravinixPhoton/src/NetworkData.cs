@@ -30,44 +30,44 @@ namespace Dravinix.Photon
 		/// </summary>
 		public static int GetPropertySize(PropertyInfo propertyInfo)
 		{
-			int num = 0;
+			int size = 0;
 			Type propertyType = propertyInfo.PropertyType;
 			if (propertyType == typeof(Vector3))
 			{
-				num += 12;
+				size += 12;
 			}
 			else if (propertyType == typeof(Single))
 			{
-				num += 4;
+				size += 4;
 			}
 			else if (propertyType == typeof(Int32))
 			{
-				num += 4;
+				size += 4;
 			}
 			else if (propertyType == typeof(Int16))
 			{
-				num += 2;
+				size += 2;
 			}
 			else if (propertyType == typeof(Byte))
 			{
-				num += 1;
+				size += 1;
 			}
 			else if (propertyType.IsEnum)
 			{
-				num += 1;
+				size += 1;
 			}
 			else if (propertyType.IsArray)
 			{
 				if (propertyType == typeof(Byte[]))
 				{
-					num += 4;
+					size += 4;
 				}
 			}
 			else
 			{
 				throw new Exception(string.Format("type:{0} Not Support ", propertyType));
 			}
-			return num;
+			return size;
 		}
 
 		// ---------------
@@ -77,17 +77,16 @@ namespace Dravinix.Photon
 		{
 			// The 2-byte flag is always counted, so an object with no set bits still costs 2
 			// bytes.
-			int num = LengthOfShortFlag;
+			int size = LengthOfShortFlag;
 			for (int i = 0; i < propertyInfos.Length; i++) {
 				// Bit i stands for propertyInfos[i]; more than 16 properties have no bit, so those
 				// past index 15 are not counted.
-				ShortNDataObjectFlag f = (ShortNDataObjectFlag)Math.Pow(2, i);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[i];
-					num += NetworkData.GetPropertySize (propertyInfo);
+				ShortNDataObjectFlag bit = (ShortNDataObjectFlag)Math.Pow(2, i);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[i]);
 				}
 			}
-			return num;
+			return size;
 		}
 
 		// ---------------
@@ -95,15 +94,14 @@ namespace Dravinix.Photon
 		// ---------------
 		public static int GetSize (ShortNetworkData networkData, PropertyInfo[] propertyInfos)
 		{
-			int num = LengthOfShortFlag;
+			int size = LengthOfShortFlag;
 			for (int i = 0; i < propertyInfos.Length; i++) {
-				ShortNDataObjectFlag f = (ShortNDataObjectFlag)Math.Pow(2, i);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[i];
-					num += NetworkData.GetPropertySize (propertyInfo);
+				ShortNDataObjectFlag bit = (ShortNDataObjectFlag)Math.Pow(2, i);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[i]);
 				}
 			}
-			return num;
+			return size;
 		}
 
 		// ---------------
@@ -111,17 +109,16 @@ namespace Dravinix.Photon
 		// ---------------
 		public static int GetSize<TKey, TValue> (IntNetworkData<TKey, TValue> networkData, PropertyInfo[] propertyInfos)
 		{
-			int num = LengthOfIntFlag;
+			int size = LengthOfIntFlag;
 			for (int i = 0; i < propertyInfos.Length; i++) {
 				// Math.Pow returns a double; for i = 31 the value 2^31 is beyond int range, so
 				// that last bit depends on the enum's underlying type.
-				IntNDataObjectFlag f = (IntNDataObjectFlag)Math.Pow(2,i);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[i];
-					num += NetworkData.GetPropertySize (propertyInfo);
+				IntNDataObjectFlag bit = (IntNDataObjectFlag)Math.Pow(2,i);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[i]);
 				}
 			}
-			return num;
+			return size;
 		}
 
 		// ---------------
@@ -129,15 +126,14 @@ namespace Dravinix.Photon
 		// ---------------
 		public static int GetSize (IntNetworkData networkData, PropertyInfo[] propertyInfos)
 		{
-			int num = LengthOfIntFlag;
+			int size = LengthOfIntFlag;
 			for (int i = 0; i < propertyInfos.Length; i++) {
-				IntNDataObjectFlag f = (IntNDataObjectFlag)Math.Pow(2, i);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[i];
-					num += NetworkData.GetPropertySize (propertyInfo);
+				IntNDataObjectFlag bit = (IntNDataObjectFlag)Math.Pow(2, i);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[i]);
 				}
 			}
-			return num;
+			return size;
 		}
 
 
@@ -147,15 +143,14 @@ namespace Dravinix.Photon
 		public static int GetSize<TKey, TValue> (ByteNetworkData<TKey, TValue> networkData, PropertyInfo[] propertyInfos)
 		{
 			// One byte for the flag; e.g. flag 0b101 over (int, byte, float) gives 1 + 4 + 4 = 9.
-			int i = 1; // flag
+			int size = 1; // flag
 			for (int j = 0; j < propertyInfos.Length; j++) {
-				ByteNDataObjectFlag f = (ByteNDataObjectFlag)Math.Pow(2, j);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[j];
-					i += NetworkData.GetPropertySize (propertyInfo);
+				ByteNDataObjectFlag bit = (ByteNDataObjectFlag)Math.Pow(2, j);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[j]);
 				}
 			}
-			return i;
+			return size;
 		}
 
 		// ---------------
@@ -163,15 +158,14 @@ namespace Dravinix.Photon
 		// ---------------
 		public static int GetSize (ByteNetworkData networkData, PropertyInfo[] propertyInfos)
 		{
-			int i = 1;// flag
+			int size = 1;// flag
 			for (int j = 0; j < propertyInfos.Length; j++) {
-				ByteNDataObjectFlag f = (ByteNDataObjectFlag)Math.Pow(2, j);
-				if ((networkData.Flag & f) != 0) {
-					PropertyInfo propertyInfo = propertyInfos[j];
-					i += NetworkData.GetPropertySize (propertyInfo);
+				ByteNDataObjectFlag bit = (ByteNDataObjectFlag)Math.Pow(2, j);
+				if ((networkData.Flag & bit) != 0) {
+					size += NetworkData.GetPropertySize (propertyInfos[j]);
 				}
 			}
-			return i;
+			return size;
 		}
 
 		abstract public object GetVal(int i);
@@ -241,8 +235,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (ShortNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (ShortNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
@@ -268,8 +262,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (IntNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (IntNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
@@ -297,8 +291,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (ByteNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (ByteNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
@@ -324,8 +318,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (IntNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (IntNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
@@ -351,8 +345,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (ShortNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (ShortNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
@@ -379,8 +373,8 @@ namespace Dravinix.Photon
 
 		public override bool HasData(int i)
 		{
-			var flag = (ByteNDataObjectFlag)Math.Pow (2, i);
-			return (this.Flag & flag) != 0;
+			var bit = (ByteNDataObjectFlag)Math.Pow (2, i);
+			return (this.Flag & bit) != 0;
 		}
 	}
 
