@@ -155,5 +155,12 @@ namespace Game.Tests
             Assert.Equal("Unranked", LocalizeUtils.GetMilitaryRank(0));
             Assert.Equal("Rank_3", LocalizeUtils.GetMilitaryRank(3));
         }
+
+        [Fact]
+        public void LineKeepsTheZOfItsStart()
+        {
+            Vector3 start = new Line(new Vector3(1f, 2f, 3f), Vector3.zero).Start;
+            Assert.Equal(3f, start.z);
+        }
     }
 }
