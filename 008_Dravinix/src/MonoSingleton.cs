@@ -208,8 +208,8 @@ namespace Dravinix
         public string BirthSceneName { get; private set; }
 
         /// <summary>
-        /// Finds or creates T, then runs OnInstConstruct once, only on the access that filled the
-        /// field.
+        /// Finds or creates T, then runs OnInstConstruct once per instance, also for one whose Awake
+        /// filled the field.
         /// </summary>
         public static T Inst
         {
@@ -228,8 +228,9 @@ namespace Dravinix
                             Debug.LogError("Problem during the creation of " + type);
                         }
                     }
-                    (_instance as MonoSingletonAC<T>)?.InstConstruct();
                 }
+
+                (_instance as MonoSingletonAC<T>)?.InstConstruct();
 
                 return _instance;
             }

@@ -57,5 +57,25 @@ namespace Game.Tests
             Assert.Equal(0, placed.Released);
             Assert.Same(placed, MonoSingleton<Placed>.Inst);
         }
+
+        public class PlacedAC : MonoSingletonAC<PlacedAC>
+        {
+            public int InstConstructed;
+            protected override void Construct() { }
+            protected override void OnInstConstruct() { InstConstructed++; }
+            protected override void Release() { }
+        }
+
+        [Fact]
+        public void APlacedAutoCreateSingletonRunsItsInstConstructOnFirstAccess()
+        {
+            EngineLoop.Reset();
+            if (MonoSingletonAC<PlacedAC>.Exist()) MonoSingletonAC<PlacedAC>.Destroy();
+            EngineLoop.Step();
+            var placed = new GameObject("PlacedAC").AddComponent<PlacedAC>();
+            Assert.Same(placed, MonoSingletonAC<PlacedAC>.Inst);
+            Assert.Same(placed, MonoSingletonAC<PlacedAC>.Inst);
+            Assert.Equal(1, placed.InstConstructed);
+        }
     }
 }
