@@ -192,5 +192,19 @@ namespace Game.Tests
             ui.Stop();
             Assert.False(system.isPlaying);
         }
+
+        [Fact]
+        public void ParticleToUIGroupStopsSmoothlyASystemThatDoesNotPlayOnAwake()
+        {
+            EngineLoop.Reset();
+            var system = new GameObject("Sparks", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            var group = new GameObject("Group").AddComponent<ParticleToUIGroup>();
+            group.psArray = new[] { system };
+            group.ActiveParticleSystemAutoPlay(false);
+            group.Play();
+            Assert.True(group.IsPlaying);
+            group.StopSmoothly();
+            Assert.False(group.IsPlaying);
+        }
     }
 }

@@ -141,12 +141,7 @@ namespace VelviVo
                     {
                         if (ps)
                         {
-                            // Only systems with playOnAwake set are stopped here; the others keep
-                            // emitting.
-                            if (ps.main.playOnAwake)
-                            {
-                                ps.Stop(false, ParticleSystemStopBehavior.StopEmitting);
-                            }
+                            ps.Stop(false, ParticleSystemStopBehavior.StopEmitting);
                         }
                     }
                 }
