@@ -81,7 +81,7 @@ namespace Dravinix.LanviRo
         }
 
         /// <summary>
-        /// releaseAfterLoad releases the handle before the asset is read from it.
+        /// releaseAfterLoad releases the handle after the asset is read from it.
         /// </summary>
         public static async UniTask<T> LoadLanviRoAssetAsync<T>(string key, bool releaseAfterLoad = false)
             where T : Object
