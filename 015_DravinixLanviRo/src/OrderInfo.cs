@@ -117,7 +117,7 @@ namespace Dravinix.LanviRo
                 
                 //0=游戏发货中，1=游戏已发货，2=发货异常  NotificationStatus
 
-                if (data.NotifyStatus == NotifyStatus.Unnotified)
+                if (data.NotifyStatus != NotifyStatus.Notified)
                 {
                     SupplementButton.gameObject.SetActive(true);
                 }

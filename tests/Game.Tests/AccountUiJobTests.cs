@@ -479,5 +479,20 @@ namespace Game.Tests
             Assert.True(deleted.Successful);
             Assert.True(confirm == null);
         }
+
+        // The order detail offers the reissue for a paid order whose delivery failed (delivery status 2), also after an
+        // unpaid order was shown in the same view.
+        [Fact]
+        public void OrderInfoOffersTheReissueForAPaidOrderWhoseDeliveryFailed()
+        {
+            using var server = JobWait.StartServer(27561);
+            var sdk = Open(27561);
+            AccountJobTests.SignUpAndLogIn(sdk, AccountJobTests.NewEmail());
+            var info = AccountCenter().OrderInfo;
+            info.UpdateInfo(new DisplayOrderData { OrderNo = "1", ProductName = "60 Diamonds", Price = 6m, Currency = "CNY", PayStatus = PayStatus.Unpaid });
+            Assert.False(info.SupplementButton.gameObject.activeSelf);
+            info.UpdateInfo(new DisplayOrderData { OrderNo = "2", ProductName = "60 Diamonds", Price = 6m, Currency = "CNY", PayStatus = PayStatus.Paid, NotifyStatus = (NotifyStatus)2 });
+            Assert.True(info.SupplementButton.gameObject.activeSelf);
+        }
     }
 }
