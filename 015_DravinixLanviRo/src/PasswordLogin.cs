@@ -480,9 +480,9 @@ namespace Dravinix.LanviRo
                 }
                 else
                 {
-                    // Only the account-locked code shows an error tip; user cancel and all other
-                    // failure codes end silently.
-                    if (loginResult.Code != (int)OneSDKErrorCode.SignInCanceled &&
+                    // Every failure but the user's cancel shows an error tip, the account-locked
+                    // code among them.
+                    if (loginResult.Code != (int)OneSDKErrorCode.SignInCanceled ||
                         loginResult.Code == (int)OneSDKErrorCode.GameAccountBanned)
                     {
                         LanviRoBasePage.ErrTips(loginResult);

@@ -494,5 +494,28 @@ namespace Game.Tests
             info.UpdateInfo(new DisplayOrderData { OrderNo = "2", ProductName = "60 Diamonds", Price = 6m, Currency = "CNY", PayStatus = PayStatus.Paid, NotifyStatus = (NotifyStatus)2 });
             Assert.True(info.SupplementButton.gameObject.activeSelf);
         }
+
+        // A third-party sign-in that the device's SDK answers with an ordinary failure (no connection) says so in a tip.
+        [Fact]
+        public void ThirdPartyLoginThatFailsShowsItsErrorTip()
+        {
+            using var server = JobWait.StartServer(27562);
+            Open(27562);
+            var byPass = Pop<LanviRoPopupLogin>().LanviRoSubLogin.PasswordLogin;
+            AgreementTicked(byPass, true);
+            AndroidJavaObject.Device = (target, method, args) =>
+            {
+                if (method == "login")
+                    typeof(OneSDKBindingHelper).GetMethod("OnResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(OneSDKAndroidBinding.Helper,
+                        new object[] { Newtonsoft.Json.JsonConvert.SerializeObject(new { i = (int)args[1], result = new { code = (int)OneSDKErrorCode.CanNotConnectToServer, data = "no connection" } }) });
+                return null;
+            };
+            try
+            {
+                Tap(byPass.OnTapAmazonLogin);
+                Assert.Equal(Text("OneSDKErrorCode_" + OneSDKErrorCode.CanNotConnectToServer.ToStringFast()), Tip());
+            }
+            finally { AndroidJavaObject.Device = null; }
+        }
     }
 }
