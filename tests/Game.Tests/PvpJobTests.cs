@@ -385,5 +385,22 @@ namespace Game.Tests
             Assert.Equal(new[] { FacilityDisplayAttr.Hp }, centre.Select(d => d.displayAttr));
             Assert.Equal(new[] { FacilityDisplayAttr.Hp, FacilityDisplayAttr.ReinforceBuff }, tactical.Select(d => d.displayAttr));
         }
+
+        // The airbase's resource tip (the produce speed): oil is produced at its facility's speed raised by oil's own
+        // production buff, as the facility's stored output counts it, and not by steel's.
+        [Fact]
+        public void OilsProduceSpeedTakesOilsOwnProductionBuff()
+        {
+            EngineLoop.Reset();
+            Assert.True(ResourcePackageUtils.InitDefaultPackage().GetAwaiter().GetResult());
+            Loader.Init();
+            ProfileMgr.Unload<AirbaseProfile>();
+            var well = new AirbaseFacilityData(10101, new Dictionary<string, object> { ["lev"] = 1 });
+            typeof(AirbaseFacilityData).GetProperty("Config").SetValue(well, new AirbaseFacilityConfig(10101, 1, new Dictionary<string, object> { ["ProduceResId"] = "SY", ["ProduceSpeed"] = 100 }));
+            ProfileMgr.AirbaseProfile.Facility[10101] = well;
+            ProfileMgr.AirbaseProfile.Buff[(int)AirbaseFacilityAttrType.ProduceBuffSY] = 0.5f;
+            Assert.Equal(150f, ProfileMgr.AirbaseProfile.GetProduceSpeed("SY"));
+            ProfileMgr.Unload<AirbaseProfile>();
+        }
     }
 }

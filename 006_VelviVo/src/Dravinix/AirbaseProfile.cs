@@ -1095,13 +1095,13 @@ namespace Dravinix
             switch (resId)
             {
                 case "JS":
-                    attr = AirbaseFacilityAttrType.SteelProduceSpeed;
+                    attr = AirbaseFacilityAttrType.ProduceBuffJS;
                     break;
                 case "GC":
                     attr = AirbaseFacilityAttrType.SteelProduceSpeed;
                     break;
                 case "SY":
-                    attr = AirbaseFacilityAttrType.SteelProduceSpeed;
+                    attr = AirbaseFacilityAttrType.ProduceBuffSY;
                     break;
                 default:
                     attr = AirbaseFacilityAttrType.TechPointProduceSpeed;
