@@ -19,9 +19,9 @@ public static class PlayerPrefsVL
         return PlayerPrefs.GetInt(key);
     }
 
-    public static int GetFloat(string key)
+    public static float GetFloat(string key)
     {
-        return PlayerPrefs.GetInt(key);
+        return PlayerPrefs.GetFloat(key);
     }
 
     public static string GetString(string key)

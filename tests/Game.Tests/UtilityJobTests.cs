@@ -162,5 +162,14 @@ namespace Game.Tests
             Vector3 start = new Line(new Vector3(1f, 2f, 3f), Vector3.zero).Start;
             Assert.Equal(3f, start.z);
         }
+
+        // PlayerPrefsVL's GetFloat reads back the float its SetFloat stored.
+        [Fact]
+        public void AFloatStoredIsReadBackAsThatFloat()
+        {
+            PlayerPrefsVL.SetFloat("JobFloat", 0.75f);
+            Assert.Equal(0.75f, PlayerPrefsVL.GetFloat("JobFloat"));
+            PlayerPrefsVL.DeleteKey("JobFloat");
+        }
     }
 }
