@@ -372,5 +372,20 @@ namespace Game.Tests
             Assert.True(ProfileMgr.PlaneProfile.IsPlaneUsable(act.PlaneCode, true));
             Assert.False(ProfileMgr.PlaneProfile.IsPlaneOwned(act.PlaneCode));
         }
+
+        // A pushed plane's refresh request that fails (the server gone) does not hold back later refreshes. The plane
+        // table ships no pushed plane, so the request for one is sent as the refresh sends it.
+        [Fact]
+        public void AFailedPushPlaneRefreshDoesNotHoldBackTheNext()
+        {
+            var server = JobWait.StartServer(Port);
+            Boot();
+            server.Dispose();
+            var push = ProfileMgr.PushPlaneProfile;
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(PushPlaneProfile).GetMethod("FreshPushPlaneToServer", flags).Invoke(push, new object[] { "C02", PlaneCategory.C, false, true });
+            JobWait.Settle();
+            Assert.False((bool)typeof(PushPlaneProfile).GetField("_isFreshing", flags).GetValue(push));
+        }
     }
 }

@@ -346,8 +346,8 @@ namespace Dravinix
 
         private void FreshPushPlaneToServer(string planecode, PlaneCategory category, bool needClearPushedCategory, bool isManual = false)
         {
-            // Only one refresh request may be in flight. _isFreshing is cleared only on success,
-            // so a failed request leaves refreshes blocked.
+            // Only one refresh request may be in flight. _isFreshing is cleared when the request
+            // ends, whether it succeeded or failed.
             if (_isFreshing)
             {
                 return;
@@ -358,12 +358,12 @@ namespace Dravinix
             if (isManual)
             {
                 Client.BlockedRequest("PlaneLogic:ManualFreshPushPlane", new object[] { planecode, category.ToString(), pMode })
-                    .OnRequestSuccess(t => { FreshPushPlaneSuc(); });
+                    .OnRequestCompleted(t => { FreshPushPlaneSuc(); });
             }
             else
             {
                 Client.BlockedRequest("PlaneLogic:FreshPushPlane", new object[] { planecode, category.ToString(), pMode })
-                    .OnRequestSuccess(t => { FreshPushPlaneSuc(); });
+                    .OnRequestCompleted(t => { FreshPushPlaneSuc(); });
             }
         }
 
