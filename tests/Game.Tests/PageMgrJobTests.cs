@@ -120,5 +120,28 @@ namespace Game.Tests
             Frames(30);
             Assert.False(PageMgr.IsPageActive("GeneralBubble"));
         }
+
+        // A locked map area whose icon is the base's, tapped: its tip bubble says the base's tip.
+        [Fact]
+        public void ALockedBaseAreaTappedShowsTheBasesTip()
+        {
+            Level2();
+            new GameObject("LanguageManager").AddComponent<LanguageManager>().SetLanguage(SystemLanguage.English);
+            var mapController = new GameObject("UGUIMapController");
+            mapController.SetActive(false);
+            mapController.AddComponent<UGUIMapController>().mapCam = new GameObject("MapCamera").AddComponent<Camera>();
+            mapController.SetActive(true);
+            Frames(30);   // past the map's last gesture, so taps go through
+            var items = new GameObject("Items", typeof(RectTransform));
+            var cloud = new GameObject("Cloud", typeof(RectTransform));
+            cloud.transform.SetParent(items.transform, false);
+            new GameObject("SpecialIcon", typeof(RectTransform)).transform.SetParent(cloud.transform, false);
+            new GameObject("MapCloudMgr").AddComponent<Dravinix.MapCloudMgr>().itemParent = items.transform;
+            var item = new Dravinix.MapCloudItem { Config = new Dravinix.MapPosConfig("c1", new Dravinix.ResCost("gold", 0), 1, 99, "", ""), IsLock = true };
+            item.Config.BuildingType = Dravinix.MapBuildingType.MBT_NFTZB;
+            new UIBinding.Collection<Dravinix.MapCloudItem>().Add(item);
+            item.Click();
+            Assert.Equal("Build_BaseTest_Tip", ((GeneralBubble)BubbleManager.Inst.CurrentBubble).Msg);
+        }
     }
 }

@@ -188,7 +188,7 @@ namespace Dravinix
             {
                 MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.Right, PageParam.Hash(
                                                              "title", LanguageManager.GetValue("Tip"),
-                                                             "msg", LanguageManager.GetValue("Build_Boss_InfiniteTest_Tip2")));
+                                                             "msg", LanguageManager.GetValue("Build_BaseTest_Tip")));
                 UnitsAudioHelper.PlayUIClip("BtnClip01");
                 return;
             }
@@ -197,7 +197,7 @@ namespace Dravinix
             {
                 MonoSingletonAC<BubbleManager>.Inst.Show("GeneralBubble", BubbleDirection.Right, PageParam.Hash(
                                                              "title", LanguageManager.GetValue("Tip"),
-                                                             "msg", LanguageManager.GetValue("Build_BaseTest_Tip")));
+                                                             "msg", LanguageManager.GetValue("Build_Boss_InfiniteTest_Tip2")));
                 UnitsAudioHelper.PlayUIClip("BtnClip01");
             }
         }
