@@ -70,5 +70,27 @@ namespace Game.Tests
             Assert.Equal(Dravinix.Base.GameResult.WIN, won.GameResult);
             Assert.Equal(boss.reward.Concat(boss.bossReward).Where(r => r.CostType == "gold").Sum(r => r.CostValue), won.VicGold);
         }
+
+        // PopPage_WipeOut, opened twice from the boss building's dialog, shows the level's reward scaled both times the
+        // same, and the level's own reward, which a won mission pays, keeps its amount.
+        [Fact]
+        public void TheWipeOutPopupShowsTheSameScaledRewardEachTimeAndLeavesTheLevelsReward()
+        {
+            Setup();
+            new GameObject("TimeManager", typeof(TimeManager));   // Level1 makes it
+            var reward = CfgDataCollection.GetMapBossDataMgr().GetBossData(1).reward;
+            var amounts = reward.Select(r => r.CostValue).ToArray();
+            var page = new GameObject("PopPage_WipeOut").AddComponent<PopPage_WipeOut>();
+            var shown = new System.Collections.Generic.List<int[]>();
+            for (int i = 0; i < 2; i++)
+            {
+                page.Param = PageParam.Hash("buildingData", new MapBuilding_Boss { PosId = "p9", BuildingType = MapBuildingType.Boss, GameMode = GameMode.Map_Boss, MatchLevel = 1 });
+                page.OnBringIn();
+                shown.Add(page.RewardList.Items.Select(r => r.Amount).ToArray());
+                page.OnDismiss(false);
+            }
+            Assert.Equal(shown[0], shown[1]);
+            Assert.Equal(amounts, reward.Select(r => r.CostValue));
+        }
     }
 }

@@ -75,10 +75,9 @@ namespace VelviVo
                         if (ResId.IsMoneyResource(cost.CostType))
                         {
                             var item = UIBindingHelper.GetItem<WipeOutRewardItem>(index++, RewardList);
-                            // This writes the scaled value back into the config's ResCost object.
-                            // Rounding is up, so 15 × 0.5 becomes 8.
-                            cost.CostValue = Mathf.CeilToInt(cost.CostValue * resScale);
-                            item.SetUp(cost);
+                            // The scaled value goes into a new ResCost, so the config's own object
+                            // keeps its amount. Rounding is up, so 15 × 0.5 becomes 8.
+                            item.SetUp(new ResCost(cost.CostType, Mathf.CeilToInt(cost.CostValue * resScale)));
                         }
                     }
                 }
