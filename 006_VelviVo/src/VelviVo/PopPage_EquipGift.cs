@@ -199,9 +199,9 @@ namespace VelviVo
 					RewardContentItem rewardContentItem2 = productByPrimaryKey2.Res[0];
 					PopEquipGiftItem item2 = UIBindingHelper.GetItem(j, ResList);
 					// The "X" in k1 is replaced with the slot's cat before the icon is looked up.
-					// This changes the product's own reward item, so after the first pass there is
-					// no "X" left to replace.
-					rewardContentItem2.k1 = rewardContentItem2.k1.Replace("X", cat.ToString());
+					// This is done on a copy, so the product's own reward item keeps its "X" for
+					// the next pass.
+					rewardContentItem2 = new RewardContentItem(rewardContentItem2.k1.Replace("X", cat.ToString()), rewardContentItem2.k2, rewardContentItem2.amount, rewardContentItem2.extraTag);
 					item2.Icon = UIDataUtils.GetRewardIcon(rewardContentItem2, pile: false);
 					item2.Num = rewardContentItem2.amount;
 					item2.Price = productByPrimaryKey2.Price;
