@@ -268,5 +268,20 @@ namespace Game.Tests
             Assert.Equal(RewardTaskState.Undone, ProfileMgr.ReturnProfile.GetSumLoginReceiveState(1));
             Assert.False(Call("ReturnLogic:ReceiveSumLogin", 1).Success);
         }
+
+        // The rank gift popup, left holding three rows by an event with three gifts, opened again for the egg-plane event:
+        // it lists that event's gifts only, with no row left over from the earlier one.
+        [Fact]
+        public void TheRankGiftPopupOpenedForAnEventWithFewerGiftsKeepsNoLeftoverRows()
+        {
+            using var server = NewPlayer();
+            var page = new GameObject("PopPage_AnniversaryRankGift").AddComponent<VelviVo.PopPage_AnniversaryRankGift>();
+            // The earlier event's three gifts, each row with its reward's cell.
+            for (int i = 0; i < 3; i++) VelviVo.CollectEx.GetOrAddItem(page.ItemList, i).RewardList2.GetItem<VelviVo.AnniversaryRankGiftRewardItem>(0);
+            page.Param = PageParam.Hash("activityType", ActivityType.EggPlane);
+            page.OnBringIn();
+            Assert.Equal(CfgDataCollection.GetEggPlaneCfgData().GetActiveConfig().GiftList.Count, page.ItemList.Count);
+            page.OnDismiss(false);
+        }
     }
 }

@@ -73,6 +73,7 @@ namespace VelviVo
                             item.SetGift(TabIndex, CfgDataCollection.GetIAPProductCfgData().GetProductByPrimaryKey(iapIds[i]));
                         }
                     }
+                    PageHepler.RemoveMoreoutItem(iapIds.Count, ItemList);
 
                     break;
                 }
@@ -98,6 +99,7 @@ namespace VelviVo
                             item.SetGift(TabIndex, iap);
                         }
                     }
+                    PageHepler.RemoveMoreoutItem(iapIds.Count, ItemList);
                     Tip = LanguageManager.GetValue("SprintGiftDes");
                     break;
                 }
@@ -125,6 +127,7 @@ namespace VelviVo
                             item.SetGift(TabIndex, iap);
                         }
                     }
+                    PageHepler.RemoveMoreoutItem(iapIds.Count, ItemList);
                     Tip = LanguageManager.GetValue("NewVersionGiftDes");
                     break;
                 }
