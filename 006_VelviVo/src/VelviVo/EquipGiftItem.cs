@@ -108,8 +108,9 @@ namespace VelviVo
                 Name = Name + "(" + LocalizeUtils.GetEquipmentNature((EquipmentNature)cat) + ")";
                 // Only the first reward entry is specialised, so the displayed icon and amount
                 // come from Res[0] alone.
+                // The replaced k1 goes into a copy, so the product's own reward keeps its "X".
                 var resBase = product.Res[0];
-                resBase.k1 = resBase.k1.Replace("X", cat.ToString());
+                resBase = new RewardContentItem(resBase.k1.Replace("X", cat.ToString()), resBase.k2, resBase.amount, resBase.extraTag);
 
                 EquipIcon = UIDataUtils.GetRewardIcon(resBase, false);
                 Num = resBase.amount;
