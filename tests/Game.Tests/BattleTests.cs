@@ -1,5 +1,6 @@
 using Dravinix;
 using Dravinix.Base.EF5;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -89,6 +90,25 @@ namespace Game.Tests
         {
             Assert.Equal(SpecificType.Player, SpecificType.Aircraft);
             Assert.Equal(SpecificType.Player, SpecificType.PlayerPlane);
+        }
+
+        // The death cinematic outlasts its 5 second force: the watch manager's follow-up runs once, not again at the
+        // chain's end; a watch started with no callback returns to Manual.
+        [Fact]
+        public void TheDeathCinematicsCallbackRunsOnceAndNoneIsOptional()
+        {
+            EngineLoop.Reset();
+            new GameObject("Cameras", typeof(CameraManager)).GetComponent<CameraManager>().WatchCamera = new GameObject("WatchCamera", typeof(Camera)).GetComponent<Camera>();
+            var go = new GameObject("Watch");
+            go.SetActive(false);
+            var watch = go.AddComponent<WatchFightSimplify>();
+            int calls = 0;
+            watch.WatchingStartAfterDead(new GameObject("Dead").transform, null, null, () => calls++);
+            EngineLoop.Run(8f);
+            Assert.Equal(1, calls);
+            watch.WatchingStartAfterDead(new GameObject("Dead2").transform);
+            EngineLoop.Run(8f);
+            Assert.Equal(WatchTyp.Manual, watch.CurWatchingTyp);
         }
     }
 }

@@ -170,11 +170,14 @@ namespace Dravinix {
             subTgt = subTgtTf;
 
             RefreshStartData(preCam);
-            PlayWatchAni(watchingCB);
+            // The callback runs once, whichever comes first: the chain's end or the 5 second force.
+            bool called = false;
+            Action onceCB = () => { if (called) return; called = true; watchingCB?.Invoke(); };
+            PlayWatchAni(onceCB);
             // After 5 seconds the callback is forced if the cinematic is still running, so the
             // flow continues even if the tween chain stalls.
             MonoSingletonAC<Invoker>.Inst.InvokeDelay(() => {
-                if (CurWatchingTyp == WatchTyp.WatchAni) watchingCB?.Invoke();
+                if (CurWatchingTyp == WatchTyp.WatchAni) onceCB();
             }, 5f, 0);
         }
 
@@ -254,7 +257,7 @@ namespace Dravinix {
                 watchingStep0Tween = DOTween.To(() => 0f, WatchingAniTransition, 1, SmoothTm).SetEase(Ease.InOutSine)
                     .OnComplete(() => {
                         watchingStep2Tween = DOTween.To(() => 0f, WatchingAniTurnAroundTgt, 1, 3).OnComplete(() => {
-                            watchingCB();
+                            watchingCB?.Invoke();
                             CurWatchingTyp = WatchTyp.Manual;
                         });
                     })
@@ -272,7 +275,7 @@ namespace Dravinix {
                                         watchingStep3Tween = DOTween
                                             .To(() => 0f, (rate) => WatchingAniMove2Tgt(rate, false), 1, MoveTm)
                                             .OnComplete(() => { 
-                                                watchingCB();
+                                                watchingCB?.Invoke();
                                                 CurWatchingTyp = WatchTyp.Manual;
                                             });
                                     });
