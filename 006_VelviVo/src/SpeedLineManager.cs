@@ -102,7 +102,6 @@ public class SpeedLineManager : MonoBehaviour
             SpeedLine line = lines[i];
             line.gameObject.SetActive(true);
             line.isActive = true;
-            line.BeginMove(moveTime);
             line.color = lineColor;
             line.gene = gene;
             line.width = width;
@@ -115,6 +114,7 @@ public class SpeedLineManager : MonoBehaviour
             // Each line gets its own alpha drawn from [alphaRadioMin, alphaRadioMax] so the lines
             // don't look identical.
             line.alphaRadio = Random.Range(alphaRadioMin,alphaRadioMax);
+            line.BeginMove(moveTime);
             yield return Yielders.GetWaitForSeconds(moveTime / lines.Length * num);
         }
     }

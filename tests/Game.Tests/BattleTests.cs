@@ -110,5 +110,24 @@ namespace Game.Tests
             EngineLoop.Run(8f);
             Assert.Equal(WatchTyp.Manual, watch.CurWatchingTyp);
         }
+
+        // The speed lines' config reaches each line's first run, which fades in from zero.
+        [Fact]
+        public void ASpeedLinesFirstRunTakesTheConfigAndFadesInFromZero()
+        {
+            EngineLoop.Reset();
+            var saved = ConfigDataHelper.ConfigLoader;
+            ConfigDataHelper.ConfigLoader = name => name == "speedlineparam" ? new TextAsset("{\"beginPosZMin\":500,\"beginPosZMax\":500}") : saved?.Invoke(name);
+            try
+            {
+                var manager = new GameObject("SpeedLines").AddComponent<SpeedLineManager>();
+                var line = new GameObject("Line", typeof(SpriteRenderer)).AddComponent<SpeedLine>();
+                manager.lines = new[] { line };
+                manager.BeginSpeedLine();
+                Assert.Equal(500f, line.transform.localPosition.z);
+                Assert.Equal(0f, line.color.a);
+            }
+            finally { ConfigDataHelper.ConfigLoader = saved; }
+        }
     }
 }
