@@ -33,8 +33,8 @@ public class UGUIPositionRateBinding : SingleBinding
     public override void OnChange(bool forceChange)
     {
         if (IgnoreChanges) return;
-        // The unboxing cast succeeds only if the text value is really a boxed float.
-        float rate = (float)(object)GetTextValue(_property);
+        // Any number or numeric text gives the rate.
+        float rate = (float)GetNumericValue(_property);
         ApplyNewValue(rate);
     }
 

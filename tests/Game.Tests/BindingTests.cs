@@ -75,5 +75,20 @@ namespace Game.Tests
             page.LoadingProgress = 1;
             Assert.Equal(new Vector3(2, 2, 1), icon.transform.localScale);
         }
+
+        [Fact]
+        public void PositionRatePlacesTheRectAtTheRateOfItsParentsWidth()
+        {
+            EngineLoop.Reset();
+            var page = new GameObject("BuiltinLoadingPage", typeof(RectTransform)).AddComponent<BuiltinLoadingPage>();
+            ((RectTransform)page.transform).sizeDelta = new Vector2(200, 40);
+            var marker = new GameObject("Marker", typeof(RectTransform));
+            marker.transform.SetParent(page.transform, false);
+            marker.AddComponent<UGUIPositionRateBinding>().Path = "LoadingText";
+            EngineLoop.Step();
+
+            page.LoadingText = "0.25";
+            Assert.Equal(new Vector2(50, -20), ((RectTransform)marker.transform).anchoredPosition);
+        }
     }
 }
