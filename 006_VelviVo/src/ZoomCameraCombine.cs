@@ -219,9 +219,9 @@ public class ZoomCameraCombine : MonoBehaviour
 
     public void OnCannonFire(bool fire)
     {
-        // Any pending zoom-in is cancelled first, even if the firing state is unchanged.
-        CancelInvoke();
+        // A repeat of the same state keeps a pending zoom-in; a change cancels it.
         if (_isFiring == fire) { return; }
+        CancelInvoke();
         _isFiring = fire;
         if (fire)
         {

@@ -129,5 +129,22 @@ namespace Game.Tests
             }
             finally { ConfigDataHelper.ConfigLoader = saved; }
         }
+
+        // The cannon reported firing again before the fire delay: the zoom-in and shake still begin.
+        [Fact]
+        public void TheCannonsZoomBeginsWhileFiringIsReportedAgain()
+        {
+            EngineLoop.Reset();
+            var zoom = new GameObject("MainCamera", typeof(Camera)).AddComponent<ZoomCameraCombine>();
+            int shakes = 0;
+            System.Action<ShakeType> begin = type => shakes++;
+            Messenger<ShakeType>.AddListener("ShakeCameraBegin", begin);
+            try
+            {
+                for (int i = 0; i < 10; i++) { zoom.OnCannonFire(true); EngineLoop.Step(0.1f); }
+                Assert.Equal(1, shakes);
+            }
+            finally { Messenger<ShakeType>.RemoveListener("ShakeCameraBegin", begin); }
+        }
     }
 }
