@@ -266,10 +266,10 @@ namespace VelviVo
 		{
 			IsMoveEnd = false;
 
+			var planeCode = String.IsNullOrEmpty(_needRecodePlaneCode) ? Han.Inst.CurrentPlaneCode : _needRecodePlaneCode;
 			// Waits so layout and the fade have settled before reading child positions.
 			yield return new WaitForSeconds (0.5f);
 
-			var planeCode = String.IsNullOrEmpty(_needRecodePlaneCode) ? Han.Inst.CurrentPlaneCode : _needRecodePlaneCode;
 			// 检测是否存在
 			if (!Alteration_BlueprintPage.IsForExchanging &&
                 (_ownedPlanes.Contains (planeCode) || _notOwnedPlanes.Contains (planeCode)))
@@ -335,8 +335,8 @@ namespace VelviVo
             if (!String.IsNullOrEmpty(_needRecodePlaneCode))
             {
                 StartCoroutine(TryFocus());
-                // Cleared after the coroutine starts; the coroutine reads the field only after its
-                // delay, so by then it sees an empty value and falls back to the current plane.
+                // Cleared after the coroutine starts; the coroutine has read the field before its
+                // delay.
                 _needRecodePlaneCode = String.Empty;
             }
         }
