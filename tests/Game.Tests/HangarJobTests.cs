@@ -387,5 +387,21 @@ namespace Game.Tests
             JobWait.Settle();
             Assert.False((bool)typeof(PushPlaneProfile).GetField("_isFreshing", flags).GetValue(push));
         }
+
+        // The blueprint exchange page, shown and then destroyed, no longer follows the profile's updates.
+        [Fact]
+        public void TheBlueprintExchangePageStopsRefreshingOnceDestroyed()
+        {
+            using var server = JobWait.StartServer(Port);
+            Boot();
+            var page = new GameObject("Blueprint_ExchangePage").AddComponent<Blueprint_ExchangePage>();
+            page.scroll = new GameObject("Scroll", typeof(UnityEngine.UI.ScrollRect)).GetComponent<UnityEngine.UI.ScrollRect>();
+            page.OnBringIn();
+            Assert.True(page.Unlock);
+            page.OnDismiss(true);
+            page.Unlock = false;
+            Messenger.Broadcast(Messenger.UserProfileUpdate);
+            Assert.False(page.Unlock);
+        }
     }
 }

@@ -66,11 +66,7 @@ namespace VelviVo
 
         public override void OnDismiss(bool destroyed)
         {
-            // On destroy the listener is left registered; only a non-destroyed dismiss removes it.
-            if (!destroyed)
-            {
-                Messenger.RemoveListener("UserProfileUpdate", RefreshItemList);
-            }
+            Messenger.RemoveListener("UserProfileUpdate", RefreshItemList);
             base.OnDismiss(destroyed);
         }
         void RefreshItemList()
