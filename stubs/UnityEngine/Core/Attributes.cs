@@ -93,15 +93,3 @@ namespace UnityEngine.Scripting
     [AttributeUsage(AttributeTargets.All, Inherited = false)]
     public class PreserveAttribute : Attribute { }
 }
-
-namespace Unity.IL2CPP.CompilerServices
-{
-    public enum Option { NullChecks = 1, ArrayBoundsChecks = 2, DivideByZeroChecks = 3 }
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Delegate, Inherited = false, AllowMultiple = true)]
-    public class Il2CppSetOptionAttribute : Attribute
-    {
-        public Il2CppSetOptionAttribute(Option option, object value) { Option = option; Value = value; }
-        public Option Option { get; }
-        public object Value { get; }
-    }
-}

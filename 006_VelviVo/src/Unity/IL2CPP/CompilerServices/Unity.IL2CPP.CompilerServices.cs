@@ -1,4 +1,3 @@
-#if ENABLE_IL2CPP
 namespace Unity.IL2CPP.CompilerServices
 {
     public enum Option
@@ -8,4 +7,3 @@ namespace Unity.IL2CPP.CompilerServices
         DivideByZeroChecks = 3,
     }
 }
-#endif
