@@ -235,8 +235,8 @@ namespace Dravinix
         {
             if (!isDefenseFacility || targetSite == null)
                 return;
-            // Only non-empty defense sites are offered as drag targets. Empty ones are reached by
-            // tapping.
+            // Only empty defense sites are offered as drag targets. An occupied one is reached by
+            // tapping and shows the invalid colour.
             _targetSites = MonoSingleton<AirbaseFacilitySiteMgr>.Inst.GetDefenseSitesNotEmpty();
             if (_targetSites is {Count: > 0})
             {
